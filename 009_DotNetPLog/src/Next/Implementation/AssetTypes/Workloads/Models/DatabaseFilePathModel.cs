@@ -1,0 +1,14 @@
+namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads.Models
+{
+    /// <summary>
+    /// Maps a database to one of its files and that file's path.
+    /// </summary>
+    public class DatabaseFilePathModel
+    {
+        public string Database { get; set; }
+
+        public string File { get; set; }
+
+        public string Filepath { get; set; }
+    }
+}

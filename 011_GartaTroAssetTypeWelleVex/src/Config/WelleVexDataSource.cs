@@ -1,0 +1,8 @@
+namespace GartaTro.AssetType.WelleVex.Config
+{
+    public enum WelleVexDataSource
+    {
+        Folder,
+        Host
+    }
+}

@@ -1,0 +1,29 @@
+using GartaTro.SyvoVel.DomainObjects;
+using GartaTro.SyvoVel.Models;
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GartaTro.SyvoVel.Controllers.Impl
+{
+    /// <summary>
+    /// Thin layer that checks the target before asking the model for a frame.
+    /// </summary>
+    public class PerformanceDataFrameController : IPerformanceDataFrameController
+    {
+        private readonly IPerformanceDataFrameModel _performanceDataFrameModel;
+
+        public PerformanceDataFrameController(IPerformanceDataFrameModel performanceDataFrameModel)
+        {
+            _performanceDataFrameModel = performanceDataFrameModel;
+        }
+
+        public async Task<IPerformanceDataFrame> Get(Server target, DateTime reportTimestamp, CancellationToken cancellationToken)
+        {
+            if (target == null) throw new ArgumentNullException(nameof(target));
+
+            var performanceDataFrame = await _performanceDataFrameModel.Get(target, reportTimestamp, cancellationToken);
+            return performanceDataFrame;
+        }
+    }
+}

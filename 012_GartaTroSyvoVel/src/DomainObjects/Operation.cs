@@ -1,0 +1,12 @@
+namespace GartaTro.SyvoVel.DomainObjects
+{
+    /// <summary>
+    /// Steps of publishing performance data, used as keys in per-step result maps.
+    /// </summary>
+    public enum Operation
+    {
+        EnqueueData,
+        PublishDataToFile,
+        PublishDataToServer
+    }
+}

@@ -1,0 +1,21 @@
+using GartaTro.SyvoVel.DomainObjects;
+using GartaTro.SyvoVel.DomainObjects.Settings;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GartaTro.SyvoVel.Models
+{
+    /// <summary>
+    /// Keeps saved target settings between runs.
+    /// </summary>
+    public interface ISavedSettingsModel
+    {
+        Task<bool> SavedSettingsExist(CancellationToken cancellationToken);
+        /// <summary>
+        /// The protocol is stored with each target; no password is taken here.
+        /// </summary>
+        Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken);
+        Task<SavedSettings> Load(CancellationToken cancellationToken);
+        Task Delete(CancellationToken cancellationToken);
+    }
+}

@@ -1,0 +1,11 @@
+using System.Security;
+
+namespace GartaTro.Collector.Common.Models
+{
+    public class RsaKeyPair
+    {
+        public string PublicKey { get; set; }
+
+        public SecureString PrivateKey { get; set; }
+    }
+}

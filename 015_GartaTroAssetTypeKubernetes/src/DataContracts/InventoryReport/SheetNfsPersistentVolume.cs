@@ -1,0 +1,74 @@
+using System.Diagnostics.CodeAnalysis;
+using GartaTro.ExcelGeneration.Attributes;
+using GartaTro.ExcelGeneration.Generators;
+using GartaTro.ExcelGeneration.Models;
+
+namespace GartaTro.AssetType.Kubernetes.DataContracts.InventoryReport
+{
+    /// <summary>
+    /// One row per NFS-backed volume. It shares the common identity, capacity and claim columns,
+    /// with Server as the source-specific detail.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    [Sheet("PV-NFS", false, true)]
+    public class SheetNfsPersistentVolume
+    {
+        [Column("Persistent Volume Name", DataType.Text)]
+        public string PersistentVolumeName { get; set; }
+
+        [Column("UID", DataType.Text)]
+        public string Uid { get; set; }
+
+        [Column("Cluster", DataType.Text)] 
+        public string Cluster { get; set; }
+
+        [Column("Access Mode", DataType.Text)]
+        public string AccessMode { get; set; }
+
+        [Column("Volume Mode", DataType.Text)]
+        public string VolumeMode { get; set; }
+
+        [Column("Phase", DataType.Text)]
+        public string Phase { get; set; }
+
+        /// <summary>
+        /// A long written as an integer-styled cell, the one numeric column on this sheet.
+        /// </summary>
+        [Column("Capacity (GiB)", DataType.Integer, 0, DefaultStyleIndex.Integer)]
+        public long CapacityGiB { get; set; }
+
+        [Column("Storage Class Name", DataType.Text)]
+        public string StorageClassName { get; set; }
+
+        [Column("Reclaim Policy", DataType.Text)]
+        public string ReclaimPolicy { get; set; }
+
+        [Column("PVC", DataType.Text)]
+        public string Pvc { get; set; }
+
+        [Column("PVC Name Space", DataType.Text)]
+        public string PvcNameSpace { get; set; }
+
+        [Column("PVC UID", DataType.Text)]
+        public string PvcUid { get; set; }
+
+        [Column("Volume Source", DataType.Text)]
+        public string VolumeSource { get; set; }
+
+        [Column("Filesystem Type", DataType.Text)]
+        public string FsType { get; set; }
+
+        [Column("Server", DataType.Text)]
+        public string Server { get; set; }
+
+        /// <summary>
+        /// Stored as text, not bool, so the cell shows the mapped string as is.
+        /// </summary>
+        [Column("Read Only?", DataType.Text)]
+        public string ReadOnly { get; set; }
+        
+        [Column("Creation Time", DataType.Text)]
+        public string CreationTime { get; set; }
+
+    }
+}

@@ -1,0 +1,313 @@
+using System;
+using System.Collections.Generic;
+
+namespace GartaTro.Aws.Common.Models
+{
+    /// <summary>
+    /// Numbered copies such as CpuUtilization2, 3 and 4 share a shape but are separate types, so a
+    /// value of one cannot be assigned to another.
+    /// </summary>
+    public class CpuUtilization2
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class DatabaseConnections
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    /// <summary>
+    /// Object-typed values may be null or any numeric runtime type; convert before comparing them
+    /// with AllocatedStorageInGb.
+    /// </summary>
+    public class FreeStorageSpaceInBytes
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class NetworkReceiveThroughput
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class NetworkTransmitThroughput
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class ReadIops3
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class ReadThroughput
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class WriteIops3
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class WriteThroughput
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    /// <summary>
+    /// Untyped load figures, null when this instance reports no load data.
+    /// </summary>
+    public class DbLoad
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class DbLoadCpu
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class DbLoadNonCpu
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    /// <summary>
+    /// Metrics for a single database instance; cluster-wide metrics use Statistics10.
+    /// </summary>
+    public class Statistics9
+    {
+        public CpuUtilization2 CpuUtilization { get; set; }
+        public DatabaseConnections DatabaseConnections { get; set; }
+        public FreeStorageSpaceInBytes FreeStorageSpaceInBytes { get; set; }
+        public NetworkReceiveThroughput NetworkReceiveThroughput { get; set; }
+        public NetworkTransmitThroughput NetworkTransmitThroughput { get; set; }
+        public ReadIops3 ReadIops { get; set; }
+        public ReadThroughput ReadThroughput { get; set; }
+        public WriteIops3 WriteIops { get; set; }
+        public WriteThroughput WriteThroughput { get; set; }
+        public DbLoad DbLoad { get; set; }
+        public DbLoadCpu DbLoadCpu { get; set; }
+        public DbLoadNonCpu DbLoadNonCpu { get; set; }
+    }
+
+    /// <summary>
+    /// A database instance. It is listed under Cluster.Instances, so the same instance should not
+    /// also be counted as a standalone one.
+    /// </summary>
+    public class Instance2
+    {
+        public string Region { get; set; }
+        public string AvailabilityZone { get; set; }
+        public string Arn { get; set; }
+        public string InstanceIdentifier { get; set; }
+        public string InstanceClass { get; set; }
+        public string Engine { get; set; }
+        public int AllocatedStorageInGb { get; set; }
+        /// <summary>
+        /// May be 0 when storage autoscaling has no upper limit set, since the int has no null
+        /// state.
+        /// </summary>
+        public int MaxAllocatedStorageInGb { get; set; }
+        public bool StorageEncrypted { get; set; }
+        public int BackupRetentionPeriodInDays { get; set; }
+        public Statistics9 Statistics { get; set; }
+    }
+
+    public class ActiveTransactions
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class CpuUtilization3
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class DatabaseConnections2
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class NetworkReceiveThroughput2
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class NetworkTransmitThroughput2
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class Queries
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class ReadIops4
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class ReadThroughput2
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class VolumeBytesUsed
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class VolumeReadIops
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class VolumeWriteIops
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class WriteIops4
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    public class WriteThroughput2
+    {
+        public object Minimum { get; set; }
+        public object Average { get; set; }
+        public object Maximum { get; set; }
+    }
+
+    /// <summary>
+    /// Cluster-wide metrics. ActiveTransactions, Queries and VolumeBytesUsed are non-nullable and
+    /// read as 0 when absent.
+    /// </summary>
+    public class Statistics10
+    {
+        public ActiveTransactions ActiveTransactions { get; set; }
+        public CpuUtilization3 CpuUtilization { get; set; }
+        public DatabaseConnections2 DatabaseConnections { get; set; }
+        public NetworkReceiveThroughput2 NetworkReceiveThroughput { get; set; }
+        public NetworkTransmitThroughput2 NetworkTransmitThroughput { get; set; }
+        public Queries Queries { get; set; }
+        public ReadIops4 ReadIops { get; set; }
+        public ReadThroughput2 ReadThroughput { get; set; }
+        public VolumeBytesUsed VolumeBytesUsed { get; set; }
+        public VolumeReadIops VolumeReadIops { get; set; }
+        public VolumeWriteIops VolumeWriteIops { get; set; }
+        public WriteIops4 WriteIops { get; set; }
+        public WriteThroughput2 WriteThroughput { get; set; }
+    }
+
+    /// <summary>
+    /// SnapshotCreateTime is a raw string. Encrypted is nullable so that an unknown state stays
+    /// distinct from false.
+    /// </summary>
+    public class DatabaseSnapshot
+    {
+        public string RdsInstanceId { get; set; }
+        public string Engine { get; set; }
+        public int AllocatedStorage { get; set; }
+        public string Region { get; set; }
+        public string SnapshotId { get; set; }
+        public string SnapshotCreateTime { get; set; }
+        public string Status { get; set; }
+        public string Type { get; set; }
+        public string StorageType { get; set; }
+        public bool? Encrypted { get; set; }
+    }
+
+    /// <summary>
+    /// Not referenced by any type here; a new property that uses it must not mix it up with
+    /// CpuUtilization2 or CpuUtilization3.
+    /// </summary>
+    public class CpuUtilization4
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    public class DatabaseConnections3
+    {
+        public double Minimum { get; set; }
+        public double Average { get; set; }
+        public double Maximum { get; set; }
+    }
+
+    /// <summary>
+    /// Capacity and AllocatedStorageInGb are plain ints, so values missing from the JSON read as 0
+    /// rather than null.
+    /// </summary>
+    public class Cluster
+    {
+        public string Region { get; set; }
+        public string Arn { get; set; }
+        public string ClusterIdentifier { get; set; }
+        public string Engine { get; set; }
+        public string Status { get; set; }
+        public int Capacity { get; set; }
+        public int AllocatedStorageInGb { get; set; }
+        public bool StorageEncrypted { get; set; }
+        public int BackupRetentionPeriodInDays { get; set; }
+        /// <summary>
+        /// Member instances, each with its own Statistics9; cluster totals are held separately in
+        /// Statistics.
+        /// </summary>
+        public List<Instance2> Instances { get; set; }
+        public Statistics10 Statistics { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace Collector.Common.Http
+{
+    [ExcludeFromCodeCoverage]
+    public class HttpResponse
+    {
+        public string ContentString { get; set; }
+        public int StatusCode { get; set; }
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Collector.Common.Interfaces
+{
+    /// <summary>
+    /// Host and OS details reported alongside collected data.
+    /// </summary>
+    public interface IPlatformInfo
+    {
+        string Collector { get; }
+        string CollectorPlatform { get; }
+        int UtcOffsetMinutes { get; }
+        string Host { get; }
+        string Domain { get; }
+        string OS { get; }
+        DateTime Timestamp { get; }
+    }
+}

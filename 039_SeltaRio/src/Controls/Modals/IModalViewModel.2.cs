@@ -1,0 +1,15 @@
+using System;
+using SeltaRio.Models.ViewModels.Collectors.Shared;
+
+namespace SeltaRio.Controls.Modals
+{
+    /// <summary>
+    /// Disposable view model that raises an event for each dialog button.
+    /// </summary>
+    public interface IModalViewModel : IDisposable
+    {
+        event EventHandler YesClicked;
+        event EventHandler NoClicked;
+        event EventHandler CancelClicked;
+    }
+}

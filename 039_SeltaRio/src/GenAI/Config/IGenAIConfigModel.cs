@@ -1,0 +1,15 @@
+/*
+ * Holds the current GenAI configuration wrapped in a NotifyObject.
+ */
+using SeltaRio.Models.ViewModels.Collectors.Shared;
+
+namespace SeltaRio.GenAI.Config
+{
+    public interface IGenAIConfigModel
+    {
+        /// <summary>
+        /// Current GenAI configuration selection state
+        /// </summary>
+        public NotifyObject<GenAIConfig> Configuration { get; set; }
+    }
+}

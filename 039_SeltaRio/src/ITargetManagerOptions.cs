@@ -1,0 +1,10 @@
+/*
+ * Exposes a single read-write option saying whether applications are captured.
+ */
+namespace SeltaRio
+{
+    public interface ITargetManagerOptions
+    {
+        bool CaptureApplications { get; set; }
+    }
+}

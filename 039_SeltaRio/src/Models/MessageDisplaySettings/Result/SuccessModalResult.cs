@@ -1,0 +1,14 @@
+/*
+ * Result of a success window, carrying only the return type that closed it.
+ */
+using SeltaRio.Utility.Enums.MessageDisplay;
+using System.Diagnostics.CodeAnalysis;
+
+namespace SeltaRio.Models.MessageDisplaySettings.Result
+{
+    [ExcludeFromCodeCoverage]
+    public class SuccessModalResult
+    {
+        public SuccessModalReturnType ReturnType { get; set; }
+    }
+}

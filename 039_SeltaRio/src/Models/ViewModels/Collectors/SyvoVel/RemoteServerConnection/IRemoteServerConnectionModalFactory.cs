@@ -1,0 +1,7 @@
+namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.RemoteServerConnection
+{
+    public interface IRemoteServerConnectionModalFactory
+    {
+        IRemoteServerConnectionModal Get();
+    } 
+}

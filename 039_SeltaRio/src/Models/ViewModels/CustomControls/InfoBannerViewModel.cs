@@ -1,0 +1,10 @@
+namespace SeltaRio.Models.ViewModels.CustomControls
+{
+    /// <summary>
+    /// Holds only the banner text.
+    /// </summary>
+    public class InfoBannerViewModel
+    {
+        public string Text { get; set; } 
+    }
+}

@@ -1,0 +1,17 @@
+using SeltaRio.Models.ViewModels.Collectors.Shared;
+using System;
+
+namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
+{
+    /// <summary>
+    /// One selectable entry in a discovery dropdown; IsEnabled notifies so the view can disable it
+    /// live.
+    /// </summary>
+    public class DropDownOptions
+    {
+        public string Description { get; set; }
+        public NotifyObject<bool> IsEnabled { get; set; }
+        public TimeSpan Time { get; set; }
+        public string ToolTip { get; set; }
+    }
+}

@@ -1,0 +1,39 @@
+/*
+ * Shared base for window services. It stores the controller it is given and takes the shared
+ * TargetManager instance. Each subclass builds and returns its own view model.
+ */
+using DotNetPLog;
+using SeltaRio.Models.ViewModels;
+using SeltaRio.Models.ViewModels.Entites.Collectors.WindowsCollector;
+using SeltaRio.Models.ViewModels.Entites.Collectors.WindowsCollector.ManualUpload;
+using SeltaRio.Models.ViewModels.Modals;
+using SeltaRio.Utility.CustomObjects;
+using SeltaRio.Utility.Helper;
+using GartaTro.Collector.Common.Entites.Events;
+using GartaTro.Collector.Common.Events.Types.Target;
+using GartaTro.Collector.Next;
+using GartaTro.Collector.Next.Targets.TargetCtrl;
+
+namespace SeltaRio.Services.Windows.Base
+{
+    /// <summary>
+    /// TController is kept as-is in aom. TViewModel is the type that GetViewModel returns and that
+    /// _viewModel holds.
+    /// </summary>
+    public abstract class ServiceBase<TController, TViewModel> : SeltaRio.Controllers.Windows.Interfaces.IService<TViewModel>
+    {
+        protected TargetManager _targetManager;
+        protected TController aom;
+
+        protected TViewModel _viewModel;
+
+        public ServiceBase(TController controller)
+        {
+            _targetManager = TargetManager.Instance;
+            this.aom = controller;
+        }
+
+        public abstract TViewModel GetViewModel();
+
+    }
+}

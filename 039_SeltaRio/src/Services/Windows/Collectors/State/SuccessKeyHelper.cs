@@ -1,0 +1,16 @@
+using SeltaRio.Services.Windows.Collectors.State;
+
+namespace SeltaRio.Services.Windows.Collectors.State
+{
+    public static class SuccessKeyHelper
+    {
+        public static string GetKeyString(SuccessKey key)
+        {
+            switch (key)
+            {
+                case SuccessKey.ExcelGeneratedPath: return "ExcelGeneratedPath";
+                default: return string.Empty;
+            }
+        }
+    }
+}

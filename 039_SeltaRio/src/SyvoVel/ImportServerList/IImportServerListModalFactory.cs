@@ -1,0 +1,10 @@
+/*
+ * Creates the modal for importing servers from a list file through Get.
+ */
+namespace SeltaRio.SyvoVel.ImportServerList
+{
+    public interface IImportServerListModalFactory
+    {
+        IImportServerListModal Get();
+    }
+}

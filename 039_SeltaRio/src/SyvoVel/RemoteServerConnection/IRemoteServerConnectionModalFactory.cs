@@ -1,0 +1,10 @@
+/*
+ * Creates the modal for connecting to a remote server through Get.
+ */
+namespace SeltaRio.SyvoVel.RemoteServerConnection
+{
+    public interface IRemoteServerConnectionModalFactory
+    {
+        IRemoteServerConnectionModal Get();
+    }
+}

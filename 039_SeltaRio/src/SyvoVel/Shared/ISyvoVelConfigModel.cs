@@ -1,0 +1,13 @@
+/*
+ * Exposes the shared SyvoVelConfig inside a NotifyObject wrapper. The setter replaces the
+ * wrapper itself.
+ */
+using SeltaRio.Models.ViewModels.Collectors.Shared;
+
+namespace SeltaRio.SyvoVel.Shared
+{
+    public interface ISyvoVelConfigModel
+    {
+        NotifyObject<SyvoVelConfig> Configuration { get; set; }
+    }
+}

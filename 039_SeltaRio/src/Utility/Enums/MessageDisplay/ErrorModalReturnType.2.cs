@@ -1,0 +1,13 @@
+namespace SeltaRio.Utility.Enums.MessageDisplay
+{
+    public enum ErrorModalReturnType
+    {
+        /// <summary>
+        /// Default is the value, 0, that results when nothing is selected.
+        /// </summary>
+        Default,
+        Quit,
+        Help,
+        Error
+    }
+}

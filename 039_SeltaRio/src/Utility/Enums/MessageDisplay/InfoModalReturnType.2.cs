@@ -1,0 +1,12 @@
+namespace SeltaRio.Utility.Enums.MessageDisplay
+{
+    public enum InfoModalReturnType
+    {
+        /// <summary>
+        /// Default is the value, 0, that results when nothing is selected.
+        /// </summary>
+        Default,
+        Quit,
+        Error
+    }
+}

@@ -1,0 +1,12 @@
+namespace SeltaRio.Utility.Settings
+{
+    public enum SectionNodes
+    {
+        /// <summary>
+        /// None is the default, meaning no section.
+        /// </summary>
+        None,
+        Target,
+        Session
+    }
+}

@@ -1,0 +1,28 @@
+/*
+ * Rejects a bound value that is null or a zero-length string, and accepts any other string,
+ * including one made only of spaces.
+ */
+using System.Windows;
+using System.Globalization;
+using System.Windows.Controls;
+
+namespace SeltaRio.Utility.Validation
+{
+    public class NonEmptyStringValidator : ValidationRule
+    {
+        public override ValidationResult Validate(object value,
+            CultureInfo cultureInfo)
+        {
+            ValidationResult result = new ValidationResult(false, "Value cannot be empty.");
+
+            // Check for null or empty strings.
+            if (value != null &&
+                (value as string).Length > 0)
+            {
+                result = ValidationResult.ValidResult;
+            }
+
+            return result;
+        }
+    }
+}

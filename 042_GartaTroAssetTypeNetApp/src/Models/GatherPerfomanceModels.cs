@@ -1,0 +1,31 @@
+using GartaTro.AssetType.NetApp.Config;
+using GartaTro.AssetType.NetApp.Helper;
+using GartaTro.Collector.Common.Interfaces;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace GartaTro.AssetType.NetApp.Models
+{
+    public class GatherPerformanceExecutionContext
+    {
+        public NetAppPerformanceEntry PreviousEntry { get; set; }
+        public IProgress<IProgressDetails> ProgressReport { get; set; }
+        public NodeEntities CpuPerformanceRequest { get; set; }
+        public VolumeEntities VolumePerformanceRequest { get; set; }
+        public INetAppConnector Connection { get; set; }
+        public CancellationToken CancellationToken { get; set; }
+    }
+
+    public class NodeEntities
+    {
+        public string InstanceNames { get; set; }
+        public string Query { get; set; }
+    }
+        
+    public class VolumeEntities
+    {
+        public List<string> ListOfInstanceUuids { get; set; } = null;
+        public List<string> Queries { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+/*
+ * Login and address for the cluster API; PrismIp is left out of JSON both when writing and when
+ * reading.
+ */
+namespace GartaTro.Collector.Nutanix.Models;
+
+using System.Diagnostics.CodeAnalysis;
+using Newtonsoft.Json;
+
+/// <summary>
+/// Class to hold Credentials for Nutanix
+/// </summary>
+[ExcludeFromCodeCoverage]
+public class Credentials
+{
+    public string Username { get; set; }
+    public string Password { get; set; }
+
+    [JsonIgnore] public string PrismIp { get; set; }
+    public string Port { get; set; }
+}

@@ -1,0 +1,13 @@
+/*
+ * Four severities valued 0 to 3, with Debug the lowest and Error the highest.
+ */
+namespace GartaTro.Collector.Nutanix.Utilities.Logging
+{
+    public enum LogLevel
+    {
+        Debug,
+        Info,
+        Warning,
+        Error,
+    }
+}

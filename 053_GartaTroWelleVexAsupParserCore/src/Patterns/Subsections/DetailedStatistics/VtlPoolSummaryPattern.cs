@@ -1,0 +1,17 @@
+/*
+ * Parses the pool summary entirely with the shared table pieces: the first line is the header, the
+ * body lies between dashed rules, and cells hold at most two single-spaced words.
+ */
+using GartaTro.WelleVex.AsupParser.Core.Patterns.Segments;
+
+namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Subsections.DetailedStatistics
+{
+    public static class VtlPoolSummaryPattern
+    {
+        public const string Header      = TablePattern.Header;
+        public const string ColumnNames = TablePattern.ColumnNames;
+        public const string Body        = TablePattern.Body;
+        public const string Row         = TablePattern.Row;
+        public const string RowValues   = TablePattern.RowValues;
+    }
+}

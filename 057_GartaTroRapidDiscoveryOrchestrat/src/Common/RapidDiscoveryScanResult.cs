@@ -1,0 +1,18 @@
+namespace GartaTro.RapidDiscovery.Orchestrator.Common
+{
+    /// <summary>
+    /// Counts of scan outcomes. Unsigned, so neither count can go below zero.
+    /// </summary>
+    public class RapidDiscoveryScanResult
+    {
+        /// <summary>
+        /// Provides the number of successful scans
+        /// </summary>
+        public uint SuccessResults { get; set; }
+
+        /// <summary>
+        /// Provides the number of failed scans
+        /// </summary>
+        public uint FailedResults { get; set; }
+    }
+}

@@ -1,0 +1,74 @@
+using GartaTro.ExcelGeneration.Attributes;
+using GartaTro.ExcelGeneration.Generators;
+using GartaTro.ExcelGeneration.Models;
+using System;
+
+namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Model.Kubernetes
+{
+    /// <summary>
+    /// One row per local persistent volume; there is no Read Only column on this sheet, unlike the
+    /// Cephfs, GCE and NFS sheets.
+    /// </summary>
+    [Sheet("K8 PV - Local")]
+    public class SheetKubernetesLocalPersistentVolume
+    {
+        [Column(Name = "Persistent Volume Name")]
+        public String PersistentVolumeName { get; set; }
+
+        [Column(Name = "UID")]
+        public String Uid { get; set; }
+
+
+        [Column(Name = "Cluster")]
+        public String Cluster { get; set; }
+
+        [Column(Name = "Access Mode")]
+        public String AccessMode { get; set; }
+
+        [Column(Name = "Volume Mode")]
+        public String VolumeMode { get; set; }
+
+        [Column(Name = "Phase")]
+        public String Phase { get; set; }
+
+        /// <summary>
+        /// Number type with the NUMBERTWO style, so capacity stays numeric in the workbook.
+        /// </summary>
+        [Column("Capacity (GiB)", DataType.Number, 0, DefaultStyleIndex.NUMBERTWO)]
+        public double CapacityGiB { get; set; }
+
+        [Column(Name = "Storage Class Name")]
+        public String StorageClassName { get; set; }
+
+        [Column(Name = "Reclaim Policy")]
+        public String ReclaimPolicy { get; set; }
+
+        [Column(Name = "PVC")]
+        public String Pvc { get; set; }
+
+        [Column(Name = "PVC Name Space")]
+        public String PvcNamespace { get; set; }
+
+        [Column(Name = "PVC UID")]
+        public String PvcUid { get; set; }
+
+        [Column(Name = "Volume Source")]
+        public String VolumeSource { get; set; }
+
+        [Column(Name = "Filesystem Type")]
+        public String FsType { get; set; }
+
+        /// <summary>
+        /// The path the local volume points to.
+        /// </summary>
+        [Column(Name = "Path")]
+        public String Path { get; set; }
+
+        /// <summary>
+        /// Nullable, so a missing timestamp leaves the cell without a date rather than failing the
+        /// row.
+        /// </summary>
+        [Column(Name = "Creation Time")]
+        public DateTime? CreationTime { get; set; }
+    }
+}

@@ -1,0 +1,76 @@
+using GartaTro.ExcelGeneration.Attributes;
+using GartaTro.ExcelGeneration.Generators;
+using GartaTro.ExcelGeneration.Models;
+using System;
+
+namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Model.Kubernetes
+{
+    /// <summary>
+    /// One row per Photon persistent-disk-backed volume; the Sheet attribute text is the worksheet
+    /// tab name.
+    /// </summary>
+    [Sheet("K8 PV - Photon Persistent Disk")]
+    public class SheetKubernetesPhotonPdPersistentVolume
+    {
+        [Column(Name = "Persistent Volume Name")]
+        public String PersistentVolumeName { get; set; }
+
+        [Column(Name = "UID")]
+        public String Uid { get; set; }
+
+
+        [Column(Name = "Cluster")]
+        public String Cluster { get; set; }
+
+        [Column(Name = "Access Mode")]
+        public String AccessMode { get; set; }
+
+        [Column(Name = "Volume Mode")]
+        public String VolumeMode { get; set; }
+
+        [Column(Name = "Phase")]
+        public String Phase { get; set; }
+
+        /// <summary>
+        /// Number type with the NUMBERTWO style, matching the capacity columns on the other PV
+        /// sheets.
+        /// </summary>
+        [Column("Capacity (GiB)", DataType.Number, 0, DefaultStyleIndex.NUMBERTWO)]
+        public double CapacityGiB { get; set; }
+
+        [Column(Name = "Storage Class Name")]
+        public String StorageClassName { get; set; }
+
+        [Column(Name = "Reclaim Policy")]
+        public String ReclaimPolicy { get; set; }
+
+        [Column(Name = "PVC")]
+        public String Pvc { get; set; }
+
+        [Column(Name = "PVC Name Space")]
+        public String PvcNamespace { get; set; }
+
+        [Column(Name = "PVC UID")]
+        public String PvcUid { get; set; }
+
+        [Column(Name = "Volume Source")]
+        public String VolumeSource { get; set; }
+
+        [Column(Name = "Filesystem Type")]
+        public String FsType { get; set; }
+
+        /// <summary>
+        /// Photon disks are identified by an ID, where the GCE sheet uses a disk name.
+        /// </summary>
+        [Column(Name = "Persistent Disk ID")]
+        public String PdId { get; set; }
+
+        /// <summary>
+        /// Nullable, so a volume with no creation time still gets a row.
+        /// </summary>
+        [Column(Name = "Creation Time")]
+        public DateTime? CreationTime { get; set; }
+
+
+    }
+}

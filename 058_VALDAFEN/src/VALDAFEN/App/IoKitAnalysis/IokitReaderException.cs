@@ -1,0 +1,17 @@
+using System;
+
+namespace VALDAFEN.App.IoKitAnalysis
+{
+    public class IokitReaderException : Exception
+    {
+        public IokitReaderException(string msg)
+            : base(msg)
+        {
+        }
+
+        public IokitReaderException(string msg, Exception ex)
+            : base(msg, ex)
+        {
+        }
+    }
+}

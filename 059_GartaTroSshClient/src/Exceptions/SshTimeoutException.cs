@@ -1,0 +1,15 @@
+/*
+ * Thrown for remote exit status 124; its message appends the command text.
+ */
+namespace GartaTro.Ssh.Client.Exceptions;
+
+public class SshTimeoutException : Exception
+{
+    public SshTimeoutException() : base("Ssh Command Timeout")
+    { 
+    
+    }
+    public SshTimeoutException(string command) : base("Ssh Command Timeout:" + command)
+    {
+    }
+}

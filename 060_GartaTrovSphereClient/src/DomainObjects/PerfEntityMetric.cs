@@ -1,0 +1,16 @@
+namespace GartaTro.vSphere.Client.DomainObjects;
+ 
+public class PerfEntityMetric
+{
+    public PerfSampleInfo[] SampleInfo
+    {
+        get;
+        set;
+    }
+
+    public PerfMetricSeries[] Values
+    {
+        get;
+        set;
+    }
+}

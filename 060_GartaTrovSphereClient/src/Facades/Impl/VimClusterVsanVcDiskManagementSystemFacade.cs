@@ -1,0 +1,31 @@
+using System;
+using System.Threading.Tasks;
+using GartaTro.vSphere.Client.DomainObjects;
+using Proxy = GartaTro.vSphere.vSan.Proxy;
+
+namespace GartaTro.vSphere.Client.Facades.Impl;
+
+public class VimClusterVsanVcDiskManagementSystemFacade : IVimClusterVsanVcDiskManagementSystemFacade
+{
+    private readonly Proxy.ManagedObjectReference _this;
+
+    public VimClusterVsanVcDiskManagementSystemFacade()
+    {
+        _this = new Proxy.ManagedObjectReference()
+        {
+            type = "VimClusterVsanVcDiskManagementSystem",
+            Value = "vsan-disk-management-system"
+        };
+    }
+
+    public async Task<Proxy.VimVsanHostVsanManagedDisksInfo> QueryVsanManagedDisks(Proxy.VsanhealthPortType vSanHealthPortType, string hostSystemId)
+    {
+        var info = await vSanHealthPortType.QueryVsanManagedDisksAsync(_this, new Proxy.ManagedObjectReference()
+        {
+            type = "HostSystem",
+            Value = hostSystemId
+        }, null);
+
+        return info;
+    }
+}

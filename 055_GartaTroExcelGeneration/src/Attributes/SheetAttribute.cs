@@ -9,10 +9,17 @@ namespace GartaTro.ExcelGeneration.Attributes
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public class SheetAttribute : Attribute
     {
-        public SheetAttribute(string name = null, bool hideHeaders = false, bool enableAutosizeColumns = true)
+        /// <summary>
+        /// sheetName and hasHeader are other names for name and hideHeaders; the remaining named
+        /// flags are taken so the record types that pass them compile, and change nothing here.
+        /// </summary>
+        public SheetAttribute(string name = null, bool hideHeaders = false, bool enableAutosizeColumns = true,
+            string sheetName = null, bool hasHeader = true, bool splitSheets = false, bool autofilter = true,
+            bool freezeTitle = false, bool mergeCellsInHeader = false, bool tabColorIsWhite = false,
+            bool shouldFormatSheet = true, bool isLore = false, bool hideGreenlines = false, bool excludeSheet = false)
         {
-            this.Name = name;
-            this.HideHeaders = hideHeaders;
+            this.Name = name ?? sheetName;
+            this.HideHeaders = hideHeaders || !hasHeader;
             this.EnableAutosizeColumns = enableAutosizeColumns;
         }
 

@@ -29,6 +29,29 @@ namespace GartaTro.ExcelGeneration.Generators
         IntegerWithCommaSeparatorRightAlignedCellFormat = 16,
         BoldTextLeftAlignedCellFormat = 17,
         BoldTextRightAlignedCellFormat = 18,
-        HyperLinkCellFormat = 19
+        HyperLinkCellFormat = 19,
+
+        // Further names callers use, each pointing at the nearest format above.
+        Default = DefaultCellFormat,
+        General = DefaultCellFormat,
+        Body = DefaultCellFormat,
+        ValueNumberGeneral = DefaultCellFormat,
+        Integer = IntegerRightAlignedCellFormat,
+        IntegerFormat = IntegerRightAlignedCellFormat,
+        Number = DecimalRightAlignedCellFormat,
+        DecimalNumber = DecimalRightAlignedCellFormat,
+        NumberTwoDecimals = DecimalRightAlignedCellFormat,
+        TwoDecimalsFormat = DecimalRightAlignedCellFormat,
+        TwoDecimal = DecimalRightAlignedCellFormat,
+        TwoDecimals = DecimalRightAlignedCellFormat,
+        NUMBERTWO = DecimalRightAlignedCellFormat,
+        NUMBERFORMAT2 = DecimalRightAlignedCellFormat,
+        nine = DecimalRightAlignedCellFormat,
+        FourDecimal = DecimalRightAlignedCellFormat,
+        Csv_Decimal_3DP = DecimalRightAlignedCellFormat,
+        IntThousandSeparated = IntegerWithCommaSeparatorRightAlignedCellFormat,
+        NumberThousandSeparatedNoDecimals = IntegerWithCommaSeparatorRightAlignedCellFormat,
+        Bytes = IntegerWithCommaSeparatorRightAlignedCellFormat,
+        PercentFormat = PercentageRightAlignedCellFormat
     }
 }

@@ -20,10 +20,10 @@ namespace GartaTro.ExcelGeneration.Generators
             this.tableStyleName = tableStyleName;
         }
 
-        public ExcelTableSheetGenerator(IExcelSheetDataSource sheetDataSource, string tableStyleName = DefaultTableStyle) : base(sheetDataSource)
+        public ExcelTableSheetGenerator(IExcelSheetDataSource sheetDataSource, string tableStyle = DefaultTableStyle) : base(sheetDataSource)
         {
-            ValidationHelper.ValidateNullOrWhiteSpaceString(tableStyleName, nameof(tableStyleName));
-            this.tableStyleName = tableStyleName;
+            ValidationHelper.ValidateNullOrWhiteSpaceString(tableStyle, nameof(tableStyle));
+            this.tableStyleName = tableStyle;
         }
 
         public override void Generate(uint sheetIndex, WorksheetPart worksheetPart)

@@ -19,5 +19,11 @@ namespace GartaTro.ExcelGeneration.Helpers
             if (string.IsNullOrWhiteSpace(value))
                 throw new ArgumentException($"{parameterName} can't be null or whitespace.");
         }
+
+        public static void ValidateDoubleLessThanOne(double value, string parameterName)
+        {
+            if (value < 1)
+                throw new ArgumentException($"{parameterName} can't be less than one.");
+        }
     }
 }

@@ -90,8 +90,7 @@ namespace GartaTro.ExcelGeneration.Generators.SheetGenerators
         {
             // Each column gets its own Columns element; Min and Max of 1, then 2, target only the
             // first and then the second column, and CustomWidth makes the given width apply.
-            writer.WriteElement(new Columns
-            {
+            writer.WriteElement(new Columns(
                 new Column
                 {
                     Min = 1,
@@ -99,9 +98,8 @@ namespace GartaTro.ExcelGeneration.Generators.SheetGenerators
                     Width = this.titleColumnWidth,
                     CustomWidth = true
                 }
-            });
-            writer.WriteElement(new Columns
-            {
+            ));
+            writer.WriteElement(new Columns(
                 new Column
                 {
                     Min = 2,
@@ -109,7 +107,7 @@ namespace GartaTro.ExcelGeneration.Generators.SheetGenerators
                     Width = this.valueColumnWidth,
                     CustomWidth = true
                 }
-            });
+            ));
         }
 
         private void WriteRows(OpenXmlWriter writer)

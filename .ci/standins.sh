@@ -12,10 +12,17 @@ missing=()
 command -v sudo >/dev/null || missing+=(sudo)
 command -v openssl >/dev/null || missing+=(openssl)
 [ -f /etc/ssl/certs/ca-certificates.crt ] || missing+=(ca-certificates)
+command -v go >/dev/null || missing+=(golang-go)
+[ -d /usr/share/gocode/src/github.com/vmware/govmomi ] || missing+=(golang-github-vmware-govmomi-dev)
+command -v jq >/dev/null || missing+=(jq)
 if [ "${#missing[@]}" -gt 0 ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null
 fi
+
+# the vCenter simulator (stubs/vcsim), built offline from Debian's govmomi sources
+[ -x "$root/stubs/vcsim/vcsim" ] || (cd "$root/stubs/vcsim" && GO111MODULE=off GOPATH=/usr/share/gocode GOPROXY=off \
+    GOCACHE="$root/.ci/tmp/gocache" go build -o vcsim .)
 
 # test CA (made once) and a server certificate for 127.0.0.1/localhost signed by it
 ca="$GARTATRO_TEST_CA_DIR"

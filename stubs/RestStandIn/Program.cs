@@ -1,5 +1,5 @@
 // Stand-in for the REST/SOAP servers the collectors call (see StandIn.cs). Runs until Ctrl+C or SIGTERM:
-//   dotnet run --project stubs/RestStandIn -- --fixtures DIR [--port N] [--https [--ca DIR] [--host NAME]...] [--user U --password P]
+//   dotnet run --project stubs/RestStandIn -- --fixtures DIR [--port N] [--https [--ca DIR] [--host NAME]...] [--user U --password P] [--record DIR]
 // The first line printed is the address it listens on (with --port 0, the default, a free port).
 using System;
 using System.Threading.Tasks;

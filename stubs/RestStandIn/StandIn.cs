@@ -13,6 +13,8 @@
 // https: a server certificate signed by the test CA, naming IP 127.0.0.1, localhost and every --host.
 // --user/--password: a Basic Authorization header must carry them; a request with neither an Authorization
 // header nor a cookie gets 401 with a Basic challenge; other schemes (Bearer, session cookies) pass.
+// --record DIR: every request's body is saved as DIR/NNNN.body (0001.. in arrival order) and
+// `NNNN METHOD /path?query` is appended to DIR/requests.txt, so a test can check what was sent.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,21 +41,25 @@ namespace RestStandIn
         private readonly string _fixtures;
         private readonly string _user;
         private readonly string _password;
+        private readonly string _record;
+        private int _recorded;
+        private readonly object _recordLock = new object();
 
         public Uri BaseAddress { get; private set; }
         public int Port => BaseAddress.Port;
 
-        private StandIn(WebApplication app, string fixtures, string user, string password)
+        private StandIn(WebApplication app, string fixtures, string user, string password, string record)
         {
             _app = app;
             _fixtures = fixtures;
             _user = user;
             _password = password;
+            _record = record;
         }
 
         public static async Task<StandIn> StartAsync(params string[] args)
         {
-            string fixtures = null, caDir = null, user = null, password = null;
+            string fixtures = null, caDir = null, user = null, password = null, record = null;
             int port = 0;
             bool https = false;
             var hosts = new List<string>();
@@ -69,6 +75,7 @@ namespace RestStandIn
                     case "--host": hosts.Add(Next()); break;
                     case "--user": user = Next(); break;
                     case "--password": password = Next(); break;
+                    case "--record": record = Directory.CreateDirectory(Next()).FullName; break;
                     default: throw new ArgumentException("unknown argument " + args[i] + Usage);
                 }
             }
@@ -78,7 +85,7 @@ namespace RestStandIn
             WebApplicationBuilder builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
             builder.WebHost.UseKestrelCore().ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port, l => { if (certificate != null) l.UseHttps(certificate); }));
             var app = builder.Build();
-            var standIn = new StandIn(app, fixtures, user, password);
+            var standIn = new StandIn(app, fixtures, user, password, record);
             app.Run(standIn.Answer);
             await app.StartAsync();
             string address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
@@ -86,7 +93,7 @@ namespace RestStandIn
             return standIn;
         }
 
-        private const string Usage = "\nusage: RestStandIn --fixtures DIR [--port N] [--https [--ca DIR] [--host NAME]...] [--user U --password P]";
+        private const string Usage = "\nusage: RestStandIn --fixtures DIR [--port N] [--https [--ca DIR] [--host NAME]...] [--user U --password P] [--record DIR]";
 
         public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
 
@@ -100,6 +107,7 @@ namespace RestStandIn
         {
             HttpRequest request = context.Request;
             HttpResponse response = context.Response;
+            if (_record != null) await RecordAsync(request);
             if (_user != null && !Authorized(request))
             {
                 response.StatusCode = 401;
@@ -153,6 +161,20 @@ namespace RestStandIn
             }
             Log(request, "404 (no fixture " + Path.GetRelativePath(_fixtures, plain) + ")");
             response.StatusCode = 404;
+        }
+
+        private async Task RecordAsync(HttpRequest request)
+        {
+            request.EnableBuffering();
+            var body = new MemoryStream();
+            await request.Body.CopyToAsync(body);
+            request.Body.Position = 0;
+            lock (_recordLock)
+            {
+                string number = (++_recorded).ToString("D4");
+                File.WriteAllBytes(Path.Combine(_record, number + ".body"), body.ToArray());
+                File.AppendAllText(Path.Combine(_record, "requests.txt"), number + " " + request.Method + " " + request.Path + request.QueryString + "\n");
+            }
         }
 
         private bool Authorized(HttpRequest request)

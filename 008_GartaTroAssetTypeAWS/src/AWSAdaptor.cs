@@ -27,6 +27,7 @@ using System.Threading.Tasks;
 using LOTrace = GartaTro.Collector.Common.Trace;
 using COMMON_INTERFACES = GartaTro.Collector.Common.Interfaces;
 using AWSCollector = GartaTro.Cloud.Aws.Collector;
+using LogLevel = GartaTro.Cloud.Aws.Collector.Utilities.Logging.LogLevel;
 
 namespace GartaTro.AssetType.AWS
 {

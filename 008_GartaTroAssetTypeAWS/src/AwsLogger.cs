@@ -50,7 +50,7 @@ namespace GartaTro.AssetType.AWS
                 case AWSLogger.LogLevel.Info:
                     _trace.Info(message);
                     break;
-                case AWSLogger.LogLevel.Warn:
+                case AWSLogger.LogLevel.Warning:
                     _trace.Warn(message);
                     break;
                 case AWSLogger.LogLevel.Error:
@@ -88,7 +88,7 @@ namespace GartaTro.AssetType.AWS
                 case AWSLogger.LogLevel.Info:
                     _trace.Info("", exception);
                     break;
-                case AWSLogger.LogLevel.Warn:
+                case AWSLogger.LogLevel.Warning:
                     _trace.Warn("", exception);
                     break;
                 case AWSLogger.LogLevel.Error:

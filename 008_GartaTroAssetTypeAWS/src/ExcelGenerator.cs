@@ -75,8 +75,8 @@ namespace GartaTro.AssetType.AWS
                 AddExcelTabs(excelGenerator, aws, progress, cancellationToken);
                 progress.Report(90d);
 
-                // leaveOpen is false, so the caller's stream is closed once writing completes.
-                excelGenerator.Generate(stream, leaveOpen: false);
+                // The caller owns the stream and closes it once writing completes.
+                excelGenerator.Generate(stream);
             }, cancellationToken);
         }
 

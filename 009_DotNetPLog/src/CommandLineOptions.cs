@@ -12,7 +12,7 @@ namespace DotNetPLog
         NONE = 0,
         /// <summary>
         /// THREEPAR and ISILON take the two lowest bits; the other options fill from 0x000400 up to
-        /// 0x40000000, leaving 0x000004 to 0x000200 unassigned.
+        /// 0x40000000, leaving 0x000004 to 0x000200 to the screen-only options at the end.
         /// </summary>
         VALDAFEN_WIN_THREEPAR_PERFORMANCE = 0x000002,
         VALDAFEN_WIN_ISILON_PERFORMANCE = 0x000001,
@@ -40,7 +40,37 @@ namespace DotNetPLog
         VALDAFEN_WIN_RETRY_FAILED = 0x002000,
         VALDAFEN_WIN_READ_CONFIG_FROM_STDIN = 0x001000,
         VALDAFEN_WIN_ANONYMIZE = 0x000800,
-        VALDAFEN_WIN_UNITY_PRE_4_2 = 0x000400
+        VALDAFEN_WIN_UNITY_PRE_4_2 = 0x000400,
+        /// <summary>
+        /// The names the command line and the screens use for the options above.
+        /// </summary>
+        None = NONE,
+        AnonymizeOption = VALDAFEN_WIN_ANONYMIZE,
+        ConfigOption = VALDAFEN_WIN_READ_CONFIG_FROM_STDIN,
+        RunFromSavedConfigFile = VALDAFEN_WIN_READ_CONFIG_FROM_STDIN,
+        ExtendedSessionOption = VALDAFEN_WIN_EXTENDED_SESSIONS,
+        IgnoreDuplicatesOption = VALDAFEN_WIN_IGNORE_DUPLICATES,
+        IsilonPerformance = VALDAFEN_WIN_ISILON_PERFORMANCE,
+        LogWebServiceOption = VALDAFEN_WIN_LOG_MESSAGES,
+        MetaFileOption = VALDAFEN_WIN_EXTERNAL_META_FILE,
+        NoRawOption = VALDAFEN_WIN_NO_RAW,
+        NoWebServiceOption = VALDAFEN_WIN_NO_WEB_SERVICE,
+        PdhOption = VALDAFEN_WIN_USE_PDH,
+        SmokeTestOption = VALDAFEN_WIN_SMOKE_TEST,
+        SoapTraceOption = VALDAFEN_WIN_SOAP_TRACE,
+        WmiTargetsOption = VALDAFEN_WIN_TARGET_LIST_FILE,
+        SshTargetsOption = VALDAFEN_WIN_TARGET_LIST_FILE,
+        ThreeParOption = VALDAFEN_WIN_THREEPAR_PERFORMANCE,
+        UncompressedOption = VALDAFEN_WIN_UNCOMPRESSED,
+        UnityPre42Option = VALDAFEN_WIN_UNITY_PRE_4_2,
+        /// <summary>
+        /// Options the screens set that have no VALDAFEN_ bit.
+        /// </summary>
+        DisableHandlerLogging = 0x000004,
+        UseResultsFile = 0x000008,
+        UseExeFolder = 0x000010,
+        UseAppDataFolder = 0x000020,
+        SyvoVelNoSslVerification = 0x000040
     }
 
     public enum TargetManagerErrorType
@@ -58,7 +88,10 @@ namespace DotNetPLog
     public enum RemoteTargetOptions
     {
         NO_FLAGS = 0,
-        USE_LEGACY_SSH_ALGORITHMS = 0x01
+        USE_LEGACY_SSH_ALGORITHMS = 0x01,
+        None = NO_FLAGS,
+        REMOTE_OPTION_NONE = NO_FLAGS,
+        WriteGlov = 0x02
     }
 
     public enum NewTempFolderReason
@@ -85,7 +118,8 @@ namespace DotNetPLog
         NONE = 0,
         OK = 1,
         NO = 2,
-        CANCEL = 3
+        CANCEL = 3,
+        Failure = NO
     }
 
     /// <summary>
@@ -96,7 +130,9 @@ namespace DotNetPLog
     {
         NONE = 0,
         OK = 1,
-        CANCEL = 3
+        CANCEL = 3,
+        Ok = OK,
+        Cancel = CANCEL
     }
 
     public enum MessageBoxPromptResultQuitContinue
@@ -106,6 +142,8 @@ namespace DotNetPLog
         /// </summary>
         NONE = 0,
         CONTINUE = 1,
-        QUIT = 3
+        QUIT = 3,
+        Continue = CONTINUE,
+        Quit = QUIT
     }
 }

@@ -13,6 +13,11 @@ namespace DotNetPLog
         /// VM performance capture.
         /// </summary>
         public const string GuestVMPerfProperty = "GuestVMPerformance";
+        /// <summary>
+        /// The answers a subclass gives from its prompt callbacks.
+        /// </summary>
+        protected const MessageBoxPromptResult Success = MessageBoxPromptResult.OK;
+        protected const MessageBoxPromptResult Cancelled = MessageBoxPromptResult.CANCEL;
         #region protected abstract methods
         protected abstract void OnUnhandledException();
         protected abstract void OnDisksDiscovered(Target target, Disk[] disks);
@@ -777,13 +782,14 @@ namespace DotNetPLog
             PLOG_AVAMAR_FILE_NOT_GZ,
             PLOG_AVAMAR_FILE_NOT_SQL,
             PLOG_AVAMAR_FILE_MISSING_ACTIVITIES,
-            PLOG_AVAMAR_FILE_MISSING
-
+            PLOG_AVAMAR_FILE_MISSING,
+            FileOpen = PLOG_AVAMAR_FILE_VALID
         };
 
         public class GetCollectorInfoResponse
         {
-            public enum STATUS { FAILED_TO_GET_COLLECTOR_INFO, NEW_COLLECTOR_AVAILABLE, THIS_IS_LATEST_COLLECTOR };
+            public enum STATUS { FAILED_TO_GET_COLLECTOR_INFO, NEW_COLLECTOR_AVAILABLE, THIS_IS_LATEST_COLLECTOR,
+                ERROR = FAILED_TO_GET_COLLECTOR_INFO, NEW_VERSION_AVAILABLE = NEW_COLLECTOR_AVAILABLE, LATEST_VERSION = THIS_IS_LATEST_COLLECTOR };
             public readonly STATUS Status;
             public readonly string DownloadUrl;
 
@@ -1343,9 +1349,9 @@ namespace DotNetPLog
             BeginCreatingSiokitPackageFileInternal(filename, reuseManifest ? 1 : 0);
         }
 
-        public void SetAutoConnectWindowsClusterNodes(bool enabled)
+        public void SetAutoConnectWindowsClusterNodes(bool setToTrue)
         {
-            SetAutoConnectWindowsClusterNodesInternal(enabled ? 1 : 0);
+            SetAutoConnectWindowsClusterNodesInternal(setToTrue ? 1 : 0);
         }
 
         public void CleanManifest()
@@ -1992,7 +1998,7 @@ namespace DotNetPLog
         /// message. The code is cast to AvamarValidationStatus, so the enum order must match the
         /// native numbering.
         /// </summary>
-        public AvamarValidationStatus IsAvamarFileValid(string filename, out string errorMessage)
+        public AvamarValidationStatus IsAvamarFileValid(string filename, ref string errorMessage)
         {
             if (null == filename)
             {

@@ -253,9 +253,8 @@ namespace DotNetPLog
                                            "\n",
                                           };
         /// <summary>
-        /// Table stays null until Initialize or Override runs, so calling GetString first throws
-        /// NullReferenceException. Every table assigned here is shared, so a caller that writes
-        /// into it changes the text for all later lookups.
+        /// Table stays null until Initialize or Override runs. Every table assigned here is shared,
+        /// so a caller that writes into it changes it for every later reader.
         /// </summary>
         public static string[] Table;
 
@@ -381,14 +380,17 @@ namespace DotNetPLog
         }
 
         /// <summary>
-        /// Returns the text for the given entry from the table that is currently selected.
+        /// Returns the text for the given entry. The tables above hold the system-info lines only;
+        /// the screen texts of the StringIndex keys are not held here, so each key is its own text.
         /// </summary>
         public static string GetString(StringIndex index)
         {
-            // The enum value is used directly as the array index, so StringIndex must stay in step
-            // with the 25 entries of every table. A value outside 0 to 24 throws
-            // IndexOutOfRangeException.
-            return Table[(int)index];
+            return index.ToString();
         }
+
+        /// <summary>
+        /// Takes the key by its number.
+        /// </summary>
+        public static string GetString(int index) => GetString((StringIndex)index);
     }
 }

@@ -17,6 +17,7 @@ using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
 using Datacenter = GartaTro.vSphere.Client.DomainObjects.Datacenter;
+using VSphereException = GartaTro.AssetType.vSphere.Exceptions.VSphereException;
 
 namespace GartaTro.AssetType.vSphere {
     /// <summary>
@@ -147,11 +148,12 @@ namespace GartaTro.AssetType.vSphere {
                 Trace.Error(loginException.Message, loginException);
                 throw new InvalidLoginException(loginException.Message, loginException);
             }
-            catch (EndpointNotFoundException serverNotFoundException) {
+            // WCF on .NET reports a refused connection as a CommunicationException, where .NET Framework gave EndpointNotFoundException.
+            catch (CommunicationException serverNotFoundException) when (serverNotFoundException is EndpointNotFoundException || serverNotFoundException.InnerException is System.Net.Http.HttpRequestException { HttpRequestError: System.Net.Http.HttpRequestError.ConnectionError }) {
                 Trace.Error(serverNotFoundException.Message, serverNotFoundException);
                 throw new ServerNotFoundException(serverNotFoundException.Message, serverNotFoundException);
             }
-            catch (Exception exception) {
+            catch (Exception exception) when (exception is not VSphereAuthenticationException) {
                 VSphereException vSphereException = new VSphereException("Failed to login the vCenter server", exception);
                 Trace.Error(vSphereException.Message, vSphereException);
                 throw vSphereException;

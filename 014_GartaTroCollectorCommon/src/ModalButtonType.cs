@@ -7,5 +7,11 @@ public enum ModalButtonType
 {
     Ok,
     Retry,
-    Close
+    Close,
+    // Further choices the desktop program's dialogs use.
+    OK,
+    OKCancel,
+    YesNo,
+    Continue,
+    Cancel
 };

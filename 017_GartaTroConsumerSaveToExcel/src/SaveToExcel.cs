@@ -1,11 +1,11 @@
-using Collector.Common.Exceptions;
-using Collector.Common.Helper;
-using Collector.Common.Interfaces;
-using Collector.Common.Progress;
-using Collector.Common.Trace;
-using Collector.Next.Common;
-using Collector.Next.Interfaces;
-using Collector.Next.ManifestConsumer;
+using GartaTro.Collector.Common.Exceptions;
+using GartaTro.Collector.Common.Helper;
+using GartaTro.Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Progress;
+using GartaTro.Collector.Common.Trace;
+using GartaTro.Collector.Next.Common;
+using GartaTro.Collector.Next.Interfaces;
+using GartaTro.Collector.Next.ManifestConsumer;
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 
 namespace GartaTro.Consumer.SaveToExcel
 {
-    [AdaptorConfig("Output.SaveToExcel.1", "SaveToExcel", "Save Manifest entries to excel in local Filesystem", AdaptorFlag.None, null, "{'ConfigType':'GartaTro.Consumer.SaveToExcel.SaveToExcelConfig, GartaTro.Consumer.SaveToExcel, Version=1.0.0.0'}")]
+    [AdaptorConfig("Output.SaveToExcel.1", "SaveToExcel", "Save Manifest entries to excel in local Filesystem", AdaptorFlag.Default, null, "{'ConfigType':'GartaTro.Consumer.SaveToExcel.SaveToExcelConfig, GartaTro.Consumer.SaveToExcel, Version=1.0.0.0'}")]
     public class SaveToExcel : ManifestConsumerBase
     {
         private readonly SaveToExcelConfig _config;

@@ -1,4 +1,3 @@
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.PersistantVolumes;
 using Newtonsoft.Json;
 using System.Diagnostics.CodeAnalysis;
 
@@ -16,9 +15,5 @@ namespace GartaTro.AssetType.Kubernetes.DataModel.DomainModels
         public string Protocol { get; set; }
         public string ArrayId { get; set; }
         public string VolumeGroup { get; set; }
-        /// <summary>
-        /// The volume handle identifies the volume to the driver, not to the cluster.
-        /// </summary>
-        public string VolumeHandle { get; set; }
     }
 }

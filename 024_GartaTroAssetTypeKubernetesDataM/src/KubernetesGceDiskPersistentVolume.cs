@@ -1,4 +1,3 @@
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.PersistantVolumes;
 using Newtonsoft.Json;
 using System.Diagnostics.CodeAnalysis;
 

@@ -1,4 +1,3 @@
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.Nodes;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -1,4 +1,3 @@
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.PersistantVolumes;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics.CodeAnalysis;
@@ -35,5 +34,10 @@ namespace GartaTro.AssetType.Kubernetes.DataModel.DomainModels
         /// </summary>
         public string VolumeSource { get; set; }
         public DateTime? CreationTime { get; set; }
+        /// <summary>
+        /// CSI driver and the handle that identifies the volume to it (spec.csi), when set.
+        /// </summary>
+        public string Driver { get; set; }
+        public string VolumeHandle { get; set; }
     }
 }

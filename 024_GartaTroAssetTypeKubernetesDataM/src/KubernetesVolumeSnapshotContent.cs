@@ -1,4 +1,3 @@
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.VolumeSnapshotContents;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics.CodeAnalysis;

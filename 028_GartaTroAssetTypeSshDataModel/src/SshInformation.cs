@@ -1,7 +1,7 @@
 using GartaTro.AssetType.Ssh.DataModel.DataModels;
 using GartaTro.AssetType.Ssh.DataModel.DataModels.Disk;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -14,6 +14,11 @@ namespace GartaTro.Consumer.SaveToDossier
         const string ConsumerId = "GartaTro.Consumer.SaveToDossier";
         const string ConsumerName = "SaveToDossier";
 
+        public SaveToDossier(ICollectorSessionInformation session) : base(session, ConsumerId, ConsumerName, "GartaTro Consumer implementation for SaveToDossier", null,
+            ManifestConsumerTypeAccessibility.Enabled, new ManifestConsumerTypeSchema { ConfigType = typeof(SaveToDossierConfig), CommitOptionsType = typeof(SaveToDossierCommitOptions) })
+        {
+        }
+
         public override async Task<IManifestConsumer> MakeAsync<TConfig>(TConfig config,
   IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {

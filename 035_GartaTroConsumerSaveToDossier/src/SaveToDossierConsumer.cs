@@ -16,9 +16,9 @@ using GartaTro.Consumer.SaveToDossier.Resources;
 namespace GartaTro.Consumer.SaveToDossier
 {
     [AdaptorConfig("SAVETODOSSIER", "GartaTro.Consumer.SaveToDossier", "GartaTro Consumer implementation for SaveToDossier",
-   AdaptorFlag.NoFlag,
+   AdaptorFlag.Default,
    null,
-   config: "{'ConfigType':'GartaTro.Consumer.SaveToDossier.Config.SaveToDossierConfig, GartaTro.Consumer.SaveToDossier, Version=1.0.0.0', \r\n" +
+   jsonContracts: "{'ConfigType':'GartaTro.Consumer.SaveToDossier.Config.SaveToDossierConfig, GartaTro.Consumer.SaveToDossier, Version=1.0.0.0', \r\n" +
    "                           'CommitOptionsType': 'GartaTro.Consumer.SaveToDossier.Config.SaveToDossierCommitOptions, GartaTro.Consumer.SaveToDossier, Version=1.0.0.0'\r\n" +
    "                          }")]
     public class SaveToDossierConsumer : ManifestConsumerBase
@@ -28,7 +28,7 @@ namespace GartaTro.Consumer.SaveToDossier
 
         public SaveToDossierConsumer(IManifestConsumerTypeInformation consumerType, 
             SaveToDossierConfig config)
-            : base(consumerType)
+            : base(consumerType, null)
         {
             // A null config gets the defaults, so the path is the current working directory.
             _config = config ?? new SaveToDossierConfig();
@@ -36,13 +36,13 @@ namespace GartaTro.Consumer.SaveToDossier
 
         }
 
-        public override Task CommitAsync(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, PauseToken pauseToken = null)
+        public override Task CommitAsync(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, PauseToken pauseToken = default)
         {
             var options = new SaveToDossierCommitOptions {Path = _config.Path};
             return CommitAsync(options, progress, cancellationToken, pauseToken);
         }
 
-        public async Task CommitAsync(SaveToDossierCommitOptions commitOptions, IProgress<IProgressDetails > progress, CancellationToken cancellationToken, PauseToken pauseToken = null)
+        public async Task CommitAsync(SaveToDossierCommitOptions commitOptions, IProgress<IProgressDetails > progress, CancellationToken cancellationToken, PauseToken pauseToken = default)
         {
             // The per-commit path wins; a null options object or null Path falls back to the
             // configured path.

@@ -14,6 +14,11 @@ namespace GartaTro.Consumer.SaveToZip.ConsumerType
         private const string ConsumerId = "GartaTro.Consumer.SaveToZip";
         private const string ConsumerName = "SaveToZip";
 
+        public SaveToZip(ICollectorSessionInformation session) : base(session, ConsumerId, ConsumerName, "Save Manifest entries to a zip file in local Filesystem", null,
+            ManifestConsumerTypeAccessibility.Enabled, new ManifestConsumerTypeSchema { ConfigType = typeof(SaveToZipConfig), CommitOptionsType = typeof(SaveToZipCommitOptions) })
+        {
+        }
+
         public override async Task<IManifestConsumer> MakeAsync<TConfig>(TConfig config, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             // A null config passes this check and reaches the consumer as null; only a non-null

@@ -51,6 +51,13 @@ namespace SeltaRio
 
         public static IMetaConfiguration MetaConfiguration => _targetManager?.MetaConfiguration;
 
+        /// <summary>
+        /// The collection session the newer flows gather through: made once, in
+        /// InitializeApplication, from the metafile's configuration, the trace and the telemetry
+        /// collector; it finds the asset types and consumers by their assemblies.
+        /// </summary>
+        public static ICollectorSession CollectorSession => _collectorSession;
+
         private static GartaTro.Collector.Common.Interfaces.ITrace _rootTrace;
         private static GartaTro.Collector.Common.Interfaces.ITrace RootTrace => _rootTrace ?? (_rootTrace = DotNetPLog.PLogLogging.GetTrace());
 
@@ -279,6 +286,7 @@ namespace SeltaRio
             InitializeTargetManager(null, null);
 
             Settings = new CollectorSettings();
+            _collectorSession = _collectorSession ?? new GartaTro.Collector.Next.Session.CollectorSession(MetaConfiguration, RootTrace, null, Telemetry);
             // Subscribed after Settings is created, because the handler ends in
             // ShutdownApplication, which reads Settings.
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
@@ -590,7 +598,7 @@ namespace SeltaRio
 
             // Shutdown is called on the application object; the code after it still runs in this
             // call, including the upgrade start and closing telemetry.
-            _app?.Shutdown(0);
+            (_app ?? Application.Current as App)?.Shutdown(0);
 
             // The upgrade launch happens only when postShutDownStart names an existing file.
             if (exitCode == ExitCodes.UPGRADE_COLLECTOR_VERSION && File.Exists(postShutDownStart))

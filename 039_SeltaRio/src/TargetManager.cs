@@ -3,17 +3,13 @@ using GartaTro.Collector.Common.Interfaces;
 using Newtonsoft.Json;
 using SeltaRio.Controllers.Windows.Collectors.SyvoVel;
 using SeltaRio.Helper;
-using SeltaRio.Helper.Migration;
 using SeltaRio.Manager;
 using SeltaRio.Models;
-using SeltaRio.Models.MessageDisplaySettings.Instructions;
 using SeltaRio.Models.MessageDisplaySettings.Settings;
 using SeltaRio.Utility.Classes;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
 using SeltaRio.Utility.Inventory;
-using SeltaRio.Utility.Models;
-using SeltaRio.Utility.Setting;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -124,7 +120,7 @@ namespace SeltaRio
 
             if (!needsZip)
             {
-                Task.Run(() => excelGenerator.BeginGeneratingExcel(filenames, InventoryOutputFileName, this, Options));
+                Task.Run(() => excelGenerator.BeginGeneratingExcel(filenames, InventoryOutputFileName, this, Options, true));
             }
             else
             {
@@ -623,7 +619,7 @@ namespace SeltaRio
                                     }
                                 );
 
-                                if (response.ReturnType == MessageModalHandler.ModalReturnType.Continue)
+                                if (response.ReturnType == Utility.Enums.MessageDisplay.ErrorModalReturnType.Default)
                                 {
                                     // Remembering the target marks it as being retried, so its
                                     // next failure skips the SSH prompt; a successful connect

@@ -8,18 +8,13 @@
  */
 using GartaTro.AssetType.Ssh.Configuration;
 using GartaTro.AssetType.Ssh.DataModel;
-using GartaTro.Collector.Common.Attributes;
 using GartaTro.Collector.Common.Enum;
-using GartaTro.Collector.Common.Helpers;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Models;
-using GartaTro.Collector.Common.Queries;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.Ssh.Client;
-using GartaTro.Ssh.Client.Commands;
-using GartaTro.Ssh.Client.Models;
 using System;
 using System.Threading;
 
@@ -31,13 +26,10 @@ namespace GartaTro.AssetType.Ssh
     using System.Threading.Tasks;
     using global::GartaTro.AssetType.Ssh.DataModel;
     using global::GartaTro.AssetType.Ssh.DataModel.GPU;
-    using global::GartaTro.AssetType.Ssh.DataModel.IIS;
     using global::GartaTro.AssetType.Ssh.DataModel.Kubernetes;
-    using global::GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
+    using global::GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
     using global::GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumes;
-    using global::GartaTro.AssetType.Ssh.DataModel.Scale;
     using global::GartaTro.AssetType.Ssh.Helpers;
-    using global::GartaTro.Collector.Telemetry.Telemetry;
     using Newtonsoft.Json;
 
     public partial class SshAdaptor : AssetAdaptorBase
@@ -55,7 +47,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task FetchAzureDiskPersistentVolumes(IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.DETAIL, $"SshAdapter.Kubernetes - START Collecting Azure Disk PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - START Collecting Azure Disk PV data for host {_config.Host}...");
             List<KubernetesAzureDiskPersistentVolume> azureDiskPersistentVolumes =
                 new List<KubernetesAzureDiskPersistentVolume>();
 
@@ -65,7 +57,7 @@ namespace GartaTro.AssetType.Ssh
             // of the catch below.
             string response = await Connector.ExecuteCommand(
                 CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c",
-                    SshCommandOptions.PtyNone, 30), progress, cancellationToken);
+                    SshCommandOptions.None, 30), progress, cancellationToken);
 
             // An empty or whitespace-only response skips all parsing, and the stored Azure Disk
             // list keeps whatever an earlier call left in it.
@@ -90,12 +82,12 @@ namespace GartaTro.AssetType.Ssh
                             if (_info.KubernetesInformation.AzureDiskPersistentVolumes.Any(volume =>
                                     volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.DETAIL,
+                                Trace.Log(LogLevel.Debug,
                                     $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
 
-                            Trace.Log(LogLevel.DETAIL, $"SshAdapter.Kubernetes - Starting to build AzureDiskKubernetesPersistentVolume for {item.Metadata?.Name} ...");
+                            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - Starting to build AzureDiskKubernetesPersistentVolume for {item.Metadata?.Name} ...");
                             // These common fields copy PV metadata, spec and status.
                             // Null-conditional access leaves a field null when its source section
                             // is missing, and only the first listed access mode is kept. The claim
@@ -110,7 +102,7 @@ namespace GartaTro.AssetType.Ssh
                                 VolumeMode = item.Spec?.VolumeMode,
                                 Phase = item.Status?.Phase,
                                 CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage,
-                                    StorageSizeUnit.GB, StorageSizeUnit.Bytes),
+                                    StorageSizeUnit.GB, StorageSizeUnit.B),
                                 StorageClassName = item.Spec?.StorageClassName,
                                 ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = item.Spec?.ClaimRef?.Name,
@@ -141,7 +133,7 @@ namespace GartaTro.AssetType.Ssh
                             azureDiskPersistentVolumes.Add(volume);
                         }
                     }
-                    Trace.Log(LogLevel.DETAIL, $"SshAdapter.Kubernetes - END Collecting Azure Disk PV information for host {_config.Host}...");
+                    Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting Azure Disk PV information for host {_config.Host}...");
                     // The stored list is replaced, not merged, so it ends up holding only the
                     // volumes built in this pass.
                     _info.KubernetesInformation.AzureDiskPersistentVolumes = azureDiskPersistentVolumes;
@@ -150,7 +142,7 @@ namespace GartaTro.AssetType.Ssh
                 {
                     // Parsing or building errors are logged with the host and swallowed, so
                     // collection goes on with the stored list as it was.
-                    Trace.Log(LogLevel.ERROR,
+                    Trace.Log(LogLevel.Error,
                         $"SshAdapter.Kubernetes - Caught exception while parsing the Persistent Volume data for type PV: Azure Disk for host {_config.Host}...Exception: {e}");
                 }
             }
@@ -162,7 +154,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task FetchAzureFilePersistentVolume(IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.DETAIL, $"SshAdapter.Kubernetes - START Collecting Azure File PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - START Collecting Azure File PV data for host {_config.Host}...");
             List<KubernetesAzureFilePersistentVolume> azureFilePersistentVolumes =
                 new List<KubernetesAzureFilePersistentVolume>();
 
@@ -170,7 +162,7 @@ namespace GartaTro.AssetType.Ssh
             // rather than sharing that earlier response.
             string response = await Connector.ExecuteCommand(
                 CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c",
-                    SshCommandOptions.PtyNone, 30), progress, cancellationToken);
+                    SshCommandOptions.None, 30), progress, cancellationToken);
 
             // Whitespace-only output leaves the stored Azure File list untouched, as the disk path
             // does.
@@ -192,12 +184,12 @@ namespace GartaTro.AssetType.Ssh
                             if (_info.KubernetesInformation.AzureFilePersistentVolumes.Any(volume =>
                                     volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.DETAIL,
+                                Trace.Log(LogLevel.Debug,
                                     $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
 
-                            Trace.Log(LogLevel.DETAIL, $"SshAdapter.Kubernetes - Starting to build KubernetesAzureFilePersistentVolume for {item.Metadata?.Name} ...");
+                            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - Starting to build KubernetesAzureFilePersistentVolume for {item.Metadata?.Name} ...");
                             KubernetesAzureFilePersistentVolume volume = new KubernetesAzureFilePersistentVolume
                             {
                                 PersistentVolumeName = item.Metadata?.Name,
@@ -208,7 +200,7 @@ namespace GartaTro.AssetType.Ssh
                                 VolumeMode = item.Spec?.VolumeMode,
                                 Phase = item.Status?.Phase,
                                 CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage,
-                                    StorageSizeUnit.GB, StorageSizeUnit.Bytes),
+                                    StorageSizeUnit.GB, StorageSizeUnit.B),
                                 StorageClassName = item.Spec?.StorageClassName,
                                 ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = item.Spec?.ClaimRef?.Name,
@@ -235,7 +227,7 @@ namespace GartaTro.AssetType.Ssh
                             azureFilePersistentVolumes.Add(volume);
                         }
                     }
-                    Trace.Log(LogLevel.DETAIL, $"SshAdapter.Kubernetes - END Collecting Azure File PV information for host {_config.Host}...");
+                    Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting Azure File PV information for host {_config.Host}...");
                     // The stored file list is replaced by this pass's results. A null root reaches
                     // here with an empty list.
                     _info.KubernetesInformation.AzureFilePersistentVolumes = azureFilePersistentVolumes;
@@ -244,7 +236,7 @@ namespace GartaTro.AssetType.Ssh
                 {
                     // Failures are logged with the host and dropped, so the earlier stored list
                     // survives an exception thrown before the assignment.
-                    Trace.Log(LogLevel.ERROR,
+                    Trace.Log(LogLevel.Error,
                         $"SshAdapter.Kubernetes - Caught exception while parsing the Persistent Volume data for type PV: Azure File for host {_config.Host}...Exception: {e}");
                 }
             }

@@ -15,53 +15,17 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading;
 using System.Threading.Tasks;
-using GartaTro.AssetType.Ssh.Common;
 using GartaTro.AssetType.Ssh.Configuration;
 using GartaTro.AssetType.Ssh.DataModel;
-using GartaTro.AssetType.Ssh.DataModel.Auxiliary;
-using GartaTro.AssetType.Ssh.DataModel.Color;
-using GartaTro.AssetType.Ssh.DataModel.BribeLix;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
-using GartaTro.AssetType.Ssh.DataModel.GPU.Nvidia;
-using GartaTro.AssetType.Ssh.DataModel.Hitachi;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Alertmanager;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Coredns;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels.ArrayInfo;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.GrafanaInfo;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Kibana;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeApi;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeControllerManager;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeEtcd;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeFederationController;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeFederationManager;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeMultus;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeProxy;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeScheduler;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeSvcCatalog;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeVersion;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.KubeVirt;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Kubelet;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.NvidiaClusterInfo;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.NvidiaNodesInfo;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumes;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Prometheus;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Ptp;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Rancher;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Sriov;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.StorageClass;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.VsctlBrInfo;
 using GartaTro.AssetType.Ssh.Helpers;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;
-using GartaTro.Collector.Common.Traces;
-using GartaTro.Collector.Next.Communication.Config;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.AssetType;
-using GartaTro.Collector.Next.Communication;
-using GartaTro.Collector.Next.DataCategory.Metric;
 using GartaTro.Collector.Next.Interfaces;
-using GartaTro.Collector.Next.Telemetry;
 using GartaTro.Collector.Telemetry;
 using GartaTro.Ssh.Client;
 using Microsoft.Win32;
@@ -81,7 +45,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task GetPersistentVolumeInfoCephfsAsync(IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - START Collecting Cephfs PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - START Collecting Cephfs PV data for host {_config.Host}...");
             var cephFsPVs = new List<KubernetesCephfsPersistentVolume>();
             // Asks for every PersistentVolume as JSON and pipes it through jq -c to compact it, so
             // the pipe needs a shell on the remote host. The output is the whole PV list, and the
@@ -89,7 +53,7 @@ namespace GartaTro.AssetType.Ssh
             var pvInfos = await Connector.ExecuteCommand(
                 CommandFactory.CreateElevatedCommand(
                     "kubectl get PersistentVolume --all-namespaces -o json | jq -c",
-                    SshCommandOptions.ShellWrapped), progress, cancellationToken);
+                    SshCommandOptions.None), progress, cancellationToken);
             
             // Empty or whitespace output, for example when kubectl or jq is missing, skips all
             // parsing, and the stored CephFS list keeps whatever it held before.
@@ -111,12 +75,12 @@ namespace GartaTro.AssetType.Ssh
                             if (_info.KubernetesInformation.CephfsPersistentVolumes.Any(x =>
                                     x.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.Information, 
+                                Trace.Log(LogLevel.Info, 
                                     $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
                             
-                            Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - Starting to build KubernetesCephfsPersistentVolume for {item.Metadata?.Name} ...");
+                            Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - Starting to build KubernetesCephfsPersistentVolume for {item.Metadata?.Name} ...");
                             
                             // Every field goes through null-conditional access, so missing
                             // metadata, spec, status or claimRef sections give null values instead
@@ -133,7 +97,7 @@ namespace GartaTro.AssetType.Ssh
                                 AccessMode = item.Spec?.AccessModes?.FirstOrDefault(),
                                 VolumeMode = item.Spec?.VolumeMode,
                                 Phase = item.Status?.Phase,
-                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GigaByte),
+                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GB),
                                 StorageClassName = item.Spec?.StorageClassName,
                                 ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = item.Spec?.ClaimRef?.Name,
@@ -164,7 +128,7 @@ namespace GartaTro.AssetType.Ssh
                             cephFsPVs.Add(pv);
                         }
                       
-                        Trace.Log(LogLevel.Information,
+                        Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting CephFs PV information for host {_config.Host}...");
                         
                         // The assignment only happens when parsing succeeded and the root was
@@ -192,14 +156,14 @@ namespace GartaTro.AssetType.Ssh
         private async Task GetPersistentVolumeInfoCinderAsync(IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - START Collecting Cinder PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - START Collecting Cinder PV data for host {_config.Host}...");
             var pvs = new List<KubernetesCinderPersistentVolume>();
             // This is the same elevated kubectl and jq command as the CephFS method, so each call
             // costs one more remote execution of the full PV listing.
             var pvInfos = await Connector.ExecuteCommand(
                 CommandFactory.CreateElevatedCommand(
                     "kubectl get PersistentVolume --all-namespaces -o json | jq -c",
-                    SshCommandOptions.ShellWrapped), progress, cancellationToken);
+                    SshCommandOptions.None), progress, cancellationToken);
             
             // Empty output leaves the stored Cinder list untouched and writes no error log.
             if (!string.IsNullOrWhiteSpace(pvInfos))
@@ -217,12 +181,12 @@ namespace GartaTro.AssetType.Ssh
                             if (_info.KubernetesInformation.CinderPersistentVolumes.Any(x =>
                                     x.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.Information, 
+                                Trace.Log(LogLevel.Info, 
                                     $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
                             
-                            Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - Starting to build KubernetesCinderPersistentVolume for {item.Metadata?.Name} ...");
+                            Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - Starting to build KubernetesCinderPersistentVolume for {item.Metadata?.Name} ...");
                             
                             // The field mapping is the same as for CephFS records: nulls stand in
                             // for absent sections, the first access mode is kept, and the capacity
@@ -236,7 +200,7 @@ namespace GartaTro.AssetType.Ssh
                                 AccessMode = item.Spec?.AccessModes?.FirstOrDefault(),
                                 VolumeMode = item.Spec?.VolumeMode,
                                 Phase = item.Status?.Phase,
-                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GigaByte),
+                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GB),
                                 StorageClassName = item.Spec?.StorageClassName,
                                 ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = item.Spec?.ClaimRef?.Name,
@@ -268,7 +232,7 @@ namespace GartaTro.AssetType.Ssh
                             pvs.Add(pv);
                         }
                       
-                        Trace.Log(LogLevel.Information,
+                        Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting Cinder PV information for host {_config.Host}...");
                         
                         // The stored Cinder list is replaced with this pass's records only after

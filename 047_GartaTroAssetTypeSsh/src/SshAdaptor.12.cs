@@ -8,7 +8,7 @@
  * event naming its type. A stored collection is replaced only when the whole listing parses and
  * maps without an exception.
  */
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumes;
 using GartaTro.AssetType.Ssh.Helpers;
 using GartaTro.Collector.Common.Enum;
@@ -37,7 +37,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task GatherCsiPVData(IProgress<IProgressDetails> progress, CancellationToken cancellationToken,
             string clusterIp)
         {
-            Trace.Log(LogLevel.Information,
+            Trace.Log(LogLevel.Info,
                 $"SshAdapter.Kubernetes - START Collecting CSI PV data for host {this._config.Host}...");
 
             List<KubernetesCsiPersistentVolume> cpv = new List<KubernetesCsiPersistentVolume>();
@@ -71,12 +71,12 @@ namespace GartaTro.AssetType.Ssh
                                 if (_info.KubernetesInformation.CsiPersistentVolumes.Any(volume =>
                                         volume.Uid.Equals(map.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                                 {
-                                    Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - detected this item {map.Metadata?.Uid} was already scanned ... skipping ");
+                                    Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - detected this item {map.Metadata?.Uid} was already scanned ... skipping ");
                                     continue;
                                 }
 
 
-                                Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - Starting to build KubernetesCsiPersistentVolume for {map.Metadata?.Name} ...");
+                                Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - Starting to build KubernetesCsiPersistentVolume for {map.Metadata?.Name} ...");
 
                                 // Only the first access mode is kept, so a spec listing
                                 // ReadWriteOnce then ReadOnlyMany records ReadWriteOnce. Capacity
@@ -94,7 +94,7 @@ namespace GartaTro.AssetType.Ssh
                                     Phase = map.Status?.Phase,
                                     CapacityBytes = KubernetesHelpers.GetSizeValueFromString(
                                         map.Spec?.Capacity?.Storage,
-                                        StorageSizeUnit.GIBI, StorageSizeUnit.BYTE),
+                                        StorageSizeUnit.GiB, StorageSizeUnit.B),
                                     StorageClassName = map.Spec?.StorageClassName,
                                     ReclaimPolicy = map.Spec?.PersistentVolumeReclaimPolicy,
                                     Pvc = map.Spec?.ClaimRef?.Name,
@@ -127,7 +127,7 @@ namespace GartaTro.AssetType.Ssh
                             }
                         }
 
-                        Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - END Collecting CSI PV information for host {_config.Host}...");
+                        Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - END Collecting CSI PV information for host {_config.Host}...");
 
                         // This runs only after the loop finishes. It replaces the stored list with
                         // the volumes newly built in this pass.
@@ -138,7 +138,7 @@ namespace GartaTro.AssetType.Ssh
                 {
                     // The exception is logged at Critical and swallowed, so the caller carries on
                     // and whatever list was stored before stays in place.
-                    Trace.Log(LogLevel.Critical, $"SshAdapter.Kubernetes - Caught exception while parsing the Persistent Volume data for type CSI for host {_config.Host}...Exception: {ex}");
+                    Trace.Log(LogLevel.Error, $"SshAdapter.Kubernetes - Caught exception while parsing the Persistent Volume data for type CSI for host {_config.Host}...Exception: {ex}");
                 }
             }
         }
@@ -151,7 +151,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task GatherFibreChannelPVData(IProgress<IProgressDetails> progress, CancellationToken cancellationToken,
             string clusterIp)
         {
-            Trace.Log(LogLevel.Information,
+            Trace.Log(LogLevel.Info,
                 $"SshAdapter.Kubernetes - START Collecting Fibre Channel PV data for host {this._config.Host}...");
 
             List<KubernetesFibreChannelPersistentVolume> cpv = new List<KubernetesFibreChannelPersistentVolume>();
@@ -181,12 +181,12 @@ namespace GartaTro.AssetType.Ssh
                                 if (_info.KubernetesInformation.FibreChannelPersistentVolumes.Any(volume =>
                                         volume.Uid.Equals(map.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                                 {
-                                    Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - detected this item {map.Metadata?.Uid} was already scanned ... skipping ");
+                                    Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - detected this item {map.Metadata?.Uid} was already scanned ... skipping ");
                                     continue;
                                 }
 
 
-                                Trace.Log(LogLevel.Information,
+                                Trace.Log(LogLevel.Info,
                                     $"SshAdapter.Kubernetes - Starting to build KubernetesFibreChannelPersistentVolume for {map.Metadata?.Name} ...");
 
                                 var csi = new KubernetesFibreChannelPersistentVolume
@@ -200,7 +200,7 @@ namespace GartaTro.AssetType.Ssh
                                     Phase = map.Status?.Phase,
                                     CapacityBytes = KubernetesHelpers.GetSizeValueFromString(
                                         map.Spec?.Capacity?.Storage,
-                                        StorageSizeUnit.GIBI, StorageSizeUnit.BYTE),
+                                        StorageSizeUnit.GiB, StorageSizeUnit.B),
                                     StorageClassName = map.Spec?.StorageClassName,
                                     ReclaimPolicy = map.Spec?.PersistentVolumeReclaimPolicy,
                                     Pvc = map.Spec?.ClaimRef?.Name,
@@ -222,8 +222,8 @@ namespace GartaTro.AssetType.Ssh
                                     csi.FsType = map.Spec?.FibreChannel.FsType;
                                     csi.Lun = map.Spec?.FibreChannel.Lun;
                                     csi.ReadOnly = map.Spec?.FibreChannel.ReadOnly;
-                                    csi.TargetWWNs = map.Spec?.FibreChannel.TargetWwns;
-                                    csi.WWIDS = map.Spec?.FibreChannel.Wwids;
+                                    csi.TargetWWNs = string.Join(",", map.Spec?.FibreChannel.TargetWwns ?? new List<string>());
+                                    csi.WWIDS = string.Join(",", map.Spec?.FibreChannel.Wwids ?? new List<string>());
                                     
                                 }
 
@@ -233,7 +233,7 @@ namespace GartaTro.AssetType.Ssh
                             }
                         }
 
-                        Trace.Log(LogLevel.Information,
+                        Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting FibreChannel PV information for host {_config.Host}...");
 
                         // This replaces the stored Fibre Channel list with this pass's new
@@ -245,7 +245,7 @@ namespace GartaTro.AssetType.Ssh
                 {
                     // Parsing and mapping errors are logged at Critical and not rethrown, leaving
                     // the previously stored Fibre Channel list untouched.
-                    Trace.Log(LogLevel.Critical,
+                    Trace.Log(LogLevel.Error,
                         $"SshAdapter.Kubernetes - Caught exception while parsing the Persistent Volume data for type PV: Fibre Channel for host {_config.Host}...Exception: {ex}");
                 }
             }

@@ -20,13 +20,7 @@ using GartaTro.AssetType.Ssh.Configuration;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.GPU;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.InstalledModels;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Node;
-using GartaTro.AssetType.Ssh.DataModel.Nomad;
-using GartaTro.AssetType.Ssh.DataModel.Nomad.Info;
-using GartaTro.AssetType.Ssh.DataModel.Evteto;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.Helpers;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;
@@ -37,7 +31,6 @@ using GartaTro.Collector.Telemetry;
 using GartaTro.Ssh.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using AssetMetadata = GartaTro.AssetType.Ssh.DataModel.Kubernetes.AssetMetadata;
 
 namespace GartaTro.AssetType.Ssh
 {
@@ -53,7 +46,7 @@ namespace GartaTro.AssetType.Ssh
         async Task AddHostLevelGceDiskPersistentVolumesAsync(IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.DIAGNOSTIC,
+            Trace.Log(LogLevel.Debug,
                 $"SshAdapter.Kubernetes - START Collecting GCE Disk PV data for host {_config.Host}...");
 
             // Collects only this call's new records, so nothing changes in the stored list until
@@ -63,7 +56,7 @@ namespace GartaTro.AssetType.Ssh
             // The GlusterFS method runs this same command separately rather than sharing its
             // output.
             var globalPvsResultGceDisk = await Connector.ExecuteCommand(
-                CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.EOVW, 30),
+                CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None, 30),
                 progress,
                 cancellationToken
             );
@@ -76,7 +69,7 @@ namespace GartaTro.AssetType.Ssh
                     // Any exception from here on, including a null Items collection or a stored
                     // volume with a null Uid in the comparison below, lands in the catch block, so
                     // the assignment at the end never runs.
-                    var globalPvsInfoGceDisk = JsonConvert.DeserializeObject<PersistentVolumes.KubernetesPersistentVolumesRoot>(globalPvsResultGceDisk);
+                    var globalPvsInfoGceDisk = JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot>(globalPvsResultGceDisk);
                     if (globalPvsInfoGceDisk != null)
                     {
                         // The filter means every later item has a non-null GcePersistentDisk
@@ -88,11 +81,11 @@ namespace GartaTro.AssetType.Ssh
                             // an incoming item with UID "abc-1" to be skipped.
                             if (_info.KubernetesInformation.GceDiskPersistentVolumes.Any(volume => volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.DIAGNOSTIC,
+                                Trace.Log(LogLevel.Debug,
                                     $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
-                            Trace.Log(LogLevel.DIAGNOSTIC,
+                            Trace.Log(LogLevel.Debug,
                                 $"SshAdapter.Kubernetes - Starting to build KubernetesGceDiskPersistentVolume for {item.Metadata?.Name} ...");
                             // Every field uses null-conditional access, so a missing metadata,
                             // spec, status or claimRef block leaves that field null instead of
@@ -106,7 +99,7 @@ namespace GartaTro.AssetType.Ssh
                                 AccessMode = item.Spec?.AccessModes?.FirstOrDefault(),
                                 VolumeMode = item.Spec?.VolumeMode,
                                 Phase = item.Status?.Phase,
-                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.Gibibytes, StorageSizeUnit.Byte),
+                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                 StorageClassName = item.Spec?.StorageClassName,
                                 ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = item.Spec?.ClaimRef?.Name,
@@ -121,7 +114,7 @@ namespace GartaTro.AssetType.Ssh
                                 Session.Telemetry.AddEvent(eventName: "GenericCollectionStats", parameters: new Dictionary<string, string>
                                 {
                                     { "Type", "gce" },
-                                }, prefix: "K8PersistentVolumeType");
+                                }, message: "K8PersistentVolumeType");
                                 // VolumeSource is set to a fixed display label; the other values
                                 // in this block are copied from the gcePersistentDisk section of
                                 // the spec.
@@ -134,7 +127,7 @@ namespace GartaTro.AssetType.Ssh
                             hostGceDiskPersistentVolumes.Add(gceDiskPval);
                         }
 
-                        Trace.Log(LogLevel.DIAGNOSTIC,
+                        Trace.Log(LogLevel.Debug,
                             $"SshAdapter.Kubernetes - END Collecting GCE Disk PV information for host {_config.Host}...");
                         // This assignment runs only after the whole loop succeeds, and it replaces
                         // the stored list with the records built in this call.
@@ -145,7 +138,7 @@ namespace GartaTro.AssetType.Ssh
                 {
                     // The error is logged and not rethrown, so a failure here does not stop the
                     // caller from collecting other data.
-                    Trace.Log(LogLevel.ERROR,
+                    Trace.Log(LogLevel.Error,
                         $"SshAdapter.Kubernetes - Caught exception while parsing the Persistent Volume data for type PV: GCE Disk for host {_config.Host}...Exception: {e}");
                 }
             }
@@ -158,14 +151,14 @@ namespace GartaTro.AssetType.Ssh
         async Task AddHostLevelGlusterFsPersistentVolumesAsync(IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.DIAGNOSTIC,
+            Trace.Log(LogLevel.Debug,
                 $"SshAdapter.Kubernetes - START Collecting GlusterFs PV data for host {_config.Host}...");
 
             var hostGlusterFsVolumePersistentVolumes = new List<KubernetesGlusterFsVolumePersistentVolume>();
             // This issues a second kubectl call that returns the same unfiltered list of all
             // persistent volumes; the selection by type happens only after deserialization.
             var globalPvsResultGlusterFs = await Connector.ExecuteCommand(
-                CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.EOVW, 30),
+                CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None, 30),
                 progress,
                 cancellationToken
             );
@@ -173,7 +166,7 @@ namespace GartaTro.AssetType.Ssh
             {
                 try
                 {
-                    var globalPvsInfoGlusterFs = JsonConvert.DeserializeObject<PersistentVolumes.KubernetesPersistentVolumesRoot>(globalPvsResultGlusterFs);
+                    var globalPvsInfoGlusterFs = JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot>(globalPvsResultGlusterFs);
                     if (globalPvsInfoGlusterFs != null)
                     {
                         // Items without a GlusterFs block are dropped here, which is why the later
@@ -187,11 +180,11 @@ namespace GartaTro.AssetType.Ssh
                             // earlier run is logged and skipped.
                             if (_info.KubernetesInformation.GlusterFsVolumePersistentVolumes.Any(volume => volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.DIAGNOSTIC,
+                                Trace.Log(LogLevel.Debug,
                                     $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
-                            Trace.Log(LogLevel.DIAGNOSTIC,
+                            Trace.Log(LogLevel.Debug,
                                 $"SshAdapter.Kubernetes - Starting to build KubernetesGlusterFsVolumePersistentVolume for {item.Metadata?.Name} ...");
                             // The shared fields are mapped exactly as for GCE disks, including the
                             // capacity conversion, which passes the storage string with the
@@ -205,7 +198,7 @@ namespace GartaTro.AssetType.Ssh
                                 AccessMode = item.Spec?.AccessModes?.FirstOrDefault(),
                                 VolumeMode = item.Spec?.VolumeMode,
                                 Phase = item.Status?.Phase,
-                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.Gibibytes, StorageSizeUnit.Byte),
+                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                 StorageClassName = item.Spec?.StorageClassName,
                                 ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = item.Spec?.ClaimRef?.Name,
@@ -220,14 +213,14 @@ namespace GartaTro.AssetType.Ssh
                                 Session.Telemetry.AddEvent(eventName: "GenericCollectionStats", parameters: new Dictionary<string, string>
                                 {
                                     { "Type", "glusterFs" },
-                                }, prefix: "K8PersistentVolumeType");
+                                }, message: "K8PersistentVolumeType");
                                 glusterFsVolumePval.VolumeSource = "GlusterFs";
                                 glusterFsVolumePval.Path = item.Spec?.GlusterFs.Path;
                                 glusterFsVolumePval.ReadOnly = item.Spec?.GlusterFs.ReadOnly;
                             }
                             hostGlusterFsVolumePersistentVolumes.Add(glusterFsVolumePval);
                         }
-                        Trace.Log(LogLevel.DIAGNOSTIC,
+                        Trace.Log(LogLevel.Debug,
                             $"SshAdapter.Kubernetes - END Collecting GlusterFs PV information for host {_config.Host}...");
                         // The stored list is replaced only when deserialization produced a root
                         // object and every item was mapped without throwing.
@@ -238,7 +231,7 @@ namespace GartaTro.AssetType.Ssh
                 {
                     // Logs the whole exception together with the host so the failure can be
                     // traced, and then returns normally.
-                    Trace.Log(LogLevel.ERROR,
+                    Trace.Log(LogLevel.Error,
                         $"SshAdapter.Kubernetes - Caught exception while parsing the Persistent Volume data for type PV: GlusterFs for host {_config.Host}...Exception: {e}");
                 }
             }

@@ -6,12 +6,8 @@
  * address the caller passes, and sends a telemetry event. When the loop finishes, the new list
  * replaces the matching list on _info.KubernetesInformation.
  */
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Services;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Namespaces;
-using GartaTro.AssetType.Ssh.DataModel.DataProtection.Mc_Veeam;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
-using GartaTro.Ssh.Client.Result;
 
 using System;
 using System.Collections.Concurrent;
@@ -26,23 +22,15 @@ using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.Ssh.Client;
-using GartaTro.Ssh.Client.Common;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
-using GartaTro.AssetType.Ssh.DataModel.Infra.Disk;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.ClusterConfigurations;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Pods;
-using GartaTro.AssetType.Ssh.DataModel.DataProtection.Velero;
 using GartaTro.Collector.Telemetry;
-using GartaTro.AssetType.Ssh.DataModel.Cluster.AHV;
 
 namespace GartaTro.AssetType.Ssh
 {
     using System.Diagnostics.CodeAnalysis;
 
-    using DataProtection;
-    using DataProtection.Mc_Veeam;
-    using DataProtection.Velero;
 
     public partial class SshAdaptor : AssetAdaptorBase
 
@@ -56,14 +44,14 @@ namespace GartaTro.AssetType.Ssh
         private async Task CollectIscsiDiskPersistentVolumesAsync(
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.None, $"SshAdapter.Kubernetes - START Collecting IscsiDisk PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - START Collecting IscsiDisk PV data for host {_config.Host}...");
 
-            var iscsiDiskPersistentVolumes = new List<DataModel.Kubernetes.DomainModels.KubernetesIscsiDiskPersistentVolume>();
+            var iscsiDiskPersistentVolumes = new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesIscsiDiskPersistentVolume>();
 
             // The jq -c filter compacts the JSON onto one line, which matches the SingleLine
             // option, so the whole document arrives as a single string for deserialization.
             var iscsiPvJsonResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.SingleLine, 30),
+                CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None, 30),
                 progress, cancellationToken);
 
             if (!string.IsNullOrWhiteSpace(iscsiPvJsonResult))
@@ -87,16 +75,16 @@ namespace GartaTro.AssetType.Ssh
                             if (_info.KubernetesInformation.IscsiDiskPersistentVolumes.Any(
                                     volume => volume.Uid.Equals(iscsiStorageItem.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.None, $"SshAdapter.Kubernetes - detected this item {iscsiStorageItem.Metadata?.Uid} was already scanned ... skipping ");
+                                Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - detected this item {iscsiStorageItem.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
 
-                            Trace.Log(LogLevel.None, $"SshAdapter.Kubernetes - Starting to build KubernetesIscsiDiskPersistentVolume for {iscsiStorageItem.Metadata?.Name} ...");
+                            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - Starting to build KubernetesIscsiDiskPersistentVolume for {iscsiStorageItem.Metadata?.Name} ...");
 
                             // Missing metadata, spec or claim fields become null through the
                             // null-conditional chains rather than throwing. Only the first listed
                             // access mode is recorded.
-                            var iscsiDiskPersistenceVolume = new DataModel.Kubernetes.DomainModels.KubernetesIscsiDiskPersistentVolume
+                            var iscsiDiskPersistenceVolume = new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesIscsiDiskPersistentVolume
                             {
                                 PersistentVolumeName = iscsiStorageItem.Metadata?.Name,
                                 CreationTime = iscsiStorageItem.Metadata?.CreationTimestamp,
@@ -106,7 +94,7 @@ namespace GartaTro.AssetType.Ssh
                                 VolumeMode = iscsiStorageItem.Spec?.VolumeMode,
                                 Phase = iscsiStorageItem.Status?.Phase,
                                 CapacityBytes = GartaTro.AssetType.Ssh.Helpers.KubernetesHelpers.GetSizeValueFromString(iscsiStorageItem.Spec?.Capacity
-                                    ?.Storage, StorageSizeUnit.SIZE_GiB, StorageSizeUnit.SIZE_Bytes),
+                                    ?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                 StorageClassName = iscsiStorageItem.Spec?.StorageClassName,
                                 ReclaimPolicy = iscsiStorageItem.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = iscsiStorageItem.Spec?.ClaimRef?.Name,
@@ -135,7 +123,7 @@ namespace GartaTro.AssetType.Ssh
 
                             iscsiDiskPersistentVolumes.Add(iscsiDiskPersistenceVolume);
                         }
-                        Trace.Log(LogLevel.None, $"SshAdapter.Kubernetes - END Collecting IscsiDisk PV information for host {_config.Host}...");
+                        Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting IscsiDisk PV information for host {_config.Host}...");
                         // The assignment happens only after every item has been built. An
                         // exception partway through the loop therefore leaves the previously
                         // stored list untouched.
@@ -161,12 +149,12 @@ namespace GartaTro.AssetType.Ssh
         private async Task CollectLocalPersistentVolumesAsync(
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.None, $"SshAdapter.Kubernetes - START Collecting Local PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - START Collecting Local PV data for host {_config.Host}...");
 
-            var localPersistentVolumes = new List<DataModel.Kubernetes.KubernetesLocalPersistentVolume>();
+            var localPersistentVolumes = new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesLocalPersistentVolume>();
 
             var localPvJsonResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.SingleLine, 30),
+                CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None, 30),
                 progress, cancellationToken);
 
             if (!string.IsNullOrWhiteSpace(localPvJsonResult))
@@ -188,15 +176,15 @@ namespace GartaTro.AssetType.Ssh
                             if (_info.KubernetesInformation.LocalPersistentVolumes.Any(
                                     volume => volume.Uid.Equals(localPersistItem.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.None, $"SshAdapter.Kubernetes - detected this item {localPersistItem.Metadata?.Uid} was already scanned ... skipping ");
+                                Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - detected this item {localPersistItem.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
 
-                            Trace.Log(LogLevel.None, $"SshAdapter.Kubernetes - Starting to build KubernetesLocalPersistentVolume for {localPersistItem.Metadata?.Name} ...");
+                            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - Starting to build KubernetesLocalPersistentVolume for {localPersistItem.Metadata?.Name} ...");
 
                             // Claim details stay null when the volume has no claim reference, as
                             // with a volume that has never been bound.
-                            var localPersistenceVolume = new DataModel.Kubernetes.KubernetesLocalPersistentVolume
+                            var localPersistenceVolume = new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesLocalPersistentVolume
                             {
                                 PersistentVolumeName = localPersistItem.Metadata?.Name,
                                 CreationTime = localPersistItem.Metadata?.CreationTimestamp,
@@ -206,7 +194,7 @@ namespace GartaTro.AssetType.Ssh
                                 VolumeMode = localPersistItem.Spec?.VolumeMode,
                                 Phase = localPersistItem.Status?.Phase,
                                 CapacityBytes = GartaTro.AssetType.Ssh.Helpers.KubernetesHelpers.GetSizeValueFromString(localPersistItem.Spec?.Capacity
-                                    ?.Storage, StorageSizeUnit.SIZE_GiB, StorageSizeUnit.SIZE_Bytes),
+                                    ?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                 StorageClassName = localPersistItem.Spec?.StorageClassName,
                                 ReclaimPolicy = localPersistItem.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = localPersistItem.Spec?.ClaimRef?.Name,
@@ -229,7 +217,7 @@ namespace GartaTro.AssetType.Ssh
 
                             localPersistentVolumes.Add(localPersistenceVolume);
                         }
-                        Trace.Log(LogLevel.None, $"SshAdapter.Kubernetes - END Collecting Local PV information for host {_config.Host}...");
+                        Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting Local PV information for host {_config.Host}...");
                         // The list built here replaces the stored local list only when parsing and
                         // every build step succeeded.
                         _info.KubernetesInformation.LocalPersistentVolumes = localPersistentVolumes;

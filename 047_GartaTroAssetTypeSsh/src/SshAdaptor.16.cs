@@ -7,6 +7,7 @@
  * with the records built in that pass, and neither reads the other's list.
  */
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.Helpers;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;
@@ -40,7 +41,7 @@ namespace GartaTro.AssetType.Ssh
 
             // jq -c compacts the kubectl JSON to a single line before it comes back; the Photon
             // reader runs the same query separately rather than sharing this output.
-            string persistentVolumesJsonString = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.BackgroundExecution, 30), progress, cancellationToken).ConfigureAwait(false);
+            string persistentVolumesJsonString = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None, 30), progress, cancellationToken).ConfigureAwait(false);
 
             // When the output is empty or whitespace, parsing is skipped and the stored NFS list
             // stays as it was.
@@ -86,7 +87,7 @@ namespace GartaTro.AssetType.Ssh
                                 AccessMode = volume.Spec?.AccessModes?.FirstOrDefault(),
                                 VolumeMode = volume.Spec?.VolumeMode,
                                 Phase = volume.Status?.Phase,
-                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(volume.Spec?.Capacity?.Storage, StorageSizeUnit.Gb, StorageSizeUnit.Byte),
+                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(volume.Spec?.Capacity?.Storage, StorageSizeUnit.GB, StorageSizeUnit.B),
                                 StorageClassName = volume.Spec?.StorageClassName,
                                 ReclaimPolicy = volume.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = volume.Spec?.ClaimRef?.Name,
@@ -142,7 +143,7 @@ namespace GartaTro.AssetType.Ssh
 
             List<KubernetesPhotonPdPersistentVolume> photonPdList = new List<KubernetesPhotonPdPersistentVolume>();
 
-            string persistentVolumesJsonString = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.BackgroundExecution, 30), progress, cancellationToken).ConfigureAwait(false);
+            string persistentVolumesJsonString = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None, 30), progress, cancellationToken).ConfigureAwait(false);
 
             // Empty or whitespace output leaves the stored Photon list untouched.
             if (!string.IsNullOrWhiteSpace(persistentVolumesJsonString))
@@ -179,7 +180,7 @@ namespace GartaTro.AssetType.Ssh
                                 AccessMode = volume.Spec?.AccessModes?.FirstOrDefault(),
                                 VolumeMode = volume.Spec?.VolumeMode,
                                 Phase = volume.Status?.Phase,
-                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(volume.Spec?.Capacity?.Storage, StorageSizeUnit.Gb, StorageSizeUnit.Byte),
+                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(volume.Spec?.Capacity?.Storage, StorageSizeUnit.GB, StorageSizeUnit.B),
                                 StorageClassName = volume.Spec?.StorageClassName,
                                 ReclaimPolicy = volume.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = volume.Spec?.ClaimRef?.Name,

@@ -14,36 +14,19 @@ using System.Net.NetworkInformation;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using GartaTro.AssetType.Ssh.Components.Health;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Helper;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.IngressClusterFirsts;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Ingresses;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Nodes;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumes;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumesClaim;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PodObject;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PodSummary;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PodToContainer;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.ReplicaSets;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Replicat;
-using GartaTro.AssetType.Ssh.DataModel.Platform;
-using GartaTro.AssetType.Ssh.DataModel.Platform.FingerPrints;
-using GartaTro.AssetType.Ssh.DataModel.StorageSummary;
 using GartaTro.AssetType.Ssh.Helpers;
-using GartaTro.AssetType.Ssh.Mapping.PlatformInformation;
-using GartaTro.AssetType.Ssh.ViewModels;
 using GartaTro.Collector.Common;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Next.Common;
-using GartaTro.Collector.Next.Interop;
-using GartaTro.Collector.Next.Ssh;
 using GartaTro.Collector.Telemetry;
-using GartaTro.Platform.Activities;
 using GartaTro.Ssh.Client;
 using Newtonsoft.Json;
 
@@ -69,7 +52,7 @@ namespace GartaTro.AssetType.Ssh
             // cancellation go straight to the connector.
             var response = await this.Connector.ExecuteCommand(
                     this.CommandFactory.CreateElevatedCommand(
-                        "kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.NoSudoCheck)
+                        "kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None)
                 , progress, cancellationToken);
 
             
@@ -121,7 +104,7 @@ namespace GartaTro.AssetType.Ssh
                                 VolumeMode = portworkVolume.Spec?.VolumeMode,
                                 Phase = portworkVolume.Status?.Phase,
                                 CapacityBytes = KubernetesHelpers.GetSizeValueFromString(
-                                    portworkVolume.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.Bytes),
+                                    portworkVolume.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                 StorageClassName = portworkVolume.Spec?.StorageClassName,
                                 ReclaimPolicy = portworkVolume.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = portworkVolume.Spec?.ClaimRef?.Name,
@@ -181,7 +164,7 @@ namespace GartaTro.AssetType.Ssh
             var persistenVolume = new List<KubernetesQuobytePersistentVolume>();
             var response = await this.Connector.ExecuteCommand(
                     this.CommandFactory.CreateElevatedCommand(
-                        "kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.NoSudoCheck)
+                        "kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None)
                 , progress, cancellationToken);
 
             
@@ -227,7 +210,7 @@ namespace GartaTro.AssetType.Ssh
                                 VolumeMode = quobyteVolume.Spec?.VolumeMode,
                                 Phase = quobyteVolume.Status?.Phase,
                                 CapacityBytes = KubernetesHelpers.GetSizeValueFromString(
-                                    quobyteVolume.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.Bytes),
+                                    quobyteVolume.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                 StorageClassName = quobyteVolume.Spec?.StorageClassName,
                                 ReclaimPolicy = quobyteVolume.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = quobyteVolume.Spec?.ClaimRef?.Name,

@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumes;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;
@@ -34,12 +35,12 @@ namespace GartaTro.AssetType.Ssh
         /// </summary>
         private async Task GetK8PersistentVolumes_RbdVolume(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - START Collecting RBD Volume PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - START Collecting RBD Volume PV data for host {_config.Host}...");
             var pvs = new List<KubernetesRbdPersistentVolume>();
             // The command is awaited outside the try block, so cancellation or connection
             // exceptions raised here propagate instead of being logged below; jq -c prints the
             // JSON on a single line.
-            var pvResult = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.StructuredHorizontalOutput | SshCommandOptions.KeepConnectionOpen), progress, cancellationToken);
+            var pvResult = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None | SshCommandOptions.None), progress, cancellationToken);
             // Empty or whitespace output leaves nothing to parse, and the method returns without
             // touching the stored list.
             if (!String.IsNullOrWhiteSpace(pvResult))
@@ -60,11 +61,11 @@ namespace GartaTro.AssetType.Ssh
                             // again.
                             if (_info.KubernetesInformation.RbdVolumePersistentVolumes.Any(volume => volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
+                                Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                             }
                             else
                             {
-                                Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - Starting to build KubernetesRBDPersistentVolume for {item.Metadata?.Name} ...");
+                                Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - Starting to build KubernetesRBDPersistentVolume for {item.Metadata?.Name} ...");
                                 // Null-conditional reads let a missing metadata, spec, status or
                                 // claimRef section produce null fields instead of an exception.
                                 // AccessMode keeps only the first listed mode, or null when the
@@ -80,7 +81,7 @@ namespace GartaTro.AssetType.Ssh
                                     AccessMode = item.Spec?.AccessModes?.FirstOrDefault(),
                                     VolumeMode = item.Spec?.VolumeMode,
                                     Phase = item.Status?.Phase,
-                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.Gibibyte, StorageSizeUnit.Byte),
+                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                     StorageClassName = item.Spec?.StorageClassName,
                                     ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                     Pvc = item.Spec?.ClaimRef?.Name,
@@ -108,7 +109,7 @@ namespace GartaTro.AssetType.Ssh
                                 pvs.Add(pv);
                             }
                         }
-                        Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting RBD Volume PV information for host {_config.Host}...");
+                        Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting RBD Volume PV information for host {_config.Host}...");
                         // A new list is assigned rather than appended to, so afterwards the
                         // property holds exactly the records built in this pass.
                         _info.KubernetesInformation.RbdVolumePersistentVolumes = pvs;
@@ -130,11 +131,11 @@ namespace GartaTro.AssetType.Ssh
         /// </summary>
         private async Task GetK8PersistentVolumes_ScaleIOVolume(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - START Collecting ScaleIO Volume PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - START Collecting ScaleIO Volume PV data for host {_config.Host}...");
             var pvs = new List<KubernetesScaleIOPersistentVolume>();
             // Runs the same kubectl listing again rather than reusing the RBD method's output, so
             // each method makes its own round trip to the host.
-            var pvResult = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.StructuredHorizontalOutput | SshCommandOptions.KeepConnectionOpen), progress, cancellationToken);
+            var pvResult = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None | SshCommandOptions.None), progress, cancellationToken);
             if (!String.IsNullOrWhiteSpace(pvResult))
             {
                 try
@@ -149,11 +150,11 @@ namespace GartaTro.AssetType.Ssh
                             // ScaleIO list stored on the shared information object.
                             if (_info.KubernetesInformation.ScaleIOVolumePersistentVolumes.Any(volume => volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
+                                Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                             }
                             else
                             {
-                                Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - Starting to build KubernetesScaleIOPersistentVolume for {item.Metadata?.Name} ...");
+                                Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - Starting to build KubernetesScaleIOPersistentVolume for {item.Metadata?.Name} ...");
                                 // The common fields are filled exactly as for RBD records,
                                 // including the first access mode only and the gibibyte-to-byte
                                 // capacity conversion.
@@ -166,7 +167,7 @@ namespace GartaTro.AssetType.Ssh
                                     AccessMode = item.Spec?.AccessModes?.FirstOrDefault(),
                                     VolumeMode = item.Spec?.VolumeMode,
                                     Phase = item.Status?.Phase,
-                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.Gibibyte, StorageSizeUnit.Byte),
+                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                     StorageClassName = item.Spec?.StorageClassName,
                                     ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                     Pvc = item.Spec?.ClaimRef?.Name,
@@ -199,7 +200,7 @@ namespace GartaTro.AssetType.Ssh
                                 pvs.Add(pv);
                             }
                         }
-                        Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting ScaleIO Volume PV information for host {_config.Host}...");
+                        Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting ScaleIO Volume PV information for host {_config.Host}...");
                         // This replaces the stored ScaleIO list with the records built in this
                         // pass, matching the RBD method.
                         _info.KubernetesInformation.ScaleIOVolumePersistentVolumes = pvs;

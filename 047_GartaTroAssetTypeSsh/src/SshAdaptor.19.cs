@@ -17,21 +17,13 @@ using System.Threading.Tasks;
 using GartaTro.AssetType.Ssh.Configuration;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
-using GartaTro.AssetType.Ssh.DataModel.GPU.Nvidia;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Pods;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Secrets;
-using GartaTro.AssetType.Ssh.DataModel.OperatingSystem;
-using GartaTro.AssetType.Ssh.DataModel.Performance;
-using GartaTro.AssetType.Ssh.Errors;
 using GartaTro.AssetType.Ssh.Helpers;
 using GartaTro.AssetType.Ssh.Resources;
-using GartaTro.AssetType.Ssh.Utility;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;
-using GartaTro.Collector.Common.Types;
-using GartaTro.Collector.Common.Utility;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
@@ -64,7 +56,7 @@ namespace GartaTro.AssetType.Ssh
             var kubeCommand =
                 CommandFactory.CreateElevatedCommand(
                     "kubectl get PersistentVolume --all-namespaces -o json | jq -c",
-                    SshCommandOptions.StdOut, 30);
+                    SshCommandOptions.None, 30);
             // The await sits outside the try below, so an error or cancellation raised while
             // running the command leaves this method instead of being logged as a parse failure.
             var persistentVolumesResult =
@@ -122,7 +114,7 @@ namespace GartaTro.AssetType.Ssh
                                     VolumeMode = item.Spec?.VolumeMode,
                                     Phase = item.Status?.Phase,
                                     CapacityBytes = KubernetesHelpers.GetSizeValueFromString(
-                                        item.Spec?.Capacity?.Storage, StorageSizeUnit.Gi,
+                                        item.Spec?.Capacity?.Storage, StorageSizeUnit.GiB,
                                         StorageSizeUnit.B),
                                     StorageClassName = item.Spec?.StorageClassName,
                                     ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
@@ -187,7 +179,7 @@ namespace GartaTro.AssetType.Ssh
             var kubeCommand =
                 CommandFactory.CreateElevatedCommand(
                     "kubectl get PersistentVolume --all-namespaces -o json | jq -c",
-                    SshCommandOptions.StdOut, 30);
+                    SshCommandOptions.None, 30);
             var persistentVolumesResult =
                 await Connector.ExecuteCommand(kubeCommand, progress, cancellationToken, true);
 
@@ -233,7 +225,7 @@ namespace GartaTro.AssetType.Ssh
                                     VolumeMode = item.Spec?.VolumeMode,
                                     Phase = item.Status?.Phase,
                                     CapacityBytes = KubernetesHelpers.GetSizeValueFromString(
-                                        item.Spec?.Capacity?.Storage, StorageSizeUnit.Gi,
+                                        item.Spec?.Capacity?.Storage, StorageSizeUnit.GiB,
                                         StorageSizeUnit.B),
                                     StorageClassName = item.Spec?.StorageClassName,
                                     ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,

@@ -17,17 +17,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using DataModel = GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.Disk;
-using GartaTro.AssetType.Ssh.DataModel.Utility;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
-using GartaTro.Collector.Next.Interfaces.Managers;
 using GartaTro.AssetType.Ssh.Configuration;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
-using GartaTro.AssetType.Ssh.DataModel.Memory;
-using GartaTro.AssetType.Ssh.DataModel.Network;
 using GartaTro.AssetType.Ssh.ConnectorWrappers;
 using GartaTro.Ssh.Client;
 
@@ -745,7 +741,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task<string[]> GetCommandResultLines(string command, IProgress<IProgressDetails> progress, CancellationToken cancellationToken, bool optional = true,
             bool removeEmptyLines = true)
         {
-            var sshCommand = CommandFactory.CreateCommand(command, optional ? SshCommandOptions.Optional : SshCommandOptions.Default, 30u);
+            var sshCommand = CommandFactory.CreateCommand(command, optional ? SshCommandOptions.Optional : SshCommandOptions.None, 30u);
             var commandResult = await Connector.ExecuteCommand(sshCommand, progress, cancellationToken, true);
             return commandResult?.Split(new[] { Environment.NewLine, "\n" }, removeEmptyLines ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None);
         }

@@ -13,14 +13,10 @@ using GartaTro.AssetType.Ssh.DataModel.Disk;
 using GartaTro.AssetType.Ssh.DataModel.DataModels.GPU;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
 using GartaTro.AssetType.Ssh.Resources;
-using GartaTro.Collector.Common.Extensions;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Progress;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
-using GartaTro.Collector.Next.Errors;
-using GartaTro.Collector.Telemetry.Models;
-using GartaTro.Collector.Telemetry.SerialNumber;
 using GartaTro.Ssh.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -148,7 +144,7 @@ namespace GartaTro.AssetType.Ssh
             // Check for Xen. Example:
             // $ dmidecode | grep "No SMBIOS nor DMI entry point found"
             // No SMBIOS nor DMI entry point found, sorry.
-            ISshCommand command = CommandFactory.CreateCommand($@"dmidecode | grep ""No SMBIOS nor DMI entry point found""", SshCommandOptions.Administrator);
+            ISshCommand command = CommandFactory.CreateCommand($@"dmidecode | grep ""No SMBIOS nor DMI entry point found""", SshCommandOptions.None);
             // dmidecode needs the Administrator option to read firmware tables. The grep leaves
             // output only when dmidecode reports that no SMBIOS entry point exists, which is taken
             // as a sign of a Xen guest.
@@ -262,7 +258,7 @@ namespace GartaTro.AssetType.Ssh
         {
             StepProgressHandler stepProgress = new StepProgressHandler(progress, 2, Trace);
             string nvidiaCardInfoResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateCommand($@"nvidia-smi -i 0 --query-gpu=name --format=csv,noheader", SshCommandOptions.Administrator),
+                CommandFactory.CreateCommand($@"nvidia-smi -i 0 --query-gpu=name --format=csv,noheader", SshCommandOptions.None),
                 stepProgress.NextStepProgress(Language.GetGPUProvider_step),
                 cancellationToken
                 );
@@ -389,7 +385,7 @@ namespace GartaTro.AssetType.Ssh
             {
                 Trace.Debug("Collecting Nvidia cores...");
                 string nvidiaCoresInformation = await Connector.ExecuteCommand(
-                    CommandFactory.CreateElevatedCommand($@"nvidia-settings -q CUDACores -t", SshCommandOptions.Administrator),
+                    CommandFactory.CreateElevatedCommand($@"nvidia-settings -q CUDACores -t", SshCommandOptions.None),
                     progress,
                     cancellationToken
                     );
@@ -426,7 +422,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task GetAmdGpuMainInfo(IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             string amdGpuResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateCommand($@"rocm-smi -cutPM -i -v -f -b -s --showmeminfo vram --showmemvendor --showproductname --showserial --showbus --showmemuse --showvoltage --showdriverversion --json", SshCommandOptions.Administrator),
+                CommandFactory.CreateCommand($@"rocm-smi -cutPM -i -v -f -b -s --showmeminfo vram --showmemvendor --showproductname --showserial --showbus --showmemuse --showvoltage --showdriverversion --json", SshCommandOptions.None),
                 progress,
                 cancellationToken
             );
@@ -508,7 +504,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task<List<GPUPerformance>> GetAmdGpuPerformanceInfo(IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             string amdPerformanceGpuResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateCommand($@"rocm-smi --showmeminfo vram -t -c -P -M -i --json", SshCommandOptions.Administrator),
+                CommandFactory.CreateCommand($@"rocm-smi --showmeminfo vram -t -c -P -M -i --json", SshCommandOptions.None),
                 progress,
                 cancellationToken
                 );
@@ -560,7 +556,7 @@ namespace GartaTro.AssetType.Ssh
         {
             StepProgressHandler stepProgress = new StepProgressHandler(progress, 2, Trace);
             string nvidiaCardInfoResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateCommand($@"nvidia-smi -i 0 --query-gpu=name --format=csv,noheader", SshCommandOptions.Administrator),
+                CommandFactory.CreateCommand($@"nvidia-smi -i 0 --query-gpu=name --format=csv,noheader", SshCommandOptions.None),
                 stepProgress.NextStepProgress(Language.GetGPUProvider_step),
                 cancellationToken
                 );
@@ -620,7 +616,7 @@ namespace GartaTro.AssetType.Ssh
             // compatible controller" label and keeps only the vendor and model text. The whole
             // output becomes one Name, including several lines if several VGA devices are listed.
             string gpuResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateCommand($@"lspci | grep VGA | cut -d ""{':'}"" -f3", SshCommandOptions.Administrator),
+                CommandFactory.CreateCommand($@"lspci | grep VGA | cut -d ""{':'}"" -f3", SshCommandOptions.None),
                 progress,
                 cancellationToken
                 );
@@ -631,7 +627,7 @@ namespace GartaTro.AssetType.Ssh
             // Finds the VGA slot, lists its verbose details and keeps the text after "=" on the
             // prefetchable memory line, e.g. "256M]" from "[size=256M]".
             string internalGpuMemoryResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateCommand($@"cardid=$(lspci | grep VGA |cut -d "" "" -f1);lspci -v -s $cardid | grep "" prefetchable"" | cut -d ""="" -f2", SshCommandOptions.Administrator),
+                CommandFactory.CreateCommand($@"cardid=$(lspci | grep VGA |cut -d "" "" -f1);lspci -v -s $cardid | grep "" prefetchable"" | cut -d ""="" -f2", SshCommandOptions.None),
                 progress,
                 cancellationToken
                 );

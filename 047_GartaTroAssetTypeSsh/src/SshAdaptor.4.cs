@@ -8,9 +8,7 @@
  * volume claims step. CSI drivers are collected last; their specs are joined to storage capacity
  * records by uid, and a parse failure there is logged rather than rethrown.
  */
-using GartaTro.Collector.Common.Constants;
 using GartaTro.Collector.Common.Enum;
-using GartaTro.Collector.Common.Helpers;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Models;
 using System;
@@ -23,64 +21,17 @@ using GartaTro.AssetType.Ssh.Configuration;
 using GartaTro.Ssh.Client;
 using GartaTro.AssetType.Ssh.ConnectorWrappers;
 using GartaTro.AssetType.Ssh.DataModel;
-using GartaTro.Collector.Next.Models;
-using GartaTro.AssetType.Ssh.DataModel.Cpu;
-using GartaTro.AssetType.Ssh.DataModel.Nvidia;
 using System.Collections.Generic;
 using GartaTro.Collector.Common.Progress;
 using System.Linq;
-using GartaTro.AssetType.Ssh.CommandFactory;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
-using GartaTro.Collector.Common.AdaptorHelpers.TimeZone;
 using Newtonsoft.Json;
 using GartaTro.AssetType.Ssh.Helpers;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.NodeMetricsDataModel;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.ConfigMaps;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Daemonset;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Deployment;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Ingress;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumeClaim;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.ReplicaSet;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Secrets;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.SecretsProvider;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.StatefulSet;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.StorageClass;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.VolumeAttachment;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.VolumeSnapshot;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.VolumeSnapshotContent;
-using static GartaTro.AssetType.Ssh.CommandFactory.SshCommandFactory;
-using DomainModels = GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
-using GpuDataModels = GartaTro.AssetType.Ssh.DataModel.Kubernetes.DataModels.Gpu;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.AwsEbs;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.StorageOs;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.StorageOsVolume;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.VSphere;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.VSphereVolume;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.Portworx;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.Quobyte;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.PhotonPd.PhotonPersistentDisk;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.Nfs;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.AzureDisk;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.AzureFile;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.Local;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.GceDisk;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.CephFs;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.Cinder;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.FibreChannel;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.FlexVolume;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.Flocker;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.GlusterFs;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.IscsiDisk;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
+using DomainModels = GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.CsiDrivers;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.CsiVolume;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.ScaleIoVolume;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolume.RbdVolume;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.CsiStorageCapacity;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.CsiNodes;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.StorageCapacity;
 
 namespace GartaTro.AssetType.Ssh
 {
@@ -96,13 +47,13 @@ namespace GartaTro.AssetType.Ssh
             //Wrap the inner progress in a StepProgressHander 
             //This one is for Kubenetes information
             var kubernetesProgressStep = new StepProgressHandler(progress, 32, Trace);
-            Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - START gathering Kubernetes information for host {_config.Host} ...");
+            Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - START gathering Kubernetes information for host {_config.Host} ...");
             // The probe gets the first progress slot, so progress still advances when the method
             // returns right after it.
             var isKubectlInstalled = await IsKubectlInstalled(kubernetesProgressStep.NextStepProgress("IsKubectlInstalled_Step"), cancellationToken);
             // Returning here leaves _info.KubernetesInformation as it was, so no Kubernetes
             // section is built for a host without kubectl.
-            if (!isKubectlInstalled) { Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - kubectl is not installed on this host {_config.Host}. Not running any of the commands."); return; }
+            if (!isKubectlInstalled) { Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - kubectl is not installed on this host {_config.Host}. Not running any of the commands."); return; }
             // Created only after kubectl is confirmed. Every later step writes into this object,
             // and the CSI driver step also reads its CsiDrivers list, so it must exist before any
             // of them run.
@@ -135,22 +86,22 @@ namespace GartaTro.AssetType.Ssh
             await RunKubernetesAwsEbsPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesAwsEbsPersistentVolume_Step"), cancellationToken);
             await RunKubernetesStorageOsVolumePersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesStorageOSVolumePersistentVolume_Step"), cancellationToken);
             await RunKubernetesScaleIoVolumePersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesScaleIOPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesRbdVolumePersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesRbdPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesQuobyteVolumePersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesQuobytePersistentVolume_Step"), cancellationToken);
-            await RunKubernetesPortworxVolumePersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesPortworxPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesPhotonPdPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesPhotonPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesNfsPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesNfsPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesAzureDiskPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesAzureDiskPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesAzureFilePersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesAzureFilePersistentVolume_Step"), cancellationToken);
-            await RunKubernetesLocalPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesLocalPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesGceDiskPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesGceDiskPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesCephFsPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesCephFsPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesCinderPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesCinderPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesFibreChannelPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesFibreChannelPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesFlexVolumePersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesFlexVolumePersistentVolume_Step"), cancellationToken);
-            await RunKubernetesFlockerPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesFlockerPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesGlusterFsPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesGlusterFsPersistentVolume_Step"), cancellationToken);
-            await RunKubernetesIscsiDiskPersistentVolumeCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesIscsiDiskPersistentVolume_Step"), cancellationToken);
+            await GetK8PersistentVolumes_RbdVolume(kubernetesProgressStep.NextStepProgress("GetKubernetesRbdPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await CollectQuobyteVolumePersistentVolumesAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesQuobytePersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await CollectPortworxVolumePersistentVolumesAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesPortworxPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await ReadPhotonPdPersistentVolumeDataAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesPhotonPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await ReadNfsPersistentVolumeDataAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesNfsPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await FetchAzureDiskPersistentVolumes(kubernetesProgressStep.NextStepProgress("GetKubernetesAzureDiskPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await FetchAzureFilePersistentVolume(kubernetesProgressStep.NextStepProgress("GetKubernetesAzureFilePersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await CollectLocalPersistentVolumesAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesLocalPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await AddHostLevelGceDiskPersistentVolumesAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesGceDiskPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await GetPersistentVolumeInfoCephfsAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesCephFsPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await GetPersistentVolumeInfoCinderAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesCinderPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await GatherFibreChannelPVData(kubernetesProgressStep.NextStepProgress("GetKubernetesFibreChannelPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await KubernetesFlexVolumeCollectAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesFlexVolumePersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await KubernetesFlockerCollectAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesFlockerPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await AddHostLevelGlusterFsPersistentVolumesAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesGlusterFsPersistentVolume_Step"), cancellationToken, clusterIpForHost);
+            await CollectIscsiDiskPersistentVolumesAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesIscsiDiskPersistentVolume_Step"), cancellationToken, clusterIpForHost);
             // CSI drivers run last. Their dedup check reads
             // _info.KubernetesInformation.CsiDrivers, which this step then replaces.
             await RunKubernetesCsiDriversCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesCsiDrivers_Step"), cancellationToken);
@@ -166,12 +117,12 @@ namespace GartaTro.AssetType.Ssh
         /// </summary>
         private async Task RunKubernetesCsiDriversCommands(string clusterIp, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - START Collecting CSI Driver information for host {_config.Host}...");
+            Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - START Collecting CSI Driver information for host {_config.Host}...");
             List<KubernetesCsiDriver> csiDrivers = new List<KubernetesCsiDriver>();
             // Both listings are requested before either is checked. The capacity command therefore
             // always runs, even when the driver output turns out to be empty.
-            string csiDriversOutput = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand($"kubectl get CSIDrivers -o json --all-namespaces", SshCommandOptions.NoRedirect), progress, cancellationToken);
-            string statusOutput = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand($"kubectl get CSIStorageCapacities -o json --all-namespaces", SshCommandOptions.NoRedirect), progress, cancellationToken);
+            string csiDriversOutput = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand($"kubectl get CSIDrivers -o json --all-namespaces", SshCommandOptions.None), progress, cancellationToken);
+            string statusOutput = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand($"kubectl get CSIStorageCapacities -o json --all-namespaces", SshCommandOptions.None), progress, cancellationToken);
 
             // A blank driver listing ends the step without assigning anything, so the stored
             // CsiDrivers list is not touched.
@@ -193,11 +144,11 @@ namespace GartaTro.AssetType.Ssh
                         // is not the local csiDrivers being built here.
                         if (_info.KubernetesInformation.CsiDrivers.Any(csiDriver => csiDriver.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                             continue;
                         }
 
-                        Trace.Log(LogLevel.Information,
+                        Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - Starting to build KubernetesCsiDriver for {item.Metadata?.Name} ...");
                         // A missing spec falls back to false for AttachRequired and
                         // StorageCapacity. VolumeLifecycleModes is flattened to one string:
@@ -241,10 +192,10 @@ namespace GartaTro.AssetType.Ssh
                                         // quantity becomes a numeric byte value stored on the
                                         // record.
                                         csiDriver.CapacityBytes =
-                                            KubernetesHelpers.GetSizeValueFromString(eachItem?.Spec?.Capacity, StorageSizeUnit.Bibyte, StorageSizeUnit.Bibyte);
+                                            KubernetesHelpers.GetSizeValueFromString(eachItem?.Spec?.Capacity, StorageSizeUnit.B, StorageSizeUnit.B);
                                         csiDriver.MaxVolumeSizeBytes =
                                             KubernetesHelpers.GetSizeValueFromString(eachItem?.Spec?.MaximumVolumeSize,
-                                                StorageSizeUnit.Bibyte, StorageSizeUnit.Bibyte);
+                                                StorageSizeUnit.B, StorageSizeUnit.B);
                                         csiDriver.StorageClassName = eachItem?.Spec?.StorageClassName;
                                     }
                                 }
@@ -255,7 +206,7 @@ namespace GartaTro.AssetType.Ssh
                     }
                     // This runs only when Items was present. A host that returned no Items
                     // therefore logs the start of the step but never its end.
-                    Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - END Collecting CSI Driver information for host {_config.Host}...");
+                    Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - END Collecting CSI Driver information for host {_config.Host}...");
                     // Replaces the stored list outright with the drivers built in this run, rather
                     // than merging the two.
                     _info.KubernetesInformation.CsiDrivers = csiDrivers;
@@ -276,7 +227,7 @@ namespace GartaTro.AssetType.Ssh
         /// </summary>
         private async Task<bool> IsKubectlInstalled(IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            var kubectlCommand = CommandFactory.CreateElevatedCommand($"kubectl version -o json | jq .clientVersion", SshCommandOptions.NoRedirect);
+            var kubectlCommand = CommandFactory.CreateElevatedCommand($"kubectl version -o json | jq .clientVersion", SshCommandOptions.None);
             string output = await Connector.ExecuteCommand(kubectlCommand, progress, cancellationToken);
 
             // Blank output, from any failure that prints nothing to the captured stream, is

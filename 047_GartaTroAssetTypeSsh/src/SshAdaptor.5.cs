@@ -16,74 +16,25 @@ using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.AssetType.Ssh.ConnectorWrappers;
 using GartaTro.AssetType.Ssh.Configuration;
-using GartaTro.AssetType.Ssh.Constants;
 using GartaTro.AssetType.Ssh.DataModel;
-using GartaTro.AssetType.Ssh.DataModel.Metrics;
-using GartaTro.AssetType.Ssh.DataModel.Queries;
 using GartaTro.AssetType.Ssh.Helpers;
 using GartaTro.Collector.Common;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Exceptions;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Models;
-using GartaTro.Collector.Next.Assets;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
-using GartaTro.Collector.Next.Interfaces.Assets;
 using GartaTro.Ssh.Client;
 using Newtonsoft.Json;
 
 
 namespace GartaTro.AssetType.Ssh
 {
-    /// <summary>
-    /// Registers the adaptor under the SSH name as a proxy adaptor. The embedded JSON names the
-    /// configuration class and the gather and query types, each with its options and result class.
-    /// These are assembly-qualified type names held as plain text, so the compiler does not check
-    /// them; renaming, moving or re-versioning any of those types means changing these strings too.
-    /// The JSON is written with single-quoted strings.
-    /// </summary>
-    [AdaptorConfigAttribute("SSH", "GartaTro.AssetType.Ssh", "GartaTro Collector asset type collector implementation for Ssh",  AdaptorFlag.ProxyAdaptor,
-    null, @"{
-            'ConfigClass': 'GartaTro.AssetType.Ssh.Configuration.SshConfig, GartaTro.AssetType.Ssh, Version=1.0.0.0', 
-            'GatherTypes': [
-                { 'GatherType': 'config', 'OptionsClass': null },
-                { 'GatherType': 'command', 'OptionsClass': 'GartaTro.Ssh.Client.ISshCommand, GartaTro.Ssh.Client, Version=2.0.0.2' }
-            ],
-            'QueryTypes':[
-                {
-                    'QueryType': 'command', 
-                    'OptionsClass': 'GartaTro.Ssh.Client.ISshCommand, GartaTro.Ssh.Client, Version=2.0.0.2',
-                    'ResultClass': 'System.String'
-                },
-                {
-                    'QueryType': 'inventory', 
-                    'OptionsClass': null,
-                    'ResultClass': 'GartaTro.AssetType.Ssh.DataModel.SshInformation, GartaTro.AssetType.Ssh.DataModel, Version=1.0.0.0'
-                },
-                {
-                    'QueryType':'performance', 
-                    'OptionsClass': 'GartaTro.AssetType.Ssh.DataModel.GPU.SshPerformanceOptions, GartaTro.AssetType.Ssh.DataModel, Version=1.0.0.0',
-                    'ResultClass': 'GartaTro.AssetType.Ssh.DataModel.GPU.GPUPerformanceHistory, GartaTro.AssetType.Ssh.DataModel, Version=1.0.0.0'
-                }
-            ]
-        }"
-        )]
-    public class SshAdaptor : AssetAdaptorBase
+    public partial class SshAdaptor : AssetAdaptorBase
     {
 
-        // Shared result object. Each Kubernetes collector reads its current lists to decide which
-        // items to skip, then replaces one of those lists with the list it has just built.
-        private readonly SshInformation _info;
-        // Connection settings. In this code only Host is read, and only to label the start and end
-        // log lines.
-        private readonly SshConfig _config;
-        // Runs the commands built by CommandFactory and returns the text each collector parses;
-        // every collector treats null or whitespace as no output.
-        private ISshConnectorWrapper Connector { get; }
-        // Wraps each kubectl command line as an elevated command before Connector runs it.
-        private ISshCommandFactory CommandFactory { get; }
 
         #region Kubernetes Section
         #region Kubernetes CSI Section ( PersistentVolumes )
@@ -93,11 +44,11 @@ namespace GartaTro.AssetType.Ssh
         private async Task RunKubernetesScaleIoVolumePersistentVolumeCommands(string clusterIp,
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
             // Built locally and assigned only at the end, so the skip check below still sees the
             // list stored before this call, not the items gathered here. Two items in the same
             // output with the same key are therefore both added.
-            List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume> items = new List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume>();
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume> items = new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume>();
             // Lists every persistent volume in the cluster as JSON. Persistent volumes are
             // cluster-scoped, so no namespace flag is needed. jq -c compacts the JSON onto one
             // line, which Json.NET parses the same way as indented output.
@@ -112,8 +63,8 @@ namespace GartaTro.AssetType.Ssh
                 // Malformed text makes JsonConvert throw, so nothing is stored and the exception
                 // leaves this method. A literal JSON null gives a null root, which the next check
                 // handles.
-                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot pvs =
-                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot>(firstCommand);
+                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot pvs =
+                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot>(firstCommand);
                 // A null root or a missing items array leaves the list empty, and that empty list
                 // is still assigned below.
                 if (pvs?.Items != null)
@@ -128,22 +79,22 @@ namespace GartaTro.AssetType.Ssh
                             string.Equals(pv.PersistentVolumeName, source.Spec?.Csi?.VolumeAttributes?.StorageInstance,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + source.Spec?.Csi?.VolumeAttributes?.StorageInstance + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + source.Spec?.Csi?.VolumeAttributes?.StorageInstance + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Spec?.Csi?.VolumeAttributes?.StorageInstance + " ...");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Spec?.Csi?.VolumeAttributes?.StorageInstance + " ...");
                             // The volume is named by its ScaleIO storage instance rather than by
                             // its Kubernetes metadata name. ClaimRefName comes from the pvcName
                             // volume attribute, not from spec.claimRef, so both fields stay null
                             // when the driver leaves those attributes out. The namespace still
                             // comes from claimRef.
-                            DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume newPv =
-                                new DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume newPv =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume()
                                 {
                                     PersistentVolumeName = source.Spec?.Csi?.VolumeAttributes?.StorageInstance,
                                     Uid = source.Metadata?.Uid,
-                                    CreationTimestamp = source.Metadata?.CreationTimestamp,
+                                    CreationTime = source.Metadata?.CreationTimestamp,
                                     Cluster = clusterIp,
                                     Driver = source.Spec?.Csi?.Driver,
                                     ReclaimPolicy = source.Spec?.PersistentVolumeReclaimPolicy,
@@ -152,9 +103,9 @@ namespace GartaTro.AssetType.Ssh
                                     AccessMode = source.Spec?.AccessModes != null
                                         ? string.Join(",", source.Spec?.AccessModes)
                                         : "",
-                                    ClaimRefNamespace = source.Spec?.ClaimRef?.Namespace,
-                                    ClaimRefName = source.Spec?.Csi?.VolumeAttributes?.PvcName,
-                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GibiBytes, StorageSizeUnit.Bytes)
+                                    PvcNameSpace = source.Spec?.ClaimRef?.Namespace,
+                                    Pvc = source.Spec?.Csi?.VolumeAttributes?.PvcName,
+                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B)
                                 };
                             items.Add(newPv);
                         }
@@ -163,7 +114,7 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
 
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
             // Assigned even when nothing was parsed, replacing any list stored earlier. Later
             // persistent-volume collectors use this list as their skip reference.
             _info.KubernetesInformation.PersistentVolumes = items;
@@ -176,18 +127,18 @@ namespace GartaTro.AssetType.Ssh
         private async Task RunKubernetesStorageOsVolumePersistentVolumeCommands(string clusterIp,
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
             // Gathered locally for the same reason as in the ScaleIO collector: the skip check
             // must see only the list stored before this call.
-            List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume> items = new List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume>();
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume> items = new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume>();
             string firstCommand =
                 await Connector.ExecuteCommand(
                     CommandFactory.CreateElevatedCommand(@"kubectl get persistentvolumes  -o json | jq -c"),
                     progress, cancellationToken, true);
             if (!string.IsNullOrWhiteSpace(firstCommand))
             {
-                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot pvs =
-                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot>(firstCommand);
+                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot pvs =
+                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot>(firstCommand);
                 if (pvs?.Items != null)
                 {
                     foreach (DataModel.Kubernetes.PersistentVolumes.Item source in pvs.Items)
@@ -200,11 +151,11 @@ namespace GartaTro.AssetType.Ssh
                             string.Equals(pv.VolumeHandle, source.Spec?.Csi?.VolumeAttributes?.Volume,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + source.Spec?.Csi?.VolumeAttributes?.Volume + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + source.Spec?.Csi?.VolumeAttributes?.Volume + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Spec?.Csi?.VolumeAttributes?.Volume + " ...");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Spec?.Csi?.VolumeAttributes?.Volume + " ...");
                             // Named by the StorageOS volume attribute, with the claim taken from
                             // spec.claimRef. AccessMode joins every listed mode with commas, so
                             // ReadWriteOnce and ReadOnlyMany become "ReadWriteOnce,ReadOnlyMany";
@@ -212,12 +163,12 @@ namespace GartaTro.AssetType.Ssh
                             // to the size helper with gibibytes as the source unit and bytes as
                             // the target: at 1,073,741,824 bytes per gibibyte, 2 GiB is
                             // 2,147,483,648 bytes.
-                            DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume newPv =
-                                new DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume newPv =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume()
                                 {
                                     PersistentVolumeName = source.Spec?.Csi?.VolumeAttributes?.Volume,
                                     Uid = source.Metadata?.Uid,
-                                    CreationTimestamp = source.Metadata?.CreationTimestamp,
+                                    CreationTime = source.Metadata?.CreationTimestamp,
                                     Cluster = clusterIp,
                                     Driver = source.Spec?.Csi?.Driver,
                                     ReclaimPolicy = source.Spec?.PersistentVolumeReclaimPolicy,
@@ -226,9 +177,9 @@ namespace GartaTro.AssetType.Ssh
                                     AccessMode = source.Spec?.AccessModes != null
                                         ? string.Join(",", source.Spec?.AccessModes)
                                         : "",
-                                    ClaimRefNamespace = source.Spec?.ClaimRef?.Namespace,
-                                    ClaimRefName = source.Spec?.ClaimRef?.Name,
-                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GibiBytes, StorageSizeUnit.Bytes)
+                                    PvcNameSpace = source.Spec?.ClaimRef?.Namespace,
+                                    Pvc = source.Spec?.ClaimRef?.Name,
+                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B)
                                 };
                             items.Add(newPv);
                         }
@@ -237,7 +188,7 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
 
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
             // Replaces the stored list, including the case where an earlier collector's list was
             // the one consulted for skips.
             _info.KubernetesInformation.PersistentVolumes = items;
@@ -249,8 +200,8 @@ namespace GartaTro.AssetType.Ssh
         private async Task RunKubernetesAwsEbsPersistentVolumeCommands(string clusterIp,
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
-            List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume> items = new List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume>();
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume> items = new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume>();
             string firstCommand =
                 await Connector.ExecuteCommand(
                     CommandFactory.CreateElevatedCommand(@"kubectl get persistentvolumes  -o json | jq -c"),
@@ -258,8 +209,8 @@ namespace GartaTro.AssetType.Ssh
             // Blank output stores an empty list, as in the other persistent-volume collectors.
             if (!string.IsNullOrWhiteSpace(firstCommand))
             {
-                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot pvs =
-                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot>(firstCommand);
+                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot pvs =
+                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot>(firstCommand);
                 if (pvs?.Items != null)
                 {
                     foreach (DataModel.Kubernetes.PersistentVolumes.Item source in pvs.Items)
@@ -270,20 +221,20 @@ namespace GartaTro.AssetType.Ssh
                             string.Equals(pv.PersistentVolumeName, source.Metadata?.Name,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Name + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Name + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Metadata?.Name + " ...");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Metadata?.Name + " ...");
                             // Unlike the ScaleIO variant, the name and claim reference come from
                             // the standard metadata.name and spec.claimRef fields, so these
                             // records carry the same names that kubectl shows for the volumes.
-                            DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume newPv =
-                                new DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume newPv =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume()
                                 {
                                     PersistentVolumeName = source.Metadata?.Name,
                                     Uid = source.Metadata?.Uid,
-                                    CreationTimestamp = source.Metadata?.CreationTimestamp,
+                                    CreationTime = source.Metadata?.CreationTimestamp,
                                     Cluster = clusterIp,
                                     Driver = source.Spec?.Csi?.Driver,
                                     ReclaimPolicy = source.Spec?.PersistentVolumeReclaimPolicy,
@@ -292,9 +243,9 @@ namespace GartaTro.AssetType.Ssh
                                     AccessMode = source.Spec?.AccessModes != null
                                         ? string.Join(",", source.Spec?.AccessModes)
                                         : "",
-                                    ClaimRefNamespace = source.Spec?.ClaimRef?.Namespace,
-                                    ClaimRefName = source.Spec?.ClaimRef?.Name,
-                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GibiBytes, StorageSizeUnit.Bytes)
+                                    PvcNameSpace = source.Spec?.ClaimRef?.Namespace,
+                                    Pvc = source.Spec?.ClaimRef?.Name,
+                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B)
                                 };
                             items.Add(newPv);
                         }
@@ -303,7 +254,7 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
 
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
             // Overwrites whatever list the previous collector stored.
             _info.KubernetesInformation.PersistentVolumes = items;
         }
@@ -314,16 +265,16 @@ namespace GartaTro.AssetType.Ssh
         private async Task RunKubernetesVSpherePersistentVolumeCommands(string clusterIp,
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
-            List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume> items = new List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume>();
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume> items = new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume>();
             string firstCommand =
                 await Connector.ExecuteCommand(
                     CommandFactory.CreateElevatedCommand(@"kubectl get persistentvolumes  -o json | jq -c"),
                     progress, cancellationToken, true);
             if (!string.IsNullOrWhiteSpace(firstCommand))
             {
-                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot pvs =
-                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot>(firstCommand);
+                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot pvs =
+                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot>(firstCommand);
                 if (pvs?.Items != null)
                 {
                     foreach (DataModel.Kubernetes.PersistentVolumes.Item source in pvs.Items)
@@ -335,19 +286,19 @@ namespace GartaTro.AssetType.Ssh
                             string.Equals(pv.VolumeHandle, source.Metadata?.Name,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Name + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Name + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Metadata?.Name + " ...");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Metadata?.Name + " ...");
                             // The field mapping is the same as in the EBS collector; only the skip
                             // test above differs.
-                            DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume newPv =
-                                new DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume newPv =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume()
                                 {
                                     PersistentVolumeName = source.Metadata?.Name,
                                     Uid = source.Metadata?.Uid,
-                                    CreationTimestamp = source.Metadata?.CreationTimestamp,
+                                    CreationTime = source.Metadata?.CreationTimestamp,
                                     Cluster = clusterIp,
                                     Driver = source.Spec?.Csi?.Driver,
                                     ReclaimPolicy = source.Spec?.PersistentVolumeReclaimPolicy,
@@ -356,9 +307,9 @@ namespace GartaTro.AssetType.Ssh
                                     AccessMode = source.Spec?.AccessModes != null
                                         ? string.Join(",", source.Spec?.AccessModes)
                                         : "",
-                                    ClaimRefNamespace = source.Spec?.ClaimRef?.Namespace,
-                                    ClaimRefName = source.Spec?.ClaimRef?.Name,
-                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GibiBytes, StorageSizeUnit.Bytes)
+                                    PvcNameSpace = source.Spec?.ClaimRef?.Namespace,
+                                    Pvc = source.Spec?.ClaimRef?.Name,
+                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B)
                                 };
                             items.Add(newPv);
                         }
@@ -367,7 +318,7 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
 
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
             // Replaces the stored volume list, as every persistent-volume collector does.
             _info.KubernetesInformation.PersistentVolumes = items;
         }
@@ -378,16 +329,16 @@ namespace GartaTro.AssetType.Ssh
         private async Task RunKubernetesCsiPersistentVolumeCommands(string clusterIp,
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
-            List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume> items = new List<DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume>();
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting PersistentVolumes information for host " + _config.Host + "...");
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume> items = new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume>();
             string firstCommand =
                 await Connector.ExecuteCommand(
                     CommandFactory.CreateElevatedCommand(@"kubectl get persistentvolumes  -o json | jq -c"),
                     progress, cancellationToken, true);
             if (!string.IsNullOrWhiteSpace(firstCommand))
             {
-                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot pvs =
-                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumeRoot>(firstCommand);
+                DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot pvs =
+                    JsonConvert.DeserializeObject<DataModel.Kubernetes.PersistentVolumes.KubernetesPersistentVolumesRoot>(firstCommand);
                 if (pvs?.Items != null)
                 {
                     foreach (DataModel.Kubernetes.PersistentVolumes.Item source in pvs.Items)
@@ -400,20 +351,20 @@ namespace GartaTro.AssetType.Ssh
                             string.Equals(pv.PersistentVolumeName, source.Spec?.ClaimRef?.Name,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + source.Spec?.ClaimRef?.Name + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + source.Spec?.ClaimRef?.Name + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Spec?.ClaimRef?.Name + " ...");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - Starting to build KubernetesPersistentVolume for " + source.Spec?.ClaimRef?.Name + " ...");
                             // PersistentVolumeName and ClaimRefName both hold the claim name. In
                             // these records the volume is identified by its claim, and the
                             // volume's own metadata name is not kept.
-                            DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume newPv =
-                                new DataModel.Kubernetes.DomainModels.KubernetesPersistentVolume()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume newPv =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolume()
                                 {
                                     PersistentVolumeName = source.Spec?.ClaimRef?.Name,
                                     Uid = source.Metadata?.Uid,
-                                    CreationTimestamp = source.Metadata?.CreationTimestamp,
+                                    CreationTime = source.Metadata?.CreationTimestamp,
                                     Cluster = clusterIp,
                                     Driver = source.Spec?.Csi?.Driver,
                                     ReclaimPolicy = source.Spec?.PersistentVolumeReclaimPolicy,
@@ -422,9 +373,9 @@ namespace GartaTro.AssetType.Ssh
                                     AccessMode = source.Spec?.AccessModes != null
                                         ? string.Join(",", source.Spec?.AccessModes)
                                         : "",
-                                    ClaimRefNamespace = source.Spec?.ClaimRef?.Namespace,
-                                    ClaimRefName = source.Spec?.ClaimRef?.Name,
-                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GibiBytes, StorageSizeUnit.Bytes)
+                                    PvcNameSpace = source.Spec?.ClaimRef?.Namespace,
+                                    Pvc = source.Spec?.ClaimRef?.Name,
+                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B)
                                 };
                             items.Add(newPv);
                         }
@@ -433,7 +384,7 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
 
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting PersistentVolumes information for host " + _config.Host + "...");
             // Final assignment. After this, the stored list holds only CSI-mapped records.
             _info.KubernetesInformation.PersistentVolumes = items;
         }
@@ -446,9 +397,9 @@ namespace GartaTro.AssetType.Ssh
         private async Task RunKubernetesNodeVolumeAttachmentCommands(string clusterIp,
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting node volume attachment information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting node volume attachment information for host " + _config.Host + "...");
             // Collected locally and stored only when the parsed output has an items array.
-            List<DataModel.Kubernetes.DomainModels.KubernetesNodeVolumeAttachment> sets = new List<DataModel.Kubernetes.DomainModels.KubernetesNodeVolumeAttachment>();
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesNodeVolumeAttachment> sets = new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesNodeVolumeAttachment>();
             // Volume attachments are cluster-scoped, so this lists every attachment without a
             // namespace flag.
             string firstCommand =
@@ -473,19 +424,19 @@ namespace GartaTro.AssetType.Ssh
                             attachment.UID.Equals(sourceNodeVolAttachment.Metadata?.Uid,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + sourceNodeVolAttachment.Metadata?.Uid + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + sourceNodeVolAttachment.Metadata?.Uid + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - Starting to build KubernetesNodeVolumeAttachment for " + sourceNodeVolAttachment.Metadata?.Name + " ...");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - Starting to build KubernetesNodeVolumeAttachment for " + sourceNodeVolAttachment.Metadata?.Name + " ...");
                             // IsAttached defaults to false when the status or its attached flag is
                             // missing, while DeletionGracePeriodSeconds stays null rather than
                             // zero. Source holds the name of the attached persistent volume. The
                             // DEVICEWWN, FCWWPN, LUNADDRESS, PORTAL and TARGET values are copied
                             // from the status attachment metadata and stay null when the driver
                             // omits them.
-                            DataModel.Kubernetes.DomainModels.KubernetesNodeVolumeAttachment newAttachment =
-                                new DataModel.Kubernetes.DomainModels.KubernetesNodeVolumeAttachment()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesNodeVolumeAttachment newAttachment =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesNodeVolumeAttachment()
                                 {
                                     VolumeAttachmentName = sourceNodeVolAttachment.Metadata?.Name,
                                     UID = sourceNodeVolAttachment.Metadata?.Uid,
@@ -510,7 +461,7 @@ namespace GartaTro.AssetType.Ssh
                         }
                     }
 
-                    Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting node volume attachment information for host " + _config.Host + "...");
+                    Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting node volume attachment information for host " + _config.Host + "...");
                     // Unlike the other collectors, this assignment sits inside the items check.
                     // Blank or itemless output therefore leaves the previously stored attachments
                     // unchanged, and the END line is not logged.
@@ -527,7 +478,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task<string> GetKubernetesClusterIpForHost(IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START fetching the ClusterIP for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START fetching the ClusterIP for host " + _config.Host + "...");
             // Returned unchanged on every path that finds no address, so callers get an empty
             // string, never null.
             string clusterIp = string.Empty;
@@ -552,7 +503,7 @@ namespace GartaTro.AssetType.Ssh
                 {
                     // The output is non-blank at this point, so the first line is never null.
                     string line = await reader.ReadLineAsync();
-                    Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - In GetKubernetesClusterIpForHost() ... output for host " + _config.Host + " is " + line + " ... removing ANSI characters now.");
+                    Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - In GetKubernetesClusterIpForHost() ... output for host " + _config.Host + " is " + line + " ... removing ANSI characters now.");
                     // Removes escape sequences such as ESC[0;32m. Without this, a colour reset
                     // that directly follows the URL contains no spaces, so \S+ would pull it into
                     // the match.
@@ -561,7 +512,7 @@ namespace GartaTro.AssetType.Ssh
                     // A failed Match has an empty Value, so clusterIp stays empty.
                     if (!string.IsNullOrWhiteSpace(match.Value))
                     {
-                        Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - In GetKubernetesClusterIpForHost() ... successfully found the ClusterIP for host " + _config.Host +": " + match.Value);
+                        Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - In GetKubernetesClusterIpForHost() ... successfully found the ClusterIP for host " + _config.Host +": " + match.Value);
                         clusterIp = match.Value;
                     }
                 }
@@ -575,15 +526,15 @@ namespace GartaTro.AssetType.Ssh
         ///     RunKubernetesPersistentVolumeClaimsAsync
         /// </summary>
         private async Task RunKubernetesPersistentVolumeClaimsAsync(string clusterIp,
-            List<DataModel.Kubernetes.DomainModels.KubernetesPodAndContainers> pods, IProgress<IProgressDetails> progress,
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPodAndContainers> pods, IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting PersistentVolumeClaims information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting PersistentVolumeClaims information for host " + _config.Host + "...");
 
             // Gathered locally and assigned at the end, so the skip check below compares only
             // against claims stored before this call.
-            List<DataModel.Kubernetes.KubernetesPersistentVolumeClaims> items =
-                new List<DataModel.Kubernetes.KubernetesPersistentVolumeClaims>();
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolumeClaims> items =
+                new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolumeClaims>();
             // Claims are namespaced, so --all-namespaces is needed to list every claim in the
             // cluster.
             string firstCommand =
@@ -608,24 +559,24 @@ namespace GartaTro.AssetType.Ssh
                             claims.Uid.Equals(source.Metadata?.Uid,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Uid + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Uid + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - starting to build PersistentVolumeClaims: " + source.Metadata?.Name + " ..." );
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - starting to build PersistentVolumeClaims: " + source.Metadata?.Name + " ..." );
                             // Capacity comes from status, the size actually provisioned, rather
                             // than from the size requested in spec. It goes through the same
                             // gibibyte-to-byte conversion as the volume collectors. VolumeName
                             // links the claim to the persistent volume bound to it.
-                            DataModel.Kubernetes.KubernetesPersistentVolumeClaims newClaim =
-                                new DataModel.Kubernetes.KubernetesPersistentVolumeClaims()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolumeClaims newClaim =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPersistentVolumeClaims()
                                 {
                                     PersistentVolumeClaimName = source.Metadata?.Name,
                                     Cluster = clusterIp,
                                     Uid = source.Metadata?.Uid,
                                     NameSpace = source.Metadata?.Namespace,
                                     Phase = source.Status?.Phase,
-                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Status?.Capacity?.Storage, StorageSizeUnit.GibiBytes, StorageSizeUnit.Bytes),
+                                    CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source.Status?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                     VolumeMode = source.Spec?.VolumeMode,
                                     VolumeName = source.Spec?.VolumeName,
                                     StorageClassName = source.Spec?.StorageClassName,
@@ -651,7 +602,7 @@ namespace GartaTro.AssetType.Ssh
                                     // reference counts as an empty name. The match uses the claim
                                     // name alone, not its namespace, and a claim mounted by
                                     // several pods records only the first one.
-                                    DataModel.Kubernetes.DomainModels.KubernetesPodAndContainers workingItem = pods
+                                    GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPodAndContainers workingItem = pods
                                         .FirstOrDefault(
                                             pod => pod.Volumes.Any(volume => (volume.PersistentVolumeClaim?.ClaimName ?? string.Empty)
                                                 .Equals(newClaim.PersistentVolumeClaimName,
@@ -671,7 +622,7 @@ namespace GartaTro.AssetType.Ssh
                     }
                 }
             }
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting PersistentVolumeClaims information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting PersistentVolumeClaims information for host " + _config.Host + "...");
             // Replaces the stored claim list, even with an empty list when the output was blank.
             _info.KubernetesInformation.PersistentVolumeClaims = items;
         }
@@ -682,12 +633,12 @@ namespace GartaTro.AssetType.Ssh
         private async Task RunKubernetesStorageClassesCommands(string clusterIp, IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting StorageClasses information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting StorageClasses information for host " + _config.Host + "...");
 
             // Gathered locally and then stored, following the same pattern as the other
             // collectors.
-            List<DataModel.Kubernetes.DomainModels.KubernetesStorageClass> items =
-                new List<DataModel.Kubernetes.DomainModels.KubernetesStorageClass>();
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesStorageClass> items =
+                new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesStorageClass>();
             // Storage classes are cluster-scoped. This command skips jq, and Json.NET parses the
             // indented JSON the same way.
             string firstCommand =
@@ -711,17 +662,17 @@ namespace GartaTro.AssetType.Ssh
                             storageClass.Uid.Equals(source.Metadata?.Uid,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Uid + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Uid + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - starting to build StorageClass: " + source.Metadata?.Name + " ..." );
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - starting to build StorageClass: " + source.Metadata?.Name + " ..." );
                             // FilesystemType and ArrayId come from the class's Parameters model
                             // and are null when the provisioner does not set those parameters.
                             // AllowVolumeExpansion, Provisioner, ReclaimPolicy and
                             // VolumeBindingMode are copied straight from the top-level fields.
-                            DataModel.Kubernetes.DomainModels.KubernetesStorageClass newClass =
-                                new DataModel.Kubernetes.DomainModels.KubernetesStorageClass()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesStorageClass newClass =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesStorageClass()
                                 {
                                     StorageClassName = source.Metadata?.Name,
                                     Uid = source.Metadata?.Uid,
@@ -740,7 +691,7 @@ namespace GartaTro.AssetType.Ssh
                     }
                 }
             }
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting StorageClasses information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting StorageClasses information for host " + _config.Host + "...");
             // Replaces the stored storage classes with this run's list.
             _info.KubernetesInformation.StorageClasses = items;
         }
@@ -751,11 +702,11 @@ namespace GartaTro.AssetType.Ssh
         private async Task RunKubernetesVolumeSnapshotsContentCommands(string clusterIp,
             IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting VolumeSnapshotContents information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting VolumeSnapshotContents information for host " + _config.Host + "...");
 
             // Gathered locally so that the skip check sees only contents stored before this call.
-            List<DataModel.Kubernetes.DomainModels.KubernetesVolumeSnapshotContent> items =
-                new List<DataModel.Kubernetes.DomainModels.KubernetesVolumeSnapshotContent>();
+            List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesVolumeSnapshotContent> items =
+                new List<GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesVolumeSnapshotContent>();
             // Lists volume snapshot contents, the cluster-level records that back volume
             // snapshots.
             string firstCommand =
@@ -778,19 +729,19 @@ namespace GartaTro.AssetType.Ssh
                                 snapshotContent.Uid.Equals(source.Metadata?.Uid,
                                 StringComparison.OrdinalIgnoreCase)))
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Uid + " was already scanned ... skipping ");
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + source.Metadata?.Uid + " was already scanned ... skipping ");
                         }
                         else
                         {
-                            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - starting to build VolumeSnapshotContent: " + source.Metadata?.Name + " ..." );
+                            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - starting to build VolumeSnapshotContent: " + source.Metadata?.Name + " ..." );
                             // VolumeSnapshotContentSource keeps only the source volume handle, so
                             // it is null when the source is given another way. A missing
                             // ReadyToUse becomes false, and a missing grace period or restore size
                             // becomes 0, so a zero RestoreSizeBytes can mean the size was not
                             // reported. RefVolumeSnapshotName and its namespace link back to the
                             // snapshot.
-                            DataModel.Kubernetes.DomainModels.KubernetesVolumeSnapshotContent newContent =
-                                new DataModel.Kubernetes.DomainModels.KubernetesVolumeSnapshotContent()
+                            GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesVolumeSnapshotContent newContent =
+                                new GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesVolumeSnapshotContent()
                                 {
                                     VolumeSnapshotContentName = source.Metadata?.Name,
                                     Uid = source.Metadata?.Uid,
@@ -813,7 +764,7 @@ namespace GartaTro.AssetType.Ssh
                     }
                 }
             }
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting VolumeSnapshotContents information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting VolumeSnapshotContents information for host " + _config.Host + "...");
             // Replaces the stored snapshot contents, with an empty list when the output was blank.
             _info.KubernetesInformation.VolumeSnapshotContents = items;
         }

@@ -14,7 +14,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.NodeStats;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumes;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Pods;
@@ -55,7 +55,7 @@ namespace GartaTro.AssetType.Ssh
             // parsed as it comes; --all-namespaces gives one list across every namespace.
             var sshCommand = CommandFactory.CreateElevatedCommand(
                 "kubectl get VolumeSnapshots -o json --all-namespaces",
-                SshCommandOptions.RequiresRootPrivileges, 30);
+                SshCommandOptions.None, 30);
             
             // If this call throws, the assignment at the end is never reached and the stored
             // snapshot list keeps its earlier value.
@@ -102,7 +102,7 @@ namespace GartaTro.AssetType.Ssh
                             VolumeSnapshotSource = sourceVolumeSnapshot.Spec?.Source?.PersistentVolumeClaimName,
                             ClassName = sourceVolumeSnapshot.Spec?.VolumeSnapshotClassName,
                             BoundVolumeSnapshotContentName = sourceVolumeSnapshot.Status?.BoundVolumeSnapshotContentName,
-                            RestoreSizeBytes = KubernetesHelpers.GetSizeValueFromString(sourceVolumeSnapshot.Status?.RestoreSize, StorageSizeUnit.Gigabytes, StorageSizeUnit.Byte),
+                            RestoreSizeBytes = KubernetesHelpers.GetSizeValueFromString(sourceVolumeSnapshot.Status?.RestoreSize, StorageSizeUnit.GB, StorageSizeUnit.B),
                             ReadyToUse = sourceVolumeSnapshot.Status?.ReadyToUse ?? false,
                             CreationTimestamp = sourceVolumeSnapshot.Metadata?.CreationTimestamp
                         };
@@ -133,7 +133,7 @@ namespace GartaTro.AssetType.Ssh
 
             // jq -c compacts the kubectl JSON onto one line before it comes back, so the remote
             // host needs jq for this pipeline to give output.
-            var sshCommand = CommandFactory.CreateElevatedCommand("kubectl get ReplicaSets --all-namespaces -o json |jq -c", SshCommandOptions.RequiresRootPrivileges, 30);
+            var sshCommand = CommandFactory.CreateElevatedCommand("kubectl get ReplicaSets --all-namespaces -o json |jq -c", SshCommandOptions.None, 30);
             var replicaSetsString = await Connector.ExecuteCommand(sshCommand, progress, cancellationToken, true);
 
             if (!string.IsNullOrWhiteSpace(replicaSetsString))
@@ -202,7 +202,7 @@ namespace GartaTro.AssetType.Ssh
 
             // This is the same jq pipeline as for replica sets, applied to StatefulSet resources
             // in all namespaces.
-            var sshCommand = CommandFactory.CreateElevatedCommand("kubectl get StatefulSet --all-namespaces -o json |jq -c", SshCommandOptions.RequiresRootPrivileges, 30);
+            var sshCommand = CommandFactory.CreateElevatedCommand("kubectl get StatefulSet --all-namespaces -o json |jq -c", SshCommandOptions.None, 30);
             var statefulSetsString = await Connector.ExecuteCommand(sshCommand, progress, cancellationToken, true);
 
             if (!string.IsNullOrWhiteSpace(statefulSetsString))
@@ -273,14 +273,14 @@ namespace GartaTro.AssetType.Ssh
             // Three kinds of kubectl call feed this method: the pod list, the persistent volume
             // list and, for each node, the stats summary.
             var podsSshCommand = CommandFactory.CreateElevatedCommand("kubectl get pods --all-namespaces -o json | jq -c",
-                SshCommandOptions.RequiresRootPrivileges, 30);
+                SshCommandOptions.None, 30);
 
             var getPodsString = await Connector.ExecuteCommand(podsSshCommand, progress, cancellationToken, true);
 
             // The persistent volumes are fetched before the pod output is checked, so this call
             // runs even when the pod list turns out blank.
             var persistentVolumesString = await Connector.ExecuteCommand(CommandFactory.CreateElevatedCommand("kubectl get PersistentVolume --all-namespaces -o json | jq -c",
-                SshCommandOptions.RequiresRootPrivileges, 30), progress, cancellationToken, true);
+                SshCommandOptions.None, 30), progress, cancellationToken, true);
 
             // Blank pod output returns null without touching the stored pods or volumes.
             if (string.IsNullOrWhiteSpace(getPodsString))
@@ -377,8 +377,8 @@ namespace GartaTro.AssetType.Ssh
                                 ImagePullPolicy = container.ImagePullPolicy,
                                 CpuLimit = KubernetesHelpers.GetIntFromString(container.Resources?.Limits?.Cpu),
                                 CpuRequests = container.Resources?.Requests?.Cpu,
-                                MemoryLimitBytes = KubernetesHelpers.GetSizeValueFromString(container.Resources?.Limits?.Memory, StorageSizeUnit.Megabytes, StorageSizeUnit.Byte),
-                                MemoryRequestsBytes = KubernetesHelpers.GetSizeValueFromString(container.Resources?.Requests?.Memory, StorageSizeUnit.Megabytes, StorageSizeUnit.Byte)
+                                MemoryLimitBytes = KubernetesHelpers.GetSizeValueFromString(container.Resources?.Limits?.Memory, StorageSizeUnit.MB, StorageSizeUnit.B),
+                                MemoryRequestsBytes = KubernetesHelpers.GetSizeValueFromString(container.Resources?.Requests?.Memory, StorageSizeUnit.MB, StorageSizeUnit.B)
 
                             };
 
@@ -397,7 +397,7 @@ namespace GartaTro.AssetType.Ssh
                         // node proxy, and the volume helpers receive it together with the pod
                         // name.
                         var nodeStatsCommand = CommandFactory.CreateElevatedCommand($"kubectl get --raw \"/api/v1/nodes/{newPod?.NodeName}/proxy/stats/summary\"",
-                            SshCommandOptions.RequiresRootPrivileges, 30);
+                            SshCommandOptions.None, 30);
 
                         var nodeStatsJsonString = await Connector.ExecuteCommand(nodeStatsCommand, progress, cancellationToken, true);
                         // A blank reply sets nodeStats to null while currentNodeName is already

@@ -10,9 +10,10 @@
  */
 using GartaTro.AssetType.Ssh.ConnectorWrappers;
 using GartaTro.AssetType.Ssh.Configuration;
+using SshConfig = GartaTro.AssetType.Ssh.Configuration.SshConfig;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.GPU;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.Exceptions;
 using GartaTro.AssetType.Ssh.Factories;
 using GartaTro.AssetType.Ssh.Factories.Impl;
@@ -47,12 +48,12 @@ namespace GartaTro.AssetType.Ssh
         /// </summary>
         private async Task RunKubernetesNodeCommands(string clusterIp, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - START Collecting Node information for host " + _config.Host + "...");
+            Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting Node information for host " + _config.Host + "...");
 
             // Lists every node as JSON with an elevated command, keeping error output in the
             // result.
             var nodesResult = await Connector.ExecuteCommand(
-                CommandFactory.CreateElevatedCommand("kubectl get nodes --all-namespaces -o json", SshCommandOptions.PreserveErrorOutput, 30),
+                CommandFactory.CreateElevatedCommand("kubectl get nodes --all-namespaces -o json", SshCommandOptions.None, 30),
                 progress,
                 cancellationToken);
             // Empty output leaves the existing node list untouched and skips the end-of-collection
@@ -76,11 +77,11 @@ namespace GartaTro.AssetType.Ssh
                     // finalNodeList.
                     if (_info.KubernetesInformation.Nodes.Any(node => node.UID.Equals(sourceNode.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                     {
-                        Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - detected this item " + sourceNode.Metadata?.Uid + " was already scanned ... skipping ");
+                        Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - detected this item " + sourceNode.Metadata?.Uid + " was already scanned ... skipping ");
                         continue;
                     }
 
-                    Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - starting to build node " + sourceNode.Metadata?.Name);
+                    Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - starting to build node " + sourceNode.Metadata?.Name);
 
                     #region Build Node
 
@@ -137,13 +138,13 @@ namespace GartaTro.AssetType.Ssh
                     newNode.TotalEphemeralStorageBytes = KubernetesHelpers.GetNodeItemSizeFromString(sourceNode.Status?.Capacity?.EphemeralStorage);
                     newNode.AllocatableEphemeralStorageBytes = KubernetesHelpers.GetNodeItemSizeFromString(sourceNode.Status?.Allocatable?.EphemeralStorage);
 
-                    Trace.Log(LogLevel.Information, "Running kubectl describe node command ...");
+                    Trace.Log(LogLevel.Info, "Running kubectl describe node command ...");
                     // Runs one extra remote command per new node, so collection time grows with
                     // the number of nodes; the node name built above supplies the target.
                     var nodeResult = await Connector.ExecuteCommand(
                         CommandFactory.CreateElevatedCommand(
                             KubernetesConstants.GetSshKubernetesDescribeNodeCommand(newNode.NodeName),
-                            SshCommandOptions.PreserveErrorOutput, 30),
+                            SshCommandOptions.None, 30),
                         progress,
                         cancellationToken);
                     // When the describe output is blank, NonTerminatedPods keeps whatever value a
@@ -162,7 +163,7 @@ namespace GartaTro.AssetType.Ssh
                 // appending to it.
                 _info.KubernetesInformation.Nodes = finalNodeList;
 
-                Trace.Log(LogLevel.Information, "SshAdapter.Kubernetes - END Collecting Node information for host " + _config.Host + "...");
+                Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting Node information for host " + _config.Host + "...");
             }
         }
 
@@ -200,10 +201,10 @@ namespace GartaTro.AssetType.Ssh
             TargetFolder = "Collection";
 
             // ElevationMethod is matched to the enum by name, ignoring case; a null or
-            // unrecognised value falls back to NoElevation instead of failing construction.
+            // unrecognised value falls back to None instead of failing construction.
             if (!Enum.TryParse(config.ElevationMethod, true, out ElevationMethod elevation))
             {
-                elevation = ElevationMethod.NoElevation;
+                elevation = ElevationMethod.None;
             }
 
             // The client library has its own SshConfig type, so connection and su settings are
@@ -228,7 +229,8 @@ namespace GartaTro.AssetType.Ssh
             Connector = (factory ?? new SshConnectorWrapperFactory()).Create(
                 config,
                 connector,
-                this.Trace);
+                this.Trace,
+                Session?.Telemetry);
 
             Trace.Debug("New instance of SshAdaptor created.");
         }

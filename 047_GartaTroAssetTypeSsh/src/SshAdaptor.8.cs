@@ -13,7 +13,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.Collector.Common.Exceptions;
-using GartaTro.Collector.Common.Extensions;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Progress;
 using GartaTro.Collector.Next.AssetType;
@@ -24,7 +23,6 @@ using GartaTro.Ssh.Client.Exceptions;
 using GartaTro.AssetType.Ssh.ConnectorWrappers;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.DataModels;
-using GartaTro.AssetType.Ssh.Extensions;
 using GartaTro.AssetType.Ssh.Resources;
 
 namespace GartaTro.AssetType.Ssh
@@ -43,7 +41,7 @@ namespace GartaTro.AssetType.Ssh
 
             // The shell case filter skips empty names and any name holding a non-digit, so only
             // the numeric /proc entries, the process ids, are echoed, one per line.
-            var getProcessCommand = CommandFactory.CreateCommand("for f in $(ls /proc); do case $f in ''|*[!0-9]*) ;; *) echo $f; esac; done", SshCommandOptions.RedirectStreamToNull);
+            var getProcessCommand = CommandFactory.CreateCommand("for f in $(ls /proc); do case $f in ''|*[!0-9]*) ;; *) echo $f; esac; done", SshCommandOptions.None);
             var result = await Connector.ExecuteCommand(getProcessCommand, progress, cancellationToken);
 
             if (string.IsNullOrWhiteSpace(result))
@@ -61,7 +59,7 @@ namespace GartaTro.AssetType.Ssh
 
                 // The following starts a new bash shell so we can have multiple commands executed in one shell instance, i.e.,
                 // run the same command for each process id and then each of those commands can have multiople commands themselves.
-                var getProcDetailsCommand = CommandFactory.CreateCommand($"for p in {chunkOfPidsString}; do if [ -r /proc/$p/stat ]; then echo PROCSTAT; cat /proc/$p/stat; fi; if [ -r /proc/$p/io ]; then echo PROCIO; cat /proc/$p/io; fi; if [ -r /proc/$p/statm ]; then echo PROCSTATM; cat /proc/$p/statm; fi; echo DONE; done", SshCommandOptions.RedirectStreamToNull);
+                var getProcDetailsCommand = CommandFactory.CreateCommand($"for p in {chunkOfPidsString}; do if [ -r /proc/$p/stat ]; then echo PROCSTAT; cat /proc/$p/stat; fi; if [ -r /proc/$p/io ]; then echo PROCIO; cat /proc/$p/io; fi; if [ -r /proc/$p/statm ]; then echo PROCSTATM; cat /proc/$p/statm; fi; echo DONE; done", SshCommandOptions.None);
 
                 result = await Connector.ExecuteCommand(getProcDetailsCommand, progress, cancellationToken);
 
@@ -283,7 +281,7 @@ namespace GartaTro.AssetType.Ssh
         private async Task<uint> GetPageSize(IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             // Get memory page size (default for linux system is 4kb = 4096 bytes)
-            var pageSizeCommand = CommandFactory.CreateCommand("getconf PAGESIZE", SshCommandOptions.RedirectStreamToNull);
+            var pageSizeCommand = CommandFactory.CreateCommand("getconf PAGESIZE", SshCommandOptions.None);
             var pageSizeAsString = await Connector.ExecuteCommand(pageSizeCommand, progress, cancellationToken);
             // uint.TryParse accepts surrounding whitespace, so a trailing newline still parses;
             // any other output falls back to 4096.
@@ -310,7 +308,7 @@ namespace GartaTro.AssetType.Ssh
             // uname value already stored.
             if (string.IsNullOrWhiteSpace(_info.OperatingSystem) || !_info.OperatingSystem.Contains("Linux"))
             {
-                throw new SshConnectionException(SshConnectionError.InvalidTargetVersion, Language.InvalidTarget_Error);
+                throw new SshConnectionException(SshConnectionError.InvalidTarget, string.Format(Language.InvalidTarget_Error, _config.Host), null);
             }
         }
         #endregion
@@ -319,7 +317,7 @@ namespace GartaTro.AssetType.Ssh
 
         private async Task FillMemoryAndCpuInformation(IProgress<IProgressDetails> progressHandler, CancellationToken cancellationToken)
         {
-            var (memory, cpu) = await GetMemoryAndCpuInformation(progressHandler, cancellationToken);
+            var (memory, cpu) = await GetMemoryCpuInformation(progressHandler, cancellationToken);
 
             _info.MemoryInfo = memory;
             _info.CpuInfo = cpu;
@@ -336,7 +334,7 @@ namespace GartaTro.AssetType.Ssh
 
             //Try getting System Information using dmidecode. 
             var dmidecodeResult = await Connector.ExecuteCommand(
-                    CommandFactory.CreateElevatedCommand("dmidecode -t 1", SshCommandOptions.RedirectStreamToNull), progress.NextStepProgress(Language.GetSystemInfo_Step), cancellationToken);
+                    CommandFactory.CreateElevatedCommand("dmidecode -t 1", SshCommandOptions.None), progress.NextStepProgress(Language.GetSystemInfo_Step), cancellationToken);
 
             //dmidecodeResult will be null if dmidecode did not exist (or did not succeed).
             //Try getting System Information with "dmidecode" command
@@ -346,7 +344,7 @@ namespace GartaTro.AssetType.Ssh
                 // ExtractSystemInfoFromDmiResult before the key lookups below.
                 dmidecodeResult = ExtractSystemInfoFromDmiResult(
                     await Connector.ExecuteCommand(
-                        CommandFactory.CreateElevatedCommand("dmidecode", SshCommandOptions.RedirectStreamToNull), progress.NextStepProgress(Language.GetSystemInfo_Step), cancellationToken));
+                        CommandFactory.CreateElevatedCommand("dmidecode", SshCommandOptions.None), progress.NextStepProgress(Language.GetSystemInfo_Step), cancellationToken));
             }
 
             // All six fields are read from the same text, whichever command produced it.
@@ -414,7 +412,7 @@ namespace GartaTro.AssetType.Ssh
                 return installed;
             }
 
-            var getCommandCommand = CommandFactory.CreateCommand($"which {command}", SshCommandOptions.RedirectStreamToNull | SshCommandOptions.DoNotOutputCommandText);
+            var getCommandCommand = CommandFactory.CreateCommand($"which {command}", SshCommandOptions.None | SshCommandOptions.None);
             // "which" prints a path only when the command is found, so any non-blank output counts
             // as installed; no progress is reported for this probe.
             installed = !string.IsNullOrWhiteSpace(await Connector.ExecuteCommand(getCommandCommand, null, cancellationToken));
@@ -438,7 +436,7 @@ namespace GartaTro.AssetType.Ssh
             }
 
             var testFileExistenceCommand = CommandFactory.CreateCommand($"[ -e {QuoteShellArgument(filepath)} ] && echo \"true\" || echo \"false\"",
-                SshCommandOptions.DoNotOutputCommandText | SshCommandOptions.RedirectStreamToNull);
+                SshCommandOptions.None | SshCommandOptions.None);
             // Only output exactly equal to "true" counts as existing; any other output, including
             // none, is cached as false.
             exists = "true" == await Connector.ExecuteCommand(testFileExistenceCommand, progress, cancellationToken);
@@ -460,16 +458,10 @@ namespace GartaTro.AssetType.Ssh
                 return null;
             }
 
-            var getFileContentCommand = CommandFactory.CreateCommand($"cat {QuoteShellArgument(filepath)}", SshCommandOptions.RedirectStreamToNull);
+            var getFileContentCommand = CommandFactory.CreateCommand($"cat {QuoteShellArgument(filepath)}", SshCommandOptions.None);
             return await Connector.ExecuteCommand(getFileContentCommand, progress, cancellationToken);
         }
 
-        private static string QuoteShellArgument(string value)
-        {
-            // Wraps the value in single quotes and turns each embedded quote into '\'' so the
-            // shell sees one literal word: it's becomes 'it'\''s', and null becomes ''.
-            return "'" + (value ?? string.Empty).Replace("'", "'\\''") + "'";
-        }
         #endregion File system
 
         #region Kernel information

@@ -12,7 +12,7 @@ using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Progress;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.AssetType.Ssh.DataModel;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.Ssh.Client;
 using GartaTro.AssetType.Ssh.Helpers;
 using GartaTro.AssetType.Ssh.Resources;
@@ -83,13 +83,13 @@ namespace GartaTro.AssetType.Ssh
             return new SshMemoryInfo { TotalMemory = totalMemoryBytes, FreeMemory = freeMemoryBytes };
         }
 
-        public async Task<List<string>> DirectoryListing(string path, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        public async Task<List<string>> ListFolder(string path, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             // Wraps the path in single quotes and turns each embedded quote into '\'' so the shell
             // takes it as one literal argument; for example, it's becomes 'it'\''s', and a null
             // path becomes ''.
             var quotedPath = "'" + path?.Replace("'", "'\\''") + "'";
-            var directoryList = await Connector.ExecuteCommand(CommandFactory.CreateCommand($"ls {quotedPath}", SshCommandOptions.CreateTempFileWhileReading), progress, cancellationToken);
+            var directoryList = await Connector.ExecuteCommand(CommandFactory.CreateCommand($"ls {quotedPath}", SshCommandOptions.None), progress, cancellationToken);
 
             // Entries are split on spaces and newlines with empty pieces removed, so a name
             // containing a space yields several entries; "." and ".." are dropped, and a null
@@ -102,13 +102,13 @@ namespace GartaTro.AssetType.Ssh
 
         public async Task AddKubernetesEbsPersistentVolumesInfo(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, string clusterIp)
         {
-            Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - START Collecting AWS EBS PV data for host {_config.Host}...");
+            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - START Collecting AWS EBS PV data for host {_config.Host}...");
             var awsEbsList = new List<KubernetesAwsEbsPersistentVolume>();
 
             // Runs kubectl with elevation and pipes it through jq -c, so the whole
             // PersistentVolume list arrives as one compact JSON document.
             var ebsOutput = await Connector.ExecuteCommand(
-                CommandFactory.CreateElevatedCommand(@"kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.CreateTempFileWhileReading), progress, cancellationToken);
+                CommandFactory.CreateElevatedCommand(@"kubectl get PersistentVolume --all-namespaces -o json | jq -c", SshCommandOptions.None), progress, cancellationToken);
 
             // Empty or whitespace output leaves the stored volume list untouched.
             if (!string.IsNullOrWhiteSpace(ebsOutput))
@@ -127,10 +127,10 @@ namespace GartaTro.AssetType.Ssh
                             // is skipped, so it never enters awsEbsList a second time.
                             if (_info.KubernetesInformation.AwsEbsPersistentVolumes.Any(volume => volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
-                                Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
+                                Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                 continue;
                             }
-                            Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - Starting to build KubernetesAwsEbsPersistentVolume for {item.Metadata?.Name} ...");
+                            Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - Starting to build KubernetesAwsEbsPersistentVolume for {item.Metadata?.Name} ...");
                             // Capacity is converted by KubernetesHelpers from its storage string,
                             // read as gibibytes, into bytes, and only the first listed access mode
                             // is kept.
@@ -143,7 +143,7 @@ namespace GartaTro.AssetType.Ssh
                                 AccessMode = item.Spec?.AccessModes?.FirstOrDefault(),
                                 VolumeMode = item.Spec?.VolumeMode,
                                 Phase = item.Status?.Phase,
-                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.Gibibyte, StorageSizeUnit.Byte),
+                                CapacityBytes = KubernetesHelpers.GetSizeValueFromString(item.Spec?.Capacity?.Storage, StorageSizeUnit.GiB, StorageSizeUnit.B),
                                 StorageClassName = item.Spec?.StorageClassName,
                                 ReclaimPolicy = item.Spec?.PersistentVolumeReclaimPolicy,
                                 Pvc = item.Spec?.ClaimRef?.Name,
@@ -157,14 +157,14 @@ namespace GartaTro.AssetType.Ssh
                                 Session.Telemetry.AddEvent("GenericCollectionStats", "K8PersistentVolumeType", new Dictionary<string, string> { { "Type", "aws" } });
                                 attachedEbsPersistentVolume.VolumeSource = "awsElasticBlockStore";
                                 attachedEbsPersistentVolume.FsType = item.Spec?.AwsElasticBlockStore?.FsType;
-                                attachedEbsPersistentVolume.Partition = item.Spec?.AwsElasticBlockStore?.Partition;
+                                attachedEbsPersistentVolume.Partition = item.Spec?.AwsElasticBlockStore?.Partition ?? 0;
                                 attachedEbsPersistentVolume.ReadOnly = item.Spec?.AwsElasticBlockStore?.ReadOnly;
                                 attachedEbsPersistentVolume.VolumeId = item.Spec?.AwsElasticBlockStore?.VolumeId;
                             }
 
                             awsEbsList.Add(attachedEbsPersistentVolume);
                         }
-                        Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting AWS EBS PV information for host {_config.Host}...");
+                        Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting AWS EBS PV information for host {_config.Host}...");
 
                         // The list built in this call replaces the stored one rather than being
                         // appended to it.

@@ -15,12 +15,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using GartaTro.Collector.Common.Interfaces;
-using GartaTro.Collector.Common.Metrics;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.Ssh.Client;
 using GartaTro.AssetType.Ssh.Configuration;
+using SshConfig = GartaTro.AssetType.Ssh.Configuration.SshConfig;
 using GartaTro.AssetType.Ssh.DataModel;
 using GartaTro.AssetType.Ssh.DataModel.Disk;
 using GartaTro.AssetType.Ssh.DataModel.DataModels.Disk;
@@ -29,7 +29,7 @@ namespace GartaTro.AssetType.Ssh
 {
     #region Ssh Adaptor
     [AdaptorConfig("SSH", "GartaTro.AssetType.Ssh","GartaTro Collector asset type collector implementation for Ssh",
-        AdaptorFlag.None, null, @"{
+        AdaptorFlag.Default, null, @"{
             'ConfigClass': 'GartaTro.AssetType.Ssh.Configuration.SshConfig, GartaTro.AssetType.Ssh, Version=1.0.0.0', 
             'GatherTypes': [
                 { 'GatherType': 'config', 'OptionsClass': null },
@@ -84,10 +84,6 @@ namespace GartaTro.AssetType.Ssh
             
             // find swap partitions
             var mountAndSwaps = await ParseSwaps(dmLvms, progress, cancellationToken);
-            // A null swap result ends the whole gather, so StorageInformation is left unset on the
-            // info object.
-            if (mountAndSwaps == null)
-                return;
 
             // find block devices
             sysBlockDevices = await ParseSysBlockDevices(sysfs, dmLvms, deviceReference, progress, cancellationToken);

@@ -2,14 +2,14 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Collector.Common;
-using Collector.Common.Helper;
-using Collector.Common.Interfaces;
-using Collector.Common.Progress;
-using Collector.Next.Common;
-using Collector.Next.Interfaces;
-using Collector.Next.Manifest;
-using Collector.Next.ManifestConsumer;
+using GartaTro.Collector.Common;
+using GartaTro.Collector.Common.Helper;
+using GartaTro.Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Progress;
+using GartaTro.Collector.Next.Common;
+using GartaTro.Collector.Next.Interfaces;
+using GartaTro.Collector.Next.Manifest;
+using GartaTro.Collector.Next.ManifestConsumer;
 using GartaTro.Consumer.SaveToFileSystem.Config;
 using GartaTro.Consumer.SaveToFileSystem.Resources;
 using Newtonsoft.Json;
@@ -21,6 +21,12 @@ namespace GartaTro.Consumer.SaveToFileSystem
     {
         private const string ConsumerId = "GartaTro.Consumer.SaveToFileSystem";
         private const string ConsumerName = "SaveToFilesystem";
+
+        public SaveToFileSystem(ICollectorSessionInformation session)
+            : base(session, ConsumerId, ConsumerName, "Save Manifest entries to Local Filesystem", null, ManifestConsumerTypeAccessibility.Enabled,
+                new ManifestConsumerTypeSchema { ConfigType = typeof(SaveToFilesystemConfig), CommitOptionsType = typeof(SaveToFilesystemCommitOptions) })
+        {
+        }
 
         public override async Task<IManifestConsumer> MakeAsync<TConfig>(
             TConfig config,
@@ -77,7 +83,7 @@ namespace GartaTro.Consumer.SaveToFileSystem
 
             // One step per manifest entry plus one for creating the folder; the entry count
             // includes the manifest.json blob added above, so it must be counted after that add.
-            var commitProgress = new StepProgressHandler(progress, base.Manifest.Count + 1, Trace);
+            var commitProgress = new StepProgressHandler(progress, (int)base.Manifest.Count + 1, Trace);
             commitProgress.NextStep(string.Format(Language.SaveToFilesystemConsumer_CommitAsync_Creating_folder, finalDestination));
 
             // Creates only the destination; each per-source subfolder is left to SaveAs.

@@ -3,7 +3,8 @@
  * returns the trimmed output. ExecuteCommand wraps ExecuteCommandInternal in up to three attempts
  * with a growing pause between them. ExecuteCommandInternal and EnsureConnected turn SSH.NET
  * authentication failures and socket failures into this library's typed exceptions. An exit status
- * of 124 becomes SshTimeoutException. Commands flagged Optional return null on their first
+ * of 124, or a command running past its TimeoutSeconds, becomes SshTimeoutException. Commands
+ * flagged Optional return null on their first
  * failure.
  */
 using GartaTro.Ssh.Client;
@@ -65,6 +66,8 @@ public class SshConnector : ISshConnector
             // Only the text is sent. Reading Command on a decorator builds the full elevated shell
             // line at this point.
             var sshCommand = _sshClient.CreateCommand(command.Command);
+            if (command.TimeoutSeconds > 0)
+                sshCommand.CommandTimeout = TimeSpan.FromSeconds(command.TimeoutSeconds);
 
             // Execute the command asynchronously
             var result = await Task.Run(() => sshCommand.Execute(), cancellationToken);
@@ -86,6 +89,10 @@ public class SshConnector : ISshConnector
         catch (System.Net.Sockets.SocketException ex)
         {
             throw new GartaTro.Ssh.Client.Exceptions.SshConnectionException("SSH connection failed", ex);
+        }
+        catch (SshOperationTimeoutException)
+        {
+            throw new SshTimeoutException(command.Command);
         }
     }
 

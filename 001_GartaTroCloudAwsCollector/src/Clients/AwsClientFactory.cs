@@ -28,6 +28,8 @@ namespace GartaTro.Cloud.Aws.Collector.Clients
             // SDK client.
             Guard.ArgumentIsNotNull(logger, "logger");
             Guard.ArgumentIsNotNull(credentials, "credentials");
+            // The collectors read empty lists where the SDK (v4) would leave them null.
+            Amazon.AWSConfigs.InitializeCollections = true;
             _logger = logger;
             _credentials = credentials;
         }

@@ -43,7 +43,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
 
             file.Seek(initialPosition, SeekOrigin.Begin);
 
-            if (readByte == 'D')
+            if (readByte == 'V')
             {
                 // IOKIT 2 file
                 _iokitReader = new Iokit2Reader(logger, callback, file);

@@ -104,9 +104,10 @@ namespace GartaTro.Collector.Common.Http
         private HttpWebRequest GetRequest(string uri, SslProtocols sslProtocols)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
-            //NOTE: required in order to set a specific SSL version
+            //NOTE: required in order to set a specific SSL version (.NET Framework only; on .NET the
+            // member is gone and the system default protocols apply)
             typeof(HttpWebRequest).GetProperty("SslProtocols", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(request, sslProtocols);
+                ?.SetValue(request, sslProtocols);
             request.Timeout = TimeOutInMilliseconds;
 
             if (cookieContainer == null)

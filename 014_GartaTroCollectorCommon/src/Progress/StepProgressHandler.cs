@@ -10,9 +10,13 @@ namespace GartaTro.Collector.Common.Progress
         private IProgressDetails _lastProgress;
         private readonly object _reportConcurrencyLock = new object();
 
-        public StepProgressHandler(IProgress<IProgressDetails> progress, int steps, ITrace debugProgressLogger) : base(steps, debugProgressLogger)
+        public StepProgressHandler(IProgress<IProgressDetails> progressReport, int steps, ITrace trace) : base(steps, trace)
         {
-            _progress = progress;
+            _progress = progressReport;
+        }
+
+        public StepProgressHandler(IProgress<IProgressDetails> progress, int steps) : this(progress, steps, (ITrace)null)
+        {
         }
 
         public StepProgressHandler(IProgress<IProgressDetails> progress, int steps, string stepMessage, ITrace debugProgressLogger) :

@@ -65,6 +65,8 @@ namespace GartaTro.Collector.Common.Trace
                 // past it by the last entry written.
                 if (_currentFile == null || _currentFile.Length >= MaxFileSize)
                 {
+                    // The full file is closed (and so flushed) before the next one is started.
+                    Close();
                     // File is full, create a new one (up to 10 retries)
                     for (int retry = 0; retry <= 10; retry++)
                     {

@@ -25,12 +25,18 @@ namespace GartaTro.AssetType.Ssh.DataModel.Disk
         public string StatPath { get; set; }
 
         /// <summary>
-        /// Stat and device paths are built from the names alone; the parent argument is not read,
+        /// Device name of the disk that holds the partition.
+        /// </summary>
+        public string ParentDevice { get; set; }
+
+        /// <summary>
+        /// Stat and device paths are built from the names alone and ParentDevice from the parent,
         /// so Size, Accounted and Slave stay at their defaults until set.
         /// </summary>
         public LinuxPartition(string block, string partition, SysBlockDevice parent)
         {
             Slave = false;
+            ParentDevice = parent?.Device;
             // With block "/sys/block/sda" and partition "sda1", StatPath is
             // "/sys/block/sda/sda1/stat" and DevPath is "/dev/sda1".
             StatPath = block + "/" + partition + "/stat";
@@ -60,6 +66,11 @@ namespace GartaTro.AssetType.Ssh.DataModel.Disk
         public List<string> Slaves { get; set; }
 
         public UInt64 Size { get; set; }
+
+        /// <summary>
+        /// Bytes per unit of Size.
+        /// </summary>
+        public UInt64 BlockSizeBytes { get; set; }
 
         public UInt64 Used { get; set; }
 

@@ -379,9 +379,9 @@ namespace SeltaRio.Helper
         {
             //switch to OnExplicitShutdown so we can shutdown gracefully if meta expires
             System.Windows.Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
-            // Returns true when the caller should stop: either the expired collector has been shut
-            // down, or the user chose the primary button of the expiring-soon dialog. False means
-            // the run continues.
+            // Returns true when the caller should stop: the expired collector, or one without a
+            // metafile, has been shut down, or the user chose the primary button of the
+            // expiring-soon dialog. False means the run continues.
             if (MetaFileDetected)
             {
                 DateTime certExpirationDate = TargetManager.GetMetaClientCertExpirationDate();
@@ -425,6 +425,7 @@ namespace SeltaRio.Helper
                 AppRunner.DisplayErrorMessage(Strings.GetString(Strings.StringIndex.METAFILE_IS_MISSING_HEADER), Strings.GetString(Strings.StringIndex.METAFILE_IS_MISSING_BODY));
 
                 AppRunner.ShutdownApplication(ExitCodes.APP_CLOSED);
+                return true;
             }
             return false;
         }

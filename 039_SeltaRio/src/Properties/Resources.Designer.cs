@@ -478,5 +478,230 @@ namespace SeltaRio.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADScanConfiguration_ActiveDirectoryServer_Label {
+            get {
+                return ResourceManager.GetString("ADScanConfiguration_ActiveDirectoryServer_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADScanConfiguration_Domain_Label {
+            get {
+                return ResourceManager.GetString("ADScanConfiguration_Domain_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADScanConfiguration_Notes {
+            get {
+                return ResourceManager.GetString("ADScanConfiguration_Notes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADScanConfiguration_PromptForCredentials_Label {
+            get {
+                return ResourceManager.GetString("ADScanConfiguration_PromptForCredentials_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADScanConfiguration_Scan_Button {
+            get {
+                return ResourceManager.GetString("ADScanConfiguration_Scan_Button", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADScanConfiguration_ServersOnly_Label {
+            get {
+                return ResourceManager.GetString("ADScanConfiguration_ServersOnly_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADScanConfiguration_Window_Title {
+            get {
+                return ResourceManager.GetString("ADScanConfiguration_Window_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADSearchResults_Columns_OperatingSystem_Label {
+            get {
+                return ResourceManager.GetString("ADSearchResults_Columns_OperatingSystem_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADSearchResults_Columns_ServerName_Label {
+            get {
+                return ResourceManager.GetString("ADSearchResults_Columns_ServerName_Label", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADSearchResults_Window_Notes {
+            get {
+                return ResourceManager.GetString("ADSearchResults_Window_Notes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string ADSearchResults_Window_Title {
+            get {
+                return ResourceManager.GetString("ADSearchResults_Window_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string General_Buttons_Cancel {
+            get {
+                return ResourceManager.GetString("General_Buttons_Cancel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string General_Buttons_OK {
+            get {
+                return ResourceManager.GetString("General_Buttons_OK", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_AddressBox_Label_ESX {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_AddressBox_Label_ESX", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_AddressBox_Label_Windows {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_AddressBox_Label_Windows", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_AddressBox_Label_vSphere {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_AddressBox_Label_vSphere", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_Button_Connect {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_Button_Connect", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_CollectGuestVmPerformanceData_SyvoVel {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_CollectGuestVmPerformanceData_SyvoVel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_NoteText {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_NoteText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_ProtocolSelectionLabel {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_ProtocolSelectionLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_ProtocolSelectionLabel_SOAP {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_ProtocolSelectionLabel_SOAP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_ProtocolSelectionLabel_WMI {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_ProtocolSelectionLabel_WMI", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_ProtocolSelectionLabel_WS {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_ProtocolSelectionLabel_WS", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string RemoteServerConnection_Window_Title {
+            get {
+                return ResourceManager.GetString("RemoteServerConnection_Window_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string StandardResource_ConnectingTo {
+            get {
+                return ResourceManager.GetString("StandardResource_ConnectingTo", resourceCulture);
+            }
+        }
     }
 }

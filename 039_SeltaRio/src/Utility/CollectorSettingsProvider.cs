@@ -12,7 +12,7 @@ using System.Configuration;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
-using SeltaRio.Utility.Classes.AppSettings;
+using static SeltaRio.Utility.Classes.AppSettings;
 
 namespace SeltaRio.Utility
 {

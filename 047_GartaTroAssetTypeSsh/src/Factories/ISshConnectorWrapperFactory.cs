@@ -4,6 +4,7 @@
  */
 using GartaTro.AssetType.Ssh.ConnectorWrappers;
 using GartaTro.AssetType.Ssh.Configuration;
+using SshConfig = GartaTro.AssetType.Ssh.Configuration.SshConfig;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Telemetry;
 using GartaTro.Ssh.Client;

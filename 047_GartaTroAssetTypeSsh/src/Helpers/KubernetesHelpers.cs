@@ -18,7 +18,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Helper;
-using Volume = GartaTro.AssetType.Ssh.DataModel.Kubernetes.Pods.Volume;
+using Volume = GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.Pods.Volume;
 
 namespace GartaTro.AssetType.Ssh.Helpers
 {
@@ -100,7 +100,7 @@ namespace GartaTro.AssetType.Ssh.Helpers
         /// "512mi" as MB. Anything else, including a g suffix or a bare number, is read in
         /// inputUnit.
         /// </summary>
-        public static double GetNodeItemSizeFromString(string value, StorageSizeUnit inputUnit, StorageSizeUnit outputUnit)
+        public static double GetNodeItemSizeFromString(string value, StorageSizeUnit inputUnit = StorageSizeUnit.B, StorageSizeUnit outputUnit = StorageSizeUnit.B)
         {
             double result = 0;
 
@@ -131,7 +131,7 @@ namespace GartaTro.AssetType.Ssh.Helpers
         /// converted to outputUnit. Letters are tested in the order k, m, g, so a value holding
         /// both k and g is read as KB.
         /// </summary>
-        public static double GetSizeValueFromString(string value, StorageSizeUnit inputUnit, StorageSizeUnit outputUnit)
+        public static double GetSizeValueFromString(string value, StorageSizeUnit inputUnit, StorageSizeUnit outputUnit = StorageSizeUnit.B)
         {
             double result = 0;
 

@@ -30,7 +30,7 @@ namespace GartaTro.Collector.Next.AssetType
     public abstract class AssetAdaptorBase : RuntimeObjectBase, IAssetAdaptor, IAssetAdaptorInformation
     {
         // ReSharper disable once UnusedMember.Local
-        protected AssetAdaptorBase(IAssetTypeInformation assetType, object a) : base("AssetAdaptor", assetType?.Name)
+        protected AssetAdaptorBase(IAssetTypeInformation assetType, object a = null) : base("AssetAdaptor", assetType?.Name)
         {
             Enforce.NotNull(assetType, nameof(assetType));
             AssetType = assetType;

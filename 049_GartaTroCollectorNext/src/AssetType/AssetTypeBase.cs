@@ -5,7 +5,6 @@ using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;
 using GartaTro.Collector.Next.Interfaces;
-using GartaTro.Collector.Telemetry.Interfaces;
 
 namespace GartaTro.Collector.Next.AssetType
 {

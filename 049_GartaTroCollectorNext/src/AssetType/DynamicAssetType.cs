@@ -1,9 +1,10 @@
 using System;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Progress;
-using GartaTro.Collector.Common.Serialization;
+using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.Collector.Telemetry;
 
@@ -41,6 +42,19 @@ namespace GartaTro.Collector.Next.AssetType
         private static IAssetTypeCategoryInformation LookupCategory(string categoryId)
         {
             return null;
+        }
+
+        private static AdaptorConfigAttribute Config => typeof(T).GetCustomAttribute<AdaptorConfigAttribute>()
+            ?? throw new InvalidOperationException($"{typeof(T).FullName} has no [AdaptorConfig]");
+
+        /// <summary>
+        /// Takes id, name, description, category, flags and the contract schema (ConfigClass,
+        /// InformationClass, GatherTypes, QueryTypes) from T's [AdaptorConfig].
+        /// </summary>
+        public DynamicAssetType(ICollectorSessionInformation session)
+            : base(session, Config.Id, Config.Name, Config.Description, LookupCategory(Config.CategoryId), TranslateFlags(Config.Flags),
+                Config.Contract.ToObject<AssetTypeSchema>())
+        {
         }
 
         public override async Task<IAssetAdaptor> MakeAsync<TConfig>(

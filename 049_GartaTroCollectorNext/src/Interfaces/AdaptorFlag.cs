@@ -9,9 +9,15 @@ namespace GartaTro.Collector.Next.Interfaces
     public enum AdaptorFlag
     {
         Default = 0,
+        // Other names adaptors use for "no flags".
+        None = Default,
+        NoFlag = Default,
+        Standard = Default,
         Hidden = 1,
         Disabled = 2,
         Internal = 4,
-        DoNotRegister = 8
+        DoNotRegister = 8,
+        UsesUsernameAndPassword = 16,
+        ProxyAdaptor = 32
     }
 }

@@ -24,8 +24,8 @@ namespace GartaTro.Collector.Next.Interfaces
         /// <summary>
         /// TCommitOptions must be a class with a public parameterless constructor.
         /// </summary>
-        Task CommitAsync<TCommitOptions>(TCommitOptions config, System.IProgress<IProgressDetails> progress, CancellationToken cancellationToken, PauseToken pauseToken) where TCommitOptions: class, new();
-        Task CommitAsync(System.IProgress<IProgressDetails> progress, CancellationToken cancellationToken, PauseToken pauseToken);
+        Task CommitAsync<TCommitOptions>(TCommitOptions config, System.IProgress<IProgressDetails> progress = null, CancellationToken cancellationToken = default, PauseToken pauseToken = default) where TCommitOptions: class, new();
+        Task CommitAsync(System.IProgress<IProgressDetails> progress, CancellationToken cancellationToken, PauseToken pauseToken = default);
         Task Abort(CancellationToken cancellationToken);
         /// <summary>
         /// Works with the Warnings list and WarningsFileName that this type inherits from

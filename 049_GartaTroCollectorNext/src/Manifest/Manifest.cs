@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Gartatro.Collector.Telemetry.V1;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Next.AssetType;

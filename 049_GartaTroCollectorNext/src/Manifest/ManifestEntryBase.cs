@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Gartatro.Collector.Telemetry.V1;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;

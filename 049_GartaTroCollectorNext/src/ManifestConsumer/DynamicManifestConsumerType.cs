@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.Collector.Common.Interfaces;
+using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
 
 namespace GartaTro.Collector.Next.ManifestConsumer
@@ -34,6 +35,19 @@ namespace GartaTro.Collector.Next.ManifestConsumer
         private static IManifestConsumerCategoryInformation LookupCategory(String categoryId)
         {
             return null;
+        }
+
+        private static AdaptorConfigAttribute Config => typeof(T).GetCustomAttribute<AdaptorConfigAttribute>()
+            ?? throw new InvalidOperationException($"{typeof(T).FullName} has no [AdaptorConfig]");
+
+        /// <summary>
+        /// Takes id, name, description, category, flags and the contract schema (ConfigType,
+        /// InformationType, CommitOptionsType) from T's [AdaptorConfig].
+        /// </summary>
+        public DynamicManifestConsumerType(ICollectorSessionInformation session)
+            : base(session, Config.Id, Config.Name, Config.Description, LookupCategory(Config.CategoryId), TranslateFlags(Config.Flags),
+                Config.Contract.ToObject<ManifestConsumerTypeSchema>())
+        {
         }
 
         public override async Task<IManifestConsumer> MakeAsync<TConfig>(TConfig config, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)

@@ -215,7 +215,7 @@ namespace GartaTro.Collector.Next.ManifestConsumer
         /// typed overload found by reflection, and on NotImplementedException the JObject-based
         /// Commit, which is allowed only without a schema or with JObject as the options type.
         /// </summary>
-        public async Task CommitAsync<TCommitOptions>(TCommitOptions config, IProgress<IProgressDetails> progress, CancellationToken cancellationToken, PauseToken pauseToken) where TCommitOptions : class, new()
+        public async Task CommitAsync<TCommitOptions>(TCommitOptions config, IProgress<IProgressDetails> progress = null, CancellationToken cancellationToken = default, PauseToken pauseToken = default) where TCommitOptions : class, new()
         {
             //Check ContractSchema Schema if this method (new)is used.
             try
@@ -312,7 +312,7 @@ namespace GartaTro.Collector.Next.ManifestConsumer
         /// then it runs Commit without config; any other schema gets NotImplementedException, which
         /// sends CommitAsync&lt;T&gt; into its fallback check.
         /// </summary>
-        public virtual Task CommitAsync(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, PauseToken pauseToken)
+        public virtual Task CommitAsync(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, PauseToken pauseToken = default)
         {
             //Maintain previous implementation
             if (ConsumerType?.ContractSchema != null && ConsumerType.ContractSchema.CommitOptionsType != typeof(JObject))

@@ -324,7 +324,7 @@ namespace GartaTro.Collector.Next.Session
                 }
             }
         }
-        public Task<IAssetAdaptor> MakeAssetConnectionAsync<TConfig>(TConfig config, IProgress<IProgressDetails>? progress, CancellationToken cancellationToken)
+        public Task<IAssetAdaptor> MakeAssetConnectionAsync<TConfig>(TConfig config, IProgress<IProgressDetails>? progress = null, CancellationToken cancellationToken = default)
         {
             Enforce.NotNull(config, "config");
             if (config is JObject)
@@ -415,7 +415,7 @@ namespace GartaTro.Collector.Next.Session
             }
         }
 
-        public async Task<IManifestConsumer> MakeManifestConsumerAsync<TConfig>(TConfig config, IProgress<IProgressDetails>? progress, CancellationToken cancellationToken)
+        public async Task<IManifestConsumer> MakeManifestConsumerAsync<TConfig>(TConfig config, IProgress<IProgressDetails>? progress = null, CancellationToken cancellationToken = default)
         {
             Enforce.NotNull(config, "");
             if (config is JObject)

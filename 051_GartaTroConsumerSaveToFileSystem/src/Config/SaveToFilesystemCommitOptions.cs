@@ -1,4 +1,4 @@
-using Collector.Common;
+using GartaTro.Collector.Common;
 
 namespace GartaTro.Consumer.SaveToFileSystem.Config
 {

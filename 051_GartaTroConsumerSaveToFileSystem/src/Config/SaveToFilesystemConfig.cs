@@ -1,5 +1,5 @@
 using System.IO;
-using Collector.Common;
+using GartaTro.Collector.Common;
 
 namespace GartaTro.Consumer.SaveToFileSystem.Config
 {

@@ -9,6 +9,11 @@ namespace GartaTro.GenAI.DomainObjects
         Sudo,
         Su,
         Doas,
-        Pkexec
+        Pkexec,
+        // Members used by 039's SSH login and SyvoVel screens (appended, so the stored values of
+        // the members above stay the same).
+        Default,
+        NonePrivileged,
+        SuLogin
     }
 }

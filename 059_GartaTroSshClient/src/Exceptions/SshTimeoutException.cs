@@ -1,5 +1,6 @@
 /*
- * Thrown for remote exit status 124; its message appends the command text.
+ * Thrown for remote exit status 124, or when a command runs past its TimeoutSeconds; its message
+ * appends the command text.
  */
 namespace GartaTro.Ssh.Client.Exceptions;
 

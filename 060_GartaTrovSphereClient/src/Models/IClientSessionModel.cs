@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using GartaTro.vSphere.Client.DomainObjects;
 using GartaTro.vSphere.Client.DomainObjects.Impl;
 using GartaTro.vSphere.Proxy;
+using PerfCounterInfo = GartaTro.vSphere.Client.DomainObjects.PerfCounterInfo;
 
 namespace GartaTro.vSphere.Client.Models
 {

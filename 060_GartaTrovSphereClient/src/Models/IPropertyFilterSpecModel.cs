@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using GartaTro.vSphere.Client.DomainObjects;
 using GartaTro.vSphere.Proxy;
+using ManagedObjectReference = GartaTro.vSphere.Proxy.ManagedObjectReference;
 
 namespace GartaTro.vSphere.Client.Models
 {

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Amazon.RDS;
 using Amazon.RDS.Model;
-using Tag = Amazon.RDS.Model.Tag;
 
 namespace GartaTro.Cloud.Aws.Collector.Clients.Rds
 {

@@ -10,6 +10,8 @@ using Amazon.ElasticLoadBalancingV2.Model;
 using GartaTro.Cloud.Aws.Collector.Model;
 using GartaTro.Cloud.Aws.Collector.Model.Ec2;
 using GartaTro.Cloud.Aws.Collector.Utilities.CloudWatch;
+using Metric = Amazon.CloudWatch.Model.Metric;
+using TargetGroup = Amazon.ElasticLoadBalancingV2.Model.TargetGroup;
 
 namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
 {
@@ -36,8 +38,8 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
                 Name = instance.Tags.SingleOrDefault(t => t.Key == "Name")?.Value,
                 State = instance.State.Name.Value,
                 Architecture = instance.Architecture.Value,
-                CpuCores = instance.CpuOptions.CoreCount,
-                ThreadsPerCpuCore = instance.CpuOptions.ThreadsPerCore,
+                CpuCores = instance.CpuOptions.CoreCount.GetValueOrDefault(),
+                ThreadsPerCpuCore = instance.CpuOptions.ThreadsPerCore.GetValueOrDefault(),
                 CapacityReservationId = instance.CapacityReservationId,
                 ImageId = instance.ImageId,
                 EnhancedMonitoringEnabled = instance.Monitoring.State == MonitoringState.Enabled,
@@ -112,9 +114,9 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
             return new Ec2InstanceType
             {
                 Name = instanceType.InstanceType.Value,
-                MemoryInMb = instanceType.MemoryInfo.SizeInMiB,
-                DefaultCpuCores = instanceType.VCpuInfo.DefaultCores,
-                DefaultThreadsPerCpuCore = instanceType.VCpuInfo.DefaultThreadsPerCore
+                MemoryInMb = instanceType.MemoryInfo.SizeInMiB.GetValueOrDefault(),
+                DefaultCpuCores = instanceType.VCpuInfo.DefaultCores.GetValueOrDefault(),
+                DefaultThreadsPerCpuCore = instanceType.VCpuInfo.DefaultThreadsPerCore.GetValueOrDefault()
             };
         }
 
@@ -137,9 +139,9 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
                 Region = region.SystemName,
                 AvailabilityZone = volume.AvailabilityZone,
                 VolumeId = volume.VolumeId,
-                Encrypted = volume.Encrypted,
-                PeakSupportedIops = volume.Iops,
-                SizeInGb = volume.Size,
+                Encrypted = volume.Encrypted.GetValueOrDefault(),
+                PeakSupportedIops = volume.Iops.GetValueOrDefault(),
+                SizeInGb = volume.Size.GetValueOrDefault(),
                 CreatedFromSnapshotId = volume.SnapshotId,
                 VolumeType = volume.VolumeType.Value,
             };
@@ -209,7 +211,7 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
                 Region = region.SystemName,
                 SnapshotId = snapshot.SnapshotId,
                 Description = snapshot.Description,
-                VolumeSizeInGb = snapshot.VolumeSize
+                VolumeSizeInGb = snapshot.VolumeSize.GetValueOrDefault()
             };
 
             // A snapshot whose source volume is missing from ebsVolumes gets no owner and keeps
@@ -249,8 +251,8 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
             {
                 VolumeId = snapshot.VolumeId,
                 SnapshotId = snapshot.SnapshotId,
-                VolumeSizeGb = snapshot.VolumeSize,
-                StartTime = snapshot.StartTime.ToString("yyyy/MM/dd H:mm zzz"),
+                VolumeSizeGb = snapshot.VolumeSize.GetValueOrDefault(),
+                StartTime = snapshot.StartTime.GetValueOrDefault().ToString("yyyy/MM/dd H:mm zzz"),
                 State = snapshot.State?.Value
             };
         }

@@ -16,6 +16,7 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ecs {
 
 	using Amazon;
 	using Amazon.ECS.Model;
+	using Task = System.Threading.Tasks.Task;
 
 	[ExcludeFromCodeCoverage]
 	public class EcsCollector : CollectorBase<EcsResponse> {

@@ -5,6 +5,7 @@ using System.Threading;
 using Amazon;
 using Amazon.ECS.Model;
 using GartaTro.Cloud.Aws.Collector.Model.Ecs;
+using KeyValuePair = Amazon.ECS.Model.KeyValuePair;
 
 namespace GartaTro.Cloud.Aws.Collector.Collectors.Ecs
 {

@@ -1,5 +1,4 @@
 using Amazon.RDS;
-using Amazon.RDS.Util;
 using Amazon.Runtime;
 using System.Threading;
 using GartaTro.Cloud.Aws.Collector.Model.Rds;

@@ -1,6 +1,5 @@
 using System.Windows.Input;
-using Collector.UI.Common;
-using Collector.UI.Common.Objects;
+using SeltaRio.Utility.CustomObjects;
 
 namespace Collector.Models.ViewModels
 {

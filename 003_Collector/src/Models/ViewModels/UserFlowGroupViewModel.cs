@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
-using Collector.UI.Common.Objects;
+using SeltaRio.Utility.CustomObjects;
 
 namespace Collector.Models.ViewModels
 {

@@ -1,9 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using Collector.UI.Common;
-using Collector.UI.Common.Objects;
-using Collector.UI.Common.ViewModels;
+using SeltaRio.Utility.CustomObjects;
 
 namespace Collector.Models.ViewModels
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using Collector.UI.Common;
-using Collector.UI.Common.Objects;
+using SeltaRio.Utility.CustomObjects;
 
 namespace Collector.Models.ViewModels
 {

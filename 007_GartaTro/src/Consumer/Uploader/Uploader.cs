@@ -5,6 +5,7 @@ using GartaTro.Collector.Next.ManifestConsumer;
 using GartaTro.Collector.Next.Manifest;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Siokit.Common;
+using SiokitCommon = GartaTro.Collector.Siokit.Common.SiokitCommon;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading;
@@ -18,7 +19,7 @@ namespace GartaTro.Consumer.Uploader
     /// </summary>
     [AdaptorConfig(
         "Output.Upload.1", "Upload", "Upload Manifest entries",
-        configJson: "{\'ConfigType\':\'GartaTro.Consumer.Uploader.UploaderConfig, GartaTro.Consumer.Uploader, Version=1.0.0.0\'}")]
+        jsonContracts: "{\'ConfigType\':\'GartaTro.Consumer.Uploader.UploaderConfig, GartaTro.Consumer.Uploader, Version=1.0.0.0\'}")]
     public class Uploader : ManifestConsumerBase
     {
         private readonly UploaderConfig _config;

@@ -93,11 +93,12 @@ namespace GartaTro.Consumer.Uploader
         }
 
         /// <summary>
-        /// Accepts the certificate only when there are no SSL policy errors.
+        /// Accepts the certificate when there are no SSL policy errors, or when certificate errors
+        /// are to be ignored.
         /// </summary>
         bool MethodB(object sender, SslPolicyErrors sslErrors, bool ignoreServerCertificateErrors)
         {
-            return sslErrors == SslPolicyErrors.None;
+            return ignoreServerCertificateErrors || sslErrors == SslPolicyErrors.None;
         }
 
         /// <summary>

@@ -171,13 +171,12 @@ namespace GartaTro.Consumer.Uploader
         {
             var utcNow = DateTime.UtcNow;
             var protocol = "1.0";
-            // The signature is computed from the same protocol string that is sent. The Timestamp
-            // field below reads the clock separately.
+            // The signature is computed from the same protocol string and time that are sent.
             var auth = new WebServiceSessionAuth(collectorId, utcNow, protocol, base64EncodedPrivateKey);
             var request = new StartUploadSessionRequest
             {
                 Protocol = protocol,
-                Timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss") + "Z",
+                Timestamp = utcNow.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "Z",
                 CollectorId = collectorId,
                 Signature = auth.GenerateSignature(),
                 ProjectType = siokitManifestReader.GetAssetType(),
@@ -280,7 +279,7 @@ namespace GartaTro.Consumer.Uploader
                 Filename = fileToSend._manifestFile.ManifestFilename,
                 FileType = fileToSend._manifestFile.ManifestType,
                 FileSize = fileToSend._bytesToSend,
-                IsCompressed = (fileToSend._manifestFile.CompressionOpt == CompressionOption.GZIP),
+                IsCompressed = (fileToSend._manifestFile.CompressionOpt == CompressionOption.CompressUsingStandardGz),
                 Integrity = fileToSend._manifestFile.Integrity,
             };
 
@@ -499,7 +498,7 @@ namespace GartaTro.Consumer.Uploader
             // The file is added before it is prepared, so a temp file opened during a failed
             // preparation is still released by Dispose.
             _preprocessedFiles.Add(preprocessedFile);
-            if (manifestFile.CompressionOpt == CompressionOption.GZIP)
+            if (manifestFile.CompressionOpt == CompressionOption.CompressUsingStandardGz)
             {
                 await PrepareManifestFileToBeCompressed(preprocessedFile, pauseToken, cancellationToken);
             }
@@ -579,9 +578,9 @@ namespace GartaTro.Consumer.Uploader
         {
             // The wait grows linearly with the attempt number and is capped at the configured
             // maximum. With a first pause of 2 and a maximum of 5, attempts 0, 1, 2 and 3 give 2,
-            // 4, 5 and 5.
+            // 4, 5 and 5 seconds, returned in milliseconds.
             int seconds = (attempts + 1) * _options.FIRST_PAUSE_IN_SECONDS_BETWEEN_RETRIES;
-            return seconds > _options.MAX_PAUSE_IN_SECONDS_BETWEEN_RETRIES ? _options.MAX_PAUSE_IN_SECONDS_BETWEEN_RETRIES : seconds;
+            return 1000 * (seconds > _options.MAX_PAUSE_IN_SECONDS_BETWEEN_RETRIES ? _options.MAX_PAUSE_IN_SECONDS_BETWEEN_RETRIES : seconds);
         }
 
         private async Task WaitForPause(PauseToken pauseToken, CancellationToken cancellationToken)

@@ -18,10 +18,10 @@ namespace GartaTro.AssetType.Ssh.DataModel.DataModels.Disk
         public List<LinuxMountedFileSystem> LinuxMountedFileSystem { get; set; }
         public List<PowerPathConfig> PowerPathConfig { get; set; }
         /// <summary>
-        /// Passes the fixed type name "SshNetworkInterface" to the base class together with the
+        /// Passes its own type name to the base class together with the
         /// caller's context.
         /// </summary>
-        public SshStorageInformation(string context) : base("SshNetworkInterface", context)
+        public SshStorageInformation(string context) : base(nameof(SshStorageInformation), context)
         {
         }
     }

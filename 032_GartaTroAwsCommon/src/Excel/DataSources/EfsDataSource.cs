@@ -2,6 +2,7 @@ using GartaTro.Aws.Common.Excel.Models;
 using GartaTro.Aws.Common.Helpers;
 using GartaTro.Aws.Common.Models;
 using System.Collections.Generic;
+using Efs = GartaTro.Aws.Common.Excel.Models.Efs;
 
 namespace GartaTro.Aws.Common.Excel.DataSources
 {

@@ -2,6 +2,7 @@ using GartaTro.Aws.Common.Excel.Models;
 using GartaTro.Aws.Common.Helpers;
 using GartaTro.Aws.Common.Models;
 using System.Collections.Generic;
+using S3Buckets = GartaTro.Aws.Common.Excel.Models.S3Buckets;
 
 namespace GartaTro.Aws.Common.Excel.DataSources
 {

@@ -1,6 +1,5 @@
 using SeltaRio.Services.Modals.Base;
 
-using GartaTro.Collector.Common.Logging;
 using System.Windows.Controls;
 
 namespace SeltaRio.Controllers.Base

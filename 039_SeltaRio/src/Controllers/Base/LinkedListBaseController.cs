@@ -8,9 +8,7 @@
  */
 using SeltaRio.Controllers.Interfaces;
 using SeltaRio.Controls.Base;
-using SeltaRio.Models.ViewModels.Base;
 using SeltaRio.Services.Modals.Base;
-using GartaTro.Collector.Common.Logging;
 using System.Windows;
 
 using ICommand = System.Windows.Input.ICommand;
@@ -159,7 +157,7 @@ namespace SeltaRio.Controllers.Base
         /// <summary>
         /// Set successor and secondary successor steps.
         /// </summary>
-        public void SetChainLinks(LinkedListBaseController successor, LinkedListBaseController secondarySuccessor = null)
+        public void SetChainLinks(LinkedListBaseController successor = null, LinkedListBaseController secondarySuccessor = null)
         {
             _successor = successor;
             _secondarySuccessor = secondarySuccessor;

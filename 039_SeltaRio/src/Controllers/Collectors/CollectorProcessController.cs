@@ -7,7 +7,6 @@
  * places pages in the layout's grdCollectorProcess grid through AddChild and RemoveChild, and
  * InitializeEndingPhase appends the final pages to the same grid.
  */
-using SeltaRio.Controls.Pages.Collectors;
 using SeltaRio.Controls.Windows.Collectors;
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controllers.Windows.Collectors;

@@ -3,7 +3,7 @@ using DotNetPLog;
 using SeltaRio.Controllers.Modals.ConnectViaConfigControllers;
 using SeltaRio.Controls.Pages.Collectors.SyvoVel;
 using SeltaRio.Helper;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using SeltaRio.Services.Collectors;
 using SeltaRio.Services.Windows.Collectors.SyvoVel.ServerDiscovery;

@@ -10,7 +10,6 @@ using SeltaRio.Models.ViewModels.Windows;
 using SeltaRio.Services.Windows;
 using SeltaRio.Utility;
 using SeltaRio.Utility.Enums;
-using Collector.Utility.AITelemetry;
 
     /// <summary>
     /// Controller for the introduction window

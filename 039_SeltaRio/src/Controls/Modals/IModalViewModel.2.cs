@@ -1,5 +1,5 @@
 using System;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Controls.Modals
 {

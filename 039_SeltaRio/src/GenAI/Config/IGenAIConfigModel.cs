@@ -1,7 +1,7 @@
 /*
  * Holds the current GenAI configuration wrapped in a NotifyObject.
  */
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.GenAI.Config
 {

@@ -6,7 +6,7 @@
  * the top row. IsProcessing is a NotifyObject that the view watches to block controls. The
  * remaining members are display strings for buttons, column headers and count labels.
  */
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using SeltaRio.Models.ViewModels;
 using System;

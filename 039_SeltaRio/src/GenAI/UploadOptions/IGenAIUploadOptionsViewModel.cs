@@ -4,7 +4,7 @@
  * and back, cancel and next commands move through the wizard.
  */
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using System.Windows.Input;
 

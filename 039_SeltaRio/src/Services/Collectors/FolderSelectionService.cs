@@ -14,7 +14,7 @@ using SeltaRio.Controllers.Windows.Collectors;
 using SeltaRio.Helper;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Properties;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;

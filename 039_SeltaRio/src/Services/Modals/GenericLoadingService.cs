@@ -11,7 +11,6 @@ using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Modals;
 using SeltaRio.Utility.Enums;
 using GartaTro.Collector.Next;
-using GartaTro.Collector.Next.Targets.TargetCtrl;
 using System;
 using System.Text;
 

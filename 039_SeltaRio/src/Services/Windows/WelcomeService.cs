@@ -89,7 +89,7 @@ namespace SeltaRio.Services.Windows
         {
             LanguageHelper.SetLanguage(selectedLanguage);
             _languageCode = selectedLanguage;
-            Program.MainWindow.UpdateLanguage();
+            _controller.UpdateLanguage();
         }
     }
 }

@@ -17,7 +17,7 @@ using DotNetPLog;
 using GartaTro.SyvoVel.Events.WmiCallbackModel;
 using SeltaRio.Controls.Base;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using SeltaRio.SyvoVel.ServerDiscovery.Impl;
 

@@ -2,7 +2,7 @@
  * Exposes the shared SyvoVelConfig inside a NotifyObject wrapper. The setter replaces the
  * wrapper itself.
  */
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.SyvoVel.Shared
 {

@@ -7,7 +7,7 @@
 using System;
 using System.Windows.Input;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 
 namespace SeltaRio.SyvoVel.UploadOptions

@@ -15,6 +15,7 @@ namespace SeltaRio.Utility.Classes
         public static string SupportSiteUrl => "https://support.example/search?q=collector";
         public static string SupportSiteUrlPe => "https://support.example/search?q=collector";
         public static string SupportEmail => "support@support.example";
+        public static string SupportSystemNotification => "https://support.examplevendor.example/hc/en-us/articles/360000165947";
         public static int SupportBundle_MaxTotalSizeMb => 100;
         public static int SupportBundle_MaxTotalLogsSizeMb => 50;
         // Temp

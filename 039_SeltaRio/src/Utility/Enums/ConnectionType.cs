@@ -13,6 +13,10 @@ namespace SeltaRio.Utility.Enums {
         CONFIG,
         IMPORT_SERVER_LIST,
         AUTOMATE,
+        CSV,
+        IPRANGE,
+        IPLIST,
+        EXCEL,
     }
     
 }

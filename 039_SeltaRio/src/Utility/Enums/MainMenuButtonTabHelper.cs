@@ -1,7 +1,6 @@
 /*
  * Maps each main menu button to a zero-based tab index.
  */
-using SeltaRio.Utility.Extensions;
 
 namespace SeltaRio.Utility.Enums
 {

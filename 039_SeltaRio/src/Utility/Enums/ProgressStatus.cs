@@ -12,5 +12,8 @@ namespace SeltaRio.Utility.Enums {
         PreparingUpload          = 5,
         Complete                 = 6,
         Cancel                   = 7,
+        // Names the callers also use for the same states: before a run, and a cancelled run.
+        NotStarted               = None,
+        Cancelled                = Cancel,
     }
 }

@@ -1,7 +1,6 @@
 /*
  * Converts the app's ToolTipPlacement value into a WPF PlacementMode for positioning tooltips.
  */
-using SeltaRio.Utility.Extensions;
 using System;
 using System.Windows.Controls.Primitives;
 

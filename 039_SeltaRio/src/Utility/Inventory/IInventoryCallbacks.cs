@@ -2,8 +2,6 @@
  * Callbacks from Excel generation. They receive the saved file name, or an error message with a
  * fatal flag.
  */
-using GartaTro.Common.Persistence;
-using static SeltaRio.Utility.Inventory.InventoryGenerateResults;
 
 namespace SeltaRio.Utility.Inventory {
     public interface IInventoryCallbacks {

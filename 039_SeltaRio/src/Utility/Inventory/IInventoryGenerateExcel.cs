@@ -6,8 +6,6 @@
  */
 using System.Threading.Tasks;
 using System.Threading;
-using GartaTro.Common.Persistence;
-using static SeltaRio.Utility.Inventory.InventoryGenerateResults;
 using System.Collections.Generic;
 
 namespace SeltaRio.Utility.Inventory {

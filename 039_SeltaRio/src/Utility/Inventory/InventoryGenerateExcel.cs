@@ -7,7 +7,6 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System.IO;
 using SeltaRio.Helper;
-using SeltaRio.Utility.Extensions;
 using SeltaRio.Utility.Inventory.Tabs;
 using SeltaRio.Utility.Json;
 using System.IO.Compression;
@@ -135,7 +134,7 @@ namespace SeltaRio.Utility.Inventory
         {
             // When the command-line flag to save inventory JSON is set, nothing is deleted and the
             // method reports success.
-            if (Helper.CommandLineArgsHelper.SaveInventoryJson)
+            if (SeltaRio.Helper.CommandLineArgsHelper.SaveInventoryJson)
             {
                 return true;
             }
@@ -816,8 +815,8 @@ namespace SeltaRio.Utility.Inventory
                         new ProjectDetails() { Name = "Inventory Mode" },
                         new ProjectDetails() { Name = "Project Name", Detail = "N/A" },
                         new ProjectDetails() { Name = "Project Creation Date", Detail = DateTime.Now.ToString("dd'/'MM'/'yyyy HH:mm") },
-                        new ProjectDetails() { Name = "Owner", Detail = string.Join(" ", new string[]{ Helper.MetaFileHelper.OwnerFirstName, Helper.MetaFileHelper.OwnerLastName }) },
-                        new ProjectDetails() { Name = "Collector Build version", Detail = Helper.MetaFileHelper.VersionNumber }
+                        new ProjectDetails() { Name = "Owner", Detail = string.Join(" ", new string[]{ SeltaRio.Helper.MetaFileHelper.OwnerFirstName, SeltaRio.Helper.MetaFileHelper.OwnerLastName }) },
+                        new ProjectDetails() { Name = "Collector Build version", Detail = SeltaRio.Helper.MetaFileHelper.VersionNumber }
                     }.ToList();
 
                 await ExcelHelper.InsertWorksheet(workbookPart, DetailList, sharedStringDictionary, false);

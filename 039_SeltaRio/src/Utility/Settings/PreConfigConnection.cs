@@ -136,19 +136,19 @@ namespace SeltaRio.Utility.Settings
             if (password == null)
             {
                 // Windows and vCenter targets ask for Windows credentials, and every other
-                // protocol asks for Other credentials. The last vCenter certificate result is
+                // protocol asks for Linux credentials. The last vCenter certificate result is
                 // passed on as showSslWarning.
                 var networkType =
                     _currentTarget.Protocol == TargetProtocol.PROTOCOL_WINDOWS ||
                     _currentTarget.Protocol == TargetProtocol.PROTOCOL_VCENTER
-                        ? CredentialTypes.Windows
-                        : CredentialTypes.Other;
-                CredentialsHelper.Instance.SetCurrentConnection(networkType, isDistinct: false);
+                        ? CredentialTypes.WindowsModal
+                        : CredentialTypes.LinuxModal;
+                CredentialsHelper.Instance.SetCurrentConnection(networkType, overrideCanUsePrevious: false);
                 response =
                     CredentialsHelper.Instance.GetCredentials(
-                        userName: String.Empty,
-                        password: newUsername,
-                        validatePassword: false,
+                        targetDisplayName: GetTargetAddressAsync(),
+                        cachedUsername: newUsername,
+                        passwordIsCached: false,
                         showSslWarning: showSslWarning);
             }
             else

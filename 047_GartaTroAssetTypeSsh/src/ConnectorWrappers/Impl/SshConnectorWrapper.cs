@@ -11,6 +11,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.AssetType.Ssh.Configuration;
+using SshConfig = GartaTro.AssetType.Ssh.Configuration.SshConfig;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Progress;
@@ -59,7 +60,7 @@ namespace GartaTro.AssetType.Ssh.ConnectorWrappers.Impl
             progress?.NextStep(string.Format(Language.Executing_Command_Step, displayCommand));
 
             bool isOptional = command.Options.HasFlag(SshCommandOptions.Optional);
-            bool expectQuietFailure = command.Options.HasFlag(SshCommandOptions.QuietFailure);
+            bool expectQuietFailure = command.Options.HasFlag(SshCommandOptions.Quiet);
             LogLevel defaultLogLevelOnFailure = isOptional ? LogLevel.Warning : LogLevel.Error;
             // QuietFailure takes priority. Without it, Optional commands log at Warning and others
             // at Error.
@@ -90,7 +91,7 @@ namespace GartaTro.AssetType.Ssh.ConnectorWrappers.Impl
 
             // An Optional command never throws here. Because isOptional is false on this branch,
             // the failure is logged at Error, or at Debug when QuietFailure is set.
-            if (string.IsNullOrEmpty(returnValue) && command.Options.HasFlag(SshCommandOptions.EmptyResponseOnSuccessIsAnException) && !isOptional)
+            if (string.IsNullOrEmpty(returnValue) && command.Options.HasFlag(SshCommandOptions.NoEmptyResult) && !isOptional)
             {
                 Trace.Log(quietLogLevelOverride, "ssh command '" + displayCommand + "' failed: empty response");
                 throw new InvalidOperationException("Non-Optional Command " + displayCommand + " did not return any response");

@@ -1,9 +1,9 @@
+namespace GartaTro.vSphere.Client.Facades.Impl;
+
 using System;
 using System.Threading.Tasks;
 using GartaTro.vSphere.Client.DomainObjects;
 using Proxy = GartaTro.vSphere.vSan.Proxy;
-
-namespace GartaTro.vSphere.Client.Facades.Impl;
 
 public class VimClusterVsanVcDiskManagementSystemFacade : IVimClusterVsanVcDiskManagementSystemFacade
 {

@@ -23,6 +23,9 @@ public sealed class VimPortTypeFactory : IVimPortTypeFactory, IDisposable
     public VimPortType Create(string serverAddress)
     {
         var client = new VimPortTypeClient(CreateBinding(), new EndpointAddress($"https://{serverAddress}/sdk"));
+        // WCF on .NET does not consult the ServicePointManager callback, so the option is set on the client.
+        if (_ignoreServerCertificateErrors)
+            client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication = new System.ServiceModel.Security.X509ServiceCertificateAuthentication { CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.None, RevocationMode = X509RevocationMode.NoCheck };
 
         return client;
     }

@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Xml;
 using GartaTro.vSphere.Client.DomainObjects.Impl;
 using GartaTro.vSphere.vSan.Proxy;
@@ -48,6 +49,9 @@ public sealed class VsanhealthPortTypeFactory : IVsanhealthPortTypeFactory, IDis
         }, null);
 
         var client = new VsanhealthPortTypeClient(binding, new EndpointAddress($"https://{clientSession.Hostname}/vsanHealth"));
+        // WCF on .NET does not consult the ServicePointManager callback, so the option is set on the client.
+        if (_ignoreServerCertificateErrors)
+            client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication = new System.ServiceModel.Security.X509ServiceCertificateAuthentication { CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.None, RevocationMode = X509RevocationMode.NoCheck };
 
         var cookie = new Cookie("evteto_soap_session", clientSession.EvteToSoapSession, "/", clientSession.Hostname)
         {

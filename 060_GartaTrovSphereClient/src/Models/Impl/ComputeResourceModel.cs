@@ -8,6 +8,7 @@ using GartaTro.vSphere.Client.DomainObjects;
 using GartaTro.vSphere.Client.DomainObjects.Impl;
 using GartaTro.vSphere.Client.Infrastructure;
 using GartaTro.vSphere.Proxy;
+using ManagedObjectReference = GartaTro.vSphere.Proxy.ManagedObjectReference;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;

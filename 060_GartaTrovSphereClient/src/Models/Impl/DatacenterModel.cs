@@ -7,6 +7,7 @@ using GartaTro.vSphere.Client.BusinessObjects.Impl;
 using GartaTro.vSphere.Client.DomainObjects;
 using GartaTro.vSphere.Client.DomainObjects.Impl;
 using GartaTro.vSphere.Proxy;
+using ManagedObjectReference = GartaTro.vSphere.Proxy.ManagedObjectReference;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

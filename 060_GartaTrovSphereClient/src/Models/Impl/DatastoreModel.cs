@@ -18,6 +18,7 @@ using System.Diagnostics;
 using Microsoft.Extensions.Logging;
 using System;
 using GartaTro.vSphere.Proxy;
+using ManagedObjectReference = GartaTro.vSphere.Proxy.ManagedObjectReference;
 
  /// <summary>
  /// Implementation of the data store model.

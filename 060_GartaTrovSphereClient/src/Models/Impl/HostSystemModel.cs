@@ -18,6 +18,8 @@ using Translators;
 using System.Diagnostics;
 using Microsoft.Extensions.Logging;
 using Proxy;
+using ManagedObjectReference = GartaTro.vSphere.Proxy.ManagedObjectReference;
+using ScsiLun = GartaTro.vSphere.Proxy.ScsiLun;
 using Facades;
 
  /// <summary>

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GartaTro.vSphere.Client.DomainObjects;
 using GartaTro.vSphere.Proxy;
+using ManagedObjectReference = GartaTro.vSphere.Proxy.ManagedObjectReference;
 using Microsoft.Extensions.Logging;
 
 namespace GartaTro.vSphere.Client.Translators.Impl

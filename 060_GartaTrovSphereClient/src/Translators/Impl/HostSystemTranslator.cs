@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GartaTro.vSphere.Client.DomainObjects;
 using GartaTro.vSphere.Proxy;
+using ManagedObjectReference = GartaTro.vSphere.Proxy.ManagedObjectReference;
 
 namespace GartaTro.vSphere.Client.Translators.Impl
 {

@@ -42,17 +42,17 @@ namespace Renci.SshNet.Async
 		/// <seealso cref="SftpClient.BeginListDirectory(string, AsyncCallback, object, Action{int})"/>
 		/// <seealso cref="SftpClient.EndListDirectory"/>
 		/// <seealso cref="TaskFactory.FromAsync{TArg1}"/>
-		public static Task<IEnumerable<SftpFile>> ListDirectoryAsync(this SftpClient client,
+		public static Task<IEnumerable<ISftpFile>> ListDirectoryAsync(this SftpClient client,
 			string path,
 			Action<int>? listCallback = null,
-			TaskFactory<IEnumerable<SftpFile>>? factory = null,
+			TaskFactory<IEnumerable<ISftpFile>>? factory = null,
 			TaskCreationOptions creationOptions = TaskCreationOptions.None,
 			TaskScheduler? scheduler = null)
 		{
 			// The Begin call runs immediately, as an argument, so the transfer starts before
 			// FromAsync wraps it; the factory, options and scheduler only affect the continuation
 			// that calls EndListDirectory.
-			factory ??= Task<IEnumerable<SftpFile>>.Factory;
+			factory ??= Task<IEnumerable<ISftpFile>>.Factory;
 			// The scheduler falls back to the factory's own scheduler, then to the current one, so
 			// an explicit argument always wins.
 			return factory.FromAsync(

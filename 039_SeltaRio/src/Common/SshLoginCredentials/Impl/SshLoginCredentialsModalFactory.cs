@@ -8,7 +8,7 @@
 using System;
 using System.Linq;
 using System.Security;
-using GartaTro.SyvoVel.DomainObjects;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 using GartaTro.Collector.Next.Interfaces;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Controls.Modals.CredentialsModals;

@@ -10,7 +10,7 @@
 using SeltaRio.Common.SshLoginCredentials;
 using SeltaRio.Models.Commands;
 using SeltaRio.Utility.Enums;
-using GartaTro.SyvoVel.DomainObjects;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

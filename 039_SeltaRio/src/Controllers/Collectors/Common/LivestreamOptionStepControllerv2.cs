@@ -2,6 +2,7 @@ using SeltaRio.Controllers.Base;
 using SeltaRio.Controls.Windows.Collectors.Shared;
 using SeltaRio.Helper;
 using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Services.Collectors.Common;
 using SeltaRio.Services.Collectors.State;
 

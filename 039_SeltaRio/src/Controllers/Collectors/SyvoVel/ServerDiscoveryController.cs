@@ -11,7 +11,7 @@ using SeltaRio.Controls.Pages.Collectors.SyvoVel;
 using SeltaRio.Controllers.Modals.ConnectViaConfigControllers;
 using SeltaRio.Helper;
 using SeltaRio.Models.ViewModels.Collectors;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using SeltaRio.Services.Collectors;
 using SeltaRio.Services.Windows.Collectors.SyvoVel;

@@ -22,7 +22,7 @@ namespace SeltaRio.Controllers.Modals.CredentialsControllers
         public CredentialsController(string userName, bool passwordIsCached, string targetDisplayName, bool showSslWarning) : base(new CredentialsModal(), passwordIsCached)
         {
             _service = new CredentialsService(this);
-            _modal.DataContext = _service.GetViewModel(userName, passwordIsCached, targetDisplayName, showSslWarning);
+            _modal.DataContext = _service.GetViewModel(userName, passwordIsCached, targetDisplayName);
         }
 
         public void SetPassword(SecureString password)

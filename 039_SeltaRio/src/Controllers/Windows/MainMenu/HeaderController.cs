@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Collector.Utility.AITelemetry;
 
 namespace SeltaRio.Controllers.Windows.MainMenu
 {

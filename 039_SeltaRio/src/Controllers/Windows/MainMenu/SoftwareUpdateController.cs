@@ -1,6 +1,5 @@
 using SeltaRio.Services.Windows.MainMenu;
 using System.Windows;
-using Collector.Utility.AITelemetry;
 
 namespace SeltaRio.Controllers.Windows.MainMenu
 {

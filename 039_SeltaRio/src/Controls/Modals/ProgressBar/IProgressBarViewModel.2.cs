@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using GartaTro.Collector.Common.Interfaces;
 
 namespace SeltaRio.Controls.Modals.ProgressBar

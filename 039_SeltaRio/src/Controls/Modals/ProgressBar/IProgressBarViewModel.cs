@@ -2,7 +2,7 @@
  * View model behind the progress-bar modal. Reports come in through ProgressReport, alongside
  * bindable Progress and Message values, a ShowNewStyle switch and a settable cancel button.
  */
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using GartaTro.Collector.Common.Interfaces;
 using System;
 

@@ -24,14 +24,14 @@ namespace SeltaRio.Controls.Windows.Introduction
         /// </summary>
         private void PopulateEulaText()
         {
-            var defaultEula = Resources.EULA_ALL;
+            var defaultEula = Properties.Resources.EULA_ALL;
             var defaultKey = "EULA_{0}";
 
             string key;
 
             if (MetaFileHelper.IsUnregisteredUser)
             {
-                defaultEula = Resources.EULA_ALL;
+                defaultEula = Properties.Resources.EULA_ALL;
                 // Unregistered users look up keys of the form EULA_PE_<LANG>, for example
                 // "EULA_PE_KO".
                 defaultKey = "EULA_PE_{0}";
@@ -42,7 +42,7 @@ namespace SeltaRio.Controls.Windows.Introduction
             {
                 // The key is upper-cased, so "ko" becomes "EULA_KO". A missing resource makes
                 // ToString throw, and the catch falls back to EULA_ALL.
-                key = Resources.ResourceManager.GetObject(string.Format(defaultKey, LanguageHelper.SelectedLanguage).ToUpper()).ToString();
+                key = Properties.Resources.ResourceManager.GetObject(string.Format(defaultKey, LanguageHelper.SelectedLanguage).ToUpper()).ToString();
             }
             catch
             {
@@ -64,7 +64,7 @@ namespace SeltaRio.Controls.Windows.Introduction
 
         private void PopulateTelemetryText()
         {
-            var key = Resources.TelemetryNotice;
+            var key = Properties.Resources.TelemetryNotice;
             char[] c2 = key.ToCharArray();
             MemoryStream s2 = new MemoryStream(Encoding.Default.GetBytes(c2));
             this.rtbTelemetry.Selection.Load(s2, DataFormats.Rtf);

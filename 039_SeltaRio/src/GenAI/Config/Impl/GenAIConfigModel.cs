@@ -2,7 +2,7 @@
  * Owns the one GenAIConfig that every wizard step reads and updates, wrapped in a NotifyObject.
  * Steps read Value, change fields and assign it back. Dispose disposes the wrapper.
  */
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 
 namespace SeltaRio.GenAI.Config.Impl

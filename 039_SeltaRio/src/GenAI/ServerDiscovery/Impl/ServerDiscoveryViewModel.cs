@@ -18,7 +18,7 @@ using SeltaRio.Controls.Modals.ProgressBar;
 using SeltaRio.SyvoVel.Shared;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

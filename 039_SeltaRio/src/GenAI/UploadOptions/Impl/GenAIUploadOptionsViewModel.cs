@@ -10,7 +10,7 @@ using SeltaRio.Controls.Base;
 using SeltaRio.GenAI.Config;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using System;
 using System.Threading.Tasks;

@@ -19,7 +19,7 @@ namespace SeltaRio.Models.MessageDisplaySettings.Settings
     [ExcludeFromCodeCoverage]
     public class ErrorDisplaySettings : MessageDisplaySettingsBase
     { 
-        public ErrorDisplaySettings(string title, string message, ModalButtonType buttonType) : base(title, message, buttonType)
+        public ErrorDisplaySettings(string title, string message, ModalButtonType buttonType = ModalButtonType.OK) : base(title, message, buttonType)
         {
             // Log the exception to telemetry
             AppRunner.Telemetry.AddException(new GartaTroException(title, message));
@@ -29,7 +29,7 @@ namespace SeltaRio.Models.MessageDisplaySettings.Settings
         /// The base constructor runs first with the friendly message and picks the caption; then
         /// the body fills TechDetails from the same exception.
         /// </summary>
-        public ErrorDisplaySettings(string title, Exception e, ModalButtonType buttonType) : base(title, AppRunner.UserFriendlyException(e).Message, buttonType)
+        public ErrorDisplaySettings(string title, Exception e, ModalButtonType buttonType = ModalButtonType.OK) : base(title, AppRunner.UserFriendlyException(e).Message, buttonType)
         {
             TechDetails = AppRunner.ExceptionDetails(e);
 

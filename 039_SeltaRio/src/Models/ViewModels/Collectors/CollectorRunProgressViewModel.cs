@@ -5,7 +5,6 @@
  * refreshes with it. Pause and cancel commands and their text are supplied from outside.
  */
 using SeltaRio.Utility.Enums;
-using SeltaRio.Utility.Helper.Collector;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;

@@ -6,7 +6,7 @@
  * those can change live; other text is read once at binding. The folder list is an
  * ObservableCollection, so adding or removing folders refreshes the view.
  */
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using System;
 using System.Collections.Generic;

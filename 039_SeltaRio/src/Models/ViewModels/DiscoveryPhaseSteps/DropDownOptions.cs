@@ -1,4 +1,4 @@
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using System;
 
 namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps

@@ -1,5 +1,5 @@
 using DotNetPLog;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.Entities;
 using System;
 using System.Collections.Generic;

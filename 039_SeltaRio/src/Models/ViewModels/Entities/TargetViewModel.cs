@@ -156,7 +156,7 @@ namespace SeltaRio.Models.ViewModels.Entities
                 if (server.HostsVMs)
                     return TargetType.HYPERVISOR;
 
-                return server.IsVirtual ? TargetType.VIRTUAL_MACHINE : TargetType.STANDALONE;
+                return server.IsVirtual ? TargetType.VIRTUAL : TargetType.PHYSICAL;
             }
         }
         #endregion

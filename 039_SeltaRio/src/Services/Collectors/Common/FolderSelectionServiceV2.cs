@@ -4,7 +4,7 @@ using SeltaRio.Controls.Windows.Collectors;
 using SeltaRio.Helper;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Properties;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;

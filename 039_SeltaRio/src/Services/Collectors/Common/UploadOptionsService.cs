@@ -15,7 +15,7 @@ using SeltaRio.Models.Commands;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Utility.Enums;
 using System.Windows;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Services.Collectors.Common
 {

@@ -8,7 +8,7 @@ using GartaTro.AssetType.WelleVex.Classes.IDPA;
 using SeltaRio.Controllers.Windows.Collectors.Data_Protection.WelleVex;
 using SeltaRio.Controllers.Windows.Interfaces;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using DotNetPLog;
 using static DotNetPLog.Strings;

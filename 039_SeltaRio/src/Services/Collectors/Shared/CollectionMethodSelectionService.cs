@@ -2,6 +2,7 @@ using SeltaRio.Controllers.Collectors.Common;
 using SeltaRio.Helper;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;
 using DotNetPLog;

@@ -16,6 +16,7 @@ using SeltaRio.Views.Collectors.Common;
 using SeltaRio.Utility.Configuration;
 using GartaTro.Collector.Common.Collections;
 using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.Entities;
 using GartaTro.Collector.Next.Interfaces;
 using System.Collections.Concurrent;

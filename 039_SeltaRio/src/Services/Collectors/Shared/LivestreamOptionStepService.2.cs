@@ -7,6 +7,7 @@ using SeltaRio.Helper;
 using SeltaRio.Models.Classes;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.Shared;
 using SeltaRio.Services.Collectors.SyvoVel;
 using SeltaRio.Services.Modals.Base;

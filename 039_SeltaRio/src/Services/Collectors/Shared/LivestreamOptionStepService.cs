@@ -13,6 +13,7 @@ using SeltaRio.Helper;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Services.Collectors.SyvoVel;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;

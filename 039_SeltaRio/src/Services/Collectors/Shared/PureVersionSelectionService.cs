@@ -1,7 +1,6 @@
 using SeltaRio.Controllers.Collectors.Common;
 using SeltaRio.Helper;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
 using SeltaRio.Models.ViewModels.Collectors.Storage.Pure;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Modals.Base;

@@ -86,7 +86,7 @@ namespace SeltaRio.Services.Collectors.Shared
             viewModel.GoToWebPortalButtonAction = new RelayCommand(x => viewModel.RunType == CollectorRunOutputOptions.UploadKit || viewModel.RunType == CollectorRunOutputOptions.UploadNow, (x) => MetaFileHelper.LaunchWebPortal());
             // The reset reads RunType from _viewModel, the most recently built screen, not from
             // this local instance.
-            viewModel.GoToMainMenuButtonAction = new RelayCommand(x => AppRunner.ResetCollectorProcess(_viewModel.RunType, resetFileSelections: true, resetCredentials: true));
+            viewModel.GoToMainMenuButtonAction = new RelayCommand(x => AppRunner.ResetCollectorProcess(_viewModel.RunType, true, true));
             viewModel.QuitButtonAction = new RelayCommand(x => AppRunner.ShutdownApplication(ExitCodes.APP_CLOSED));
             return viewModel;
         }

@@ -1,7 +1,6 @@
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Controllers.Modals.ConnectToArrayControllers;
 using SeltaRio.Helper;
-using SeltaRio.Managers;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.DataModels;
 using SeltaRio.Models.ViewModels.Modals.ConnectToArrayViewModels;

@@ -5,6 +5,7 @@ using SeltaRio.Models.ViewModels.Modals.MessageModals;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
+using MessageDisplay = SeltaRio.Utility.Enums.MessageDisplay;
 using DotNetPLog;
 
 namespace SeltaRio.Services.Modals.MessageModals

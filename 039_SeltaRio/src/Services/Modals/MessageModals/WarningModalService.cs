@@ -6,6 +6,7 @@ using SeltaRio.Models.ViewModels.Modals.MessageModals;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
+using MessageDisplay = SeltaRio.Utility.Enums.MessageDisplay;
 
 namespace SeltaRio.Services.Modals.MessageModals
 {

@@ -1,6 +1,5 @@
 using SeltaRio.Controllers.Modals.QuitControllers;
 using SeltaRio.Helper;
-using SeltaRio.Managers;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Modals.QuitViewModels;
 using SeltaRio.Services.Modals.Base;
@@ -26,11 +25,11 @@ namespace SeltaRio.Services.Modals.QuitServices
             {
                 Title = Strings.GetString(Strings.StringIndex.EXPIREDTITLE),
                 Message = string.Format(Strings.GetString(Strings.StringIndex.EXPIREDMESSAGE), MetaFileHelper.VersionNumber),
-                Close = new Models.ViewModels.Collectors.Shared.ButtonObject()
+                Close = new Utility.CustomObjects.ButtonObject()
                 {
                     Title = Strings.GetString(Strings.StringIndex.QUIT)
                 },
-                DownloadCollector = new Models.ViewModels.Collectors.Shared.ButtonObject()
+                DownloadCollector = new Utility.CustomObjects.ButtonObject()
                 {
                    Title = Strings.GetString(Strings.StringIndex.DOWNLOAD)
                 }

@@ -1,5 +1,5 @@
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Controllers.Modals.QuitControllers;
 using SeltaRio.Models.ViewModels.Modals.QuitViewModels;
 using SeltaRio.Services.Modals.Base;

@@ -1,5 +1,4 @@
 using DotNetPLog;
-using SeltaRio.Models.Enums;
 using SeltaRio.Models.ViewModels.Modals.QuitViewModels;
 using SeltaRio.Services.Modals.Base;
 using StringIndex = DotNetPLog.Strings.StringIndex;

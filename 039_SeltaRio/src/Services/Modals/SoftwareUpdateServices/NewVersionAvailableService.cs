@@ -24,11 +24,11 @@ namespace SeltaRio.Services.Modals.SoftwareUpdateServices
             {
                 Title = Strings.GetString(Strings.StringIndex.NEWVERSIONAVAILABLETITLE),
                 Message = string.Format(Strings.GetString(Strings.StringIndex.NEWVERSIONAVAILABLECOLLECTOR), MetaFileHelper.VersionNumber),
-                Close = new Models.ViewModels.Collectors.Shared.ButtonObject()
+                Close = new Utility.CustomObjects.ButtonObject()
                 {
                     Title = Strings.GetString(Strings.StringIndex.CLOSEAPP)
                 },
-                DownloadCollector = new Models.ViewModels.Collectors.Shared.ButtonObject()
+                DownloadCollector = new Utility.CustomObjects.ButtonObject()
                 {
                     Title = Strings.GetString(Strings.StringIndex.DOWNLOAD)
                 }

@@ -13,11 +13,11 @@ using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility;
 using SeltaRio.Utility.Classes;
 using SeltaRio.Utility.SaveAs;
-using GartaTro.AssetType.SupportBundle;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Progress;
 using GartaTro.Collector.Next.Interfaces;
+using GartaTro.AssetType.SupportBundle;
 using GartaTro.Consumer.SaveToZip.Config;
 
 namespace SeltaRio.Services.Modals.SupportBundle
@@ -202,15 +202,15 @@ namespace SeltaRio.Services.Modals.SupportBundle
             {
                 CollectionTimespan = TimeSpan.FromDays(collectionTimespan),
                 MaxTotalSize = (long)UnitConverter.ConvertStorageSizeUnit(
-                    maxTotalSize, StorageSizeUnit.Megabyte, StorageSizeUnit.Byte, 2),
+                    maxTotalSize, StorageSizeUnit.MB, StorageSizeUnit.B, 2),
                 MaxTotalLogsSize = (long)UnitConverter.ConvertStorageSizeUnit(
-                    maxTotalLogsSize, StorageSizeUnit.Megabyte, StorageSizeUnit.Byte, 2),
+                    maxTotalLogsSize, StorageSizeUnit.MB, StorageSizeUnit.B, 2),
                 MaxTotalTempFilesSize = (long)UnitConverter.ConvertStorageSizeUnit(
-                    maxTotalTempFilesSize, StorageSizeUnit.Megabyte, StorageSizeUnit.Byte, 2),
+                    maxTotalTempFilesSize, StorageSizeUnit.MB, StorageSizeUnit.B, 2),
                 MaxTotalSiokitsSize = (long)UnitConverter.ConvertStorageSizeUnit(
-                    maxTotalSiokitsSize, StorageSizeUnit.Megabyte, StorageSizeUnit.Byte, 2),
+                    maxTotalSiokitsSize, StorageSizeUnit.MB, StorageSizeUnit.B, 2),
                 MaxTotalWarnFileSize = (long)UnitConverter.ConvertStorageSizeUnit(
-                    maxTotalWarningFiles, StorageSizeUnit.Megabyte, StorageSizeUnit.Byte, 2),
+                    maxTotalWarningFiles, StorageSizeUnit.MB, StorageSizeUnit.B, 2),
             };
 
             return supportBundleConfig;

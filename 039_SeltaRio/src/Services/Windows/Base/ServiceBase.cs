@@ -4,15 +4,10 @@
  */
 using DotNetPLog;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Entites.Collectors.WindowsCollector;
-using SeltaRio.Models.ViewModels.Entites.Collectors.WindowsCollector.ManualUpload;
 using SeltaRio.Models.ViewModels.Modals;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Helper;
-using GartaTro.Collector.Common.Entites.Events;
-using GartaTro.Collector.Common.Events.Types.Target;
 using GartaTro.Collector.Next;
-using GartaTro.Collector.Next.Targets.TargetCtrl;
 
 namespace SeltaRio.Services.Windows.Base
 {

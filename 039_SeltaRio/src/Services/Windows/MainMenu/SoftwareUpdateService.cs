@@ -8,9 +8,7 @@ using SeltaRio.Properties;
 using DotNetPLog;
 using SeltaRio.Utility.Enums;
 using System.Collections.Generic;
-using SeltaRio.Manager.Business;
 using System;
-using SeltaRio.Manager.Service;
 
 namespace SeltaRio.Services.Windows.MainMenu
 {

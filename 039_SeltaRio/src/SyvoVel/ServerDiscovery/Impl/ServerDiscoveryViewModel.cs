@@ -16,7 +16,7 @@ using SeltaRio.Controls.Modals.ProgressBar;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.MessageDisplaySettings.Settings;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using SeltaRio.SyvoVel.ADConnectionsProgress;
 using SeltaRio.SyvoVel.ADScanConfiguration;

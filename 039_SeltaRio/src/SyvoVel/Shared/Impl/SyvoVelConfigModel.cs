@@ -4,7 +4,7 @@
  * model disposes the wrapper.
  */
 using System;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 
 namespace SeltaRio.SyvoVel.Shared.Impl

@@ -9,7 +9,7 @@ using DotNetPLog;
 using SeltaRio.Controls.Base;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.SyvoVel.Shared;
 using SeltaRio.Services.Collectors.SyvoVel;
 using SeltaRio.Utility.Enums;

@@ -1,6 +1,5 @@
 using DocumentFormat.OpenXml.Spreadsheet;
 using SeltaRio.Helper.Excel;
-using SeltaRio.Models.Inventory.Hosts;
 using System;
 
 namespace SeltaRio.Utility.Inventory.Tabs

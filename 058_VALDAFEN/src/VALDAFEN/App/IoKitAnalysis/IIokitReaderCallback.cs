@@ -1,5 +1,3 @@
-using Collector.Common.Plog;
-using DotNetPLog.Siokit.Models;
 using System;
 
 namespace VALDAFEN.App.IoKitAnalysis

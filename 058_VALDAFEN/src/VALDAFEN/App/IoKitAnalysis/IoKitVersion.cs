@@ -14,5 +14,10 @@ namespace VALDAFEN.App.IoKitAnalysis
         /// A plog version 2 file.
         /// </summary>
         Iokit2,
+
+        /// <summary>
+        /// SyvoVel plog data (integer version attribute).
+        /// </summary>
+        SyvoVel,
     }
 }

@@ -1,4 +1,4 @@
-using Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Interfaces;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Digests;
 using Org.BouncyCastle.Crypto.Encodings;

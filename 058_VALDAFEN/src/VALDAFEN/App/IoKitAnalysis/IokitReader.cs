@@ -1,5 +1,5 @@
 using System;
-using Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Interfaces;
 using System.IO;
 using System.IO.Compression;
 
@@ -42,8 +42,8 @@ namespace VALDAFEN.App.IoKitAnalysis
 
                 file.Seek(initialPosition, SeekOrigin.Begin);
 
-                if (firstChar == 'D') // Only D is unencrypted.  Other files are either 
-                    // encrypted or zlib compressed.
+                if (firstChar == 'V') // IOKIT 2 files start with their "VALDAFEN IOKIT" header.
+                    // Other files are IOKIT 1 (XML header and zlib payload).
                 {
                     _iokitReader = new Iokit2Reader(logger, callback, file);
                 }

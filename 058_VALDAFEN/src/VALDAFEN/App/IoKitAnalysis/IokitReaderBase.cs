@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Interfaces;
 
 namespace VALDAFEN.App.IoKitAnalysis
 {

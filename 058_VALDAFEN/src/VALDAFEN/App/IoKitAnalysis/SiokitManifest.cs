@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Interfaces;
 
 namespace VALDAFEN.App.IoKitAnalysis
 {

@@ -6,7 +6,7 @@
 using System;
 using GartaTro.Collector.Common.Interfaces;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Controls.Modals.ProgressBar.Impl {
     public class ProgressBarDesignDataContext : IProgressBarViewModel {

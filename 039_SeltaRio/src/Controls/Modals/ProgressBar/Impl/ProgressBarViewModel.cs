@@ -8,7 +8,7 @@
 using System;
 using GartaTro.Collector.Common.Interfaces;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 namespace SeltaRio.Controls.Modals.ProgressBar.Impl {
     /// <summary>
     ///     A view model for the progress bar window

@@ -1,9 +1,12 @@
 /*
  * Bundles a button's caption, command and disabled flag for binding.
  */
+using System;
+using System.Windows;
 using System.Windows.Input;
+using SeltaRio.Models.Commands;
 
-namespace SeltaRio.Models.ViewModels.Collectors.Shared
+namespace SeltaRio.Utility.CustomObjects
 {
     public class ButtonObject
     {
@@ -21,10 +24,33 @@ namespace SeltaRio.Models.ViewModels.Collectors.Shared
             {
                 Value = disabled
             };
+            UpdatableText = new NotifyObject<string>();
+            Visibility = new NotifyObject<Visibility> { Value = System.Windows.Visibility.Visible };
+        }
+
+        public ButtonObject(Action<object> execute) : this(execute, null)
+        {
+        }
+
+        public ButtonObject(Action<object> execute, Predicate<object> canExecute) : this(false)
+        {
+            SetCommand(execute, canExecute);
+        }
+
+        /// <summary>
+        /// Replaces Command with one that runs execute, enabled while canExecute (when given) holds.
+        /// </summary>
+        public void SetCommand(Action<object> execute, Predicate<object> canExecute = null)
+        {
+            Command = new RelayCommand(canExecute, execute);
         }
 
         public string Title { get; set; }
+        public string Text { get; set; }
+        public string Name { get; set; }
         public ICommand Command { get; set; }
         public NotifyObject<bool> IsDisabled { get; set; }
+        public NotifyObject<string> UpdatableText { get; set; }
+        public NotifyObject<Visibility> Visibility { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace SeltaRio.Models.ViewModels.Collectors.Shared
+namespace SeltaRio.Utility.CustomObjects
 {
     public class NotifyObject<TObject> : INotifyPropertyChanged, IDisposable
     {
@@ -18,6 +18,7 @@ namespace SeltaRio.Models.ViewModels.Collectors.Shared
             {
                 _value = value;
                 NotifyPropertyChanged();
+                OnValueChanged();
             }
         }
 
@@ -29,6 +30,13 @@ namespace SeltaRio.Models.ViewModels.Collectors.Shared
         public void Dispose()
         {
             PropertyChanged = null;
+        }
+
+        /// <summary>
+        /// Called after each set of Value, once the "Value" change is raised.
+        /// </summary>
+        protected virtual void OnValueChanged()
+        {
         }
 
         private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")

@@ -3,7 +3,7 @@
  * The view reads the labels and notes for two choices, binds RunOption to the chosen
  * CollectorRunOutputOptions value, and calls the back, next and cancel commands it is given.
  */
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -1,6 +1,5 @@
 using SeltaRio.Manager;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Components;
 using SeltaRio.Utility.CustomObjects;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -11,6 +11,7 @@ using SeltaRio.Controllers.Windows.Collectors.IBMStorwize;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.Entities;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Base;

@@ -6,7 +6,7 @@ using DotNetPLog;
 using SeltaRio.Controllers.Modals.Workloads;
 using SeltaRio.Controllers.Windows.Collectors.Isilon;
 using SeltaRio.Models.ViewModels.Collectors;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.Entities;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Base;

@@ -18,6 +18,7 @@ using System.Threading;
 using SeltaRio.Models.Classes;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.Entities;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Helper;

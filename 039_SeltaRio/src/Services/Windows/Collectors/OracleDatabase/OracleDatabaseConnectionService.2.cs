@@ -2,7 +2,7 @@ using DotNetPLog;
 using SeltaRio.Controllers.Modals.Workloads;
 using SeltaRio.Controllers.Windows.Collectors.OracleDatabase;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.Collectors.Workloads.Oracle;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Base;

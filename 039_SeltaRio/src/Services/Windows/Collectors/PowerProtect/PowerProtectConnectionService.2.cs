@@ -2,7 +2,7 @@ using SeltaRio.Controllers.Windows.Collectors.PowerProtect;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Models.Classes;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.Entities;
 using SeltaRio.Models.Windows.Collectors.PowerProtect;
 using SeltaRio.Services.Collectors.State;

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Security;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
 using GartaTro.AssetType.Pure.Config;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Helper;

@@ -6,7 +6,6 @@ using SeltaRio.Controls.Windows.Collectors;
 using SeltaRio.Models.Classes;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
 using SeltaRio.Models.ViewModels.Modals.Pure;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Base;

@@ -10,6 +10,7 @@ using SeltaRio.Helper;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Modals.Base;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
 

@@ -1,6 +1,6 @@
 using SeltaRio.Controls.Base;
 using SeltaRio.Helper;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using SeltaRio.Models.ViewModels.Entities;
 using SeltaRio.Resources.Localization;

@@ -1,6 +1,6 @@
 using SeltaRio.Interfaces.Wizard;
 using SeltaRio.Models.ViewModels.Collectors.SyvoVel.ServerDiscovery.Impl;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using GartaTro.AssetType.Hitachi.Discovery;
 using GartaTro.AssetType.PowerMax.Discovery;

@@ -2,7 +2,7 @@ using SeltaRio.Models.Settings;
 using SeltaRio.Resources.Enums;
 using SeltaRio.Services.Shared;
 using SeltaRio.Utility;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using Newtonsoft.Json;
 using SeltaRio.Services.Settings.Sql;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 using SeltaRio.Interfaces.Wizard;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 
 namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.UploadOptions

@@ -1,4 +1,4 @@
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using System.Windows.Input;
 using SeltaRio.Models.ViewModels.Entities;
 

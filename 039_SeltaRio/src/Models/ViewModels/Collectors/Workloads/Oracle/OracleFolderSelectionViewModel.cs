@@ -4,7 +4,7 @@
  * warning text for when no AWR or disk files are found and a message about the optional capacity
  * file. It also shows a confirm-to-proceed option and the selected directory.
  */
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using System.Windows.Input;
 
 namespace SeltaRio.Models.ViewModels.Collectors.Workloads.Oracle

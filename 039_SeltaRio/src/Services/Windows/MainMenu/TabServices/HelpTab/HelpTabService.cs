@@ -2,7 +2,6 @@ using DotNetPLog;
 using SeltaRio.Controllers.Modals.SupportBundle;
 using SeltaRio.Controllers.Windows.MainMenu;
 using SeltaRio.Helper;
-using SeltaRio.Models.Aliases.ButtonConfigs;
 using SeltaRio.Models.ViewModels.Windows.MainMenu;
 using SeltaRio.Models.ViewModels.Windows.MainMenu.TabModel.HelpTab;
 using SeltaRio.Services.Modals.Base;

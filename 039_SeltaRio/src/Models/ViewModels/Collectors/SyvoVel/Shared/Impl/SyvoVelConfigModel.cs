@@ -1,5 +1,5 @@
 using System;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 
 namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.Shared.Impl

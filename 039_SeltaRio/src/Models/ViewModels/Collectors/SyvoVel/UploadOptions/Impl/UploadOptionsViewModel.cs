@@ -1,7 +1,7 @@
 using SeltaRio.Controls.Base;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors.SyvoVel.Shared;
-using SeltaRio.Models.ViewModels.Collectors.Shared;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using DotNetPLog;
 using GartaTro.Collector.Next.Interfaces;

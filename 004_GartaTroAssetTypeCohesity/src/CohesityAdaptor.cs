@@ -24,6 +24,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CohesityProgressDetails = GartaTro.Collector.Cohesity.Utilities.Progress.IProgressDetails;
+using LogLevel = GartaTro.Collector.Cohesity.Utilities.Logging.LogLevel;
 
 namespace GartaTro.AssetType.Cohesity
 {

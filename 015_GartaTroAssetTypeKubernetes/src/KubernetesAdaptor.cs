@@ -313,10 +313,10 @@ namespace GartaTro.AssetType.Kubernetes
             if (File.Exists(user.User.TokenFile))
             {
                var sourceToken = File.ReadAllText(user.User.TokenFile);
-               // The token file text is copied character by character into a SecureString as read,
-               // including any trailing newline. The loaded value replaces Token on the shared
-               // AuthInfo, so the check below sees it.
-               user.User.Token = sourceToken.Aggregate(new SecureString(), (ss, ch) => { ss.AppendChar(ch); return ss; });
+               // The token file text, without its trailing newline, is copied character by character
+               // into a SecureString. The loaded value replaces Token on the shared AuthInfo, so the
+               // check below sees it.
+               user.User.Token = sourceToken.Trim().Aggregate(new SecureString(), (ss, ch) => { ss.AppendChar(ch); return ss; });
             }
             else
             {
@@ -328,8 +328,8 @@ namespace GartaTro.AssetType.Kubernetes
          {            
             if (File.Exists(user.User.ClientCertificate))
             {
-               //Load clientCert into authInfo
-               var sourceClientCert = File.ReadAllText(user.User.ClientCertificate);
+               //Load clientCert into authInfo, base64-encoded like client-certificate-data
+               var sourceClientCert = Convert.ToBase64String(File.ReadAllBytes(user.User.ClientCertificate));
                user.User.ClientCertificateData = sourceClientCert.Aggregate(new SecureString(), (ss, ch) => { ss.AppendChar(ch); return ss; });
             }
             else
@@ -338,8 +338,8 @@ namespace GartaTro.AssetType.Kubernetes
             }
             if (File.Exists(user.User.ClientKey))
             {
-               //Load clientKey into authInfo
-               var sourceClientKey = File.ReadAllText(user.User.ClientKey);
+               //Load clientKey into authInfo, base64-encoded like client-key-data
+               var sourceClientKey = Convert.ToBase64String(File.ReadAllBytes(user.User.ClientKey));
                user.User.ClientKeyData = sourceClientKey.Aggregate(new SecureString(), (ss, ch) => { ss.AppendChar(ch); return ss; });
             }
             else

@@ -30,6 +30,7 @@ using GartaTro.Collector.Rubrik.Collectors.WindowsClusters;
 using GartaTro.Collector.Rubrik.Configurations;
 using GartaTro.Collector.Rubrik.Utilities;
 using GartaTro.Collector.Rubrik.Utilities.Logging;
+using LogLevel = GartaTro.Collector.Rubrik.Utilities.Logging.LogLevel;
 using Newtonsoft.Json.Linq;
 
 using System;

@@ -160,7 +160,7 @@ namespace GartaTro.AssetType.Isilon
             finally
             {
                 //Even if there is a failure we want to report progress like all went well - it should be resilient either way
-                progressReport.Report(100);
+                progressReport.Report(new ProgressDetails(100));
             }
         }
 

@@ -86,7 +86,7 @@ namespace GartaTro.AssetType.PowerStore
 
             // When no connector is passed, one is built from the shared Trace and this
             // configuration.
-            _restClient = restClient ?? new PowerStoreConnector(Trace, _config, null);
+            _restClient = restClient ?? new PowerStoreConnector(Trace, _config);
 
             // _manifestTargetFolder has a field initializer, which runs before this constructor
             // body, so TargetFolder receives the value "Collection" here.
@@ -115,7 +115,7 @@ namespace GartaTro.AssetType.PowerStore
             Enforce.NotNull(_config.Username, nameof(_config.Username));
             Enforce.NotNull(_config.Password, nameof(_config.Password));
 
-            _restClient = restClient ?? new PowerStoreConnector(Trace, _config, null);
+            _restClient = restClient ?? new PowerStoreConnector(Trace, _config);
 
             TargetFolder = _manifestTargetFolder;
             // The provider is stored as given, including null when the argument is omitted.
@@ -713,7 +713,7 @@ namespace GartaTro.AssetType.PowerStore
                     // before the retry.
                     AddWarning(1,
                                         "Warnings",
-                                        AssetAdaptorCollectionWarningSeverity.Warning,
+                                        AssetAdaptorCollectionWarningSeverity.Medium,
                                         reasonOfFailure, _config.Host);
                     // The window ends ten minutes before the current UTC time and starts 24 hours
                     // earlier. Both bounds are sent as round-trip "o" timestamps.

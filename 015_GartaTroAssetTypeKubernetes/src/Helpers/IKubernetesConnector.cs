@@ -17,6 +17,6 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             string uri,
             IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken,
-            bool optional);
+            bool optional = true);
     }
 }

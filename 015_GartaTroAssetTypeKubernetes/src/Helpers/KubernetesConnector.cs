@@ -2,7 +2,6 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
 {
     #region usings
 
-    using GartaTro.AssetType.Kubernetes.DataModel.Base;
     using GartaTro.AssetType.Kubernetes.Config;
     using GartaTro.AssetType.Kubernetes.Exceptions;
     using GartaTro.Collector.Common.Helper;
@@ -132,9 +131,9 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             HttpClientHandler clientHandler = null;
             if (this._config.NamedAuthInfo.User.Token?.Length > 0)
             {
-                clientHandler = new WebRequestHandler()
+                clientHandler = new HttpClientHandler()
                 {
-                    ServerCertificateValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
+                    ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
                     {
                         return _config.IgnoreServerCertificateErrors || policyErrors == SslPolicyErrors.None;
                     }

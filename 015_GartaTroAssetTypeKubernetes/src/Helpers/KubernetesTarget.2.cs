@@ -1,16 +1,13 @@
 using AutoMapper;
-using GartaTro.AssetType.Kubernetes.Collectors;
 using GartaTro.AssetType.Kubernetes.Config;
-using GartaTro.AssetType.Kubernetes.Converters;
 using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.PersistentVolumes;
+using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumes;
 using GartaTro.AssetType.Kubernetes.Exceptions;
 using GartaTro.AssetType.Kubernetes.Models;
 using GartaTro.Collector.Common;
 using GartaTro.Collector.Common.Exceptions;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Progress;
-using GartaTro.Collector.Next.CredentialProviders;
 using System;
 using System.Linq;
 using System.Threading;
@@ -44,7 +41,8 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 };
                 try
                 {
-                    _connector = _connector ?? new KubernetesConnector(_trace, c);
+                    // Each user gets its own connection; only a connector handed to the constructor is kept.
+                    _connector = _connector == null || _connector is KubernetesConnector ? new KubernetesConnector(_trace, c) : _connector;
                 }
                 catch (OperationCanceledException e)
                 {

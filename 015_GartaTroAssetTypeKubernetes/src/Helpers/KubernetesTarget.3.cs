@@ -1,10 +1,11 @@
 using GartaTro.AssetType.Kubernetes.Config;
 using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Kubernetes.DataModel.Helpers;
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.NodeStats;
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.Nodes;
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.Pods;
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.StatefulSets;
+using GartaTro.AssetType.Ssh.DataModel.Kubernetes.NodeStats;
+using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Nodes;
+using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Pods;
+using GartaTro.AssetType.Ssh.DataModel.Kubernetes.StatefulSets;
+using Volume = GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.Pods.Volume;
 using GartaTro.AssetType.Kubernetes.Models;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;

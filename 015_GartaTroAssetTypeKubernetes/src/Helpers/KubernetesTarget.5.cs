@@ -10,40 +10,22 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Collector.Common.Enum;
-using Collector.Common.File;
 using Collector.Common.Interfaces;
 using Collector.Common.Progress;
 
 using Config;
 
 using DataModel.DomainModels;
-using DataModel.JsonSourceModels;
-using DataModel.JsonSourceModels.Deployments;
-using DataModel.JsonSourceModels.Node;
-using DataModel.JsonSourceModels.Operators;
-using DataModel.JsonSourceModels.Pod;
 
-using DataModel.Enum;
 
 using ExcelGeneration;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using DataModel.Helpers;
-using DataModel.JsonSourceModels.Namespace;
-using DataModel.JsonSourceModels.VirtualMachines;
-using DataModel.JsonSourceModels.DataVolumes;
-using DataModel.JsonSourceModels.DaemonSets;
-using DataModel.JsonSourceModels.VirtualMachineInstances;
-using DataModel.JsonSourceModels.VirtualMachineInstanceReplicaSets;
-using DataModel.JsonSourceModels.StorageClasses;
-using DataModel.JsonSourceModels.VirtualMachineInstanceMigrations;
-using DataModel.JsonSourceModels.ReplicatSets;
-using DataModel.JsonSourceModels.ScaleIoVolumes;
-using DataModel.JsonSourceModels.VolumeSnapshotClasses;
-using DataModel.JsonSourceModels.VolumeSnapshotsContent;
-using DataModel.JsonSourceModels.VolumeSnapshots;
-using DataModel.JsonSourceModels.PersistentVolumeClaims;
+using Ssh.DataModel.Kubernetes.StorageClasses;
+using Ssh.DataModel.Kubernetes.VolumeSnapshotsContent;
+using Ssh.DataModel.Kubernetes.VolumeSnapshots;
 
 public partial class KubernetesTarget
 {
@@ -269,7 +251,7 @@ public partial class KubernetesTarget
             _inventory.VolumeSnapshots = volumeSnapshots;
         }
 
-        private void GetKubernetesIscsiDiskPersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        private void GetKubernetesIscsiDiskPersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             // For a null or empty input list, the method returns before logging START and leaves
             // the inventory untouched.
@@ -327,7 +309,7 @@ public partial class KubernetesTarget
             }
         }
 
-        private void GetKubernetesGlusterFsPersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        private void GetKubernetesGlusterFsPersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             // For a null or empty input list, the method returns before logging and leaves the
             // inventory untouched.
@@ -378,7 +360,7 @@ public partial class KubernetesTarget
             }
         }
 
-        private void GetKubernetesFlockerPersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        private void GetKubernetesFlockerPersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             // For a null or empty input list, the method returns before logging and leaves the
             // inventory untouched.
@@ -429,7 +411,7 @@ public partial class KubernetesTarget
             }
         }
 
-        private void GetKubernetesFlexVolumePersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        private void GetKubernetesFlexVolumePersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             // For a null or empty input list, the method returns before logging and leaves the
             // inventory untouched.

@@ -8,7 +8,7 @@ using System.Threading;
 using AutoMapper;
 using GartaTro.AssetType.Kubernetes.Config;
 using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
-using GartaTro.AssetType.Kubernetes.DataModel.JsonSourceModels.Nodes;
+using GartaTro.AssetType.Ssh.DataModel.Kubernetes.Nodes;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.ExcelGeneration;
 using Newtonsoft.Json;
@@ -19,7 +19,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
     {
         #region Get Kubernetes Persistent Volume Type Data
 
-        private void GetKubernetesAzureDiskPersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items,
+        private void GetKubernetesAzureDiskPersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items,
             string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any()) return;
@@ -70,7 +70,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             }
         }
         
-        private void GetKubernetesAzureFilePersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items,
+        private void GetKubernetesAzureFilePersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items,
             string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any()) return;
@@ -117,7 +117,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             }
         }
 
-        private void GetKubernetesPortworxVolumePersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items,
+        private void GetKubernetesPortworxVolumePersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items,
             string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any()) return;
@@ -165,7 +165,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             }
         }
 
-        private void GetKubernetesQuobyteVolumePersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items,
+        private void GetKubernetesQuobyteVolumePersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items,
             string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any()) return;
@@ -215,7 +215,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             }
         }
         
-        private void GetKubernetesRbdVolumePersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items,
+        private void GetKubernetesRbdVolumePersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items,
             string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any()) return;
@@ -264,7 +264,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             }
         }
         
-        private void GetKubernetesScaleIOVolumePersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items,
+        private void GetKubernetesScaleIOVolumePersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items,
             string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any()) return;
@@ -317,7 +317,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             }
         }
         
-        private void GetKubernetesStorageOsVolumePersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items,
+        private void GetKubernetesStorageOsVolumePersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items,
             string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any()) return;

@@ -9,7 +9,6 @@ using GartaTro.AssetType.Kubernetes.Config;
 using GartaTro.AssetType.Kubernetes.DataModel;
 using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Kubernetes.DataModel.Helpers;
-using GartaTro.Collector.Common.Config;
 using GartaTro.Collector.Common.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -22,7 +21,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
         /// Builds AWS EBS volume records from the listed PV items and replaces the AWS EBS
         /// inventory list with them. The progress and cancellation arguments are not read here.
         /// </summary>
-        private void GetKubernetesAwsEbsPersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        private void GetKubernetesAwsEbsPersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             // A null or empty list returns before logging, so the existing inventory list stays
             // untouched.
@@ -55,7 +54,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     {
                         persistentVolume.VolumeSource = "awsElasticBlockStore";
                         persistentVolume.FsType = item.Spec?.AwsElasticBlockStore?.FsType;
-                        persistentVolume.Partition = item.Spec?.AwsElasticBlockStore?.Partition;
+                        persistentVolume.Partition = item.Spec?.AwsElasticBlockStore?.Partition ?? 0;
                         persistentVolume.ReadOnly = item.Spec?.AwsElasticBlockStore?.ReadOnly;
                         persistentVolume.VolumeId = item.Spec?.AwsElasticBlockStore?.VolumeId;
                     }
@@ -79,7 +78,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
         /// Same flow as the AWS EBS method, but for vSphere volumes and the
         /// VSpherePersistentVolumes list.
         /// </summary>
-        private void GetKubernetesVSpherePersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        private void GetKubernetesVSpherePersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any())
             {
@@ -125,7 +124,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
         /// <summary>
         /// Same flow as the AWS EBS method, but for CSI volumes and the CsiPersistentVolumes list.
         /// </summary>
-        private void GetKubernetesCsiPersistentVolumes(List<DataModel.JsonSourceModels.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        private void GetKubernetesCsiPersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             if (items == null || !items.Any())
             {
@@ -176,7 +175,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
         /// Copies the fields shared by all PV types into a new T. The caller fills in the
         /// type-specific fields.
         /// </summary>
-        private T GetPersistentVolume<T>(string cluster, DataModel.JsonSourceModels.PersistentVolumes.Item source) where T: KubernetesPersistentVolume, new()
+        private T GetPersistentVolume<T>(string cluster, Ssh.DataModel.Kubernetes.PersistentVolumes.Item source) where T: KubernetesPersistentVolume, new()
         {
             var result = new T();
             result.PersistentVolumeName = source.Metadata?.Name;
@@ -190,7 +189,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             result.VolumeMode = source.Spec?.VolumeMode;
             result.Phase = source.Status?.Phase;
             // The capacity string is passed with GB and Byte units for conversion to a byte count.
-            result.CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source?.Spec?.Capacity?.Storage?.Value, GartaTro.Collector.Common.Enum.StorageSizeUnit.GB,GartaTro.Collector.Common.Enum.StorageSizeUnit.Byte);
+            result.CapacityBytes = KubernetesHelpers.GetSizeValueFromString(source?.Spec?.Capacity?.Storage, GartaTro.Collector.Common.Enum.StorageSizeUnit.GB,GartaTro.Collector.Common.Enum.StorageSizeUnit.Byte);
             result.StorageClassName = source.Spec?.StorageClassName;
             result.ReclaimPolicy = source.Spec?.PersistentVolumeReclaimPolicy;
             result.Pvc = source.Spec?.ClaimRef?.Name;

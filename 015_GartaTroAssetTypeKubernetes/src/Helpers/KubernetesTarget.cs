@@ -1,11 +1,8 @@
 using GartaTro.AssetType.Kubernetes.Config;
 using GartaTro.AssetType.Kubernetes.DataModel;
 using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
-using GartaTro.AssetType.Kubernetes.Helpers.Settings;
-using GartaTro.AssetType.Kubernetes.Mappers;
 using GartaTro.AssetType.Kubernetes.Models;
 using GartaTro.Collector.Common.Interfaces;
-using GartaTro.Collector.Next.Health;
 using GartaTro.ExcelGeneration.Helpers;
 using System;
 using System.Linq.Expressions;

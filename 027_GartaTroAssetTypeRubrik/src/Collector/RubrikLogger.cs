@@ -1,6 +1,7 @@
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;
 using GartaTro.Collector.Rubrik.Utilities.Logging;
+using LogLevel = GartaTro.Collector.Rubrik.Utilities.Logging.LogLevel;
 using Newtonsoft.Json;
 using System;
 

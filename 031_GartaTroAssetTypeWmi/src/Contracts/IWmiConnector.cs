@@ -1,4 +1,4 @@
-using Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Interfaces;
 using GartaTro.AssetType.Wmi.Model;
 using Newtonsoft.Json.Linq;
 using System;

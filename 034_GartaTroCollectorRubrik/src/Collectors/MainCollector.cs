@@ -5,30 +5,16 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.Collector.Rubrik.Configurations;
-using GartaTro.Collector.Rubrik.Collectors.Database.Cassandra;
-using GartaTro.Collector.Rubrik.Collectors.Database.MongoDB;
-using GartaTro.Collector.Rubrik.Collectors.Database.Oracle;
-using GartaTro.Collector.Rubrik.Collectors.Database.SapHana;
 using GartaTro.Collector.Rubrik.Collectors.Events;
-using GartaTro.Collector.Rubrik.Collectors.Host;
-using GartaTro.Collector.Rubrik.Collectors.JobMonitoring;
-using GartaTro.Collector.Rubrik.Collectors.ManagedVolume.ServiceRequest;
-using GartaTro.Collector.Rubrik.Collectors.Nodes;
-using GartaTro.Collector.Rubrik.Collectors.Nutanix;
-using GartaTro.Collector.Rubrik.Collectors.PhysicalConfig;
-using GartaTro.Collector.Rubrik.Collectors.Summary;
 using GartaTro.Collector.Rubrik.Collectors.EvteTo;
 using GartaTro.Collector.Rubrik.Collectors.VolumeGroups;
 using GartaTro.Collector.Rubrik.Collectors.WindowsClusters;
 using GartaTro.Collector.Rubrik.Models;
-using GartaTro.Collector.Rubrik.Sdk;
 using GartaTro.Collector.Rubrik.Utilities;
 using GartaTro.Collector.Rubrik.Utilities.Logging;
-using GartaTro.Collector.Rubrik.Utilities.ProductList;
 using GartaTro.Collector.Rubrik.Utilities.Progress;
 using GartaTro.Collector.Rubrik.Collectors.UnmanagedObjects;
 using GartaTro.Collector.Rubrik.Collectors.ConfigHistory;
-using GartaTro.Collector.Rubrik.Collectors.Azure;
 
 namespace GartaTro.Collector.Rubrik.Collectors
 {

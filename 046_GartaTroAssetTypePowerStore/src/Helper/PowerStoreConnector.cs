@@ -48,13 +48,13 @@ namespace GartaTro.AssetType.PowerStore.Helper
 
             this._cookieContainer = new CookieContainer();
 
-            WebRequestHandler handler = new WebRequestHandler()
+            HttpClientHandler handler = new HttpClientHandler()
             {
                 CookieContainer = _cookieContainer
             };
 
-            handler.ServerCertificateValidationCallback = (object httpRequestMessage,
-                                                           X509Certificate cert,
+            handler.ServerCertificateCustomValidationCallback = (HttpRequestMessage httpRequestMessage,
+                                                           X509Certificate2 cert,
                                                            X509Chain cetChain,
                                                            System.Net.Security.SslPolicyErrors policyErrors) =>
             {
@@ -70,7 +70,7 @@ namespace GartaTro.AssetType.PowerStore.Helper
             // outside ASCII become '?'.
             this._httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(
                 "Basic",
-                Convert.ToBase64String(Encoding.ASCII.GetBytes($"{config.Username}:{config.Password}")));
+                Convert.ToBase64String(Encoding.ASCII.GetBytes($"{config.Username}:{new NetworkCredential(string.Empty, config.Password).Password}")));
         }
 
         private void RemoveCookies()

@@ -1,9 +1,8 @@
-using GartaTro.Collector.Rubrik.Collectors.Database.Http;
-using GartaTro.Collector.Rubrik.Collectors.Database.Oracle;
 using GartaTro.Collector.Rubrik.Configurations;
 using GartaTro.Collector.Rubrik.Models;
 using GartaTro.Collector.Rubrik.Utilities.Logging;
 using GartaTro.Collector.Rubrik.Utilities.Progress;
+using GartaTro.Collector.Rubrik.Utilities;
 using System.Threading;
 using System.Threading.Tasks;
 

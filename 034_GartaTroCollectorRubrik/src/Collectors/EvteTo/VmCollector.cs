@@ -6,6 +6,7 @@ using GartaTro.Collector.Rubrik.Configurations;
 using GartaTro.Collector.Rubrik.Models;
 using GartaTro.Collector.Rubrik.Utilities.Logging;
 using GartaTro.Collector.Rubrik.Utilities.Progress;
+using GartaTro.Collector.Rubrik.Utilities;
 using Newtonsoft.Json.Linq;
 using static GartaTro.Collector.Rubrik.Collectors.RubrikResourceType;
 

@@ -2,6 +2,7 @@ using GartaTro.Collector.Rubrik.Configurations;
 using GartaTro.Collector.Rubrik.Models;
 using GartaTro.Collector.Rubrik.Utilities.Logging;
 using GartaTro.Collector.Rubrik.Utilities.Progress;
+using GartaTro.Collector.Rubrik.Utilities;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;

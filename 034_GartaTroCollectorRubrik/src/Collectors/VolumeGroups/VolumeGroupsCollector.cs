@@ -5,6 +5,7 @@ using GartaTro.Collector.Rubrik.Configurations;
 using GartaTro.Collector.Rubrik.Models;
 using GartaTro.Collector.Rubrik.Utilities.Logging;
 using GartaTro.Collector.Rubrik.Utilities.Progress;
+using GartaTro.Collector.Rubrik.Utilities;
 
 namespace GartaTro.Collector.Rubrik.Collectors.VolumeGroups
 {

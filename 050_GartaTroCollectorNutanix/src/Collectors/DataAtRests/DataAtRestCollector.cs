@@ -2,7 +2,9 @@ namespace GartaTro.Collector.Nutanix.Collectors.DataAtRests;
 
 using Clients;
 using Configurations;
+using Constants;
 using Models;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Diagnostics.CodeAnalysis;
 using Utilities;
@@ -25,7 +27,7 @@ public class DataAtRestCollector(Config config, ILogger logger, IClientFactory c
     public override async Task<DataAtRestResponse> InvokeAsync(ProgressParameters progressParameters, bool collectStats, CancellationToken cancellationToken) {
         // A disabled endpoint leaves Encryption null, which keeps "not collected" apart from the
         // empty object left by a caught failure.
-        var encryptionInformation = IsEnabled(Endpoints.DataAtRestEncryptionEndpoint) ? await GetEncryptionAsync(progressParameters, cancellationToken) : null;
+        var encryptionInformation = IsEnabled(Endpoints.DataAtRest_GetEncryption) ? await GetEncryptionAsync(progressParameters, cancellationToken) : null;
 
         return new DataAtRestResponse() { Encryption = encryptionInformation };
     }
@@ -44,10 +46,10 @@ public class DataAtRestCollector(Config config, ILogger logger, IClientFactory c
 
             // The suffix marks this step in the progress output and matches the log text above.
             ReportProgress(progressParameters, " (Encryption)");
-            var prameters = GetQueryParameters(Endpoints.DataAtRestEncryptionEndpoint, null);
+            var prameters = GetQueryParameters(Endpoints.DataAtRest_GetEncryption, null);
             // The encryption status is one object, so no pagination filter is passed.
-            jObjectResult = await ClientFactory.CallApiAsync($"{NutanixAgent.API}{Endpoints.DataAtRestEncryptionEndpoint}", cancellationToken, prameters).To<JObject>();
-            Logger.Log(LogLevel.Debug, $"{Endpoints.DataAtRestEncryptionEndpoint} {string.Join(",", JsonConvert.SerializeObject(jObjectResult))}");
+            jObjectResult = await ClientFactory.CallApiAsync($"{Endpoints.BaseUriV2}{Endpoints.DataAtRest_GetEncryption}", cancellationToken, prameters).To<JObject>();
+            Logger.Log(LogLevel.Debug, $"{Endpoints.DataAtRest_GetEncryption} {string.Join(",", JsonConvert.SerializeObject(jObjectResult))}");
             // One object counts as one item, and a null from the call counts as zero.
             logger.Completed(jObjectResult == null ? 0 : 1);
         }, null).ConfigureAwait(false);
@@ -60,6 +62,6 @@ public class DataAtRestCollector(Config config, ILogger logger, IClientFactory c
     [ExcludeFromCodeCoverage]
     public override int GetTotalActiveEndpoints() {
         // Single endpoint, so the total is 0 or 1.
-        return !IsEnabled(Endpoints.DataAtRestEncryptionEndpoint) ? 0 : 1;
+        return !IsEnabled(Endpoints.DataAtRest_GetEncryption) ? 0 : 1;
     }
 }

@@ -2,7 +2,9 @@ namespace GartaTro.Collector.Nutanix.Collectors.Disks;
 
 using Clients;
 using Configurations;
+using Constants;
 using Models;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Diagnostics.CodeAnalysis;
 using Utilities;
@@ -24,7 +26,7 @@ public class DisksCollector(Config config, ILogger logger, IClientFactory client
     public override async Task<DisksResponse> InvokeAsync(ProgressParameters progressParameters, bool collectStats, CancellationToken cancellationToken) {
         // When the endpoint is disabled, Disks is null, which differs from the empty list returned
         // after a failed call.
-        var disksInformation = IsEnabled(Endpoints.DisksEndpoint) ? await GetDisksAsync(progressParameters, cancellationToken) : null;
+        var disksInformation = IsEnabled(Endpoints.Disks_GetDisks) ? await GetDisksAsync(progressParameters, cancellationToken) : null;
 
         return new DisksResponse() { Disks = disksInformation };
     }
@@ -44,9 +46,9 @@ public class DisksCollector(Config config, ILogger logger, IClientFactory client
             ReportProgress(progressParameters);
             // Paged with the configured page-count filter, and the call hands back all disks as
             // one list.
-            var prameters = GetQueryParameters(Endpoints.DisksEndpoint, Config.PageCountPaginationFilter);
-            jObjectResult = await ClientFactory.CallApiWithPaginationAsync($"{NutanixAgent.API}{Endpoints.DisksEndpoint}", prameters, cancellationToken);
-            Logger.Log(LogLevel.Debug, $"{Endpoints.DisksEndpoint} {JsonConvert.SerializeObject(jObjectResult)}");
+            var prameters = GetQueryParameters(Endpoints.Disks_GetDisks, Config.PageCountPaginationFilter);
+            jObjectResult = await ClientFactory.CallApiWithPaginationAsync($"{Endpoints.BaseUriV2}{Endpoints.Disks_GetDisks}", prameters, cancellationToken);
+            Logger.Log(LogLevel.Debug, $"{Endpoints.Disks_GetDisks} {JsonConvert.SerializeObject(jObjectResult)}");
             // Counts disks, one per returned object.
             logger.Completed(jObjectResult.Count);
         }, null).ConfigureAwait(false);
@@ -59,6 +61,6 @@ public class DisksCollector(Config config, ILogger logger, IClientFactory client
     [ExcludeFromCodeCoverage]
     public override int GetTotalActiveEndpoints() {
         // Single endpoint, so the total is 0 or 1.
-        return !IsEnabled(Endpoints.DisksEndpoint) ? 0 : 1;
+        return !IsEnabled(Endpoints.Disks_GetDisks) ? 0 : 1;
     }
 }

@@ -9,7 +9,6 @@ using GartaTro.Collector.Nutanix.Clients;
 using GartaTro.Collector.Nutanix.Configurations;
 using GartaTro.Collector.Nutanix.Models;
 using GartaTro.Collector.Nutanix.Utilities;
-using GartaTro.Collector.Nutanix.Utilities.Constants;
 using Newtonsoft.Json.Linq;
 using GartaTro.Collector.Nutanix.Utilities.Extensions;
 using GartaTro.Collector.Nutanix.Utilities.Progress;

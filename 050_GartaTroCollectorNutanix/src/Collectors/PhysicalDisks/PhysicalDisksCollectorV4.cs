@@ -10,7 +10,6 @@ using GartaTro.Collector.Nutanix.Clients;
 using GartaTro.Collector.Nutanix.Configurations;
 using GartaTro.Collector.Nutanix.Models;
 using GartaTro.Collector.Nutanix.Utilities;
-using GartaTro.Collector.Nutanix.Utilities.Constants;
 using Newtonsoft.Json.Linq;
 using GartaTro.Collector.Nutanix.Utilities.Extensions;
 using System.Collections.Generic;

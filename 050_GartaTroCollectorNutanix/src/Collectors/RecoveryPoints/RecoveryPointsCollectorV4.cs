@@ -65,7 +65,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.RecoveryPoints
 
                         // Extra parameters are null, so the request starts from the configured
                         // page-count pagination filter alone.
-                        var queryParameters = Config.PageCountPaginationFilter.MergeQueryParameters(null);
+                        var queryParameters = QueryParameterHelper.MergeQueryParameters(Config.PageCountPaginationFilter, null);
 
                         // Paging is left to CallApiWithPaginationAsync, which starts from the
                         // filter parameters above and returns the items as one list.

@@ -1,6 +1,5 @@
 using GartaTro.Collector.Nutanix.Clients;
 using GartaTro.Collector.Nutanix.Configurations;
-using GartaTro.Collector.Nutanix.Exceptions.ApiExceptions;
 using GartaTro.Collector.Nutanix.Models;
 using GartaTro.Collector.Nutanix.Utilities;
 using GartaTro.Collector.Nutanix.Utilities.Extensions;
@@ -55,7 +54,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.V1VirtualDisks
 
                     Logger.Log(LogLevel.Debug, $"/virtual_disks {string.Join(",", JsonConvert.SerializeObject(V1VirtualDisks))}");
 
-                    loggerScope.Completed(resultCount: V1VirtualDisks.Count);
+                    loggerScope.Completed(V1VirtualDisks.Count);
                 }
             }).ConfigureAwait(false);
 

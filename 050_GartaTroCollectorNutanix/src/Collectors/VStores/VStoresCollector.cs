@@ -43,7 +43,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.VStores
             // Starts as a fresh instance so the return below still has an object to read if the
             // lambda ends without assigning the call's result.
             var jObjectResult = new CommonPaginationResult();
-            await HandleExceptionAsync("Error gathering the " + ResourceType.Description + ".", Status.StatusType.Warning, async () =>
+            await HandleExceptionAsync("Error gathering the " + ResourceType.Description + ".", Utilities.Status.StatusType.Warning, async () =>
             {
                 using (var loggingScope = new LoggerScope(Logger, LogLevel.Info, $"Collecting {ResourceType.Description}."))
                 {

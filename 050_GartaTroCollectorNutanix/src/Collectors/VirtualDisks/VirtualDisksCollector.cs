@@ -13,6 +13,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.Collector.Nutanix.Clients;
 using GartaTro.Collector.Nutanix.Configurations;
+using GartaTro.Collector.Nutanix.Constants;
 using GartaTro.Collector.Nutanix.Models;
 using GartaTro.Collector.Nutanix.Utilities;
 using GartaTro.Collector.Nutanix.Utilities.Extensions;
@@ -36,14 +37,14 @@ namespace GartaTro.Collector.Nutanix.Collectors.VirtualDisks
         {
             // A disabled list endpoint gives null here, and the null also turns off the stats
             // phase below.
-            var virtualDisks = IsEnabled(NutanixApiPath.VirtualDisks)
+            var virtualDisks = IsEnabled(Endpoints.VirtualDisks_GetVirtualDisks)
                 ? await GetVirtualDisksAsync(progressParameters, cancellationToken)
                 : null;
 
             // Stats need three things: the stats endpoint enabled, a fetched list and
             // collectStats. The task is awaited in the initializer right away, so the two phases
             // run one after the other.
-            var statsTask = (IsEnabled(NutanixApiPath.VirtualDisksStats) && virtualDisks != null && collectStats)
+            var statsTask = (IsEnabled(Endpoints.VirtualDisks_GetStats) && virtualDisks != null && collectStats)
                 ? GetStatsAsync(virtualDisks.ExtractUuid(), progressParameters, cancellationToken)
                 : null;
            
@@ -71,10 +72,10 @@ namespace GartaTro.Collector.Nutanix.Collectors.VirtualDisks
 
                     // The endpoint's query parameters are combined with the configured page-count
                     // filter, and the paginated call returns a single list of items.
-                    var queryParams = GetQueryParameters(NutanixApiPath.VirtualDisks, Config.PageCountPaginationFilter);
-                    virtualDisks = await ClientFactory.CallApiWithPaginationAsync(NutanixApiPath.BaseUrl + NutanixApiPath.VirtualDisks, queryParams, cancellationToken, true);
+                    var queryParams = GetQueryParameters(Endpoints.VirtualDisks_GetVirtualDisks, Config.PageCountPaginationFilter);
+                    virtualDisks = await ClientFactory.CallApiWithPaginationAsync(Endpoints.BaseUriV2 + Endpoints.VirtualDisks_GetVirtualDisks, queryParams, cancellationToken, true);
 
-                    Logger.Log(Utilities.Logging.LogLevel.Debug, $"{NutanixApiPath.VirtualDisks} " + string.Join(",", JsonConvert.SerializeObject(virtualDisks)));
+                    Logger.Log(Utilities.Logging.LogLevel.Debug, $"{Endpoints.VirtualDisks_GetVirtualDisks} " + string.Join(",", JsonConvert.SerializeObject(virtualDisks)));
 
                     loggerScope.Completed(virtualDisks.Count);
                 }
@@ -101,7 +102,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.VirtualDisks
 
                     // One request is made for each dictionary returned here. For example, 10 disks
                     // and 3 dictionaries give 30 parallel requests.
-                    var queryParams = CreateMetricsDictionaries(NutanixApiPath.VirtualDisksStats);
+                    var queryParams = CreateMetricsDictionaries(Endpoints.VirtualDisks_GetStats);
 
                     await HandleExceptionAsync($"Error processing the {ResourceType.Description} (Stats).", StatusType.Warning, async () =>
                     {
@@ -115,8 +116,8 @@ namespace GartaTro.Collector.Nutanix.Collectors.VirtualDisks
                                 taskList.Add(Task.Run(() => HandleExceptionAsync($"Error processing the {ResourceType.Description} (Stats).", 
                                                                                  StatusType.Warning, async () =>
                                 {
-                                    var response = await ClientFactory.CallApiAsync($"{NutanixApiPath.BaseUrl}" +
-                                                                                    $"{NutanixApiPath.VirtualDisksStats.Replace("{uuid}", id)}", cancellationToken, metric)
+                                    var response = await ClientFactory.CallApiAsync($"{Endpoints.BaseUriV2}" +
+                                                                                    $"{Endpoints.VirtualDisks_GetStats.Replace("{uuid}", id)}", cancellationToken, metric)
                                         .To<InnerStats>();
 
                                     // Tags the reply with its disk UUID, which the merge at the
@@ -125,7 +126,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.VirtualDisks
                                     stats.Add(response);
 
                                     Logger.Log(Utilities.Logging.LogLevel.Debug,
-                                                $"{NutanixApiPath.VirtualDisksStats} {JsonConvert.SerializeObject(response)}.");
+                                                $"{Endpoints.VirtualDisks_GetStats} {JsonConvert.SerializeObject(response)}.");
                                 }), cancellationToken));
                             }
                         }
@@ -147,6 +148,6 @@ namespace GartaTro.Collector.Nutanix.Collectors.VirtualDisks
         #endregion
 
         [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-        public override int GetTotalActiveEndpoints() => (IsEnabled(NutanixApiPath.VirtualDisks) ? 1 : 0) + (IsEnabled(NutanixApiPath.VirtualDisksStats) ? 1 : 0);
+        public override int GetTotalActiveEndpoints() => (IsEnabled(Endpoints.VirtualDisks_GetVirtualDisks) ? 1 : 0) + (IsEnabled(Endpoints.VirtualDisks_GetStats) ? 1 : 0);
     }
 }

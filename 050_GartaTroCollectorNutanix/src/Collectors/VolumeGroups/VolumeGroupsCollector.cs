@@ -48,7 +48,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.VolumeGroups
             // Created in advance so the final return has an instance to read if the lambda ends
             // without assigning it.
             var jObjectResult = new CommonPaginationResult();
-            await HandleExceptionAsync("Error gathering the " + ResourceType.Description + ".", Status.StatusType.Warning,
+            await HandleExceptionAsync("Error gathering the " + ResourceType.Description + ".", Utilities.Status.StatusType.Warning,
                 async () =>
                 {
                     using (var loggingScope =

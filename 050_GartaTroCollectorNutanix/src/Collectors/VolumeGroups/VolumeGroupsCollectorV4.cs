@@ -12,7 +12,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static GartaTro.Collector.Nutanix.Utilities.Progress.ProgressReporter;
 using GartaTro.Collector.Nutanix.Models;
 using GartaTro.Collector.Nutanix.Clients;
 using GartaTro.Collector.Nutanix.Configurations;

@@ -1,0 +1,58 @@
+/*
+ * Written for this build from its subclasses (Aggregate/Custom/Debug/FileLogger), after the same
+ * class in the Cohesity and Nutanix collector libraries: drops messages below the minimum level,
+ * adds a timestamp and hands the line to the subclass's LogInternal.
+ */
+using System;
+using System.Diagnostics.CodeAnalysis;
+using Newtonsoft.Json;
+
+namespace GartaTro.Collector.Rubrik.Utilities.Logging
+{
+    [ExcludeFromCodeCoverage]
+    public abstract class LoggerBase : ILogger
+    {
+        private readonly LogLevel _minimumLogLevel;
+
+        protected LoggerBase(LogLevel minimumLogLevel)
+        {
+            _minimumLogLevel = minimumLogLevel;
+        }
+
+        protected abstract void LogInternal(string message);
+
+        public virtual void Log(LogLevel logLevel, string message)
+        {
+            Guard.ArgumentIsNotNull(message, nameof(message));
+            if (logLevel < _minimumLogLevel)
+            {
+                return;
+            }
+
+            var offset = TimeZoneInfo.Local.BaseUtcOffset;
+            LogInternal($"{DateTime.Now:s}{offset.Hours:00}:{offset.Minutes:00} {message}");
+        }
+
+        public void Log(LogLevel logLevel, object data)
+        {
+            Guard.ArgumentIsNotNull(data, nameof(data));
+            Log(logLevel, data.GetType().FullName + ": " + JsonConvert.SerializeObject(data));
+        }
+
+        public void Log(LogLevel logLevel, Exception exception)
+        {
+            Guard.ArgumentIsNotNull(exception, nameof(exception));
+            Log(logLevel, exception.ToString());
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+}

@@ -938,7 +938,7 @@ namespace GartaTro.AssetType.Unity
 
             // Archive names are recorded with the TargetFolder prefix and the serial number,
             // matching the names of the copied entries.
-            _collectionObject["UnityCollection"]["Archives"] = JToken.FromObject(selectedArchives?.Select(x => new { Name = TargetFolder + "/" + _assetInfo.SerialNumber + x.Name, x.StartTime, x.EndTime }));
+            _collectionObject["UnityCollection"]["Archives"] = JToken.FromObject(selectedArchives?.Select(x => new { Name = TargetFolder + "/" + _assetInfo.SerialNumber + x.Name, x.StartTime, x.EndTime }) ?? Enumerable.Empty<object>());
 
             string jsonContent = JsonConvert.SerializeObject(_collectionObject);
             // The JSON is added last, after the archive list and the duration are final.

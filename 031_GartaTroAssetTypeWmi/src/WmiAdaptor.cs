@@ -15,7 +15,7 @@ using GartaTro.Collector.Next.Manifest;
 using GartaTro.AssetType.Wmi.Configuration;
 using GartaTro.AssetType.Wmi.Connector;
 using GartaTro.AssetType.Wmi.Contracts;
-using GartaTro.AssetType.Wmi.Model;
+using GartaTro.AssetType.Wmi.DataModel;
 using GartaTro.AssetType.Wmi.Utilities;
 using Newtonsoft.Json.Linq;
 using Resources = GartaTro.AssetType.Wmi.Resources;
@@ -31,7 +31,7 @@ namespace GartaTro.AssetType.Wmi
         description: "GartaTro Collector asset type collector implementation for Wmi",
         flags: AdaptorFlag.None,
         assemblyPath: null,
-        information:"{'ConfigClass':'GartaTro.AssetType.Wmi.Configuration.WmiConfig, GartaTro.AssetType.Wmi, Version=1.0.0.0', \r\n                       'GatherTypes':[{'GatherType':'config', 'OptionsClass': null}],\r\n                       'QueryTypes':[{'QueryType':'wmiQuery', \r\n                                      'OptionsClass': 'GartaTro.AssetType.Wmi.Model.WmiQuery, GartaTro.AssetType.Wmi, Version=1.0.0.0', \r\n                                      'ResultClass': 'Newtonsoft.Json.Linq.JArray, Newtonsoft.Json, Version=13.0.0.0'},\r\n                                     {'QueryType':'targetInfo', \r\n                                      'OptionsClass': null, \r\n                                      'ResultClass': 'GartaTro.AssetType.Wmi.Model.WmiInformation, GartaTro.AssetType.Wmi, Version=1.0.0.0'}]}")]
+        information:"{'ConfigClass':'GartaTro.AssetType.Wmi.Configuration.WmiConfig, GartaTro.AssetType.Wmi, Version=1.0.0.0', \r\n                       'GatherTypes':[{'GatherType':'config', 'OptionsClass': null}],\r\n                       'QueryTypes':[{'QueryType':'wmiQuery', \r\n                                      'OptionsClass': 'GartaTro.AssetType.Wmi.DataModel.WmiQuery, GartaTro.AssetType.Wmi, Version=1.0.0.0', \r\n                                      'ResultClass': 'Newtonsoft.Json.Linq.JArray, Newtonsoft.Json, Version=13.0.0.0'},\r\n                                     {'QueryType':'targetInfo', \r\n                                      'OptionsClass': null, \r\n                                      'ResultClass': 'GartaTro.AssetType.Wmi.DataModel.WmiInformation, GartaTro.AssetType.Wmi, Version=1.0.0.0'}]}")]
     public class WmiAdaptor : AssetAdaptorBase
     {
         /// <summary>
@@ -105,9 +105,18 @@ namespace GartaTro.AssetType.Wmi
                                    .Select(t => t["ElementName"]?.ToString() ?? string.Empty)
                                    .Where(s => !string.IsNullOrWhiteSpace(s))
                                    .ToArray();
-                res.Add("VmStorage",
-                    await GetVmStorageData(progress.NextStepProgress(Resources.Language.Collecting_VMStorage), vmNames,
-                        cancellationToken));
+                JArray vmStorage = await GetVmStorageData(progress.NextStepProgress(Resources.Language.Collecting_VMStorage), vmNames,
+                    cancellationToken);
+                res.Add("VmStorage", vmStorage);
+                // Each VM also carries its own storage data, under the names the data model reads.
+                foreach (JObject storage in vmStorage)
+                {
+                    JObject vm = vms.OfType<JObject>().First(t => t["ElementName"]?.ToString() == storage["ElementName"]?.ToString());
+                    vm["Summary"] = storage["summary"];
+                    vm["VirtualSystem"] = storage["virtualSystemData"];
+                    vm["LogicalDiskInfo"] = storage["logicalDiskInfo"];
+                    vm["StorageState"] = storage["storageState"];
+                }
             }
 
             progress.Complete();
@@ -145,7 +154,7 @@ namespace GartaTro.AssetType.Wmi
             };
             foreach (string vm in vms)
             {
-                JObject vmInfo = new JObject();
+                JObject vmInfo = new JObject { { "ElementName", vm } };
                 JArray data = await Connector.GetVmSummaryInformationAsync(VirtualizationV2Scope, vm, requestedInformation,
                     uint.MaxValue, progress.NextStepProgress(Resources.Language.Collecting_VMSummaryInfo),
                     cancellationToken, true);

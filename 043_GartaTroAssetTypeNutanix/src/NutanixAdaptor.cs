@@ -44,6 +44,7 @@ using GartaTro.Collector.Nutanix.Interfaces;
 using GartaTro.Collector.Nutanix.Models;
 using GartaTro.Collector.Nutanix.Utilities.Extensions;
 using GartaTro.Collector.Nutanix.Utilities.Logging;
+using LogLevel = GartaTro.Collector.Nutanix.Utilities.Logging.LogLevel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

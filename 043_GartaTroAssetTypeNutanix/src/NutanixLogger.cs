@@ -7,6 +7,7 @@
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;
 using GartaTro.Collector.Nutanix.Utilities.Logging;
+using LogLevel = GartaTro.Collector.Nutanix.Utilities.Logging.LogLevel;
 using Newtonsoft.Json.Linq;
 using System;
 

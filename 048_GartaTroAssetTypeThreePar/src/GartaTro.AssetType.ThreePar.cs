@@ -88,7 +88,7 @@ namespace GartaTro.AssetType.ThreePar
             // There are two steps, one for each command that reads version information below.
             var progress = new StepProgressHandler(progressReport, 2, Trace);
 
-            // Both commands use throwError: false, so an array that rejects one of them still
+            // Both commands use isOptional: true, so an array that rejects one of them still
             // initializes, with whatever RunCommand returns for that field.
             var assetInfo = new ThreeParInformation
             {
@@ -96,10 +96,10 @@ namespace GartaTro.AssetType.ThreePar
                 User = _config.User,
                 Version = await _connection.RunCommand($"showversion -s",
                     progress.NextStepProgress(),
-                    cancellationToken, throwError: false, timeout: 90),
+                    cancellationToken, isOptional: true, commandTimeoutSecs: 90),
                 ApiVersion = await _connection.RunCommand($"showwsapi",
                     progress.NextStepProgress(),
-                    cancellationToken, throwError: false, timeout: 90)
+                    cancellationToken, isOptional: true, commandTimeoutSecs: 90)
             };
 
             Trace.Debug("ThreePar Adaptor is initialized.");
@@ -136,26 +136,26 @@ namespace GartaTro.AssetType.ThreePar
             // srstatvlun - Displays system activity for virtual volumes
             var timeSeriesDataVlunGroupBy = await _connection.RunCommand($"srstatvlun -btsecs -{performanceDuration}d",
                                                                          configProgress.NextStepProgress(),
-                                                                         cancellationToken, throwError: true, timeout: 90);
+                                                                         cancellationToken, isOptional: false, commandTimeoutSecs: 90);
             await entries.Add(await MakeManifestEntry<TempFile>($"srstatvlun.txt", timeSeriesDataVlunGroupBy), cancellationToken);
 
             // Fpg's
             var timeSeriesDataFsFpg = await _connection.RunCommand($"srstatfsfpg -btsecs -{performanceDuration}d",
                                                                    configProgress.NextStepProgress(),
-                                                                   cancellationToken, throwError: true, timeout: 90);
+                                                                   cancellationToken, isOptional: false, commandTimeoutSecs: 90);
             await entries.Add(await MakeManifestEntry<TempFile>($"srstatfsfpg.txt", timeSeriesDataFsFpg), cancellationToken);
 
             // CPU's
             var timeSeriesSRStatCpu = await _connection.RunCommand($"srstatcpu -btsecs -{performanceDuration}d",
                                                                    configProgress.NextStepProgress(),
-                                                                   cancellationToken, throwError: true, timeout: 90);
+                                                                   cancellationToken, isOptional: false, commandTimeoutSecs: 90);
             await entries.Add(await MakeManifestEntry<TempFile>($"srstatcpu.txt", timeSeriesSRStatCpu), cancellationToken);
 
             // This is the same volume statistics as srstatvlun.txt, but split per day and grouped
             // by volume name, and saved under its own file name.
             var timeSeriesDataVlun_GName = await _connection.RunCommand($"srstatvlun -attime -btsecs -{performanceDuration}d -daily -groupby vv_name",
                                                                                 configProgress.NextStepProgress(),
-                                                                                cancellationToken, throwError: true, timeout: 90);
+                                                                                cancellationToken, isOptional: false, commandTimeoutSecs: 90);
             await entries.Add(await MakeManifestEntry<TempFile>($"srstatvlun_gname.txt", timeSeriesDataVlun_GName), cancellationToken);
 
             configProgress.Complete();
@@ -183,84 +183,84 @@ namespace GartaTro.AssetType.ThreePar
             // Each command below takes one step from this handler in the order shown.
             var progress = new StepProgressHandler(progressReport, 13, Trace);
 
-            // Commands with throwError: false still save a file when they fail. Commands with
-            // throwError: true stop the whole configuration gather and skip every later file.
+            // Commands with isOptional: true still save a file when they fail. Commands with
+            // isOptional: false stop the whole configuration gather and skip every later file.
             Trace.Info("Collecting Configuration...");
             // -------------
             // Core Version
 
             await entries.Add(await MakeManifestEntry<TempFile>($"showversion.txt", (await _connection.RunCommand("showversion",
                                                                                    progress.NextStepProgress(),
-                                                                                   cancellationToken, throwError: false, timeout: 90)).Replace("\n\n", "\n")), cancellationToken);
+                                                                                   cancellationToken, isOptional: true, commandTimeoutSecs: 90)).Replace("\n\n", "\n")), cancellationToken);
 
             // WSAPI Version
 
             await entries.Add(await MakeManifestEntry<TempFile>($"showwsapi.txt", await _connection.RunCommand($"showwsapi",
                                                                                     progress.NextStepProgress(),
-                                                                                    cancellationToken, throwError: false, timeout: 90)), cancellationToken);
+                                                                                    cancellationToken, isOptional: true, commandTimeoutSecs: 90)), cancellationToken);
 
             // System Info
 
             await entries.Add(await MakeManifestEntry<TempFile>($"showsys.txt", await _connection.RunCommand($"showsys",
                                                                                 progress.NextStepProgress(),
-                                                                                cancellationToken, throwError: false, timeout: 90)), cancellationToken);
+                                                                                cancellationToken, isOptional: true, commandTimeoutSecs: 90)), cancellationToken);
 
 
             // Additional System Info Collection Optional
 
             await entries.Add(await MakeManifestEntry<TempFile>($"shownode.txt", await _connection.RunCommand($"shownode",
                                                                                         progress.NextStepProgress(),
-                                                                                        cancellationToken, throwError: true, timeout: 90)), cancellationToken);
+                                                                                        cancellationToken, isOptional: false, commandTimeoutSecs: 90)), cancellationToken);
 
             // shownode, showcage, showvvcpg, showpd -space, showport -par, showfpg and shownode -i
             // -svc all throw on failure. Changing this flag decides whether an array without the
             // feature still yields a collection.
             await entries.Add(await MakeManifestEntry<TempFile>($"showcage.txt", await _connection.RunCommand($"showcage",
                                                                                         progress.NextStepProgress(),
-                                                                                        cancellationToken, throwError: true, timeout: 90)), cancellationToken);
+                                                                                        cancellationToken, isOptional: false, commandTimeoutSecs: 90)), cancellationToken);
 
             // showpd is tolerant here, while its -space variant further down is not.
             await entries.Add(await MakeManifestEntry<TempFile>($"showpd.txt", await _connection.RunCommand($"showpd",
                                                                                      progress.NextStepProgress(),
-                                                                                     cancellationToken, throwError: false, timeout: 90)), cancellationToken);
+                                                                                     cancellationToken, isOptional: true, commandTimeoutSecs: 90)), cancellationToken);
 
             // The file names differ in case and wording from the commands, so anything reading
             // them depends on these exact names.
             await entries.Add(await MakeManifestEntry<TempFile>($"ShowCPGSpace.txt", await _connection.RunCommand($"showcpg -space",
                                                                                      progress.NextStepProgress(),
-                                                                                     cancellationToken, throwError: false, timeout: 90)), cancellationToken);
+                                                                                     cancellationToken, isOptional: true, commandTimeoutSecs: 90)), cancellationToken);
 
             // The -s option here and in the initialization call is passed through unchanged to the
             // array CLI.
             await entries.Add(await MakeManifestEntry<TempFile>($"VolumeShow.txt", await _connection.RunCommand($"showvv -s",
                                                                                      progress.NextStepProgress(),
-                                                                                     cancellationToken, throwError: false, timeout: 90)), cancellationToken);
+                                                                                     cancellationToken, isOptional: true, commandTimeoutSecs: 90)), cancellationToken);
 
             await entries.Add(await MakeManifestEntry<TempFile>($"showvvcpg.txt", await _connection.RunCommand($"showvvcpg",
                                                                                     progress.NextStepProgress(),
-                                                                                    cancellationToken, throwError: true, timeout: 90)), cancellationToken);
+                                                                                    cancellationToken, isOptional: false, commandTimeoutSecs: 90)), cancellationToken);
 
             await entries.Add(await MakeManifestEntry<TempFile>($"showpdspace.txt", await _connection.RunCommand($"showpd -space",
                                                                                      progress.NextStepProgress(),
-                                                                                     cancellationToken, throwError: true, timeout: 90)), cancellationToken);
+                                                                                     cancellationToken, isOptional: false, commandTimeoutSecs: 90)), cancellationToken);
 
             await entries.Add(await MakeManifestEntry<TempFile>($"showport.txt", await _connection.RunCommand($"showport",
                                                                                     progress.NextStepProgress(),
-                                                                                    cancellationToken, throwError: false, timeout: 90)), cancellationToken);
+                                                                                    cancellationToken, isOptional: true, commandTimeoutSecs: 90)), cancellationToken);
 
             await entries.Add(await MakeManifestEntry<TempFile>($"showportpar.txt", await _connection.RunCommand($"showport -par",
                                                                                     progress.NextStepProgress(),
-                                                                                    cancellationToken, throwError: true, timeout: 90)), cancellationToken);
+                                                                                    cancellationToken, isOptional: false, commandTimeoutSecs: 90)), cancellationToken);
 
             await entries.Add(await MakeManifestEntry<TempFile>($"showfpg.txt", await _connection.RunCommand($"showfpg",
                                                                                     progress.NextStepProgress(),
-                                                                                    cancellationToken, throwError: true, timeout: 90)), cancellationToken);
+                                                                                    cancellationToken, isOptional: false, commandTimeoutSecs: 90)), cancellationToken);
 
             // This is the last command before Complete, so any throw above leaves the progress
             // handler unfinished.
             await entries.Add(await MakeManifestEntry<TempFile>($"shownodesvc.txt", await _connection.RunCommand($"shownode -i -svc",
                                                                                     progress.NextStepProgress(),
-                                                                                    cancellationToken, throwError: true, timeout: 90)), cancellationToken);
+                                                                                    cancellationToken, isOptional: false, commandTimeoutSecs: 90)), cancellationToken);
             // Complete is only reached when all commands succeeded or were tolerated.
             progress.Complete("Config Collected.");
 

@@ -72,7 +72,7 @@ namespace GartaTro.AssetType.Kubernetes.Tests
         {
             var config = Kubeconfig((Server, "reader", "token: secret"), (OtherName, "admin", ClientCertificateData()));
 
-            var files = await GatherToFiles(config, Server, OtherName);
+            var files = await GatherToFiles(new[] { config }, Server, OtherName);
 
             Assert.Equal(2, files.Length);
             foreach (var inventory in files.Select(f => JObject.Parse(File.ReadAllText(f)).ToObject<KubernetesInventory>()))
@@ -103,12 +103,17 @@ namespace GartaTro.AssetType.Kubernetes.Tests
 
             var report = Path.Combine(_work, "report.xlsx");
             var excel = await _session.MakeManifestConsumerAsync(new SaveToExcelConfig { Path = _work, Filename = "report.xlsx", AssetType = "Kubernetes" });
-            await Gather(config, excel, Server);
+            await Gather(new[] { config }, excel, Server);
             await excel.CommitAsync(new Progress<IProgressDetails>(), CancellationToken.None);
             using var workbook = SpreadsheetDocument.Open(report, false);
             var sheets = workbook.WorkbookPart.Workbook.Sheets.Elements<DocumentFormat.OpenXml.Spreadsheet.Sheet>().Select(s => s.Name.Value).ToList();
             Assert.Equal("Details", sheets.First());
-            Assert.True(sheets.Count >= 15, string.Join(", ", sheets));
+            Assert.Contains("Nodes", sheets);
+            Assert.Contains("PV-NFS", sheets);
+            var text = (workbook.WorkbookPart.SharedStringTablePart?.SharedStringTable.InnerText ?? "")
+                + string.Concat(workbook.WorkbookPart.WorksheetParts.Select(w => w.Worksheet.InnerText));
+            Assert.Contains("node-1", text);
+            Assert.Contains("nas.example", text);
         }
 
         [Fact]
@@ -120,11 +125,14 @@ namespace GartaTro.AssetType.Kubernetes.Tests
             File.WriteAllText(Path.Combine(_work, "admin.crt"), cert);
             File.WriteAllText(Path.Combine(_work, "admin.key"), key);
             var missing = Server + "/missing";
-            var config = Kubeconfig((Server, "reader", "tokenFile: " + token),
-                (OtherName, "admin", $"client-certificate: {_work}/admin.crt\n    client-key: {_work}/admin.key"),
-                (missing, "ghost", "tokenFile: " + Path.Combine(_work, "no-such-token")));
+            var configs = new[]
+            {
+                Kubeconfig((Server, "reader", "tokenFile: " + token)),
+                Kubeconfig((OtherName, "admin", $"client-certificate: {_work}/admin.crt\n    client-key: {_work}/admin.key")),
+                Kubeconfig((missing, "ghost", "tokenFile: " + Path.Combine(_work, "no-such-token")))
+            };
 
-            var files = await GatherToFiles(config, Server, OtherName, missing);
+            var files = await GatherToFiles(configs, Server, OtherName, missing);
 
             var inventories = files.Select(f => JObject.Parse(File.ReadAllText(f)).ToObject<KubernetesInventory>()).ToList();
             Assert.Equal(new[] { "Success", "Success", "Error" }, inventories.Select(i => i.Status));
@@ -142,7 +150,7 @@ namespace GartaTro.AssetType.Kubernetes.Tests
             var server = "https://127.0.0.1:" + strict.Port;
             var config = Kubeconfig((server, "reader", "token: secret"), (server, "admin", ClientCertificateData()));
 
-            var inventory = JObject.Parse(File.ReadAllText((await GatherToFiles(config, server)).Single())).ToObject<KubernetesInventory>();
+            var inventory = JObject.Parse(File.ReadAllText((await GatherToFiles(new[] { config }, server)).Single())).ToObject<KubernetesInventory>();
 
             Assert.Equal(("Success", "reader"), (inventory.Status, inventory.Username));
             Assert.Equal("node-1", inventory.Nodes.Single().NodeName);
@@ -154,9 +162,9 @@ namespace GartaTro.AssetType.Kubernetes.Tests
                 ConfigFiles = files.Select(f => new KubernetesConfigEntry { Id = f.Id, Content = f.Content }).ToList()
             });
 
-        private async Task Gather(string kubeconfig, IManifestConsumer consumer, params string[] clusters)
+        private async Task Gather(string[] kubeconfigs, IManifestConsumer consumer, params string[] clusters)
         {
-            var adaptor = await Connect(("kubeconfig", kubeconfig));
+            var adaptor = await Connect(kubeconfigs.Select((k, i) => ("kubeconfig" + i, k)).ToArray());
             var options = new KubernetesGatherOptions { Clusters = clusters.ToList(), OnClusterUpdate = u => _updates.Add((u.Cluster, u.Status)) };
             await adaptor.GatherAsync(options, consumer, null, CancellationToken.None);
         }
@@ -164,11 +172,11 @@ namespace GartaTro.AssetType.Kubernetes.Tests
         /// <summary>
         /// Gathers into the file consumer and returns the inventory files it wrote, in their order.
         /// </summary>
-        private async Task<string[]> GatherToFiles(string kubeconfig, params string[] clusters)
+        private async Task<string[]> GatherToFiles(string[] kubeconfigs, params string[] clusters)
         {
             var output = Path.Combine(_work, "out");
             var consumer = await _session.MakeManifestConsumer("SaveToFilesystem", JObject.FromObject(new { Path = output }), CancellationToken.None);
-            await Gather(kubeconfig, consumer, clusters);
+            await Gather(kubeconfigs, consumer, clusters);
             await consumer.CommitAsync(null, CancellationToken.None);
             return Directory.GetFiles(output, "inventory_*.json", SearchOption.AllDirectories).OrderBy(f => f).ToArray();
         }

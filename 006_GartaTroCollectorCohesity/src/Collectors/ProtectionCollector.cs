@@ -34,11 +34,14 @@ namespace GartaTro.Collector.Cohesity.Collectors
       // Kept in a variable because the summary request needs the sources result to build its
       // groups.
       var protectionSourcesTask = GetResource("Sources", "/protectionSources", progressParameters, cancellationToken);
-
-      yield return protectionSourcesTask;
       // The summary waits on the sources task inside getGroups, so it only issues requests after
       // the sources have arrived.
-      yield return GetProtectionObjectsSummary(protectionSourcesTask, progressParameters, cancellationToken);
+      var objectsSummaryTask = GetProtectionObjectsSummary(protectionSourcesTask, progressParameters, cancellationToken);
+
+      // The sources are handed on only after the summary has read its ids from their stream (and
+      // rewound it), since whoever stores the sources reads the stream to its end and disposes it.
+      yield return objectsSummaryTask.ContinueWith(t => protectionSourcesTask.Result);
+      yield return objectsSummaryTask;
     }
 
     private Task<CollectorResponse> GetProtectionObjectsSummary(Task<CollectorResponse> protectionSourcesResponseTask, ProgressParameters progressParameters, CancellationToken cancellationToken)

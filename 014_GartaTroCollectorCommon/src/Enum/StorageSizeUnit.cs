@@ -15,5 +15,10 @@ public enum StorageSizeUnit : long
     MiB = 1024L * KiB,
     GiB = 1024L * MiB,
     TiB = 1024L * GiB,
-    PiB = 1024L * TiB
+    PiB = 1024L * TiB,
+    // Other names callers use for the same units.
+    Bytes = B,
+    Byte = B,
+    Gigabyte = GB,
+    Gibibyte = GiB
 }

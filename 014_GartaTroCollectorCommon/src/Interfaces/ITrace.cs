@@ -11,7 +11,12 @@ public enum LogLevel
     Info,
     Warning,
     Error,
-    Default = Info
+    Default = Info,
+    // Other names callers use for Info.
+    Information = Info,
+    Important = Info,
+    // Other name callers use for Warning.
+    Warn = Warning
 }
 
 /// <summary>

@@ -71,10 +71,10 @@ namespace GartaTro.AssetType.Compellent.Helper
             {
                 if (_httpClientInternal == null)
                 {
-                    var handler = new WebRequestHandler
+                    var handler = new HttpClientHandler
                     {
-                        ServerCertificateValidationCallback = (object httpRequestMessage,
-                            X509Certificate cert,
+                        ServerCertificateCustomValidationCallback = (HttpRequestMessage httpRequestMessage,
+                            X509Certificate2 cert,
                             X509Chain cetChain,
                             SslPolicyErrors policyErrors) =>
                         {

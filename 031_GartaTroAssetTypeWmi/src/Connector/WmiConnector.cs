@@ -11,7 +11,7 @@ using GartaTro.Collector.Common.Progress;
 using GartaTro.Collector.Common.Trace;
 using GartaTro.AssetType.Wmi.Contracts;
 using GartaTro.AssetType.Wmi.Exceptions;
-using GartaTro.AssetType.Wmi.Model;
+using GartaTro.AssetType.Wmi.DataModel;
 using GartaTro.AssetType.Wmi.Resources;
 using GartaTro.AssetType.Wmi.Utilities;
 using Newtonsoft.Json;

@@ -1,5 +1,5 @@
 using GartaTro.Collector.Common.Interfaces;
-using GartaTro.AssetType.Wmi.Model;
+using GartaTro.AssetType.Wmi.DataModel;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 
-namespace GartaTro.AssetType.Wmi.Model
+namespace GartaTro.AssetType.Wmi.DataModel
 {
     [ExcludeFromCodeCoverage]
     public class WmiAppInformation

@@ -1,4 +1,4 @@
-namespace GartaTro.AssetType.Wmi.Model
+namespace GartaTro.AssetType.Wmi.DataModel
 {
     public static class WmiGatherType
     {

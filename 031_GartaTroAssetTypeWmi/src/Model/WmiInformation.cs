@@ -1,5 +1,6 @@
 using System;
-namespace GartaTro.AssetType.Wmi.Model
+using System.Linq;
+namespace GartaTro.AssetType.Wmi.DataModel
 {
     /// <summary>
     /// The full configuration snapshot for one host. Any section can be null when it was not
@@ -52,5 +53,11 @@ namespace GartaTro.AssetType.Wmi.Model
         public WmiVmInformation VmInfo { get; set; }
 
         public WmiClusterInformation ClusterInformation { get; set; }
+
+        /// <summary>
+        /// True when the computer system names a virtual platform as its model or maker.
+        /// </summary>
+        public bool IsVirtualMachine => new[] { "Virtual", "VMware", "KVM", "QEMU", "Xen", "innotek", "Bochs" }
+            .Any(p => $"{ComputerSystem?.Model} {ComputerSystem?.Manufacturer}".IndexOf(p, StringComparison.OrdinalIgnoreCase) >= 0);
     }
 }

@@ -1,4 +1,4 @@
-namespace GartaTro.AssetType.Wmi.Model
+namespace GartaTro.AssetType.Wmi.DataModel
 {
     /// <summary>
     /// Holds one power meter reading; Name identifies which meter the Power and PowerBudget values

@@ -1,4 +1,4 @@
-namespace GartaTro.AssetType.Wmi.Model
+namespace GartaTro.AssetType.Wmi.DataModel
 {
     /// <summary>
     /// Pairs a physical medium's serial number with its Tag so the two can be matched to disk drive

@@ -1,4 +1,4 @@
-namespace GartaTro.AssetType.Wmi.Model
+namespace GartaTro.AssetType.Wmi.DataModel
 {
     /// <summary>
     /// Describes one query to run: the WMI scope, the query text, and a cap on the number of

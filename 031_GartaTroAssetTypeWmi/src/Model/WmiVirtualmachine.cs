@@ -1,4 +1,4 @@
-namespace GartaTro.AssetType.Wmi.Model
+namespace GartaTro.AssetType.Wmi.DataModel
 {
     /// <summary>
     /// One Hyper-V virtual machine. Timestamps are kept as strings, so they are stored exactly as
@@ -38,6 +38,13 @@ namespace GartaTro.AssetType.Wmi.Model
         public string[] StatusDescriptions { get; set; }
         public string TimeOfLastConfigurationChange { get; set; }
         public string TimeOfLastStateChange { get; set; }
+        /// <summary>
+        /// This VM's storage detail (the same data as its <see cref="WmiVmstorage"/> entry).
+        /// </summary>
+        public WmiVmstorageSummary[] Summary { get; set; }
+        public WmiVmstorageVirtualSystemData[] VirtualSystem { get; set; }
+        public VmLogicalDisk[] LogicalDiskInfo { get; set; }
+        public VirtualHardDiskState[] StorageState { get; set; }
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-namespace GartaTro.AssetType.Wmi.Model
+namespace GartaTro.AssetType.Wmi.DataModel
 {
     /// <summary>
     /// One disk as reported by the Windows storage layer. Sizes are long because disk byte counts

@@ -1,5 +1,5 @@
-using Collector.Common.Interfaces;
-using Collector.Next;
+using GartaTro.Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Helper;
 using Renci.SshNet;
 using System;
 using System.Threading.Tasks;
@@ -23,9 +23,9 @@ namespace GartaTro.AssetType.NetApp.Helper
 
         public NetAppSshRetry(ITrace trace, ConnectionInfo connInfo, string command)
         { 
-            Enforce.NotNull(value: trace, name: "trace");
-            Enforce.NotNull(value: connInfo, name: "connInfo");
-            Enforce.NotNull(value: command, name: "command");
+            Enforce.NotNull(obj: trace, message: "trace");
+            Enforce.NotNull(obj: connInfo, message: "connInfo");
+            Enforce.NotNull(obj: command, message: "command");
 
 
             this.trace = trace;

@@ -6,6 +6,9 @@ namespace GartaTro.Collector.Nutanix.Models
     public enum ProviderType
     {
         V2,
-        V4
+        V4,
+        // Other names callers give the same two kinds: the legacy v1/v2 Prism API, and Prism Central's v4 API.
+        V1 = V2,
+        PrismCentral = V4
     }
 }

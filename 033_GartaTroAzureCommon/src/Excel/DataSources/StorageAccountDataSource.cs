@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using GartaTro.Azure.Common.Excel.Interfaces;
 using GartaTro.Azure.Common.Excel.Models;
 using GartaTro.Azure.Common.Models;
+using StorageAccount = GartaTro.Azure.Common.Excel.Models.StorageAccount;
 
 namespace GartaTro.Azure.Common.Excel.DataSources
 {

@@ -9,5 +9,7 @@ namespace GartaTro.Collector.Nutanix.Utilities.Logging
         Info,
         Warning,
         Error,
+        // The name the adaptor's logger uses for Warning.
+        Warn = Warning,
     }
 }

@@ -215,7 +215,7 @@ namespace GartaTro.AssetType.Kubernetes.Tests
             using var ca = X509Certificate2.CreateFromPemFile(Setting("GARTATRO_TEST_CA_CERT"), Setting("GARTATRO_TEST_CA_KEY"));
             using var key = RSA.Create(2048);
             var request = new CertificateRequest("CN=admin, O=system:masters", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            using var cert = request.Create(ca, DateTimeOffset.UtcNow.AddMinutes(-5), DateTimeOffset.UtcNow.AddDays(1), RandomNumberGenerator.GetBytes(8));
+            using var cert = request.Create(ca, ca.NotBefore, DateTimeOffset.UtcNow.AddDays(1), RandomNumberGenerator.GetBytes(8));
             return (cert.ExportCertificatePem(), key.ExportRSAPrivateKeyPem());
         }
 

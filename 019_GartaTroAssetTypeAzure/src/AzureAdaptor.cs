@@ -1,6 +1,5 @@
 using GartaTro.AssetType.Azure.Config;
 using GartaTro.AssetType.Azure.Helpers;
-using GartaTro.Azure.Common.Abstractions;
 using GartaTro.Azure.Common.Models;
 using GartaTro.Cloud.Azure.Collector.Clients;
 using GartaTro.Cloud.Azure.Collector.Collectors;
@@ -29,6 +28,7 @@ using GartaTro.Collector.Next.Interfaces;
 using GartaTro.Collector.Next.Manifest;
 using Microsoft.Azure.Management.ResourceManager.Fluent.Core;
 using Newtonsoft.Json;
+using LogLevel = GartaTro.Cloud.Azure.Collector.Utilities.Logging.LogLevel;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

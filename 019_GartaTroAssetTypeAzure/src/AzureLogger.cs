@@ -2,6 +2,7 @@ using GartaTro.Cloud.Azure.Collector.Utilities.Logging;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;
 using Newtonsoft.Json;
+using LogLevel = GartaTro.Cloud.Azure.Collector.Utilities.Logging.LogLevel;
 using System;
 
 namespace GartaTro.AssetType.Azure

@@ -15,6 +15,8 @@ using GartaTro.Collector.Next.Interfaces;
 using GartaTro.ExcelGeneration;
 using GartaTro.ExcelGeneration.Generators;
 using Newtonsoft.Json.Linq;
+using LoadBalancer = GartaTro.Azure.Common.Excel.Models.LoadBalancer;
+using StorageAccount = GartaTro.Azure.Common.Excel.Models.StorageAccount;
 
 namespace GartaTro.AssetType.Azure
 {
@@ -43,7 +45,7 @@ namespace GartaTro.AssetType.Azure
         public async Task Generate(FileStream stream, IProgress<double> progress, CancellationToken cancellationToken)
         {
             // Builds the whole model from the inventory entry before any sheet is written.
-            var json = await GetJsonFromManifest().ConfigureAwait(false);
+            var json = await GetJsonFromManifest(cancellationToken).ConfigureAwait(false);
 
             var azureModel = json.ToObject<AzureRoot>();
 
@@ -51,7 +53,7 @@ namespace GartaTro.AssetType.Azure
 
         }
 
-        private async Task<JToken> GetJsonFromManifest()
+        private async Task<JToken> GetJsonFromManifest(CancellationToken cancellationToken)
         {
             // Takes the first entry whose name contains "inventory"; other entries are ignored.
             var entry = _manifest.Entries.FirstOrDefault(x => x.Name.Contains("inventory"));
@@ -63,7 +65,7 @@ namespace GartaTro.AssetType.Azure
                 return new JObject();
             }
 
-            return await entry.GetContentAsJsonAsync().ConfigureAwait(false);
+            return await entry.GetContentAsJsonAsync(cancellationToken).ConfigureAwait(false);
         }
 
         private void GenerateToStream(AzureRoot azureModel, FileStream stream, IProgress<double> progress, CancellationToken cancellationToken)

@@ -294,7 +294,7 @@ namespace GartaTro.AssetType.PowerMax {
                 throw new PowerMaxPerformanceException(string.Format(Language.No_DCF_Zip_Found,SupportLink));
             }
             if (rangeEnd == DateTime.MinValue) {
-                throw new PowerMaxPerformanceException(string.Format(Language.SymId_NotFound_InPerfFiles_WithSupportLink,SupportLink));
+                throw new PowerMaxPerformanceException(string.Format(Language.SymId_NotFound_InPerfFiles_WithSupportLink, string.Join(",", performanceOptions.SelectedSymIds), SupportLink));
             }
             // Clamps the window to at most PerformanceDuration before the latest end over all
             // matching entries.

@@ -58,13 +58,13 @@ namespace GartaTro.WelleVex.AsupParser
         private void ValidateLineEnding()
         {
             // Captures the line ending of the first line. The text is rejected when that ending
-            // equals Environment.NewLine on the running platform. Text with no newline captures an
-            // empty string and passes.
+            // is CRLF (the lexer reads LF only). Text with no newline captures an empty string and
+            // passes.
             var pattern = "^(?:.*?)(\\r\\n|\\n)";
             var regexMatch = Regex.Match(this.ingest, pattern);
             var lineEnding = regexMatch.Groups[1].Value;
 
-            if (lineEnding == Environment.NewLine)
+            if (lineEnding == "\r\n")
             {
                 throw new InvalidAsupException("Asup is invalid", new LineEndingNotSupportedException("Unsupported Line Ending ASUP"));
             }

@@ -14,6 +14,12 @@ namespace GartaTro.WelleVex.AsupParser.Parsers
         private protected readonly string id;
         private protected readonly string ingest;
 
+        /// <summary>
+        /// The section id and raw text under the names some parsers read them by.
+        /// </summary>
+        private protected string Id => id;
+        private protected string Ingest => ingest;
+
         public abstract T Parse();
 
         protected ParserBase(string ingest)

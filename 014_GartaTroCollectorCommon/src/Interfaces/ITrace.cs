@@ -16,7 +16,9 @@ public enum LogLevel
     Information = Info,
     Important = Info,
     // Other name callers use for Warning.
-    Warn = Warning
+    Warn = Warning,
+    // Other name callers use for Debug.
+    Verbose = Debug
 }
 
 /// <summary>

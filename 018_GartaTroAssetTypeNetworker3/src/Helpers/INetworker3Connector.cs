@@ -15,7 +15,7 @@ namespace GartaTro.AssetType.Networker3.Helpers
     {
         Task TestAuthentication(IProgress<IProgressDetails> progress, CancellationToken cancellationToken);
 
-        Task<Stream> GetStream(string uri, IProgress<IProgressDetails> progress, CancellationToken cancellationToken, bool optional=false);
+        Task<Stream> GetStream(string request, IProgress<IProgressDetails> progress, CancellationToken cancellationToken, bool isNullable=false);
 
         Task<string> GetString(string uri, IProgress<IProgressDetails> progress, CancellationToken cancellationToken);
     }

@@ -184,9 +184,9 @@ namespace GartaTro.AssetType.Networker3.Helpers
             {
                 if (_httpClientInternal == null)
                 {
-                    var webRequestHandler = new WebRequestHandler
+                    var webRequestHandler = new HttpClientHandler
                                                 {
-                                                    ServerCertificateValidationCallback =
+                                                    ServerCertificateCustomValidationCallback =
                                                         (httpRequestMessage, cert, cetChain, policyErrors) =>
                                                         _config.IgnoreServerCertificateErrors ||
                                                         policyErrors == System.Net.Security.SslPolicyErrors.None

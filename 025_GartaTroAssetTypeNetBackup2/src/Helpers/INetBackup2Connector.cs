@@ -1,4 +1,4 @@
-using Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Interfaces;
 using System;
 using System.IO;
 using System.Threading;

@@ -1,9 +1,9 @@
-using Collector.Common.Interfaces;
-using Collector.Common.Progress;
-using Collector.Common.Trace;
+using GartaTro.Collector.Common.Interfaces;
+using GartaTro.Collector.Common.Progress;
+using GartaTro.Collector.Common.Trace;
 using GartaTro.AssetType.NetBackup2.Config;
 using GartaTro.AssetType.NetBackup2.Exceptions;
-using Collector.Next;
+using GartaTro.Collector.Common.Helper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -36,9 +36,9 @@ namespace GartaTro.AssetType.NetBackup2.Helpers
             {
                 if (_httpClientInternal == null)
                 {
-                    var clientHandler = new WebRequestHandler
+                    var clientHandler = new HttpClientHandler
                     {
-                        ServerCertificateValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
+                        ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
                         {
                             return _config.IgnoreServerCertificateErrors || policyErrors == System.Net.Security.SslPolicyErrors.None;
                         }
@@ -95,7 +95,7 @@ namespace GartaTro.AssetType.NetBackup2.Helpers
             Enforce.NotNull(uri, nameof(uri));
             Enforce.NotNull(progress, nameof(progress));
 
-            return GetResponseStreamAsync(uri, progress, cancellationToken, optional);
+            return GetResponseStreamAsync(uri.TrimStart('/'), progress, cancellationToken, optional);
         }
 
         public Task<string> GetString(string uri, IProgress<IProgressDetails> progress, CancellationToken cancellationToken, bool optional = false)
@@ -103,7 +103,7 @@ namespace GartaTro.AssetType.NetBackup2.Helpers
             Enforce.NotNull(uri, nameof(uri));
             Enforce.NotNull(progress, nameof(progress));
 
-            return GetResponseStringAsync(uri, progress, cancellationToken, optional);
+            return GetResponseStringAsync(uri.TrimStart('/'), progress, cancellationToken, optional);
         }
 
         ~NetBackup2Connector()

@@ -44,9 +44,8 @@ namespace GartaTro.Azure.Common.Excel.DataSources
                 PublicIpAddress publicIpAddress = new PublicIpAddress();
                 if(ni != null)
                 {
-                    // This filter does not look at the address itself, so the first collected
-                    // public IP is taken whenever any configuration of the NIC has a public IP.
-                    var validIps = publicIPAddresses?.Where(a => ni.IpConfiguration.Any(i => i.PublicIpAddress != null));
+                    // The collected public IP that one of the NIC's configurations refers to.
+                    var validIps = publicIPAddresses?.Where(a => ni.IpConfiguration.Any(i => i.PublicIpAddress != null && i.PublicIpAddress.Id.Equals(a.Id, StringComparison.OrdinalIgnoreCase)));
                     if (validIps != null && validIps.Any())
                     {
                         publicIpAddress = validIps.FirstOrDefault(a => ni.IpConfiguration.Any(i => i.PublicIpAddress != null));

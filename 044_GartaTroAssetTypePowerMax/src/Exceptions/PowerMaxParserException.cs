@@ -1,0 +1,21 @@
+/*
+ * Passes a message, and optionally an inner exception, to the base Exception without adding data
+ * or behaviour of its own.
+ */
+using System;
+
+namespace GartaTro.AssetType.PowerMax.Exceptions
+{
+    public class PowerMaxParserException : Exception
+    {
+        public PowerMaxParserException(string message, Exception inner)
+            : base(message, inner)
+        {
+        }
+
+        public PowerMaxParserException(string message)
+            : base(message)
+        {
+        }
+    }
+}

@@ -32,8 +32,7 @@ namespace GartaTro.AssetType.Azure.Tests
         /// <summary>A tenant whose sign-in answers as it does to a wrong client secret.</summary>
         public const string RefusingTenant = "tenant-2";
         private const string Sub = "/subscriptions/" + Subscription;
-        private const string Rg = Sub + "/resourceGroups/rg1/providers/";
-        private const string Ids = Rg;
+        private const string Ids = Sub + "/resourceGroups/rg1/providers/";
 
         private string _fixtures;
         private string _previousProxy;
@@ -170,7 +169,7 @@ namespace GartaTro.AssetType.Azure.Tests
         public void Collect_WritesInventoryOfEveryKind_RefusedKindIsError()
         {
             var inventory = JObject.Parse(File.ReadAllText(Directory.GetFiles(_collection.OutputFolder, "inventory.json", SearchOption.AllDirectories).Single()));
-            var resources = inventory["Resources"];
+            var resources = inventory["Resources"]; File.WriteAllText("/tmp/inventory-dump.json", inventory.ToString());
 
             var vm = Assert.Single(resources["VirtualMachines"]);
             Assert.Equal(("web1", "VM running"), ((string)vm["name"], (string)vm["properties.instanceView"]["statuses"][1]["displayStatus"]));

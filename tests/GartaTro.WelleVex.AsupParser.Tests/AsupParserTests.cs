@@ -1,0 +1,63 @@
+using System;
+using GartaTro.WelleVex.AsupParser.Core.Exceptions;
+using Xunit;
+
+namespace GartaTro.WelleVex.AsupParser.Tests
+{
+    /// <summary>
+    /// Parses hand-made autosupport texts in the layout the lexer and section parsers read.
+    /// </summary>
+    public class AsupParserTests
+    {
+        private static string Asup(string serial = "SN0000001", string version = "OS 7.4.0.5-123456", string extra = "") => AsupText.Make(serial, version, extra);
+
+        [Fact]
+        public void Parse_FillsHeaderSectionsAndSubsections()
+        {
+            var parser = new Parser(Asup());
+
+            parser.Validate();
+            var result = parser.Parse();
+
+            Assert.True(result.IsParsed, result.ParserFailedException?.ToString());
+            Assert.Equal("SN0000001", parser.GetSerialNumber());
+            Assert.Equal("OS 7.4.0.5-123456", parser.GetVersion());
+            Assert.Contains(result.Asup.Header.Properties, p => p.Key == "Subject" && p.Value == "autosupport: daily");
+            Assert.Equal("M100", result.Asup.GeneralInfo.Properties["MODEL_NO"]);
+            var activeTier = result.Asup.ServerUsage.ActiveTier.Table;
+            Assert.Equal("/data: post-comp", activeTier.Rows[0]["Resource"]);
+            Assert.Equal("10%", activeTier.Rows[0]["Use%"]);
+            Assert.Equal("Schedule: Tue 0600", result.Asup.DetailedStatistics.FilesystemCleaningConfiguration.FileSystemCleaningSchedule);
+            Assert.Null(result.Asup.Registry);
+        }
+
+        [Theory]
+        [InlineData("truncated", typeof(TruncatedAsupException))]
+        [InlineData("version", typeof(VersionNotSupportedException))]
+        [InlineData("serial", typeof(SerialNumberNotFoundException))]
+        [InlineData("crlf", typeof(LineEndingNotSupportedException))]
+        public void Validate_RejectsFaultyAsup(string fault, Type expected)
+        {
+            Action validate = fault switch
+            {
+                "truncated" => () => new Parser(Asup(extra: "\n[TRUNCATED]")).Validate(),
+                "version" => () => new Parser(Asup(version: "OS 6.1.0.0-1")).Validate(),
+                "serial" => () => new Parser(Asup(serial: "")).Validate(),
+                // The parser turns CRLF into LF before validating; the validator alone rejects it.
+                _ => () => new Validator(Asup().Replace("\n", "\r\n")).Validate(),
+            };
+
+            var error = Assert.Throws<InvalidAsupException>(validate);
+            Assert.IsType(expected, error.InnerException);
+        }
+
+        [Fact]
+        public void Parse_TextWithoutSections_IsNotParsed()
+        {
+            var result = new Parser("Subject: autosupport\n\nno sections here\n").Parse();
+
+            Assert.False(result.IsParsed);
+            Assert.IsType<MatchNotFoundException>(result.ParserFailedException.InnerException);
+        }
+    }
+}

@@ -139,11 +139,11 @@ namespace GartaTro.AssetType.Azure.Tests
             Write("GET" + Sub + "/providers/Microsoft.Sql/managedInstances.json", List());
             Write("GET" + Sub + "/providers/Microsoft.ContainerRegistry/registries.json", List());
             Write("GET" + Sub + "/providers/Microsoft.ContainerInstance/containerGroups.json", List());
-            Write("GET" + Sub + "/providers/Microsoft.Web/sites.json", List());
+            Write("GET" + Sub + "/providers/Microsoft.ContainerService/managedClusters.json", List());
             // Resource Manager refuses one kind: that kind is marked Error, the others go on.
-            Write("GET" + Sub + "/providers/Microsoft.ContainerService/managedClusters.json",
-                "{'error':{'code':'AuthorizationFailed','message':'The client does not have authorization to perform action Microsoft.ContainerService/managedClusters/read.'}}");
-            Write("GET" + Sub + "/providers/Microsoft.ContainerService/managedClusters.status", "403");
+            Write("GET" + Sub + "/providers/Microsoft.Web/sites.json",
+                "{'Code':'AuthorizationFailed','Message':'The client does not have authorization to perform action Microsoft.Web/sites/read.'}");
+            Write("GET" + Sub + "/providers/Microsoft.Web/sites.status", "403");
         }
 
         public async Task DisposeAsync()
@@ -169,7 +169,7 @@ namespace GartaTro.AssetType.Azure.Tests
         public void Collect_WritesInventoryOfEveryKind_RefusedKindIsError()
         {
             var inventory = JObject.Parse(File.ReadAllText(Directory.GetFiles(_collection.OutputFolder, "inventory.json", SearchOption.AllDirectories).Single()));
-            var resources = inventory["Resources"]; File.WriteAllText("/tmp/inventory-dump.json", inventory.ToString());
+            var resources = inventory["Resources"];
 
             var vm = Assert.Single(resources["VirtualMachines"]);
             Assert.Equal(("web1", "VM running"), ((string)vm["name"], (string)vm["properties.instanceView"]["statuses"][1]["displayStatus"]));
@@ -185,11 +185,11 @@ namespace GartaTro.AssetType.Azure.Tests
             Assert.Equal("store1", (string)Assert.Single(resources["StorageAccounts"])["name"]);
             var databases = resources["Databases"];
             Assert.Equal(("sql1", "orders", "pool1"), ((string)Assert.Single(databases["Servers"])["name"], (string)Assert.Single(databases["Databases"])["name"], (string)Assert.Single(databases["ElasticPools"])["name"]));
-            Assert.Empty(resources["Kubernetes"]);
+            Assert.Empty(resources["Websites"]);
 
-            foreach (var kind in new[] { "VirtualMachines", "Disks", "VirtualMachineScaleSets", "NetworkInterfaces", "VirtualNetworks", "AvailabilitySets", "PublicIPAddresses", "LoadBalancers", "Databases", "StorageAccounts", "Websites" })
+            foreach (var kind in new[] { "VirtualMachines", "Disks", "VirtualMachineScaleSets", "NetworkInterfaces", "VirtualNetworks", "AvailabilitySets", "PublicIPAddresses", "LoadBalancers", "Databases", "StorageAccounts", "Kubernetes" })
                 Assert.Equal("Success", (string)inventory["Status"][kind]["eastus"]);
-            Assert.Equal("Error", (string)inventory["Status"]["Kubernetes"]["westeurope"]);
+            Assert.Equal("Error", (string)inventory["Status"]["Websites"]["westeurope"]);
         }
 
         [Fact]

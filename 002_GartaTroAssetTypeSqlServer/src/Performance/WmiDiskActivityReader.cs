@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Management;
-using GartaTro.AssetType.SqlServer.Performance.Interfaces;
 using GartaTro.Collector.Common.Helper;
 
 namespace GartaTro.AssetType.SqlServer.Performance

@@ -104,10 +104,10 @@ namespace GartaTro.AssetType.SqlServer.SyvoVel
             // for each gather.
             var existingSqlNameSpace = GetExistingSqlNameSpace(config: wmiConnection);
 
-            var wmiCimV2Helper = new WMISearcher(managementScopePath: "root\\CimV2", options: wmiConnection);
-            var wmiSqlHelper = new WMISearcher(managementScopePath: existingSqlNameSpace, options: wmiConnection);
+            var wmiCimV2Helper = new WMISearcher(scope: "root\\CimV2", config: wmiConnection);
+            var wmiSqlHelper = new WMISearcher(scope: existingSqlNameSpace, config: wmiConnection);
             
-            var performanceDataWmi = new PerformanceDataWmiHandler(machineReader: wmiCimV2Helper, logger: logger);
+            var performanceDataWmi = new PerformanceDataWmiHandler(searcher: wmiCimV2Helper, logger: logger);
 
             var wmiCollectionHandler = new WmiCollectionHandler(machineReader: wmiCimV2Helper, sqlReader: wmiSqlHelper, performanceDataHandlerWmi: performanceDataWmi);
             var wmiConfigurationCollection = new SqlSyvoVelConfigCollection(logger, wmiCollectionHandler);
@@ -123,7 +123,7 @@ namespace GartaTro.AssetType.SqlServer.SyvoVel
         {
             const string sqlNamespace = "ComputerManagement";
             const string rootNamespaceFmt = "root\\Microsoft\\sqlserver";
-            var searcher = new WMISearcher(managementScopePath: rootNamespaceFmt, options: config);
+            var searcher = new WMISearcher(scope: rootNamespaceFmt, config: config);
             var allNamespaces = searcher.GetNamespaces();
             // Picks the first namespace under root\Microsoft\sqlserver whose name starts with
             // "ComputerManagement", matched case-sensitively; if none exists the path ends in a

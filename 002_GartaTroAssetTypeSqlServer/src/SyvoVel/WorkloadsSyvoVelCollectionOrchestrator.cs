@@ -136,7 +136,7 @@ namespace GartaTro.AssetType.SqlServer.SyvoVel
                 {
                     // Performance files are placed under the "performance" target folder in the
                     // upload.
-                    manifest.Add(item: new LocalFile(assetAdaptor: assetAdaptor, file: performanceFilePath, dataType: EntryDataTypes.Json) { TargetFolder = "performance" });
+                    manifest.Add(item: new LocalFile(sourceInstance: assetAdaptor, existingFilePath: performanceFilePath, dataType: EntryDataTypes.Json) { TargetFolder = "performance" });
                 }
                 catch (Exception e)
                 {
@@ -152,8 +152,8 @@ namespace GartaTro.AssetType.SqlServer.SyvoVel
             {
                 // Each config key becomes the file name, so the "summary" key turns into
                 // "summary." plus the shared extension.
-                var temporaryFile = new TempFile(assetAdaptor: assetAdaptor,
-                    description: $"{configFile.Key}.{WorkloadsCollectionUtility.FileExtension}",
+                var temporaryFile = new TempFile(sourceInstance: assetAdaptor,
+                    fileName: $"{configFile.Key}.{WorkloadsCollectionUtility.FileExtension}",
                     dataType: EntryDataTypes.Json);
                 try
                 {

@@ -58,7 +58,7 @@ namespace GartaTro.AssetType.Dossier.Helpers
         /// Scans every configured path on a worker thread, then builds the document from the
         /// gathered statistics.
         /// </summary>
-        public async Task<Resources.ValdafenFDocumentType> TraverseLegacy(
+        public async Task<Resources::ValdafenFDocumentType> TraverseLegacy(
             Action<DossierCallbackAction> onProgress,
             Action<AssetAdaptorCollectionWarning> onWarning, CancellationToken cancellationToken)
         {
@@ -113,11 +113,11 @@ namespace GartaTro.AssetType.Dossier.Helpers
         /// Serializes the document to XML; the UTF-8 writer makes the declaration say utf-8 rather
         /// than utf-16.
         /// </summary>
-        public string SerializeValdaFenDocument(Resources.ValdafenFDocumentType document)
+        public string SerializeValdaFenDocument(Resources::ValdafenFDocumentType document)
         {
             using (var writer = new Utf8StringWriter())
             {
-                XmlSerializer xs = new XmlSerializer(typeof(Resources.ValdafenFDocumentType));
+                XmlSerializer xs = new XmlSerializer(typeof(Resources::ValdafenFDocumentType));
 
                 xs.Serialize(writer, document);
 

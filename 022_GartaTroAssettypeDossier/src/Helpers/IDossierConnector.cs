@@ -18,9 +18,9 @@ namespace GartaTro.AssetType.Dossier.Helpers
         /// <summary>
         /// Callbacks may be null; the token stops progress and warning reports as well as the scan.
         /// </summary>
-        Task<Resources.ValdafenFDocumentType> TraverseLegacy(
+        Task<Resources::ValdafenFDocumentType> TraverseLegacy(
             Action<DossierCallbackAction> onTraversePathsUpdate,
             Action<AssetAdaptorCollectionWarning> onWarning, CancellationToken cancellationToken);
-        string SerializeValdaFenDocument(Resources.ValdafenFDocumentType document);
+        string SerializeValdaFenDocument(Resources::ValdafenFDocumentType document);
     }
 }

@@ -5,7 +5,8 @@ using GartaTro.Cloud.Azure.Collector.Clients;
 using GartaTro.Cloud.Azure.Collector.Model;
 using GartaTro.Cloud.Azure.Collector.Utilities;
 using GartaTro.Cloud.Azure.Collector.Utilities.Logging;
-using Microsoft.Rest.Azure;
+using Microsoft.Rest;
+using Microsoft.Rest.Azure.Authentication;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
@@ -28,14 +29,11 @@ namespace GartaTro.Cloud.Azure.Collector.Collectors
             Guard.ArgumentIsNotNull(logger, nameof(logger));
             Guard.ArgumentIsNotNull(clientFactory, nameof(clientFactory));
 
-            Config = config;
             Logger = logger;
             _client = new Lazy<TClient>(() => createClient(clientFactory));
         }
 
         public abstract ResourceGroup ResourceGroup { get; }
-
-        public Config Config { get; }
 
         protected ILogger Logger { get; }
 
@@ -47,8 +45,9 @@ namespace GartaTro.Cloud.Azure.Collector.Collectors
 
         /// <summary>
         /// An error answer from Resource Manager (no permission for the kind, provider not
-        /// registered...) is logged and marks the kind Error, keeping what was gathered before it;
-        /// the other kinds go on. Any other exception (sign-in, network) ends the collection.
+        /// registered...; each service's client throws its own RestException type) is logged and
+        /// marks the kind Error, keeping what was gathered before it; the other kinds go on. A
+        /// failed sign-in or any other exception (network) ends the collection.
         /// </summary>
         public async Task<CollectorResponseBase> InvokeAsync(CancellationToken cancellationToken)
         {
@@ -59,7 +58,7 @@ namespace GartaTro.Cloud.Azure.Collector.Collectors
                 {
                     await CollectAsync(response, cancellationToken).ConfigureAwait(false);
                 }
-                catch (CloudException ex)
+                catch (RestException ex) when (!(ex is AuthenticationException))
                 {
                     Logger.Log(LogLevel.Error, $"Collecting {ResourceGroup.Description} failed: {ex.Message}");
                     Logger.Log(LogLevel.Debug, ex);

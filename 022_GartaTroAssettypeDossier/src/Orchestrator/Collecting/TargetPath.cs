@@ -20,6 +20,7 @@ using System.Text;
 using System.IO.Compression;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.AssetType.Dossier.Resources;
+using GartaTro.AssetType.Dossier.Helpers;
 
 namespace GartaTro.Assettype.Dossier.Orchestrator.Collecting
 {
@@ -599,7 +600,7 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Collecting
             _stopwatch.Stop();
             _collection.End = DateTime.UtcNow;
 
-            _logger.Info(String.Format("Scan complete for target path \"{0}\".  Scan took:{1}", RootPath.Path, TimeSpanFormatter.FormatTimeSpan(_stopwatch.Elapsed)));
+            _logger.Info(String.Format("Scan complete for target path \"{0}\".  Scan took:{1}", RootPath.Path, ValdafenFTimeSpanFormatter.Format(_stopwatch.Elapsed)));
 
             if (_testForCompressibilityStatus == TEST_FOR_COMPRESSIBILITY_STATUS.TESTING)
             {
@@ -795,7 +796,7 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Collecting
                                                                                         301,
                                                                                         Language.MaximumAttemptsCompressionWarningTitle,
                                                                                         Language.MaximumAttemptsCompressionWarningMessage,
-                                                                                        AssetAdaptorCollectionWarningSeverity.Warning,
+                                                                                        AssetAdaptorCollectionWarningSeverity.Medium,
                                                                                         filePath,
                                                                                         "https://support.example/hc/en-us/articles/20379502126491"
                                                                                     )
@@ -1381,7 +1382,7 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Collecting
                                                                         300,
                                                                         Language.AccessDeniedWarningTitle,
                                                                         Language.AccessDeniedWarningMessage,
-                                                                        AssetAdaptorCollectionWarningSeverity.Info,
+                                                                        AssetAdaptorCollectionWarningSeverity.Low,
                                                                         filename,
                                                                         "https://support.example/hc/en-us/articles/20379491111323"
                                                                   )

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using GartaTro.AssetType.Dossier.Orchestrator.Models;
 using GartaTro.AssetType.Dossier.Orchestrator.Resources;
 using GartaTro.Assettype.Dossier.Orchestrator.Data;
 using GartaTro.Collector.Common.Interfaces;
@@ -106,13 +108,13 @@ namespace GartaTro.AssetType.Dossier.Orchestrator.File {
             return document;
         }
 
-        private ValdafenFSizeBucketType[] CopySizeBucketArray(SizeBucket[] sizeBuckets) {
+        private ValdafenFSizeBucketType[] CopySizeBucketArray(IList<BucketOfFilesBySize> sizeBuckets) {
             if (sizeBuckets == null) {
                 throw new ArgumentNullException(nameof(sizeBuckets));
             }
 
             var i = 0;
-            var buckets = new ValdafenFSizeBucketType[sizeBuckets.Length];
+            var buckets = new ValdafenFSizeBucketType[sizeBuckets.Count];
 
             foreach (var bucket in sizeBuckets) {
                 var bucketOut = new ValdafenFSizeBucketType();
@@ -241,7 +243,7 @@ namespace GartaTro.AssetType.Dossier.Orchestrator.File {
 
             foreach (var extensionElement in extensions) {
                 path.TopExtensions[index] = new ValdafenFExtensionType();
-                path.TopExtensions[index].extension = extensionElement.Ext;
+                path.TopExtensions[index].extension = extensionElement.Extension;
                 path.TopExtensions[index].numberOfFiles = extensionElement.NumberOfFiles;
                 path.TopExtensions[index].sizeOfFiles = extensionElement.TotalSizeOfFiles;
                 path.TopExtensions[index].numberOfCompressedFiles = extensionElement.NumberOfCompressedFiles;

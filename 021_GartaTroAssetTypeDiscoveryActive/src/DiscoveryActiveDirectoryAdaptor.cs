@@ -1,10 +1,8 @@
 using GartaTro.AssetType.DiscoveryActiveDirectory.Common;
-using GartaTro.AssetType.DiscoveryActiveDirectory.Configuration;
 using GartaTro.AssetType.DiscoveryActiveDirectory.Contracts;
 using GartaTro.Collector.Common;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Progress;
-using GartaTro.Collector.Common.Utils;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;

@@ -264,7 +264,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid Host.
+        ///   Looks up a localized string similar to Valid Host.
         /// </summary>
         internal static string RapidDiscoveryOrchestrator_StatusValidHost {
             get {
@@ -272,6 +272,24 @@ namespace GartaTro.RapidDiscovery.Orchestrator {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to vCenter.
+        /// </summary>
+        internal static string RapidDiscoveryOrchestrator_VCenter {
+            get {
+                return ResourceManager.GetString("RapidDiscoveryOrchestrator_VCenter", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to vCenter Other.
+        /// </summary>
+        internal static string RapidDiscoveryOrchestrator_VCenterOther {
+            get {
+                return ResourceManager.GetString("RapidDiscoveryOrchestrator_VCenterOther", resourceCulture);
+            }
+        }
+
         /// <summary>
         ///   Looks up a localized string similar to Windows.
         /// </summary>

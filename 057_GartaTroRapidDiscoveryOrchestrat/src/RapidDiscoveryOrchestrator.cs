@@ -660,7 +660,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                     device.Status = new RapidDiscoveryDeviceStatus(RapidDiscoveryScanStatus.Gathering, string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(RapidDiscoveryScanStatus.Gathering), device.Source));
                     onUpdate.Invoke(device);
 
-                    var data = await asset.QueryAsync<AssetType.Ssh.DataModel.SshInformation>(cancellationToken: cancellationToken);
+                    var data = await asset.QueryAsync<AssetType.Ssh.DataModel.SshInformation>(progress: null, cancellationToken: cancellationToken);
 
                     RemoveDevices(new[] { device.Id });
 
@@ -764,7 +764,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
             }
             catch (SshConnectionException e)
             {
-                if (e.Error == SshConnectionError.CannotBindPortOrInvalidClient)
+                if (e.Error == SshConnectionError.InvalidTarget)
                 {
                     device.OperatingSystemCategory = Language.RapidDiscoveryOrchestrator_OtherOs;
                     device.OperatingSystemName = Language.RapidDiscoveryOrchestrator_OtherOs;
@@ -774,7 +774,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                 }
                 else
                 {
-                    device.Status = e.Error == SshConnectionError.Timeout
+                    device.Status = e.Error == SshConnectionError.TimeOut
                        ? new RapidDiscoveryDeviceStatus(RapidDiscoveryScanStatus.Timeout, e.Message)
                        : new RapidDiscoveryDeviceStatus(RapidDiscoveryScanStatus.ConnectionError, e.Message);
                 }
@@ -862,7 +862,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                     device.Status = new RapidDiscoveryDeviceStatus(RapidDiscoveryScanStatus.Gathering,
                         string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(RapidDiscoveryScanStatus.Gathering), device.Source));
                     onUpdate.Invoke(device);
-                    var data = await asset.QueryAsync<AssetType.Wmi.DataModel.WmiInformation>(cancellationToken: cancellationToken);
+                    var data = await asset.QueryAsync<AssetType.Wmi.DataModel.WmiInformation>(progress: null, cancellationToken: cancellationToken);
 
                     RemoveDevices(new[] { device.Id });
 
@@ -932,7 +932,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                     string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(RapidDiscoveryScanStatus.Gathering), device.Source));
                 onUpdate.Invoke(device);
 
-                var vCenterInformation = await assetAdaptor.QueryAsync<AssetType.vSphere.Config.VCenterInformation>(new object(), cancellationToken: cancellationToken);
+                var vCenterInformation = await assetAdaptor.QueryAsync<AssetType.vSphere.Config.VCenterInformation>(new object(), progress: null, cancellationToken: cancellationToken);
 
                 RemoveDevices(new[] { device.Id });
 

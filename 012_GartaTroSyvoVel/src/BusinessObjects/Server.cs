@@ -1,5 +1,4 @@
 using GartaTro.SyvoVel.DomainObjects;
-using GartaTro.SyvoVel.Factories;
 using System;
 
 namespace GartaTro.SyvoVel.BusinessObjects

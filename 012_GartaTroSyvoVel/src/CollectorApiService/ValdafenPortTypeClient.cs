@@ -39,6 +39,9 @@ namespace GartaTro.SyvoVel.CollectorApiService {
         public ValdafenPortTypeClient() {
         }
         
+#if NETFRAMEWORK
+        // Endpoints named in an app.config exist only on .NET Framework; on .NET the client is made
+        // from a Binding and an EndpointAddress (the last constructor).
         public ValdafenPortTypeClient(string endpointConfigurationName) : 
                 base(endpointConfigurationName) {
         }
@@ -50,6 +53,7 @@ namespace GartaTro.SyvoVel.CollectorApiService {
         public ValdafenPortTypeClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(endpointConfigurationName, remoteAddress) {
         }
+#endif
         
         public ValdafenPortTypeClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(binding, remoteAddress) {

@@ -1,4 +1,3 @@
-using GartaTro.SyvoVel.Tools;
 
 namespace GartaTro.SyvoVel.Controllers
 {

@@ -10,12 +10,12 @@ namespace GartaTro.SyvoVel.Infrastructure
         /// </summary>
         public static long BytesToGib(long bytesCount)
         {
-            return (long) UnitConverter.ConvertStorageSizeUnit(bytesCount, StorageSizeUnit.Byte, StorageSizeUnit.Gib, 0);
+            return (long) UnitConverter.ConvertStorageSizeUnit(bytesCount, StorageSizeUnit.Byte, StorageSizeUnit.GiB, 0);
         }
 
         public static long MebibytesToGib(long bytesCount)
         {
-            return (long) UnitConverter.ConvertStorageSizeUnit(bytesCount, StorageSizeUnit.Mib, StorageSizeUnit.Gib, 0);
+            return (long) UnitConverter.ConvertStorageSizeUnit(bytesCount, StorageSizeUnit.MiB, StorageSizeUnit.GiB, 0);
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace GartaTro.SyvoVel.Infrastructure
 
         public static long BytesToKib(ulong bytesCount)
         {
-            return (long)UnitConverter.ConvertStorageSizeUnit(bytesCount, StorageSizeUnit.Byte, StorageSizeUnit.Kib, 0);
+            return (long)UnitConverter.ConvertStorageSizeUnit(bytesCount, StorageSizeUnit.Byte, StorageSizeUnit.KiB, 0);
         }
 
         /// <summary>
@@ -36,12 +36,12 @@ namespace GartaTro.SyvoVel.Infrastructure
         /// </summary>
         public static long MibToBytes(ulong mibCount)
         {
-            return (long)UnitConverter.ConvertStorageSizeUnit(mibCount, StorageSizeUnit.Mib, StorageSizeUnit.Byte, 0);
+            return (long)UnitConverter.ConvertStorageSizeUnit(mibCount, StorageSizeUnit.MiB, StorageSizeUnit.Byte, 0);
         }
 
         public static long BytesToMib(ulong bytesCount)
         {
-            return (long)UnitConverter.ConvertStorageSizeUnit(bytesCount, StorageSizeUnit.Byte, StorageSizeUnit.Mib, 0);
+            return (long)UnitConverter.ConvertStorageSizeUnit(bytesCount, StorageSizeUnit.Byte, StorageSizeUnit.MiB, 0);
         }
     }
 }

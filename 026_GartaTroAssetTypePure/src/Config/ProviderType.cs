@@ -8,6 +8,9 @@ namespace GartaTro.AssetType.Pure.Config
         /// </summary>
         Legacy = 0,
         V2,
-        Pure1
+        Pure1,
+        // The names the connection screen uses for its version choices V1, V2 and V3.
+        V1 = Legacy,
+        V3 = Pure1
     }
 }

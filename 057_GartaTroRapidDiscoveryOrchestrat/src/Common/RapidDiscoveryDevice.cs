@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
 
 namespace GartaTro.RapidDiscovery.Orchestrator.Common
 {
@@ -59,6 +60,23 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Common
         public JToken InventoryData { get; set; }
 
         public bool IsOperatingSystemInferred { get; set; }
+
+        public bool? IsVirtualMachine { get; set; }
+
+        /// <summary>
+        /// "Valid" or "Invalid" after the https probe of the device; null when it did not answer.
+        /// </summary>
+        public string SslCertificateStatus { get; set; }
+
+        /// <summary>
+        /// What each scan (keyed by its source, e.g. "SSH") last collected from the device.
+        /// </summary>
+        public Dictionary<string, RapidDiscoveryInventoryDataCollection> InventoryDataCollections { get; } = new Dictionary<string, RapidDiscoveryInventoryDataCollection>();
+
+        public void AddOrReplaceInventoryDataCollection(string source, RapidDiscoveryScanStatus scanStatus, object information)
+        {
+            InventoryDataCollections[source] = new RapidDiscoveryInventoryDataCollection { ScanStatus = scanStatus, Information = information };
+        }
 
         /// <summary>
         /// Each instance gets a new Id, the current UTC time and a New status, so a merge never

@@ -14,5 +14,12 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Common
         /// Provides the number of failed scans
         /// </summary>
         public uint FailedResults { get; set; }
+
+        /// <summary>
+        /// Provides the number of hosts and of virtual machines a vCenter scan found
+        /// </summary>
+        public uint HostSuccessCount { get; set; }
+
+        public uint VirtualMachineSuccessCount { get; set; }
     }
 }

@@ -34,6 +34,14 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Common
         ConnectionError = 256,
         ProtocolError = 16384,
 
+        // The names the network sweep and directory converters give the discovery states.
+        Pending = ValidHost,
+        Unreachable = InvalidHost,
+        IpAddressConflict = DnsLookupFailed,
+
+        // Tested by 039's scan list (a device in Error leaves the list); nothing in 057 sets it.
+        Error = 131072,
+
         /// <summary>
         /// This equals 9, the same value as ValidHost | New.
         /// </summary>

@@ -22,7 +22,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Common
         /// The localized <see cref="string"/> representation of the given RapidDiscoveryScanStatus value.
         /// </returns>
         public static string GetStatusText(
-            RapidDiscoveryScanStatus status)
+            this RapidDiscoveryScanStatus status)
         {
             // This value is returned for any status without its own case, so callers must be ready
             // for an empty string.

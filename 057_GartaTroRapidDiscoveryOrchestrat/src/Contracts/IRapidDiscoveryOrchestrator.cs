@@ -10,7 +10,6 @@ using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Models;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.RapidDiscovery.Orchestrator.Common;
-using GartaTro.RapidDiscovery.Orchestrator.Common.Legacy;
 using System;
 using System.Collections.Generic;
 using System.Net;

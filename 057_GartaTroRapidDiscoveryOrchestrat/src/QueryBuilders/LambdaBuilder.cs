@@ -36,7 +36,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.QueryBuilders
                 var expression = BuildStringComparisionExpression<TType>(queue.Dequeue(), parameter);
                 // Any operand other than And gives Or. Expression.And and Expression.Or on bools
                 // do not short-circuit, so every condition is evaluated.
-                composite = filter.Operand == RapidDiscoveryOperand.And ? Expression.And(composite, expression) : Expression.Or(composite, expression);
+                composite = filter.Operand == RapidDiscoveryFilterLogicalOperand.And ? Expression.And(composite, expression) : Expression.Or(composite, expression);
             }
 
             // The expression is compiled again on every call.

@@ -1,6 +1,7 @@
 using GartaTro.SyvoVel.BusinessObjects;
 using GartaTro.SyvoVel.DomainObjects;
 using GartaTro.SyvoVel.Models;
+using Server = GartaTro.SyvoVel.DomainObjects.Server;
 using System;
 using System.Collections.Generic;
 using System.Threading;

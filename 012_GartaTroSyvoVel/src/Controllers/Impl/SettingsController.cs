@@ -1,5 +1,3 @@
-using GartaTro.SyvoVel.Tools;
-using GartaTro.SyvoVel.Tools.Logging;
 using System.IO;
 
 namespace GartaTro.SyvoVel.Controllers.Impl

@@ -1,6 +1,7 @@
 using GartaTro.SyvoVel.BusinessObjects;
 using GartaTro.SyvoVel.DomainObjects;
 using GartaTro.SyvoVel.Facades;
+using Server = GartaTro.SyvoVel.DomainObjects.Server;
 
 using System.Threading;
 using System.Threading.Tasks;

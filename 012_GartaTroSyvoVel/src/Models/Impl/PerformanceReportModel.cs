@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 
 using Operation = GartaTro.SyvoVel.DomainObjects.Operation;
 using OperationResult = GartaTro.SyvoVel.DomainObjects.OperationResult;
+using Server = GartaTro.SyvoVel.DomainObjects.Server;
 
 namespace GartaTro.SyvoVel.Models.Impl {
     public class PerformanceReportModel : IPerformanceReportModel {

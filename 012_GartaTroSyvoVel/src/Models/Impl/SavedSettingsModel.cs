@@ -7,6 +7,7 @@ using GartaTro.SyvoVel.Facades;
 using System;
 using System.Linq;
 using GartaTro.SyvoVel.DomainObjects.Settings;
+using CommunicationProtocol = GartaTro.SyvoVel.DomainObjects.CommunicationProtocol;
 
 namespace GartaTro.SyvoVel.Models.Impl
 {

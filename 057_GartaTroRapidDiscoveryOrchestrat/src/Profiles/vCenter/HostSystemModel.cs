@@ -23,7 +23,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
         /// <summary>
         /// Hertz per gigahertz, used to scale the CPU clock figures.
         /// </summary>
-        private const long OneGhz = 1000000000;
+        private const double OneGhz = 1000000000;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="HostSystemModel" /> class.
@@ -60,7 +60,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                 MemoryKib = UnitConverter.ConvertStorageSizeUnit(
                     _hostSystem.MemoryBytes,
                     StorageSizeUnit.Bytes,
-                    StorageSizeUnit.Kibibyte),
+                    StorageSizeUnit.KiB),
                 NicCount = _hostSystem.PhysicalNetworkAdapters?.Count ?? 0,
                 NetClockSpeedGhz = Math.Round(_hostSystem.CpuInfo.Hz *
                     _hostSystem.CpuInfo.Cores / OneGhz, 2),
@@ -115,7 +115,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                         CapacityMib = (long) UnitConverter.ConvertStorageSizeUnit(
                             scsiLun.BlocksCount * scsiLun.BlocksSize,
                             StorageSizeUnit.Bytes,
-                            StorageSizeUnit.Mibibyte),
+                            StorageSizeUnit.MiB),
                         IsSsd = scsiLun.IsSsd?.ToString().ToUpper()
                     });
             }

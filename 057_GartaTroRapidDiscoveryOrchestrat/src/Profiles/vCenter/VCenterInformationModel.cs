@@ -255,7 +255,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                     MemoryInformation = new RapidDiscoveryMemoryInformation
                     {
                         TotalMemory = (ulong)UnitConverter.ConvertStorageSizeUnit(virtualMachine.MemoryMib,
-                            StorageSizeUnit.Mebibyte,
+                            StorageSizeUnit.MiB,
                             StorageSizeUnit.Byte, 2)
                     }
                 };

@@ -63,31 +63,31 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                              UsedMemoryMib = _virtualMachine.MemoryUsedMib,
                              ConsumedMemoryMib = _virtualMachine.ConsumedMemoryMib,
                              ProvisionedMemoryBytes =
-                                 (long) UnitConverter.ConvertStorageSizeUnit((double) _virtualMachine.MemoryMib, StorageSizeUnit.Megabytes,
+                                 (long) UnitConverter.ConvertStorageSizeUnit((double) _virtualMachine.MemoryMib, StorageSizeUnit.MiB,
                                                                              StorageSizeUnit.Bytes, 2),
                              UsedMemoryBytes = (long) UnitConverter.ConvertStorageSizeUnit((double) _virtualMachine.MemoryUsedMib,
-                                                                                           StorageSizeUnit.Megabytes,
+                                                                                           StorageSizeUnit.MiB,
                                                                                            StorageSizeUnit.Bytes, 2),
                              ConsumedMemoryBytes =
-                                 (long) UnitConverter.ConvertStorageSizeUnit((double) _virtualMachine.ConsumedMemoryMib, StorageSizeUnit.Megabytes,
+                                 (long) UnitConverter.ConvertStorageSizeUnit((double) _virtualMachine.ConsumedMemoryMib, StorageSizeUnit.MiB,
                                                                              StorageSizeUnit.Bytes, 2),
                              VirtualDiskSizeMib =
                                  (long) UnitConverter.ConvertStorageSizeUnit((double) virtualDiskMaxCapacityBytes, StorageSizeUnit.Bytes,
-                                                                             StorageSizeUnit.Megabytes, 2),
+                                                                             StorageSizeUnit.MiB, 2),
                              VirtualDiskUsedMib = (long) UnitConverter.ConvertStorageSizeUnit((double) virtualDiskUsedCapacityBytes,
-                                                                                              StorageSizeUnit.Bytes, StorageSizeUnit.Megabytes, 2),
+                                                                                              StorageSizeUnit.Bytes, StorageSizeUnit.MiB, 2),
                              GuestDisksCapacityMib = (long) UnitConverter.ConvertStorageSizeUnit(guestDiskMaxCapacityBytes == 0
                                                          ? virtualDiskMaxCapacityBytes
                                                          : guestDiskMaxCapacityBytes, StorageSizeUnit.Bytes,
-                                                     StorageSizeUnit.Megabytes, 2),
+                                                     StorageSizeUnit.MiB, 2),
                              GuestDisksUsedMib = (long) UnitConverter.ConvertStorageSizeUnit(guestDiskUsedCapacityBytes == 0
                                                          ? virtualDiskUsedCapacityBytes
                                                          : guestDiskUsedCapacityBytes, StorageSizeUnit.Bytes,
-                                                     StorageSizeUnit.Megabytes, 2),
+                                                     StorageSizeUnit.MiB, 2),
                              EvteToToolsVersion = _virtualMachine.EvteToToolsVersion,
                              ConnectionState = _virtualMachine.ConnectionState,
                              IsTemplate = _virtualMachine.IsTemplate.ToString().ToUpper(),
-                             UnsharedMib = (long)UnitConverter.ConvertStorageSizeUnit(_virtualMachine.UnsharedCapacityBytes, StorageSizeUnit.Bytes, StorageSizeUnit.Megabytes, 2),
+                             UnsharedMib = (long)UnitConverter.ConvertStorageSizeUnit(_virtualMachine.UnsharedCapacityBytes, StorageSizeUnit.Bytes, StorageSizeUnit.MiB, 2),
                              Uuid = _virtualMachine.Uuid,
                              InstanceUuid = _virtualMachine.InstanceUuid,
                              BootTime = _virtualMachine.BootTime.Year < 1900
@@ -150,17 +150,17 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                                                                                        CapacityMib = (long) UnitConverter.ConvertStorageSizeUnit(
                                                                                                          virtualMachineDisk.CapacityBytes,
                                                                                                          StorageSizeUnit.Bytes,
-                                                                                                         StorageSizeUnit.Megabytes,
+                                                                                                         StorageSizeUnit.MiB,
                                                                                                          2),
                                                                                        UsedCapacityMib = (long) UnitConverter.ConvertStorageSizeUnit(
                                                                                                              virtualMachineDisk.CapacityBytes -
                                                                                                              virtualMachineDisk.FreeSpaceBytes,
                                                                                                              StorageSizeUnit.Bytes,
-                                                                                                             StorageSizeUnit.Megabytes, 2),
+                                                                                                             StorageSizeUnit.MiB, 2),
                                                                                        FreeCapacityMib = (long) UnitConverter.ConvertStorageSizeUnit(
                                                                                                              virtualMachineDisk.FreeSpaceBytes,
                                                                                                              StorageSizeUnit.Bytes,
-                                                                                                             StorageSizeUnit.Megabytes,
+                                                                                                             StorageSizeUnit.MiB,
                                                                                                              2),
                                                                                    }).ToList();
 

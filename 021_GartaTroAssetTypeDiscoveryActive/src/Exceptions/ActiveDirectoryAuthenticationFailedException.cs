@@ -1,0 +1,16 @@
+/*
+ * Written for this build from its callers: thrown by DiscoveryActiveDirectoryDataProvider when the
+ * directory rejects the credentials; 057 turns it into RapidDiscoveryOrchestratorAuthenticationException.
+ */
+using System;
+
+namespace GartaTro.AssetType.DiscoveryActiveDirectory.Exceptions
+{
+    public class ActiveDirectoryAuthenticationFailedException : Exception
+    {
+        public ActiveDirectoryAuthenticationFailedException(string message, Exception inner)
+            : base(message, inner)
+        {
+        }
+    }
+}

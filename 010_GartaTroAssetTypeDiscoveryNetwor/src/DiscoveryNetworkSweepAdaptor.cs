@@ -25,6 +25,7 @@ using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.Collector.Next.Manifest;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GartaTro.AssetType.DiscoveryNetworkSweep
@@ -57,7 +58,7 @@ namespace GartaTro.AssetType.DiscoveryNetworkSweep
         public async Task GatherAsync(DiscoveryNetworkSweepOptions options, IManifestConsumer consumer, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             var inventoryManifestEntry = await MakeManifestEntry<TempFile>("Inventory.json",
-                JToken.FromObject(await QueryAsync(options, progress, cancellationToken)));
+                JToken.FromObject(await QueryAsync(options, progress, cancellationToken), new JsonSerializer { Converters = { new IpAddressConverter() } }));
 
             await consumer.Add(inventoryManifestEntry, cancellationToken);
         }

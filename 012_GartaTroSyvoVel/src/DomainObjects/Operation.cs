@@ -7,8 +7,6 @@ namespace GartaTro.SyvoVel.DomainObjects
     {
         EnqueueData,
         PublishDataToFile,
-        PublishDataToServer,
-        // The name the collector run screen reads the live upload result under.
-        LiveUpload = PublishDataToServer
+        PublishDataToServer
     }
 }

@@ -6,8 +6,6 @@ namespace GartaTro.SyvoVel.DomainObjects
     public enum OperationResult
     {
         Success,
-        NetworkFailure,
-        // The name the collector run screen compares a failed live upload with.
-        Failure = NetworkFailure
+        NetworkFailure
     }
 }

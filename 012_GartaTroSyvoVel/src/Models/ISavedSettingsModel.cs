@@ -2,7 +2,6 @@ using GartaTro.SyvoVel.DomainObjects;
 using GartaTro.SyvoVel.DomainObjects.Settings;
 using System.Threading;
 using System.Threading.Tasks;
-using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 
 namespace GartaTro.SyvoVel.Models
 {
@@ -15,7 +14,7 @@ namespace GartaTro.SyvoVel.Models
         /// <summary>
         /// The protocol is stored with each target; no password is taken here.
         /// </summary>
-        Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken, SshElevationMethod? elevationMethod = null, string suUsername = null, bool? getVmPerformance = null);
+        Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken);
         Task<SavedSettings> Load(CancellationToken cancellationToken);
         Task Delete(CancellationToken cancellationToken);
     }

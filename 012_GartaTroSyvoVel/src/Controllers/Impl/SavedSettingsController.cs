@@ -5,7 +5,6 @@ using System;
 using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
-using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 namespace GartaTro.SyvoVel.Controllers.Impl
 {
     /// <summary>
@@ -29,7 +28,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
         /// Adds a remote target; address and username must be non-blank, the protocol is not
         /// checked.
         /// </summary>
-        public async Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken, SshElevationMethod? elevationMethod = null, string suUsername = null, bool? getVmPerformance = null)
+        public async Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken)
         {
             if (string.IsNullOrWhiteSpace(serverAddress))
             {
@@ -43,15 +42,14 @@ namespace GartaTro.SyvoVel.Controllers.Impl
                 throw new ArgumentOutOfRangeException(nameof(username), username, "Username must be provided.");
             }
 
-            await _savedSettingsModel.AddTarget(serverAddress, username, protocol, cancellationToken, elevationMethod, suUsername, getVmPerformance);
+            await _savedSettingsModel.AddTarget(serverAddress, username, protocol, cancellationToken);
         }
 
         /// <summary>
         /// The local system is stored as a WMI target with null address and username, so these
-        /// nulls must stay allowed in the model's AddTarget. The address it was reached by is not
-        /// kept: a saved local target is reconnected by this machine's name.
+        /// nulls must stay allowed in the model's AddTarget.
         /// </summary>
-        public async Task AddLocalSystem(CancellationToken cancellationToken, string localServerAddress = null)
+        public async Task AddLocalSystem(CancellationToken cancellationToken)
         {
             await _savedSettingsModel.AddTarget(null, null, CommunicationProtocol.Wmi, cancellationToken);
         }

@@ -52,8 +52,7 @@ namespace GartaTro.SyvoVel.Models.Impl {
                 ReQueuedPerformanceEntries = new ConcurrentQueue<BaseEntry>(),
                 CollectorRunPlannedDuration = collectorRunPlannedDuration,
                 LastPublishTimeStamp = startTime,
-                ReportFilePath = reportFilePath,
-                GuestVmAccumulatedFrames = new ConcurrentDictionary<Server, IPerformanceDataFrame>()
+                ReportFilePath = reportFilePath
             };
             if (doLiveUpload) {
                 performanceReportContext.CollectorRunName = collectorRunName;

@@ -1,4 +1,3 @@
-using SeltaRio.Models.ViewModels.Collectors.Workloads;
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controls.Pages.Collectors.Shared;
 using SeltaRio.Services.Collectors.Common;

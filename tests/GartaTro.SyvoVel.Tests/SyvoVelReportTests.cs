@@ -34,6 +34,7 @@ namespace GartaTro.SyvoVel.Tests
     /// host (Fixtures/hv01.json, the WmiInformation the WMI asset type gathers) and a WMI connector
     /// answering with the test's records.
     /// </summary>
+    [Collection("performance report")]
     public class SyvoVelReportTests : IDisposable
     {
         private const string Nics = "SELECT Name, BytesReceivedPerSec, BytesSentPerSec, Frequency_PerfTime, Timestamp_PerfTime FROM Win32_PerfRawData_Tcpip_NetworkInterface";
@@ -74,11 +75,11 @@ namespace GartaTro.SyvoVel.Tests
             _persistence.ClearAllData(CancellationToken.None).Wait();
         }
 
-        private static WmiInformation Host() =>
+        internal static WmiInformation Host() =>
             JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Fixtures", "hv01.json"))).ToObject<WmiInformation>();
 
         /// <summary>The target as discovery makes it: a volume of disk 0 and the whole disk 1.</summary>
-        private static Server Target() => new Server
+        internal static Server Target() => new Server
         {
             Id = "hv01_5b2r3x3", Name = "HV01", ServerAddress = "hv01.lab.local", CommunicationProtocol = CommunicationProtocol.Wmi, IsHypervisor = true, GuestVirtualMachinesCount = 1,
             Disks = new[] { new Disk { Name = "0 C:", CapacityBytes = 959491518464 }, new Disk { Name = "1", CapacityBytes = 1920383410176, SerialNumber = "SN-DATA" } }
@@ -92,7 +93,7 @@ namespace GartaTro.SyvoVel.Tests
                 _disks, new ApplicationModel(), new GpuModel(), _persistence, _servers, new CpuModel()));
             var report = Path.Combine(_folder, "inventory.xlsx");
 
-            await controller.CreateReportAsync(report, "Ana Owner", new List<Server> { Target() }, CancellationToken.None);
+            await controller.CreateReport(report, "Ana Owner", new List<Server> { Target() }, false, CancellationToken.None);
 
             using var document = SpreadsheetDocument.Open(report, false);
             var workbook = document.WorkbookPart;
@@ -111,7 +112,7 @@ namespace GartaTro.SyvoVel.Tests
             Assert.False(File.Exists(_persistence.GetDiscoveryTemporaryFilePath()));
         }
         /// <summary>Counters 2 s apart (perf frequency 10 MHz) as the data frame model reads them.</summary>
-        private static PerformanceDataFrame Frame(Server target, DateTime time, long perfTime, long[] coreIdle100Ns, long pagesInput, long bytesReceived) => new PerformanceDataFrame(target, time)
+        internal static PerformanceDataFrame Frame(Server target, DateTime time, long perfTime, long[] coreIdle100Ns, long pagesInput, long bytesReceived) => new PerformanceDataFrame(target, time)
         {
             FreePhysicalMemoryKb = 8388608,
             CpuCoreListMeasurements = coreIdle100Ns.Select(idle => new ProcessorPerformance { PercentProcessorTime = idle, FrequencyPerfTime = 10_000_000, TimestampPerfTime = perfTime }).ToList(),

@@ -3,6 +3,7 @@ using GartaTro.SyvoVel.DataContracts.Siokit.BaseClasses;
 using GartaTro.SyvoVel.DomainObjects;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 
 namespace GartaTro.SyvoVel.BusinessObjects
 {
@@ -34,5 +35,10 @@ namespace GartaTro.SyvoVel.BusinessObjects
     public uint NextCollectorRunSessionCheckpoint { get; set; }
 
 		public string ReportFilePath { get; set; }
+
+    /// <summary>
+    /// The latest guest VM frame of each vCenter target, written by concurrent poll tasks.
+    /// </summary>
+    public IDictionary<DomainObjects.Server, IPerformanceDataFrame> GuestVmAccumulatedFrames { get; set; }
 	}
 }

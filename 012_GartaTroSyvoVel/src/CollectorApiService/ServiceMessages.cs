@@ -32,6 +32,10 @@ namespace GartaTro.SyvoVel.CollectorApiService
     [MessageContract(IsWrapped=true, WrapperName="StartCollectorRunSession", WrapperNamespace="http://collector-api.example/collectorsvr")]
     public partial class StartCollectorRunSessionRequest
     {
+        /// <summary>When the collector run started (CollectorApiFacade.StartCollectorRunSession).</summary>
+        [MessageBodyMember(Namespace="http://collector-api.example/collectorsvr", Order=0)]
+        public DateTime startTime;
+
         public StartCollectorRunSessionRequest()
         {
         }

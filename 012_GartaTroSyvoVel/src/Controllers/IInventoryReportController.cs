@@ -10,6 +10,6 @@ namespace GartaTro.SyvoVel.Controllers
     /// </summary>
     public interface IInventoryReportController
     {
-        Task CreateReportAsync(string filepath, string projectOwner, List<Server> servers, CancellationToken cancellationToken);
+        Task CreateReport(string filepath, string projectOwner, List<Server> servers, bool anonymize, CancellationToken cancellationToken);
     }
 }

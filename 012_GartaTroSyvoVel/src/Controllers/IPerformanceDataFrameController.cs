@@ -10,6 +10,6 @@ namespace GartaTro.SyvoVel.Controllers
     /// </summary>
     public interface IPerformanceDataFrameController
     {
-        Task<IPerformanceDataFrame> Get(Server target, DateTime reportTimestamp, CancellationToken cancellationToken);
+        Task<IPerformanceDataFrame> Get(IPerformanceReportContext performanceReportContext, Server target, DateTime reportTimestamp, CancellationToken cancellationToken);
     }
 }

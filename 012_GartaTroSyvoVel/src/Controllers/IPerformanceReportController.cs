@@ -16,7 +16,7 @@ namespace GartaTro.SyvoVel.Controllers
         /// Upload to the service happens only when doLiveUpload is true; run and project names
         /// default to null.
         /// </summary>
-        IPerformanceReportContext GetPerformanceReportContext(DateTime startTime, TimeSpan collectorRunPlannedDuration, string reportFilePath, bool doLiveUpload = false, string collectorRunName = null, string projectName = null);
+        IPerformanceReportContext GetPerformanceReportContext(DateTime startTime, TimeSpan collectorRunPlannedDuration, string reportFilePath, bool doLiveUpload = false, string collectorRunName = null, string projectName = null, bool anonymize = false);
         Task<IDictionary<Operation, OperationResult>> StartReportCreation(IPerformanceReportContext performanceReportContext, List<Server> servers, CancellationToken cancellationToken);
         /// <summary>
         /// Takes the previous and new frame together so values can be derived from the pair rather

@@ -2,6 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.SyvoVel.DomainObjects;
 using GartaTro.SyvoVel.DomainObjects.Settings;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 
 namespace GartaTro.SyvoVel.Controllers
 {
@@ -16,7 +17,7 @@ namespace GartaTro.SyvoVel.Controllers
         /// <summary>
         /// Stores a target's address, user and protocol; no password is passed here.
         /// </summary>
-        Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken);
-        Task AddLocalSystem(CancellationToken cancellationToken);
+        Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken, SshElevationMethod? elevationMethod = null, string suUsername = null, bool? getVmPerformance = null);
+        Task AddLocalSystem(CancellationToken cancellationToken, string localServerAddress = null);
     }
 }

@@ -7,6 +7,8 @@ namespace GartaTro.SyvoVel.DomainObjects
     {
         EnqueueData,
         PublishDataToFile,
-        PublishDataToServer
+        PublishDataToServer,
+        // The name the collector run screen reads the live upload result under.
+        LiveUpload = PublishDataToServer
     }
 }

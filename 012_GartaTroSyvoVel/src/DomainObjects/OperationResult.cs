@@ -6,6 +6,8 @@ namespace GartaTro.SyvoVel.DomainObjects
     public enum OperationResult
     {
         Success,
-        NetworkFailure
+        NetworkFailure,
+        // The name the collector run screen compares a failed live upload with.
+        Failure = NetworkFailure
     }
 }

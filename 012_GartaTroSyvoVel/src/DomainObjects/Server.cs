@@ -20,5 +20,15 @@ namespace GartaTro.SyvoVel.DomainObjects
         public IEnumerable<Disk> Disks { get; set; }
         public int GuestVirtualMachinesCount { get; set; }
         public Cluster Cluster { get; set; }
+        /// <summary>
+        /// The credential discovery reached the server with; its protocol sorts the server into
+        /// the discovery lists.
+        /// </summary>
+        public IRemoteCredential RemoteCredential { get; set; }
+        /// <summary>
+        /// Discovery facts kept by name, for example "DiscoveryEndpoint" (the address the user
+        /// entered), "VCenterInstanceUuid" and "CaptureGuestVmPerformance" ("True"/"False").
+        /// </summary>
+        public Dictionary<string, string> ServerAttributes { get; set; }
     }
 }

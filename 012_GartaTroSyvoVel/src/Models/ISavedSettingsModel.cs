@@ -2,6 +2,7 @@ using GartaTro.SyvoVel.DomainObjects;
 using GartaTro.SyvoVel.DomainObjects.Settings;
 using System.Threading;
 using System.Threading.Tasks;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 
 namespace GartaTro.SyvoVel.Models
 {
@@ -14,7 +15,7 @@ namespace GartaTro.SyvoVel.Models
         /// <summary>
         /// The protocol is stored with each target; no password is taken here.
         /// </summary>
-        Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken);
+        Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken, SshElevationMethod? elevationMethod = null, string suUsername = null, bool? getVmPerformance = null);
         Task<SavedSettings> Load(CancellationToken cancellationToken);
         Task Delete(CancellationToken cancellationToken);
     }

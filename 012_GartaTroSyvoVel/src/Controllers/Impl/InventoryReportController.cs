@@ -19,10 +19,12 @@ namespace GartaTro.SyvoVel.Controllers.Impl
             _inventoryReportModel = inventoryReportModel;
         }
 
-        public Task CreateReportAsync(string filepath, string projectOwner, List<Server> servers, CancellationToken cancellationToken)
+        public Task CreateReport(string filepath, string projectOwner, List<Server> servers, bool anonymize, CancellationToken cancellationToken)
         {
             // Only the server list is checked here; an empty list is still passed on.
             if (servers == null) throw new ArgumentNullException(nameof(servers));
+            // The report writers have no anonymized form: refuse rather than write real names.
+            if (anonymize) throw new NotSupportedException("Anonymized inventory reports are not available.");
 
             return _inventoryReportModel.CreateReportAsync(filepath, projectOwner, servers, cancellationToken);
         }

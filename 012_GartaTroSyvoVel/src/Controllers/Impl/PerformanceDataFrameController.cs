@@ -18,7 +18,10 @@ namespace GartaTro.SyvoVel.Controllers.Impl
             _performanceDataFrameModel = performanceDataFrameModel;
         }
 
-        public async Task<IPerformanceDataFrame> Get(Server target, DateTime reportTimestamp, CancellationToken cancellationToken)
+        /// <summary>
+        /// The report context is not needed to read a frame.
+        /// </summary>
+        public async Task<IPerformanceDataFrame> Get(IPerformanceReportContext performanceReportContext, Server target, DateTime reportTimestamp, CancellationToken cancellationToken)
         {
             if (target == null) throw new ArgumentNullException(nameof(target));
 

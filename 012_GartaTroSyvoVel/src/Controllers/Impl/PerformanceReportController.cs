@@ -21,8 +21,14 @@ namespace GartaTro.SyvoVel.Controllers.Impl
             _performanceReportModel = performanceReportModel;
         }
 
-        public IPerformanceReportContext GetPerformanceReportContext(DateTime startTime, TimeSpan collectorRunPlannedDuration, string reportFilePath, bool doLiveUpload = false, string collectorRunName = null, string projectName = null)
+        public IPerformanceReportContext GetPerformanceReportContext(DateTime startTime, TimeSpan collectorRunPlannedDuration, string reportFilePath, bool doLiveUpload = false, string collectorRunName = null, string projectName = null, bool anonymize = false)
         {
+            // The report writers have no anonymized form: refuse rather than write real names.
+            if (anonymize)
+            {
+                throw new NotSupportedException("Anonymized performance reports are not available.");
+            }
+
             // Zero or negative planned durations are rejected.
             if (collectorRunPlannedDuration <= TimeSpan.Zero)
             {

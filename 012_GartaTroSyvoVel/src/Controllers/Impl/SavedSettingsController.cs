@@ -5,6 +5,7 @@ using System;
 using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 namespace GartaTro.SyvoVel.Controllers.Impl
 {
     /// <summary>
@@ -28,7 +29,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
         /// Adds a remote target; address and username must be non-blank, the protocol is not
         /// checked.
         /// </summary>
-        public async Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken)
+        public async Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken, SshElevationMethod? elevationMethod = null, string suUsername = null, bool? getVmPerformance = null)
         {
             if (string.IsNullOrWhiteSpace(serverAddress))
             {
@@ -42,14 +43,15 @@ namespace GartaTro.SyvoVel.Controllers.Impl
                 throw new ArgumentOutOfRangeException(nameof(username), username, "Username must be provided.");
             }
 
-            await _savedSettingsModel.AddTarget(serverAddress, username, protocol, cancellationToken);
+            await _savedSettingsModel.AddTarget(serverAddress, username, protocol, cancellationToken, elevationMethod, suUsername, getVmPerformance);
         }
 
         /// <summary>
         /// The local system is stored as a WMI target with null address and username, so these
-        /// nulls must stay allowed in the model's AddTarget.
+        /// nulls must stay allowed in the model's AddTarget. The address it was reached by is not
+        /// kept: a saved local target is reconnected by this machine's name.
         /// </summary>
-        public async Task AddLocalSystem(CancellationToken cancellationToken)
+        public async Task AddLocalSystem(CancellationToken cancellationToken, string localServerAddress = null)
         {
             await _savedSettingsModel.AddTarget(null, null, CommunicationProtocol.Wmi, cancellationToken);
         }

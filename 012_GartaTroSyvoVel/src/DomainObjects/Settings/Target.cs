@@ -2,6 +2,7 @@ using System;
 using System.Security;
 using GartaTro.Collector.Common.Helper;
 using Newtonsoft.Json;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 
 namespace GartaTro.SyvoVel.DomainObjects.Settings
 {
@@ -19,5 +20,12 @@ namespace GartaTro.SyvoVel.DomainObjects.Settings
         /// Nullable so that a missing value can be told apart from false.
         /// </summary>
         public bool? GetVmPerformance { get; set; }
+        /// <summary>
+        /// How an SSH target gains elevated rights; null for the other protocols.
+        /// </summary>
+        public SshElevationMethod? ElevationMethod { get; set; }
+        public string SuUsername { get; set; }
+        [JsonConverter(typeof(SecureStringConverter))]
+        public SecureString SuPassword { get; set; }
     }
 }

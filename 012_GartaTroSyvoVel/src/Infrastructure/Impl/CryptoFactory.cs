@@ -131,7 +131,8 @@ namespace GartaTro.SyvoVel.Infrastructure.Impl
             using (var provider = new RSACryptoServiceProvider(2048, cspParameters))
             {
                 provider.ImportParameters(privateKeyRsa);
-                certificate.PrivateKey = provider;
+                // .NET cannot set PrivateKey on a certificate; the copy carries the key instead.
+                certificate = certificate.CopyWithPrivateKey(provider);
             }
 
             return certificate;

@@ -52,7 +52,8 @@ namespace GartaTro.SyvoVel.Models.Impl {
                 ReQueuedPerformanceEntries = new ConcurrentQueue<BaseEntry>(),
                 CollectorRunPlannedDuration = collectorRunPlannedDuration,
                 LastPublishTimeStamp = startTime,
-                ReportFilePath = reportFilePath
+                ReportFilePath = reportFilePath,
+                GuestVmAccumulatedFrames = new ConcurrentDictionary<Server, IPerformanceDataFrame>()
             };
             if (doLiveUpload) {
                 performanceReportContext.CollectorRunName = collectorRunName;

@@ -8,6 +8,7 @@ using System;
 using System.Linq;
 using GartaTro.SyvoVel.DomainObjects.Settings;
 using CommunicationProtocol = GartaTro.SyvoVel.DomainObjects.CommunicationProtocol;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 
 namespace GartaTro.SyvoVel.Models.Impl
 {
@@ -43,10 +44,9 @@ namespace GartaTro.SyvoVel.Models.Impl
 
         private const string _localString = "local";
 
-        public async Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken)
+        public async Task AddTarget(string serverAddress, string username, CommunicationProtocol protocol, CancellationToken cancellationToken, SshElevationMethod? elevationMethod = null, string suUsername = null, bool? getVmPerformance = null)
         {
-            // The protocol argument is not passed on; every target is built and saved as Wmi.
-            var savedSettings = await BuildSavedSettings(serverAddress, CommunicationProtocol.Wmi, username);
+            var savedSettings = await BuildSavedSettings(serverAddress, protocol, username, elevationMethod, suUsername, getVmPerformance);
             if (savedSettings == null)
             {
                 return;
@@ -64,7 +64,7 @@ namespace GartaTro.SyvoVel.Models.Impl
         /// Reads the current file and adds the target to it, creating an empty target list when no
         /// file exists.
         /// </summary>
-        private async Task<SavedSettings> BuildSavedSettings(string serverAddress, CommunicationProtocol protocol = CommunicationProtocol.Wmi, string username = "")
+        private async Task<SavedSettings> BuildSavedSettings(string serverAddress, CommunicationProtocol protocol = CommunicationProtocol.Wmi, string username = "", SshElevationMethod? elevationMethod = null, string suUsername = null, bool? getVmPerformance = null)
         {
             var savedSettings = await Load(CancellationToken.None);
 
@@ -86,13 +86,17 @@ namespace GartaTro.SyvoVel.Models.Impl
             }
             else
             {
-                // Protocol value zero is written as "windows"; any other value is written as its
-                // lower-case enum name.
-                var protocolString = (int)protocol == 0 ? "windows" : protocol.ToString().ToLower();
+                // Protocol value zero is written as "windows" and the vCenter protocol (which has
+                // several names) as "vcenter"; any other value is written as its lower-case enum
+                // name.
+                var protocolString = (int)protocol == 0 ? "windows" : protocol == CommunicationProtocol.VCenter ? "vcenter" : protocol.ToString().ToLower();
 
                 newTarget.Type = protocolString;
                 newTarget.Address = serverAddress;
                 newTarget.Username = username ?? null;
+                newTarget.ElevationMethod = elevationMethod;
+                newTarget.SuUsername = suUsername;
+                newTarget.GetVmPerformance = getVmPerformance;
             }
 
             // A target whose address, username and type all equal an existing one is not added

@@ -13,8 +13,9 @@
 // https: a server certificate signed by the test CA, naming IP 127.0.0.1, localhost and every --host.
 // --user/--password: a Basic Authorization header must carry them; a request with neither an Authorization
 // header nor a cookie gets 401 with a Basic challenge; other schemes (Bearer, session cookies) pass.
-// --record DIR: every request's body is saved as DIR/NNNN.body (0001.. in arrival order) and
-// `NNNN METHOD /path?query` is appended to DIR/requests.txt, so a test can check what was sent.
+// --record DIR: every request's body is saved as DIR/NNNN.body (0001.. in arrival order), its headers as
+// DIR/NNNN.headers (`Name: value` lines) and `NNNN METHOD /path?query` is appended to DIR/requests.txt,
+// so a test can check what was sent.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -173,6 +174,7 @@ namespace RestStandIn
             {
                 string number = (++_recorded).ToString("D4");
                 File.WriteAllBytes(Path.Combine(_record, number + ".body"), body.ToArray());
+                File.WriteAllLines(Path.Combine(_record, number + ".headers"), request.Headers.Select(h => h.Key + ": " + h.Value));
                 File.AppendAllText(Path.Combine(_record, "requests.txt"), number + " " + request.Method + " " + request.Path + request.QueryString + "\n");
             }
         }

@@ -83,6 +83,9 @@ namespace GartaTro.AssetType.Isilon.Tests
             Assert.Contains(requests, r => r.EndsWith("GET /platform/3/snapshot/snapshots?resume=page-2"));
             var login = JObject.Parse(File.ReadAllText(Path.Combine(dir, "requests", "0001.body")));
             Assert.Equal(("admin", "secret", "platform"), ((string)login["username"], (string)login["password"], (string)login["services"][0]));
+            // Every request after the login carries the isicsrf cookie's token and the session Referer.
+            Assert.All(Enumerable.Range(2, requests.Length - 1), n => Assert.Superset(new[] { "X-CSRF-Token: csrf-1", "Referer: " + server.BaseAddress + "session/1/session" }.ToHashSet(),
+                File.ReadAllLines(Path.Combine(dir, "requests", n.ToString("D4") + ".headers")).ToHashSet()));
             Directory.Delete(dir, true);
         }
 

@@ -79,6 +79,9 @@ namespace GartaTro.AssetType.Unity.Tests
             var requests = File.ReadAllLines(Path.Combine(dir, "requests", "requests.txt")).Select(r => r.Substring(5)).ToArray();
             Assert.Equal("GET /api/types/loginSessionInfo", requests[0]);
             Assert.DoesNotContain(requests, r => r.Contains("ids=a3"));
+            // Every request after the login carries the EMC-CSRF-TOKEN the login answer gave.
+            Assert.All(Enumerable.Range(2, requests.Length - 1), n => Assert.Contains("EMC-CSRF-TOKEN: csrf-unity-1",
+                File.ReadAllLines(Path.Combine(dir, "requests", n.ToString("D4") + ".headers"))));
             Directory.Delete(dir, true);
         }
 

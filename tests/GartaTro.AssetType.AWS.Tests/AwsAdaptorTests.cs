@@ -174,6 +174,33 @@ namespace GartaTro.AssetType.AWS.Tests
         }
 
         [Fact]
+        public async Task Collect_AccountWithOnlyOneBucket_Completes()
+        {
+            using var moto = new MotoServer();
+            var folder = Path.Combine(Path.GetTempPath(), "aws-one-bucket-" + Guid.NewGuid().ToString("N"));
+            var previousEndpoint = Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL");
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", moto.Endpoint);
+            try
+            {
+                using (var s3 = new AmazonS3Client(AwsCollectionFixture.AccessKey, AwsCollectionFixture.SecretKey, RegionEndpoint.USEast1))
+                    await s3.PutBucketAsync("only-bucket");
+                var session = new CollectorSession(new MetaConfiguration());
+                var adaptor = await session.MakeAssetConnection("AWS", JObject.FromObject(new AWSConfig { AccessKey = AwsCollectionFixture.AccessKey, AccessKeySecret = AwsCollectionFixture.SecretKey }), new Progress<double>(), CancellationToken.None);
+                var files = await session.MakeManifestConsumer("SaveToFilesystem", JObject.FromObject(new { Path = folder }), CancellationToken.None);
+                await adaptor.GatherAsync(files, new Progress<IProgressDetails>(), CancellationToken.None);
+                await files.CommitAsync(new Progress<IProgressDetails>(), CancellationToken.None, default);
+
+                var inventory = JObject.Parse(File.ReadAllText(Directory.GetFiles(folder, "inventory.json", SearchOption.AllDirectories).Single()));
+                Assert.Equal("only-bucket", (string)Assert.Single(inventory["Resources"]["S3Buckets"]["Buckets"])["Name"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", previousEndpoint);
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public async Task Connect_ValidatesAccessKeys()
         {
             // A stand-in that checks keys once the IAM user and its key exist (three unchecked calls).

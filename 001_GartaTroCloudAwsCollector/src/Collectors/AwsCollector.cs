@@ -71,8 +71,9 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors
             // If any collector faults, this await throws and no partial results are returned.
             var results = await Task.WhenAll(tasks).ConfigureAwait(false);
 
-            // Reports full completion even when the summed collector progress fell short of it.
-            awsCollectorProgress.Report(progressState.SetFull());
+            // Reports full completion even when the summed collector progress fell short of it. A
+            // separate state, because collector reports still queued keep counting on progressState.
+            awsCollectorProgress.Report(new ProgressAwsState().SetFull());
 
             return new AwsResources(results.Select(r => new KeyValuePair<ResourceGroup, CollectorResponseBase>(r.ResourceGroup, r)));
         }

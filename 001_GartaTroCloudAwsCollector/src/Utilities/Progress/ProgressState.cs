@@ -29,9 +29,8 @@ namespace GartaTro.Cloud.Aws.Collector.Utilities.Progress
         {
             get
             {
-                // With a total of 3 or less, the total itself is returned instead of a percentage,
-                // so a total of 2 reads as 2 whatever has been completed.
-                if (_total <= 3)
+                // With no total yet, 0 is returned instead of dividing by zero.
+                if (_total <= 0)
                 {
                     return _total;
                 }

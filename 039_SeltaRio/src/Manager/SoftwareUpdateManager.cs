@@ -3,7 +3,8 @@
  * engine (TargetManager.BeginCheckCollectorUpdate); its answer arrives on
  * TargetManager.OnGetCollectorInfoCallback and is passed on through the Callback event. The
  * download fetches the URL the check gave into the application folder, reporting progress in
- * percent, after the optional backups of the running executable and of the log files.
+ * percent, after the optional backups of the running executable and of the log files. Each check that
+ * got an answer is reported to the usage tracking (TrackingManager).
  */
 using System;
 using System.IO;
@@ -63,7 +64,14 @@ namespace SeltaRio.Manager
             CheckAsync().ContinueWith(t =>
             {
                 var response = t.IsFaulted ? new SoftwareUpdateManagerResponse { VersionStatus = SoftwareUpdateManagerResponse.CheckStatus.Failed } : t.Result;
-                Callback?.Invoke(response.VersionStatus == SoftwareUpdateManagerResponse.CheckStatus.NewVersion, response.VersionStatus, response.DownloadUrl);
+                var newVersionAvailable = response.VersionStatus == SoftwareUpdateManagerResponse.CheckStatus.NewVersion;
+                // A check that reached the server is reported to the usage tracking; failures are
+                // logged there and never reach the user.
+                if (response.VersionStatus != SoftwareUpdateManagerResponse.CheckStatus.Failed)
+                {
+                    _ = new TrackingManager(_appUrl, _isUnregisteredUser, _versionNumber, _collectorId).TrackCollectorVersionCheck(newVersionAvailable);
+                }
+                Callback?.Invoke(newVersionAvailable, response.VersionStatus, response.DownloadUrl);
             });
         }
 

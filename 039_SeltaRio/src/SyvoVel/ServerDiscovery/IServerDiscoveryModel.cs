@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using GartaTro.Collector.Common.Http;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.SyvoVel.DomainObjects;
+using VCenter = GartaTro.SyvoVel.DomainObjects.VCenter;
 
 namespace SeltaRio.SyvoVel.ServerDiscovery
 {

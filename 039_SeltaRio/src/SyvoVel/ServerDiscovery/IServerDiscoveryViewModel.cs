@@ -14,7 +14,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
 using DotNetPLog;
-using GartaTro.SyvoVel.Events.WmiCallbackModel;
 using SeltaRio.Controls.Base;
 using SeltaRio.Models.ViewModels;
 using SeltaRio.Utility.CustomObjects;

@@ -12,5 +12,10 @@ namespace SeltaRio.Utility.Enums
         Invalid,
         Error,
         Passed,
+        // GenAI's check of a server's plain-http exporter (reached / not reached) and the
+        // Kubernetes scan's unreachable API server.
+        HttpValidated,
+        NoCertificateFound,
+        Unreachable,
     }
 }

@@ -172,7 +172,7 @@ namespace SeltaRio.GenAI.ServerDiscovery.Impl
             GpuServers.Clear();
 		}
 
-		public async Task<SavedSettings> LoadSavedSettings(CancellationToken cancellationToken)
+		public async Task<GartaTro.GenAI.DomainObjects.Settings.SavedSettings> LoadSavedSettings(CancellationToken cancellationToken)
 		{
 			// load settings from controller
 			var savedSettings = await _savedSettingsController.Load(cancellationToken);

@@ -329,7 +329,7 @@ namespace SeltaRio.GenAI.ServerDiscovery.Impl
             // recursive call.
             using var cancellationTokenSource = new CancellationTokenSource();
 
-            var progressBar = _progressBarModalFactory.Get(isCancelable: false);
+            var progressBar = _progressBarModalFactory.Get();
             progressBar.ViewModel.CancelClicked += (sender, args) => { cancellationTokenSource.Cancel(); ; };
             // A missing password means the user must be asked. The protocol check and certificate
             // verification run only on this path, so targets with a stored password skip both.
@@ -345,7 +345,7 @@ namespace SeltaRio.GenAI.ServerDiscovery.Impl
                 // it together with the prefilled username and elevation settings.
                 var getCertificateStatusTask = _model.VerifySslCertificateAsync(address, cancellationTokenSource.Token, progressBar.ProgressReport);
                 var sslVerificationStatus = await getCertificateStatusTask;
-                var sshLoginCredentialsModal = _sshLoginCredentialsModalFactory.Get(address, username, password, loginElevationMethod, suUserName: loginSuUsername, loginSuPassword, sslVerificationStatus);
+                var sshLoginCredentialsModal = _sshLoginCredentialsModalFactory.Get(address, username, password, loginElevationMethod, suUsername: loginSuUsername, loginSuPassword, sslVerificationStatus);
                 _appRunner.AddWindowToStack(sshLoginCredentialsModal.Window);
                 var dialogResult = sshLoginCredentialsModal.ShowDialog();
                 _appRunner.RemoveWindowFromStack(sshLoginCredentialsModal.Window);
@@ -362,7 +362,7 @@ namespace SeltaRio.GenAI.ServerDiscovery.Impl
                 loginUsername = sshLoginCredentialsModal.UserName;
                 loginPassword = sshLoginCredentialsModal.Password;
                 loginElevationMethod = sshLoginCredentialsModal.ElevationMethod;
-                string _ = sshLoginCredentialsModal.SudoPassword;
+                var _ = sshLoginCredentialsModal.SudoPassword;
                 loginSuUsername = sshLoginCredentialsModal.SuUserName;
                 loginSuPassword = sshLoginCredentialsModal.SuPassword;
                     

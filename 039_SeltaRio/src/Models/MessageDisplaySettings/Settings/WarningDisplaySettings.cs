@@ -12,7 +12,7 @@ namespace SeltaRio.Models.MessageDisplaySettings.Settings
     [ExcludeFromCodeCoverage]
     public class WarningDisplaySettings : MessageDisplaySettingsBase
     {
-        public WarningDisplaySettings(string title, string message, ModalButtonType buttonType) : base(title, message, buttonType)
+        public WarningDisplaySettings(string title, string message, ModalButtonType buttonType = ModalButtonType.OK) : base(title, message, buttonType)
         {
         }
 

@@ -8,6 +8,20 @@ namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
     /// </summary>
     public class VirtualMachineViewModel
     {
+        public VirtualMachineViewModel()
+        {
+        }
+
+        /// <summary>
+        /// The server flow (V2) builds its rows from a discovered server: its name and operating
+        /// system, "Unknown OS" when none is known.
+        /// </summary>
+        public VirtualMachineViewModel(GartaTro.SyvoVel.DomainObjects.Server server)
+        {
+            HostName = server.Name;
+            OperatingSystem = server.OperatingSystem ?? "Unknown OS";
+        }
+
         public string HostName { get; set; }
         public string OperatingSystem { get; set; }
     }

@@ -97,7 +97,7 @@ namespace SeltaRio.Services.Modals.RapidDiscovery
             managerViewModel.CancelButton.Text = Strings.GetString(Strings.StringIndex.TEXT_CANCEL);
             managerViewModel.CancelButton.SetCommand(x =>
             {
-                if (viewModel.Source == CredentialManagerSource.SettingsButton)
+                if (viewModel.Source == CredentialManagerSource.CredentialManagerButton)
                 {
                     _controller.CloseModal();
                 }
@@ -116,7 +116,7 @@ namespace SeltaRio.Services.Modals.RapidDiscovery
 
             // Only the settings entry starts on the group list. This must follow the assignment
             // above, because the loader fills GroupManagerViewModel.
-            if (viewModel.Source == CredentialManagerSource.SettingsButton)
+            if (viewModel.Source == CredentialManagerSource.CredentialManagerButton)
             {
                 LoadGroupManagerGroupInfo(viewModel);
             }
@@ -192,10 +192,10 @@ namespace SeltaRio.Services.Modals.RapidDiscovery
                     var name = viewModel.GroupEditorViewModel.GroupNameTextBox.Content;
                     if (!name.Equals(credentialGroup.Name, StringComparison.OrdinalIgnoreCase))
                     {
-                        _ = await _credentialGroupsManager.RenameCredentialGroup(credentialGroup.Id, name);
+                        await _credentialGroupsManager.RenameCredentialGroup(credentialGroup.Id, name);
                     }
 
-                    if (cred.State.Value == CredentialState.AddedNew)
+                    if (cred.State.Value == CredentialState.New)
                     {
                         var credential = await ((ICredentialManager)_credentialGroupsManager).MakeRemoteCredential(cred.UserName, cred.Password, cred.SshElevationMethod, cred.CommunicationProtocol);
                         // With the su elevation method, a second credential holding the su account
@@ -205,13 +205,13 @@ namespace SeltaRio.Services.Modals.RapidDiscovery
                             var subSudoCredential = await ((ICredentialManager)_credentialGroupsManager).MakeCredential(cred.SuUserName, cred.SuPassword);
                             credential.Credentials.Add(subSudoCredential);
                         }
-                        _ = await _credentialGroupsManager.AddCredentialToCredentialGroup(credentialGroup.Id, credential);
+                        await _credentialGroupsManager.AddCredentialToCredentialGroup(credentialGroup.Id, credential);
                     }
                     else
                     {
                         if (viewModel.Mode.Value == CredentialManagerMode.EditGroup && cred.State.Value == CredentialState.Removed)
                         {
-                            _ = await _credentialGroupsManager.RemoveCredentialFromCredentialGroup(credentialGroup.Id, cred.Id);
+                            await _credentialGroupsManager.RemoveCredentialFromCredentialGroup(credentialGroup.Id, cred.Id);
                         }
                     }
                 }

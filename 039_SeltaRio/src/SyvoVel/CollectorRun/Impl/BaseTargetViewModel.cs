@@ -6,7 +6,6 @@
  */
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using DataClasses;
 using DotNetPLog;
 using SeltaRio.Enums;
 using SeltaRio.Utility.Helper;

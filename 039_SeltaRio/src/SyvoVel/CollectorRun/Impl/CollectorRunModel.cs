@@ -21,6 +21,7 @@ using SeltaRio.SyvoVel.Shared;
 using GartaTro.SyvoVel;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.SyvoVel.DomainObjects;
+using Server = GartaTro.SyvoVel.DomainObjects.Server;
 using GartaTro.SyvoVel.BusinessObjects;
 using GartaTro.SyvoVel.Controllers;
 using System.Collections.ObjectModel;

@@ -20,6 +20,7 @@ using DotNetPLog;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.SyvoVel.DomainObjects;
+using Server = GartaTro.SyvoVel.DomainObjects.Server;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

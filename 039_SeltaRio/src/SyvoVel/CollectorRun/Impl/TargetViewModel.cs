@@ -63,8 +63,8 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
             }
 
             return server.IsVirtual
-                ? Enums.TargetType.VIRTUAL_MACHINE
-                : Enums.TargetType.PHYSICAL_SERVER;
+                ? Enums.TargetType.VIRTUAL
+                : Enums.TargetType.PHYSICAL;
         }
 
         private static DotNetPLog.TargetProtocol GetTargetProtocol(

@@ -9,8 +9,6 @@ using DotNetPLog;
 using SeltaRio.Controls.Base;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Utility.GenericUtilities;
-using SeltaRio.Utility.Loggers;
 using SeltaRio.Utility.CustomObjects;
 using System;
 using System.Threading.Tasks;

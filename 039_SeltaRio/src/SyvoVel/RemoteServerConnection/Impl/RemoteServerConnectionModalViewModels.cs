@@ -15,16 +15,12 @@ using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Helper;
 using GartaTro.Collector.Common.Exceptions;
 using GartaTro.Collector.Common.Interfaces;
-using GartaTro.Collector.Common.Validation.Constraints;
 using GartaTro.SyvoVel.DomainObjects;
-using GartaTro.SyvoVel.DomainObjects.Constants;
 using SeltaRio.SyvoVel.LoginCredentials;
 using SeltaRio.SyvoVel.Shared;
-using SeltaRio.Common.LoginCredentials;
 using SeltaRio.Common.SshLoginCredentials;
 using SeltaRio.SyvoVel.ServerDiscovery;
 using SeltaRio.SyvoVel.VSphereInfrastructureSelection;
-using GartaTro.Collector.Common.Jobs.Netapp.Constants;
 using GartaTro.RapidDiscovery.Orchestrator;
 
 namespace SeltaRio.SyvoVel.RemoteServerConnection.Impl

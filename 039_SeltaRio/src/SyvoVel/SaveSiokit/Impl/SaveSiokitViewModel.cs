@@ -16,7 +16,6 @@ using System.Windows.Media;
 using System.Net;
 using DotNetPLog;
 using SeltaRio.Controls.Base;
-using SeltaRio.Controls.Content;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels;
 using SeltaRio.SyvoVel.Shared;

@@ -25,6 +25,8 @@ using GartaTro.SyvoVel.DomainObjects;
 using GartaTro.SyvoVel.DomainObjects.Exceptions;
 using GartaTro.SyvoVel.DomainObjects.Settings;
 using GartaTro.SyvoVel.DomainObjects.VCenter;
+using Cluster = GartaTro.SyvoVel.DomainObjects.VCenter.Cluster;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 
 namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
 {
@@ -409,7 +411,7 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
             await _serverController.ClearTemporaryData(CancellationToken.None);
         }
 
-        public async Task<SavedSettings> LoadSavedSettings(CancellationToken cancellationToken)
+        public async Task<GartaTro.SyvoVel.DomainObjects.Settings.SavedSettings> LoadSavedSettings(CancellationToken cancellationToken)
         {
             return await _savedSettingsController.Load(cancellationToken);
         }

@@ -9,8 +9,6 @@
  */
 using DotNetPLog;
 using SeltaRio.Common.SshLoginCredentials;
-using SeltaRio.Configuration;
-using SeltaRio.Configuration.UserSettings;
 using SeltaRio.Controls.Base;
 using SeltaRio.Controls.Modals.ProgressBar;
 using SeltaRio.Models.Commands;
@@ -32,10 +30,10 @@ using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Handler;
 using GartaTro.AssetType.DiscoveryActiveDirectory.Exceptions;
 using GartaTro.Collector.Common.Interfaces;
-using GartaTro.Collector.Common.Modal;
 using GartaTro.Collector.Common.Progress;
 using GartaTro.Collector.Next.Interfaces;
 using GartaTro.SyvoVel.DomainObjects;
+using Server = GartaTro.SyvoVel.DomainObjects.Server;
 using GartaTro.SyvoVel.DomainObjects.Exceptions;
 using GartaTro.SyvoVel.DomainObjects.Settings;
 using Newtonsoft.Json;
@@ -55,6 +53,7 @@ using System.Windows.Input;
 using ModalButtonType = GartaTro.Collector.Common.ModalButtonType;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 using StringIndex = DotNetPLog.Strings.StringIndex;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 
 namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
 {
@@ -1650,7 +1649,7 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
                             // Error aborts with a message and returns false. Invalid switches the
                             // Windows-style dialog into its vSphere mode through useVSphere. Any
                             // other state proceeds without that mode.
-                            var sslVerificationState = (await _model.GetSslVerificationResult(CommunicationProtocol.VCenter, address, tokenSource.Token)).GetSslVerificationState();
+                            var sslVerificationState = (await _model.GetSslVerificationResult(CommunicationProtocol.VCenter, address, tokenSource.Token, null)).GetSslVerificationState();
                             if (sslVerificationState == SslVerificationState.Error)
                             {
                                 MessageModalHandler.ShowError(new ErrorDisplaySettings(

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
+using SshElevationMethod = GartaTro.GenAI.DomainObjects.SshElevationMethod;
 
 namespace SeltaRio.SyvoVel.VSphereInfrastructureSelection.Impl
 {

@@ -5,7 +5,7 @@ namespace SeltaRio.Utility.Enums.RapidDiscovery
 {
     public static class SortDirectionHelper
     {
-        public static SortDirection GetNextDirection(SortDirection currentDirection)
+        public static SortDirection GetNextDirection(this SortDirection currentDirection)
         {
             // None goes to Ascending, Ascending to Descending and Descending back to None; an
             // undefined value restarts the cycle at None.

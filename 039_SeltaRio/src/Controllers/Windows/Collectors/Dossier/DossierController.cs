@@ -43,11 +43,19 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
 
         public override CollectionType AssetType => CollectionType.Dossier;
 
+        /// <summary>
+        /// The scan starts from its own scan step (through the collector session), so there is no
+        /// native target to start here.
+        /// </summary>
+        public override void StartConnection()
+        {
+        }
+
         private FileSystemSelectController _fileSystemSelectController;
         private ScanOptionsController _scanOptions;
         private SaveFileController _saveFile;
         private ScanController _scanController;
-        private SuccessController _successController;
+        private Common.New.SuccessController _successController;
 
         protected override void InitializeStepControllers()
         {
@@ -57,7 +65,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
             _scanOptions = new ScanOptionsController(_stateManager);
             _saveFile = new SaveFileController(_stateManager, saveOptions);
             _scanController = new ScanController(_stateManager);
-            _successController = new SuccessController(_stateManager,successOptions);
+            _successController = new Common.New.SuccessController(_stateManager,successOptions);
 
             AddPanel(_fileSystemSelectController.Panel);
             AddPanel(_scanOptions.Panel);

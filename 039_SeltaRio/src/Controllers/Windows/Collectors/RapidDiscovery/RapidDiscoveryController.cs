@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controllers.Collectors;
 using SeltaRio.Controllers.Collectors.Common;
-using SeltaRio.Model.ViewModels.Configuration;
 using SeltaRio.Controls.Windows.Collectors;
 using SeltaRio.Controls.Pages.Collectors.RapidDiscovery;
 using SeltaRio.Utility;
@@ -28,6 +27,14 @@ namespace SeltaRio.Controllers.Windows.Collectors.RapidDiscovery
     public sealed class RapidDiscoveryController : AssetTypeBase
     {
         public override CollectionType AssetType => CollectionType.Discovery;
+
+        /// <summary>
+        /// The flow scans from its own server-select step (through the collection session), so
+        /// there is no native target to start here.
+        /// </summary>
+        public override void StartConnection()
+        {
+        }
 
         /// <summary>
         /// This state manager is private to this flow and is handed to the upload-options and

@@ -2,7 +2,7 @@
  * Bindable fields of the add-credential modal: a username with a SecureString password, an SSH
  * elevation method, a second su username and password, and a communication method.
  */
-using Collector.UI.Common.Objects;
+using SeltaRio.Utility.CustomObjects;
 using System.ComponentModel;
 using System.Security;
 

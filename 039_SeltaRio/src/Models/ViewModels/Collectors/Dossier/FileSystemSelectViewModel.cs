@@ -427,7 +427,7 @@ namespace SeltaRio.Models.ViewModels.Collectors.Dossier
                 bool result = false;
                 bool deny = false;
                 //Function will raise Exceptions obviously...
-                var directory = Directory.GetAccessControl(path);
+                var directory = new DirectoryInfo(path).GetAccessControl();
                 if (directory == null)
                 {
                     return FolderState.NotExist;

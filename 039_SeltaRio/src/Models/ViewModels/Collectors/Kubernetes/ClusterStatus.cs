@@ -15,6 +15,9 @@ namespace SeltaRio.Models.ViewModels.Collectors.Kubernetes
         /// Valid is the same value as Pinged, so the two cannot be told apart.
         /// </summary>
         Valid = Pinged,
-        Invalid = Unreachable | InvalidCredentials | GenericError
+        Invalid = Unreachable | InvalidCredentials | GenericError,
+        // The certificate scan's states (SslScanService): being checked, and checked.
+        Connecting = 1 << 4,
+        Verified = 1 << 5
     }
 }

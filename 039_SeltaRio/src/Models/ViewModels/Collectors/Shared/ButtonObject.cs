@@ -45,6 +45,14 @@ namespace SeltaRio.Utility.CustomObjects
             Command = new RelayCommand(canExecute, execute);
         }
 
+        /// <summary>
+        /// The typed form: the command's parameter is handed to execute (and canExecute) as T.
+        /// </summary>
+        public void SetCommand<T, TCanExecute>(Action<T> execute, Predicate<TCanExecute> canExecute = null)
+        {
+            Command = new RelayCommand(canExecute == null ? null : (Predicate<object>)(o => canExecute((TCanExecute)o)), o => execute((T)o));
+        }
+
         public string Title { get; set; }
         public string Text { get; set; }
         public string Name { get; set; }

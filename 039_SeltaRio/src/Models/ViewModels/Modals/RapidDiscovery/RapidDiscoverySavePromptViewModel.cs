@@ -1,9 +1,7 @@
 using System;
 using System.Resources;
 using System.Net.Http.Headers;
-using SeltaRio.Models.ViewModels.Main.RapidDiscovery;
 using SeltaRio.Utility.CustomObjects;
-using SeltaRio.Utility.ExtensionMethods;
 using GartaTro.Collector.Common.Helper.WinCredentialsUi;
 using Security = System.Security;
 using GartaTro.Collector.Next.Interfaces;

@@ -11,7 +11,6 @@ using SeltaRio.Models.ViewModels.Collectors.Dossier;
 using SeltaRio.Models.ViewModels.Modals.Dossier;
 using SeltaRio.Utility;
 using SeltaRio.Utility.CustomObjects;
-using SeltaRio.Utility.UICore;
 using DotNetPLog;
 using GartaTro.AssetType.Dossier.Models;
 using GartaTro.AssetType.Dossier.Orchestrator.Models;
@@ -97,7 +96,7 @@ namespace SeltaRio.Services.Windows.Collectors.Dossier
                 {
                     Path = path,
                 };
-                obj.Status.Value = PathCollectionStatus.NotStarted;
+                obj.Status.Value = PathCollectionStatus.None;
                 obj.StatusText.Value = obj.Status.Value.GetEnumDescription();
 
                 _viewModel.PathScanInfo.Value.Add(obj);
@@ -108,7 +107,7 @@ namespace SeltaRio.Services.Windows.Collectors.Dossier
         {
             // If any path ended Incomplete, Next is enabled so the user can continue. Otherwise
             // the wizard moves on at once.
-            if (_viewModel.PathScanInfo.Value.Any(a => a.Status.Value == PathCollectionStatus.Incomplete))
+            if (_viewModel.PathScanInfo.Value.Any(a => a.Status.Value == PathCollectionStatus.CompletedWithErrors))
             {
                 _viewModel.Next.IsDisabled.Value = false;
             }
@@ -140,7 +139,7 @@ namespace SeltaRio.Services.Windows.Collectors.Dossier
                     StorageSizeUnit unit;
                     // UnitLimitConverter picks the display unit and returns it through unit,
                     // giving text such as a number followed by that unit.
-                    pathInfo.Size.Value = $"{UnitLimitConverter.Convert(callBackReport.TotalSize, StorageSizeUnit.Bytes, out unit)} {unit}";
+                    pathInfo.Size.Value = $"{UnitLimitConverter.Convert(callBackReport.TotalSize, StorageSizeUnit.Bytes, out unit, 1000)} {unit}";
                     pathInfo.Files.Value = callBackReport.TotalFileCount.ToString();
                 });
             }

@@ -10,7 +10,6 @@
  */
 using SeltaRio.Controllers.Windows.Collectors.Kubernetes;
 using SeltaRio.Controllers.Windows.Interfaces;
-using SeltaRio.ExtensionMethods;
 using SeltaRio.Models;
 using SeltaRio.Models.ViewModels.Collectors.Kubernetes;
 using SeltaRio.Services.Collectors.State;
@@ -27,6 +26,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using GartaTro.Collector.Common;
+using ClusterStatus = SeltaRio.Models.ViewModels.Collectors.Kubernetes.ClusterStatus;
 
 namespace SeltaRio.Services.Windows.Collectors.Kubernetes
 {
@@ -349,7 +350,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             {
                 _stateManager.Add("KubernetesState", KubernetesCompletionState.ClusterUnresponsive);
                 CleanupScan();
-                _controller.GoNext(hasError: true);
+                _controller.GoNext(true);
                 return;
             }
             if (_stateManager.Contains<List<KubernetesClusterInformation>>(_validCluster))
@@ -364,7 +365,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
                 _stateManager.Add(_validCluster, selectedClusters);
             }
             CleanupScan();
-            _controller.GoNext(hasError: false);
+            _controller.GoNext(false);
         }
 
         private bool AllClustersUnreachable()

@@ -18,7 +18,6 @@ using SeltaRio.Controllers.Modals.RapidDiscovery;
 using SeltaRio.Controllers.Windows.Collectors.RapidDiscovery;
 using SeltaRio.Controllers.Windows.Interfaces;
 using SeltaRio.Controls.Modals.RapidDiscovery.InsecureSslWarningModal;
-using SeltaRio.Exceptions;
 using SeltaRio.Models.ViewModels.Collectors.RapidDiscovery;
 using SeltaRio.Models.ViewModels.Modals.Generic;
 using SeltaRio.Models.ViewModels.Modals.RapidDiscovery;
@@ -28,7 +27,6 @@ using SeltaRio.Services.Windows.Collectors.State;
 using SeltaRio.Utility;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums.RapidDiscovery;
-using SeltaRio.Utility.Files;
 using SeltaRio.Utility.Helper;
 using SeltaRio.Utility.Settings;
 using GartaTro.AssetType.Discovery.CommandModels;
@@ -573,8 +571,8 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
             filterModel.ConditionValues = new ObservableCollection<ComboBoxItemObject<RapidDiscoveryCondition>>(conditionValues);
             var statusConditionValues = new List<RapidDiscoveryCondition>
             {
-                RapidDiscoveryCondition.Equals,
-                RapidDiscoveryCondition.DoesNotEqual
+                RapidDiscoveryCondition.Is,
+                RapidDiscoveryCondition.IsNot
             }.Select(s => new ComboBoxItemObject<RapidDiscoveryCondition>(RapidDiscoveryConditionHelper.GetString(s), s));
             filterModel.StatusConditionValues = new ObservableCollection<ComboBoxItemObject<RapidDiscoveryCondition>>(statusConditionValues);
             var operandValues = Enum.GetValues(typeof(RapidDiscoveryFilterLogicalOperand)).Cast<RapidDiscoveryFilterLogicalOperand>()

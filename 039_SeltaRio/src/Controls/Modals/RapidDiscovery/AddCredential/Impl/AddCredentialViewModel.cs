@@ -5,7 +5,6 @@
  * owns the dialog. Initialize runs from the constructor and sets the defaults the dialog opens
  * with: WMI and sudo.
  */
-using SeltaRio.Controls.Modals.RapidDiscovery.AddCredential.View;
 using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
@@ -13,7 +12,7 @@ using System.Security;
 using System.Windows.Forms;
 using System.Windows.Input;
 using SeltaRio.Models.Commands;
-using Collector.UI.Common.Objects;
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility;
 
 namespace SeltaRio.Controls.Modals.RapidDiscovery.AddCredential.Impl

@@ -1,0 +1,24 @@
+/*
+ * Written for this build from its callers (NutanixController, NutanixVersionSelectionService),
+ * after PureVersionSelectionController: the Nutanix step that picks the API (Prism Central v4 or
+ * the legacy Prism Element v1/v2). The service stores the choice under "VersionSelected" for the
+ * connection step.
+ */
+using SeltaRio.Controls.Windows.Collectors.Nutanix;
+using SeltaRio.Services.Collectors.State;
+using SeltaRio.Services.Windows.Collectors.Nutanix;
+
+namespace SeltaRio.Controllers.Collectors.Common
+{
+    public class NutanixVersionSelectionController : CustomLinkedListController
+    {
+        private NutanixVersionSelectionService _service;
+
+        public NutanixVersionSelectionController(IStateManager stateManager)
+            : base(new _NutanixVersionSelectionControl())
+        {
+            _service = new NutanixVersionSelectionService(this, stateManager);
+            _panel.DataContext = _service.GetViewModel(stateManager);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * Kubernetes project name step.
+ */
+using SeltaRio.Controls.Base;
+
+namespace SeltaRio.Controls.Pages.Collectors.Kubernetes
+{
+    public partial class ProjectNameView : WizardPanelControl
+    {
+        public ProjectNameView()
+        {
+            InitializeComponent();
+        }
+    }
+}

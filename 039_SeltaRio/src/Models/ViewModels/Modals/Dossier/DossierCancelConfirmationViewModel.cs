@@ -1,0 +1,16 @@
+/*
+ * Written for this build from its callers (DossierCancelConfirmationService, the Kubernetes and
+ * file-system scan steps): asks whether to cancel a running scan, Yes / No.
+ */
+using SeltaRio.Utility.CustomObjects;
+
+namespace SeltaRio.Models.ViewModels.Modals.Dossier
+{
+    public class DossierCancelConfirmationViewModel
+    {
+        public string Title { get; set; }
+        public string Paragraph { get; set; }
+        public ButtonObject YesButton { get; set; } = new ButtonObject();
+        public ButtonObject NoButton { get; set; } = new ButtonObject();
+    }
+}

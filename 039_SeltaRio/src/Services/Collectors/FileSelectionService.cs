@@ -5,10 +5,6 @@ using System.Linq;
 using DotNetPLog;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
-using SeltaRio.Models.Constants;
-using SeltaRio.Utility.LogHelper;
-using SeltaRio.Access;
-using GartaTro.Collector.UI.Common;
 using SeltaRio.Helper;
 using SeltaRio.Controllers.Windows.Collectors;
 using SeltaRio.Models.ViewModels.Collectors;
@@ -408,9 +404,8 @@ namespace SeltaRio.Services.Collectors
                     {
                         case CollectionType.Avamar:
                             string Msg = "";
-                            // A valid Avamar file is never added to the list. The wizard moves
-                            // straight to the next step when the status is FileOpen, and it does
-                            // so once for each valid file in the selection.
+                            // A valid Avamar file (status FileOpen) takes the list's one place and the
+                            // wizard moves straight on, handing the list to the run as Next does.
                             DotNetPLog.DotNetPLog.AvamarValidationStatus avamarvalidationstatus = TargetManager.Instance.IsAvamarFileValid(model.FilePath, ref Msg);
                             if (avamarvalidationstatus != DotNetPLog.DotNetPLog.AvamarValidationStatus.FileOpen)
                             {
@@ -418,7 +413,8 @@ namespace SeltaRio.Services.Collectors
                             }
                             else
                             {
-                                _controller.GoNext();
+                                AddFileToViewModel(viewModel, model);
+                                GoNextStep(viewModel);
                             }
                             break;
                         case CollectionType.VMAX_1_2:

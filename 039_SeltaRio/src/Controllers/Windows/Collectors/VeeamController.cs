@@ -5,12 +5,10 @@ using SeltaRio.Controllers.Windows.Collectors;
 using SeltaRio.Helper;
 using SeltaRio.Models.Options;
 using SeltaRio.Utility.Attributes;
-using SeltaRio.Utility.Constants;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 
 using AssetTypeBase = SeltaRio.Controllers.Base.AssetTypeBase;
-using SeltaRio.Utility.Extensions;
 
 namespace SeltaRio.Controllers.Windows.Collectors
 {
@@ -18,7 +16,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
     /// Wizard flow for Veeam report files; it can be replaced by a single retirement notice when a
     /// feature toggle is on.
     /// </summary>
-    [AssetType(CollectionType.Veeam, CollectionCategory.DataProtection, hasButtonControls: false, validateLinkPath: "")]
+    [AssetType(CollectionType.Veeam, CollectionCategory.DataProtection)]
     [ExcludeFromCodeCoverage]
     public sealed class VeeamController : AssetTypeBase
     {

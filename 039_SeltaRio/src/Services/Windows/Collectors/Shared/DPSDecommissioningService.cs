@@ -1,4 +1,3 @@
-using SeltaRio.Controllers.Collectors.Common;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
 using DotNetPLog;

@@ -1,7 +1,5 @@
 using SeltaRio.Controllers.Base;
-using SeltaRio.Controls.Pages.Collectors;
 using SeltaRio.Controls.Windows.Collectors;
-using SeltaRio.Services.Pages.Collectors;
 using SeltaRio.Services.Windows.Collectors.Shared;
 
 

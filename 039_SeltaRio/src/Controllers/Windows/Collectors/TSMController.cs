@@ -6,12 +6,10 @@ using SeltaRio.Controllers.Windows.Collectors;
 using SeltaRio.Helper;
 using SeltaRio.Models.Options;
 using SeltaRio.Utility.Attributes;
-using SeltaRio.Utility.Constants;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 
 using AssetTypeBase = SeltaRio.Controllers.Base.AssetTypeBase;
-using SeltaRio.Utility.Extensions;
 
 namespace SeltaRio.Controllers.Windows.Collectors
 {
@@ -19,7 +17,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
     /// Wizard flow for TSM report files; it can be replaced by a single retirement notice when a
     /// feature toggle is on.
     /// </summary>
-    [AssetType(CollectionType.TSM, CollectionCategory.DataProtection, hasButtonControls: false, validateLinkPath: "")]
+    [AssetType(CollectionType.TSM, CollectionCategory.DataProtection)]
     [ExcludeFromCodeCoverage]
     public sealed class TSMController : AssetTypeBase
     {
@@ -59,7 +57,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
             _fileValidationOsTypeController = new FileValidationOsTypeController();
             AddPanel(_fileValidationOsTypeController.Panel);
 
-            _folderSelectionController = new FolderSelectionController(CollectionType.TSM, multiSymIdAllowed: false);
+            _folderSelectionController = new FolderSelectionController(CollectionType.TSM);
             AddPanel(_folderSelectionController.Panel);
 
             _fileSelectionController = new FileSelectionController();

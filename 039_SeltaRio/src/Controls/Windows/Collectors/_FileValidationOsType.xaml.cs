@@ -1,8 +1,4 @@
 using SeltaRio.Controls.Base;
-using SeltaRio.Controls.Jigsaw.Popups;
-using SeltaRio.Controls.Windows.Dialogs_Popups;
-using SeltaRio.Core;
-using SeltaRio.Models.Enums;
 using SeltaRio.Models.ViewModels;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Properties;

@@ -35,7 +35,7 @@ namespace SeltaRio.Services.Windows.Collectors.Shared
             viewModel.WindowsButtonAction = new RelayCommand(a => { ChangeSelected(viewModel:viewModel, IsWindows: true); });
             viewModel.UnixButtonAction = new RelayCommand(a => { ChangeSelected(viewModel: viewModel, IsWindows: false); });
             viewModel.BackButtonAction = new RelayCommand(a => {_controller.GoBack();});
-            viewModel.CancelButtonAction = new RelayCommand(a => {AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, placeMouseFocus: true, setCurrentProgressToCompleted:true); });
+            viewModel.CancelButtonAction = new RelayCommand(a => {AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None); });
             // Reads IsUnixSelected when the button is pressed, not when the command is built, so
             // the latest choice is passed on.
             viewModel.NextButtonAction = new RelayCommand(a => { _controller.GoNext(viewModel.IsUnixSelected); });

@@ -156,6 +156,14 @@ namespace SeltaRio.Controllers.Collectors.Common
         }
 
         /// <summary>
+        /// These flows connect through the collector session in their own steps, so there is no
+        /// native connection to start.
+        /// </summary>
+        public override void StartConnection()
+        {
+        }
+
+        /// <summary>
         /// An empty custom list would make First() and Last() throw later, so it is rejected here
         /// with a clear message.
         /// </summary>

@@ -29,5 +29,19 @@ namespace SeltaRio.Controls.Windows.Collectors.NetApp
             viewModel.Password.Value = pwdBox.SecurePassword;
       
         }
+
+        /// <summary>
+        /// The address box hands its focus changes to the view model's commands (the SSL check
+        /// runs when the address loses focus).
+        /// </summary>
+        private void txtAddress_GotFocus(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ClusterSelectionViewModel)?.ServerAddressGotFocusCommand?.Execute(null);
+        }
+
+        private void txtAddress_LostFocus(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ClusterSelectionViewModel)?.ServerAddressLostFocusCommand?.Execute(null);
+        }
     }
 }

@@ -19,6 +19,7 @@ using SeltaRio.Models.Classes;
 using SeltaRio.Models.Commands;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Helper;
+using static DotNetPLog.Strings;
 using Collector.UI.Common;
 
 namespace SeltaRio.Services.Windows.Collectors.Networker3
@@ -80,7 +81,7 @@ namespace SeltaRio.Services.Windows.Collectors.Networker3
             string paragraphOne = "Networker API Collection shall be used for all Networker versions starting 19.1 till the latest version. In case of Linux-based Networker, please run the collector from a windows jump box that is network-connected to the Networker Server.";
             string descriptionWarning = decommissionNetWorker ? paragraphOne : Strings.GetString(StringIndex.NETWORKER3_DESCRIPTION);
 
-            var viewModels = new ClusterSelectionViewModel(showSelectionDescription: true)
+            var viewModels = new ClusterSelectionViewModel(doSslVerification: true)
             {
                 ParagraphOne = descriptionWarning,
                 AddressLabel = Strings.GetString(StringIndex.NETWORKER3_HOST_ADDRESS),

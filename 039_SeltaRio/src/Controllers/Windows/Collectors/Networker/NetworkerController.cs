@@ -1,6 +1,5 @@
 using SeltaRio.Controllers.Collectors;
 using SeltaRio.Controllers.Collectors.Common;
-using SeltaRio.Controllers.Windows.Collectors.Common;
 using SeltaRio.Controllers.Windows.Collectors.Networker3;
 using SeltaRio.Models.Options;
 using SeltaRio.Services.Collectors.State;
@@ -9,6 +8,7 @@ using SeltaRio.Utility.Enums;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using GartaTro.Collector.Common.Helper;
+using GartaTro.Collector.Common.Http;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;
 
@@ -72,7 +72,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Networker
             }
             // The API connection step is always built, so it is the only step left when the switch
             // is on.
-            _networkerControllerApi = new Networker3ConnectionController(_stateManager, _tracer);
+            _networkerControllerApi = new Networker3ConnectionController(_stateManager, _tracer, new SslVerificationService(false));
             customLinkedListControllers.Add(_networkerControllerApi);
 
             return customLinkedListControllers;

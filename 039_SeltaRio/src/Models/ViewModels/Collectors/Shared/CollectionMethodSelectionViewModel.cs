@@ -3,6 +3,7 @@
  * script collection. It also holds flags for whether going back is allowed and whether the
  * unregistered restriction applies.
  */
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using System.Windows.Input;
 

@@ -5,7 +5,6 @@ using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Base;
-using SeltaRio.Utility.Constants;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
 using GartaTro.AssetType.FilesCollector.Config;

@@ -4,7 +4,7 @@
  * back. Next tells the controller whether anything other than upload now was chosen. The model is
  * rebuilt on each GetViewModel call and kept in _viewModel for GoNext.
  */
-using GartaTro.AssetType.WelleVex.Classes.IDPA;
+using SeltaRio.Models.ViewModels.Collectors.Workloads;
 using SeltaRio.Controllers.Windows.Collectors.Data_Protection.WelleVex;
 using SeltaRio.Controllers.Windows.Interfaces;
 using SeltaRio.Models.Commands;

@@ -42,6 +42,7 @@ namespace SeltaRio.Models.ViewModels.Collectors.Workloads
         public bool IsOptionOneEnabled { get; set; } = true;
         public bool IsOptionTwoEnabled { get; set; } = true;
         public bool IsOptionThreeEnabled { get; set; } = true;
+        public System.Windows.Visibility IsOptionTwoVisible { get; set; }
         public System.Windows.Visibility IsOptionThreeVisible { get; set; }
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)

@@ -61,8 +61,8 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.SANHealth
         private void DownloadUtilityLink()
         {
             // Process.Start on a URL hands it to the system's default handler, usually the
-            // browser. On .NET Framework this works without setting UseShellExecute.
-            Process.Start("https://downloads.vendor.example/storage/install-san-health.zip");
+            // browser; on .NET this needs UseShellExecute.
+            Process.Start(new ProcessStartInfo("https://downloads.vendor.example/storage/install-san-health.zip") { UseShellExecute = true });
         }
 
         private void GoBack()

@@ -3,7 +3,6 @@ using SeltaRio.Controls.Windows.Collectors.Shared;
 using SeltaRio.Helper;
 using SeltaRio.Models.ViewModels.Collectors.Shared;
 using SeltaRio.Utility.CustomObjects;
-using SeltaRio.Services.Collectors.Common;
 using SeltaRio.Services.Collectors.Shared;
 
 namespace SeltaRio.Controllers.Collectors

@@ -39,7 +39,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
         #region Public Methods
 
         // Produces the credentials model class
-        public CredentialsResponseModel GetCredentials(string userName, bool passwordIsCached, string targetDisplayName)
+        public CredentialsResponseModel GetCredentials(string userName, bool passwordIsCached, string targetDisplayName, bool showSslWarning = false)
         {
             return _service.GetCredentialsResponseModel();
         }

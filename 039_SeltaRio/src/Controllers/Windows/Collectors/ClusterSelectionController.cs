@@ -33,7 +33,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
         /// <summary>
         /// The arguments are ignored; the credentials always come from what the service holds.
         /// </summary>
-        public CredentialsResponseModel GetCredentials(string userName, bool passwordIsCached, string targetDisplayName)
+        public CredentialsResponseModel GetCredentials(string userName, bool passwordIsCached, string targetDisplayName, bool showSslWarning = false)
         {
             return _service.GetCredentialsResponseModel();
         }

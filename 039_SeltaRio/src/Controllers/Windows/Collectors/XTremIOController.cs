@@ -14,11 +14,8 @@ using System.Windows.Controls;
 
 using SeltaRio.Services.Collectors;
 
-using SeltaRio.Services.Net.Rest;
 using SeltaRio.Utility.Attributes;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Utility.Helper.Collectors;
-using static SeltaRio.Utility.CustomObjects.CustomEnums;
 
 using SeltaRio.Utility.Helper;
 using SeltaRio.Utility.Helper.AssetType;
@@ -27,50 +24,15 @@ using SeltaRio.Utility.Interfaces;
 using SeltaRio.Utility.Validation;
 using SeltaRio.Models.ViewModels.Collectors;
 using Collector.UI.Models;
-using SeltaRio.Models.ViewModels.Collectors.MigrationCollectorScreen;
 using System.Windows.Forms;
-using SeltaRio.Services.Collectors.Interfaces;
-using SeltaRio.Services.Collectors.Framework;
 using System.Security.Policy;
-using SeltaRio.Resources.ViewModels.Collectors.Storage;
 using GartaTro.Collector.Telemetry;
-using SeltaRio.Services.Collectors.SupportBundle;
 using System.Runtime.Remoting;
-using GartaTro.Collector.Telemetry.ResultParser;
 using System.Windows.Threading;
-using Collector.UI.Resources;
-using SeltaRio.Utility.Messages.Common;
-using SeltaRio.Utility.Messages.Common.Table;
-using GartaTro.AssetType.SqlServer;
-using GartaTro.Collector.Common.XtremIO.XMS;
-using SeltaRio.Resources.Services.Collectors.Storage;
-using SeltaRio.Resources.Services.Collectors.Storage.Common;
-using SeltaRio.Models.ViewModels.Network;
-using SeltaRio.Models.ViewModels.Collectors.Storage.Isilon;
 using SeltaRio.Controllers.Collectors;
-using SeltaRio.Services.Collectors.Storage.Common;
-using SeltaRio.Services.Components.Controller;
-using SeltaRio.Models.ViewModels.Collectors.Storage.VMAX;
-using SeltaRio.Resources.Services.Collectors.State;
-using SeltaRio.Services.Collectors.State;
-using SeltaRio.Controllers.Collectors.Common;
 using SeltaRio.Helper;
-using SeltaRio.Controls.Pages.Collectors.Common;
-using SeltaRio.Utility.CollectorSteps;
-using SeltaRio.Controllers.Collectors.Storage.VMAX.New;
-using SeltaRio.Controllers.Windows.Collectors.New;
-using SeltaRio.Controls.Pages.Collectors.VMAX.LegacyControls;
-using SeltaRio.Controls.Pages.Collectors.Storage.VMAX.PowerMaxLegacyControls;
-using SeltaRio.Services.Collectors.State.New;
-using SeltaRio.Controllers.Windows.Collectors.Storage.VMAX.PowerMaxLegacy;
-using SeltaRio.Utility.Messages.Common.CommonConstants;
-using SeltaRio.Controllers.Windows.Collectors.GuiDiscovery;
 using SeltaRio.Controls.Pages.Collectors.Storage;
-using SeltaRio.Controls.Pages.Collectors.Shared;
 using SeltaRio.Controls.Pages.Collectors;
-using static SeltaRio.Utility.Messages.Collectors.CollectorConstants.CollectorPageSubTitle.PackagingSubTitle;
-using loggertype = DotNetPLog.Logger;
-using static SeltaRio.Utility.CustomObjects.CollectionValidationResults;
 
 namespace SeltaRio.Controllers.Windows.Collectors
 {
@@ -98,9 +60,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
 
         protected override void InitializeStepControllers()
         {
-            // The add-array step is built with CollectionType.Avamar even though this controller
-            // is for XtremIO.
-            _addArrayController = new AddArrayController(CollectionType.Avamar);
+            _addArrayController = new AddArrayController(CollectionType.XtremIO);
             AddPanel(_addArrayController.Panel);
 
             _livestreamOptionStepController = new LivestreamOptionStepController();

@@ -1,6 +1,6 @@
 using SeltaRio.Controls.Base;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.SyvoVel.ProjectName;
+using SeltaRio.SyvoVel.ProjectName;
 using SeltaRio.Utility.Helper;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -59,7 +59,7 @@ namespace SeltaRio.Services.Collectors.Shared
                                                                     viewModel.Password.Value?.Length > 0 &&
                                                                     viewModel.SslVerificationState != SslVerificationState.InProgress, sender => ConnectToArray(_viewModel.Address.Value, AppRunner.Settings.CurrentCollectionType));
 
-            viewModel.CancelButtonAction = new RelayCommand(sender => { AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, resetFileSelections: true, resetCredentials: true); });
+            viewModel.CancelButtonAction = new RelayCommand(sender => { AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, true, true); });
 
             // Next needs at least one array in the panel's list and is held back while a
             // certificate check is in progress.
@@ -90,8 +90,8 @@ namespace SeltaRio.Services.Collectors.Shared
         {
             // The credentials source and connection provider are registered, and the target
             // address is set, before StartConnection is called.
-            SingeltonBase<CredentialsHelper>.Instance.SetCurrentConnection(_controller, avoidSaveToSettings: false);
-            SingeltonBase<ConnectionHelper>.Instance.SetCurrentConnection(new ServerConnectionProvider(_controller), avoidSaveToSettings: false);
+            SingeltonBase<CredentialsHelper>.Instance.SetCurrentConnection(_controller, false);
+            SingeltonBase<ConnectionHelper>.Instance.SetCurrentConnection(new ServerConnectionProvider(_controller), false);
             SingeltonBase<ConnectionHelper>.Instance.SetCurrentTarget(address);
             AppRunner.Settings.CurrentAssetType.StartConnection();
         }

@@ -69,7 +69,7 @@ namespace SeltaRio.Services.Collectors.Shared
             viewModel.NextButtonAction = new RelayCommand(x => GoNextStep(viewModel));
             viewModel.CancelButtonAction = new RelayCommand(x =>
             {
-                AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, resetFileSelections: true, resetCredentials: true);
+                AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, true, true);
             });
 
             bool isToggleOff = AppRunner.IsFeatureToggleEnabled("09-19_LO7614_SAVEDOPTIONS_COLLECTOR");

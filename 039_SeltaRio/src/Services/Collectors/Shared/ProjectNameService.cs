@@ -55,7 +55,7 @@ namespace SeltaRio.Services.Collectors.Shared
             AppRunner.AddTargets(CollectorRunOutputOptions.UploadNow);
             // The progress view model is loaded with the chosen output option before navigating to
             // the next step.
-            AppRunner.Settings.CollectorRunProgressController.LoadViewModel(outputOption: AppRunner.Settings.OutputOption);
+            AppRunner.Settings.CollectorRunProgressController.LoadViewModel(AppRunner.Settings.OutputOption);
             _controller.GoNext(AppRunner.Settings.WithPerformanceCollection);
         }
 

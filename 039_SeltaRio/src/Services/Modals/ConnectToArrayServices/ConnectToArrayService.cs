@@ -1,9 +1,8 @@
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Controllers.Modals.ConnectToArrayController;
 using SeltaRio.Helper;
-using SeltaRio.Managers;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Modals.ConnectToArrayViewModel;
+using ConnectToArrayViewModel = SeltaRio.Models.ViewModels.Modals.GenericLoadingViewModel;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;
 using DotNetPLog;

@@ -4,6 +4,7 @@
  * going back is allowed, whether the unregistered restriction applies, and which mode flags are
  * set.
  */
+using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using System.Windows.Input;
 

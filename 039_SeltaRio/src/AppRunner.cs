@@ -1327,7 +1327,7 @@ namespace SeltaRio
             return MessageModalHandler.ShowError(settings);
         }
 
-        public static ErrorModalResult DisplayErrorMessage(string title, string body, string link, string linkText, bool promptStopErrors = false, Exception ex = null)
+        public static ErrorModalResult DisplayErrorMessage(string title, string body, string link, string linkText = null, bool promptStopErrors = false, Exception ex = null)
         {
             if (string.IsNullOrWhiteSpace(link))
             {

@@ -20,8 +20,6 @@ using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
 using SeltaRio.Utility.Inventory;
-using SeltaRio.Utility.Targets;
-using SeltaRio.Views.Windows.Collectors;
 using Newtonsoft.Json;
 
 namespace SeltaRio.Services.Collectors
@@ -639,7 +637,7 @@ namespace SeltaRio.Services.Collectors
 			// trimmed set is kept.
 			int num = 7;
 			TimeSpan timeSpan = endDate - startDate;
-			return AppRunner.DisplayWarningMessage("Performance Data Collection too large", $"7 consecutive days of performance data is supported by the GartaTro Collector. The duration of data within the folder selected is {timeSpan.Days} days {timeSpan.Hours} hours between start timestamp {Helpers.ConvertDateTimeToString(startDate, addLocalTimeZone: true)} and end timestamp {Helpers.ConvertDateTimeToString(endDate, addLocalTimeZone: true)} ({timeZone})" + "\n\nIf you continue the first 7 days from " + Helpers.ConvertDateTimeToString(startDate, addLocalTimeZone: true) + " to " + Helpers.ConvertDateTimeToString(startDate.AddDays(num), addLocalTimeZone: true) + " will be uploaded. Do you want to continue? (yes / no)");
+			return AppRunner.DisplayWarningMessage("Performance Data Collection too large", $"7 consecutive days of performance data is supported by the GartaTro Collector. The duration of data within the folder selected is {timeSpan.Days} days {timeSpan.Hours} hours between start timestamp {Helpers.ConvertDateTimeToString(startDate, true)} and end timestamp {Helpers.ConvertDateTimeToString(endDate, true)} ({timeZone})" + "\n\nIf you continue the first 7 days from " + Helpers.ConvertDateTimeToString(startDate, true) + " to " + Helpers.ConvertDateTimeToString(startDate.AddDays(num), true) + " will be uploaded. Do you want to continue? (yes / no)");
 		}
 
 		private DateTime GetDateFromVnxPath(string path)

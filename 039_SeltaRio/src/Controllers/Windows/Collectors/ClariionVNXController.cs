@@ -4,19 +4,11 @@ using System.Diagnostics.CodeAnalysis;
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controllers.Collectors;
 using SeltaRio.Controls.Windows.Collectors;
-using SeltaRio.Services.Collectors.FileUpload;
 using SeltaRio.Services.Windows.Collectors;
 using SeltaRio.Utility.Attributes;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Utility.Reporting;
 using SeltaRio.Helper;
-using GartaTro.Consumer.Uploader;
-using SeltaRio.Core.Common;
 using SeltaRio.Models.ViewModels.Collectors;
-using GartaTro.AssetType.FilesCollector.Helpers.ConfigurationProvider;
-using GartaTro.AssetType.FilesCollector.Helpers;
-using GartaTro.AssetType.Compellent.Target;
-using GartaTro.AssetType.Compellent.Target.Configuration;
 
 namespace SeltaRio.Controllers.Windows.Collectors
 {

@@ -1,4 +1,3 @@
-using SeltaRio.Utility.Constants;
 using System;
 
 

@@ -1,0 +1,14 @@
+/*
+ * A confirmation box shown under a file or folder step: its text and whether the user ticked it
+ * (Next waits for the tick where a step sets one).
+ */
+using SeltaRio.Utility.CustomObjects;
+
+namespace SeltaRio.Models.ViewModels.Collectors
+{
+    public class ConfirmProceedModelExtensionModel
+    {
+        public NotifyObject<bool> OptionChecked { get; set; }
+        public string OptionDescription { get; set; }
+    }
+}

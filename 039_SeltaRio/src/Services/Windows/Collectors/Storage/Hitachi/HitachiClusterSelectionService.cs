@@ -8,8 +8,6 @@ using DotNetPLog;
 using static DotNetPLog.Strings;
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Utility.Enums;
-using GartaTro.AssetType.Hitachi.LastGenConfig.Hus;
-using SeltaRio.Legacy;
 
 namespace SeltaRio.Services.Windows.Collectors.Storage.Hitachi
 {
@@ -75,6 +73,7 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.Hitachi
                 CancelButtonText = Strings.GetString(StringIndex.CANCEL),
                 DurationLabel = Strings.GetString(StringIndex.DURATION),
                 NextButtonText = Strings.GetString(StringIndex.NEXT),
+                Password = new Models.Classes.SecureStringField(),
                 WithPerformanceCollection = IsPerformanceAvailable(CollectionType.Hitachi)
             };
 

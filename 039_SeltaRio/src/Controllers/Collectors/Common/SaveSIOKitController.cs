@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 
+using SeltaRio.Models.ViewModels.Collectors.Workloads;
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controls.Pages.Collectors.Shared;
 using SeltaRio.Services.Collectors.Common;

@@ -1,3 +1,4 @@
+using SeltaRio.Models.ViewModels.Collectors.Workloads;
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controls.Pages.Collectors.Shared;
 using SeltaRio.Services.Collectors.Common;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using SeltaRio.Controls.Base;
-using SeltaRio.Models.ViewModels.Collectors.SyvoVel.ProjectName;
+using SeltaRio.SyvoVel.ProjectName;
 using SeltaRio.Properties;
 using SeltaRio.Utility.Helper;
 

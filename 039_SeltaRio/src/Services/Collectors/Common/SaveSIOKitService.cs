@@ -7,6 +7,7 @@
  * and backup flag under the keys PackagingService.InitializePackaging reads.
  */
 using DotNetPLog;
+using SeltaRio.Models.ViewModels.Collectors.Workloads;
 using SeltaRio.Controllers.Collectors.Common;
 using SeltaRio.Controllers.Windows.Interfaces;
 using SeltaRio.Models.Commands;

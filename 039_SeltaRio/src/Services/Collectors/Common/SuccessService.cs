@@ -20,6 +20,7 @@ using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Models.ViewModels.Collectors.Common;
 using SeltaRio.Models.ViewModels.Collectors.New;
+using SuccessViewModel = SeltaRio.Models.ViewModels.Collectors.SuccessViewModel;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Collectors.State;
 using SeltaRio.Utility.CustomObjects;

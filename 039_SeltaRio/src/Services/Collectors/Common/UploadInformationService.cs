@@ -7,7 +7,6 @@
  * upload's token source and resets the wizard.
  */
 using DotNetPLog;
-using GartaTro.AssetType.Dossier;
 using GartaTro.Collector.Common;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;
@@ -24,7 +23,6 @@ using SeltaRio.Controllers.Windows.Interfaces;
 using SeltaRio.Models.ViewModels.Collectors.Common;
 using SeltaRio.Helper;
 using SeltaRio.Services.Collectors.State;
-using SeltaRio.Utility.ExtensionMethods;
 using SeltaRio.Controllers.Modals.QuitControllers;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Models.Commands;

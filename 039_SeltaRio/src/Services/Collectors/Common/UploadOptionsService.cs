@@ -9,6 +9,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using DotNetPLog;
 using static DotNetPLog.Strings;
+using SeltaRio.Models.ViewModels.Collectors.Workloads;
 using SeltaRio.Controllers.Collectors.Common;
 using SeltaRio.Controllers.Windows.Interfaces;
 using SeltaRio.Models.Commands;

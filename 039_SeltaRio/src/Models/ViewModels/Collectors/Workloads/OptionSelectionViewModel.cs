@@ -29,6 +29,20 @@ namespace SeltaRio.Models.ViewModels.Collectors.Workloads
         public ICommand BackButtonAction { get; set; }
         public ICommand NextButtonAction { get; set; }
         public ICommand CancelButtonAction { get; set; }
+        // The shared output-option step (UploadOptionsService, WelleVexOptionsSelectionService)
+        // fills these: two or three options, each with its label, notes and enabled state.
+        public string Title { get; set; }
+        public string OptionOneLabel { get; set; }
+        public string OptionOneNotes { get; set; }
+        public string OptionTwoLabel { get; set; }
+        public string OptionTwoNotes { get; set; }
+        public string InventoryModeLabel { get; set; }
+        public string InventoryModeNotes { get; set; }
+        public bool CanGoBack { get; set; }
+        public bool IsOptionOneEnabled { get; set; } = true;
+        public bool IsOptionTwoEnabled { get; set; } = true;
+        public bool IsOptionThreeEnabled { get; set; } = true;
+        public System.Windows.Visibility IsOptionThreeVisible { get; set; }
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {

@@ -68,6 +68,8 @@ namespace SeltaRio.Models.ViewModels.Collectors.Workloads
 
         public ImageSource StatusIcon { get; set; }
 
+        public ImageSource Icon { get; set; }
+
         public ICommand BrowseButtonAction { get; set; }
         public ICommand BackButtonAction { get; set; }
         public ICommand NextButtonAction { get; set; }

@@ -94,6 +94,7 @@ namespace SeltaRio.Models.ViewModels.Modals.WarningFacility
         public NotifyObject<bool> IsExpanded { get; set; }
         public ButtonObject OpenFile { get; set; }
         public ButtonObject OpenLink { get; set; }
+        public bool HasKbLink { get; set; }
         public string WarningMessage { get; set; }
 
     }

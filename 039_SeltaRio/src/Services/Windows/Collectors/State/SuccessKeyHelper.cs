@@ -8,7 +8,7 @@ namespace SeltaRio.Services.Windows.Collectors.State
         {
             switch (key)
             {
-                case SuccessKey.ExcelGeneratedPath: return "ExcelGeneratedPath";
+                case SuccessKey.ExcelPath: return "ExcelGeneratedPath";
                 default: return string.Empty;
             }
         }

@@ -156,6 +156,14 @@ namespace SeltaRio.Controllers.Collectors.Common
         }
 
         /// <summary>
+        /// These flows connect from their own connection step (through the collector session), so
+        /// there is no native target to start here.
+        /// </summary>
+        public override void StartConnection()
+        {
+        }
+
+        /// <summary>
         /// An empty custom list would make First() and Last() throw later, so it is rejected here
         /// with a clear message.
         /// </summary>

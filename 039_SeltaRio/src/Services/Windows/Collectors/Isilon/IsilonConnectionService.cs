@@ -134,7 +134,7 @@ namespace SeltaRio.Services.Windows.Collectors.Isilon
 
         private ClusterSelectionViewModel SetViewModel()
         {
-            var viewModel = new ClusterSelectionViewModel(includeSkipSslOption: true)
+            var viewModel = new ClusterSelectionViewModel(true)
             {
                 AddressLabel = Strings.GetString(StringIndex.NetApp_ONTAP_Address_Label),
                 UsernameLabel = Strings.GetString(StringIndex.Username),

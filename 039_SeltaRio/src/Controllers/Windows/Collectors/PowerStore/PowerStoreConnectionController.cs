@@ -22,7 +22,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.PowerStore
             Enforce.NotNull(stateManager, nameof(stateManager));
             Enforce.NotNull(tracer, nameof(tracer));
 
-            PowerStoreConnectionService service = new PowerStoreConnectionService(this, stateManager);
+            PowerStoreConnectionService service = new PowerStoreConnectionService(this, stateManager, new GartaTro.Collector.Common.Http.SslVerificationService(false), tracer);
             _panel.DataContext = service.GetViewModel();
         }
     }

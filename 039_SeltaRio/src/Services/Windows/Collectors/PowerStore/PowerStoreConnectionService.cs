@@ -83,7 +83,7 @@ namespace SeltaRio.Services.Windows.Collectors.PowerStore
             // IsPerformanceOptionAvailable is false, which matches the config-only collection type
             // stored after connecting. The password starts as an empty SecureString, so the Length
             // check in validation never sees null.
-            var viewModel = new ClusterSelectionViewModel(filterMetricsForSelectedInstances: true)
+            var viewModel = new ClusterSelectionViewModel(true)
             {
                 ParagraphOne = GetString(StringIndex.PowerStoreParagraphOne),
                 AddressLabel = GetString(StringIndex.AddressLabel),

@@ -1,13 +1,11 @@
 using SeltaRio.Controllers.Modals.Workloads;
 using SeltaRio.Controllers.Windows.Collectors.Compellent;
-using SeltaRio.FeaturesToggle;
 using SeltaRio.Models.Classes;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.Entities;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Base;
-using SeltaRio.Utility.Constants;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
 using GartaTro.AssetType.Compellent.Config;

@@ -1,8 +1,7 @@
 /*
  * Builds the NetApp collection flow as a connection step followed by a generic warning step for
  * NetAppNew. The connection step shares the base state manager, a tracer scoped to this class and
- * an SSL verification service. The base class's upload-options controller is attached to it as its
- * secondary controller.
+ * an SSL verification service. The base class's upload-options step is its secondary link.
  */
 using System.Collections.Generic;
 using SeltaRio.Controllers.Collectors;
@@ -35,13 +34,21 @@ namespace SeltaRio.Controllers.Windows.Collectors.Netapp
 
             // The upload-options controller comes from the base class and must exist before this
             // method runs, or the secondary link would be null.
-            connectionController.SecondaryController = _uploadOptionsController;
-
             return new List<CustomLinkedListController>
             {
                 connectionController,
                 genericWarningController
             };
+        }
+
+        /// <summary>
+        /// The connection step skips the warning (its secondary link) straight to upload options;
+        /// that step only exists once the custom steps are built, so the link is made here.
+        /// </summary>
+        protected override void RunFlow()
+        {
+            _customControllers[0].SetChainLinks(_customControllers[1], _uploadOptionsController);
+            base.RunFlow();
         }
     }
 }

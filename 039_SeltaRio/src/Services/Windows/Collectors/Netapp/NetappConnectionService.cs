@@ -23,7 +23,7 @@ using SeltaRio.Models.ViewModels.Entities;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Helper;
 using System.Collections.ObjectModel;
-using Collector.UI.Common;
+using static DotNetPLog.Strings;
 
 namespace SeltaRio.Services.Windows.Collectors.Netapp
 {
@@ -75,7 +75,7 @@ namespace SeltaRio.Services.Windows.Collectors.Netapp
             if (_viewModel != null)
                 return _viewModel;
 
-            var viewModel = new ClusterSelectionViewModel(showSelectionDescription: true)
+            var viewModel = new ClusterSelectionViewModel(true)
             {
                 ParagraphOne = Strings.GetString(StringIndex.NETAPP_DESCRIPTION_ONE),
                 ParagraphTwo = Strings.GetString(StringIndex.NETAPP_DESCRIPTION_TWO),

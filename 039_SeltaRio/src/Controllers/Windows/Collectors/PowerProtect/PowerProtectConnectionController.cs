@@ -6,28 +6,19 @@
  */
 using System.Windows;
 using SeltaRio.Controllers.Windows.Base;
-using SeltaRio.Controls.Windows.Base;
 using SeltaRio.Controls.Windows.Collectors;
 using SeltaRio.Controls.Windows.Collectors.NetApp;
 using SeltaRio.Controllers.Collectors.Common;
-using SeltaRio.Model.ViewModels.Configuration;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Base;
 using SeltaRio.Services.Windows.Collectors;
 using SeltaRio.Services.Windows.Collectors.PowerProtect;
-using SeltaRio.Services.Windows.Collectors.NetApp;
 using SeltaRio.Utility.Enums;
 using GartaTro.Collector.Next.Common;
-using SeltaRio.Services.Windows.Collectors.Pure;
 using DotNetPLog;
-using SeltaRio.Models.Behavior.LinkedList;
-using SeltaRio.Models.Interfaces.Base;
-using SeltaRio.Models.Interfaces.ViewModels;
-using SeltaRio.Services.Windows.Dialogs;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;
-using GartaTro.Collector.Common.Strings;
 using Newtonsoft.Json;
 using static DotNetPLog.Strings;
 

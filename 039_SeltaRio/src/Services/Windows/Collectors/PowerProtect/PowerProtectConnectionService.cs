@@ -81,7 +81,7 @@ namespace SeltaRio.Services.Windows.Collectors.PowerProtect
             // to one object.
             if(_viewModel is not null) return _viewModel;
             
-            var viewModel = new ClusterSelectionViewModel(filterMetricsForSelectedInstances: true)
+            var viewModel = new ClusterSelectionViewModel(true)
             {
                 ParagraphOne = GetString(StringIndex.PowerProtectCollectorParagraphOne),
                 AddressLabel = GetString(StringIndex.PowerProtectAddress),

@@ -31,7 +31,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Unity
         {
             return new List<CustomLinkedListController>
             {
-                new UnityClusterSelectionController(_stateManager)
+                new UnityClusterSelectionController(_stateManager, new GartaTro.Collector.Common.Trace.ContextLogger(AppRunner.Trace, nameof(UnityController)), new GartaTro.Collector.Common.Http.SslVerificationService(false))
             };
         }
     }

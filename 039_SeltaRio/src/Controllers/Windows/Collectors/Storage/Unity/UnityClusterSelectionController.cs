@@ -171,7 +171,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
             var progress = new Progress<double>();
             var cancellationTokenSource = new CancellationTokenSource();
             _progressModalController.ShowProgress(connectionOptions.Host, cancellationTokenSource,
-                proc: async proc =>
+                async proc =>
                 {
                     IAssetAdaptor assetAdaptor = await AppRunner.CollectorSession.MakeAssetConnection(CollectionType.Unity.ToString(), JObject.FromObject(connectionOptions), progress, cancellationTokenSource.Token);
 
@@ -208,7 +208,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
                         };
                     }
                 },
-                processError: e =>
+                e =>
                 {
                     // An ArgumentException closes the progress modal and opens a separate error
                     // dialog with a help button, naming the argument from the exception message.
@@ -219,7 +219,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
                         MessageModalHandler.ShowError(new Models.MessageDisplaySettings.Settings.ErrorDisplaySettings(
                             title: "Error",
                             message: $"Invalid argument value for {e.Message}",
-                            exception: e,
+                            e,
                             ModalButtonType.Ok)
                         { ShowHelpButton = true });
                     }
@@ -228,7 +228,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
                         _progressModalController.ReportError("Error", e.Message, e);
                     }
                 },
-                postProcess: () => _controller.GoNext()
+                () => _controller.GoNext()
             );
         }
 
@@ -311,7 +311,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
         private async Task GetArchivesRangeAsync()
         {
             var adaptor = (UnityAdaptor)_stateManager.Get<IAssetAdaptor>("AssetAdaptor");
-            var archivesInfo = await adaptor.QueryAsync<UnityArchivesInformation>(cancelToken: CancellationToken.None);
+            var archivesInfo = await adaptor.QueryAsync<UnityArchivesInformation>(null, CancellationToken.None);
 
             AppRunner.Invoke(() =>
             {

@@ -50,7 +50,7 @@ namespace SeltaRio.Services.Collectors.Shared
             viewModel.NextButtonAction = new RelayCommand(x => GoNextStep(viewModel));
             viewModel.CancelButtonAction = new RelayCommand(x =>
             {
-                AppRunner.ResetCollectorProcess(Utility.Enums.CollectorRunOutputOptions.None, resetFileSelections: true, resetCredentials: true);
+                AppRunner.ResetCollectorProcess(Utility.Enums.CollectorRunOutputOptions.None, true, true);
             });
             viewModel.CanGoBack = true;
             // Back is enabled only while the back button has text. BackAction, set above, is the

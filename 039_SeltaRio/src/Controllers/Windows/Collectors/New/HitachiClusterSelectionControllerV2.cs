@@ -13,7 +13,6 @@ using SeltaRio.Controls.Windows.Collectors;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Collectors.Shared;
 using SeltaRio.Services.Collectors.State;
-using SeltaRio.Services.Windows.Collectors.New;
 using SeltaRio.Services.Windows.Collectors.Storage.Hitachi;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;

@@ -9,7 +9,6 @@ using static DotNetPLog.Strings;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Utility.Enums;
-using GartaTro.AssetType.Hitachi.LastGenConfig.Hus;
 using System.Security;
 
 namespace SeltaRio.Services.Windows.Collectors.Storage.Hitachi
@@ -39,6 +38,7 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.Hitachi
                 CancelButtonText = Strings.GetString(StringIndex.CANCEL),
                 DurationLabel = Strings.GetString(StringIndex.DURATION),
                 NextButtonText = Strings.GetString(StringIndex.NEXT),
+                Password = new Models.Classes.SecureStringField(),
                 WithPerformanceCollection = true
             };
 

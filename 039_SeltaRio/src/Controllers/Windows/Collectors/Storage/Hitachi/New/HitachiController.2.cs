@@ -6,7 +6,6 @@ using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Collectors.Storage.Hitachi.New;
 using SeltaRio.Utility.Attributes;
-using SeltaRio.Utility.Common;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Handler;
 using GartaTro.Collector.Common.Helper;

@@ -45,12 +45,12 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.Hitachi.New
         {
             FolderSelectionViewModel viewModel = new FolderSelectionViewModel
             {
-                ConfPerfHeaderText = new Models.ViewModels.Collectors.Shared.NotifyObject<string>()
+                ConfPerfHeaderText = new Utility.CustomObjects.NotifyObject<string>()
                 {
                     Value = Strings.GetString(Strings.StringIndex._IsHitachiConfigPerfHeaderText)
                 },
 
-                ParagraphOneZipCsvText = new Models.ViewModels.Collectors.Shared.NotifyObject<string>()
+                ParagraphOneZipCsvText = new Utility.CustomObjects.NotifyObject<string>()
                 {
                     Value = Strings.GetString(Strings.StringIndex._IsHitachiParagraphOneZipCsvText)
                 }
@@ -174,7 +174,7 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.Hitachi.New
                     _assetAdaptor = await AppRunner.CollectorSession.MakeAssetConnectionAsync(config, progress, cancellation.Token);
 
 
-                    var info = await _assetAdaptor.QueryAsync<HitachiInformation>(progress);
+                    var info = await _assetAdaptor.QueryAsync<HitachiInformation>(progress, cancellation.Token);
 
 
                     // With no valid files, the user is told and the folder list is left unchanged.

@@ -15,7 +15,7 @@ namespace SeltaRio.Controllers.Collectors
         /// <summary>
         /// Each controller creates its own state manager, used by the service built below.
         /// </summary>
-        private IStateManager _stateManager = new StateManager();
+        private StateManager _stateManager = new StateManager();
 
         public PerformanceConfigSelectionController()
             : base(new _PerformanceConfigSelectionControl())

@@ -1,5 +1,4 @@
 using DotNetPLog;
-using SeltaRio.Base;
 using SeltaRio.Controllers.Windows.Collectors;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Models.ViewModels.Collectors.Storage.VMAX;

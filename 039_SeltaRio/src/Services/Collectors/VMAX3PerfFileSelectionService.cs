@@ -1,17 +1,13 @@
 using DotNetPLog;
 using SeltaRio.Controllers.Windows.Collectors;
-using SeltaRio.Models.Attributes;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Controllers.Windows.Options;
-using SeltaRio.Models.ViewModels.Chat;
 using SeltaRio.Models.ViewModels.Collectors.Storage;
 using SeltaRio.Models.Commands;
 using SeltaRio.Utility.Helper;
 using GartaTro.Collector.Common;
-using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

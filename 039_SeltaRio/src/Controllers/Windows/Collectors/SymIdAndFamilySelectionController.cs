@@ -7,8 +7,6 @@ using SeltaRio.Models.ViewModels.Entities;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Collectors;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Utility.Extensions;
-using SeltaRio.Utility.Helpers;
 using GartaTro.AssetType.PowerMax.Helpers;
 using GartaTro.Collector.Common.Exceptions;
 using System;

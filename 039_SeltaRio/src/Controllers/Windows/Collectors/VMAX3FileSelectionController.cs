@@ -1,20 +1,15 @@
 using SeltaRio.Controllers.Base;
-using SeltaRio.Controllers.Base.Interfaces;
 using SeltaRio.Controls.Windows.Collectors;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Models.ViewModels.Collectors.Storage.VMAX;
 using SeltaRio.Services.Collectors;
-using SeltaRio.Services.Native.VMAX.Internals;
 using SeltaRio.Services.Windows.Collectors;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper.AssetType;
 using GartaTro.AssetType.NetApp;
-using GartaTro.Collector.Common.Common.NativeService.DataCollectionExtensions.VMAX.VMAX3.Events;
 using System.Windows;
 
-using static SeltaRio.Utility.CustomObjects.CustomEnums;
 using System.Windows.Controls;
-using SeltaRio.Core;
 using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Controllers.Windows.Collectors

@@ -4,20 +4,12 @@ using System.Diagnostics.CodeAnalysis;
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controllers.Collectors;
 using SeltaRio.Controls.Windows.Collectors;
-using SeltaRio.Services.Collectors.FileUpload;
 using SeltaRio.Services.Windows.Collectors;
 using SeltaRio.Utility.Attributes;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Utility.Reporting;
 using SeltaRio.Helper;
 using GartaTro.Consumer.Uploader;
-using SeltaRio.Core.Common;
 using SeltaRio.Models.ViewModels.Collectors;
-using GartaTro.SyvoVel.Populator.Scrubber;
-using GartaTro.AssetType.PowerMax.Target;
-using GartaTro.AssetType.PowerMax.Target.Configuration;
-using GartaTro.AssetType.Compellent.Target;
-using GartaTro.AssetType.Compellent.Target.Configuration;
 
 namespace SeltaRio.Controllers.Windows.Collectors
 {

@@ -14,24 +14,14 @@ using SeltaRio.Services.Collectors;
 
 using SeltaRio.Utility.Helper.AssetType;
 using Collector.UI.Models;
-using SeltaRio.Models.ViewModels.Collectors.MigrationCollectorScreen;
 
 using SeltaRio.Utility.Validation;
-using SeltaRio.Models.ViewModels.Network;
 using SeltaRio.Models.ViewModels.Collectors;
-using static SeltaRio.Utility.CustomObjects.CustomEnums;
 using SeltaRio.Controllers.Collectors;
-using SeltaRio.Controllers.Collectors.Storage.Common;
-using SeltaRio.Controllers.Collectors.Storage.VMAX.New;
 using SeltaRio.Controllers.Windows.Collectors.Storage.VMAX.PowerMaxLegacy;
 using SeltaRio.Controllers.Collectors.Common;
-using SeltaRio.Controls.Pages.Collectors.Common;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Controllers.Windows.Collectors.New;
-using SeltaRio.Controls.Pages.Collectors.VMAX.New;
-using SeltaRio.Controls.Pages.Collectors.Storage.New;
-using SeltaRio.Controls.Pages.Collectors.Storage.VMAX;
-using SeltaRio.Controls.Pages.Collectors.Storage.VMAX.PowerMaxLegacyControls;
 using SeltaRio.Controls.Pages.Collectors.Shared;
 
 namespace SeltaRio.Controllers.Windows.Collectors
@@ -160,7 +150,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
         private SaveSIOKitController _projectSaveSIOKitController ;
         private UploadOptionsController _uploadOptionsController ;
         private PackagingController _packagingController ;
-        private SuccessController _successController ;
+        private Controllers.Collectors.Common.SuccessController _successController ;
         private SaveSIOKitController _backingSIOKitController ;
         private GatheringProgressController _gatheringCollectionProgressController ;
         private SymIdAndFamilySelectionController _symIdAndFamilySelectionController ;
@@ -229,7 +219,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
                 _packagingController = new PackagingController(_stateManager);
                 AddPanel(_packagingController.Panel);
 
-                _successController = new SuccessController(_stateManager);
+                _successController = new Controllers.Collectors.Common.SuccessController(_stateManager);
                 AddPanel(_successController.Panel);
 
                 SetSteps(_projectSaveSIOKitController, _uploadOptionsController);

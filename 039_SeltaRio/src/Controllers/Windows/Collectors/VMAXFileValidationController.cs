@@ -77,7 +77,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
                     foreach (Models.ViewModels.Collectors.Files file in AppRunner.Settings.FolderList[0].FilesInFolderDirectory)
                     {
                         string symId = "";
-                        if (targetManager.IsVmaxTelemetryFileValid(file.FilePath, ref symId) )
+                        if (targetManager.IsVmaxTelemetryFileValid(file.FilePath, out symId) )
                         {
                             // Files with the same array ID go into one result, so each ID appears
                             // only once.

@@ -113,6 +113,11 @@ namespace SeltaRio.Models.ViewModels.Collectors
                 NotifyPropertyChanged(nameof(IsLegacySelected));
             }
         }
+
+        /// <summary>
+        /// Whether the PowerMax 4 toggle (01_23_42109_VMAX4) is on.
+        /// </summary>
+        public bool IsPmax4Enabled { get; set; }
 		#endregion
 
 		#region INotifyPropertyChanged members

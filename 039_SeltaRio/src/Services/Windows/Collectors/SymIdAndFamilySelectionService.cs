@@ -1,5 +1,4 @@
 using DotNetPLog;
-using SeltaRio.Runners;
 using SeltaRio.Controllers.Collectors;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;

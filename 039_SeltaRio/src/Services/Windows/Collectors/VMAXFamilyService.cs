@@ -63,7 +63,7 @@ public class VMAXFamilyService : BaseModalService
 		AppRunner.Settings.IsLegacy = viewModel.IsLegacySelected;
 		// The current collector process is reset before the new collection type starts, so no
 		// state from this step's flow carries over.
-		AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, debugScreen: false);
+		AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, false);
 		if (AppRunner.Settings.IsLegacy)
 		{
 			AppRunner.ProceedToCollectionProcess(CollectionType.VMAX_1_2);

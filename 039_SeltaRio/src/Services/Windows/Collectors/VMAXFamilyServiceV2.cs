@@ -13,7 +13,6 @@ using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Modals.Base;
-using SeltaRio.Utility.DI.Attributes;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
 using GartaTro.AssetType.PowerMax;

@@ -65,7 +65,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.New
         {
             // Falls back to CollectionType.NONE when no asset type is stored. NONE matches neither
             // text branch, so only SelectImplDisabled is shown.
-            var selectedAssetType = _stateManager.Contains<CollectionType>("SelectedAssetType") ? (int)_stateManager.Get<CollectionType>("SelectedAssetType") : (int)CollectionType.NONE;
+            var selectedAssetType = _stateManager.Contains<CollectionType>("SelectedAssetType") ? (int)_stateManager.Get<CollectionType>("SelectedAssetType") : (int)CollectionType.None;
 
             // PMAX_4 fills HeaderText, the first paragraph and the implementation archive
             // paragraph, each with the PMAX_4 article address.

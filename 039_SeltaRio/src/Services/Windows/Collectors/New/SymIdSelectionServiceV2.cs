@@ -122,7 +122,7 @@ namespace SeltaRio.Services.Windows.Collectors.New
             if(_stateManager.Get<CollectionType>("SelectedAssetType") == CollectionType.VMAX_1_2)
             {
                 AppRunner.Settings.AddOrUpdateToDataContext<string>("VMaxLegacy_SelectedSymId", viewModel.SelectedSymID);
-                _controller.GoNext(isTelemetryCheckNeeded: true);
+                _controller.GoNext(true);
                 return;
             }
 

@@ -1,12 +1,10 @@
 using SeltaRio.Controllers.Windows.Collectors.Storage.VMAX.PowerMaxLegacy;
 using SeltaRio.Helper;
-using SeltaRio.Legacy;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.DataModels;
 using SeltaRio.Models.ViewModels.Collectors;
 using DotNetPLog;
 using static DotNetPLog.Strings;
-using SeltaRio.Schema;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;
@@ -15,7 +13,6 @@ using GartaTro.AssetType.PowerMax;
 using GartaTro.AssetType.PowerMax.Config;
 using GartaTro.AssetType.PowerMax.Helpers;
 using GartaTro.Collector.Next.Interfaces;
-using GartaTro.Collector.Next.Interfaces.Schema;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -170,7 +167,7 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.VMAX.PowerMaxLegacy
         {
             RemoveSelectedPathFromDataContext(name);
             _viewModel.FolderAttribs.Remove((FolderAttribs)name);
-            _powerMaxLegacyFolderSelectionController.Panel.lsbFolder.Items.Refresh();
+            ((Controls.Windows.Collectors._FolderSelection)_powerMaxLegacyFolderSelectionController.Panel).lsbFolder.Items.Refresh();
         }
 
         /// <summary>
@@ -284,7 +281,7 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.VMAX.PowerMaxLegacy
                 // Runs on every path through this method, so the typed path is cleared even after
                 // an error message.
                 _viewModel.CurrentFolderPath = "";
-                _powerMaxLegacyFolderSelectionController.Panel.lsbFolder.Items.Refresh();
+                ((Controls.Windows.Collectors._FolderSelection)_powerMaxLegacyFolderSelectionController.Panel).lsbFolder.Items.Refresh();
             }
         }
 
@@ -358,7 +355,7 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.VMAX.PowerMaxLegacy
             var filesExtracted = new List<string>();
             
             var queriedPowerMaxFiles = assetAdaptor
-                        .QueryAsync<PowerMaxLegacyPerformanceInformation>(powerMaxOptions).Result;
+                        .QueryAsync<PowerMaxLegacyPerformanceInformation>(powerMaxOptions, null, System.Threading.CancellationToken.None).Result;
 
             if (queriedPowerMaxFiles is not null)
                 filesExtracted = queriedPowerMaxFiles.FilePaths;

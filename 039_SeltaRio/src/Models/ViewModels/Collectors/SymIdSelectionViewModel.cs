@@ -1,0 +1,46 @@
+/*
+ * The array-ID (SID) selection step of the VMAX/PowerMax flows: the IDs found, the chosen one, and
+ * the step's texts and buttons.
+ */
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+using SeltaRio.Models.ViewModels.Entities;
+
+namespace SeltaRio.Models.ViewModels.Collectors
+{
+    public class SymIdSelectionViewModel : INotifyPropertyChanged
+    {
+        private string _selectedSymID;
+
+        public string HeaderText { get; set; }
+        public string ParagraphOneText { get; set; }
+        public string ColumnOneText { get; set; }
+        public string ColumnTwoText { get; set; }
+        public ObservableCollection<VMAXFileValidationResultViewModel> SymIdList { get; set; }
+
+        public string SelectedSymID
+        {
+            get => _selectedSymID;
+            set { _selectedSymID = value; NotifyPropertyChanged(); }
+        }
+
+        public string BackButtonText { get; set; }
+        public string CancelButtonText { get; set; }
+        public string NextButtonText { get; set; }
+        public bool CanGoBack { get; set; }
+        public Action<object> BackAction { get; set; }
+        public ICommand BackButtonAction { get; set; }
+        public ICommand CancelButtonAction { get; set; }
+        public ICommand NextButtonAction { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Windows;
 
 namespace SeltaRio.Utility.CustomObjects
 {
@@ -16,6 +17,7 @@ namespace SeltaRio.Utility.CustomObjects
             HasError = new NotifyObject<bool>();
             HasContent = new NotifyObject<bool>();
             ErrorMessage = new NotifyObject<string>();
+            Visibility = new NotifyObject<Visibility> { Value = System.Windows.Visibility.Visible };
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -43,5 +45,6 @@ namespace SeltaRio.Utility.CustomObjects
         public NotifyObject<bool> HasError { get; set; }
         public NotifyObject<bool> HasContent { get; set; }
         public NotifyObject<string> ErrorMessage { get; set; }
+        public NotifyObject<Visibility> Visibility { get; set; }
     }
 }

@@ -3,7 +3,6 @@
  * and binds the panel to that service's view model, so the selections land in state that the
  * caller shares.
  */
-using SeltaRio.Banners.Utilities;
 using SeltaRio.Controls.Windows.Collectors.Storage.Pure;
 using SeltaRio.Helper;
 using SeltaRio.Services.Collectors.Shared;

@@ -1,6 +1,6 @@
 /*
- * A confirmation check box shown on a selection step: its description text and whether the user
- * ticked it (the Oracle step will not go on until it is ticked).
+ * A confirmation check box shown on a selection step or under a file or folder step: its text and
+ * whether the user ticked it (Next waits for the tick where a step sets one, as the Oracle step does).
  */
 using SeltaRio.Utility.CustomObjects;
 

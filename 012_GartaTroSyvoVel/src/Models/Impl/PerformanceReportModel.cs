@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 
 using Operation = GartaTro.SyvoVel.DomainObjects.Operation;
 using OperationResult = GartaTro.SyvoVel.DomainObjects.OperationResult;
+using Server = GartaTro.SyvoVel.DomainObjects.Server;
 
 namespace GartaTro.SyvoVel.Models.Impl {
     public class PerformanceReportModel : IPerformanceReportModel {
@@ -51,7 +52,8 @@ namespace GartaTro.SyvoVel.Models.Impl {
                 ReQueuedPerformanceEntries = new ConcurrentQueue<BaseEntry>(),
                 CollectorRunPlannedDuration = collectorRunPlannedDuration,
                 LastPublishTimeStamp = startTime,
-                ReportFilePath = reportFilePath
+                ReportFilePath = reportFilePath,
+                GuestVmAccumulatedFrames = new ConcurrentDictionary<Server, IPerformanceDataFrame>()
             };
             if (doLiveUpload) {
                 performanceReportContext.CollectorRunName = collectorRunName;

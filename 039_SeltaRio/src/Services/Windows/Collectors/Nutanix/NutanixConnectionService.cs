@@ -103,7 +103,7 @@ namespace SeltaRio.Services.Windows.Collectors.Nutanix
                 showLegacyPort = _stateManager.Get<CollectorVersionOptions>(VersionSelectedKey) == CollectorVersionOptions.V2;
             }
 
-            ClusterSelectionViewModel viewModel = new(enableSslVerificationButton: true)
+            ClusterSelectionViewModel viewModel = new(doSslVerification: true)
             {
                 ParagraphOne = Strings.GetString(Strings.StringIndex.LROCollectorClusterSelectionParagraphOne),
                 AddressLabel = Strings.GetString(Strings.StringIndex.LROCollectorClusterSelectionIPAddressLabel),

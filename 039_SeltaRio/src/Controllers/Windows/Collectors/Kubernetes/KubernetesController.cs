@@ -12,7 +12,7 @@ using SeltaRio.Controllers.Base;
 using SeltaRio.Controllers.Collectors;
 using SeltaRio.Controllers.Windows.Collectors.Common;
 using SeltaRio.Controls.Pages.Collectors.Kubernetes;
-using SeltaRio.Models.ViewModels.Collectors.Base;
+using SeltaRio.Models.Options;
 using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Windows.Collectors.Kubernetes;
 using SeltaRio.Utility.Attributes;
@@ -55,6 +55,9 @@ namespace SeltaRio.Controllers.Windows.Collectors.Kubernetes
         { }
         public override CollectionType AssetType => CollectionType.Kubernetes;
 
+        public override void StartConnection()
+        {
+        }
 
         protected override void Construct()
         {
@@ -286,7 +289,7 @@ namespace SeltaRio.Controllers.Windows.Collectors.Kubernetes
                     if (_stateManager.Contains<GartaTro.Collector.Next.Interfaces.IManifest>("ManifestUploaded"))
                     {
                         var manifestUploaded = _stateManager.Get<GartaTro.Collector.Next.Interfaces.IManifest>("ManifestUploaded");
-                        await consumer.Add(manifestUploaded);
+                        await consumer.Add(manifestUploaded, System.Threading.CancellationToken.None);
                         await consumer.CommitAsync(commitOptions);
                     }
                 }

@@ -12,6 +12,10 @@ namespace SeltaRio.Models.ViewModels.Collectors.Kubernetes
         InvalidCredentials = 1 << 2,
         GenericError = 1 << 3,
         /// <summary>
+        /// Set on a row while its SSL check is still running.
+        /// </summary>
+        Connecting = 1 << 4,
+        /// <summary>
         /// Valid is the same value as Pinged, so the two cannot be told apart.
         /// </summary>
         Valid = Pinged,

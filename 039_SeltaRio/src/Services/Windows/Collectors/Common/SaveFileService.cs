@@ -5,7 +5,6 @@ using SeltaRio.Services.Collectors.State;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
-using SeltaRio.WPF.Base;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;

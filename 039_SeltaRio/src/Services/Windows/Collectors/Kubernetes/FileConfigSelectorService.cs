@@ -7,10 +7,7 @@ using SeltaRio.Models.MessageDisplaySettings.Settings;
 using SeltaRio.Models.ViewModels.Collectors.Kubernetes;
 using SeltaRio.Models.ViewModels.Modals.Kubernetes;
 using SeltaRio.Services.Collectors.State;
-using SeltaRio.Services.Modals.Loading;
-using SeltaRio.Services.Modals.Message;
 using SeltaRio.Utility.CustomObjects;
-using SeltaRio.Utility.Extensions;
 using SeltaRio.Utility.Handler;
 using GartaTro.AssetType.Kubernetes.Config;
 using GartaTro.AssetType.Kubernetes.Exceptions;
@@ -165,7 +162,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             {
                 string title = "Error with selected File";
                 string description = "There was an error with the selected File. Invalid file path.";
-                MessageModalHandler.ShowError(new ErrorDisplaySettings(title, description, e));
+                MessageModalHandler.ShowError(new ErrorDisplaySettings(title, description, e, GartaTro.Collector.Common.ModalButtonType.OK));
             }
         }
 

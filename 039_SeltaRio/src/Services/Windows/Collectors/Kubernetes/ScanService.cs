@@ -19,44 +19,28 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using DotNetPLog;
-using DotNetPLog.Exceptions;
 using SeltaRio.Controllers;
-using SeltaRio.Controllers.Dialogs;
 using SeltaRio.Controllers.Modals.Dossier;
 using SeltaRio.Controllers.Windows;
 using SeltaRio.Controllers.Windows.Collectors.Kubernetes;
 using SeltaRio.Controllers.Windows.Interfaces;
-using SeltaRio.Mappers.Collectors.Kubernetes;
 using SeltaRio.Models;
 using SeltaRio.Models.Options;
 using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Collectors.AWS;
-using SeltaRio.Models.ViewModels.Collectors.Dossier;
 using SeltaRio.Models.ViewModels.Collectors.Kubernetes;
-using SeltaRio.Models.ViewModels.Controls.Datagrid;
 using SeltaRio.Models.ViewModels.Modals.Dossier;
 using SeltaRio.Services.Collectors;
 using SeltaRio.Services.Collectors.State;
-using SeltaRio.Services.Windows.Collectors.Dossier;
-using SeltaRio.Services.Windows.Controls.Datagrid;
-using SeltaRio.Services.Windows.Dialog;
 using SeltaRio.Utility;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Utility.HandlerManager.SqlServer;
-using SeltaRio.Utility.Helper.Dossier;
-using GartaTro.AssetType.Dossier.Clients.ViewModels.Steps;
 using GartaTro.AssetType.Kubernetes;
 using GartaTro.AssetType.Kubernetes.Config;
 using GartaTro.AssetType.Kubernetes.Models;
-using GartaTro.AssetType.SqlServer.Common.Options;
-using GartaTro.AzureCollector.Interfaces;
+using GartaTro.Collector.Common;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Progress;
-using GartaTro.Collector.Common.Progress.Steps;
-using GartaTro.Collector.Common.Security;
 using GartaTro.Collector.Next.Interfaces;
-using GartaTro.Collector.UI.Common.Dialogs;
 using GartaTro.Consumer.SaveToExcel;
 using GartaTro.Consumer.SaveToSIOKIT;
 using GartaTro.Consumer.Uploader;
@@ -64,6 +48,7 @@ using SeltaRio.Utility.Helper;
 
 namespace SeltaRio.Services.Windows.Collectors.Kubernetes
 {
+    using ClusterStatus = GartaTro.AssetType.Kubernetes.Models.ClusterStatus;
     [ExcludeFromCodeCoverage]    
     public class ScanService : IService<ScanViewModel>, IDisposable
     {
@@ -166,8 +151,8 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
                         new ClusterScanInfo
                         {
                             Cluster = cluster.ClusterServer,
-                            Status = new Utility.CustomObjects.NotifyObject<ClusterStatus> { Value = ClusterStatus.Started },
-                            StatusText = new SeltaRio.Utility.CustomObjects.NotifyObject<string> { Value = ClusterStatus.Started.GetEnumDescription() },
+                            Status = new Utility.CustomObjects.NotifyObject<ClusterStatus> { Value = ClusterStatus.Connecting },
+                            StatusText = new SeltaRio.Utility.CustomObjects.NotifyObject<string> { Value = ClusterStatus.Connecting.GetEnumDescription() },
                         });
                 }
             }
@@ -197,9 +182,9 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             {
                 cluster.StatusText.Value = callBackReport.Status.GetEnumDescription();
                 cluster.Status.Value = callBackReport.Status;
-                _viewModel.TotalCompletes.Value = _viewModel.ClusterList.Value.Count(c => c.Status.Value == ClusterStatus.Completed);
-                _viewModel.TotalErrors.Value = _viewModel.ClusterList.Value.Count(c => (c.Status.Value & ClusterStatus.BadMask) != 0);
-                _viewModel.TotalWarnings.Value = _viewModel.ClusterList.Value.Count(c => (c.Status.Value & ClusterStatus.WarningMask) != 0);
+                _viewModel.TotalCompletes.Value = _viewModel.ClusterList.Value.Count(c => c.Status.Value == ClusterStatus.Success);
+                _viewModel.TotalErrors.Value = _viewModel.ClusterList.Value.Count(c => (c.Status.Value & ClusterStatus.Invalid) != 0);
+                _viewModel.TotalWarnings.Value = _viewModel.ClusterList.Value.Count(c => (c.Status.Value & ClusterStatus.Warning) != 0);
             });
         }
         /// <summary>
@@ -211,7 +196,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
         /// </summary>
         public void GoNext()
         {
-            if (!_viewModel.ClusterList.Value.Any(c => (c.Status.Value & ClusterStatus.BadMask) == 0))
+            if (!_viewModel.ClusterList.Value.Any(c => (c.Status.Value & ClusterStatus.Invalid) == 0))
             {
                 _stateManager.Add<KubernetesCompletionState>("KubernetesState", KubernetesCompletionState.ClusterUnresponsive);
                 return;
@@ -351,7 +336,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             }
             GoNext();
             // Any status other than exactly Completed keeps the screen open with Next shown.
-            if (!_viewModel.ClusterList.Value.All(c => c.Status.Value == ClusterStatus.Completed))
+            if (!_viewModel.ClusterList.Value.All(c => c.Status.Value == ClusterStatus.Success))
             {
                 SetScanEndStatus();
                 

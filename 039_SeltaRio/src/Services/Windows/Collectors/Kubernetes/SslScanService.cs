@@ -10,7 +10,6 @@
  */
 using SeltaRio.Controllers.Windows.Collectors.Kubernetes;
 using SeltaRio.Controllers.Windows.Interfaces;
-using SeltaRio.ExtensionMethods;
 using SeltaRio.Models;
 using SeltaRio.Models.ViewModels.Collectors.Kubernetes;
 using SeltaRio.Services.Collectors.State;
@@ -19,6 +18,7 @@ using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.CustomObjects;
 using GartaTro.AssetType.Kubernetes.Config;
 using GartaTro.AssetType.Kubernetes.Models;
+using GartaTro.Collector.Common;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;
 using System;
@@ -30,6 +30,7 @@ using System.Threading.Tasks;
 
 namespace SeltaRio.Services.Windows.Collectors.Kubernetes
 {
+    using ClusterStatus = SeltaRio.Models.ViewModels.Collectors.Kubernetes.ClusterStatus;
     public sealed class SslScanService : IService<SslScanViewModel>, IDisposable
     {
         private readonly SslScanController _controller;
@@ -190,7 +191,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
         }
 
         /// <summary>
-        /// An invalid certificate still counts as reachable: the row becomes Verified and
+        /// An invalid certificate still counts as reachable: the row becomes Valid and
         /// selectable. Only Unreachable or an unmatched state disables the checkbox.
         /// </summary>
         private void MapSslResultToClusterRow(
@@ -200,20 +201,20 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             switch (sslState)
             {
                 case SslVerificationState.Passed:
-                    cluster.Status.Value = ClusterStatus.Verified;
+                    cluster.Status.Value = ClusterStatus.Valid;
                     cluster.ConnectionStatusText.Value = _pingedStatus;
                     cluster.SslCertificateStatus.Value = SslCertificateStatus.Valid;
                     cluster.SslCertificateStatusText.Value = SslCertificateStatus.Valid.GetEnumDescription();
                     cluster.IsCheckboxEnabled.Value = true;
                     break;
                 case SslVerificationState.Invalid:
-                    cluster.Status.Value = ClusterStatus.Verified;
+                    cluster.Status.Value = ClusterStatus.Valid;
                     cluster.ConnectionStatusText.Value = _pingedStatus;
                     cluster.SslCertificateStatus.Value = SslCertificateStatus.Invalid;
                     cluster.SslCertificateStatusText.Value = SslCertificateStatus.Invalid.GetEnumDescription();
                     cluster.IsCheckboxEnabled.Value = true;
                     break;
-                case SslVerificationState.Unreachable:
+                case SslVerificationState.Error:
                 // Falls through, so any state not listed above is shown as unreachable.
                 default:
                     cluster.Status.Value = ClusterStatus.Unreachable;
@@ -349,7 +350,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             {
                 _stateManager.Add("KubernetesState", KubernetesCompletionState.ClusterUnresponsive);
                 CleanupScan();
-                _controller.GoNext(hasError: true);
+                _controller.GoNext(GoSecondarySuccessor: true);
                 return;
             }
             if (_stateManager.Contains<List<KubernetesClusterInformation>>(_validCluster))
@@ -364,7 +365,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
                 _stateManager.Add(_validCluster, selectedClusters);
             }
             CleanupScan();
-            _controller.GoNext(hasError: false);
+            _controller.GoNext(GoSecondarySuccessor: false);
         }
 
         private bool AllClustersUnreachable()

@@ -1,0 +1,17 @@
+/*
+ * Backs the project name page of the Kubernetes flow. Written from its ProjectNameService.
+ */
+using SeltaRio.Utility.CustomObjects;
+
+namespace SeltaRio.Models.ViewModels.Collectors.Kubernetes
+{
+    public class ProjectNameViewModel
+    {
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public TextBoxObject ProjectName { get; set; }
+        public ButtonObject Back { get; set; }
+        public ButtonObject Cancel { get; set; }
+        public ButtonObject Next { get; set; }
+    }
+}

@@ -156,8 +156,8 @@ namespace SeltaRio.Controllers.Collectors.Common
         }
 
         /// <summary>
-        /// These flows connect from their own connection step (through the collector session), so
-        /// there is no native target to start here.
+        /// These flows connect through the collector session in their own steps, so there is no
+        /// native connection to start.
         /// </summary>
         public override void StartConnection()
         {

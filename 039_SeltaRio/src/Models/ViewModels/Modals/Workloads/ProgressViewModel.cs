@@ -1,11 +1,12 @@
 /*
- * The connection/validation progress window: title, message, how far the work is, the error it
- * ended with, and its cancel button.
+ * The progress window shown while a connection or validation runs: title, message, the progress
+ * reported so far (percent), the error that ended the work, and the cancel button. Progress and
+ * Error change while the window is open, so they are raised to the view.
  */
+using SeltaRio.Utility.CustomObjects;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Modals.Workloads
 {
@@ -19,19 +20,24 @@ namespace SeltaRio.Models.ViewModels.Modals.Workloads
         public string CloseButtonText { get; set; }
         public ButtonObject CancelButton { get; set; }
 
-        /// <summary>
-        /// Percentage reported by the running work (0 to 100).
-        /// </summary>
         public double Progress
         {
-            get => _progress;
-            set { _progress = value; NotifyPropertyChanged(); }
+            get { return _progress; }
+            set
+            {
+                _progress = value;
+                NotifyPropertyChanged();
+            }
         }
 
         public Exception Error
         {
-            get => _error;
-            set { _error = value; NotifyPropertyChanged(); }
+            get { return _error; }
+            set
+            {
+                _error = value;
+                NotifyPropertyChanged();
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -6,6 +6,7 @@ using System.Net;
 using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
+using GartaTro.AssetType.vSphere.Tests;
 using GartaTro.AssetType.Wmi.DataModel;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;

@@ -6,8 +6,10 @@
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;
 using Microsoft.Extensions.DependencyInjection;
+using SeltaRio.Controllers.Windows.Collectors.Compellent;
 using SeltaRio.Controllers.Windows.Collectors.Networker;
 using SeltaRio.Services.Collectors.State;
+using SeltaRio.Services.Windows.Collectors.Compellent;
 using SeltaRio.Services.Windows.Collectors.Networker;
 using System;
 
@@ -24,6 +26,8 @@ namespace SeltaRioTest
                 .AddSingleton<ITrace, VoidLogger>()
                 .AddSingleton(s => new NetworkerConnectionController(s.GetRequiredService<IStateManager>(), s.GetRequiredService<ITrace>()))
                 .AddSingleton(s => new NetworkerConnectionService(s.GetRequiredService<NetworkerConnectionController>(), s.GetRequiredService<IStateManager>()))
+                .AddSingleton(s => new CompellentConnectionController(s.GetRequiredService<IStateManager>(), s.GetRequiredService<ITrace>()))
+                .AddSingleton(s => new CompellentConnectionService(s.GetRequiredService<CompellentConnectionController>(), s.GetRequiredService<IStateManager>()))
                 .BuildServiceProvider();
         }
 

@@ -87,9 +87,9 @@ namespace SeltaRio.Controllers.Windows.Collectors
 
             if (AppRunner.Settings.WithPerformanceCollection)
             {
-                // With performance collection, output always goes to a valdafen file, and also to the
-                // web service when that is connected.
-                AppRunner.Settings.OutputOption = AppRunner.WebServiceConnected ? CollectorRunOutputOptions.SaveToWebServiceAndValdafen : CollectorRunOutputOptions.SaveToValdafen;
+                // With performance collection, output goes to the web service when that is
+                // connected, else to a package file.
+                AppRunner.Settings.OutputOption = AppRunner.WebServiceConnected ? CollectorRunOutputOptions.UploadNow : CollectorRunOutputOptions.CreatePackage;
             }
 
             // Progress reports go to the performance screen instead of the normal run progress

@@ -11,7 +11,6 @@ using SeltaRio.Models.ViewModels.Entities;
 using SeltaRio.Services.Windows.Collectors.Storage.NetApp;
 using SeltaRio.Utility.Enums;
 
-using static DotNetPLog.PLogger;
 
 namespace SeltaRio.Controllers.Windows.Collectors
 {

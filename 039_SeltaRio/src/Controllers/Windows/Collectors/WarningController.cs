@@ -2,19 +2,13 @@ using SeltaRio.Controllers.Base;
 using SeltaRio.Controllers.Modals.ConnectToArrayController;
 using SeltaRio.Controllers.Modals.Interfaces;
 using SeltaRio.Controls.Windows.Collectors;
-using SeltaRio.Controls.Windows.Collectors.Storage.EMC.PowerMax;
 using SeltaRio.Models.ViewModels.Collectors;
 using SeltaRio.Services.Collectors;
 using SeltaRio.Services.Collectors.Shared;
-using SeltaRio.Services.Collectors.Storage.PowerMax;
-using SeltaRio.Services.Collectors.Storage.VMAX;
 using SeltaRio.Services.Windows.Collectors.Shared;
-using SeltaRio.Utility.Extensions;
-using SeltaRio.Utility.Constants;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Helper;
 using SeltaRio.Controllers.Windows.Collectors;
-using SeltaRio.Controllers.Collectors.Storage.VMAX.Container;
 using DotNetPLog;
 
 namespace SeltaRio.Controllers.Windows.Collectors

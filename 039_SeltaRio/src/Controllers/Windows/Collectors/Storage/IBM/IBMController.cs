@@ -2,9 +2,7 @@ using SeltaRio.Controllers.Base;
 using SeltaRio.Controllers.Collectors;
 using SeltaRio.Controllers.Collectors.Common;
 using SeltaRio.Helper;
-using SeltaRio.Models.Config;
 using SeltaRio.Utility.Attributes;
-using SeltaRio.Utility.Common;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Handler;
 using System.Diagnostics.CodeAnalysis;
@@ -98,9 +96,9 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.IBM
                 return;
 
             // A performance run sets the output option itself: upload now when the web service is
-            // connected, otherwise save and upload.
+            // connected, otherwise a package file to upload later.
             if (AppRunner.Settings.WithPerformanceCollection)
-                AppRunner.Settings.OutputOption = AppRunner.WebServiceConnected ? CollectorRunOutputOptions.UploadNow : CollectorRunOutputOptions.SaveAndUpload;
+                AppRunner.Settings.OutputOption = AppRunner.WebServiceConnected ? CollectorRunOutputOptions.UploadNow : CollectorRunOutputOptions.CreatePackage;
 
             // The performance progress controller must be wired to the target manager before its
             // view model loads, so progress from the run reaches that panel.

@@ -8,8 +8,6 @@ using SeltaRio.Services.Collectors.State;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
-using SeltaRio.Utility.Trace;
-using SeltaRio.ViewModels.Modals.Workload;
 using GartaTro.AssetType.PowerMax.Config;
 using System.Collections.ObjectModel;
 using DotNetPLog;
@@ -20,8 +18,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System;
-using SeltaRio.Views.Modals.Workload;
-using SeltaRio.Utility.Configuration;
 
 
 namespace SeltaRio.Services.Collectors.New

@@ -1,13 +1,8 @@
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controls.Pages.Collectors;
-using SeltaRio.Controls.Pages.Collectors.Storage.Compellent;
-using SeltaRio.Controls.Pages.Collectors.Storage.EMC.PowerMax;
 using SeltaRio.Controls.Windows.Collectors;
-using SeltaRio.Services.Pages.Collectors.Storage.Compellent;
-using SeltaRio.Services.Pages.Collectors.Storage.PowerMax;
 using SeltaRio.Services.Windows.Collectors.Shared;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Utility.Extensions;
 
 namespace SeltaRio.Controllers.Windows.Collectors
 {

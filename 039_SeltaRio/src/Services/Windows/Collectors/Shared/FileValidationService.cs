@@ -53,7 +53,7 @@ namespace SeltaRio.Services.Windows.Collectors.Shared
             viewModel.BackButtonText = Strings.GetString(Strings.StringIndex.back);
             viewModel.CancelButtonText = Strings.GetString(Strings.StringIndex.cancel);
             viewModel.BackButtonAction = new RelayCommand(a => _controller.GoBack());
-            viewModel.CancelButtonAction = new RelayCommand(a => AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, placeMouseFocus: true, setCurrentProgressToCompleted: true));
+            viewModel.CancelButtonAction = new RelayCommand(a => AppRunner.ResetCollectorProcess(CollectorRunOutputOptions.None, true, true));
             // The CanExecute check reads _viewModel, set just below, so it relies on the
             // assignment at line 115 happening before WPF first asks whether the command can run.
             viewModel.NextButtonAction = new RelayCommand(a => _viewModel.RequiredFilesList.Where(w => w.IsFound == false).Count() == 0, a => _controller.GoNext(false));
@@ -131,7 +131,7 @@ namespace SeltaRio.Services.Windows.Collectors.Shared
         void BrowseFiles()
         {
             List<string> fileTypes = GetValidFileTypes(AppRunner.Settings.CurrentCollectionType);
-            var selectedFiles = UtilityHelper.OpenFileDialog(multiselect: true, fileTypes, "*");
+            var selectedFiles = UtilityHelper.OpenFileDialog(allowMultiFile: true, fileTypes, "*");
             if (selectedFiles.Length > 0)
             {
                 foreach (var file in selectedFiles)

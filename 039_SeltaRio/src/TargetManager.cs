@@ -27,6 +27,12 @@ namespace SeltaRio
         #region Fields
 
         private static TargetManager _instance = null;
+
+        /// <summary>
+        /// Set by the remote server window (server flow V1) before it adds a vCenter target whose
+        /// certificate did not verify; the credentials prompt for that target then shows the warning.
+        /// </summary>
+        public static bool showSslWarning;
         private Target _retryingTarget = null;
 
         public delegate void Target2GenericCallbackRaised(string topic, string jsonPayload);
@@ -745,7 +751,7 @@ namespace SeltaRio
             // here for the answer.
             AppRunner.Invoke(()
                     => {
-                response = CredentialsInstance.GetCredentials(targetDisplayName, cachedUsername, isPasswordCached);
+                response = CredentialsInstance.GetCredentials(targetDisplayName, cachedUsername, isPasswordCached, showSslWarning);
                     });
 
             // A null response counts as a cancel, and the target is marked cancelled by display

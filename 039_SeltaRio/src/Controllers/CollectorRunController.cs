@@ -13,6 +13,7 @@ using DotNetPLog;
 using System.Collections.ObjectModel;
 using System.Linq;
 
+using SeltaRio.SyvoVel.CollectorRun;
 namespace SeltaRio.Controllers
 {
     public class CollectorRunController : LinkedListBasePerformanceController<MainWindow, CollectorRunService>

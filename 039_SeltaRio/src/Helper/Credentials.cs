@@ -17,7 +17,15 @@ namespace SeltaRio.Helper
         Automate,
         PreConfig,
         Sudo,
-        ActiveDirectory
+        ActiveDirectory,
+        /// <summary>
+        /// The names the older server flow (V1) uses: Windows (WMI) and vCenter log-ins take the
+        /// Windows prompt, SSH hosts the Linux one.
+        /// </summary>
+        Remote = WindowsModal,
+        DomainCreds = WindowsModal,
+        EvteToAPI = WindowsModal,
+        LocalHostCreds = LinuxModal
     }
 
     public interface ICredentials

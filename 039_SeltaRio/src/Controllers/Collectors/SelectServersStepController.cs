@@ -9,27 +9,24 @@
  */
 using DotNetPLog;
 using SeltaRio.Controllers.Base;
+using SeltaRio.Controllers.Collectors.SyvoVel;
 using SeltaRio.Controllers.Modals.ConnectViaConfigControllers;
 using SeltaRio.Controls.Collectors;
 using SeltaRio.Enums;
-using SeltaRio.Extentions;
 using SeltaRio.Helper;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using SeltaRio.Models.ViewModels.Entities;
-using SeltaRio.Services.Base;
 using SeltaRio.Services.Collectors;
 using SeltaRio.Utility.Attributes;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Settings;
 using GartaTro.Collector.Common;
-using GartaTro.Collector.Settings.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 
-using AssetType = SeltaRio.Utility.Enums.AssetType;
 
 namespace SeltaRio.Controllers.Collectors
 {

@@ -9,6 +9,7 @@
  */
 using SeltaRio.Controllers.Base;
 using SeltaRio.Controllers.Collectors.Common;
+using SeltaRio.Controllers.Collectors.SyvoVel;
 using SeltaRio.Controllers.Windows;
 using SeltaRio.Controllers.Windows.Collectors;
 using SeltaRio.Helper;
@@ -30,6 +31,8 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 
+using ProjectNameController = SeltaRio.Controllers.Collectors.Common.ProjectNameController;
+using SuccessController = SeltaRio.Controllers.Windows.Collectors.SuccessController;
 namespace SeltaRio.Controllers.Collectors
 {
     [AssetType(CollectionType.SyvoVel, CollectionCategory.ServerAndCloud, AssetTypeDisplayMode.None)]

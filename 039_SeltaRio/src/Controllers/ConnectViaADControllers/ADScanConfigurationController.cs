@@ -4,10 +4,10 @@
  * around showing and hiding it.
  */
 using SeltaRio.Controllers.Modals.Base;
-using SeltaRio.Controls.Modals.ConnectViaADModals;
 using SeltaRio.Services.Modals.ConnectViaADServices;
 using System.Diagnostics.CodeAnalysis;
 
+using SeltaRio.SyvoVel.ADScanConfiguration;
 namespace SeltaRio.Controllers.ConnectViaADControllers
 {
     [ExcludeFromCodeCoverage]

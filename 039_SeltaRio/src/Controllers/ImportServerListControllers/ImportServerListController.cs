@@ -5,12 +5,12 @@
  */
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Controllers.Windows.Collectors.SyvoVel;
-using SeltaRio.Controls.Modals.ImportServerList;
 using SeltaRio.Services.Modals.ImportServerListServices;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using SeltaRio.Utility.Enums;
 
+using SeltaRio.SyvoVel.ImportServerList;
 namespace SeltaRio.Controllers.ImportServerListControllers
 {
     [ExcludeFromCodeCoverage]

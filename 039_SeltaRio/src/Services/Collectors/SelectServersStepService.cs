@@ -64,10 +64,10 @@ namespace SeltaRio.Services.Collectors
                 ClusterDiskCount = 0,
                 TargetCountSelected = Strings.GetString(Strings.StringIndex.TARGET_SELECTED),
 
-                IncludeApplication = new Models.ViewModels.Collectors.Shared.NotifyObject<bool>() { Value = true },
+                IncludeApplication = new Utility.CustomObjects.NotifyObject<bool>() { Value = true },
                 IncludeApplicationText = "Include list of installed applications (will increase file size)",
-                PromptIncludeApplication = new Models.ViewModels.Collectors.Shared.NotifyObject<bool>(),
-                GuestVMPerfDuration = new Models.ViewModels.Collectors.Shared.NotifyObject<string>()
+                PromptIncludeApplication = new Utility.CustomObjects.NotifyObject<bool>(),
+                GuestVMPerfDuration = new Utility.CustomObjects.NotifyObject<string>()
             };
         }
 

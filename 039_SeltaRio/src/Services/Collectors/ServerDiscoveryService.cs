@@ -1,4 +1,5 @@
 using SeltaRio.Controllers.Collectors;
+using SeltaRio.Controllers.Collectors.SyvoVel;
 using SeltaRio.Helper;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
@@ -7,12 +8,12 @@ using SeltaRio.Services.Windows.Collectors.SyvoVel;
 using SeltaRio.Services.Windows.Collectors.SyvoVel.ServerDiscovery;
 using SeltaRio.Utility.Classes;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Views.Windows.Collectors.Modals;
 using DotNetPLog;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Next.Interfaces;
-using GartaTro.Collector.Next.Server.Windows.Discovery;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -198,6 +199,24 @@ namespace SeltaRio.Services.Collectors
             }
 
             _serverDiscoveryModelUpdater.UpdateServerDiscoveryViewModel(_viewModel, disks, target, protocol, connectionType);
+        }
+
+        /// <summary>
+        /// Adds a view model for each disk whose handle is not yet a key (the disks a saved
+        /// configuration reports); all entries go to the controller afterwards.
+        /// </summary>
+        protected override Dictionary<IntPtr, DiskViewModel> AddDisks(Dictionary<IntPtr, DiskViewModel> existingDisks, Disk[] disks, TargetProtocol? protocol, ConnectionType connectionType)
+        {
+            foreach (var disk in disks)
+            {
+                if (!existingDisks.ContainsKey(disk.Handle))
+                {
+                    existingDisks.Add(disk.Handle, new DiskViewModel { Disk = disk, ServerViewModel = new ServerViewModel { Protocol = protocol, ConnectionType = connectionType } });
+                }
+            }
+
+            _discoveryController.Disks = existingDisks.Select(x => x.Value);
+            return existingDisks;
         }
 
         public override void ResetViewModel()

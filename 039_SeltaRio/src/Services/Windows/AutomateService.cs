@@ -7,8 +7,8 @@ using SeltaRio.Models.ViewModels.Modals.Generic;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Settings;
 using System;
-using DotNetPLog.Base;
 
+using SeltaRio.Models.ViewModels.Modals;
 namespace SeltaRio.Services.Windows
 {
     /// <summary>
@@ -75,7 +75,7 @@ namespace SeltaRio.Services.Windows
         /// The parameters are ignored, and credentials always come from the pre-configured
         /// connection.
         /// </summary>
-        public CredentialsResponseModel GetCredentials(string userName, bool passwordIsCached, string targetDisplayName)
+        public CredentialsResponseModel GetCredentials(string userName, bool passwordIsCached, string targetDisplayName, bool showSslWarning = false)
         {
             return _configConnection.GetConnectionCredentials();
         }

@@ -10,7 +10,14 @@ namespace SeltaRio.Utility.Enums
         SUCCESS,
         CANCELLED,
         SKIPPED,
-        FAILED
+        FAILED,
+        /// <summary>
+        /// A row of the Active Directory connection windows that has not been tried yet (the names the
+        /// server flow V1 uses for it).
+        /// </summary>
+        NOT_STARTED = PENDING,
+        NEW = PENDING,
+        RUN_SCAN = PENDING
 
     }
 }

@@ -7,14 +7,14 @@
 using System.Diagnostics.CodeAnalysis;
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Controllers.Windows.Collectors.SyvoVel;
-using SeltaRio.Controls.Modals.ConnectToRemoteServerModals;
-using SeltaRio.Models.ViewModels.Modals.ConnectToRemoteServerViewModels;
 using SeltaRio.Services.Modals.ConnectToRemoteServerViewModels;
 using System.Security;
 using DotNetPLog;
 using SeltaRio.Utility.Enums;
 using GartaTro.Collector.Common.Interfaces;
 
+using SeltaRio.SyvoVel.RemoteServerConnection;
+using SeltaRio.SyvoVel.RemoteServerConnection.Impl;
 namespace SeltaRio.Controllers.Modals.ConnectToRemoteServerControllers
 {
     [ExcludeFromCodeCoverage]

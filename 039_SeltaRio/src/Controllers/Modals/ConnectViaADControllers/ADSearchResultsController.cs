@@ -2,6 +2,7 @@ using DotNetPLog;
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Controllers.Windows.Collectors.SyvoVel;
 using SeltaRio.Controls.Modals.ConnectViaADModals;
+using SeltaRio.SyvoVel.ADSearchResults;
 using SeltaRio.Services.Modals.ConnectViaADServices;
 using System.Diagnostics.CodeAnalysis;
 

@@ -1,4 +1,3 @@
-using DotNetPLog.Base;
 using GartaTro.AssetType.SqlServer;
 using GartaTro.AssetType.SqlServer.Performance;
 using GartaTro.Collector.Common.Helper;
@@ -12,7 +11,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using GartaTro.Collector.Next.Extensions;
 using GartaTro.Collector.Next.Interfaces;
 using Newtonsoft.Json.Linq;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DotNetPLog.Base;
 using GartaTro.AssetType.SqlServer.Performance;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;

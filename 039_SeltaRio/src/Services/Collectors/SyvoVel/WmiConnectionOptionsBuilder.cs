@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using DotNetPLog.Base;
 using GartaTro.AssetType.SqlServer.Performance;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.Collector.Common.Interfaces;

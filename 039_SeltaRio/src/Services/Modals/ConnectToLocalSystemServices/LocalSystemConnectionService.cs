@@ -8,7 +8,6 @@ using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Modals.ConnectoToLocalSystemViewModels;
 using SeltaRio.Properties;
-using SeltaRio.Services.Connection;
 using System;
 using SeltaRio.Controllers.Modals.ConnectToLocalSystemControllers;
 

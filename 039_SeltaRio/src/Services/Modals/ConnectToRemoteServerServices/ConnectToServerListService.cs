@@ -1,13 +1,12 @@
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Controllers.Modals.ConnectToRemoteServerControllers;
 using SeltaRio.Helper;
-using SeltaRio.Managers;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Modals.ConnectToRemoteServerViewModels;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility.Enums;
 using DotNetPLog;
 
+using SeltaRio.Models.ViewModels.Modals.ConnectToRemoteServerViewModels;
 namespace SeltaRio.Services.Modals.ConnectToRemoteServerServices
 {
     /// <summary>

@@ -13,9 +13,7 @@ using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Controllers.Windows.Collectors.SyvoVel;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Entities;
-using SeltaRio.Models.ViewModels.Modals.ConnectToRemoteServerViewModels;
 using SeltaRio.Properties;
-using SeltaRio.Services.Connection;
 using SeltaRio.Helper;
 using SeltaRio.Utility;
 using SeltaRio.Utility.Enums;
@@ -29,6 +27,7 @@ using System.Threading.Tasks;
 using SeltaRio.Controllers.Modals.ConnectToRemoteServerControllers;
 using static SeltaRio.Enums.TargetCustomProperties;
 
+using SeltaRio.SyvoVel.RemoteServerConnection.Impl;
 namespace SeltaRio.Services.Modals.ConnectToRemoteServerViewModels
 {
     public class RemoteServerConnectionService : ConnectionServiceBase<RemoteServerConnectionController, RemoteServerConnectionViewModel>
@@ -82,7 +81,7 @@ namespace SeltaRio.Services.Modals.ConnectToRemoteServerViewModels
             {
                 Title = Resources.RemoteServerConnection_Window_Title,
                 ProtocolSelectionLabel = Resources.RemoteServerConnection_ProtocolSelectionLabel,
-                Protocols = new System.Collections.ObjectModel.ObservableCollection<ProtocolViewModel>()
+                Protocols = new System.Collections.ObjectModel.ObservableCollection<SeltaRio.SyvoVel.RemoteServerConnection.IProtocolViewModel>()
                 {
                     new ProtocolViewModel() {
                         // VSPEHERE_WS starts selected, which is why the address label below is

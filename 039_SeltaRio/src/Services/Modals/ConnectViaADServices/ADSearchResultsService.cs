@@ -9,16 +9,13 @@ using DotNetPLog;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.ViewModels.Entities;
 using SeltaRio.Properties;
-using SeltaRio.Services.Connection;
-using SeltaRio.Workflow.StepControllers;
-using SeltaRio.ViewModels.Modals.ConnectViaADViewModels;
 using System;
 using System.Linq;
 using SeltaRio.Controllers.Windows.Collectors.SyvoVel;
 using SeltaRio.Services.Modals.Base;
-using SeltaRio.Workflow.WindowControllers;
 using SeltaRio.Controllers.Modals.ConnectViaADControllers;
 
+using SeltaRio.Models.ViewModels.Modals.ConnectViaADViewModels;
 namespace SeltaRio.Services.Modals.ConnectViaADServices
 {
     public class ADSearchResultsService : BaseModalService

@@ -8,7 +8,6 @@
  */
 using DotNetPLog;
 using SeltaRio.Controllers.Modals.Base;
-using SeltaRio.Connectors;
 using SeltaRio.Helper;
 using SeltaRio.Models.Commands;
 using SeltaRio.Models.DataModels;
@@ -21,6 +20,7 @@ using System;
 using System.Linq;
 using SeltaRio.Controllers.Modals.ConnectViaConfigControllers;
 
+using SeltaRio.Models.ViewModels.Modals;
 namespace SeltaRio.Services.Modals.ConnectViaConfigServices
 {
     public class TargetFromConfigConnectionService : ConnectionServiceBase<TargetFromConfigConnectionController, GenericLoadingViewModel>, ICredentialsProvider

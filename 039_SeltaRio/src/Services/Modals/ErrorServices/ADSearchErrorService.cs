@@ -1,7 +1,6 @@
 using DotNetPLog;
 using SeltaRio.Controllers.ErrorControllers;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.Enums;
 using SeltaRio.Models.ViewModels.Modals.ErrorViewModels;
 using SeltaRio.Services.Modals.Base;
 using System;

@@ -7,28 +7,18 @@
  * list is empty.
  */
 using DotNetPLog;
-using DotNetPLog.Models;
 using SeltaRio.Controllers.ImportServerListControllers;
 using SeltaRio.Controllers.Modals.Base;
 using SeltaRio.Controllers.Modals.ConnectToRemoteServerControllers;
 using SeltaRio.Controllers.Modals.Interfaces;
 using SeltaRio.Controllers.Windows.Collectors.SyvoVel;
 using SeltaRio.Helper;
-using SeltaRio.Helper.Converters;
-using SeltaRio.Models.AssetTypes.Analyzer;
 using SeltaRio.Models.Commands;
-using SeltaRio.Models.ViewModels.Entites;
-using SeltaRio.Models.ViewModels.Entites.ImportServerListViewModels;
 using SeltaRio.Models.ViewModels.Modals.ImportServerListViewModels;
-using SeltaRio.Negotiator;
-using SeltaRio.Steps.ImportSteps;
-using SeltaRio.Steps.OPrimeSteps;
 using SeltaRio.Utility;
 using SeltaRio.Utility.Enums;
 using SeltaRio.Utility.Helper;
 using GartaTro.Collector.Next;
-using GartaTro.Collector.Next.Impl.Discovery;
-using GartaTro.Collector.Next.Targets.TargetCtrl;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -38,6 +28,7 @@ using System.Runtime.ExceptionServices;
 using System.Security.Policy;
 using System.Text;
 
+using SeltaRio.Models.ViewModels.Entities;
 namespace SeltaRio.Services.Modals.ImportServerListServices
 {
     /// <summary>

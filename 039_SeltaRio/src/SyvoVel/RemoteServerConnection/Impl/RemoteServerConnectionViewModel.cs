@@ -34,7 +34,7 @@ using IServerDiscoveryModel = SeltaRio.SyvoVel.ServerDiscovery.IServerDiscoveryM
 
 namespace SeltaRio.SyvoVel.RemoteServerConnection.Impl
 {
-    public class RemoteServerConnectionViewModel : IRemoteServerConnectionViewModel
+    public class RemoteServerConnectionViewModel : IRemoteServerConnectionViewModel, SeltaRio.Controllers.Modals.Interfaces.IConnectionViewModelModal
     {
         private readonly ISyvoVelConfigModel _configurationModel;
 
@@ -95,6 +95,17 @@ namespace SeltaRio.SyvoVel.RemoteServerConnection.Impl
 
             Initialize();
         }
+
+        /// <summary>
+        /// Used by the older server flow (V1), whose RemoteServerConnectionService fills the
+        /// labels, protocols and commands itself.
+        /// </summary>
+        public RemoteServerConnectionViewModel()
+        {
+            Address = new StringField();
+        }
+
+        public string ConnectingText { get; set; }
 
         public ICommand SelectProtocol { get; set; }
 

@@ -66,6 +66,11 @@ namespace SeltaRio.Models.ViewModels.Collectors.Workloads
 
         public string NextButtonText { get; set; }
 
+        /// <summary>
+        /// Text above the fields; the server flow V1 (SyvoVelController) sets it.
+        /// </summary>
+        public string DescriptionText { get; set; }
+
         public ImageSource StatusIcon { get; set; }
 
         public ImageSource Icon { get; set; }

@@ -3,10 +3,10 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using SeltaRio.Models.ViewModels.Entites.ImportServerListViewModels;
 using SeltaRio.Controllers.Modals.Interfaces;
 using System.Collections.ObjectModel;
 
+using SeltaRio.Models.ViewModels.Entities;
 namespace SeltaRio.Models.ViewModels.Modals.ImportServerListViewModels
 {
     /// <summary>

@@ -3,12 +3,10 @@ using SeltaRio.Helper;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Models.ViewModels.DiscoveryPhaseSteps;
 using SeltaRio.Models.ViewModels.Entities;
-using SeltaRio.Resources.Localization;
 using SeltaRio.Services.Modals.Base;
 using SeltaRio.Utility;
 using SeltaRio.Utility.Classes;
 using SeltaRio.Utility.Enums;
-using SeltaRio.Windows;
 using DotNetPLog;
 using System;
 using System.Collections.Generic;
@@ -183,7 +181,7 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel
             ViewModel.Disks = null;
             // The captured guest VM count is cleared together with the disks so a new discovery
             // starts from zero.
-            DotNetPLog.TargetManager.Instance.GuestVMsCaptured = 0;
+            TargetManager.Instance.GuestVMsCaptured = 0;
         }
 
         #endregion

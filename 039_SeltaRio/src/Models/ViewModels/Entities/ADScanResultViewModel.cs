@@ -1,0 +1,41 @@
+/*
+ * One server row of the Active Directory search results window (server flow V1,
+ * ADSearchResultsService): ticking it marks the server to be connected (written from its callers).
+ */
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using DotNetPLog;
+
+namespace SeltaRio.Models.ViewModels.Entities
+{
+    public class ADScanResultViewModel : INotifyPropertyChanged
+    {
+        public ADScanResultViewModel(ServerDescriptionFromActiveDirectory serverDescription)
+        {
+            ServerDescription = serverDescription;
+        }
+
+        public ServerDescriptionFromActiveDirectory ServerDescription { get; }
+
+        public string ServerName => ServerDescription.Name;
+
+        public string OperatingSystem => ServerDescription.OperatingSystem;
+
+        public bool IsSelected
+        {
+            get { return ServerDescription.TryToAutoConnectThisServer; }
+            set
+            {
+                ServerDescription.TryToAutoConnectThisServer = value;
+                NotifyPropertyChanged();
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

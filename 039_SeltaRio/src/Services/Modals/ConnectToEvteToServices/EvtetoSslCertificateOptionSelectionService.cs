@@ -68,6 +68,8 @@ namespace SeltaRio.Services.Modals.ConnectToEvteToServices
             var chooseCertificateFilesOption = new EvteToSslCertificateOptionViewModel(Strings.GetString(Strings.StringIndex.VMWARESSLCERTIOPTIONCHOOSEFILES), EvtetoSslCertificateOption.CHOOSE_FILES);
             var clearCertificateAndFilesOption = new EvteToSslCertificateOptionViewModel(Strings.GetString(Strings.StringIndex.VMWARESSLCERTIOPTIONCLEAR), EvtetoSslCertificateOption.CLEAR);
 
+            options.AddRange(new[] { selectCertFromCertStoreOption, chooseCertificateFilesOption, clearCertificateAndFilesOption });
+
             return new ObservableCollection<EvteToSslCertificateOptionViewModel>(options);
         }
 

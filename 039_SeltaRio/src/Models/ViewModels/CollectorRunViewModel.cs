@@ -8,19 +8,16 @@ using SeltaRio.Models.Classes;
 using SeltaRio.Models.ViewModels.Entities;
 using System;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels
 {
-    public class CollectorRunViewModel : INotifyPropertyChanged
+    public class CollectorRunViewModel : NotifyPropertyBase
     {
         private ObservableCollection<TargetViewModel> _targets;
         private double _primaryCollectionProgress;
         private string _hint;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public ObservableCollection<TargetViewModel> Targets
         {
@@ -85,11 +82,6 @@ namespace SeltaRio.Models.ViewModels
                 _hint = value;
                 NotifyPropertyChanged();
             }
-        }
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -7,14 +7,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using SeltaRio.Models.Classes;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Collectors
 {
-    public class CloudConnectionViewModel : INotifyPropertyChanged
+    public class CloudConnectionViewModel : NotifyPropertyBase
     {
         private ObservableCollection<KeyValuePair<TimeSpan, string>> _durationOptions;
         private TimeSpan _selectedDuration;
@@ -51,12 +50,5 @@ namespace SeltaRio.Models.ViewModels.Collectors
 
         public ICommand CancelButtonAction { get; set; }
         public ICommand NextButtonAction { get; set; }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

@@ -3,13 +3,12 @@
  * of the browse and next buttons, and the progress while an archive is read.
  */
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Collectors
 {
-    public class PerfFileSelectionViewModel : INotifyPropertyChanged
+    public class PerfFileSelectionViewModel : NotifyPropertyBase
     {
         private bool _isBrowseButtonEnabled;
         private bool _isNextButtonEnabled;
@@ -68,12 +67,5 @@ namespace SeltaRio.Models.ViewModels.Collectors
         public ICommand BackButtonAction { get; set; }
         public ICommand CancelButtonAction { get; set; }
         public ICommand NextButtonAction { get; set; }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

@@ -9,13 +9,12 @@
 using SeltaRio.Models.ViewModels.Entities;
 using System;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Collectors
 {
-    public class PerformanceCollectionProgressViewModel : INotifyPropertyChanged
+    public class PerformanceCollectionProgressViewModel : NotifyPropertyBase
     {
         private string _startTime;
         private string _endTime;
@@ -105,14 +104,5 @@ namespace SeltaRio.Models.ViewModels.Collectors
             // Whole days are folded into the hours, e.g. 1 day 3 h 5 min 9 s shows as "27:05:09".
             TimeRemaining = string.Format("{0:D2}:{1:D2}:{2:D2}", remaining.Days * 24 + remaining.Hours, remaining.Minutes, remaining.Seconds);
         }
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-        #endregion
     }
 }

@@ -3,13 +3,12 @@
  * its texts and buttons.
  */
 using System;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Collectors
 {
-    public class PerformanceConfigSelectionViewModel : INotifyPropertyChanged
+    public class PerformanceConfigSelectionViewModel : NotifyPropertyBase
     {
         private bool _withPerformanceCollectionChecked = true;
 
@@ -36,12 +35,5 @@ namespace SeltaRio.Models.ViewModels.Collectors
         public ICommand BackButtonAction { get; set; }
         public ICommand CancelButtonAction { get; set; }
         public ICommand NextButtonAction { get; set; }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

@@ -6,8 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using SeltaRio.Models.Classes;
@@ -17,7 +15,7 @@ using SeltaRio.Utility.Enums;
 
 namespace SeltaRio.Models.ViewModels.Collectors
 {
-    public class PureClusterSelectionViewModel : INotifyPropertyChanged, IDisposable
+    public class PureClusterSelectionViewModel : NotifyPropertyBase, IDisposable
     {
         private SslVerificationState _sslVerificationState;
         private bool _withPerformanceCollection = true;
@@ -125,13 +123,6 @@ namespace SeltaRio.Models.ViewModels.Collectors
             UsernameVisibility?.Dispose();
             PasswordVisibility?.Dispose();
             ApplicationIdVisibility?.Dispose();
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

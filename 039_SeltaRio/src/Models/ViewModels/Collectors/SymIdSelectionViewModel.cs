@@ -4,14 +4,13 @@
  */
 using System;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using SeltaRio.Models.ViewModels.Entities;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Collectors
 {
-    public class SymIdSelectionViewModel : INotifyPropertyChanged
+    public class SymIdSelectionViewModel : NotifyPropertyBase
     {
         private string _selectedSymID;
 
@@ -35,12 +34,5 @@ namespace SeltaRio.Models.ViewModels.Collectors
         public ICommand BackButtonAction { get; set; }
         public ICommand CancelButtonAction { get; set; }
         public ICommand NextButtonAction { get; set; }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

@@ -2,13 +2,12 @@
  * One server row of the Active Directory search results window (server flow V1,
  * ADSearchResultsService): ticking it marks the server to be connected (written from its callers).
  */
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using DotNetPLog;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Entities
 {
-    public class ADScanResultViewModel : INotifyPropertyChanged
+    public class ADScanResultViewModel : NotifyPropertyBase
     {
         public ADScanResultViewModel(ServerDescriptionFromActiveDirectory serverDescription)
         {
@@ -29,13 +28,6 @@ namespace SeltaRio.Models.ViewModels.Entities
                 ServerDescription.TryToAutoConnectThisServer = value;
                 NotifyPropertyChanged();
             }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -3,14 +3,13 @@
  * and ADConnectionErrorsService): the server the scan found, its engine target once connecting,
  * and its status and progress (written from its callers).
  */
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using DotNetPLog;
 using SeltaRio.Utility.Enums;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Entities
 {
-    public class ActiveDirectoryScanResultConnectionViewModel : INotifyPropertyChanged
+    public class ActiveDirectoryScanResultConnectionViewModel : NotifyPropertyBase
     {
         private ConnectionStatusType _connectionStatusType;
         private string _status;
@@ -56,13 +55,6 @@ namespace SeltaRio.Models.ViewModels.Entities
                 _progress = value;
                 NotifyPropertyChanged();
             }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

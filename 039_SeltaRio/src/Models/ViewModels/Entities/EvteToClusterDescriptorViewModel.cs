@@ -3,13 +3,12 @@
  * EvtetoClusterDescriptorsResultsService); ticking the row sets the descriptor's Selected flag,
  * which the engine reads back (written from its callers).
  */
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using DotNetPLog;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Entities
 {
-    public class EvteToClusterDescriptorViewModel : INotifyPropertyChanged
+    public class EvteToClusterDescriptorViewModel : NotifyPropertyBase
     {
         public EvteToClusterDescriptorViewModel(EvtetoClusterDescriptor descriptor)
         {
@@ -30,13 +29,6 @@ namespace SeltaRio.Models.ViewModels.Entities
                 Descriptor.Selected = value;
                 NotifyPropertyChanged();
             }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

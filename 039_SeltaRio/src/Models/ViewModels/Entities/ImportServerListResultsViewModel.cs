@@ -3,12 +3,11 @@
  * name read from the file, whether it is chosen, and whether it is reached as Windows (WMI) or Linux
  * (SSH); the two protocol radio buttons of a row share RadioGroupName (written from its callers).
  */
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
+using SeltaRio.Utility.CustomObjects;
 
 namespace SeltaRio.Models.ViewModels.Entities
 {
-    public class ImportServerListResultsViewModel : INotifyPropertyChanged
+    public class ImportServerListResultsViewModel : NotifyPropertyBase
     {
         private bool _isSelected;
         private bool _windows;
@@ -46,13 +45,6 @@ namespace SeltaRio.Models.ViewModels.Entities
                 _linux = value;
                 NotifyPropertyChanged();
             }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -3,14 +3,12 @@
  * list it: its radio button, model, support status and the files that belong to it.
  */
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Helper.AssetType;
 
 namespace SeltaRio.Models.ViewModels.Entities
 {
-    public class VMAXFileValidationResultViewModel : INotifyPropertyChanged
+    public class VMAXFileValidationResultViewModel : NotifyPropertyBase
     {
         private bool _isSelected;
 
@@ -28,20 +26,13 @@ namespace SeltaRio.Models.ViewModels.Entities
             get => _isSelected;
             set { _isSelected = value; NotifyPropertyChanged(); }
         }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 
     /// <summary>
     /// One telemetry file under an array ID: whether the array is in the solutions database, its
     /// file type and whether it is chosen for collection.
     /// </summary>
-    public class VMAXFileValidationFileResult : INotifyPropertyChanged
+    public class VMAXFileValidationFileResult : NotifyPropertyBase
     {
         private bool _isSelected;
 
@@ -54,13 +45,6 @@ namespace SeltaRio.Models.ViewModels.Entities
         {
             get => _isSelected;
             set { _isSelected = value; NotifyPropertyChanged(); }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -1,5 +1,4 @@
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
+using SeltaRio.Utility.CustomObjects;
 using System.Windows.Input;
 using SeltaRio.Controllers.Modals.Interfaces;
 
@@ -10,7 +9,7 @@ namespace SeltaRio.Models.ViewModels.Modals.ConnectToRemoteServerViewModels
     /// ConnectToServerListService fills it, and the engine's progress reaches Progress and Status
     /// (written from those callers).
     /// </summary>
-    public class ConnectToServerListViewModel : INotifyPropertyChanged, IConnectionViewModelModal
+    public class ConnectToServerListViewModel : NotifyPropertyBase, IConnectionViewModelModal
     {
         private int _progress;
         private string _status;
@@ -48,13 +47,6 @@ namespace SeltaRio.Models.ViewModels.Modals.ConnectToRemoteServerViewModels
                 _status = value;
                 NotifyPropertyChanged();
             }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

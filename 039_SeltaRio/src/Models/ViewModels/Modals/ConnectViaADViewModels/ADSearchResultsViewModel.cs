@@ -3,8 +3,7 @@
  * servers the scan found, to be ticked for connecting; UpdateScanResults hands back the scan with
  * the choice (written from its callers).
  */
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
+using SeltaRio.Utility.CustomObjects;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
@@ -13,7 +12,7 @@ using SeltaRio.Models.ViewModels.Entities;
 
 namespace SeltaRio.Models.ViewModels.Modals.ConnectViaADViewModels
 {
-    public class ADSearchResultsViewModel : INotifyPropertyChanged
+    public class ADSearchResultsViewModel : NotifyPropertyBase
     {
         private readonly ActiveDirectoryScanResults _scanResults;
         private bool _allResultsSelected;
@@ -56,13 +55,6 @@ namespace SeltaRio.Models.ViewModels.Modals.ConnectViaADViewModels
         public ActiveDirectoryScanResults UpdateScanResults()
         {
             return _scanResults;
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -5,12 +5,10 @@
  */
 using SeltaRio.Utility.CustomObjects;
 using System;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 
 namespace SeltaRio.Models.ViewModels.Modals.Workloads
 {
-    public class ProgressViewModel : INotifyPropertyChanged
+    public class ProgressViewModel : NotifyPropertyBase
     {
         private double _progress;
         private Exception _error;
@@ -38,13 +36,6 @@ namespace SeltaRio.Models.ViewModels.Modals.Workloads
                 _error = value;
                 NotifyPropertyChanged();
             }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

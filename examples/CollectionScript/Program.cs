@@ -34,6 +34,8 @@ namespace CollectionScript
             catch (Exception ex)
             {
                 log.Error("Collection failed.", ex);
+                // The log writes on its own thread, which may not print before the process ends.
+                Console.Error.WriteLine($"Collection failed: {ex.Message}");
                 return 1;
             }
             finally

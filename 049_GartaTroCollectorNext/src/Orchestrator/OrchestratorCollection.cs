@@ -125,23 +125,26 @@ namespace GartaTro.Collector.Next.Orchestrator
                 manifestConsumers.Add(new Tuple<IManifestConsumer, OrchestratorConsumer>(consumer, consumerConfig));
             }
 
+            // Only the first consumer receives the gathered entries; every later consumer receives
+            // the entries that the first one's Manifest gained with each gather, each once.
+            var first = manifestConsumers.First().Item1;
+            var forwarded = new HashSet<IManifestEntryConsumable>(first.Manifest.Entries);
             foreach (var gather in collection.Gather)
             {
                 if (gather.Delay > TimeSpan.Zero)
                     await Task.Delay(gather.Delay, cancellationToken);
 
-                // Only the first consumer receives the gathered entries; every later consumer
-                // receives the first consumer's Manifest.
-                var first = manifestConsumers.First().Item1;
                 if (gather.GatherOptions != null)
                     await conn.GatherAsync(gather.GatherOptions, first, progress.NextStepProgress($"Gathering {gather.GatherType}..."), cancellationToken);
                 else
                     await first.Add(await conn.Gather(gather.GatherType, null, progress.NextStepProgressDouble($"Gathering {gather.GatherType}..."), cancellationToken), cancellationToken);
 
                 progress.NextStep($"Adding {gather.GatherType} gathering to consumers");
+                var gathered = first.Manifest.Entries.Where(forwarded.Add).ToList();
                 foreach (var consumer in manifestConsumers.Skip(1))
                 {
-                    await consumer.Item1.Add(first.Manifest, cancellationToken);
+                    foreach (var entry in gathered)
+                        await consumer.Item1.Add(entry, cancellationToken);
                 }
 
                 // Consumers may commit each gather as it arrives, with their batch options.

@@ -26,17 +26,20 @@ namespace GartaTro.Consumer.SaveToSIOKIT.Tests
             return @"{
                 'name': 'siokit',
                 'config': { 'MetaFile': '" + meta + @"' },
+                'consumers': [
+                    { 'id': 'SaveToFilesystem', 'config': { 'Path': '" + Path.Combine(dir, "folder") + @"' } },
+                    { 'id': 'SaveToSIOKIT', 'commitOptions': { 'Path': '" + Path.Combine(dir, "out") + @"', 'FileName': 'collection.siokit' } }
+                ],
                 'collect': [ {
                     'id': 'GENAI',
                     'config': { 'Host': '127.0.0.1', 'User': 'demo' },
-                    'gather': [ { 'type': 'config' } ],
-                    'consumers': [ { 'id': 'SaveToSIOKIT', 'commitOptions': { 'Path': '" + Path.Combine(dir, "out") + @"', 'FileName': 'collection.siokit' } } ]
+                    'gather': [ { 'type': 'config' }, { 'type': 'configAndPerformance', 'options': { 'DurationInSeconds': 1 } } ]
                 } ]
             }";
         }
 
         [Fact]
-        public async Task CollectionScript_WritesAPackageTheUnpackerOpensBack()
+        public async Task CollectionScript_WritesAPackageTheUnpackerOpensBack_EachFileOnce()
         {
             var dir = Directory.CreateTempSubdirectory("savetosiokit").FullName;
             try
@@ -52,8 +55,12 @@ namespace GartaTro.Consumer.SaveToSIOKIT.Tests
                 var unpacked = Directory.CreateDirectory(Path.Combine(dir, "unpacked")).FullName;
                 var files = SiokitUnpacker.UnpackSiokitPackageFile(Path.Combine(dir, "out", "collection.siokit"), unpacked, keyFile, new ConsoleLog(null));
 
-                // The unpacker writes each stored file gzipped, as it is kept in the package.
+                // The unpacker writes each stored file gzipped, as it is kept in the package, and a
+                // second file of the same name as NAME_2. The package is the second consumer: each
+                // gathered file reaches it once.
                 Assert.Contains(files, f => f.EndsWith("manifest.json.gz"));
+                Assert.Contains(files, f => f.EndsWith("arrayperf.json.gz"));
+                Assert.DoesNotContain(files, f => f.EndsWith("_2.gz"));
                 using var hostList = new GZipStream(File.OpenRead(files.Single(f => f.EndsWith("hostlist.json.gz"))), CompressionMode.Decompress);
                 Assert.Equal("hosts", (string)JObject.Parse(new StreamReader(hostList).ReadToEnd())["Name"]);
             }

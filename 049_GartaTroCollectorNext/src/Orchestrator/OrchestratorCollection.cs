@@ -125,10 +125,19 @@ namespace GartaTro.Collector.Next.Orchestrator
                 manifestConsumers.Add(new Tuple<IManifestConsumer, OrchestratorConsumer>(consumer, consumerConfig));
             }
 
-            // Only the first consumer receives the gathered entries; every later consumer receives
-            // the entries that the first one's Manifest gained with each gather, each once.
+            // Only the first consumer receives the gathered entries; every later consumer receives,
+            // before each commit, what the first one's Manifest holds and it has not received yet,
+            // so a file that a later gather writes again reaches it once, in its last form.
             var first = manifestConsumers.First().Item1;
             var forwarded = new HashSet<IManifestEntryConsumable>(first.Manifest.Entries);
+            async Task Forward()
+            {
+                var gathered = first.Manifest.Entries.Where(forwarded.Add).ToList();
+                foreach (var consumer in manifestConsumers.Skip(1))
+                    foreach (var entry in gathered)
+                        await consumer.Item1.Add(entry, cancellationToken);
+            }
+
             foreach (var gather in collection.Gather)
             {
                 if (gather.Delay > TimeSpan.Zero)
@@ -140,21 +149,17 @@ namespace GartaTro.Collector.Next.Orchestrator
                     await first.Add(await conn.Gather(gather.GatherType, null, progress.NextStepProgressDouble($"Gathering {gather.GatherType}..."), cancellationToken), cancellationToken);
 
                 progress.NextStep($"Adding {gather.GatherType} gathering to consumers");
-                var gathered = first.Manifest.Entries.Where(forwarded.Add).ToList();
-                foreach (var consumer in manifestConsumers.Skip(1))
-                {
-                    foreach (var entry in gathered)
-                        await consumer.Item1.Add(entry, cancellationToken);
-                }
 
                 // Consumers may commit each gather as it arrives, with their batch options.
                 if (gather.CommitGathered)
                 {
+                    await Forward();
                     foreach (var consumer in manifestConsumers)
                         await Commit(consumer.Item1, consumer.Item2?.GatherCommitOptions, new Progress<IProgressDetails>(), cancellationToken);
                 }
             }
 
+            await Forward();
             // Commit only after every gather has been added to every consumer.
             foreach (var consumer in manifestConsumers)
             {

@@ -7,6 +7,7 @@ using GartaTro.Collector.Common.Progress;
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
+using GartaTro.Collector.Next.Manifest;
 using GartaTro.vSphere.Client.Controllers;
 using GartaTro.vSphere.Client.DomainObjects;
 using GartaTro.vSphere.Client.Infrastructure;
@@ -180,6 +181,14 @@ namespace GartaTro.AssetType.vSphere {
 
             Trace.Debug("vSphere Adaptor QueryAsync end");
             return result;
+        }
+
+        /// <summary>
+        /// Both declared gather types land here; the connection's GatherType decides, as in QueryAsync.
+        /// </summary>
+        public override async Task GatherAsync(IManifestConsumer consumer, IProgress<IProgressDetails> progress, CancellationToken cancellationToken) {
+            var result = await QueryAsync(null, progress, cancellationToken);
+            await consumer.Add(await MakeManifestEntry<MemoryBlob>("VCenterInformation.json", JObject.FromObject(result)), cancellationToken);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -10,10 +11,16 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using GartaTro.AssetType.vSphere.Config;
 using GartaTro.AssetType.vSphere.Exceptions;
+using GartaTro.Collector.Common.Helper;
+using GartaTro.Collector.Common.Trace;
 using GartaTro.Collector.Next.Common;
 using GartaTro.Collector.Next.Interfaces;
+using GartaTro.Collector.Next.Orchestrator;
 using GartaTro.Collector.Next.Session;
+using GartaTro.Collector.Telemetry;
 using GartaTro.vSphere.Client.DomainObjects;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace GartaTro.AssetType.vSphere.Tests
@@ -75,6 +82,26 @@ namespace GartaTro.AssetType.vSphere.Tests
             Assert.Equal("6.5.0", result.ServiceContentAboutInfo.Version);
             Assert.Null(result.Datacenters);
             Assert.Null(result.VirtualMachines);
+        }
+
+        [Fact]
+        public async Task GatherConfig_WritesTheInventoryThroughTheScript()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vsphere-" + Guid.NewGuid().ToString("N"))).FullName;
+            var script = Path.Combine(dir, "script.json");
+            File.WriteAllText(script, JsonConvert.SerializeObject(new
+            {
+                consumers = new[] { new { id = "SaveToFilesystem", config = new { Path = Path.Combine(dir, "out") } } },
+                collect = new[] { new { id = "VSPHERE", config = new { ServerAddress = _vcsim.ServerAddress, Username = VcsimFixture.Username, Password = VcsimFixture.Password, IgnoreServerCertificateErrors = true },
+                    gather = new[] { new { type = "config" } } } }
+            }));
+
+            await CollectorOrchestrator.MakeCollectionConfigFromFile(script, new VoidLogger(), new PlatformInfo("test"), new VoidTelemetryCollector()).RunAsync(null, CancellationToken.None);
+
+            var file = Path.Combine(Directory.GetDirectories(Path.Combine(dir, "out")).Single(), "Collection", "VCenterInformation.json");
+            var written = JObject.Parse(File.ReadAllText(file));
+            Assert.Equal(new[] { "DC0_C0_RP0_VM0", "DC0_C0_RP0_VM1", "DC0_H0_VM0", "DC0_H0_VM1" },
+                written["VirtualMachines"].Select(vm => (string)vm["Name"]).OrderBy(n => n, StringComparer.Ordinal));
         }
 
         [Fact]

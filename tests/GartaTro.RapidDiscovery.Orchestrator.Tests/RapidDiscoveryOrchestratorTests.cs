@@ -9,7 +9,11 @@ using System.Threading.Tasks;
 using GartaTro.AssetType.DiscoveryActiveDirectory;
 using GartaTro.AssetType.DiscoveryActiveDirectory.Exceptions;
 using GartaTro.AssetType.Ssh.DataModel;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Next.Common;
+using GartaTro.Consumer.SaveToExcel;
 using GartaTro.Collector.Next.Session;
 using GartaTro.RapidDiscovery.Orchestrator.Common;
 using GartaTro.RapidDiscovery.Orchestrator.Utilities;
@@ -105,6 +109,36 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Tests
             var entry = (JObject)written.Single();
             Assert.Equal("ssh-host", (string)entry["HostName"]);
             Assert.Equal("Linux", (string)entry["InventoryDataCollections"]["SSH"]["Information"]["OperatingSystem"]);
+            Directory.Delete(output, true);
+        }
+
+        [Fact]
+        public async Task ExcelReport_ListsTheSweptAndScannedDevicesOnTheDiscoveredSheet()
+        {
+            using (StandIn.StartDns(Fixture("dns-hosts")))
+            {
+                await _orchestrator.ProcessDiscoveryScanResult(await _orchestrator.DoNetworkDiscovery(new[] { IPAddress.Loopback }, "127.0.0.1/30", null, CancellationToken.None), null, CancellationToken.None);
+            }
+            var ssh = _orchestrator.GetDevices().Single(d => d.IpAddress == StandIn.Setting("GARTATRO_SSH_HOST"));
+            await _orchestrator.DoSshScan(new[] { ssh.Id }, new[] { await CredentialGroup("SSH", StandIn.Setting("GARTATRO_SSH_USER"), StandIn.Setting("GARTATRO_SSH_PASSWORD")) }, Update, null, CancellationToken.None);
+
+            // As 039's report button does it.
+            var output = Directory.CreateTempSubdirectory().FullName;
+            var config = new SaveToExcelConfig { AssetType = "RapidDiscovery", Path = output, Filename = "report.xlsx" };
+            var consumer = await new CollectorSession(new MetaConfiguration()).MakeManifestConsumerAsync(config, new Progress<IProgressDetails>(), CancellationToken.None);
+            await _orchestrator.Commit(consumer, new Progress<IProgressDetails>(), CancellationToken.None);
+
+            using (var document = SpreadsheetDocument.Open(Path.Combine(output, "report.xlsx"), false))
+            {
+                var workbook = document.WorkbookPart;
+                var sheets = workbook.Workbook.Sheets.Elements<Sheet>().ToList();
+                Assert.Equal(new[] { "Details", "Discovered" }, sheets.Select(s => s.Name.Value));
+                var rows = ((WorksheetPart)workbook.GetPartById(sheets[1].Id)).Worksheet.Descendants<Row>()
+                    .Select(r => r.Elements<Cell>().Select(c => c.CellValue?.Text).ToArray()).ToList();
+                Assert.Equal(new[] { "127.0.0.0", "127.0.0.1", "127.0.0.2", "127.0.0.3" }, rows.Skip(1).Select(r => r[0]).OrderBy(ip => ip));
+                var scanned = rows.Single(r => r[0] == ssh.IpAddress);
+                Assert.Equal(("sweep-one.test", StandIn.Setting("GARTATRO_SSH_USER"), "Success"), (scanned[1], scanned[2], scanned[5]));
+            }
             Directory.Delete(output, true);
         }
 

@@ -1,8 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using AutoMapper;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
-using GartaTro.AssetType.Ssh.DataModel.Kubernetes.DomainModels;
+using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Helper;
 using GartaTro.RapidDiscovery.Orchestrator.Common;
@@ -46,9 +45,9 @@ namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Profiles
                 .ForMember(dst => dst.OperatingSystem, map => map.MapFrom(src => src.OperatingSystemName))
                 .ForMember(dst => dst.Filesystem, map => map.MapFrom(src => src.FileSystem))
                 .ForMember(dst => dst.Type, map => map.MapFrom(src => src.Type))
-                .ForMember(dst => dst.SizeGB, map => map.MapFrom(src => Round(src.SizeGB / Math.Pow(1024, 2))))
-                .ForMember(dst => dst.UsedGB, map => map.MapFrom(src => Round(src.UsedGB / Math.Pow(1024, 2))))
-                .ForMember(dst => dst.FreeGB, map => map.MapFrom(src => Round(src.FreeGB / Math.Pow(1024, 2))))
+                .ForMember(dst => dst.SizeGB, map => map.MapFrom(src => Round(src.SizeKib / Math.Pow(1024, 2))))
+                .ForMember(dst => dst.UsedGB, map => map.MapFrom(src => Round(src.UsedKib / Math.Pow(1024, 2))))
+                .ForMember(dst => dst.FreeGB, map => map.MapFrom(src => Round(src.FreeKib / Math.Pow(1024, 2))))
                 .ForMember(dst => dst.UsedPercent, map => map.MapFrom(src => double.Parse(src.UsedPercent) / 100))
                 .ForMember(dst => dst.Mount, map => map.MapFrom(src => src.Mount))
                 ;
@@ -68,9 +67,9 @@ namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Profiles
                 .ForMember(dst => dst.HostName, map => map.MapFrom(src => src.HostName))
                 .ForMember(dst => dst.OperatingSystem, map => map.MapFrom(src => src.OperatingSystem))
                 .ForMember(dst => dst.LogicalDiskName, map => map.MapFrom(src => src.LogicalDiskName))
-                .ForMember(dst => dst.DeviceID, map => map.MapFrom(src => src.DeviceID))
-                .ForMember(dst => dst.SizeGB, map => map.MapFrom(src => Round(src.SizeGB / Math.Pow(1024, 3))))
-                .ForMember(dst => dst.FreeGB, map => map.MapFrom(src => Round(src.FreeGB / Math.Pow(1024, 3))))
+                .ForMember(dst => dst.DeviceID, map => map.MapFrom(src => src.DeviceId))
+                .ForMember(dst => dst.SizeGB, map => map.MapFrom(src => Round(src.SizeBytes / Math.Pow(1024, 3))))
+                .ForMember(dst => dst.FreeGB, map => map.MapFrom(src => Round(src.FreeBytes / Math.Pow(1024, 3))))
                 ;
 
             // No members are configured, so every column comes from a source member with the same
@@ -135,133 +134,133 @@ namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Profiles
             // Kubernetes sizes go through UnitConverter from bytes to binary units with the
             // argument 2. The result is cast to double for the numeric sheet cell. The
             // TotalMemoryKiB and AllocatableMemoryKiB destinations are named KiB, and the
-            // conversion targets KIBIBYTE to match.
+            // conversion targets KiB to match.
             CreateMap<KubernetesNode, SheetKubernetesNode>()
-                .ForMember(x => x.TotalEphemeralStorageMiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.TotalEphemeralStorageBytes, StorageSizeUnit.BYTE, StorageSizeUnit.MEBIBYTE, 2)))
-                .ForMember(x => x.AlloctableEphemeralStorageMiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.AllocatableEphemeralStorageBytes, StorageSizeUnit.BYTE, StorageSizeUnit.MEBIBYTE, 2)))
-                .ForMember(x => x.TotalImagesSizeGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.TotalImagesSizeBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
-                .ForMember(x => x.TotalMemoryKiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.TotalMemoryBytes, StorageSizeUnit.BYTE, StorageSizeUnit.KIBIBYTE, 2)))
-                .ForMember(x => x.AllocatableMemoryKiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.AllocatableMemoryBytes, StorageSizeUnit.BYTE, StorageSizeUnit.KIBIBYTE, 2)))
+                .ForMember(x => x.TotalEphemeralStorageMiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.TotalEphemeralStorageBytes, StorageSizeUnit.B, StorageSizeUnit.MiB, 2)))
+                .ForMember(x => x.AlloctableEphemeralStorageMiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.AllocatableEphemeralStorageBytes, StorageSizeUnit.B, StorageSizeUnit.MiB, 2)))
+                .ForMember(x => x.TotalImagesSizeGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.TotalImagesSizeBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
+                .ForMember(x => x.TotalMemoryKiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.TotalMemoryBytes, StorageSizeUnit.B, StorageSizeUnit.KiB, 2)))
+                .ForMember(x => x.AllocatableMemoryKiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.AllocatableMemoryBytes, StorageSizeUnit.B, StorageSizeUnit.KiB, 2)))
                 ;
 
             // Container requests and limits are reported in MiB.
             CreateMap<KubernetesContainer, SheetKubernetesContainer>()
-                .ForMember(x => x.MemoryRequestsMiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.MemoryRequestsBytes, StorageSizeUnit.BYTE, StorageSizeUnit.MEBIBYTE, 2)))
-                .ForMember(x => x.MemoryLimitMib, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.MemoryLimitBytes, StorageSizeUnit.BYTE, StorageSizeUnit.MEBIBYTE, 2)))
+                .ForMember(x => x.MemoryRequestsMiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.MemoryRequestsBytes, StorageSizeUnit.B, StorageSizeUnit.MiB, 2)))
+                .ForMember(x => x.MemoryLimitMib, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.MemoryLimitBytes, StorageSizeUnit.B, StorageSizeUnit.MiB, 2)))
                 ;
 
             // Snapshot content and snapshots share the same GiB conversion of RestoreSizeBytes.
             CreateMap<KubernetesVolumeSnapshotContent, SheetKubernetesVolumeSnapshotsContent>()
-                .ForMember(x => x.RestoreSizeGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.RestoreSizeBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.RestoreSizeGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.RestoreSizeBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesVolumeSnapshot, SheetKubernetesVolumeSnapshots>()
-                .ForMember(x => x.RestoreSizeGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.RestoreSizeBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.RestoreSizeGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.RestoreSizeBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             // Every persistent volume and claim map below converts CapacityBytes to GiB the same
             // way. Other columns rely on members with matching names.
             CreateMap<KubernetesPersistentVolumeClaims, SheetKubernetesPersistentVolumeClaims>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesCsiPersistentVolume, SheetKubernetesCsiPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesVSphereVolumePersistentVolume, SheetKubernetesVSphereVolumePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesAwsEbsPersistentVolume, SheetKubernetesAwsEbsPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesGceDiskPersistentVolume, SheetKubernetesGceDiskPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesCephfsPersistentVolume, SheetKubernetesCephfsPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesCinderPersistentVolume, SheetKubernetesCinderPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesAzureDiskPersistentVolume, SheetKubernetesAzureDiskPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesStorageOsPersistentVolume, SheetKubernetesStorageOsVolumePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesScaleIOPersistentVolume, SheetKubernetesScaleIOVolumePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesRbdPersistentVolume, SheetKubernetesRbdVolumePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesQuobytePersistentVolume, SheetKubernetesQuobyteVolumePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesPortworxPersistentVolume, SheetKubernetesPortworxVolumePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesPhotonPdPersistentVolume, SheetKubernetesPhotonPdPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesNfsPersistentVolume, SheetKubernetesNfsPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesLocalPersistentVolume, SheetKubernetesLocalPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesAzureFilePersistentVolume, SheetKubernetesAzureFilePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesIscsiDiskPersistentVolume, SheetKubernetesIscsiDiskPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesGlusterFsVolumePersistentVolume, SheetKubernetesGlusterFsVolumePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesFlockerPersistentVolume, SheetKubernetesFlockerPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesFlexVolumePersistentVolume, SheetKubernetesFlexVolumePersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             CreateMap<KubernetesFibreChannelPersistentVolume, SheetKubernetesFibreChannelPersistentVolume>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             // CSI drivers carry both a capacity and a maximum volume size, and both are converted
             // to GiB.
             CreateMap<KubernetesCsiDriver, SheetKubernetesCsiDrivers>()
-                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
-                .ForMember(x => x.MaxVolumeSizeGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.MaxVolumeSizeBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.CapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
+                .ForMember(x => x.MaxVolumeSizeGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.MaxVolumeSizeBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
             // Total, available and used capacity are each converted on their own, so rounding can
             // make used plus available differ slightly from total.
             CreateMap<KubernetesVolume, SheetKubernetesVolumes>()
-                .ForMember(x => x.TotalCapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.TotalCapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
-                .ForMember(x => x.AvailableCapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.AvailableCapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
-                .ForMember(x => x.UsedCapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.UsedCapacityBytes, StorageSizeUnit.BYTE, StorageSizeUnit.GIBIBYTE, 2)))
+                .ForMember(x => x.TotalCapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.TotalCapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
+                .ForMember(x => x.AvailableCapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.AvailableCapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
+                .ForMember(x => x.UsedCapacityGiB, y => y.MapFrom(src => (double)UnitConverter.ConvertStorageSizeUnit(src.UsedCapacityBytes, StorageSizeUnit.B, StorageSizeUnit.GiB, 2)))
                 ;
 
 

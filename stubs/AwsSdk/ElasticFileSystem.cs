@@ -18,7 +18,7 @@ namespace Amazon.ElasticFileSystem
 
         public Task<DescribeFileSystemsResponse> DescribeFileSystemsAsync(DescribeFileSystemsRequest request, CancellationToken cancellationToken = default)
         {
-            return RestGetAsync<DescribeFileSystemsResponse>("2015-02-01/file-systems", cancellationToken);
+            return RestGetAsync<DescribeFileSystemsResponse>("2015-02-01/file-systems" + (string.IsNullOrEmpty(request.Marker) ? string.Empty : "?Marker=" + Escape(request.Marker)), cancellationToken);
         }
     }
 
@@ -37,10 +37,13 @@ namespace Amazon.ElasticFileSystem.Model
 {
     public class DescribeFileSystemsRequest
     {
+        public string Marker { get; set; }
     }
 
     public class DescribeFileSystemsResponse
     {
+        public string Marker { get; set; }
+        public string NextMarker { get; set; }
         public List<FileSystemDescription> FileSystems { get; set; } = new List<FileSystemDescription>();
     }
 

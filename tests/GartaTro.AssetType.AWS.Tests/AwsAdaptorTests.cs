@@ -201,6 +201,38 @@ namespace GartaTro.AssetType.AWS.Tests
         }
 
         [Fact]
+        public async Task Collect_ListingsLongerThanOnePage_CollectsEveryItem()
+        {
+            // The stand-in answers 10 file systems and 100 database instances a page, as the service does.
+            using var moto = new MotoServer();
+            var folder = Path.Combine(Path.GetTempPath(), "aws-paged-" + Guid.NewGuid().ToString("N"));
+            var previousEndpoint = Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL");
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", moto.Endpoint);
+            try
+            {
+                for (var i = 0; i < 11; i++)
+                    await moto.SendAsync("elasticfilesystem", HttpMethod.Post, "/2015-02-01/file-systems", new StringContent($"{{\"CreationToken\":\"fs{i}\"}}", Encoding.UTF8, "application/json"));
+                for (var i = 0; i < 101; i++)
+                    await moto.QueryAsync("rds", "2014-10-31", "CreateDBInstance", ("DBInstanceIdentifier", $"db{i}"), ("DBInstanceClass", "db.t3.micro"),
+                        ("Engine", "postgres"), ("AllocatedStorage", "20"), ("MasterUsername", "admin1"), ("MasterUserPassword", "password1"));
+                var session = new CollectorSession(new MetaConfiguration());
+                var adaptor = await session.MakeAssetConnection("AWS", JObject.FromObject(new AWSConfig { AccessKey = AwsCollectionFixture.AccessKey, AccessKeySecret = AwsCollectionFixture.SecretKey }), new Progress<double>(), CancellationToken.None);
+                var files = await session.MakeManifestConsumer("SaveToFilesystem", JObject.FromObject(new { Path = folder }), CancellationToken.None);
+                await adaptor.GatherAsync(files, new Progress<IProgressDetails>(), CancellationToken.None);
+                await files.CommitAsync(new Progress<IProgressDetails>(), CancellationToken.None, default);
+
+                var resources = JObject.Parse(File.ReadAllText(Directory.GetFiles(folder, "inventory.json", SearchOption.AllDirectories).Single()))["Resources"];
+                Assert.Equal(11, resources["Efs"]["FileSystems"].Count());
+                Assert.Equal(101, resources["Rds"]["StandaloneInstances"].Count());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", previousEndpoint);
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public async Task Connect_ValidatesAccessKeys()
         {
             // A stand-in that checks keys once the IAM user and its key exist (three unchecked calls).

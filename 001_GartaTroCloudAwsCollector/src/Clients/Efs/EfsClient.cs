@@ -28,14 +28,23 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Efs
             _efsClient = new Lazy<AmazonElasticFileSystemClient>(() => new AmazonElasticFileSystemClient(credentials.AccessKeyId, credentials.SecretAccessKey, region));
         }
 
-        public Task<DescribeFileSystemsResponse> DescribeFileSystemsAsync(CancellationToken cancellationToken)
+        public async Task<DescribeFileSystemsResponse> DescribeFileSystemsAsync(CancellationToken cancellationToken)
         {
             // Logged under this wrapper's type rather than the SDK client's type.
             Logger.LogSdkCall(typeof(EfsClient), nameof(DescribeFileSystemsAsync));
             var request = new DescribeFileSystemsRequest();
-            // Sends one request with no paging loop, so only the first page of file systems is
-            // returned.
-            return _efsClient.Value.DescribeFileSystemsAsync(request, cancellationToken);
+            // Follows NextMarker until every page of file systems has been collected into the
+            // first response.
+            var response = await _efsClient.Value.DescribeFileSystemsAsync(request, cancellationToken).ConfigureAwait(false);
+            var combined = response;
+            while (!string.IsNullOrEmpty(response.NextMarker))
+            {
+                request.Marker = response.NextMarker;
+                response = await _efsClient.Value.DescribeFileSystemsAsync(request, cancellationToken).ConfigureAwait(false);
+                combined.FileSystems.AddRange(response.FileSystems);
+            }
+            combined.NextMarker = null;
+            return combined;
         }
 
         protected override void Dispose(bool disposing) 

@@ -28,9 +28,9 @@ namespace Amazon.RDS
             return QueryAsync<DescribeDBClustersResponse>("DescribeDBClusters", Version, request, cancellationToken);
         }
 
-        public Task<DescribeDBInstancesResponse> DescribeDBInstancesAsync(CancellationToken cancellationToken = default)
+        public Task<DescribeDBInstancesResponse> DescribeDBInstancesAsync(DescribeDBInstancesRequest request, CancellationToken cancellationToken = default)
         {
-            return QueryAsync<DescribeDBInstancesResponse>("DescribeDBInstances", Version, null, cancellationToken);
+            return QueryAsync<DescribeDBInstancesResponse>("DescribeDBInstances", Version, request, cancellationToken);
         }
     }
 }
@@ -49,10 +49,12 @@ namespace Amazon.RDS.Model
     {
         [QueryList("Filter")]
         public List<Filter> Filters { get; set; } = new List<Filter>();
+        public string Marker { get; set; }
     }
 
     public class DescribeDBSnapshotsResponse
     {
+        public string Marker { get; set; }
         public List<DBSnapshot> DBSnapshots { get; set; } = new List<DBSnapshot>();
     }
 
@@ -90,8 +92,14 @@ namespace Amazon.RDS.Model
         public int BackupRetentionPeriod { get; set; }
     }
 
+    public class DescribeDBInstancesRequest
+    {
+        public string Marker { get; set; }
+    }
+
     public class DescribeDBInstancesResponse
     {
+        public string Marker { get; set; }
         public List<DBInstance> DBInstances { get; set; } = new List<DBInstance>();
     }
 

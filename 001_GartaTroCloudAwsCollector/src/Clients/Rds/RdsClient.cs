@@ -29,7 +29,7 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Rds
             _rdsClient = new Lazy<AmazonRDSClient>(() => new AmazonRDSClient(credentials.AccessKeyId, credentials.SecretAccessKey, region));
         }
 
-        public Task<DescribeDBSnapshotsResponse> DescribeDbSnapshotsAsync(CancellationToken cancellationToken)
+        public async Task<DescribeDBSnapshotsResponse> DescribeDbSnapshotsAsync(CancellationToken cancellationToken)
         {
             // Logged under this wrapper's type, not the SDK client's type as the S3 and EKS
             // wrappers do.
@@ -48,9 +48,18 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Rds
                                             }
                                         }
                           };
-            // A single request is sent with no paging loop, so only the first page the service
-            // returns reaches the caller.
-            return _rdsClient.Value.DescribeDBSnapshotsAsync(request, cancellationToken);
+            // Pages are requested until the service returns no marker, and all snapshots are
+            // returned to the caller in one response.
+            var snapshots = new List<DBSnapshot>();
+            DescribeDBSnapshotsResponse response;
+            do
+            {
+                response = await _rdsClient.Value.DescribeDBSnapshotsAsync(request, cancellationToken).ConfigureAwait(false);
+                snapshots.AddRange(response.DBSnapshots ?? new List<DBSnapshot>());
+                request.Marker = response.Marker;
+            } while (!string.IsNullOrEmpty(response.Marker));
+            response.DBSnapshots = snapshots;
+            return response;
         }
 
         public Task<DescribeDBClustersResponse> DescribeDbClustersAsync(CancellationToken cancellationToken)
@@ -60,12 +69,22 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Rds
             return _rdsClient.Value.DescribeDBClustersAsync(request, cancellationToken);
         }
 
-        public Task<DescribeDBInstancesResponse> DescribeDbInstancesAsync(CancellationToken cancellationToken)
+        public async Task<DescribeDBInstancesResponse> DescribeDbInstancesAsync(CancellationToken cancellationToken)
         {
             Logger.LogSdkCall(typeof(RdsClient), nameof(DescribeDbInstancesAsync));
-            // Uses the SDK overload without a request object, so the service's default filters and
-            // page size apply.
-            return _rdsClient.Value.DescribeDBInstancesAsync(cancellationToken);
+            // The service's default filters and page size apply; pages are requested until the
+            // service returns no marker.
+            var request = new DescribeDBInstancesRequest();
+            var instances = new List<DBInstance>();
+            DescribeDBInstancesResponse response;
+            do
+            {
+                response = await _rdsClient.Value.DescribeDBInstancesAsync(request, cancellationToken).ConfigureAwait(false);
+                instances.AddRange(response.DBInstances ?? new List<DBInstance>());
+                request.Marker = response.Marker;
+            } while (!string.IsNullOrEmpty(response.Marker));
+            response.DBInstances = instances;
+            return response;
         }
 
         protected override void Dispose(bool disposing) 

@@ -262,7 +262,7 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors
             Guard.ArgumentIsNotNull(metricNames, nameof(metricNames));
             Guard.ArgumentIsNotNull(dimensions, nameof(dimensions));
 
-            // Each call uses one client and disposes it on exit, including the early return.
+            // Each call uses one client and disposes it on exit.
             using (var cloudWatchClient = ClientFactory.CreateCloudWatch(region))
             {
                 // Materialized once so the dimensions are not enumerated again for every metric.
@@ -293,9 +293,9 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors
                         }
                         else
                         {
-                            // Returns at once, so metrics later in the list are not queried and
-                            // are missing from the result.
-                            return stats;
+                            // Skips this metric only; metrics later in the list are still
+                            // queried.
+                            continue;
                         }
                     }
 

@@ -80,7 +80,7 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ecs {
 				async () => {
 					using(LoggerScope loggerScope = new LoggerScope(Logger, LogLevel.Info, $"Collecting {ResourceGroup.Description} for region {region.SystemName}")) {
 						using(IEcsClient ecsClient = ClientFactory.CreateEcs(region)) {
-							clusters = await GetClusters(ecsClient, region, cancellationToken);
+							clusters = await GetClusters(ecsClient, region, cancellationToken) ?? new EcsCluster[0];
 
 							// Task definitions and capacity providers are fetched only when the
 							// region has at least one cluster. Otherwise they stay empty.
@@ -125,7 +125,8 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ecs {
 			var allCapacityProviders = new List<EcsCapacityProvider>();
 
 			// This makes one DescribeCapacityProviders call per cluster. Results are appended in
-			// cluster order.
+			// cluster order, each provider once.
+			var seenCapacityProviders = new HashSet<string>();
 			foreach(var cluster in clusters) {
 				var capacityProvidersRequest = new DescribeCapacityProvidersRequest {
 					CapacityProviders = cluster.CapacityProviders
@@ -133,7 +134,7 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ecs {
 				var capacityProviders = await ecsClient.DescribeCapacityProviders(capacityProvidersRequest, cancellationToken);
 				var ecsCapacityProviders = capacityProviders.Convert(cancellationToken);
 
-				allCapacityProviders.AddRange(ecsCapacityProviders);
+				allCapacityProviders.AddRange(ecsCapacityProviders.Where(provider => seenCapacityProviders.Add(provider.CapacityProviderArn)));
 			}
 			return allCapacityProviders.ToArray();
 		}

@@ -142,11 +142,12 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Eks
         {
             List<EksFargateProfile> newEksFargateProfiles = new List<EksFargateProfile>();
 
-            // The list call is not awaited. Reading Result below waits for it synchronously.
-            Task<ListFargateProfilesResponse> clusterFargateProfilesResult = eksClient.ListFargateProfilesAsync(clusterName, cancellationToken);
+            // The list call is awaited before its response is read.
+            Task<ListFargateProfilesResponse> clusterFargateProfilesTask = eksClient.ListFargateProfilesAsync(clusterName, cancellationToken);
+            ListFargateProfilesResponse clusterFargateProfilesResult = clusterFargateProfilesTask == null ? null : await clusterFargateProfilesTask.ConfigureAwait(false);
             
             // A null task or response gives an empty list, not an error.
-            if (clusterFargateProfilesResult?.Result == null)
+            if (clusterFargateProfilesResult == null)
             {
                 return newEksFargateProfiles;
             }
@@ -154,7 +155,7 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Eks
             Logger.Log(LogLevel.Debug, clusterFargateProfilesResult);
 
             // The requests are built lazily, one per profile name, while the loop below runs.
-            IEnumerable<DescribeFargateProfileRequest> clusterFargateProfilesList = clusterFargateProfilesResult.Result.FargateProfileNames.Select(fargateProfile =>
+            IEnumerable<DescribeFargateProfileRequest> clusterFargateProfilesList = clusterFargateProfilesResult.FargateProfileNames.Select(fargateProfile =>
                 new DescribeFargateProfileRequest()
                 {
                     ClusterName = clusterName,
@@ -188,17 +189,18 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Eks
         {
             List<NodeGroup> newEksNodeGroups = new List<NodeGroup>();
 
-            // Reading Result waits synchronously for this unawaited list call.
-            Task<ListNodegroupsResponse> clusterNodeGroupsResult = eksClient.ListNodeGroupsAsync(clusterName, cancellationToken);
+            // The list call is awaited; a null task is treated like a null response.
+            Task<ListNodegroupsResponse> clusterNodeGroupsTask = eksClient.ListNodeGroupsAsync(clusterName, cancellationToken);
+            ListNodegroupsResponse clusterNodeGroupsResult = clusterNodeGroupsTask == null ? null : await clusterNodeGroupsTask.ConfigureAwait(false);
 
-            if (clusterNodeGroupsResult?.Result == null)
+            if (clusterNodeGroupsResult == null)
             {
                 return newEksNodeGroups;
             }
 
             Logger.Log(LogLevel.Debug, clusterNodeGroupsResult);
 
-            IEnumerable<DescribeNodegroupRequest> clusterNodeGroupsList = clusterNodeGroupsResult.Result.Nodegroups.Select(nodeGroup =>
+            IEnumerable<DescribeNodegroupRequest> clusterNodeGroupsList = clusterNodeGroupsResult.Nodegroups.Select(nodeGroup =>
                 new DescribeNodegroupRequest()
                 {
                     ClusterName = clusterName,
@@ -231,18 +233,19 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Eks
         {
             List<EksAddon> newAddons = new List<EksAddon>();
 
-            // Reading Result waits synchronously for this unawaited list call. A null task or
+            // The list call is awaited. A null task or
             // response gives an empty list.
-            Task<ListAddonsResponse> addonsResult = eksClient.ListAddonsAsync(clusterName, cancellationToken);
+            Task<ListAddonsResponse> addonsTask = eksClient.ListAddonsAsync(clusterName, cancellationToken);
+            ListAddonsResponse addonsResult = addonsTask == null ? null : await addonsTask.ConfigureAwait(false);
 
-            if (addonsResult?.Result == null)
+            if (addonsResult == null)
             {
                 return newAddons;
             }
 
             Logger.Log(LogLevel.Debug, addonsResult);
 
-            IEnumerable<DescribeAddonRequest> addonsList = addonsResult.Result.Addons.Select(nodeGroup =>
+            IEnumerable<DescribeAddonRequest> addonsList = addonsResult.Addons.Select(nodeGroup =>
                 new DescribeAddonRequest()
                 {
                     ClusterName = clusterName,

@@ -22,7 +22,8 @@ namespace GartaTro.Cloud.Aws.Collector.Model.Ec2
 
         /// <summary>
         /// DiskTotalBytes is used first; if it is null, the size is worked out from the free space
-        /// and the percentage used. If both are null, the result is null.
+        /// and the percentage used. If both are null, or only the free space is known and the disk
+        /// is fully used, the result is null.
         /// </summary>
         public long? SizeInBytes
         {
@@ -35,7 +36,7 @@ namespace GartaTro.Cloud.Aws.Collector.Model.Ec2
                 {
                     totalSize = DiskTotalBytes;
                 }
-                else if (FreeMegabytes != null)
+                else if (FreeMegabytes != null && PercentUsed < 100)
                 {
                     // Convert Free space to bytes
                     var freeBytes = FreeMegabytes * 1024 * 1024;
@@ -43,7 +44,7 @@ namespace GartaTro.Cloud.Aws.Collector.Model.Ec2
                     // Calculate total size based on percentage
                     var freePercentage = 100 - PercentUsed;
                     // For example, 512 MB free at 75 percent used gives 536,870,912 / 0.25 =
-                    // 2,147,483,648 bytes. When PercentUsed is 100 the divisor is zero.
+                    // 2,147,483,648 bytes. At 100 percent used this branch is skipped, as the divisor would be zero.
                     totalSize = freeBytes / (freePercentage / 100);
                 }
 

@@ -5,12 +5,12 @@ using System.Diagnostics.CodeAnalysis;
 namespace GartaTro.Cloud.Aws.Collector.Model.Eks
 {
     /// <summary>
-    /// TotalItems has no setter and is never assigned here, so it always reports zero.
+    /// TotalItems reports the number of clusters in the response.
     /// </summary>
     [ExcludeFromCodeCoverage]
     public class EksResponse : CollectorResponseBase
     {
-        public override int TotalItems { get; }
+        public override int TotalItems => Clusters.Count;
 
         public List<EksCluster> Clusters
         {

@@ -32,9 +32,9 @@ namespace GartaTro.AssetType.SqlServer.SyvoVel
         {
             var databasesQuery = WmiQueryHelper.GetQueryForDatabasesClass(instanceName, false);
             var genStatisticsQuery = GetRawQueryForClass(instanceName, "GeneralStatistics");
-            // The '_Total' row is excluded, so QueryFirstOrDefaultAsync picks one of the remaining
-            // per-resource rows instead of the aggregate.
-            var locksQuery = GetRawQueryForClass(instanceName, "Locks where name<>'_Total'");
+            // Only the '_Total' row is selected, so QueryFirstOrDefaultAsync returns the aggregate
+            // across all resource types.
+            var locksQuery = GetRawQueryForClass(instanceName, "Locks where name='_Total'");
             var bufferManagerQuery = GetRawQueryForClass(instanceName, "BufferManager");
             var statisticsQuery = GetRawQueryForClass(instanceName, "SQLStatistics");
             var accessMethodsQuery = GetRawQueryForClass(instanceName, "AccessMethods");

@@ -122,13 +122,15 @@ namespace GartaTro.AssetType.SqlServer.WmiHelper
                 List<string> namespaces = new List<string>();
                 // The __namespace instances are only the direct children of Scope, so nested
                 // namespaces need a separate scope per child.
-                ManagementClass nsClass = new ManagementClass(
+                using (ManagementClass nsClass = new ManagementClass(
                     this.Scope,
                     new ManagementPath("__namespace"),
-                    null);
-
-                // Enumerate instances of __namespace in the current scope
-                namespaces.AddRange(nsClass.GetInstances().Cast<ManagementObject>().Select(ns => ns["Name"].ToString()));
+                    null))
+                using (ManagementObjectCollection instances = nsClass.GetInstances())
+                {
+                    // Enumerate instances of __namespace in the current scope
+                    namespaces.AddRange(instances.Cast<ManagementObject>().Select(ns => ns["Name"].ToString()));
+                }
                 return namespaces;
             }
             catch (Exception exc)

@@ -43,7 +43,7 @@ namespace GartaTro.AssetType.Cohesity.Collector
                 await _cohesityConnector.LoginAsync(cancellationToken);
                 // Callers rely on the absence of an exception to show the login worked, not on the
                 // returned value.
-                return false;
+                return true;
             }
             catch (Exception ex)
             {

@@ -93,7 +93,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
             // Read the key and decrypt it
             _binaryPayloadBegin = _file.Position;
             int blockSize = rsaEngine.GetInputBlockSize();
-            if (blockSize < 256) {
+            if (blockSize != 256) {
                 throw new InvalidOperationException("Unexpected cipher block size.");
             }
             byte[] block = new byte[blockSize];

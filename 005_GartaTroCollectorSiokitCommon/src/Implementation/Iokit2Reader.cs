@@ -90,7 +90,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
             iokit2BinaryPayloadReader.DecryptSymmetricKey(_privateRsaKeyPem);
             iokit2BinaryPayloadReader.ValidateHmac(_base64Hmac, _manifestLength + 256 + 16);     // The manifest length is the length of the json + padding.
             
-            Stream compressedPayloadStream = iokit2BinaryPayloadReader.ReturnDecryptStreamForPackageFile();
+            using (Stream compressedPayloadStream = iokit2BinaryPayloadReader.ReturnDecryptStreamForPackageFile()) {
 
             // Just now is where we can read where read the JSON compressed manifest.
 
@@ -134,6 +134,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                 }
             }
             _callback.OnPackageFileComplete(state, _manifest, _collectorId);
+            }
         }
 
         private void ReadCompressedManifest(Stream stream) {
@@ -186,6 +187,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
 
             // Unencrypted, we still need to read the manifest!
             ReadCompressedManifest(_file);
+            long payloadStart = _file.CanSeek ? _file.Position : 0;
 
             // Gather some stats while we're here.
 
@@ -204,7 +206,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                     if (!continueOnToNextFile) {
                         // Advance the stream to the next file.
                         if (_file.CanSeek) {
-                            _file.Seek(manifestFile.offset + manifestFile.length, SeekOrigin.Begin);
+                            _file.Seek(payloadStart + manifestFile.offset + manifestFile.length, SeekOrigin.Begin);
                         } else {
                             // Read from the stream until the end of the file.  This should be a rare occurance.
                             byte[] buffer = new byte[8192];
@@ -334,7 +336,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                 string thirdLine = ReadHeaderLine();
                 const string keyIdTag = "KeyID: ";
                 if (!thirdLine.StartsWith(keyIdTag)) {
-                    _logger.Error("Unexpected third header in IOKIT 2 file: {keyIdLine}");
+                    _logger.Error("Unexpected third header in IOKIT 2 file: " + thirdLine);
                     throw new IokitReaderException("Unexpected header in IOKIT 2 file.");
                 }
                 string dividerLine = ReadHeaderLine();
@@ -348,13 +350,13 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                 string thirdLine = ReadHeaderLine();
                 const string keyIdTag2 = "KeyID: ";
                 if (!thirdLine.StartsWith(keyIdTag2)) {
-                    _logger.Error("Unexpected third header in IOKIT 2 package file: {keyIdLine}");
+                    _logger.Error("Unexpected third header in IOKIT 2 package file: " + thirdLine);
                     throw new IokitReaderException("Unexpected header in IOKIT 2 file.");
                 }
                 string fourthLine = ReadHeaderLine();
                 const string manifestTag = "Manifest Length: ";
                 if (!fourthLine.StartsWith(manifestTag)) {
-                    _logger.Error("Unexpected fourth header in IOKIT 2 package file: {manifestLine}");
+                    _logger.Error("Unexpected fourth header in IOKIT 2 package file: " + fourthLine);
                     throw new IokitReaderException("Unexpected header in IOKIT 2 file.");
                 }
                 string dividerLine = ReadHeaderLine();

@@ -70,6 +70,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                     _line.Clear();
                     _lineNumber++;
                 }
+                else if (c > 0xFFFF && c <= 0x10FFFF) { _line.Append(char.ConvertFromUtf32(c)); }
                 else { _line.Append((char)c); }
             }
 

@@ -30,11 +30,12 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
         {
             try
             {
-                return Double.Parse(this.Value, CultureInfo.InvariantCulture);
+                double result = Double.Parse(this.Value, CultureInfo.InvariantCulture);
+                return Double.IsNaN(result) ? 0.0 : result;
             }
             catch (FormatException e)
             {
-                // Only a format error falls back to 0 for "nan", in any letter case. Other bad
+                // A NaN result, or a format error for "nan" in any letter case, falls back to 0. Other bad
                 // text is rethrown with the name and value.
                 if (this.Value.Equals("nan", StringComparison.InvariantCultureIgnoreCase))
                 {

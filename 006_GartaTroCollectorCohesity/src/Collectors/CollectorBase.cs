@@ -124,12 +124,15 @@ namespace GartaTro.Collector.Cohesity.Collectors
     /// </summary>
     protected void UpdateProgress(ProgressParameters progressParams)
     {
-      if (progressParams.ProgressProvider != null)
+      lock (progressParams)
       {
-        progressParams.ProgressState.Message = $"Gathering {Collector}";
-        progressParams.ProgressState.Completed = progressParams.Count;
-        progressParams.ProgressProvider.Report(progressParams.ProgressState);
-        progressParams.Count++;
+        if (progressParams.ProgressProvider != null)
+        {
+          progressParams.ProgressState.Message = $"Gathering {Collector}";
+          progressParams.ProgressState.Completed = progressParams.Count;
+          progressParams.ProgressProvider.Report(progressParams.ProgressState);
+          progressParams.Count++;
+        }
       }
     }
 

@@ -80,6 +80,24 @@ namespace GartaTro.AssetType.Cohesity.Tests
         }
 
         [Fact]
+        public async Task Gather_AsksForTheLastWeekOfStatisticsInMicroseconds()
+        {
+            var record = Directory.CreateTempSubdirectory("cohesity-record").FullName;
+            var fixtures = Fixtures(("POST/" + Api + "accessTokens.json", "{\"accessToken\":\"token-1\",\"tokenType\":\"Bearer\"}"));
+            await using var server = await RestStandIn.StandIn.StartAsync("--fixtures", fixtures, "--https", "--record", record);
+            var session = new CollectorSession(new MetaConfiguration());
+
+            var adaptor = await session.MakeAssetConnection("COHESITY", Config(server.Port), new Progress<double>(), CancellationToken.None);
+            var files = await session.MakeManifestConsumer("SaveToFilesystem", JObject.FromObject(new { Path = record }), CancellationToken.None);
+            await adaptor.GatherAsync(files, new Progress<IProgressDetails>(), CancellationToken.None);
+
+            var query = File.ReadAllLines(Path.Combine(record, "requests.txt")).Single(l => l.Contains("/stats/restores?"));
+            var start = long.Parse(System.Web.HttpUtility.ParseQueryString(query.Substring(query.IndexOf('?')))["startTimeUsecs"]);
+            var weekAgo = DateTimeOffset.UtcNow.AddDays(-7).ToUnixTimeMilliseconds() * 1000;
+            Assert.InRange(start, weekAgo - 86400000000L, weekAgo + 86400000000L);
+        }
+
+        [Fact]
         public async Task Connect_WhenTheClusterRejectsTheLogin_ThrowsCohesityConnectionException()
         {
             await using var server = await RestStandIn.StandIn.StartAsync("--fixtures", Fixtures(("POST/" + Api + "accessTokens.status", "401")), "--https");

@@ -63,13 +63,13 @@ namespace GartaTro.Collector.Cohesity.Collectors
 
     private Task<CollectorResponse> GetProtectionRunsStats(string name, string group, ProgressParameters progressParameters, CancellationToken cancellationToken)
     {
-      // Parameters named Usecs get values from ToUnixTimeSeconds; the window is seven days ending
-      // now, taken from local time.
+      // Parameters named Usecs get values from ToUnixTimeSeconds scaled to microseconds; the window
+      // is seven days ending now, taken from local time.
       var queryParams = new Dictionary<string, string>
       {
         { "status", group },
-        {"startTimeUsecs", DateTime.Now.AddDays(-7).ToUnixTimeSeconds().ToString() },
-        {"endTimeUsecs", DateTime.Now.ToUnixTimeSeconds().ToString() }
+        {"startTimeUsecs", ((long)DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
+        {"endTimeUsecs", ((long)DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() }
       };
 
       return GetResource(name, "/stats/protectionRuns", progressParameters, cancellationToken, queryParams);
@@ -91,8 +91,8 @@ namespace GartaTro.Collector.Cohesity.Collectors
       var queryParams = new Dictionary<string, string>
       {
         { "runType", group },
-        {"startTimeUsecs", DateTime.Now.AddDays(-7).ToUnixTimeSeconds().ToString() },
-        {"endTimeUsecs", DateTime.Now.ToUnixTimeSeconds().ToString() },
+        {"startTimeUsecs", ((long)DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
+        {"endTimeUsecs", ((long)DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() },
         { "interval", "kDay" }
       };
 
@@ -104,8 +104,8 @@ namespace GartaTro.Collector.Cohesity.Collectors
       // Same seven-day window as the run statistics, without a status filter.
       var queryParams = new Dictionary<string, string>
       {
-        {"startTimeUsecs", DateTime.Now.AddDays(-7).ToUnixTimeSeconds().ToString() },
-        {"endTimeUsecs", DateTime.Now.ToUnixTimeSeconds().ToString() }
+        {"startTimeUsecs", ((long)DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
+        {"endTimeUsecs", ((long)DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() }
       };
 
       return GetResource("Restores", "/stats/restores", progressParameters, cancellationToken, queryParams);

@@ -78,6 +78,10 @@ namespace GartaTro.Collector.Cohesity.Connector
                 {
                     logger.Log(LogLevel.Error,
                         $"Failed POST {authorizationUrl} with status code {(int) response.StatusCode} - {response.ReasonPhrase} - Response Payload: {resData}");
+                    if ((int) response.StatusCode == 422)
+                    {
+                        throw new ConnectorException("Invalid Username or Password.\r\n Update credentials and retry");
+                    }
                     
                     // This always throws, so the token is parsed only from successful replies.
                     ThrowExceptionForErrorStatusCodes(response.StatusCode);
@@ -174,7 +178,7 @@ namespace GartaTro.Collector.Cohesity.Connector
                     "The connection failed to your Cohesity environment. This can be network-related error, the environment is not found or is not accessible. Please verify your connection is enabled and try again.",
                     ex);
             }
-            catch (Exception ex) when (ex.Message.Contains("Error UnprocessableEntity: 'Unprocessable Entity' on "))
+            catch (Exception ex) when (ex is ConnectorException && ex.Message.Contains("Invalid Username or Password."))
             {
                 throw new InvalidCredentialsException(
                     "The User Name or Password you have entered is incorrect. Please check these details and try again.",

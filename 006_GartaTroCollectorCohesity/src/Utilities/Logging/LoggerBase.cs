@@ -29,9 +29,8 @@ namespace GartaTro.Collector.Cohesity.Utilities.Logging
                 return;
             }
 
-            // BaseUtcOffset ignores daylight saving, so in summer the offset can be an hour behind
-            // local time.
-            var offset = TimeZoneInfo.Local.BaseUtcOffset;
+            // GetUtcOffset accounts for daylight saving, so the offset matches the current local time.
+            var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
 
             // We can't rely on DateTimeOffset's format expression including the offset due to differences between Windows and Mono (browser WASM)
             var messageWithDate = $"{DateTime.Now:s}{offset.Hours:00}:{offset.Minutes:00} {message}";

@@ -28,9 +28,9 @@ namespace GartaTro.Collector.Cohesity.Utilities.Progress
         public string Message { get; set; }
 
         /// <summary>
-        /// Integer division truncates, so 1 of 3 gives 33. When the total is 2 or less, the total
+        /// Integer division truncates, so 1 of 3 gives 33. When the total is 0 or less, the total
         /// itself is returned instead of a ratio.
         /// </summary>
-        public double ProgressPercentage => _total > 2 ? (_completed*100) / _total : _total;
+        public double ProgressPercentage => _total > 0 ? (_completed*100) / _total : _total;
     }
 }

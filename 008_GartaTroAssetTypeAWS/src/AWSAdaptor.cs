@@ -198,8 +198,8 @@ namespace GartaTro.AssetType.AWS
                 progress.Report((Collector.Common.Progress.ProgressDetails)(double)(n * 100 / (100 * count)));
             });
 
-            // Cancellation and other failures are swallowed here, so the method returns null when
-            // collection does not finish.
+            // Cancellation is swallowed here, so the method returns null when collection is
+            // canceled; other failures are logged and rethrown.
             try
             {
                 using (var scope = new LoggerScope(logger, LogLevel.Info, "Collecting all AWS resources"))
@@ -209,13 +209,14 @@ namespace GartaTro.AssetType.AWS
                 }
             }
 
-            catch (OperationCanceledException)
+            catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
             {
                 // call has been canceled, no further operation
             }
             catch (Exception ex)
             {
                 Trace.Error($"AWSAdapter caught exception in GetInfo(): {ex}");
+                throw;
             }
 
             return response;

@@ -83,7 +83,7 @@ namespace GartaTro.AssetType.AWS
         private void AddExcelTabs(ExcelDocumentGenerator excelGenerator, AwsRoot inventoryModel, IProgress<double> progress, CancellationToken cancellationToken)
         {
             // Each tab advances progress by 80 / 25 = 3.2. There are fewer tabs than 25 even with
-            // both toggles on, so the last tab reports below 80.
+            // both toggles on, so the last tab reports below 90.
             var totalExcelTabs = 25;
             var progressInPercentagePerSheet = (double)80 / totalExcelTabs; //So progress bar should take 80% out of total 100%
             // The counter increases only when a tab is actually added, so a skipped toggled tab
@@ -258,8 +258,8 @@ namespace GartaTro.AssetType.AWS
         private void ReportSheet(IProgress<double> progress, double progressPerSheet, int sheetNum)
         {
             // The value reported is the cumulative total after this sheet, not an increment; for
-            // example, sheet 5 reports 3.2 * 5 = 16.
-            progress.Report(progressPerSheet * sheetNum); //Here progressPerSheet is total progress per sheet
+            // example, sheet 5 reports 10 + 3.2 * 5 = 26.
+            progress.Report(10d + progressPerSheet * sheetNum); //Here progressPerSheet is total progress per sheet
         }
     }
 }

@@ -898,7 +898,10 @@ namespace DotNetPLog
         static public System.Threading.Tasks.Task AsyncCallTest()
         {
             var tcs = new System.Threading.Tasks.TaskCompletionSource<bool>();
-            async_call((IntPtr ptr) => tcs.SetResult(true));
+            GCHandle handle = default(GCHandle);
+            OnTaskComplete callback = (IntPtr ptr) => { handle.Free(); tcs.SetResult(true); };
+            handle = GCHandle.Alloc(callback);
+            async_call(callback);
             return tcs.Task;
         }
 
@@ -1408,16 +1411,22 @@ namespace DotNetPLog
             {
                 throw new System.InvalidOperationException("CreateStringListInternal() returned null ptr");
             }
-            foreach (var filename in filenames)
+            try
             {
-                if (null == filename)
+                foreach (var filename in filenames)
                 {
-                    throw new System.ArgumentException("filenames cannot contain a null entry");
+                    if (null == filename)
+                    {
+                        throw new System.ArgumentException("filenames cannot contain a null entry");
+                    }
+                    AddStringToListInternal(stringList, filename);
                 }
-                AddStringToListInternal(stringList, filename);
+                UploadSiokitsInternal(stringList, projectName);
             }
-            UploadSiokitsInternal(stringList, projectName);
-            FreeStringListInternal(stringList);
+            finally
+            {
+                FreeStringListInternal(stringList);
+            }
         }
 
         public void InvalidateMachinesAndDevices()
@@ -1519,16 +1528,22 @@ namespace DotNetPLog
             {
                 throw new System.InvalidOperationException("CreateStringListInternal() returned null ptr");
             }
-            foreach (var filename in telemetryFiles)
+            try
             {
-                if (null == filename)
+                foreach (var filename in telemetryFiles)
                 {
-                    throw new System.ArgumentException("telemetryFiles cannot contain a null entry");
+                    if (null == filename)
+                    {
+                        throw new System.ArgumentException("telemetryFiles cannot contain a null entry");
+                    }
+                    AddStringToListInternal(stringList, filename);
                 }
-                AddStringToListInternal(stringList, filename);
+                AddVmax1_2TargetInternal(symapidbbinFilename, stringList);
             }
-            AddVmax1_2TargetInternal(symapidbbinFilename, stringList);
-            FreeStringListInternal(stringList);
+            finally
+            {
+                FreeStringListInternal(stringList);
+            }
         }
 
         public void AddVmax3Target(string symapidbbinFilename, string[] dcfgzFiles)
@@ -1549,16 +1564,22 @@ namespace DotNetPLog
             {
                 throw new System.InvalidOperationException("CreateStringListInternal() returned null ptr");
             }
-            foreach (var filename in dcfgzFiles)
+            try
             {
-                if (null == filename)
+                foreach (var filename in dcfgzFiles)
                 {
-                    throw new System.ArgumentException("dcfgzFiles cannot contain a null entry");
+                    if (null == filename)
+                    {
+                        throw new System.ArgumentException("dcfgzFiles cannot contain a null entry");
+                    }
+                    AddStringToListInternal(stringList, filename);
                 }
-                AddStringToListInternal(stringList, filename);
+                AddVmax3TargetInternal(symapidbbinFilename, stringList);
             }
-            AddVmax3TargetInternal(symapidbbinFilename, stringList);
-            FreeStringListInternal(stringList);
+            finally
+            {
+                FreeStringListInternal(stringList);
+            }
         }
 
         /// <summary>
@@ -1576,16 +1597,22 @@ namespace DotNetPLog
             {
                 throw new System.InvalidOperationException("CreateStringListInternal() returned null ptr");
             }
-            foreach(var filename in captureFiles)
+            try
             {
-                if(null == filename)
+                foreach(var filename in captureFiles)
                 {
-                    throw new System.ArgumentException("captureFiles cannot contain a null entry");
+                    if(null == filename)
+                    {
+                        throw new System.ArgumentException("captureFiles cannot contain a null entry");
+                    }
+                    AddStringToListInternal(stringList, filename);
                 }
-                AddStringToListInternal(stringList, filename);
+                AddHitachiTargetInternal(stringList);
             }
-            AddHitachiTargetInternal(stringList);
-            FreeStringListInternal(stringList);
+            finally
+            {
+                FreeStringListInternal(stringList);
+            }
         }
 
         public void AddVnxTarget(string spCollectZipFilename, string[] narFiles)
@@ -1606,16 +1633,22 @@ namespace DotNetPLog
             {
                 throw new System.InvalidOperationException("CreateStringListInternal() returned null ptr");
             }
-            foreach (var filename in narFiles)
+            try
             {
-                if (null == filename)
+                foreach (var filename in narFiles)
                 {
-                    throw new System.ArgumentException("narFiles cannot contain a null entry");
+                    if (null == filename)
+                    {
+                        throw new System.ArgumentException("narFiles cannot contain a null entry");
+                    }
+                    AddStringToListInternal(stringList, filename);
                 }
-                AddStringToListInternal(stringList, filename);
+                AddVnxTargetInternal(spCollectZipFilename, stringList);
             }
-            AddVnxTargetInternal(spCollectZipFilename, stringList);
-            FreeStringListInternal(stringList);
+            finally
+            {
+                FreeStringListInternal(stringList);
+            }
         }
 
         public void AddAvamarTarget(string sqlgzFilename)
@@ -1666,16 +1699,22 @@ namespace DotNetPLog
             {
                 throw new System.InvalidOperationException("CreateStringListInternal() returned null ptr");
             }
-            foreach (var filename in netbackupFiles)
+            try
             {
-                if (null == filename)
+                foreach (var filename in netbackupFiles)
                 {
-                    throw new System.ArgumentException("netbackupFiles cannot contain a null entry");
+                    if (null == filename)
+                    {
+                        throw new System.ArgumentException("netbackupFiles cannot contain a null entry");
+                    }
+                    AddStringToListInternal(stringList, filename);
                 }
-                AddStringToListInternal(stringList, filename);
+                AddNetbackupTargetInternal(stringList);
             }
-            AddNetbackupTargetInternal(stringList);
-            FreeStringListInternal(stringList);
+            finally
+            {
+                FreeStringListInternal(stringList);
+            }
         }
 
         public void AddNetworkerTarget(string[] networkerFiles)
@@ -1690,16 +1729,22 @@ namespace DotNetPLog
             {
                 throw new System.InvalidOperationException("CreateStringListInternal() returned null ptr");
             }
-            foreach (var filename in networkerFiles)
+            try
             {
-                if (null == filename)
+                foreach (var filename in networkerFiles)
                 {
-                    throw new System.ArgumentException("networkerFiles cannot contain a null entry");
+                    if (null == filename)
+                    {
+                        throw new System.ArgumentException("networkerFiles cannot contain a null entry");
+                    }
+                    AddStringToListInternal(stringList, filename);
                 }
-                AddStringToListInternal(stringList, filename);
+                AddNetworkerTargetInternal(stringList);
             }
-            AddNetworkerTargetInternal(stringList);
-            FreeStringListInternal(stringList);
+            finally
+            {
+                FreeStringListInternal(stringList);
+            }
         }
 
         public void AddTsmTarget(string[] tsmFiles)
@@ -1714,16 +1759,22 @@ namespace DotNetPLog
             {
                 throw new System.InvalidOperationException("CreateStringListInternal() returned null ptr");
             }
-            foreach (var filename in tsmFiles)
+            try
             {
-                if (null == filename)
+                foreach (var filename in tsmFiles)
                 {
-                    throw new System.ArgumentException("tsmFiles cannot contain a null entry");
+                    if (null == filename)
+                    {
+                        throw new System.ArgumentException("tsmFiles cannot contain a null entry");
+                    }
+                    AddStringToListInternal(stringList, filename);
                 }
-                AddStringToListInternal(stringList, filename);
+                AddTsmTargetInternal(stringList);
             }
-            AddTsmTargetInternal(stringList);
-            FreeStringListInternal(stringList);
+            finally
+            {
+                FreeStringListInternal(stringList);
+            }
         }
 
         /// <summary>

@@ -91,17 +91,23 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads.Performance
             var result = new List<DiskActivityInfo>();
             // Values come back already formatted as per-second rates, so no delta between two
             // samples is needed here.
-            foreach (ManagementBaseObject disk in searcher.Get())
+            using (ManagementObjectCollection disks = searcher.Get())
             {
-                result.Add(new DiskActivityInfo()
+                foreach (ManagementBaseObject disk in disks)
                 {
-                    DiskName = disk["Name"].ToString(),
-                    ReadsPerSecond = uint.Parse(disk["DiskReadsPerSec"].ToString()),
-                    WritesPerSecond = uint.Parse(disk["DiskWritesPerSec"].ToString()),
-                    ReadBytesPerSecond = ulong.Parse(disk["DiskReadBytesPerSec"].ToString()),
-                    WriteBytesPerSecond = ulong.Parse(disk["DiskWriteBytesPerSec"].ToString()),
-                    Timestamp = DateTimeOffset.UtcNow,
-                });
+                    using (disk)
+                    {
+                        result.Add(new DiskActivityInfo()
+                        {
+                            DiskName = disk["Name"].ToString(),
+                            ReadsPerSecond = uint.Parse(disk["DiskReadsPerSec"].ToString()),
+                            WritesPerSecond = uint.Parse(disk["DiskWritesPerSec"].ToString()),
+                            ReadBytesPerSecond = ulong.Parse(disk["DiskReadBytesPerSec"].ToString()),
+                            WriteBytesPerSecond = ulong.Parse(disk["DiskWriteBytesPerSec"].ToString()),
+                            Timestamp = DateTimeOffset.UtcNow,
+                        });
+                    }
+                }
             }
 
             return result;

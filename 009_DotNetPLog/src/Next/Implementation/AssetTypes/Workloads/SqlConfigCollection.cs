@@ -54,21 +54,25 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads
 
             // Each query gets its own connection from the executor, so a failure here throws
             // before any later reader runs.
+            cancellationToken.ThrowIfCancellationRequested();
             var sqlSummaryResult = await _queryExecutor.QueryAsync(_sqlSummaryReader);
             var summaryJson = JsonConvert.SerializeObject(sqlSummaryResult, Formatting.Indented);
             
             progress.Report(60);
 
+            cancellationToken.ThrowIfCancellationRequested();
             var sqlInventoryResult = await _queryExecutor.QueryAsync(_sqlInventoryReader);
             var inventoryJson = JsonConvert.SerializeObject(sqlInventoryResult, Formatting.Indented);
 
             progress.Report(75);
 
+            cancellationToken.ThrowIfCancellationRequested();
             var filePathResults = await _queryExecutor.QueryAsync(_sqlFilePathsReader);
             var filePathResultsJson = JsonConvert.SerializeObject(filePathResults, Formatting.Indented);
 
             progress.Report(90);
 
+            cancellationToken.ThrowIfCancellationRequested();
             _logger.Debug(WorkloadsCollectionUtility.GetLogMessagePrefix(nameof(ReadSqlConfigDataAsync), nameof(SqlConfigCollection)) + " - Creating config files");
 
             // The keys become file names downstream, so they must stay distinct; Dictionary.Add

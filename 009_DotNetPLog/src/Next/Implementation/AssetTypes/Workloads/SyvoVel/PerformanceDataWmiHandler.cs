@@ -37,9 +37,9 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads.SyvoVel
         {
             var queryInstanceNameForDatabase = WmiQueryHelper.GetQueryForDatabasesClass(instanceName, false);
             var genStatisticsQuery = GetRawQueryForClass(instanceName, "GeneralStatistics");
-            // The _Total row is excluded so the first-or-default read returns a single per-type
-            // lock row rather than the aggregate.
-            var locksQuery = GetRawQueryForClass(instanceName, $"{"Locks"} where name<>'_Total'");
+            // Only the _Total row is selected so the first-or-default read returns the aggregate
+            // across all lock types.
+            var locksQuery = GetRawQueryForClass(instanceName, $"{"Locks"} where name='_Total'");
             var bufferManagerQuery = GetRawQueryForClass(instanceName, "BufferManager");
             var statisticsQuery = GetRawQueryForClass(instanceName, "SQLStatistics");
             var accessMethodsQuery = GetRawQueryForClass(instanceName, "AccessMethods");

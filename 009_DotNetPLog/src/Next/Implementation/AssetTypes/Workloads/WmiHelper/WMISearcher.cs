@@ -97,10 +97,12 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads.WmiHelper
                 List<string> namespaces = new List<string>();
                 // Instances of __namespace are the namespaces directly under Scope, and their Name
                 // is the short child name, not a full path.
-                ManagementClass nsClass = new ManagementClass(Scope, new ManagementPath("__namespace"), null);
-
-                namespaces.AddRange(nsClass.GetInstances().Cast<ManagementObject>()
-                                            .Select(ns => ns["Name"].ToString()));
+                using (ManagementClass nsClass = new ManagementClass(Scope, new ManagementPath("__namespace"), null))
+                using (ManagementObjectCollection instances = nsClass.GetInstances())
+                {
+                    namespaces.AddRange(instances.Cast<ManagementObject>()
+                                                .Select(ns => ns["Name"].ToString()));
+                }
 
                 return namespaces;
             }

@@ -817,6 +817,7 @@ namespace DotNetPLog
         private OnTargetManagerShutdownHandler _OnTargetManagerShutdownHandler;
         private OnTargetManagerCollectorRunCompletedHandler _OnTargetManagerCollectorRunCompletedHandler;
         private UnhandledExceptionHandler _UnhandledExceptionHandler;
+        private PLogTrace _PLogTrace; // holds the log delegates of a converted trace
         private OnNewDeviceHandler _OnNewDeviceHandler;
         private OnNewPollResultsHandler _OnNewPollResultsHandler;
         private OnTargetManagerFatalErrorHandler _OnTargetManagerFatalErrorHandler;
@@ -883,6 +884,7 @@ namespace DotNetPLog
                 dotnetTrace = PLogLogging.ToPLogTrace(trace);
                 trace = dotnetTrace;
                 ptrTrace = dotnetTrace.LoggerPtr;
+                _PLogTrace = dotnetTrace;
             }
             InitializePLogLibrary(_UnhandledExceptionHandler, applicationName, applicationVersion, ptrTrace);
             // TraceInfo is only valid after InitializePLogLibrary, so this log line has to stay

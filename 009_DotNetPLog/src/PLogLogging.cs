@@ -63,9 +63,10 @@ namespace DotNetPLog
             GetFilesFn getFilesFn = _ => string.Join(",", trace.LogFiles);
             EnableFn enableFn = (_, b) => { };
             DisposeFn disposeFn = _ => { };
-            // The delegates are held only by locals here, so nothing in this method keeps them
-            // alive after it returns.
-            return new PLogTrace(CreateLogger(logFn, getFilesFn, enableFn, disposeFn, IntPtr.Zero));
+            // The delegates are kept on the returned trace so they stay alive as long as it does.
+            var result = new PLogTrace(CreateLogger(logFn, getFilesFn, enableFn, disposeFn, IntPtr.Zero));
+            result.Callbacks = new object[] { logFn, getFilesFn, enableFn, disposeFn };
+            return result;
         }
 
         public static ITrace GetTrace() => new PLogTrace(GetLogger());
@@ -88,6 +89,8 @@ namespace DotNetPLog
         static extern void ReleaseLogger(IntPtr loggers);
         #endregion
         public IntPtr LoggerPtr { get; }
+
+        internal object[] Callbacks { get; set; }
 
         /// <summary>
         /// A null configuration is passed to the base because all output goes to the native logger.

@@ -336,8 +336,8 @@ namespace DotNetPLog
                 Table = LANG_br; // ポルトガル語
                 return;
             }
-            // "ot" selects the same table as "br".
-            if (lang.CompareTo("ot") == 0)
+            // "ot" and "pt" select the same table as "br".
+            if (lang.CompareTo("ot") == 0 || lang.CompareTo("pt") == 0)
             {
                 Table = LANG_br; // ポルトガル語
                 return;

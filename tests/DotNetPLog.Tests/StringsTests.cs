@@ -41,6 +41,17 @@ namespace DotNetPLog.Tests
             Assert.Same(before, Table);
             Assert.Equal("REQUESTED", GetString(StringIndex.REQUESTED));
         }
+
+        [Fact]
+        public void Override_StandardPortugueseCode_SelectsThePortugueseTable()
+        {
+            Override("br");
+            var portuguese = Table;
+            Override("en");
+
+            Override("pt");
+            Assert.Same(portuguese, Table);
+        }
     }
 
     public class CommandLineOptionsTests

@@ -121,7 +121,7 @@ namespace GartaTro.AssetType.DiscoveryNetworkSweep.Models
 					return null;
 
 				mask = 0xFFFFFFFF;
-				mask <<= 32 - cidrBits;
+				mask = cidrBits == 0 ? 0u : mask << ( 32 - cidrBits );
 			}
 			IPAddress first = IPv4Address.FromUInt32( IPv4Address.ToUInt32( ipAddress ) & mask );
 			IPAddress last = IPv4Address.FromUInt32( IPv4Address.ToUInt32( ipAddress ) | ( mask ^ 0xFFFFFFFF ) );

@@ -67,6 +67,7 @@ namespace GartaTro.AssetType.WelleVex.ScpClient
                 catch (Exception exception)
                 {
                     trace.Error("Exception: Failed to download Asup file " + asupFileName, exception);
+                    _client.Downloading -= downlaodHandler;
                     throw exception;
                 }
             }

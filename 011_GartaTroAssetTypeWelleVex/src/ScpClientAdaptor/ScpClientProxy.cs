@@ -21,8 +21,8 @@ namespace GartaTro.AssetType.WelleVex.ScpClientAdaptor
             }
             remove
             {
-                ValidateClientConnection();
-                _client.Downloading -= value;
+                if (_client != null)
+                    _client.Downloading -= value;
             }
         }
 

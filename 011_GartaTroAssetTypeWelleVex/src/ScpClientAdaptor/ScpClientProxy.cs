@@ -81,9 +81,13 @@ namespace GartaTro.AssetType.WelleVex.ScpClientAdaptor
 
         public void Dispose()
         {
-            ValidateClientConnection();
+            if (_client != null && _client.IsConnected)
+            {
+                _client.Disconnect();
+            }
 
-            _client.Disconnect();
+            _client?.Dispose();
+            _client = null;
         }
 
         private void ValidateClientConnection()

@@ -199,14 +199,13 @@ namespace GartaTro.SyvoVel.Models.Impl
 
         /// <summary>
         /// Reads a leading integer from a counter name such as "1 D: E:"; a non-numeric start
-        /// yields 0, so it can then match disk 0.
+        /// yields -1, so it matches no disk.
         /// </summary>
         private static int ExtractIndexFromDeviceName(string deviceName)
         {
 
             string[] deviceParts = deviceName.Split(' ');
-            int.TryParse(deviceParts[0], out var parsedInteger);
-            return parsedInteger;
+            return int.TryParse(deviceParts[0], out var parsedInteger) ? parsedInteger : -1;
         }
     }
 }

@@ -105,6 +105,8 @@ namespace GartaTro.SyvoVel.Tests
             Assert.Contains(Rows("Server Disks"), row => row.Take(2).SequenceEqual(new[] { "HV01", "0 C:" }));
             Assert.Contains(Rows("Server Disks"), row => row.Take(2).SequenceEqual(new[] { "HV01", "1" }));
             Assert.Equal("HV01", Rows("Hypervisors").Last()[0]);
+            // 959491518464 bytes on C:, 800000000000 free, in GiB.
+            Assert.Equal(new[] { "893", "745", "148" }, Rows("Hypervisors").Last().Skip(Array.IndexOf(Rows("Hypervisors")[0], "Local Capacity (GiB)")).Take(3));
             Assert.Contains(Rows("VMs"), row => row.Contains("app-01"));
             Assert.Equal(new[] { "Hyper-V Tools", "Backup Agent" }, Rows("Applications").Where(row => row[0] == "HV01").Select(row => row[1]));
             Assert.Contains(Rows("GPU"), row => row.SequenceEqual(new[] { "HV01", "Windows Server 2022 Datacenter", "Matrox G200eR2", "5B2R3X3" }));

@@ -457,9 +457,9 @@ public class InventoryReportModel : IInventoryReportModel
                 row.Memory = wmiInfo.ComputerSystem.TotalPhysicalMemory / 1000;
                 row.PeakMemoryUsage = 9999;
                 row.LocalCapacityGib =
-                            wmiInfo.LogicalDisk.Sum(drive => drive.Size) / 1000 / 1000;
+                            wmiInfo.LogicalDisk.Sum(drive => drive.Size) / 1024 / 1024 / 1024;
                 row.FreeCapacityGib =
-                            wmiInfo.LogicalDisk.Sum(drive => drive.FreeSpace) / 1000 / 1000;
+                            wmiInfo.LogicalDisk.Sum(drive => drive.FreeSpace) / 1024 / 1024 / 1024;
                 row.UsedCapacityGib = row.LocalCapacityGib - row.FreeCapacityGib;
                 row.AverageIops = 9999;
                 row.Percent95Iops = 9999;

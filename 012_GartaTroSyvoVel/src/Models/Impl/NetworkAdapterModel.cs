@@ -43,7 +43,10 @@ namespace GartaTro.SyvoVel.Models.Impl
 
             var networkInterfacePerformanceList = await _wmiFacade.GetNetworkInterfacePerformanceList(wmiConnector, cancellationToken);
 
-            // Max throws when the adapter list is empty.
+            // Max throws when the adapter list is empty, so an empty list yields no adapters.
+            if (!wmiInformation.NetworkAdapter.Any())
+                return result;
+
             var maximumIndex = wmiInformation.NetworkAdapter.Select(networkAdapter => networkAdapter.Index).Max();
 
             for (var index = 0; index <= maximumIndex; index++)

@@ -244,7 +244,8 @@ namespace GartaTro.SyvoVel.Models.Impl {
                         }
                     }
 
-                    entriesToPublish = TakePerformanceEntries(performanceReportContext.PerformanceEntriesQueue, ENTRIES_BUFFERING_SIZE);
+                    if (bufferFull)
+                        entriesToPublish = TakePerformanceEntries(performanceReportContext.PerformanceEntriesQueue, ENTRIES_BUFFERING_SIZE);
                 }
 
                 if (forceFlush && null == entriesToPublish) {

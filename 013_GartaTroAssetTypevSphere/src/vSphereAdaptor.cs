@@ -225,9 +225,9 @@ namespace GartaTro.AssetType.vSphere {
             // Same seeding as the network scan: connection details come from the initialization
             // result.
             var result = Information.ToObject<VCenterInformation>() ?? new VCenterInformation();
-            // The six steps below must stay in step with this count, or the reported percentages
+            // The seven steps below must stay in step with this count, or the reported percentages
             // will not reach or will overshoot the total.
-            var progress = new StepProgressHandler(progressReport, 6, Trace);
+            var progress = new StepProgressHandler(progressReport, 7, Trace);
 
             // The steps run one after another on a single session; an exception in any step ends
             // the whole collection, and fields from earlier steps remain set on a result that is

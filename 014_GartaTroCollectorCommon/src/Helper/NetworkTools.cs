@@ -38,7 +38,7 @@ namespace GartaTro.Collector.Common.Helper
             ContinueOnEmptyResponse = false,
             ThrowDnsErrors = false,
             UseTcpOnly = true,
-            AutoResolveNameServers = false,
+            AutoResolveNameServers = true,
             EnableAuditTrail = true,
             RequestDnsSecRecords = true,
             Retries = 0,
@@ -114,6 +114,7 @@ namespace GartaTro.Collector.Common.Helper
                     .SendPingAsync(ip, PingTimeoutMilliseconds)
                     .ContinueWith(pr =>
                     {
+                        pinger.Dispose();
                         pingerProgress.NextStep();
                         if (pr.IsFaulted ||
                             pr.Result == null || pr.Result.Status != IPStatus.Success)
@@ -220,7 +221,7 @@ namespace GartaTro.Collector.Common.Helper
                     ContinueOnEmptyResponse = false,
                     ThrowDnsErrors = false,
                     UseTcpOnly = true,
-                    AutoResolveNameServers = false,
+                    AutoResolveNameServers = dnsServers == null || dnsServers.Length == 0,
 
                     EnableAuditTrail = true,
                     RequestDnsSecRecords = true,
@@ -231,7 +232,7 @@ namespace GartaTro.Collector.Common.Helper
             // Blank names are skipped before any step and get no result, so the returned array can
             // be shorter than the input. Complete closes the progress report whatever count was
             // reached.
-            var resolveProgress = new StepProgressHandler(progress, refs.Count() + 2);
+            var resolveProgress = new StepProgressHandler(progress, refs.Count() * 2);
 
             var tasks = new List<Task<ResolverResult>>();
             {
@@ -335,7 +336,7 @@ namespace GartaTro.Collector.Common.Helper
             IProgress<IProgressDetails> progress, CancellationToken cancellation)
         {
             // A null or empty server list falls back to the shared default options, which are
-            // non-recursive with no retries and do not discover name servers themselves.
+            // non-recursive with no retries and discover the system's name servers themselves.
             var client = (dnsServers != null && dnsServers.Any())
                 ? new LookupClient(
                     new LookupClientOptions(dnsServers)
@@ -355,7 +356,7 @@ namespace GartaTro.Collector.Common.Helper
                 : new LookupClient(DefaultDnsLookupClientOptions);
 
             var refs = ips.ToArray();
-            var resolveProgress = new StepProgressHandler(progress, refs.Count() + 2);
+            var resolveProgress = new StepProgressHandler(progress, refs.Count() * 2);
 
             var tasks = new List<Task<ResolverResult>>();
             {

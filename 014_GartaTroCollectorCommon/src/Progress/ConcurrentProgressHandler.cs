@@ -33,8 +33,11 @@ namespace GartaTro.Collector.Common.Progress
         public IProgress<IProgressDetails> NextJobProgress()
         {
             // Asking for more jobs than declared grows the array, which also enlarges the divisor.
-            if (_currentJob >= _childrenProgress.Length)
-                Array.Resize(ref _childrenProgress, _currentJob+1);
+            lock (_childrenProgressLock)
+            {
+                if (_currentJob >= _childrenProgress.Length)
+                    Array.Resize(ref _childrenProgress, _currentJob+1);
+            }
 
             var childProgress = new Progress<IProgressDetails>();
             var lastJob = _currentJob;
@@ -70,7 +73,7 @@ namespace GartaTro.Collector.Common.Progress
         void UpdateProgress(string message, double percentComplete)
         {
             // A smaller value is ignored, so the reported progress only ever rises.
-            if (percentComplete < _lastProgress)
+            if (double.IsNaN(percentComplete) || percentComplete < _lastProgress)
                 return;
             _lastProgress = percentComplete;
             _progress?.Report(new ProgressDetails(message, percentComplete));

@@ -93,6 +93,7 @@ namespace GartaTro.Collector.Common.Progress
 		/// <inheritdoc />
         public StepProgress NextStep(string message)
         {
+            int step;
             lock (_concurrencyLock)
             {
                 if (_hasReported) CurrentStep++;
@@ -107,11 +108,12 @@ namespace GartaTro.Collector.Common.Progress
                 }
 
                 _stepMessage = message;
+                step = CurrentStep;
             }
             
-            Report(message, CurrentStep * StepSlice);
+            Report(message, step * StepSlice);
 
-            return new StepProgress(InnerProgressReport, CurrentStep);
+            return new StepProgress(InnerProgressReport, step);
         }
 
 		/// <inheritdoc />

@@ -122,9 +122,9 @@ namespace GartaTro.Collector.Common.Trace
             // The loop ends once CompleteAdding has been called and the queue has drained.
             foreach (var logEntry in _logEntriesQueue.GetConsumingEnumerable(_cancellationToken.Token))
             {
-                // The returned task is not awaited, so a write may still be running when the next
-                // entry starts.
-                WriteOutput(logEntry);
+                // The returned task is waited for, so each write finishes before the next entry
+                // starts.
+                WriteOutput(logEntry).Wait();
                 // The file is flushed only when the queue is empty, so a burst of entries costs
                 // one flush.
                 if (_logEntriesQueue.Count == 0)
@@ -163,7 +163,15 @@ namespace GartaTro.Collector.Common.Trace
 
             // After disposal new entries are silently dropped rather than throwing from Add.
             if (!_logEntriesQueue.IsAddingCompleted)
-                _logEntriesQueue.Add(new LogEntry(LogLevelToString(level), msg, parameters));
+            {
+                try
+                {
+                    _logEntriesQueue.Add(new LogEntry(LogLevelToString(level), msg, parameters));
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            }
         }
 
         public void Debug(string msg, string[] parameters = null)

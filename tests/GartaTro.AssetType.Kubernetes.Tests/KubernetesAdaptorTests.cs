@@ -156,6 +156,14 @@ namespace GartaTro.AssetType.Kubernetes.Tests
             Assert.Equal("node-1", inventory.Nodes.Single().NodeName);
         }
 
+        [Fact]
+        public void ContainerSheet_ReportsTheMemoryRequestApartFromTheLimit()
+        {
+            var row = GartaTro.Kubernetes.Utilities.ObjectMapper.Mapper.Map<DataContracts.InventoryReport.SheetContainers>(
+                new KubernetesContainer { MemoryLimitBytes = 536870912, MemoryRequestsBytes = 268435456 });
+            Assert.Equal((512L, 256L), (row.MemoryLimitMib, row.MemoryRequestsMiB));
+        }
+
         private async Task<IAssetAdaptor> Connect(params (string Id, string Content)[] files) =>
             await _session.MakeAssetConnectionAsync(new KubernetesConfig
             {

@@ -60,7 +60,7 @@ namespace GartaTro.Kubernetes.Profiles
                 map.MapFrom(src => UnitConverter.ConvertStorageSizeUnit(src.MemoryLimitBytes, StorageSizeUnit.Bytes, StorageSizeUnit.MiB, 2));
             }).ForMember(x => x.MemoryRequestsMiB, map =>
             {
-                map.MapFrom(src => UnitConverter.ConvertStorageSizeUnit(src.MemoryLimitBytes, StorageSizeUnit.Bytes, StorageSizeUnit.MiB, 2));
+                map.MapFrom(src => UnitConverter.ConvertStorageSizeUnit(src.MemoryRequestsBytes, StorageSizeUnit.Bytes, StorageSizeUnit.MiB, 2));
             });
 
             // Each persistent volume source type has its own pair with the same CapacityGiB rule.

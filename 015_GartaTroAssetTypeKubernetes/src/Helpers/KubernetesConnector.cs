@@ -109,10 +109,10 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                             clientHandler.ClientCertificates.Add(GenerateX509(_config));
                         }
                     }
-                }
 
-                var mediaType = new MediaTypeWithQualityHeaderValue("application/json");
-                _httpClientInternal.DefaultRequestHeaders.Accept.Add(mediaType);
+                    var mediaType = new MediaTypeWithQualityHeaderValue("application/json");
+                    _httpClientInternal.DefaultRequestHeaders.Accept.Add(mediaType);
+                }
 
                 return _httpClientInternal;
             }
@@ -162,7 +162,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                         var pinnedRootCa = _rootCerts[_rootCerts.Count - 1];
                         var chainRootCa = cetChain.ChainElements[cetChain.ChainElements.Count - 1].Certificate;
 
-                        return chain && chainRootCa.RawData.SequenceEqual(pinnedRootCa.RawData) && (_config.IgnoreServerCertificateErrors || policyErrors == SslPolicyErrors.None);
+                        return chain && chainRootCa.RawData.SequenceEqual(pinnedRootCa.RawData) && (_config.IgnoreServerCertificateErrors || (policyErrors & ~SslPolicyErrors.RemoteCertificateChainErrors) == SslPolicyErrors.None);
                     }
                 };
             }
@@ -252,7 +252,14 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 this.Trace.Error($"Failed {res.RequestMessage.Method} {_baseUrl + uri} with status code {(int)res.StatusCode} - {res.ReasonPhrase} - Response Payload: {errorPayload}");
 
                 var innerMessage = errorPayload;
-                var jsonResult = await this.GetJsonResponse(res);
+                JObject jsonResult = null;
+                try
+                {
+                    jsonResult = await this.GetJsonResponse(res);
+                }
+                catch (KubernetesConnectorException)
+                {
+                }
                 if (jsonResult != null && jsonResult["msg"] != null && !string.IsNullOrEmpty(jsonResult["msg"].ToString()))
                 {
                     innerMessage = jsonResult["msg"].ToString();
@@ -357,9 +364,15 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             {
                 var pemReader = new PemReader(textReader);
 
-                if (pemReader.ReadObject() is AsymmetricCipherKeyPair o)
+                var pemObject = pemReader.ReadObject();
+                if (pemObject is AsymmetricCipherKeyPair o)
                 {
                     return o.Private;
+                }
+
+                if (pemObject is AsymmetricKeyParameter k && k.IsPrivate)
+                {
+                    return k;
                 }
 
                 return null;

@@ -362,11 +362,11 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                         // The search below repeats the null check per pod.
                         if (pods.Any(x => x.Volumes != null))
                         {
-                            // The claim is linked to the first pod that has a volume naming this
-                            // claim, compared without regard to case. A volume with no claim
-                            // compares as an empty string. When no pod matches, NodeName and
-                            // PodName stay unset.
-                            var claimPod = pods.FirstOrDefault(x => x.Volumes != null && x.Volumes.Any(y => (y.PersistentVolumeClaim?.ClaimName ?? string.Empty).Equals(newClaim.PersistentVolumeClaimName, StringComparison.OrdinalIgnoreCase)));
+                            // The claim is linked to the first pod in the claim's namespace that
+                            // has a volume naming this claim, compared without regard to case. A
+                            // volume with no claim compares as an empty string. When no pod
+                            // matches, NodeName and PodName stay unset.
+                            var claimPod = pods.FirstOrDefault(x => x.Volumes != null && string.Equals(x.NameSpace, newClaim.NameSpace, StringComparison.Ordinal) && x.Volumes.Any(y => (y.PersistentVolumeClaim?.ClaimName ?? string.Empty).Equals(newClaim.PersistentVolumeClaimName, StringComparison.OrdinalIgnoreCase)));
                             if (claimPod != null)
                             {
                                 newClaim.NodeName = claimPod.NodeName;

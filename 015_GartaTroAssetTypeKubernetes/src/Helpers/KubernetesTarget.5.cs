@@ -55,8 +55,8 @@ public partial class KubernetesTarget
                     }
                 });
 
-            // A null root, for example from an empty response body, produces an empty list that
-            // still replaces the inventory below.
+            // A null root, for example from an empty response body, produces an empty list, so
+            // nothing is added to the inventory below.
             if (root != null)
             {
                 foreach (var storageclass in root.Items)
@@ -96,9 +96,9 @@ public partial class KubernetesTarget
 
             _trace.Log(LogLevel.Information, "KubernetesAdapter - END Collecting StorageClasses information for host " + _config.ServerAddress + "...");
 
-            // The new list is assigned only after the loop, so duplicate checks during the loop
+            // The new items are appended only after the loop, so duplicate checks during the loop
             // read the earlier inventory list.
-            _inventory.StorageClasses = items;
+            _inventory.StorageClasses = _inventory.StorageClasses.Concat(items).ToList();
         }
 
         private async Task GetKubernetesVolumeSnapshotsContentAsync(string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)

@@ -61,7 +61,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 _trace.Log(LogLevel.Info,
                     $"KubernetesAdapter - END Collecting Azure Disk PV information for host {_config.ServerAddress}...");
 
-                _inventory.AzureDiskPersistentVolumes = theAzureDiskPvs;
+                _inventory.AzureDiskPersistentVolumes = _inventory.AzureDiskPersistentVolumes.Concat(theAzureDiskPvs).ToList();
             }
             catch (Exception e)
             {

@@ -18,8 +18,8 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
     public partial class KubernetesTarget
     {
         /// <summary>
-        /// Builds AWS EBS volume records from the listed PV items and replaces the AWS EBS
-        /// inventory list with them. The progress and cancellation arguments are not read here.
+        /// Builds AWS EBS volume records from the listed PV items and appends them to the AWS EBS
+        /// inventory list. The progress and cancellation arguments are not read here.
         /// </summary>
         private void GetKubernetesAwsEbsPersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
@@ -63,10 +63,10 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 }
                 
                 _trace.Log(LogLevel.Important, "KubernetesAdapter - END Collecting AWS EBS PV information for host " + _config.ServerAddress + "...");
-                // The inventory list is replaced, not appended to. It only holds the items from
-                // this call that were not already present, so skipped items drop out of it. On an
+                // The new items are appended to the inventory list. Items that were already
+                // present were skipped above and stay in it. On an
                 // exception this line is never reached and the old list stays.
-                _inventory.AwsEbsPersistentVolumes = persistentVolumes;
+                _inventory.AwsEbsPersistentVolumes = _inventory.AwsEbsPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -113,7 +113,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 }
                 
                 _trace.Log(LogLevel.Important, "KubernetesAdapter - END Collecting vSphere Volume PV information for host " + _config.ServerAddress + "...");
-                _inventory.VSpherePersistentVolumes = persistentVolumes;
+                _inventory.VSpherePersistentVolumes = _inventory.VSpherePersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -163,7 +163,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 }
                 
                 _trace.Log(LogLevel.Important, "KubernetesAdapter - END Collecting CSI PV information for host " + _config.ServerAddress + "...");
-                _inventory.CsiPersistentVolumes = persistentVolumes;
+                _inventory.CsiPersistentVolumes = _inventory.CsiPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {

@@ -82,7 +82,7 @@ namespace GartaTro.AssetType.Kubernetes
       public override async Task GatherAsync(IManifestConsumer consumer, IProgress<IProgressDetails> progressReport, CancellationToken cancellationToken)
       {
          //This should be the default callback when user didn't provide one
-         if (_options.OnClusterUpdate == null) {
+         if (_options != null && _options.OnClusterUpdate == null) {
             _options.OnClusterUpdate = callbackAction =>
             {
                Trace.Debug($"Received update {callbackAction.Cluster}");
@@ -200,12 +200,12 @@ namespace GartaTro.AssetType.Kubernetes
          {
             //This string will be used to keep track of cluster - user maps without a valid user
             string messageToLog = string.Empty;
-            // This takes every cluster of every file that mentions the server, not only the
-            // matching cluster. The Name and CaCertificate of the target come from the first of
-            // these clusters.
+            // This takes only the clusters with this server from every file that mentions it.
+            // The Name and CaCertificate of the target come from the first of these clusters.
             var clusterConfigs = _targetKubeConfigs.Values
             .Where(kc => kc.Clusters.Any(c => c.Cluster?.Server == clusterServer))                  // YAML files that contain a Cluster with ClusterServer
-            .SelectMany(c => c.Clusters);                                                           // All Clusters inside that file                                                                               
+            .SelectMany(c => c.Clusters)                                                            // All Clusters inside that file
+            .Where(c => c.Cluster?.Server == clusterServer);                                        // Only the Clusters with ClusterServer
 
             var clusterNames = clusterConfigs
             .Select(c => c.Name)
@@ -289,9 +289,9 @@ namespace GartaTro.AssetType.Kubernetes
             allUsers.Sort(SortUsers());
             targetConfigs.Add(new KubernetesTargetConfig()
             {
-               Name = clusterConfigs.FirstOrDefault().Name,
+               Name = clusterConfigs.FirstOrDefault()?.Name,
                ServerAddress = clusterServer,
-               CaCertificate = clusterConfigs.FirstOrDefault().Cluster?.CertificateAuthorityData,
+               CaCertificate = clusterConfigs.FirstOrDefault()?.Cluster?.CertificateAuthorityData,
                Users = allUsers.Any() ? allUsers : null,
                ErrorMessage = messageToLog,
             });            

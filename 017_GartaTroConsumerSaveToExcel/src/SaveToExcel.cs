@@ -73,9 +73,9 @@ namespace GartaTro.Consumer.SaveToExcel
             var outputFilename = Path.Combine(path, fileName);
             try
             {
-                // OpenOrCreate leaves any existing longer file in place, so old bytes past the new
-                // content may remain.
-                using (var sourceStream = File.Open(outputFilename, FileMode.OpenOrCreate))
+                // Create truncates any existing file, so no old bytes remain past the new
+                // content.
+                using (var sourceStream = File.Open(outputFilename, FileMode.Create))
                 {
                     var assetExcelGenerator = GetAssetExcelGenerator();
                     if(assetExcelGenerator == null)
@@ -139,7 +139,7 @@ namespace GartaTro.Consumer.SaveToExcel
             {                
                 var type = AppDomain.CurrentDomain
                     .GetAssemblies()
-                    .SelectMany(a => a.GetTypes())
+                    .SelectMany(a => GetLoadableTypes(a))
                     .FirstOrDefault(t => t.IsClass && !t.IsAbstract && t.FullName.Split(',')[0].Equals(fullNamespace+"."+classname));
                 return type;
             }
@@ -147,6 +147,18 @@ namespace GartaTro.Consumer.SaveToExcel
             {                
                 Trace.Debug("Didn't find type "+ classname + " in "+ fullNamespace, ex);
                 return null;
+            }
+        }
+
+        private static Type[] GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(t => t != null).ToArray();
             }
         }
 

@@ -69,10 +69,9 @@ namespace GartaTro.AssetType.Networker3
 
             Trace.Info("Collecting Configuration...");
 
-            // This is the number of steps the progress handler is sized for, while GatherAsync
-            // asks for more steps than that, so the total may not line up with the real step
-            // count.
-            const int numberOfSteps = 7;
+            // This is the number of steps the progress handler is sized for, one for each
+            // step GatherAsync advances.
+            const int numberOfSteps = 17;
             var progressHandler = new StepProgressHandler(progress, numberOfSteps, Trace);
 
             await Initialize(progressHandler.NextStepProgress("Initialize"), cancellationToken);

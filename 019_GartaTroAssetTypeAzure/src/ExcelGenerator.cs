@@ -96,9 +96,9 @@ namespace GartaTro.AssetType.Azure
         private void AddExcelTabs(ExcelDocumentGenerator excelGenerator, AzureRoot azureModel, IProgress<double> progress, CancellationToken cancellationToken)
         {
             // Must match the number of sheets added below, or the final report will not land on
-            // 80.
+            // 90.
             var totalSteps = 12;
-            // Each tab adds 80/12 ≈ 6.67 percent; the tab reports go 6.67, 13.33 … 80.
+            // Each tab adds 80/12 ≈ 6.67 percent on top of the 10 for setup; the tab reports go 16.67, 23.33 … 90.
             var progressPerReport = 80.0 / totalSteps;
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -106,63 +106,63 @@ namespace GartaTro.AssetType.Azure
             // regions.
             IList<CollectionStatus> collectionStatusRows = new CollectionStatusDataSource(new AzureRegionManager()).GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, collectionStatusRows);
-            progress.Report(progressPerReport * 1);
+            progress.Report(10 + progressPerReport * 1);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<AzureVm> azureVmRows = new AzureVmDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, azureVmRows);
-            progress.Report(progressPerReport * 2);
+            progress.Report(10 + progressPerReport * 2);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<ScaleSetVm> scaleSetVmRows = new ScaleSetVmDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, scaleSetVmRows);
-            progress.Report(progressPerReport * 3);
+            progress.Report(10 + progressPerReport * 3);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<ScaleSet> scaleSetRows = new ScaleSetDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, scaleSetRows);
-            progress.Report(progressPerReport * 4);
+            progress.Report(10 + progressPerReport * 4);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<Disk> diskRows = new DiskDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, diskRows);
-            progress.Report(progressPerReport * 5);
+            progress.Report(10 + progressPerReport * 5);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<UnattachedDisk> unattachedDiskRows = new UnattachedDiskDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, unattachedDiskRows);
-            progress.Report(progressPerReport * 6);
+            progress.Report(10 + progressPerReport * 6);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<NetworkInterfaceRow> networkInterfaceRows = new NetworkInterfaceDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, networkInterfaceRows);
-            progress.Report(progressPerReport * 7);
+            progress.Report(10 + progressPerReport * 7);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<LoadBalancer> loadBalancerRows = new LoadBalancersDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, loadBalancerRows);
-            progress.Report(progressPerReport * 8);
+            progress.Report(10 + progressPerReport * 8);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<StorageAccount> storageAccountRows = new StorageAccountDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, storageAccountRows);
-            progress.Report(progressPerReport * 9);
+            progress.Report(10 + progressPerReport * 9);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<SqlDatabase> sqlDatabaseRows = new SqlDatabaseDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, sqlDatabaseRows);
-            progress.Report(progressPerReport * 10);
+            progress.Report(10 + progressPerReport * 10);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<SqlElasticPool> sqlElasticPoolRows = new SqlElasticPoolDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, sqlElasticPoolRows);
-            progress.Report(progressPerReport * 11);
+            progress.Report(10 + progressPerReport * 11);
 
             cancellationToken.ThrowIfCancellationRequested();
             IList<SqlManagedInstance> sqlManagedInstanceRows = new SqlManagedInstanceDataSource().GetRows(azureModel);
             ExcelGenerationHelper.AddSheet(excelGenerator, sqlManagedInstanceRows);
-            // Uses totalSteps so the last report is exactly 80.0.
-            progress.Report(progressPerReport * totalSteps);
+            // Uses totalSteps so the last report is exactly 90.0.
+            progress.Report(10 + progressPerReport * totalSteps);
         }
     }
 }

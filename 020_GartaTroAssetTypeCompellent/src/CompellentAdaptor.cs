@@ -132,6 +132,7 @@ namespace GartaTro.AssetType.Compellent
             }
 
             Enforce.NotNullOrWhitespace(options.ScInstanceId, nameof(options.ScInstanceId));
+            _resourceIds.Clear();
 
             // There are 18 steps: Initialize (1), enclosures, disks and disk classes (3), the two
             // port configurations (2), the three storage usages (3), the four performance sets

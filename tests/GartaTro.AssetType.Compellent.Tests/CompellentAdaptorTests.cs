@@ -87,6 +87,19 @@ namespace GartaTro.AssetType.Compellent.Tests
         }
 
         [Fact]
+        public async Task ScConfig_GatheredTwiceOnOneConnection_WritesTheListsBothTimes()
+        {
+            await using var server = await Serve("compellent");
+            var adaptor = await new CollectorSession(new MetaConfiguration()).MakeAssetConnection("COMPELLENT", Config(server), null, CancellationToken.None);
+            var options = JObject.FromObject(new { ScInstanceId = "202" });
+
+            await adaptor.Gather("scConfig", options, null, CancellationToken.None);
+            var second = await adaptor.Gather("scConfig", options, null, CancellationToken.None);
+
+            Assert.Contains(second, e => e.Name == "Collection/ScDisk_list.json");
+        }
+
+        [Fact]
         public async Task Connect_WithWrongPassword_ThrowsInvalidCredentials()
         {
             await using var server = await Serve("compellent");

@@ -41,16 +41,17 @@ namespace GartaTro.AssetType.Compellent.Helper
 
         ~CompellentConnector()
         {
-            Dispose();
+            _httpClientInternal?.Dispose();
         }
 
-        public async void Dispose()
+        public void Dispose()
         {
             if (_httpClientInternal != null)
             {
                 try
                 {
-                    await Post("ApiConnection/Logout", new JObject(), null, CancellationToken.None);
+                    Task.Run(() => Post("ApiConnection/Logout", new JObject(), null, CancellationToken.None))
+                        .GetAwaiter().GetResult();
                 }
                 catch (Exception)
                 {
@@ -63,6 +64,8 @@ namespace GartaTro.AssetType.Compellent.Helper
                     _httpClientInternal = null;
                 }
             }
+
+            GC.SuppressFinalize(this);
         }
 
         private HttpClient Http
@@ -91,7 +94,7 @@ namespace GartaTro.AssetType.Compellent.Helper
                     _httpClientInternal.DefaultRequestHeaders.Authorization =
                         new AuthenticationHeaderValue("Basic",
                             Convert.ToBase64String(
-                                Encoding.ASCII.GetBytes(_config.Username + ":" + _config.Password)));
+                                Encoding.UTF8.GetBytes(_config.Username + ":" + _config.Password)));
                 }
 
                 return _httpClientInternal;
@@ -269,6 +272,18 @@ namespace GartaTro.AssetType.Compellent.Helper
                 {
                     return await JToken.ReadFromAsync(reader, cancellationToken);
                 }
+            }
+            catch (CompellentConnectorException)
+            {
+                throw;
+            }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
+            catch (TimeoutException)
+            {
+                throw;
             }
             catch (Exception e)
             {

@@ -94,7 +94,14 @@ namespace GartaTro.AssetType.DiscoveryActiveDirectory
             if (string.IsNullOrWhiteSpace(inputAdPath))
             {
                 //No active directory path provided, try to get the current domain name
-                inputAdPath = Domain.GetCurrentDomain().Name;
+                try
+                {
+                    inputAdPath = Domain.GetCurrentDomain().Name;
+                }
+                catch (ActiveDirectoryObjectNotFoundException)
+                {
+                    inputAdPath = null;
+                }
             }
             else if(inputAdPath.Trim().StartsWith("LDAP:",StringComparison.InvariantCultureIgnoreCase))
             {
@@ -110,8 +117,8 @@ namespace GartaTro.AssetType.DiscoveryActiveDirectory
                 return $"LDAP://{inputAdPath}/{string.Join(",", parts.Select(r => "DC=" + r))}";
             }
             
-            // This branch runs only when no path was given and the current domain name also came
-            // back empty. The path is then taken from RootDSE's defaultNamingContext.
+            // This branch runs only when no path was given and no current domain name was found.
+            // The path is then taken from RootDSE's defaultNamingContext.
             try
             {
                 using (var adRoot = new DirectoryEntry($"LDAP://{RootPath}"))
@@ -148,7 +155,8 @@ namespace GartaTro.AssetType.DiscoveryActiveDirectory
                     {
                         cancellationToken.ThrowIfCancellationRequested();
                         searcher.Filter = "(objectCategory=organizationalUnit)";
-                        foreach (SearchResult record in searcher.FindAll())
+                        using (var results = searcher.FindAll())
+                        foreach (SearchResult record in results)
                         {
                             cancellationToken.ThrowIfCancellationRequested();
                             // Only entries whose first "ou" value is exactly "Computers" are used.
@@ -205,6 +213,10 @@ namespace GartaTro.AssetType.DiscoveryActiveDirectory
                 Trace.Error($"{Resources.Language.ActiveDirectoryConnectionError_Message} when connecting to {AdPath}", dsce);
                 throw new ActiveDirectoryConnectionException(Resources.Language.ActiveDirectoryConnectionError_Message, dsce.InnerException);
 
+            }
+            catch (OperationCanceledException)
+            {
+                throw;
             }
             catch (Exception ex)
             {                
@@ -672,6 +684,11 @@ namespace GartaTro.AssetType.DiscoveryActiveDirectory
 
                 progress.Report((ProgressDetails)100d);
                 return $"LDAP://{domain}/{queryParams}";
+            }
+
+            if (string.IsNullOrWhiteSpace(inputAdPath))
+            {
+                throw new ActiveDirectoryConnectionException(Resources.Language.ActiveDirectoryConnectionError_Message);
             }
 
             //Parse the inputAdPath

@@ -170,7 +170,7 @@ namespace GartaTro.AssetType.Dossier {
 
         private void OnWarning(AssetAdaptorCollectionWarning warning) {
             // Update AssetAdaptorBase Warning objects
-            AddWarning(warning.Code, warning.Title, warning.Severity, warning.Message, warning.Details.FirstOrDefault().AffectedEntity, warning.KbArticleEndpoint);
+            AddWarning(warning.Code, warning.Title, warning.Severity, warning.Message, warning.Details.FirstOrDefault()?.AffectedEntity, warning.KbArticleEndpoint);
         }
     }
 }

@@ -10,9 +10,9 @@ namespace GartaTro.AssetType.Dossier.Helpers
         /// </summary>
         public static string Format(TimeSpan ts)
         {
-            // The check is strictly greater than one day, so exactly 24 hours falls to the hours
-            // branch and shows "0 hours".
-            if (ts.TotalDays > 1)
+            // The check includes exactly one day, so 24 hours shows as "1 days" rather than
+            // falling to the hours branch.
+            if (ts.TotalDays >= 1)
             {
                 return string.Format("{0:0} days, {1:0} hours, {2:0} minutes", ts.Days, ts.Hours, ts.Minutes);
             }

@@ -76,7 +76,13 @@ namespace GartaTro.AssetType.NetBackup2.Helpers
                     password = _config.Password
                 });
 
-                using (var streamReader = new StreamReader(await Post("login", data, progress, cancellationToken), Encoding.UTF8))
+                var loginStream = await Post("login", data, progress, cancellationToken);
+                if (loginStream == null)
+                {
+                    throw new NetBackup2ConnectorException("An error occurred connecting to the NetBackup appliance.\r\n Retry the collection.\r\n If this does not resolve the issue contact support.");
+                }
+
+                using (var streamReader = new StreamReader(loginStream, Encoding.UTF8))
                 {
                     _authentication = (new JsonSerializer()).Deserialize<AuthData>(new JsonTextReader(streamReader));
                 }
@@ -87,7 +93,9 @@ namespace GartaTro.AssetType.NetBackup2.Helpers
 
         public async Task Logout(IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            await Post("logout", new JObject(), progress, cancellationToken);
+            using (await Post("logout", new JObject(), progress, cancellationToken))
+            {
+            }
         }
 
         public Task<Stream> GetStream(string uri, IProgress<IProgressDetails> progress, CancellationToken cancellationToken, bool optional = false)

@@ -67,6 +67,8 @@ namespace GartaTro.AssetType.NetBackup2
             var resultProgress = new StepProgressHandler(progress, 10, Trace);
             // Initialize the connection and log in
             await Initialize(resultProgress.NextStepProgress("Initialize"), cancellationToken);
+            try
+            {
 
             await consumer.Add((await MakeManifestEntry<MemoryBlob>("host.json", EntryDataTypes.Json, $"\"{_assetInfo.Host}\"")), cancellationToken);
 
@@ -117,7 +119,11 @@ namespace GartaTro.AssetType.NetBackup2
                            cancellationToken: cancellationToken,
                            filter: CreateLast60DaysFilter("startTime"));
 
-            await _connection.Logout(progress, cancellationToken);
+            }
+            finally
+            {
+                await _connection.Logout(progress, CancellationToken.None);
+            }
 
             resultProgress.Complete("Initialization Complete");
             Trace.Info("Configuration Collected successfully.");

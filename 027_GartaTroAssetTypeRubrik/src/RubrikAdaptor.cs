@@ -108,11 +108,16 @@ namespace GartaTro.AssetType.Rubrik
             await Initialize(progressHandler.NextStepProgress("Initialize"), cancellationToken);
 
             var collectResourceProgress = progressHandler.NextStepProgress("Collect Resources");
-            await CollectResources(consumer, collectResourceProgress, cancellationToken);
-
-            var logoutProgress = progressHandler.NextStepProgress("Logout");
-            // Logout runs only when collection succeeded; an exception above skips it.
-            await _rubrikConnector.LogoutAsync(cancellationToken);
+            try
+            {
+                await CollectResources(consumer, collectResourceProgress, cancellationToken);
+            }
+            finally
+            {
+                var logoutProgress = progressHandler.NextStepProgress("Logout");
+                // Logout runs whether or not collection succeeded, so the session is always closed.
+                await _rubrikConnector.LogoutAsync(CancellationToken.None);
+            }
 
             progressHandler.Complete("Initialization Complete");
             Trace.Info("Configuration Collected successfully.");

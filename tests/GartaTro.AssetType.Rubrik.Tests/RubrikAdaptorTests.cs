@@ -83,6 +83,28 @@ namespace GartaTro.AssetType.Rubrik.Tests
             Directory.Delete(output, true);
         }
 
+        /// <summary>Cancels the gather as soon as it reports its collection step.</summary>
+        private sealed class CancelAtStep : IProgress<IProgressDetails>
+        {
+            public CancellationTokenSource Source { get; } = new CancellationTokenSource();
+            public void Report(IProgressDetails value) { if (value.Message == "Collect Resources") Source.Cancel(); }
+        }
+
+        [Fact]
+        public async Task Gather_CancelledDuringCollection_StillLogsOut()
+        {
+            var record = Directory.CreateTempSubdirectory("rubrik-record").FullName;
+            await using var server = await RestStandIn.StandIn.StartAsync("--fixtures", Fixtures(), "--https", "--user", User, "--password", Password, "--record", record);
+            var session = new CollectorSession(new MetaConfiguration());
+            var cancel = new CancelAtStep();
+
+            var adaptor = await session.MakeAssetConnection("RUBRIK", Config(server.Port, Password), new Progress<double>(), CancellationToken.None);
+            var files = await session.MakeManifestConsumer("SaveToFilesystem", JObject.FromObject(new { Path = record }), CancellationToken.None);
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => adaptor.GatherAsync(files, cancel, cancel.Source.Token));
+
+            Assert.Contains(File.ReadAllLines(Path.Combine(record, "requests.txt")), l => l.EndsWith(" DELETE /api/v1/session/me"));
+        }
+
         [Fact]
         public async Task Connect_WithWrongPassword_ThrowsRubrikConnectionException()
         {

@@ -24,7 +24,7 @@ using Renci.SshNet.Common;
 namespace GartaTro.AssetType.Storwize.Helper
 {
     [ExcludeFromCodeCoverage]
-    public class StorwizeConnector : IStorwizeConnector
+    public class StorwizeConnector : IStorwizeConnector, IDisposable
     {
         private readonly object         _sshClientLock = new object();
         private readonly object         _scpClientLock = new object();
@@ -74,12 +74,17 @@ namespace GartaTro.AssetType.Storwize.Helper
         }
 
         /// <summary>
-        /// Close is private, so apart from RunCommand's failure paths this finalizer is what
-        /// releases the clients.
+        /// Apart from RunCommand's failure paths, Dispose or this finalizer releases the clients.
         /// </summary>
         ~StorwizeConnector()
         {
             Close();
+        }
+
+        public void Dispose()
+        {
+            Close();
+            GC.SuppressFinalize(this);
         }
 
         private  IStorwizeSshClient GetSshClient(CancellationToken cancellationToken)

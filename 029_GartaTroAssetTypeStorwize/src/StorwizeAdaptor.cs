@@ -137,6 +137,10 @@ namespace GartaTro.AssetType.Storwize
             Trace.Info("Collecting Configuration...");
             // One step per node canister for the hardware listing, plus fourteen for the
             // initialization and the fixed list of configuration commands that follow.
+            if (_assetInformation.NodeCanisters == null)
+            {
+                await Initialize(null, cancellationToken);
+            }
             int progressSteps = (_assetInformation.NodeCanisters?.Length ?? 0) + 14;
             var progress = new Collector.Common.Progress.StepProgressHandler(progressReport, progressSteps, Trace);
             await Initialize(progress.NextStepProgress(), cancellationToken);

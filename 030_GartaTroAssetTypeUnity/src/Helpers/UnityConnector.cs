@@ -258,6 +258,7 @@ namespace GartaTro.AssetType.Unity.Helpers
                     string messagePayload = await httpResMsg.Content.ReadAsStringAsync();
                     string errorMsg = string.Format("Failed to GET {0} with status code {1} - {2} - Response Payload: {3}", uri, (int)httpResMsg.StatusCode, httpResMsg.ReasonPhrase, messagePayload);
                     Trace.Error(errorMsg);
+                    httpResMsg.Dispose();
 
                     // check for logs not available. log states endpoint returns status code 422, skip such failure
                     if (httpResMsg.StatusCode == (HttpStatusCode)422)
@@ -393,9 +394,9 @@ namespace GartaTro.AssetType.Unity.Helpers
         {
             if (!_disposed)
             {
-                Trace.Info("Unity Connector disposed.");
+                Trace?.Info("Unity Connector disposed.");
 
-                _httpClient.Dispose();
+                _httpClient?.Dispose();
 
                 _disposed = true;
             }

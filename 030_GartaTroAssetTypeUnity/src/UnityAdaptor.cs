@@ -607,7 +607,7 @@ namespace GartaTro.AssetType.Unity
             UnityArchiveSelection archiveSelection = UnityArchiveSelection.VALDAFEN_UNITY_UNKNOWN;
 
             // The archive mode is GZ for every major above 4. For 4.x, minors below 2 give METRIC,
-            // minors 5 and above give GZ, and minors 2 to 4 give API. Anything below 4 stays
+            // minors 5 and above give GZ, and minors 2 to 4 give ZIP. Anything below 4 stays
             // UNKNOWN.
             if (major > 4)
             {
@@ -615,7 +615,7 @@ namespace GartaTro.AssetType.Unity
             }
             else if (major == 4)
             {
-                archiveSelection = (minor < 2 ? UnityArchiveSelection.VALDAFEN_UNITY_API_METRIC : (minor) >= 5 ? UnityArchiveSelection.VALDAFEN_UNITY_API_GZ : UnityArchiveSelection.VALDAFEN_UNITY_API);
+                archiveSelection = (minor < 2 ? UnityArchiveSelection.VALDAFEN_UNITY_API_METRIC : (minor) >= 5 ? UnityArchiveSelection.VALDAFEN_UNITY_API_GZ : UnityArchiveSelection.VALDAFEN_UNITY_API_ZIP);
             }
 
             return new Tuple<string, UnityArchiveSelection>(softwareVersion, archiveSelection);

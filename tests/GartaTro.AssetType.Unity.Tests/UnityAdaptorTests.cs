@@ -108,7 +108,7 @@ namespace GartaTro.AssetType.Unity.Tests
                 File.Copy(file, copy);
             }
             var info = Path.Combine(fixtures, "GET/api/types/basicSystemInfo/instances.json");
-            File.WriteAllText(info, File.ReadAllText(info).Replace("5.1.0", "4.2.0"));
+            File.WriteAllText(info, File.ReadAllText(info).Replace("5.1.0", "4.1.0"));
             await using var server = await ServeFrom(fixtures);
 
             var adaptor = await new CollectorSession(new MetaConfiguration()).MakeAssetConnection("Unity", Config(server), null, CancellationToken.None);
@@ -116,8 +116,34 @@ namespace GartaTro.AssetType.Unity.Tests
 
             var collection = JObject.Parse(await entry.GetContentAsStringAsync(CancellationToken.None));
             Assert.Empty(collection["UnityCollection"]["Archives"]);
-            Assert.Equal("4.2.0", (string)collection["UnityArrayInfo"]["softwareVersion"]);
+            Assert.Equal("4.1.0", (string)collection["UnityArrayInfo"]["softwareVersion"]);
             Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public async Task ConfigAndPerformance_OnVersion4_3_KeepsTheZipDownloadsInTheChosenRange()
+        {
+            var fixtures = Path.Combine(Path.GetTempPath(), "unity-" + Guid.NewGuid().ToString("N"));
+            foreach (var file in Directory.GetFiles(Fixtures("unity"), "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(fixtures, Path.GetRelativePath(Fixtures("unity"), file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            var info = Path.Combine(fixtures, "GET/api/types/basicSystemInfo/instances.json");
+            File.WriteAllText(info, File.ReadAllText(info).Replace("5.1.0", "4.3.0"));
+            await using var server = await ServeFrom(fixtures);
+
+            var adaptor = (UnityAdaptor)await new CollectorSession(new MetaConfiguration()).MakeAssetConnection("Unity", Config(server), null, CancellationToken.None);
+            await adaptor.QueryAsync<UnityArchivesInformation>(null, CancellationToken.None);
+            adaptor.SelectedStartTime = new DateTime(2024, 1, 1, 12, 0, 0, DateTimeKind.Utc);
+            adaptor.SelectedEndTime = new DateTime(2024, 1, 3, 12, 0, 0, DateTimeKind.Utc);
+            var entries = await adaptor.Gather("configAndPerformance", null, null, CancellationToken.None);
+
+            // Below 4.5 each download is kept as it is, as a zip.
+            Assert.Equal(new[] { "Collection/SN-UNITY-1perf_a1.gz.zip", "Collection/SN-UNITY-1perf_a2.gz.zip", "Collection/UnityCollection_SN-UNITY-1.json" },
+                entries.Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
+            Directory.Delete(fixtures, true);
         }
 
         [Fact]

@@ -237,10 +237,11 @@ namespace GartaTro.AssetType.Wmi.Connector
             cancellationToken.ThrowIfCancellationRequested();
             var query = new ObjectQuery(queryString);
             queryProgress.NextStep(Language.Query_Querying);
-            var searcher = new ManagementObjectSearcher(scopedConn, query);
+            using var searcher = new ManagementObjectSearcher(scopedConn, query);
             var res = new JArray();
             queryProgress.NextStep(Language.Query_Reading);
-            foreach (var item in searcher.Get())
+            using var collection = searcher.Get();
+            foreach (var item in collection)
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
@@ -301,19 +302,26 @@ namespace GartaTro.AssetType.Wmi.Connector
             var getAppsProgress = new StepProgressHandler(progress, 3, Trace);
             getAppsProgress.NextStep();
             // Unlike Query, nothing here is wrapped or made optional. If the namespace was cached
-            // as missing, the null scope goes straight into ManagementClass.
+            // as missing, a WmiConnectorException is thrown.
             var conexao = await GetScopedConnection(scope, cancellationToken);
-            ManagementClass reg = new(conexao, new ManagementPath("StdRegProv"), null);
+            if (conexao == null)
+            {
+                throw new WmiConnectorException(Language.GetScopedConnection_Failed);
+            }
+
+            using ManagementClass reg = new(conexao, new ManagementPath("StdRegProv"), null);
             var outParams = reg.GetMethodParameters("EnumKey");
             outParams["hDefKey"] = 2147483650;
             outParams["sSubKeyName"] = subKeyName;
             getAppsProgress.NextStep();
             cancellationToken.ThrowIfCancellationRequested();
             var results = reg.InvokeMethod("EnumKey", outParams, null);
+            outParams.Dispose();
             var resp = new List<WmiAppInformation>();
             // If EnumKey returns no names, keys is null; the loop and the sub-progress then handle
             // zero keys.
             var keys = results?.Properties["sNames"].Value as string[];
+            results?.Dispose();
             var getAppsSubProgress = new StepProgressHandler(getAppsProgress.NextStepProgress(), keys?.Length ?? 0, Trace);
             foreach (var key in keys ?? Enumerable.Empty<string>())
             {
@@ -326,13 +334,15 @@ namespace GartaTro.AssetType.Wmi.Connector
                 outParams["sSubKeyName"] = $@"{subKeyName}\{key}";
                 outParams["sValueName"] = @"DisplayName";
                 results = reg.InvokeMethod("GetStringValue", outParams, null);
-                var name = results;
+                outParams.Dispose();
+                using var name = results;
                 outParams = reg.GetMethodParameters("GetStringValue");
                 outParams["hDefKey"] = 2147483650;
                 outParams["sSubKeyName"] = $@"{subKeyName}\{key}";
                 outParams["sValueName"] = @"DisplayVersion";
                 results = reg.InvokeMethod("GetStringValue", outParams, null);
-                var version = results;
+                outParams.Dispose();
+                using var version = results;
                 // The ignore match is a case-sensitive substring test on the display name.
                 if (!string.IsNullOrWhiteSpace(name?.Properties["sValue"].Value as string) && (ignore == null || !ignore.Any(c => (name.Properties["sValue"].Value as string)?.Contains(c) ?? false)))
                 {
@@ -503,7 +513,13 @@ namespace GartaTro.AssetType.Wmi.Connector
                         {
                             cancellationToken.ThrowIfCancellationRequested();
                             // Only the first host resource path of each allocation is checked.
-                            var hostResource = ((string[])storageAllocation["HostResource"])[0];
+                            var hostResources = storageAllocation["HostResource"] as string[];
+                            if (hostResources == null || hostResources.Length == 0)
+                            {
+                                continue;
+                            }
+
+                            var hostResource = hostResources[0];
                             // The image management service is looked up again for every disk, not
                             // once per call.
                             using (ManagementObject imageManagementService = WmiUtilities.GetImageManagementService(scopedConn))

@@ -23,8 +23,9 @@ namespace GartaTro.AssetType.Wmi.Utilities
             // and throws when there is none.
             using (var system = new ManagementClass("Msvm_VirtualSystemManagementService")
                 {Scope = scope})
+            using (ManagementObjectCollection instances = system.GetInstances())
             {
-                return GetFirstObjectFromCollection(system.GetInstances());
+                return GetFirstObjectFromCollection(instances);
             }
         }
 
@@ -149,8 +150,9 @@ namespace GartaTro.AssetType.Wmi.Utilities
         {
             using (var managementClass = new ManagementClass("Msvm_ImageManagementService")
                 {Scope = scope})
+            using (ManagementObjectCollection instances = managementClass.GetInstances())
             {
-                return GetFirstObjectFromCollection(managementClass.GetInstances());
+                return GetFirstObjectFromCollection(instances);
             }
         }
 

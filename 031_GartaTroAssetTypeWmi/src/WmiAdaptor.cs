@@ -82,9 +82,9 @@ namespace GartaTro.AssetType.Wmi
         private async Task<JObject> GatherVmInfoAsync(IProgress<IProgressDetails> progressReport, CancellationToken cancellationToken)
         {
             JObject res = new JObject();
-            // Two steps are declared, but a third NextStepProgress call is made when virtual
-            // machines exist; the handler is given a count of 2 regardless.
-            StepProgressHandler progress = new StepProgressHandler(progressReport, 2, Trace);
+            // Three steps are declared; the third NextStepProgress call is made only when virtual
+            // machines exist.
+            StepProgressHandler progress = new StepProgressHandler(progressReport, 3, Trace);
             res.Add("HostingComputerSystems",
                 await Connector.Query(VirtualizationV2Scope,
                     "SELECT * FROM Msvm_ComputerSystem WHERE Description = 'Microsoft Hosting Computer System'",
@@ -136,9 +136,9 @@ namespace GartaTro.AssetType.Wmi
                 return res;
             }
 
-            // Three progress steps are reserved per VM, although a VM that completes issues four
-            // NextStepProgress calls and a skipped VM issues fewer.
-            StepProgressHandler progress = new StepProgressHandler(progressReport, vms.Length * 3, Trace);
+            // Four progress steps are reserved per VM, matching the four NextStepProgress calls of
+            // a VM that completes; a skipped VM issues fewer.
+            StepProgressHandler progress = new StepProgressHandler(progressReport, vms.Length * 4, Trace);
             // Summary information identifiers requested for every VM, passed unchanged to the
             // connector.
             uint[] requestedInformation =

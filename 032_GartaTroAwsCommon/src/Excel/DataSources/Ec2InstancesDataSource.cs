@@ -70,7 +70,7 @@ namespace GartaTro.Aws.Common.Excel.DataSources
             long? diskSize = awInstance.DiskUsed.Sum(x => x.SizeInBytes);
             if (diskSize.HasValue && diskSize > 0)
             {
-                return UnitConverter.Convert(awInstance.DiskUsed.Sum(x => x.SizeInBytes.Value), Metric.B, Metric.MiB).ToString();
+                return UnitConverter.Convert(diskSize.Value, Metric.B, Metric.MiB).ToString();
             }
 
             return "N/A";

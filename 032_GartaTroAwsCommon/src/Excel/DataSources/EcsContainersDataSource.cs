@@ -26,9 +26,9 @@ namespace GartaTro.Aws.Common.Excel.DataSources
 
             foreach (var task in clusters.SelectMany(cluster => cluster.Tasks))
             {
-                // Containers is not null-checked per task here; the cluster filter only guarantees
+                // Containers is null-checked per task here, as the cluster filter only guarantees
                 // one task per cluster has containers.
-                if (task.Containers.Any())
+                if (task.Containers != null && task.Containers.Any())
                 {
                     foreach (var container in task.Containers)
                     {
@@ -42,7 +42,7 @@ namespace GartaTro.Aws.Common.Excel.DataSources
                             // The container's first network interface is matched to a task
                             // attachment by id; no interface or no match leaves the network
                             // columns empty.
-                            var attachment = task.Attachments
+                            var attachment = task.Attachments?
                                 .FirstOrDefault(f => f.Id.Equals(container.NetworkInterfaces
                                     .FirstOrDefault()?.AttachmentId));
 

@@ -18,7 +18,7 @@ namespace GartaTro.Aws.Common.Excel.DataSources
 
             // Null-conditional chain yields null when any level is missing, so an empty inventory
             // gives an empty list rather than throwing.
-            IEnumerable<GartaTro.Aws.Common.Models.Ecs.EcsTask> tasks = awsRoot?.Resources?.Ecs?.Clusters?.SelectMany(x => x.Tasks);
+            IEnumerable<GartaTro.Aws.Common.Models.Ecs.EcsTask> tasks = awsRoot?.Resources?.Ecs?.Clusters?.Where(x => x.Tasks != null).SelectMany(x => x.Tasks);
             if (tasks != null)
             {
                 foreach (var task in tasks)
@@ -55,7 +55,7 @@ namespace GartaTro.Aws.Common.Excel.DataSources
                     {
                         // Details from every attachment are flattened together, so a key present
                         // in several attachments resolves to its first occurrence.
-                        IEnumerable<KeyValuePair<string, string>> kvps = task.Attachments.SelectMany(x => x.Details);
+                        IEnumerable<KeyValuePair<string, string>> kvps = task.Attachments.Where(x => x.Details != null).SelectMany(x => x.Details);
                         if (kvps != null && kvps.Any())
                         {
                             ecsTask.SubnetId = TryGetKvpValue(kvps, "subnetId");

@@ -106,7 +106,7 @@ namespace GartaTro.Azure.Common.Excel.DataSources
                 // Pairs are kept only for machines present in the dictionary, so the lookup by key
                 // further down always finds an entry.
                 var virtualMachineLoadBalancerPools = virtualMachinesWithlbBackendPool
-                    .Where(v => virtualMachines.ContainsKey(v.vmId.ToLower()))
+                    .Where(v => virtualMachines != null && virtualMachines.ContainsKey(v.vmId.ToLower()))
                     .SelectMany(o => o.ipConfigs.Select(con => new { vmId = o.vmId, pools = con.LoadBalancerBackendAddressPools }))
                     .SelectMany(z => z.pools.Select(p => new { poolId = p.Id, vmId = z.vmId }));
 
@@ -136,12 +136,14 @@ namespace GartaTro.Azure.Common.Excel.DataSources
                                     interfaceIpConfig.LoadBalancerBackendAddressPools
                                         .Select(loadBalancerPool => loadBalancerPool.Id).Intersect(loadBalancerBackendPoolIds).Any()))))
                 .SelectMany(scaleSet => scaleSet.VirtualMachines)
+                .Where(vm => vm.NetworkProfileConfiguration?.NetworkInterfaceConfigurations != null)
                 .Select(vm => new { vmId = vm.Id, networkInterfaceConfigurations = vm.NetworkProfileConfiguration.NetworkInterfaceConfigurations});
 
             // The result maps pool id to scale-set machine id. A machine reached through several
             // IP configurations in one pool appears once for each, and so gets one row for each.
             var virtualMachineScaleSetVmLoadBalancerPools = virtualMachineScaleSetsWithlbBackendPool
                 .SelectMany(x => x.networkInterfaceConfigurations
+                    .Where(conf => conf.IpConfigurations != null)
                     .Select(conf => new { vmId = x.vmId, ipConfigurations = conf.IpConfigurations }))
                 .SelectMany(y => y.ipConfigurations.Where(conf => conf.LoadBalancerBackendAddressPools != null)
                     .Select(o => new { vmId = y.vmId, loadBalancerBackendAddressPools = o.LoadBalancerBackendAddressPools }))

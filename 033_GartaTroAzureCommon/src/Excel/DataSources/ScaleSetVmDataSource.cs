@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using GartaTro.Azure.Common.Excel.Interfaces;
@@ -16,15 +17,21 @@ namespace GartaTro.Azure.Common.Excel.DataSources
             var vmss = new List<ScaleSetVm>();
             var vnets = azureRoot.Resources.VirtualNetworks;
 
+            if (azureRoot.Resources.VirtualMachineScaleSets == null)
+                return vmss;
+
             foreach (var resource in azureRoot.Resources.VirtualMachineScaleSets)
             {
+                if (resource.VirtualMachines == null)
+                    continue;
+
                 foreach (var vm in resource.VirtualMachines)
                 {
                     var source = vm.StorageProfile?.ImageReference;
                     // Only the first interface and the first IP configuration of the first
                     // interface configuration are reported.
                     var networkInterfaceId = vm.NetworkProfile?.NetworkInterfaces[0]?.Id;
-                    var subnetId = vm.NetworkProfileConfiguration.NetworkInterfaceConfigurations[0].IpConfigurations[0].Subnet.Id;
+                    var subnetId = vm.NetworkProfileConfiguration?.NetworkInterfaceConfigurations?.FirstOrDefault()?.IpConfigurations?.FirstOrDefault()?.Subnet?.Id;
 
                     // ExactVersion is used here, while the scale set sheet uses Version; a blank
                     // URN collapses to empty as there.
@@ -48,8 +55,8 @@ namespace GartaTro.Azure.Common.Excel.DataSources
                         ScaleSetName = resource.Name,
                         SubnetId = subnetId,
                         SubnetName = subnetId?.Substring(subnetId.LastIndexOf("/") + 1),
-                        VirtualNetworkId = vnets.FirstOrDefault(vn => vn.Subnets.Any(sn => sn.Id == subnetId))?.Id,
-                        VirtualNetworkName = vnets.FirstOrDefault(vn => vn.Subnets.Any(sn => sn.Id == subnetId))?.Name,
+                        VirtualNetworkId = vnets?.FirstOrDefault(vn => vn.Subnets?.Any(sn => string.Equals(sn.Id, subnetId, StringComparison.OrdinalIgnoreCase)) == true)?.Id,
+                        VirtualNetworkName = vnets?.FirstOrDefault(vn => vn.Subnets?.Any(sn => string.Equals(sn.Id, subnetId, StringComparison.OrdinalIgnoreCase)) == true)?.Name,
                         vmId = vm.VmId
                     });
                 }

@@ -226,5 +226,18 @@ namespace GartaTro.AssetType.Azure.Tests
                 AzureCollectionFixture.Config(AzureCollectionFixture.RefusingTenant, "wrong-secret"), new Progress<double>(), CancellationToken.None));
             Assert.Equal("Authentication Failed", error.Title);
         }
+
+        [Fact]
+        public void SqlDatabaseSheet_TakesTheServerWhoseWholeIdPrefixesTheDatabase()
+        {
+            var ids = "/subscriptions/sub-1/resourceGroups/rg/providers/Microsoft.Sql/servers/";
+            var root = new GartaTro.Azure.Common.Models.AzureRoot { Resources = new GartaTro.Azure.Common.Models.Resources { Databases = new GartaTro.Azure.Common.Models.DatabasesAndServers
+            {
+                Servers = new[] { new GartaTro.Azure.Common.Models.Server { Id = ids + "sql1", Name = "sql1" }, new GartaTro.Azure.Common.Models.Server { Id = ids + "sql10", Name = "sql10" } },
+                Databases = new[] { new GartaTro.Azure.Common.Models.Database { Id = ids + "sql10/databases/orders", Name = "orders" } }
+            } } };
+
+            Assert.Equal("sql10", Assert.Single(new GartaTro.Azure.Common.Excel.DataSources.SqlDatabaseDataSource().GetRows(root)).ServerName);
+        }
     }
 }

@@ -24,10 +24,10 @@ namespace GartaTro.Azure.Common.Excel.DataSources
 
             foreach (var database in databases)
             {
-                // A database id begins with its server's id, so the first server whose id is a
-                // prefix is taken; servers are in id order, so of two prefix matches the shorter
-                // id wins.
-                var server = servers?.FirstOrDefault(s => database.Id.StartsWith(s.Id, StringComparison.InvariantCulture));
+                // A database id begins with its server's id and a path separator, so the first server
+                // whose id followed by '/' is a prefix is taken; servers are in id order, so of two
+                // prefix matches the shorter id wins.
+                var server = servers?.FirstOrDefault(s => database.Id.StartsWith(s.Id + "/", StringComparison.InvariantCulture));
 
                 // Server columns stay null when no server id matches.
                 rows.Add(new SqlDatabase

@@ -34,7 +34,7 @@ namespace GartaTro.Azure.Common.Excel.DataSources
         private IEnumerable<string> GetUnattachedDiskIds(AzureRoot azureRoot)
         {
             var attachedDiskIds = GetAttachedDiskIds(azureRoot);
-            var allDiskIds = azureRoot.Resources.Disks.Select(disk => disk.Id.ToLower());
+            var allDiskIds = azureRoot.Resources.Disks?.Select(disk => disk.Id.ToLower()) ?? Enumerable.Empty<string>();
             return allDiskIds.Except(attachedDiskIds ?? Enumerable.Empty<string>());
         }
 

@@ -33,8 +33,7 @@ namespace GartaTro.Collector.Rubrik.Models
         public abstract void CollectEndpoints();
 
         /// <summary>
-        /// The folder is created if missing. Every file written serializes this whole object, so
-        /// each section's file contains all public properties.
+        /// The folder is created if missing. Every file written serializes its own section's value.
         /// </summary>
         public void WriteJson(string folderName)
         {
@@ -51,11 +50,11 @@ namespace GartaTro.Collector.Rubrik.Models
             {
                 var listName = ResourceType.Key + "-" + endpoint.Key + ".json";
                 var pathToWrite = Path.Combine(folderName, listName);
-                SerializeAndWriteJson(pathToWrite);
+                SerializeAndWriteJson(pathToWrite, endpoint.Value);
             }
         }
 
-        private void SerializeAndWriteJson(string filePath)
+        private void SerializeAndWriteJson(string filePath, object value)
         {
             JsonSerializer serializer = new JsonSerializer();
             // CreateText overwrites any existing file of the same name.
@@ -63,7 +62,7 @@ namespace GartaTro.Collector.Rubrik.Models
             using (JsonTextWriter writer = new JsonTextWriter(sw))
             {
                 writer.Formatting = Formatting.Indented;
-                serializer.Serialize(writer, this);
+                serializer.Serialize(writer, value);
             }
         }
     }

@@ -81,6 +81,10 @@ namespace GartaTro.Collector.Rubrik
                 if (!response.IsSuccessStatusCode)
                 {
                     logger.Log(LogLevel.Error, "Failed POST " + authorizationUrl + " with status code " + (int)response.StatusCode + " - " + response.ReasonPhrase + " - " + $"Response Payload: {responsePayload}");
+                    if ((int)response.StatusCode == 422)
+                    {
+                        throw new ConnectorException($"Error UnprocessableEntity: 'Unprocessable Entity' on {authorizationUrl}");
+                    }
                     // This always throws, so the deserialize and header swap below run only on
                     // success.
                     ThrowExceptionForErrorStatusCodes(response.StatusCode);

@@ -8,8 +8,8 @@ using System.Threading.Tasks;
 namespace GartaTro.Collector.Rubrik.Utilities
 {
     /// <summary>
-    /// Parses response bodies with Json.NET. A body of JSON null gives a null result instead of an
-    /// exception.
+    /// Parses response bodies with Json.NET. A body of JSON null gives a null result (an empty page
+    /// for a single paginated response) instead of an exception.
     /// </summary>
     public static class HttpResponseMessageExtensions
     {
@@ -45,6 +45,10 @@ namespace GartaTro.Collector.Rubrik.Utilities
             var commonData = new PaginationResponse();
             var jsonString = await @this.Content.ReadAsStringAsync();
             var data = JsonConvert.DeserializeObject<PaginationResponse>(jsonString);
+            if (data == null)
+            {
+                return commonData;
+            }
             
             commonData.Data.AddRange(data.Data);
             commonData.JobMonitoringInfoList.AddRange(data.JobMonitoringInfoList);

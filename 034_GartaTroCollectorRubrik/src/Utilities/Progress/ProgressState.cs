@@ -47,14 +47,14 @@ namespace GartaTro.Collector.Rubrik.Utilities.Progress
         public string Message { get; set; }
 
         /// <summary>
-        /// This uses integer percent when total is above 2, for example 3 of 4 gives 75 and 1 of 3
+        /// This uses integer percent when total is above 0, for example 3 of 4 gives 75 and 1 of 3
         /// gives 33. Otherwise it returns the total itself.
         /// </summary>
         public double ProgressPercentage
         {
             get
             {
-                return _total > 2 ? _completed * 100 / _total : _total;
+                return _total > 0 ? _completed * 100 / _total : _total;
             }
         }
     }

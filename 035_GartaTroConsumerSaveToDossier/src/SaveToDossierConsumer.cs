@@ -69,8 +69,8 @@ namespace GartaTro.Consumer.SaveToDossier
                 using (var contentStream = await entry.GetContentAsStreamAsync())
                 {
                     // Each matching entry is written to the same file path. The caller's token is
-                    // not passed on here.
-                    await _dossierFileSerializer.SerializeToStreamAsync(filepath, contentStream, CancellationToken.None);
+                    // passed on here.
+                    await _dossierFileSerializer.SerializeToStreamAsync(filepath, contentStream, cancellationToken);
                 }
             }
 

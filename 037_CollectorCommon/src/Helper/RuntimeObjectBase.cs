@@ -6,17 +6,25 @@ namespace Collector.Common.Helper
     public abstract class RuntimeObjectBase : INextRuntimeObject
     {
         /// <summary>
-        /// This counter is shared across all subclasses and is incremented without locking, so
-        /// concurrent construction can repeat an id.
+        /// This counter is shared across all subclasses and is incremented under a lock, so
+        /// concurrent construction gets distinct ids.
         /// </summary>
         private static ulong _instanceCounter = 0;
+        private static readonly object _counterLock = new object();
+        private static ulong NextCounter()
+        {
+            lock (_counterLock)
+            {
+                return ++_instanceCounter;
+            }
+        }
         /// <summary>
         /// A null prefix becomes "obj". For example, ("disk", null) gives "disk.1" and (null, "c")
         /// gives "obj.c.2".
         /// </summary>
         private static string UniqueId(string prefix, string context) => context == null ?
-            $"{prefix ?? "obj"}.{++_instanceCounter}" :
-            $"{prefix ?? "obj"}.{context}.{++_instanceCounter}";
+            $"{prefix ?? "obj"}.{NextCounter()}" :
+            $"{prefix ?? "obj"}.{context}.{NextCounter()}";
 
         protected RuntimeObjectBase(string objectType, string contextName = null)
         {

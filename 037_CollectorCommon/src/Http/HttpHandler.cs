@@ -61,17 +61,19 @@ namespace Collector.Common.Http
         /// </summary>
         public async Task<HttpResponse> PostVerboseAsync(string uri, HttpContent content, SslProtocols sslProtocols = SslProtocols.None)
         {
-            var response = await PostInternalAsync(uri, content, sslProtocols);
-            var streamReader = new StreamReader(response.GetResponseStream());
-            var responseString = await streamReader.ReadToEndAsync();
+            using (var response = await PostInternalAsync(uri, content, sslProtocols))
+            using (var streamReader = new StreamReader(response.GetResponseStream()))
+            {
+                var responseString = await streamReader.ReadToEndAsync();
 
-            HttpResponse httpResponse = new HttpResponse();
-            httpResponse.ContentString = responseString;
-            httpResponse.StatusCode = (int)response.StatusCode;
-            httpResponse.Message = response.StatusDescription;
-            response.Close();
+                HttpResponse httpResponse = new HttpResponse();
+                httpResponse.ContentString = responseString;
+                httpResponse.StatusCode = (int)response.StatusCode;
+                httpResponse.Message = response.StatusDescription;
+                response.Close();
 
-            return httpResponse;
+                return httpResponse;
+            }
         }
 
         public bool IsSuccessStatus(int statusCode)
@@ -81,15 +83,17 @@ namespace Collector.Common.Http
 
         private async Task<string> GetStringInternalAsync(string uri, SslProtocols sslProtocols = SslProtocols.None)
         {
-            var response = await GetInternalAsync(uri, sslProtocols);
-            var responseStream = response.GetResponseStream();
-            var streamReader = new StreamReader(responseStream);
-            var responseString = await streamReader.ReadToEndAsync();
-            streamReader.Close();
-            responseStream.Close();
-            response.Close();
+            using (var response = await GetInternalAsync(uri, sslProtocols))
+            using (var responseStream = response.GetResponseStream())
+            using (var streamReader = new StreamReader(responseStream))
+            {
+                var responseString = await streamReader.ReadToEndAsync();
+                streamReader.Close();
+                responseStream.Close();
+                response.Close();
 
-            return responseString;
+                return responseString;
+            }
         }
 
         private async Task<Stream> GetStreamInternalAsync(string uri, SslProtocols sslProtocols = SslProtocols.None)

@@ -71,8 +71,8 @@ namespace Collector.Common.Progress
 
 
             if (!(obj2 is IProgressDetails p2)) return false;
-            // The percentage tolerance is 1e-5. GetHashCode hashes the exact double, so two values
-            // inside the tolerance can be Equal but hash differently.
+            // The percentage tolerance is 1e-5. GetHashCode leaves the percentage out, so two values
+            // inside the tolerance that are Equal also hash alike.
             return Source == p2.Source && Message == p2.Message && Math.Abs(ProgressPercentage - p2.ProgressPercentage) < 0.00001;
         }
 
@@ -87,7 +87,7 @@ namespace Collector.Common.Progress
 
         public override int GetHashCode()
         {
-            return (Source?.GetHashCode() ?? 0) ^ (Message?.GetHashCode() ?? 0) ^ ProgressPercentage.GetHashCode();
+            return (Source?.GetHashCode() ?? 0) ^ (Message?.GetHashCode() ?? 0);
         }
 
         public  static bool operator !=(ProgressDetails obj1, ProgressDetails obj2)

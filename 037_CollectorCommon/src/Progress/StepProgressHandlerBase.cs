@@ -101,6 +101,8 @@ namespace Collector.Common.Progress
 
         public StepProgress NextStep(string message)
         {
+            int step;
+            double startPercentage;
             lock( _concurrencyLock ) { 
                 // The first call claims step 0 and does not increment, so a constructor call and
                 // the first NextStep do not both advance.
@@ -131,11 +133,13 @@ namespace Collector.Common.Progress
                 }
 
                 _stepMessage = message;
+                step = CurrentStep;
+                startPercentage = step * StepSlice;
             }
-            // This is reported at the start of the slice, outside the lock. CurrentStep may
-            // already have changed if another thread is calling NextStep.
-            Report(message, CurrentStep * StepSlice);
-            return new StepProgress(InnerProgressReport, CurrentStep);
+            // This is reported at the start of the slice, outside the lock. The step and its
+            // start percentage are taken inside the lock.
+            Report(message, startPercentage);
+            return new StepProgress(InnerProgressReport, step);
         }
 
         public StepProgress NextStep()

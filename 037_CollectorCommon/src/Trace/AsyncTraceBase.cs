@@ -115,9 +115,8 @@ namespace Collector.Common.Trace
         private void LogThreadProc()
         {
             foreach( var e in _logEntriesQueue.GetConsumingEnumerable(_cancellationToken.Token) ) {
-                // The task is not awaited, so writes can overlap, and an exception thrown by
-                // WriteOutput is not observed here.
-                WriteOutput( e.Line );
+                // Each write completes before the next entry is taken, so lines keep their order.
+                WriteOutput( e.Line ).Wait();
                 // Flush runs only when the queue is empty, so a burst of entries is flushed once.
                 if( _logEntriesQueue.Count == 0 ) {
                     Flush().Wait();
@@ -163,10 +162,13 @@ namespace Collector.Common.Trace
                 }
             }
 
-            // Entries arriving after Dispose are dropped. Add can still throw if CompleteAdding
-            // runs between this check and the Add call.
+            // Entries arriving after Dispose are dropped, including when CompleteAdding runs
+            // between this check and the Add call.
             if( !_logEntriesQueue.IsAddingCompleted ) {
-                _logEntriesQueue.Add(new LogEntry(LogLevelToString(level), msg, parameters));
+                try {
+                    _logEntriesQueue.Add(new LogEntry(LogLevelToString(level), msg, parameters));
+                } catch( InvalidOperationException ) {
+                }
             }
         }
 

@@ -79,6 +79,7 @@ namespace Collector.Common.Trace
                 // 29 bytes; the next write opens a new file.
                 if ((_currentFile != null) && (_currentFile.Length < MaxFileSize))
                     return _currentFile;
+                Close();
                 const int ostrich = 10;
                 int i;
                 // Up to 11 attempts (i from 0 to 10). CreateNew fails if the file appeared after

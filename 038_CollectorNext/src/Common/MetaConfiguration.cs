@@ -47,10 +47,10 @@ namespace Collector.Next.Common
 			IsOemRestricted = metaData.ContainsKey("IsOemRestricted") && (bool)metaData["IsOemRestricted"];
 			IsUnregisteredUser = metaData.ContainsKey("IsUnregisteredUser") && (bool)metaData["IsUnregisteredUser"];
 
-			// A single Feature element is not an array after conversion, so it is skipped here.
-			if (metaData.ContainsKey("Feature") && metaData["Feature"].Type == JTokenType.Array)
+			// A single Feature element is an object after conversion, so it is wrapped in an array here.
+			if (metaData.ContainsKey("Feature") && (metaData["Feature"].Type == JTokenType.Array || metaData["Feature"].Type == JTokenType.Object))
 			{
-				foreach (JObject array in (JArray)metaData["Feature"])
+				foreach (JObject array in metaData["Feature"].Type == JTokenType.Array ? (JArray)metaData["Feature"] : new JArray(metaData["Feature"]))
 				{
 					if (array.ContainsKey("@name"))
 					{

@@ -21,11 +21,11 @@ namespace Collector.Next.CredentialManagement
             _secretsVault = secretsVault;
             SecretsContext = secretsContext;
             // The input is either "user" or "user:guid", the same shape as VaultSecretId. Without
-            // a guid part a fresh Id is kept. A non-GUID second part makes Guid.Parse throw, and
-            // anything after a second ':' is ignored.
-            var parts = usernameOrSecretId.Split(':');
-            UserName = parts[0];
-            if (parts.Length > 1) Id = Guid.Parse(parts[1]);
+            // a guid part a fresh Id is kept. A non-GUID last part makes Guid.Parse throw, and
+            // the user name is everything before the last ':'.
+            var separator = usernameOrSecretId.LastIndexOf(':');
+            UserName = separator < 0 ? usernameOrSecretId : usernameOrSecretId.Substring(0, separator);
+            if (separator >= 0) Id = Guid.Parse(usernameOrSecretId.Substring(separator + 1));
         }
 
         public Credential(ISecretsVault secretsVault, string secretsContext, string userName, Guid credentialId)

@@ -107,8 +107,8 @@ namespace Collector.Next.DataStorage
 
         public override Task<System.Collections.Generic.IEnumerable<string>> GetContexts()
         {
-            // Returns full directory paths, not the bare context names the other stores use.
-            return Task.Run(() => Directory.EnumerateDirectories(StorageDirectory));
+            // Returns the bare context names, as the other stores do.
+            return Task.Run(() => Directory.EnumerateDirectories(StorageDirectory).Select(Path.GetFileName));
         }
     }
 }

@@ -68,9 +68,9 @@ namespace Collector.Next.Manifest
 
         public ICollectorSessionInformation Session { get; }
 
-        public uint Count => (uint) _entries.Count;
+        public uint Count { get { lock (_concurrentAdd) return (uint) _entries.Count; } }
 
-        public IEnumerable<IManifestEntryConsumable> Entries => _entries;
+        public IEnumerable<IManifestEntryConsumable> Entries { get { lock (_concurrentAdd) return _entries.ToList(); } }
 
         public JObject Settings { get; }
 

@@ -208,9 +208,11 @@ namespace Collector.Next.Manifest
             Trace.Debug("Saving content to: " + targetFilePath);
 
             // GetDirectoryName returns null for a root path, so "." is used instead.
-            // FileMode.Create truncates an existing file whatever the SaveOption says.
+            // Overwrite truncates an existing file, Append writes after its end, and None never
+            // replaces it.
             Directory.CreateDirectory(Path.GetDirectoryName(targetFilePath) ?? ".");
-            using (var destinationStream = new FileStream(targetFilePath, FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.Asynchronous | FileOptions.SequentialScan))
+            var fileMode = option == SaveOption.Overwrite ? FileMode.Create : option == SaveOption.Append ? FileMode.Append : FileMode.CreateNew;
+            using (var destinationStream = new FileStream(targetFilePath, fileMode, FileAccess.Write, FileShare.None, 4096, FileOptions.Asynchronous | FileOptions.SequentialScan))
             using (var content = await GetContentAsStreamAsync())
             {
 

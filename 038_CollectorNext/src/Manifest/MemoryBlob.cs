@@ -62,20 +62,29 @@ namespace Collector.Next.Manifest
                 content.Seek(0, SeekOrigin.Begin);
             }
 
-            // A single ReadAsync call may return fewer bytes than requested, leaving the tail of
-            // the buffer zeroed.
-            await content.ReadAsync(newContent, 0, (int)content.Length);
+            // A single ReadAsync call may return fewer bytes than requested, so keep reading until
+            // the buffer is full or the stream ends.
+            var total = 0;
+            while (total < newContent.Length)
+            {
+                var read = await content.ReadAsync(newContent, total, newContent.Length - total);
+                if (read == 0)
+                {
+                    break;
+                }
+                total += read;
+            }
 
             await AddContent(newContent);
         }
 
         public override Task AddContent(byte[] content)
         {
-            // The first add keeps a reference to the caller's array, so later changes the caller
-            // makes to it show up in the blob.
+            // The first add copies the caller's array, so later changes the caller
+            // makes to it do not show up in the blob.
             if (_content.Length == 0)
             {
-                _content = content;
+                _content = (byte[])content.Clone();
             }
             else
             {

@@ -226,6 +226,8 @@ namespace Collector.Next.ManifestConsumer
             {
                 //When commitoptions type not in contract only JObject-Consumers shall do fallback.
                 if (ConsumerType?.ContractSchema != null && ConsumerType?.ContractSchema?.CommitOptionsType != typeof(JObject)) throw;
+                // The fallback needs a legacy Commit override; the base Commit would lead back here.
+                if (GetType().GetMethod(nameof(Commit), new[] { typeof(IProgress<double>), typeof(CancellationToken), typeof(JObject) })?.DeclaringType == typeof(ManifestConsumerBase)) throw;
 
                 Trace.Debug("New pattern Method not found. Fallback to Legacy Commit");
                 var stepProg = new StepProgressHandler(progress, 1, Trace);

@@ -41,14 +41,29 @@ namespace Collector.Next.Orchestrator
 
             {
                 JToken metaFile;
+                string metaPath = null;
                 // "Parameters" is checked before the top level. It must already exist, which is
                 // why InitConfig runs AddCommandlineParams first.
                 if (((JObject)config["Parameters"]).TryGetValue("metafile", StringComparison.InvariantCultureIgnoreCase, out metaFile) ||
                     config.TryGetValue("metafile", StringComparison.InvariantCultureIgnoreCase, out metaFile))
                 {
-                    IMetaConfiguration json = new MetaConfiguration(File.ReadAllText((string)metaFile));
-                    // Merge overlays the meta values onto config.
-                    config.Merge(JObject.FromObject(json));
+                    metaPath = (string)metaFile;
+                }
+                else if (File.Exists(metaFileLocation))
+                {
+                    metaPath = metaFileLocation;
+                }
+                if (metaPath != null)
+                {
+                    IMetaConfiguration json = new MetaConfiguration(File.ReadAllText(metaPath));
+                    // Only keys missing from config are added; existing keys keep their values.
+                    foreach (var prop in JObject.FromObject(json).Properties())
+                    {
+                        if (!config.ContainsKey(prop.Name))
+                        {
+                            config[prop.Name] = prop.Value;
+                        }
+                    }
                 }
             }
         }

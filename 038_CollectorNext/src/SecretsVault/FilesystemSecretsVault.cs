@@ -102,11 +102,11 @@ namespace Collector.Next.SecretsVault
             if (!idArray.Any()) return secrets;
 
             Dictionary<string, Secret> data = await GetSecrets(context);
+            if (data == null) return secrets;
 
             foreach (var id in idArray)
             {
-                // Assumes the context file exists; a null dictionary from LoadObject would throw
-                // here.
+                // A missing context file has already returned an empty result above.
                 if (data.TryGetValue(id, out Secret secret))
                 {
                     secrets[id] = secret.SecretValue;

@@ -146,15 +146,18 @@ namespace Collector.Next.Session
             // This follows the same replacement rule as asset types. A clash on either Id or Name
             // removes the earlier consumer type, and two separate matches make SingleOrDefault
             // throw.
-            var existing = _manifestConsumerTypes.SingleOrDefault(r => r.Id == consumerType.Id || r.Name == consumerType.Name);
-            if (existing != null)
+            lock (_manifestConsumerTypes)
             {
-                Log.Warn($"Conflicting consumer type while registering {consumerType.Id} - previous one is being removed");
-                _manifestConsumerTypes.Remove(existing);
-            }
+                var existing = _manifestConsumerTypes.SingleOrDefault(r => r.Id == consumerType.Id || r.Name == consumerType.Name);
+                if (existing != null)
+                {
+                    Log.Warn($"Conflicting consumer type while registering {consumerType.Id} - previous one is being removed");
+                    _manifestConsumerTypes.Remove(existing);
+                }
 
-            Log.Debug($"Adding manifest consumer type {consumerType.Id}");
-            _manifestConsumerTypes.Add(consumerType);
+                Log.Debug($"Adding manifest consumer type {consumerType.Id}");
+                _manifestConsumerTypes.Add(consumerType);
+            }
         }
 
         /// <summary>
@@ -278,7 +281,10 @@ namespace Collector.Next.Session
             }
 
             // Unlike asset types, this list is returned without filtering on an Enabled flag.
-            return _manifestConsumerTypes;
+            lock (_manifestConsumerTypes)
+            {
+                return _manifestConsumerTypes.ToList();
+            }
         }
 
         public IEnumerable<IManifestConsumerTypeInformation> ManifestConsumerTypes => GetAllEnabledConsumerTypes();
@@ -355,30 +361,22 @@ namespace Collector.Next.Session
             }
             else
             {
-                // DefaultSettings is process-wide, and JToken.ToObject(Type) reads it to build its
-                // serializer. That is how the SecureString and IP address converters get applied.
-                // The previous settings are restored in the finally block, even when conversion
-                // throws.
-                var serializerSettings = JsonConvert.DefaultSettings;
-                try
+                // A serializer local to this call carries the SecureString and IP address
+                // converters, so the process-wide DefaultSettings are left untouched.
+                var serializerSettings = new JsonSerializerSettings()
                 {
-                    JsonConvert.DefaultSettings = () => new JsonSerializerSettings()
+                    Converters = new List<JsonConverter>()
                     {
-                        Converters = new List<JsonConverter>()
-                        {
-                            new SecureStringConverter(),
-                            new IpAddressConverter(),
-                        },
-                    };
+                        new SecureStringConverter(),
+                        new IpAddressConverter(),
+                    },
+                };
+                {
                     // The JObject is converted to the adaptor's own config class before MakeAsync
                     // is called. A property that cannot be converted throws here, before any
                     // connection is attempted.
-                    var jtype = config.ToObject(assetType.ContractSchema?.ConfigClass);
+                    var jtype = config.ToObject(assetType.ContractSchema?.ConfigClass, JsonSerializer.Create(serializerSettings));
                     return assetType.MakeAsync<object>(jtype, progressInternal.NextStepProgress(), cancellationToken);
-                }
-                finally
-                {
-                    JsonConvert.DefaultSettings = serializerSettings;
                 }
             }
         }

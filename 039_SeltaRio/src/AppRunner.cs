@@ -359,8 +359,8 @@ namespace SeltaRio
 
         private static void CheckCurrentDirectory()
         {
-            // This is an exact, case-sensitive comparison of the path string.
-            if (Environment.CurrentDirectory == @"C:\Windows\System32")
+            // This is an exact, case-insensitive comparison of the path string.
+            if (string.Equals(Environment.CurrentDirectory, @"C:\Windows\System32", StringComparison.OrdinalIgnoreCase))
             {
                 DisplayErrorMessage("Unable to run properly", "Please select a working directory...");
 
@@ -675,7 +675,7 @@ namespace SeltaRio
             {
                 // Off the UI thread, the caller blocks until the queued action finishes. The
                 // finally block makes sure the wait is released even when the action throws.
-                AutoResetEvent wait = new AutoResetEvent(false);
+                using AutoResetEvent wait = new AutoResetEvent(false);
                 BeginInvoke(new Action(
                     () =>
                 {
@@ -716,6 +716,8 @@ namespace SeltaRio
                 var message = "The GartaTro collector has encountered an error.";
                 var title = "Error";
 
+                Invoke(new Action(() =>
+                {
                 try
                 {
                     string failFastMessage = "The GartaTro collector has encountered a Fatal Error";
@@ -735,6 +737,7 @@ namespace SeltaRio
                 }
 
                 ShutdownApplication(ExitCodes.UNHANDLED_EXCEPTION);
+                }));
             }
         }
 
@@ -890,18 +893,17 @@ namespace SeltaRio
                 int lastIndex = copy.LastIndexOf('.');
                 string name = copy.Substring(0, lastIndex);
 
-                // Tries up to 500 numbered names ending in "_0" to "_499". If every one exists,
-                // the last candidate is used even though it already exists. The first name is
-                // checked against the current directory, and the numbered candidates are built in
-                // the application folder.
-                for (int i = 0; i < 500; i++)
+                // Tries numbered names ending in "_0", "_1" and so on until one does not exist.
+                // The first name and the numbered candidates are all resolved against the current
+                // directory.
+                for (int i = 0; ; i++)
                 {
                     if (!File.Exists(copy))
                     {
                         break;
                     }
 
-                    copy = Path.Combine(appPath, String.Format("{0}_{1}.siokit", name, i));
+                    copy = String.Format("{0}_{1}.siokit", name, i);
                 }
 
                 _targetManager.BeginCreatingSiokitPackageFile(copy);

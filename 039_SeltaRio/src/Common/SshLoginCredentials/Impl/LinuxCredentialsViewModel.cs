@@ -185,10 +185,10 @@ namespace SeltaRio.Common.SshLoginCredentials.Impl
 
             // Each field change asks WPF to re-query CanExecute, which is how Next becomes enabled
             // as typing fills the required fields.
-            UserName.PropertyChanged += delegate { CommandManager.InvalidateRequerySuggested(); };
+            UserName.PropertyChanged += delegate { UsernameText = UserName.Value ?? string.Empty; CommandManager.InvalidateRequerySuggested(); };
             Password.PropertyChanged += delegate { CommandManager.InvalidateRequerySuggested(); };
             SudoPassword.PropertyChanged += delegate { CommandManager.InvalidateRequerySuggested(); };
-            SuUserName.PropertyChanged += delegate { CommandManager.InvalidateRequerySuggested(); };
+            SuUserName.PropertyChanged += delegate { SuperUserUsernameText = SuUserName.Value ?? string.Empty; CommandManager.InvalidateRequerySuggested(); };
             SuperUserPassword.PropertyChanged += delegate { CommandManager.InvalidateRequerySuggested(); };
 
             SudoEnabled = true;

@@ -46,9 +46,9 @@ namespace SeltaRio.Common.SshLoginCredentials.Impl
                 var sshCredsViewModel = new SshLoginCredentialsViewModel(targetDisplayName, username, cachedPassword, defaultElevationMethod, sslVerificationState);
                 if (!string.IsNullOrEmpty(elevationMethod))
                 {
-                    // The caller's string replaces the lower-cased name the constructor stored and
-                    // keeps the caller's casing.
-                    sshCredsViewModel.ElevationMethod = elevationMethod;
+                    // The caller's string, lower-cased, replaces the lower-cased name the
+                    // constructor stored.
+                    sshCredsViewModel.ElevationMethod = elevationMethod.ToLower();
                     // The su credentials are copied only for su, compared case-insensitively; for
                     // sudo they stay unset.
                     if (elevationMethod.ToLower() == "su")

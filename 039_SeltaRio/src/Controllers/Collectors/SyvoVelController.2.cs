@@ -46,6 +46,7 @@ namespace SeltaRio.Controllers.Collectors
         /// collection callback checks it and then finishes the run.
         /// </summary>
         private ProgressStatus _progressStatus;
+        private readonly object _completionLock = new object();
 
         public override CollectionType AssetType => CollectionType.SyvoVel;
 
@@ -206,8 +207,8 @@ namespace SeltaRio.Controllers.Collectors
                     // already required FilePath.
                     var filePath = _stateManager.Contains<string>("FilePath") ? Path.Combine(_stateManager.Get<string>("FilePath"), fileName) : fileName;
                     var target2Payload = JsonConvert.SerializeObject(new { Method = "setSiokitFileName", Message = new { FileName = filePath } });
-                    // Sent to the target manager and to the SQL service separately, so that both
-                    // see the same file name.
+                    // The target manager gets the full path; the SQL service gets only the name,
+                    // which it builds into its own kit name in the application folder.
                     _targetManager.DoTarget2GenericMethod(null, target2Payload);
                     _sqlIntegrationService.SetSiokitFileName(fileName);
                 }
@@ -237,9 +238,12 @@ namespace SeltaRio.Controllers.Collectors
             {
                 // Finishes the run only if the capture had already reported completion while
                 // collections were still running.
-                if (_progressStatus == ProgressStatus.Complete)
+                lock (_completionLock)
                 {
-                    CollectionComplete(ProgressStatus.Complete);
+                    if (_progressStatus == ProgressStatus.Complete)
+                    {
+                        CollectionComplete(ProgressStatus.Complete);
+                    }
                 }
             }, cancellationToken.Token);
         }
@@ -283,14 +287,17 @@ namespace SeltaRio.Controllers.Collectors
                 {
                     // Waits for the SQL workload collections as well as the capture. If they are
                     // still running, completion is deferred to the collection callback.
-                    if (_sqlIntegrationService.AreAllCollectionsFinished)
+                    lock (_completionLock)
                     {
-                        _successController.LoadViewModel();
-                        _collectorRunController.GoNext();
-                    }
-                    else
-                    {
-                        _progressStatus = ProgressStatus.Complete;
+                        if (_sqlIntegrationService.AreAllCollectionsFinished)
+                        {
+                            _successController.LoadViewModel();
+                            _collectorRunController.GoNext();
+                        }
+                        else
+                        {
+                            _progressStatus = ProgressStatus.Complete;
+                        }
                     }
                 }
             }

@@ -92,6 +92,7 @@ namespace SeltaRio.Controllers.Collectors
         /// completion callback checks it to finish the run at that point.
         /// </summary>
         private ProgressStatus _progressStatus;
+        private readonly object _completionLock = new object();
 
         private void InitializeProjectNameController()
         {
@@ -284,7 +285,13 @@ namespace SeltaRio.Controllers.Collectors
                 // When the SQL service invokes this callback, the run is completed only if an
                 // earlier capture completion was deferred. If the capture has not finished yet,
                 // its own CollectionComplete handles the finish.
-                if (_progressStatus == ProgressStatus.Complete) { CollectionComplete(ProgressStatus.Complete); }
+                bool deferred;
+                lock (_completionLock)
+                {
+                    deferred = _progressStatus == ProgressStatus.Complete;
+                    _progressStatus = ProgressStatus.None;
+                }
+                if (deferred) { CollectionComplete(ProgressStatus.Complete); }
             },
                 cancellationTokenSource.Token);
         }
@@ -323,6 +330,8 @@ namespace SeltaRio.Controllers.Collectors
 
             if (status == ProgressStatus.Complete)
             {
+                lock (_completionLock)
+                {
                 if (AppRunner.Settings.OutputOption == CollectorRunOutputOptions.InventoryMode)
                 {
                     _successControllerInventory.LoadViewModel(AppRunner.Settings.OutputOption);
@@ -333,6 +342,7 @@ namespace SeltaRio.Controllers.Collectors
                 }
                 else if (_sqlIntegrationService.AreAllCollectionsFinished)
                 {
+                    _progressStatus = ProgressStatus.None;
                     _successController.LoadViewModel();
                     _collectorRunController.GoNext();
                     return;
@@ -341,6 +351,7 @@ namespace SeltaRio.Controllers.Collectors
                 {
                     _progressStatus = ProgressStatus.Complete;
                     return;
+                }
                 }
             }
         }

@@ -97,9 +97,9 @@ namespace SeltaRio.Controllers.Modals.Workloads
                 }
             };
 
-            // The dialog opens only while the work is still running. Because ShowDialog blocks,
-            // this call returns only after the window closes.
-            if (!workingTask.IsCompleted && !workingTask.IsFaulted && !busy)
+            // The dialog opens even when the work has already ended, so Loaded always reports the
+            // outcome. Because ShowDialog blocks, this call returns only after the window closes.
+            if (!busy)
             {
                 OpenModal();
             }

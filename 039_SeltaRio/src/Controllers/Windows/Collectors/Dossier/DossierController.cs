@@ -195,17 +195,33 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
             //Run it so we can get the manifest consumer chain.
             var stepProgressHandler = new GartaTro.Collector.Common.Progress.StepProgressHandler(onProgress, 3, AppRunner.Trace);             
             // The outer progress is split into three steps: initializing the gather, initializing
-            // the writer and the gather itself. Both factory calls block on .Result until the
+            // the writer and the gather itself. Both factory calls are awaited until the
             // adaptor and consumer exist, and they use the same cancellation token as the gather.
-            var assetAdaptor = AppRunner.CollectorSession.MakeAssetConnectionAsync(config, stepProgressHandler.NextStepProgress("Initializing Gather..."), _service.CancellationToken.Token).Result;
-            var consumer = AppRunner.CollectorSession.MakeManifestConsumerAsync(saveConfig, stepProgressHandler.NextStepProgress("Initializing Writer..."), _service.CancellationToken.Token).Result;
-           
-            // The consumer is kept under "Consumer" so other code sharing the state can reach it.
-            _stateManager.Add("Consumer", consumer);
-            // The service receives the plain path strings taken from the config's Paths.
-            _service.SetPaths(config.Paths.Select(p => p.Path).ToList());
-             
-            await ProceedToGather(assetAdaptor, consumer, stepProgressHandler.NextStepProgress("Begin Gather..."));
+            try
+            {
+                var assetAdaptor = await AppRunner.CollectorSession.MakeAssetConnectionAsync(config, stepProgressHandler.NextStepProgress("Initializing Gather..."), _service.CancellationToken.Token);
+                var consumer = await AppRunner.CollectorSession.MakeManifestConsumerAsync(saveConfig, stepProgressHandler.NextStepProgress("Initializing Writer..."), _service.CancellationToken.Token);
+
+                // The consumer is kept under "Consumer" so other code sharing the state can reach it.
+                _stateManager.Add("Consumer", consumer);
+                // The service receives the plain path strings taken from the config's Paths.
+                _service.SetPaths(config.Paths.Select(p => p.Path).ToList());
+
+                await ProceedToGather(assetAdaptor, consumer, stepProgressHandler.NextStepProgress("Begin Gather..."));
+            }
+            catch (OperationCanceledException)
+            {
+                ScanCleanup();
+                GoInitialStep();
+                return;
+            }
+            catch (Exception ex)
+            {
+                ScanCleanup();
+                SeltaRio.Utility.Handler.MessageModalHandler.ShowError(new Models.MessageDisplaySettings.Settings.ErrorDisplaySettings("Dossier Scan Error", ex) { ShowHelpButton = true });
+                GoInitialStep();
+                return;
+            }
             stepProgressHandler.Complete();
         }
 

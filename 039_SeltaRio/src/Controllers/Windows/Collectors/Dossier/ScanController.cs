@@ -85,15 +85,34 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
             // Three outer steps: initialise gather, initialise writer, then the gather itself.
             var stepper = new StepProgressHandler(progress, 3, AppRunner.Trace);
 
-            // These calls block on .Result on the calling thread, and their exceptions are not
-            // caught by ProceedToGather.
-            var adaptor =
-                AppRunner.CollectorSession.MakeAssetConnectionAsync(config,
-                    stepper.NextStepProgress("Initializing Gather..."), _service.CancellationToken.Token).Result;
+            // These calls are awaited, and their failures are handled here the same way
+            // ProceedToGather handles gather failures.
+            IAssetAdaptor adaptor;
+            IManifestConsumer writer;
+            try
+            {
+                adaptor =
+                    await AppRunner.CollectorSession.MakeAssetConnectionAsync(config,
+                        stepper.NextStepProgress("Initializing Gather..."), _service.CancellationToken.Token);
 
-            var writer =
-                AppRunner.CollectorSession.MakeManifestConsumerAsync(consumerConfig,
-                    stepper.NextStepProgress("Initializing Writer..."), _service.CancellationToken.Token).Result;
+                writer =
+                    await AppRunner.CollectorSession.MakeManifestConsumerAsync(consumerConfig,
+                        stepper.NextStepProgress("Initializing Writer..."), _service.CancellationToken.Token);
+            }
+            catch (OperationCanceledException)
+            {
+                ScanCleanup();
+                GoInitialStep();
+                return;
+            }
+            catch (Exception ex)
+            {
+                ScanCleanup();
+                MessageModalHandler.ShowError(
+                    new ErrorDisplaySettings("Dossier Scan Error", ex) { ShowHelpButton = true });
+                GoInitialStep();
+                return;
+            }
 
             // The writer is stored so other parts of the wizard can reach it through state.
             _stateManager.Add("Consumer", writer);

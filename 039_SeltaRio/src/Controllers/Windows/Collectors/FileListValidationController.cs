@@ -56,7 +56,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
                     {
                         // Total count taken before removal, so the message reads as removed out of
                         // original, e.g. 2 of 5.
-                        int fileRemovalCount = AppRunner.Settings.FolderList[0].FilesInFolderDirectory.Count;
+                        int fileRemovalCount = AppRunner.Settings.FolderList.Sum(f => f.FilesInFolderDirectory.Count);
 
                         // Unlike the extension check, this loop walks every folder in FolderList,
                         // not only the first.
@@ -96,7 +96,7 @@ namespace SeltaRio.Controllers.Windows.Collectors
                     }
                     else
                     {
-                        int fileRemovalCount = AppRunner.Settings.FolderList[0].FilesInFolderDirectory.Count;
+                        int fileRemovalCount = AppRunner.Settings.FolderList.Sum(f => f.FilesInFolderDirectory.Count);
 
                         foreach (FolderAttribs folderAttrib in AppRunner.Settings.FolderList)
                         {

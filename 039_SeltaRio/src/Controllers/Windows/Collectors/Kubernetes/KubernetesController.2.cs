@@ -39,9 +39,9 @@ namespace SeltaRio.Controllers.Windows.Collectors.Kubernetes
 
         protected override void Construct()
         {
-            // This relies on AssetTypeAttribute being the first custom attribute returned. That
-            // order is not guaranteed by reflection.
-            var customAttributes = this.GetType().GetCustomAttributes(true);
+            // Only AssetTypeAttribute instances are requested, so the first one returned is the
+            // asset type attribute.
+            var customAttributes = this.GetType().GetCustomAttributes(typeof(AssetTypeAttribute), true);
             _stateManager.Add("CollectionType", ((AssetTypeAttribute)customAttributes[0]).AssetType);
         }
         public override void StartConnection()

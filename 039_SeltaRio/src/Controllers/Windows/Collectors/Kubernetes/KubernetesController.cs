@@ -244,10 +244,21 @@ namespace SeltaRio.Controllers.Windows.Collectors.Kubernetes
 
             // Runs after every outcome, including a reset. Once ResetCollector has cleared the
             // state, "FilePath" is no longer there and GenerateSiokit writes nothing.
-            await GenerateSiokit();
-            // Restores the cursor and closes any open cancel-confirmation dialog, however the scan
-            // ended.
-            ScanCleanup();
+            try
+            {
+                await GenerateSiokit();
+            }
+            catch (Exception ex)
+            {
+                Utility.Handler.MessageModalHandler.ShowError(new Models.MessageDisplaySettings.Settings.ErrorDisplaySettings("Kubernetes Collection", ex));
+                _tracer.Error("Exception while writing Kubernetes backup file", ex);
+            }
+            finally
+            {
+                // Restores the cursor and closes any open cancel-confirmation dialog, however the scan
+                // ended.
+                ScanCleanup();
+            }
         }
 
         private void ScanCleanup()

@@ -60,8 +60,17 @@ namespace SeltaRio.Controllers.Windows.Collectors.Kubernetes
 
             // This still runs after a failed or cancelled scan. By then state was cleared, so the
             // FilePath check inside normally finds nothing and writes no file.
-            await GenerateSiokit();
-            ScanCleanup();
+            try
+            {
+                await GenerateSiokit();
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                ScanCleanup();
+            }
         }
 
         private void ScanCleanup()

@@ -77,9 +77,9 @@ namespace SeltaRio.Controllers.Windows.Collectors
         #region ICollectorRunProgress Methods
         public void SignalRunCompleted(ProgressStatus status)
         {
-            // Reports None to AppRunner whatever status was passed in, then clears IsCollecting so
+            // Reports the passed status to AppRunner, then clears IsCollecting so
             // another run can start.
-            AppRunner.CollectionDone(ProgressStatus.None);
+            AppRunner.CollectionDone(status);
             AppRunner.IsCollecting = false;
             _service.ProgressNextScreen();
         }

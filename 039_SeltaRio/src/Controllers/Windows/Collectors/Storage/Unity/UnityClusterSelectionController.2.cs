@@ -127,6 +127,11 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
 
                     _progressModalController.ShowProgress(_connectionOptions.Host, _cancellationTokenSource, async proc =>
                     {
+                        _progress.ProgressChanged += (s, e) =>
+                        {
+                            proc.Report(e);
+                        };
+
                  // Targets, adaptor and collection type are stored only when a connection is
                  // returned. If the result is null, the chain still goes on to the completion
                  // callback.
@@ -147,14 +152,9 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
                             _stateManager.Add("CollectionType", collectionType);
 
 
-                // The archive range is asked for before the progress forwarding is attached, so
-                // progress raised during this query is not passed to the modal.
+                // Progress forwarding is attached before the connection, so progress raised
+                // during this query is passed to the modal.
                 await GetArchivesRangeAsync();
-
-                            _progress.ProgressChanged += (s, e) =>
-                            {
-                                proc.Report(e);
-                            };
                         }
                     }, ex =>
                     {
@@ -194,13 +194,11 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
             // 4320 minutes.
             double selectedMinutes = getSelectedMinutes(72, viewModel);
 
-            // In UploadNow mode, entries from 2 to 7 days are appended to the list. The 3 to 7 day
-            // spans then appear twice.
+            // In UploadNow mode, a 2 day entry is added at the front of the list.
             if (AppRunner.Settings.OutputOption == CollectorRunOutputOptions.UploadNow)
             {
         hourText = GetString(StringIndex.Auto3ParProfilePeriod_DurationOptionDisplayText);
-                for (int i = 2; i <= 7; ++i)
-                    durationOptions.Add(new System.Collections.Generic.KeyValuePair<TimeSpan, string>(new TimeSpan(i * 24, 0, 0), string.Format(hourText, i)));
+                durationOptions.Insert(0, new System.Collections.Generic.KeyValuePair<TimeSpan, string>(new TimeSpan(2 * 24, 0, 0), string.Format(hourText, 2)));
             }
 
             viewModel.DurationOptions = new System.Collections.ObjectModel.ObservableCollection<System.Collections.Generic.KeyValuePair<TimeSpan, string>>(durationOptions);

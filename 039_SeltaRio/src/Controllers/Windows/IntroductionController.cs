@@ -175,9 +175,9 @@ using SeltaRio.Utility.Enums;
             }
 
             // Made active first only when neither the EULA nor identity step comes before it. With
-            // no meta file, skipSoftwareUpdate can still be true, so this branch relies on
-            // eulaShown or the identity check being false there.
-            if (!eulaShown && ((_identityConfirm && !isUnregisteredUser) || isUnregisteredUser) && skipSoftwareUpdate)
+            // no meta file, skipSoftwareUpdate can still be true, so this branch also requires
+            // the update step controller to exist.
+            if (_softwareUpdateStepController != null && !eulaShown && ((_identityConfirm && !isUnregisteredUser) || isUnregisteredUser) && skipSoftwareUpdate)
             {
                 _softwareUpdateStepController.SetStepActive(true);
                 _initialTelemetryStage = "SoftwareUpdateStep";

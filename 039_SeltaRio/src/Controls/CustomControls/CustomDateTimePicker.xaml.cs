@@ -89,9 +89,9 @@ namespace SeltaRio.Controls.CustomControls
                     vm.IsDateValid = true;
                     timeControl.IsEnabled = true;
 
-                    // Compared against the date at midnight, so a typed date with a time part
-                    // after midnight on LastDay also falls to the first-day branch.
-                    if (date > vm.FirstDay.Date && date < vm.LastDay.Date)
+                    // Compared by calendar date, so a time part typed with the date does not
+                    // change which branch is taken.
+                    if (date.Date > vm.FirstDay.Date && date.Date < vm.LastDay.Date)
                     {
                         currentTimeList = defaultTimes;
                     }
@@ -108,10 +108,11 @@ namespace SeltaRio.Controls.CustomControls
                     }
                     else  //is last day set
                     {
-                        // Slots on the last day run from midnight up to, but not including,
+                        // Slots on the last day run from midnight (or from FirstDay rounded to the
+                        // nearest hour when both fall on the same day) up to, but not including,
                         // LastDay rounded to the nearest hour; LastDay 14:10 gives "00:00" through
                         // "13:00".
-                        DateTime start = vm.LastDay.Date;
+                        DateTime start = vm.FirstDay.Date == vm.LastDay.Date ? RoundNearestIncrement(vm.FirstDay) : vm.LastDay.Date;
                         DateTime end = RoundNearestIncrement(vm.LastDay);
 
                         BuildTimes(start, end, timesPerDay);
@@ -290,27 +291,25 @@ namespace SeltaRio.Controls.CustomControls
             DateTimeViewModel existingData = GetDataContext;
             DateTime startRange = existingData.FirstDay.Date;
             DateTime endRange = existingData.LastDay.Date;
-            // Records the month number of every month in range, inclusive of both ends; years are
-            // dropped.
+            // Records every month in range as year * 12 + month, inclusive of both ends.
             while (startRange.Year < endRange.Year || (startRange.Year == endRange.Year && startRange.Month <= endRange.Month))
             {
-                monthsAllowed.Add(startRange.Month);
+                monthsAllowed.Add(startRange.Year * 12 + startRange.Month);
                 startRange = startRange.AddMonths(1);
             }
 
             _popupViewModel.CurrentMonth = new DateTimeDisplay();
             _popupViewModel.CurrentMonth.Date = GetDataContext.FirstDay.Date;
 
-            // Paging is allowed while the target month number is in the list, so in ranges
-            // spanning more than a year it can move past the range.
+            // Paging is allowed while the target month, with its year, is in the list.
             _popupViewModel.GoLeft =
               new RelayCommand(
-                  x => monthsAllowed.Any(a => _popupViewModel.CurrentMonth.Date.AddMonths(-1).Month == a),
+                  x => monthsAllowed.Any(a => _popupViewModel.CurrentMonth.Date.AddMonths(-1).Year * 12 + _popupViewModel.CurrentMonth.Date.AddMonths(-1).Month == a),
                   x => UpdateDays(_popupViewModel.CurrentMonth.Date.AddMonths(-1)));
 
             _popupViewModel.GoRight =
               new RelayCommand(
-                  x => monthsAllowed.Any(a => _popupViewModel.CurrentMonth.Date.AddMonths(1).Month == a),
+                  x => monthsAllowed.Any(a => _popupViewModel.CurrentMonth.Date.AddMonths(1).Year * 12 + _popupViewModel.CurrentMonth.Date.AddMonths(1).Month == a),
                   x => UpdateDays(_popupViewModel.CurrentMonth.Date.AddMonths(1)));
 
             // Setting the text fires CheckDate_TextChanged, which builds the time list and
@@ -373,13 +372,12 @@ namespace SeltaRio.Controls.CustomControls
 
             // A typed time counts as valid only if it lies between the first and last slot of the
             // current list, inclusive.
-            if (TimeSpan.TryParse(txt.Text, out TimeSpan time))
+            if (TimeSpan.TryParse(txt.Text, out TimeSpan time) && currentTimeList.Count > 0)
             {
                 vm.TimeSelected = time;
 
                 TimeSpan lastTime;
-                // Last and First throw on an empty list, which happens while the date is invalid
-                // and the list has been cleared.
+                // Last and First are reached only when the list has at least one slot.
                 TimeSpan.TryParse(currentTimeList.Last(), out lastTime);
 
                 TimeSpan firstTime;

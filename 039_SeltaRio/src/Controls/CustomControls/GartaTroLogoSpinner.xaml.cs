@@ -66,16 +66,22 @@ namespace SeltaRio.Controls.CustomControls
 		}
 
 		private bool _isAnimationRunning;
+		private int _animationRun;
 
 		public GartaTroLogoSpinner()
 		{
 			InitializeComponent();
-			// Duration and By are read here in the constructor, so values set later from XAML or
-			// bindings do not change the animation.
-			var animation = InitializationAnimation();
-			RunAnimation(animation);
+			// Duration and By are read each time the control loads, after XAML and bindings apply,
+			// so a spinner stopped by Unloaded starts again when it is loaded again.
+			Loaded += Logo_Loaded;
 
 			Unloaded += Logo_Unloaded;
+		}
+
+		private void Logo_Loaded(object sender, RoutedEventArgs e)
+		{
+			var animation = InitializationAnimation();
+			RunAnimation(animation);
 		}
 
 		private DoubleAnimation InitializationAnimation()
@@ -93,12 +99,14 @@ namespace SeltaRio.Controls.CustomControls
 		{
 			// Waits once before the first step, so a short-lived spinner never moves; a change to
 			// AnimationStartDelay after this point is not seen.
+			// A newer run, started by a later Loaded, ends this one.
+			int run = ++_animationRun;
+			_isAnimationRunning = true;
 			await Task.Delay(TimeSpan.FromMilliseconds(AnimationStartDelay));
 			// Captured once, so changing RotationIncrementDelay while spinning has no effect on
 			// this loop.
 			var incrementDelayTimeSpan = TimeSpan.FromMilliseconds(RotationIncrementDelay);
-			_isAnimationRunning = true;
-			while (_isAnimationRunning)
+			while (_isAnimationRunning && run == _animationRun)
 			{
 				// By adds RotationIncrementAmount to the current angle, so with the defaults each
 				// 800 ms the logo turns 120 degrees over 200 ms and lands upright after three

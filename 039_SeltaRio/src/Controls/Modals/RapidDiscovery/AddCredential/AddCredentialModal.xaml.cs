@@ -42,8 +42,8 @@ public sealed class AddCredentialModalFactory : IDisposable
     /// <returns>A new instance of the Add Credential Modal.</returns>
     public IAddCredentialModal Get()
     {
-        // The scoped registration is resolved from the root provider, so every Get returns a new
-        // window around the same view model instance for the provider's lifetime.
+        // The transient registration is resolved from the root provider, so every Get returns a new
+        // window around a new view model instance.
         return new AddCredentialModal(this._serviceProvider.GetService<IAddCredentialViewModel>());
     }
     
@@ -62,7 +62,7 @@ public sealed class AddCredentialModalFactory : IDisposable
     private IServiceCollection GetAddCredentialModalDependencies()
     {
         var serviceCollection = new ServiceCollection();
-        serviceCollection.AddScoped<IAddCredentialViewModel, AddCredentialViewModel>();
+        serviceCollection.AddTransient<IAddCredentialViewModel, AddCredentialViewModel>();
         return serviceCollection;
     }
 }

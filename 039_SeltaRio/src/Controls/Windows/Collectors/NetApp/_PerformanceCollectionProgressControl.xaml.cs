@@ -21,8 +21,10 @@ namespace SeltaRio.Controls.Windows.Collectors.NetApp
 
         }
 
+        private int _isPolling;
+
         /// <summary>
-        /// Polls the view model in the background until progress reaches 100.
+        /// Polls the view model in the background until progress reaches 100 or collection stops.
         /// </summary>
         public void UpdateProgress()
         {
@@ -32,16 +34,35 @@ namespace SeltaRio.Controls.Windows.Collectors.NetApp
             {
                 return;
             }
+            if (System.Threading.Interlocked.CompareExchange(ref _isPolling, 1, 0) != 0)
+            {
+                return;
+            }
             // Runs off the UI thread so the sleep loop never blocks the page.
             Task.Run(() =>
             {
-                while (viewModel.ProgressBarProgress < 100)
+                try
                 {
-                    // Progress only advances while collection runs.
-                    if (AppRunner.IsCollecting)
-                        viewModel.UpdateProgressAndTimeRemaining();
-                    // Polls about five times per second.
-                    System.Threading.Thread.Sleep(200);
+                    bool wasCollecting = false;
+                    while (viewModel.ProgressBarProgress < 100)
+                    {
+                        // Progress only advances while collection runs.
+                        if (AppRunner.IsCollecting)
+                        {
+                            wasCollecting = true;
+                            viewModel.UpdateProgressAndTimeRemaining();
+                        }
+                        else if (wasCollecting)
+                        {
+                            break;
+                        }
+                        // Polls about five times per second.
+                        System.Threading.Thread.Sleep(200);
+                    }
+                }
+                finally
+                {
+                    System.Threading.Interlocked.Exchange(ref _isPolling, 0);
                 }
             });
         }

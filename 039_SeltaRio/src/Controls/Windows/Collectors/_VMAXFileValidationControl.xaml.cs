@@ -29,9 +29,8 @@ namespace SeltaRio.Controls.Windows.Collectors
         /// </summary>
         private void VisibilityUpdate(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Only Hidden returns here; Collapsed still runs the body, so a collapse also triggers
-            // a scan.
-            if (((_VMAXFileValidationControl)sender).Visibility == Visibility.Hidden)
+            // Any change that leaves the page not visible (Hidden or Collapsed) returns here.
+            if (!(bool)e.NewValue)
             {
                 return;
             }

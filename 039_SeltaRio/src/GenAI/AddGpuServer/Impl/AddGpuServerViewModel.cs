@@ -37,6 +37,7 @@ namespace SeltaRio.GenAI.AddGpuServer.Impl
 		private SslVerificationState _sslVerificationState;
         private readonly IServerDiscoveryModel _serverDiscoveryModel;
 		private readonly ITrace _logger;
+		private System.Threading.CancellationTokenSource _connectCts;
 
 		/// <summary>
 		/// Created lazily by ProgressDetails and kept for the life of the view model, so its
@@ -185,6 +186,7 @@ namespace SeltaRio.GenAI.AddGpuServer.Impl
             
             Cancel = new RelayCommand(onCancelExecute => 
             {
+                _connectCts?.Cancel();
                 CancelClicked?.Invoke(this, EventArgs.Empty);
             });
 
@@ -264,6 +266,7 @@ namespace SeltaRio.GenAI.AddGpuServer.Impl
 
 			using (var cts = new System.Threading.CancellationTokenSource())
 			{
+				_connectCts = cts;
 				// This local sink serves only the exporter check; discovery later reports through
 				// ProgressDetails, and both write the same Status and Progress properties.
 				var progress = new Progress<IProgressDetails>(details =>
@@ -277,6 +280,7 @@ namespace SeltaRio.GenAI.AddGpuServer.Impl
                     // Exporter reachability is checked before credentials are requested, and the
                     // resulting state is passed on to the login modal.
                     SslVerificationState = await _serverDiscoveryModel.VerifySslCertificateAsync(Address.Value, cts.Token, progress);
+					cts.Token.ThrowIfCancellationRequested();
 
 					// With no cached user name, this falls back to the Windows identity; for
 					// example, domain CORP and user name admin give CORP\admin. Cached password
@@ -304,6 +308,7 @@ namespace SeltaRio.GenAI.AddGpuServer.Impl
 							sshLoginCredentialsModal.SuPassword,
 							cts.Token,
 							ProgressDetails);
+						cts.Token.ThrowIfCancellationRequested();
 
 						// convert server to view-model
 						AddedGpuServer = new GpuServerViewModel
@@ -337,6 +342,10 @@ namespace SeltaRio.GenAI.AddGpuServer.Impl
 						CancelClicked?.Invoke(this, EventArgs.Empty);
 					}
 				}
+				catch (OperationCanceledException) when (cts.IsCancellationRequested)
+				{
+					// The user cancelled the dialog; nothing further happens.
+				}
 				catch (Exception ex)
 				{
 					// Covers validation, discovery and save failures from AddSshServer, which
@@ -356,6 +365,10 @@ namespace SeltaRio.GenAI.AddGpuServer.Impl
 					InProgress = false;
 					Progress = 0;
 					Status = string.Empty;
+					if (_connectCts == cts)
+					{
+						_connectCts = null;
+					}
 				}
 			}
 		}

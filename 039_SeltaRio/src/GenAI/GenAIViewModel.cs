@@ -488,8 +488,8 @@ namespace SeltaRio.GenAI
         public void CollectionComplete(ProgressStatus status, string fileName = "")
         {
             // Unlike the other lifecycle methods, this one does not throw: it reports completion
-            // to the app runner with Complete and the given file name, then logs a warning.
-            _appRunner.CollectionDone(ProgressStatus.Complete, fileName);
+            // to the app runner with the given status and file name, then logs a warning.
+            _appRunner.CollectionDone(status, fileName);
             _logger.Warn("Call received to CollectionComplete. GenAI does not use C++ TargetManager lifecycle methods.");
         }
 
@@ -568,6 +568,11 @@ namespace SeltaRio.GenAI
             {
                 _collectorRunView.ViewModel.CancelClicked -= CollectorRunViewCancelClicked;
                 _collectorRunView.ViewModel.NextClicked -= CollectorRunViewNextClicked;
+            }
+            if (_collectionCompleteView?.ViewModel != null)
+            {
+                _collectionCompleteView.ViewModel.CancelClicked -= CollectionCompleteViewCancelClicked;
+                _collectionCompleteView.ViewModel.NextClicked -= CollectionCompleteViewNextClicked;
             }
 
             // This controller disposes the app runner it received in its dependencies, so that

@@ -260,7 +260,7 @@ namespace SeltaRio.GenAI.SaveSiokit.Impl
         {
             // Write access is worked out before the name is tested and regardless of it; a bad
             // name and an unwritable folder both lead to the same invalid-filename message.
-            var directoryAccess = SiokitHelper.UserHasWriteAccess(new DirectoryInfo(FilePath));
+            var directoryAccess = !string.IsNullOrWhiteSpace(FilePath) && SiokitHelper.UserHasWriteAccess(new DirectoryInfo(FilePath));
             if (!SiokitHelper.IsValidFilename(FileName) || !directoryAccess)
             {
                 ShowInvalidFolderErrorDialog();

@@ -112,14 +112,21 @@ namespace SeltaRio.GenAI.SavedSettings.Impl
 
         /// <summary>
         /// The command's execute returns at the first await; NextClicked is raised later, only once
-        /// Delete has completed, so the following step starts after the saved file has been
-        /// removed.
+        /// Delete has completed or failed, so the following step starts after the saved file has
+        /// been removed or could not be.
         /// </summary>
         private async void OnNoResetButtonClicked()
         {
             var configFilePath = GetConfigFilePath();
 
-            await _fileSystemFacade.Delete(configFilePath);
+            try
+            {
+                await _fileSystemFacade.Delete(configFilePath);
+            }
+            catch (Exception)
+            {
+                // The wizard still moves forward when the file cannot be removed.
+            }
 
             NextClicked?.Invoke(this, EventArgs.Empty);
         }

@@ -77,6 +77,7 @@ namespace SeltaRio.GenAI.ServerDiscovery.Impl
                 // A reachable URL gives HttpValidated and an unreachable one gives
                 // NoCertificateFound.
                 sslVerificationState = await _httpHelper.IsUrlAccessibleAsync(url) ? SslVerificationState.HttpValidated : SslVerificationState.NoCertificateFound;
+                cancellationToken.ThrowIfCancellationRequested();
                 _logger.Debug($"DCGM exporter API status check complete for {serverAddress}: {sslVerificationState}");
                 progressHandler.Complete("Exporter API Status Check Complete.");
             }

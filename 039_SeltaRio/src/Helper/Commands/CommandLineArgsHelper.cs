@@ -95,8 +95,7 @@ namespace SeltaRio.Helper.Commands
         protected override bool DoCommand(string argValue)
         {
             CommandLineArgsHelper.SshTargetsFile = argValue;
-            // Options is combined with OR, so switches add flags, never clear them, and their
-            // order does not matter.
+            // Options is combined with OR, so this switch adds a flag and never clears one.
             CommandLineArgsHelper.Options |= CommandLineOptions.WMI_TARGETS;
 
             return true;
@@ -209,11 +208,11 @@ namespace SeltaRio.Helper.Commands
     public sealed class NoWebServiceCommand : SwitchCommandBase<NoWebServiceCommand>
     {
         /// <summary>
-        /// Sets AUTOUPLOAD, the same flag that "/webservice=" sets.
+        /// Clears AUTOUPLOAD, the flag that "/webservice=" sets.
         /// </summary>
         protected override bool DoCommand()
         {
-            CommandLineArgsHelper.Options |= CommandLineOptions.AUTOUPLOAD;
+            CommandLineArgsHelper.Options &= ~CommandLineOptions.AUTOUPLOAD;
 
             return true;
         }

@@ -346,8 +346,10 @@ namespace SeltaRio.Helper
 
         private static double GetWidth(string font, int fontSize, string text)
         {
-            System.Drawing.Font stringFont = new System.Drawing.Font(font, fontSize);
-            return GetWidth(stringFont, text);
+            using (System.Drawing.Font stringFont = new System.Drawing.Font(font, fontSize))
+            {
+                return GetWidth(stringFont, text);
+            }
         }
 
         private static double GetWidth(System.Drawing.Font stringFont, string text)
@@ -364,8 +366,8 @@ namespace SeltaRio.Helper
             double width = 0;
             double Truncate = 0;
 
-            var fontSize = new System.Drawing.Font("Calibri", 11);
-            var image = new System.Drawing.Bitmap(1, 1);
+            using (var fontSize = new System.Drawing.Font("Calibri", 11))
+            using (var image = new System.Drawing.Bitmap(1, 1))
             using (var graphics = Graphics.FromImage(image))
             {
                 fixedWidth = graphics.MeasureString("0", fontSize).Width;

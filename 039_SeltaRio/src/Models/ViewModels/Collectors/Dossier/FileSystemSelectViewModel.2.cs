@@ -213,7 +213,10 @@ namespace SeltaRio.Models.ViewModels.Collectors.Dossier
                 RemovePath(x);
             });
             newPath.CredentialResult = creds;
-            _previousSuccessfulCredentials = creds;
+            if (creds != null)
+            {
+                _previousSuccessfulCredentials = creds;
+            }
             
             PathsSelected.Add(newPath);
             // The counter is kept in step with PathsSelected by hand here and in RemovePath.
@@ -348,9 +351,15 @@ namespace SeltaRio.Models.ViewModels.Collectors.Dossier
                         | (int)FileSystemRights.ReadExtendedAttributes
                         | (int)FileSystemRights.ReadAttributes;
 
+                    var identity = WindowsIdentity.GetCurrent();
+
                     // does the rule matter at all?
                     foreach (FileSystemAccessRule rule in rules)
                     {
+                        if (!rule.IdentityReference.Equals(identity.User) && !identity.Groups.Contains(rule.IdentityReference))
+                        {
+                            continue;
+                        }
                         if ((FileSystemReadRights & (int) rule.FileSystemRights) == FileSystemReadRights)
                         {
                             if (rule.AccessControlType == AccessControlType.Allow)

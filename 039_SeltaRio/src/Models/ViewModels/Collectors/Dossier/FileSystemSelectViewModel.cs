@@ -415,8 +415,8 @@ namespace SeltaRio.Models.ViewModels.Collectors.Dossier
         }
 
         /// <summary>
-        /// Decides from the folder's ACL alone, reading inherited and explicit rules for every
-        /// identity. Any Read-granting Allow rule sets result and any Read-granting Deny rule sets
+        /// Decides from the folder's ACL alone, reading inherited and explicit rules for the current
+        /// user and its groups. Any Read-granting Allow rule sets result and any Read-granting Deny rule sets
         /// deny, and only result without deny gives Exist. An UnauthorizedAccessException while
         /// reading the ACL means permission is needed; any other exception gives NotExist.
         /// </summary>
@@ -438,10 +438,13 @@ namespace SeltaRio.Models.ViewModels.Collectors.Dossier
                 {
                     return FolderState.Inaccessible;
                 }
+                var currentUser = WindowsIdentity.GetCurrent();
                 foreach (FileSystemAccessRule rule in accessRules)
                 {
                     //Go through the rules returned from the DirectorySecurity
-                    if ((FileSystemRights.Read & rule.FileSystemRights) == FileSystemRights.Read)
+                    var appliesToUser = rule.IdentityReference == currentUser.User
+                        || (currentUser.Groups != null && currentUser.Groups.Contains(rule.IdentityReference));
+                    if (appliesToUser && (FileSystemRights.Read & rule.FileSystemRights) == FileSystemRights.Read)
                     {
                         if (rule.AccessControlType == AccessControlType.Allow)
                         {

@@ -64,6 +64,7 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.CollectorRun.Impl
             // using block disposes it once the run is over.
             using (new Timer(
                 _ => {
+                    lock (runningTasks) {
                     var tasksToRemove = new List<Task>();
                     foreach (var runningTask in runningTasks.Keys) {
                         if (runningTask.IsCompleted || runningTask.IsFaulted) {
@@ -126,15 +127,16 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.CollectorRun.Impl
                                 serverPreviousFrame,
                                 serverNewFrame,
                                 cancellationToken);
-                            operationListResults = result;
                             // Tasks for different servers finish at the same time, so updates of
                             // the shared error flag are serialized.
                             lock (Locker)
                             {
+                                operationListResults = result;
                                 SetLiveUploadConnectionInError(operationListResults);
                             }
                         }, cancellationToken);
                         runningTasks.Add(asyncTask, target);
+                    }
                     }
                 },
                 null,
@@ -148,7 +150,13 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.CollectorRun.Impl
                 // Waits for every poll still in flight, so no publish runs after the method
                 // returns and the report is not finalized while frames are being published. The
                 // timer callback takes no new tasks once the expired flag is set.
-                await Task.Run(() => Task.WaitAll(runningTasks.Keys.ToArray(), cancellationToken), cancellationToken);
+                await Task.Run(() => {
+                    Task[] pendingTasks;
+                    lock (runningTasks) {
+                        pendingTasks = runningTasks.Keys.ToArray();
+                    }
+                    Task.WaitAll(pendingTasks, cancellationToken);
+                }, cancellationToken);
             }
 
             return performanceReportContext;

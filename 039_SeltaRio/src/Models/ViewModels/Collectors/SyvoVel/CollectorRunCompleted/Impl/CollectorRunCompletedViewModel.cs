@@ -101,6 +101,7 @@ public class CollectorRunCompletedViewModel : ICollectorRunCompletedViewModel
 
     public void Dispose()
     {
+        _syvoVelConfigModel.Configuration.PropertyChanged -= OnConfigurationPropertyChanged;
         BackClicked = null;
         CancelClicked = null;
         NextClicked = null;
@@ -119,10 +120,7 @@ public class CollectorRunCompletedViewModel : ICollectorRunCompletedViewModel
         UpdateCollectionInformation();
 
         // Any change to the configuration recomputes every displayed value.
-        _syvoVelConfigModel.Configuration.PropertyChanged += (_, _) =>
-        {
-            UpdateCollectionInformation();
-        };
+        _syvoVelConfigModel.Configuration.PropertyChanged += OnConfigurationPropertyChanged;
 
         IsGuestVMPerfEnabled = new Field<bool>() { Value = EvaluateIsGuestVmPerfEnabled() };
         IsToggleVMOn = new Field<bool>(){Value = true};
@@ -137,6 +135,11 @@ public class CollectorRunCompletedViewModel : ICollectorRunCompletedViewModel
         {
             CancelClicked?.Invoke(this, EventArgs.Empty);
         });
+    }
+
+    private void OnConfigurationPropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        UpdateCollectionInformation();
     }
 
     private void UpdateCollectionInformation()

@@ -20,7 +20,35 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.PleaseWait.Impl
         public string Title { get; set; }
         public string Message { get; set; }
 
-        public event EventHandler YesClicked;
+        private readonly object syncRoot = new object();
+        private EventHandler yesClicked;
+        private bool taskCompleted;
+
+        public event EventHandler YesClicked
+        {
+            add
+            {
+                bool completed;
+                lock (syncRoot)
+                {
+                    yesClicked += value;
+                    completed = taskCompleted;
+                }
+                if (completed)
+                {
+                    // Raised on a pool thread, as the continuation does, so a modal that subscribes
+                    // in its constructor is not closed before it is shown.
+                    Task.Run(() => value?.Invoke(this, EventArgs.Empty));
+                }
+            }
+            remove
+            {
+                lock (syncRoot)
+                {
+                    yesClicked -= value;
+                }
+            }
+        }
         public event EventHandler NoClicked;
         public event EventHandler CancelClicked;
 
@@ -32,7 +60,13 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.PleaseWait.Impl
             // event fires shortly after construction.
             taskToComplete?.ContinueWith(task =>
             {
-                YesClicked?.Invoke(this, EventArgs.Empty);
+                EventHandler handler;
+                lock (syncRoot)
+                {
+                    taskCompleted = true;
+                    handler = yesClicked;
+                }
+                handler?.Invoke(this, EventArgs.Empty);
             });
         }
 
@@ -41,7 +75,10 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.PleaseWait.Impl
         /// </summary>
         public void Dispose()
         {
-            YesClicked = null;
+            lock (syncRoot)
+            {
+                yesClicked = null;
+            }
             NoClicked = null;
             CancelClicked = null;
         }

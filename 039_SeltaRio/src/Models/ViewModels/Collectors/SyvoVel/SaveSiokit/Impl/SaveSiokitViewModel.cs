@@ -35,6 +35,7 @@ public class SaveSiokitViewModel : ISaveSiokitViewModel
     private string _filepath;
     private string _nextButtonText;
     private bool _isFileNameValid;
+    private PropertyChangedEventHandler _configurationChangedHandler;
 
     public SaveSiokitViewModel(ISyvoVelConfigModel syvoVelConfigModel, IFolderBrowserDialog folderBrowseDialog,
         IBitmapImageFactory bitmapImageFactory, IAppRunner appRunner)
@@ -152,8 +153,8 @@ public class SaveSiokitViewModel : ISaveSiokitViewModel
         get => _filepath;
         set
         {
-            IsFileNameValid = SiokitHelper.IsValidFilename(_filepath);
             _filepath = value;
+            IsFileNameValid = SiokitHelper.IsValidFilename(_filename);
             NotifyPropertyChanged();
         }
     }
@@ -180,6 +181,7 @@ public class SaveSiokitViewModel : ISaveSiokitViewModel
         CancelClicked = null;
         NextClicked = null;
         PropertyChanged = null;
+        _syvoVelConfigModel.Configuration.PropertyChanged -= _configurationChangedHandler;
     }
 
     private void Initialize()
@@ -203,7 +205,7 @@ public class SaveSiokitViewModel : ISaveSiokitViewModel
         // A non-null project name in the configuration replaces the file name. A null project name
         // leaves the current name. The inequality check skips assignments that would raise
         // PropertyChanged with no change.
-        _syvoVelConfigModel.Configuration.PropertyChanged += (sender, args) =>
+        _configurationChangedHandler = (sender, args) =>
         {
             var projectName = _syvoVelConfigModel.Configuration.Value.ProjectName;
             var newFileName = projectName == null ? null : SiokitHelper.SanitizeFileName(projectName, "_");
@@ -212,6 +214,7 @@ public class SaveSiokitViewModel : ISaveSiokitViewModel
                 FileName = newFileName;
             }
         };
+        _syvoVelConfigModel.Configuration.PropertyChanged += _configurationChangedHandler;
 
         // This handler is attached after the defaults above are set, so those defaults are not
         // copied into the configuration during construction. Only later changes reach
@@ -265,7 +268,7 @@ public class SaveSiokitViewModel : ISaveSiokitViewModel
         }
 
         var config = _syvoVelConfigModel.Configuration.Value;
-        config.SiokitFileName = FileName;
+        config.SiokitFileName = FileName + SiokitExtension;
         config.SiokitFilePath = FilePath;
         _syvoVelConfigModel.Configuration.Value = config;
 

@@ -167,15 +167,16 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel
 
         /// <summary>
         /// Takes the panels out of the layout, clears temporary data, resets the runner with no
-        /// output option, then notifies listeners. The project-name and saved-settings panels are
-        /// not in this list.
+        /// output option, then notifies listeners. Every wizard panel is in this list.
         /// </summary>
         private void ResetCollectorProcess()
         {
             var panels = new IWizardPanelControl[]
             {
                 _uploadOptionsView,
+                _projectNameView,
                 _saveSiokitView,
+                _savedSettingsView,
                 _serverDiscoveryView,
                 _collectorRunView.Value,
                 _inventoryReportSavedView,
@@ -356,6 +357,8 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel
             _uploadOptionsView.ViewModel.NextClicked -= UploadOptionsViewNextClicked;
             _serverDiscoveryView.ViewModel.NextClicked -= ServerDiscoveryViewNextClicked;
             _serverDiscoveryView.ViewModel.BackClicked -= ServerDiscoveryViewBackClicked;
+            _saveSiokitView.ViewModel.BackClicked -= SaveSiokitViewBackClicked;
+            _savedSettingsView.ViewModel.BackClicked -= SavedSettingsViewBackClicked;
             _inventoryReportSavedView.ViewModel.CancelClicked -= ApplicationShutdownRequested;
             _collectorRunCompletedView.ViewModel.CancelClicked -= ApplicationShutdownRequested;
             _appRunner.ApplicationExitRequested -= ApplicationExitRequested;

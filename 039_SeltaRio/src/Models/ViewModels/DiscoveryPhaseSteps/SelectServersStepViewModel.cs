@@ -450,9 +450,9 @@ namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
         {
             get 
             {
-                // An empty list is also replaced by a new empty instance, without notification.
-                // Either way the loop below always has a collection to iterate.
-                if (_disks == null || _disks.Count < 1)
+                // A null list is replaced by a new empty instance, without notification.
+                // The loop below always has a collection to iterate.
+                if (_disks == null)
                 {
                     _disks = new ObservableCollection<DiskViewModel>();
                 }
@@ -497,7 +497,7 @@ namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
         {
             get
             {
-                if (_disks == null || _disks.Count < 1)
+                if (_disks == null)
                 {
                     _disks = new ObservableCollection<DiskViewModel>();
                 }
@@ -508,13 +508,14 @@ namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
                     // Example: rows with ClusterIds 5, 7, 5 leave only the row with ClusterId 7,
                     // because the second 5 removes the first.
                     Dictionary<UInt32, DiskViewModel> LocalDisks = new Dictionary<UInt32, DiskViewModel>();
+                    HashSet<UInt32> seenClusterIds = new HashSet<UInt32>();
 
                     foreach (var r in _disks)
                     {
                         if (r.Disk != null)
                         {
                             var d = r.Disk;
-                            if (!LocalDisks.ContainsKey(d.ClusterId))
+                            if (seenClusterIds.Add(d.ClusterId))
                             {
                                 LocalDisks.Add(d.ClusterId, r);
                             }

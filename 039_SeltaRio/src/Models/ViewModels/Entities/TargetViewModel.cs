@@ -230,11 +230,16 @@ namespace SeltaRio.Models.ViewModels.Entities
 
         public void RemoveDisks(Disk[] disks)
         {
+            if (disks == null || _disks == null)
+                return;
+
             foreach (var disk in disks)
             {
                 if (_disks.ContainsKey(disk.Handle))
                     _disks.Remove(disk.Handle);
             }
+
+            NotifyPropertyChanged(nameof(DiskCount));
         }
 
         /// <summary>

@@ -43,6 +43,7 @@ namespace SeltaRioTest.Collectors.GoNextTests
            
             // GoNext is only called if this archive exists on the local machine.
             string LegacyDssFilePath = @"C:\Users\collector.user\Desktop\LegacyDssFiles\compellent_dsscli15_200_252110.zip";
+            Assume.That(File.Exists(LegacyDssFilePath), "Legacy DSS archive is not present on this machine.");
             GoNextResult goNextResult = null;
             if (File.Exists(LegacyDssFilePath))
             {

@@ -56,6 +56,11 @@ namespace SeltaRio.Services.Collectors.Common
 
         private void GoNext(ArraySelectionViewModel viewModel)
         {
+            if (!viewModel.ScArrays.Any(x => x.IsSelected))
+            {
+                return;
+            }
+
             StoreSelectedArray(viewModel);
             _controller.GoNext(true, _controller);
         }

@@ -57,6 +57,11 @@ namespace SeltaRio.Services.Collectors.Common
         
         private void GoNext(ArraySelectionViewModel viewModel)
         {
+            if (!viewModel.ScArrays.Any(x => x.IsSelected))
+            {
+                return;
+            }
+
             StoreSelectedArray(viewModel);
 
             // The options are stored before navigation so the next step can read them.

@@ -328,14 +328,13 @@ namespace SeltaRio.Services.Collectors.Common
                     && hiconfig == 1)
                 {
                     GetFilesList(rootPath, filePrefix, fileTypes, fileList);
-                    // Only the root-folder files are registered in the data context. Files found
-                    // later in the performance folders are added to the list but not registered.
-                    AddOrUpdateDataContextForSelectedFilePath(fileList);
 
                     foreach (string file in hdtperformance)
                     {
                         GetFilesList(file, filePrefix, fileTypes, fileList);
                     }
+                    // The root-folder and performance-folder files are registered together.
+                    AddOrUpdateDataContextForSelectedFilePath(fileList);
                 }
             }
             else if (hiconfig == 1)
@@ -436,10 +435,6 @@ namespace SeltaRio.Services.Collectors.Common
                         folder.FilesInFolderDirectory = GetFileInfoInDirectory(path, validFileTypes, filePath);
                     else
                         folder.FilesInFolderDirectory = GetFilesInDirectory(path, validFileTypes, filePath).Select(s => new Files { FilePath = s }).ToList();
-
-                    // Registers paths before the size filter runs, so zero-byte VNX files stay in
-                    // the data context.
-                    AddOrUpdateDataContextForSelectedFilePath(folder.FilesInFolderDirectory.Select(x => x.FilePath).ToList());
                 }
 
                 if (fileSizeFilterEnabled)
@@ -622,6 +617,9 @@ namespace SeltaRio.Services.Collectors.Common
 
         private void FolderProcess(FolderAttribs folder)
         {
+            // Non-Hitachi paths are registered only once the folder is accepted and filtered.
+            if (AppRunner.Settings.CurrentCollectionType != CollectionType.Hitachi)
+                AddOrUpdateDataContextForSelectedFilePath(folder.FilesInFolderDirectory.Select(x => x.FilePath).ToList());
             // For single-folder types, a new folder replaces the existing first entry instead of
             // adding a second row.
             if (!FolderSelectionHelper.CanHaveMultipleFolders(_viewModel.CurrentType))

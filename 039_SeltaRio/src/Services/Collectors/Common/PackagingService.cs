@@ -186,8 +186,8 @@ namespace SeltaRio.Services.Collectors.Common
         private void SetStartTime()
         {
             _viewModel.ProgressBarProgress = 0;
-            // hh gives a 12-hour value with no AM/PM marker, and zzz appends the local UTC offset.
-            _viewModel.StartTime = DateTime.Now.ToString($"MM/dd/yyyy, hh:mm (zzz)");
+            // HH gives a 24-hour value, and zzz appends the local UTC offset.
+            _viewModel.StartTime = DateTime.Now.ToString($"MM/dd/yyyy, HH:mm (zzz)");
         }
 
         public void UpdateProgress(double progress)

@@ -179,8 +179,8 @@ namespace SeltaRio.Services.Collectors.Common
         /// </summary>
         public void OpenFile(string path)
         {
-            var fileInfo = new FileInfo(path);
-            if (fileInfo.Exists)
+            var fileInfo = string.IsNullOrEmpty(path) ? null : new FileInfo(path);
+            if (fileInfo != null && fileInfo.Exists)
             {
                 try
                 {

@@ -598,12 +598,12 @@ namespace SeltaRio.Services.Collectors
         /// <returns></returns>
         private bool ValidateFileName(string filePath, CollectionType collectionType)
         {
-            // Only VMAX_3 files whose extension is exactly ".bin" and whose name contains a space
-            // are rejected. The extension match is case-sensitive, so ".BIN" passes, and every
+            // Only VMAX_3 files whose extension is ".bin" and whose name contains a space
+            // are rejected. The extension match ignores case, so ".BIN" is treated the same, and every
             // other type always passes.
             if (collectionType == CollectionType.VMAX_3)
             {
-                if (Path.GetExtension(filePath) == ".bin" && Path.GetFileName(filePath).Contains(" "))
+                if (string.Equals(Path.GetExtension(filePath), ".bin", StringComparison.OrdinalIgnoreCase) && Path.GetFileName(filePath).Contains(" "))
                 {
                     return false;
                 }

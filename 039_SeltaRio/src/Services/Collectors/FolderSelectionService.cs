@@ -356,23 +356,23 @@ namespace SeltaRio.Services.Collectors
 				if (list3.Count > 0 && Directory.GetFiles(list3[0], $"{filePrefix}.*", SearchOption.TopDirectoryOnly).ToList().Count > 1 && count == 1)
 				{
 					GetFilesList(rootPath, filePrefix, fileTypes, list);
-					// Only root-level files are recorded in the data context. The LDEVEachOfCU_dat
-					// files are added to the list afterwards.
-					AddOrUpdateDataContextForSelectedFilePath(list);
 					foreach (string item in list3)
 					{
 						GetFilesList(item, filePrefix, fileTypes, list);
 					}
+					// The root-level and LDEVEachOfCU_dat files are recorded in the data context
+					// together.
+					AddOrUpdateDataContextForSelectedFilePath(list);
 				}
 			}
 			else if (count == 1)
 			{
 				GetFilesList(rootPath, filePrefix, fileTypes, list);
-				AddOrUpdateDataContextForSelectedFilePath(list);
 				foreach (string item2 in list3)
 				{
 					GetFilesList(item2, filePrefix, fileTypes, list);
 				}
+				AddOrUpdateDataContextForSelectedFilePath(list);
 			}
 			return list;
 		}
@@ -559,6 +559,11 @@ namespace SeltaRio.Services.Collectors
 						where o.Time != DateTime.MinValue
 						orderby o.Time
 						select o).ToList();
+					if (source.Count == 0)
+					{
+						AppRunner.NoFilesDetected(folder.FolderPath);
+						return;
+					}
 					// Files go through the seven-day window when their date is on or after
 					// dayOne's date and before dayOne plus 7 days. The window works on whole
 					// dates, not elapsed hours. Example: if the earliest file is stamped 3 Mar
@@ -668,9 +673,10 @@ namespace SeltaRio.Services.Collectors
 
 		private string GetTimeZoneFromVnxPath(string path)
 		{
-			// Unlike the date, this reads the fifth '_' part by fixed position. Its leading letter
+			// Like the date, this reads from the end: the last '_' part. Its leading letter
 			// picks the sign: "P05-30" becomes "+05:30", and any other letter gives "-".
-			string[] array = Path.GetFileNameWithoutExtension(path).Split('_')[4].Split('-');
+			string[] parts = Path.GetFileNameWithoutExtension(path).Split('_');
+			string[] array = parts[parts.Length - 1].Split('-');
 			return $"{((array[0].Substring(0, 1) == "P") ? "+" : "-")}{array[0].Substring(1, array[0].Count() - 1)}:{array[1]}";
 		}
 
@@ -692,9 +698,9 @@ namespace SeltaRio.Services.Collectors
 		{
 			RemoveInvalidPathAlreadyExists();
 			List<string> fromDataContextList = DataContexHelper.GetFromDataContextList<string>("FilePath");
-			// list is the same instance as selectedFiles. Entries already in the data context are
-			// appended to the caller's list before it is stored.
-			List<string> list = selectedFiles;
+			// list is a copy of selectedFiles. Entries already in the data context are
+			// appended to the copy before it is stored.
+			List<string> list = new List<string>(selectedFiles);
 			if (fromDataContextList != null)
 			{
 				list.AddRange(fromDataContextList);

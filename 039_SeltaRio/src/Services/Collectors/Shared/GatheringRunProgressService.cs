@@ -76,7 +76,7 @@ namespace SeltaRio.Services.Collectors.Shared
             _viewModel.TimeRemaining = null;
             _viewModel.EndTime = null;
             var startTime = DateTime.Now;
-            _viewModel.StartTime = startTime.ToString("MM/dd/yyyy, hh:mm (zzz)");
+            _viewModel.StartTime = startTime.ToString("MM/dd/yyyy, hh:mm tt (zzz)");
 
             // With no duration in state, no end time is shown and the countdown timer is never
             // started.
@@ -84,7 +84,7 @@ namespace SeltaRio.Services.Collectors.Shared
             {
                 var collectionDurationSeconds = _stateManager.Get<double>("CollectionDurationSeconds");
                 var projectedEndTime = startTime.AddSeconds(collectionDurationSeconds);
-                _viewModel.EndTime = projectedEndTime.ToString("MM/dd/yyyy, hh:mm (zzz)");
+                _viewModel.EndTime = projectedEndTime.ToString("MM/dd/yyyy, hh:mm tt (zzz)");
 
                 _dispatcherTimer = new DispatcherTimer(DispatcherPriority.Background);
                 _dispatcherTimer.Interval = new TimeSpan(0, 0, 1);
@@ -189,7 +189,7 @@ namespace SeltaRio.Services.Collectors.Shared
                 // run on it.
                 AppRunner.BeginInvoke(() =>
                 {
-                    _stopCollectorController.CloseModal();
+                    _stopCollectorController?.CloseModal();
                 });
             }
         }

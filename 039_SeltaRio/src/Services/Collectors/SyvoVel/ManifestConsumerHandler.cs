@@ -165,8 +165,8 @@ namespace SeltaRio.Services.Collectors.SyvoVel
 
         private string CustomDateFormatter()
         {
-            // hh is a 12-hour clock without AM/PM, so times 12 hours apart format the same.
-            return DateTime.UtcNow.ToString("yyyy_MM_dd_hh_mm_ss");
+            // HH is a 24-hour clock, so times 12 hours apart format differently.
+            return DateTime.UtcNow.ToString("yyyy_MM_dd_HH_mm_ss");
         }
     }
 }

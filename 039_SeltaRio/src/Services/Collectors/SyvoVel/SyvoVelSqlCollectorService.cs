@@ -148,6 +148,7 @@ namespace SeltaRio.Services.Collectors.SyvoVel
         /// </summary>
         private async Task GatherAndGenerateCollectionOutput(SqlSyvoVelGatherOptions gatherOptions, CancellationToken cancellationToken)
         {
+            string performanceRunDirectory = null;
             try
             {
                 IProgress<double> progress = new Progress<double>();
@@ -162,7 +163,7 @@ namespace SeltaRio.Services.Collectors.SyvoVel
                 // parallel never share files. The options object is changed in place, so a second
                 // call on the same object nests one level deeper.
                 if (gatherOptions.CollectPerformance)
-                    gatherOptions.PerformanceFilesOutputDirectory = Path.Combine(gatherOptions.PerformanceFilesOutputDirectory, Path.GetRandomFileName());
+                    gatherOptions.PerformanceFilesOutputDirectory = performanceRunDirectory = Path.Combine(gatherOptions.PerformanceFilesOutputDirectory, Path.GetRandomFileName());
                 // The options are serialized after the folder path changes, so the gatherer writes
                 // into the per-run subfolder.
                 BlockingCollection<IManifestEntry> gatherOutputManifestFileEntries = await assetAdaptor.Gather(
@@ -180,10 +181,10 @@ namespace SeltaRio.Services.Collectors.SyvoVel
             }
             finally
             {
-                // For config-only runs the folder is the unmodified path, which may be shared with
-                // other instances, and it is deleted here as well if it exists.
-                if (Directory.Exists(gatherOptions.PerformanceFilesOutputDirectory))
-                    Directory.Delete(gatherOptions.PerformanceFilesOutputDirectory, true);
+                // Only the per-run subfolder created above is deleted; the shared base folder of
+                // config-only runs is left in place.
+                if (performanceRunDirectory != null && Directory.Exists(performanceRunDirectory))
+                    Directory.Delete(performanceRunDirectory, true);
             }
         }
 

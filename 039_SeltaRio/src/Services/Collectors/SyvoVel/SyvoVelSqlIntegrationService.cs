@@ -80,7 +80,15 @@ namespace SeltaRio.Services.Collectors.SyvoVel
                 // fires even when ProcessInstances faults or is cancelled.
                 await Task
                     .Run(() => _syvoVelSqlCollectorService.ProcessInstances(instances, token))
-                    .ContinueWith(task => SignalCollectionFinalized(finalizationCallback));
+                    .ContinueWith(task =>
+                    {
+                        if (task.IsFaulted)
+                        {
+                            _logger.Error("Error when collecting SQL Server instances from SyvoVel project.", task.Exception);
+                        }
+
+                        SignalCollectionFinalized(finalizationCallback);
+                    });
             }
             catch (Exception ex)
             {

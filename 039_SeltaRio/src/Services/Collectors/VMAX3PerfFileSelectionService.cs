@@ -11,6 +11,7 @@ using GartaTro.Collector.Common;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -194,7 +195,7 @@ namespace SeltaRio.Services.Collectors
                 dynamic parsedJson = JsonConvert.DeserializeObject<object>(jsonPayload);
                 // The percentage text may carry a suffix after a hyphen; only the part before the
                 // first '-' is parsed, so a value that is not numeric there throws here.
-                double progressValue = Convert.ToDouble(((Vmax3ProcessTelementryResponseModel)JsonConvert.DeserializeObject<Vmax3ProcessTelementryResponseModel>(parsedJson["data"].ToString())).PercentComplete.Split('-')[0]);
+                double progressValue = Convert.ToDouble(((Vmax3ProcessTelementryResponseModel)JsonConvert.DeserializeObject<Vmax3ProcessTelementryResponseModel>(parsedJson["data"].ToString())).PercentComplete.Split('-')[0], CultureInfo.InvariantCulture);
                 UpdateProgressBar(progressValue, viewModel);
             }
             else if (topic == "Vmax-3-ProcessTelemetryZipOnComplete")

@@ -105,8 +105,9 @@ namespace SeltaRio.Services.DiscoveryPhaseSteps
             softwareUpdateService.SetModelProgress(true, SoftwareUpdateManagerResponse.CheckStatus.InProgress, null);
             CopyServiceModelInfo();
 
-            // A new handler is attached on every call, so repeated checks leave several handlers
-            // subscribed and the callback can run more than once per result.
+            // The handler is detached before it is attached, so repeated checks leave one handler
+            // subscribed and the callback runs once per result.
+            softUpdateManager.Callback -= new SoftwareUpdateManager.CallbackEventHandler(NewerVersionAvailableCallback);
             softUpdateManager.Callback += new SoftwareUpdateManager.CallbackEventHandler(NewerVersionAvailableCallback);
             softUpdateManager.IsSoftwareVersionAvailable(true);
         }

@@ -73,10 +73,12 @@ namespace Amazon.RDS.Model
 
     public class DescribeDBClustersRequest
     {
+        public string Marker { get; set; }
     }
 
     public class DescribeDBClustersResponse
     {
+        public string Marker { get; set; }
         public List<DBCluster> DBClusters { get; set; } = new List<DBCluster>();
     }
 

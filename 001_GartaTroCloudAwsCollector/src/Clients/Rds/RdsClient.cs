@@ -62,11 +62,20 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Rds
             return response;
         }
 
-        public Task<DescribeDBClustersResponse> DescribeDbClustersAsync(CancellationToken cancellationToken)
+        public async Task<DescribeDBClustersResponse> DescribeDbClustersAsync(CancellationToken cancellationToken)
         {
             Logger.LogSdkCall(typeof(RdsClient), nameof(DescribeDbClustersAsync));
             var request = new DescribeDBClustersRequest();
-            return _rdsClient.Value.DescribeDBClustersAsync(request, cancellationToken);
+            var clusters = new List<DBCluster>();
+            DescribeDBClustersResponse response;
+            do
+            {
+                response = await _rdsClient.Value.DescribeDBClustersAsync(request, cancellationToken).ConfigureAwait(false);
+                clusters.AddRange(response.DBClusters ?? new List<DBCluster>());
+                request.Marker = response.Marker;
+            } while (!string.IsNullOrEmpty(response.Marker));
+            response.DBClusters = clusters;
+            return response;
         }
 
         public async Task<DescribeDBInstancesResponse> DescribeDbInstancesAsync(CancellationToken cancellationToken)

@@ -15,17 +15,23 @@ namespace Amazon.AutoScaling
         {
         }
 
-        public Task<DescribeAutoScalingGroupsResponse> DescribeAutoScalingGroupsAsync(CancellationToken cancellationToken = default)
+        public Task<DescribeAutoScalingGroupsResponse> DescribeAutoScalingGroupsAsync(DescribeAutoScalingGroupsRequest request, CancellationToken cancellationToken = default)
         {
-            return QueryAsync<DescribeAutoScalingGroupsResponse>("DescribeAutoScalingGroups", "2011-01-01", null, cancellationToken);
+            return QueryAsync<DescribeAutoScalingGroupsResponse>("DescribeAutoScalingGroups", "2011-01-01", request, cancellationToken);
         }
     }
 }
 
 namespace Amazon.AutoScaling.Model
 {
+    public class DescribeAutoScalingGroupsRequest
+    {
+        public string NextToken { get; set; }
+    }
+
     public class DescribeAutoScalingGroupsResponse
     {
+        public string NextToken { get; set; }
         public List<AutoScalingGroup> AutoScalingGroups { get; set; } = new List<AutoScalingGroup>();
     }
 

@@ -87,13 +87,24 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Ec2
         }
 
         /// <summary>
-        /// Uses the Auto Scaling client rather than EC2; one unpaged call.
+        /// Uses the Auto Scaling client rather than EC2; follows NextToken until every page of
+        /// groups has been collected into the first response.
         /// </summary>
-        public Task<DescribeAutoScalingGroupsResponse> DescribeAutoScalingGroupsAsync(CancellationToken cancellationToken)
+        public async Task<DescribeAutoScalingGroupsResponse> DescribeAutoScalingGroupsAsync(CancellationToken cancellationToken)
         {
             Logger.LogSdkCall(typeof(AmazonAutoScalingClient), nameof(DescribeAutoScalingGroupsAsync));
 
-            return _autoScalingClient.Value.DescribeAutoScalingGroupsAsync(cancellationToken);
+            var request = new DescribeAutoScalingGroupsRequest();
+            var response = await _autoScalingClient.Value.DescribeAutoScalingGroupsAsync(request, cancellationToken).ConfigureAwait(false);
+            var page = response;
+            while (!string.IsNullOrEmpty(page.NextToken))
+            {
+                request.NextToken = page.NextToken;
+                page = await _autoScalingClient.Value.DescribeAutoScalingGroupsAsync(request, cancellationToken).ConfigureAwait(false);
+                response.AutoScalingGroups.AddRange(page.AutoScalingGroups);
+            }
+            response.NextToken = null;
+            return response;
         }
 
         /// <summary>

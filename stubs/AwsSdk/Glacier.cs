@@ -15,17 +15,23 @@ namespace Amazon.Glacier
         {
         }
 
-        public Task<ListVaultsResponse> ListVaultsAsync(CancellationToken cancellationToken = default)
+        public Task<ListVaultsResponse> ListVaultsAsync(ListVaultsRequest request, CancellationToken cancellationToken = default)
         {
-            return RestGetAsync<ListVaultsResponse>("-/vaults", cancellationToken, ("x-amz-glacier-version", "2012-06-01"));
+            return RestGetAsync<ListVaultsResponse>("-/vaults" + (string.IsNullOrEmpty(request.Marker) ? string.Empty : "?marker=" + Escape(request.Marker)), cancellationToken, ("x-amz-glacier-version", "2012-06-01"));
         }
     }
 }
 
 namespace Amazon.Glacier.Model
 {
+    public class ListVaultsRequest
+    {
+        public string Marker { get; set; }
+    }
+
     public class ListVaultsResponse
     {
+        public string Marker { get; set; }
         public List<DescribeVaultOutput> VaultList { get; set; } = new List<DescribeVaultOutput>();
     }
 

@@ -84,12 +84,23 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.S3
 
         /// <summary>
         /// Vaults are listed through the Glacier client, under the same credentials and region as
-        /// the buckets.
+        /// the buckets; the marker is followed until every page of vaults has been collected into the
+        /// first response.
         /// </summary>
-        public Task<ListVaultsResponse> ListVaultsAsync(CancellationToken cancellationToken)
+        public async Task<ListVaultsResponse> ListVaultsAsync(CancellationToken cancellationToken)
         {
             Logger.LogSdkCall(typeof(AmazonGlacierClient), nameof(ListVaultsAsync));
-            return _glacierClient.Value.ListVaultsAsync(cancellationToken);
+            var request = new ListVaultsRequest();
+            var response = await _glacierClient.Value.ListVaultsAsync(request, cancellationToken).ConfigureAwait(false);
+            var page = response;
+            while (!string.IsNullOrEmpty(page.Marker))
+            {
+                request.Marker = page.Marker;
+                page = await _glacierClient.Value.ListVaultsAsync(request, cancellationToken).ConfigureAwait(false);
+                response.VaultList.AddRange(page.VaultList);
+            }
+            response.Marker = null;
+            return response;
         }
 
         protected override void Dispose(bool disposing) 

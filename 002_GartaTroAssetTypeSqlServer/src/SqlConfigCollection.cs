@@ -49,21 +49,25 @@ namespace GartaTro.AssetType.SqlServer
 
             // The summary, inventory and file-path queries run in sequence; an exception from any
             // of them propagates and no dictionary is returned.
+            cancellationToken.ThrowIfCancellationRequested();
             var summaryResults = await _queryExecutor.QueryAsync(_sqlSummaryReader);
             var summaryJson = JsonConvert.SerializeObject(summaryResults, Formatting.Indented);
 
             progress.Report(60);
 
+            cancellationToken.ThrowIfCancellationRequested();
             var inventoryResults = await _queryExecutor.QueryAsync(_sqlInventoryReader);
             var inventoryJson = JsonConvert.SerializeObject(inventoryResults, Formatting.Indented);
 
             progress.Report(75);
 
+            cancellationToken.ThrowIfCancellationRequested();
             var filePathResults = await _queryExecutor.QueryAsync(_sqlFilePathsReader);
             var filePathJson = JsonConvert.SerializeObject(filePathResults, Formatting.Indented);
 
             progress.Report(90);
 
+            cancellationToken.ThrowIfCancellationRequested();
             _logger.Debug(WorkloadsCollectionUtility.GetLogMessagePrefix(nameof(ReadSqlConfigDataAsync), nameof(SqlConfigCollection)) + " - Creating config files");
 
             // The keys later become file names such as "summary.json.gz", so they must stay unique

@@ -30,18 +30,17 @@ namespace GartaTro.AssetType.SqlServer
 
         /// <summary>
         /// Opens the connection passed in; the caller owns it and is responsible for closing it.
-        /// The command and reader are not disposed here, so they are released when the connection
-        /// closes.
+        /// The command and reader are disposed here before the connection is handed back.
         /// </summary>
         public async Task<SqlServerConfigurationModel> ReadData(SqlConnection connection)
         {
             await connection.OpenAsync();
 
-            SqlCommand command = connection.CreateCommand();
+            using SqlCommand command = connection.CreateCommand();
             command.CommandType = CommandType.Text;
             command.CommandText = CommandText;
 
-            SqlDataReader reader = await command.ExecuteReaderAsync();
+            using SqlDataReader reader = await command.ExecuteReaderAsync();
 
             return BindResult(reader);
         }

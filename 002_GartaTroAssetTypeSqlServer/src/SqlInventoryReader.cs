@@ -38,11 +38,11 @@ namespace GartaTro.AssetType.SqlServer
         {
             await connection.OpenAsync();
 
-            SqlCommand command = connection.CreateCommand();
+            using SqlCommand command = connection.CreateCommand();
             command.CommandType = CommandType.Text;
             command.CommandText = CommandText;
 
-            SqlDataReader reader = await command.ExecuteReaderAsync();
+            using SqlDataReader reader = await command.ExecuteReaderAsync();
 
             return await BindResult(reader);
         }

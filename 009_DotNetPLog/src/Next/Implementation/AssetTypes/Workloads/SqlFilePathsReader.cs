@@ -31,11 +31,11 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads
             // closed connection.
             await connection.OpenAsync();
 
-            var command = connection.CreateCommand();
+            using var command = connection.CreateCommand();
             command.CommandType = System.Data.CommandType.Text;
             command.CommandText = CommandText;
 
-            var result = await command.ExecuteReaderAsync();
+            using var result = await command.ExecuteReaderAsync();
             return await BindResult(result);
         }
 

@@ -40,11 +40,11 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads
         {
             await connection.OpenAsync();
 
-            var command = connection.CreateCommand();
+            using var command = connection.CreateCommand();
             command.CommandType = CommandType.Text;
             command.CommandText = CommandText;
 
-            var result = await command.ExecuteReaderAsync();
+            using var result = await command.ExecuteReaderAsync();
             return await BindResult(result);
         }
 

@@ -97,17 +97,23 @@ namespace GartaTro.AssetType.SqlServer.Performance
 
             // One entry is returned per physical-disk instance the class reports, so an empty
             // result yields an empty list.
-            foreach (ManagementBaseObject diskInfo in searcher.Get())
+            using (ManagementObjectCollection disks = searcher.Get())
             {
-                disksInfo.Add(new DiskActivityInfo
+                foreach (ManagementBaseObject diskInfo in disks)
                 {
-                    DiskName = diskInfo["Name"].ToString(),
-                    ReadsPerSecond = uint.Parse(diskInfo["DiskReadsPerSec"].ToString()),
-                    WritesPerSecond = uint.Parse(diskInfo["DiskWritesPerSec"].ToString()),
-                    ReadBytesPerSecond = ulong.Parse(diskInfo["DiskReadBytesPerSec"].ToString()),
-                    WriteBytesPerSecond = ulong.Parse(diskInfo["DiskWriteBytesPerSec"].ToString()),
-                    Timestamp = DateTimeOffset.UtcNow
-                });
+                    using (diskInfo)
+                    {
+                        disksInfo.Add(new DiskActivityInfo
+                        {
+                            DiskName = diskInfo["Name"].ToString(),
+                            ReadsPerSecond = uint.Parse(diskInfo["DiskReadsPerSec"].ToString()),
+                            WritesPerSecond = uint.Parse(diskInfo["DiskWritesPerSec"].ToString()),
+                            ReadBytesPerSecond = ulong.Parse(diskInfo["DiskReadBytesPerSec"].ToString()),
+                            WriteBytesPerSecond = ulong.Parse(diskInfo["DiskWriteBytesPerSec"].ToString()),
+                            Timestamp = DateTimeOffset.UtcNow
+                        });
+                    }
+                }
             }
 
             return disksInfo;

@@ -259,10 +259,10 @@ namespace GartaTro.Collector.Rubrik
                 // the general case.
                 throw new ConnectivityException($"The connection failed to your Rubrik environment. This can be network-related error, the environment is not found or is not accessible. Please verify your connection is enabled and try again.", ex);
             }
-            catch (Exception ex) when (ex.Message.Contains($"Error UnprocessableEntity: 'Unprocessable Entity' on "))
+            catch (Exception ex) when (ex.Message.Contains($"Error UnprocessableEntity: 'Unprocessable Entity' on ") || (ex is ConnectorException && ex.Message.Contains("Invalid Username or Password.")))
             {
-                // A message containing this UnprocessableEntity text is reported as bad
-                // credentials rather than a generic failure.
+                // A message containing this UnprocessableEntity text, or a 401/403 status, is
+                // reported as bad credentials rather than a generic failure.
                 throw new InvalidCredentialsException("The User Name or Password you have entered is incorrect. Please check these details and try again.", ex);
             }
             catch (Exception ex)

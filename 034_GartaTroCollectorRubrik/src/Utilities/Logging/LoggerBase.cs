@@ -29,7 +29,7 @@ namespace GartaTro.Collector.Rubrik.Utilities.Logging
                 return;
             }
 
-            var offset = TimeZoneInfo.Local.BaseUtcOffset;
+            var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
             LogInternal($"{DateTime.Now:s}{offset.Hours:00}:{offset.Minutes:00} {message}");
         }
 

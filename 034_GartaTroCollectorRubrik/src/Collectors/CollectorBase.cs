@@ -150,17 +150,20 @@ namespace GartaTro.Collector.Rubrik.Collectors
         protected void UpdateProgressParams(ProgressParameters progressParameters)
         {
             // Without a provider Count is not advanced either, so nothing is counted.
-            if (progressParameters.ProgressProvider != null)
+            lock (progressParameters)
             {
+                if (progressParameters.ProgressProvider != null)
+                {
 
-                progressParameters.ProgressState.Message = $"Gathering {ResourceType.Description}.";
-                // Completed is set before Count is incremented, so the first report shows 0
-                // completed.
-                progressParameters.ProgressState.Completed = progressParameters.Count;
+                    progressParameters.ProgressState.Message = $"Gathering {ResourceType.Description}.";
+                    // Completed is set before Count is incremented, so the first report shows 0
+                    // completed.
+                    progressParameters.ProgressState.Completed = progressParameters.Count;
 
-                progressParameters.ProgressProvider.Report(progressParameters.ProgressState);
+                    progressParameters.ProgressProvider.Report(progressParameters.ProgressState);
 
-                progressParameters.Count++;
+                    progressParameters.Count++;
+                }
             }
         }
 

@@ -35,6 +35,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                 // ReadCharacter returns -1 for it.
                 if (c < 0) { _eof = true; }
                 else if ((char)c == '\n') { return _line.ToString(); }
+                else if (c > 0xFFFF && c <= 0x10FFFF) { _line.Append(char.ConvertFromUtf32(c)); }
                 else { _line.Append((char)c); }
             }
             while (!_eof);

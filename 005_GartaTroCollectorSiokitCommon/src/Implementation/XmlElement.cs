@@ -313,7 +313,8 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                     {
                         break;
                     }
-                    attributeValue.Append((char)c);
+                    if (c > 0xFFFF && c <= 0x10FFFF) { attributeValue.Append(char.ConvertFromUtf32(c)); }
+                    else { attributeValue.Append((char)c); }
                 }
 
                 if (attributes == null) { attributes = new List<XmlAttribute>(); }

@@ -80,9 +80,9 @@ namespace GartaTro.Collector.Common.Progress
 
         public override int GetHashCode()
         {
-            // The hash uses the exact percentage, while Equals tolerates tiny differences, so
-            // near-equal objects may hash differently.
-            return (Source?.GetHashCode() ?? 0) ^ (Message?.GetHashCode() ?? 0) ^ ProgressPercentage.GetHashCode();
+            // The hash leaves the percentage out, so objects that Equals finds near-equal also
+            // hash alike.
+            return (Source?.GetHashCode() ?? 0) ^ (Message?.GetHashCode() ?? 0);
         }
 
         public static bool operator !=(ProgressDetails obj1, ProgressDetails obj2)

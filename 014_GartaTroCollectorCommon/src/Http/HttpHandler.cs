@@ -38,7 +38,7 @@ namespace GartaTro.Collector.Common.Http
 
         public async Task<HttpResponse> PostVerboseAsync(string uri, HttpContent content, SslProtocols sslProtocols = SslProtocols.None)
         {
-            HttpWebResponse response = await PostInternalAsync(uri, content, sslProtocols);
+            using HttpWebResponse response = await PostInternalAsync(uri, content, sslProtocols);
             string responseContent = await new StreamReader(response.GetResponseStream()).ReadToEndAsync();
             var result = new HttpResponse
             {
@@ -57,7 +57,7 @@ namespace GartaTro.Collector.Common.Http
 
         private async Task<string> GetStringInternalAsync(string uri, SslProtocols sslProtocols = SslProtocols.None)
         {
-            HttpWebResponse response = await GetInternalAsync(uri, sslProtocols);
+            using HttpWebResponse response = await GetInternalAsync(uri, sslProtocols);
             Stream responseStream = response.GetResponseStream();
             StreamReader readStream = new StreamReader(responseStream);
 

@@ -16,9 +16,9 @@ public abstract class RuntimeObjectBase : INextRuntimeObject
     {
         CreationTimestamp = DateTime.UtcNow;
         Uuid = Guid.NewGuid().ToString();
-        // The counter is incremented without synchronization, so concurrent construction can
-        // repeat sequence ids.
-        SequenceId = ++_instanceCounter;
+        // The counter is incremented atomically, so concurrent construction gets distinct
+        // sequence ids.
+        SequenceId = System.Threading.Interlocked.Increment(ref _instanceCounter);
         InstanceId = UniqueId(objectType, contextName, SequenceId);
     }
     public string Uuid { get; }

@@ -166,6 +166,14 @@ namespace GartaTro.Collector.Next.Tests
         }
 
         [Fact]
+        public void MetaConfiguration_EnablesALoneFeatureElement()
+        {
+            var meta = new MetaConfiguration("<ValdafenMetaTag><Feature name='11_2023_50067_WARNING_FACILITY' enabled='true' /></ValdafenMetaTag>");
+
+            Assert.Equal(new[] { "11_2023_50067_WARNING_FACILITY" }, meta.EnabledFeatures);
+        }
+
+        [Fact]
         public async Task CredentialManager_StoresPasswordsInTheSessionVaultPerContext()
         {
             var session = new CollectorSession(new MetaConfiguration());

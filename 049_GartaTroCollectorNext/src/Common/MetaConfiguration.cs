@@ -178,9 +178,10 @@ namespace GartaTro.Collector.Next.Common
       // With overwrite off, features from an earlier load stay and new ones are added.
       if (overwriteValues)
         EnabledFeatures.Clear();
-      if (root.TryGetValue("Feature", out JToken features) && features.Type == JTokenType.Array)
+      // A single Feature element is an object after conversion, so it is wrapped in an array here.
+      if (root.TryGetValue("Feature", out JToken features) && (features.Type == JTokenType.Array || features.Type == JTokenType.Object))
       {
-        foreach (var feature in (JArray)features)
+        foreach (var feature in features.Type == JTokenType.Array ? (JArray)features : new JArray(features))
         {
           // A feature counts only when it has a non-blank @name and an @enabled value that
           // converts to true.

@@ -26,11 +26,12 @@ namespace GartaTro.Collector.Next.CredentialManagement
             _secretsVault = secretsVault;
             SecretsContext = secretsContext;
             // A value such as "user:guid" splits into a user name and an id, while a plain "user"
-            // keeps the generated id; Guid.Parse throws if the part after the colon is not a GUID.
-            var splitUser = usernameOrSecretId.Split(':');
-            UserName = splitUser[0];
-            if (splitUser.Length > 1)
-                Id = Guid.Parse(splitUser[1]);
+            // keeps the generated id; the user name is everything before the last colon, and
+            // Guid.Parse throws if the part after it is not a GUID.
+            var separator = usernameOrSecretId.LastIndexOf(':');
+            UserName = separator < 0 ? usernameOrSecretId : usernameOrSecretId.Substring(0, separator);
+            if (separator >= 0)
+                Id = Guid.Parse(usernameOrSecretId.Substring(separator + 1));
         }
 
         public Credential(ISecretsVault secretsVault, string secretsContext, string userName, Guid credentialId)

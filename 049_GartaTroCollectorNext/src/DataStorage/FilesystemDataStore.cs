@@ -84,8 +84,8 @@ namespace GartaTro.Collector.Next.DataStorage
 
         public override Task<IEnumerable<string>> GetContexts()
         {
-            // These are full directory paths, not bare context names.
-            return Task.Run(() => Directory.EnumerateDirectories(StorageDirectory).AsEnumerable());
+            // Returns the bare context names, as the other stores do.
+            return Task.Run(() => Directory.EnumerateDirectories(StorageDirectory).Select(Path.GetFileName));
         }
     }
 }

@@ -20,8 +20,8 @@ namespace GartaTro.Collector.Next.Manifest
     public class Manifest : RuntimeObjectBase, IManifest
     {
         /// <summary>
-        /// Every access to this list in Add goes through _concurrentAdd; reading Entries does not
-        /// take the lock.
+        /// Every access to this list goes through _concurrentAdd; Entries returns a copy taken
+        /// under the lock.
         /// </summary>
         readonly List<IManifestEntryConsumable> _entries;
         readonly object _concurrentAdd= new object();
@@ -54,10 +54,10 @@ namespace GartaTro.Collector.Next.Manifest
         }
         
         /// <inheritdoc  cref="IManifestInformation.Count" />
-        public uint Count => (uint)_entries.Count;
+        public uint Count { get { lock (_concurrentAdd) return (uint)_entries.Count; } }
         
         /// <inheritdoc  cref="IManifestInformation.Entries" />
-        public IEnumerable<IManifestEntryConsumable> Entries => _entries;
+        public IEnumerable<IManifestEntryConsumable> Entries { get { lock (_concurrentAdd) return _entries.ToList(); } }
 
         /// <inheritdoc  cref="IManifestInformation.Settings" />
         public JObject Settings { get; }

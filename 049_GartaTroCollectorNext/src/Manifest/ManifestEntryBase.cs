@@ -258,8 +258,10 @@ namespace GartaTro.Collector.Next.Manifest
             Trace.Debug("Saving content to: "+ targetFilePath);
             // A bare file name has an empty directory part, so the current directory is used.
             Directory.CreateDirectory(Path.GetDirectoryName(targetFilePath)??".");
-
-            using (var destinationStream = new FileStream(targetFilePath, FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.Asynchronous | FileOptions.SequentialScan))
+            // Overwrite truncates an existing file, Append writes after its end, and None never
+            // replaces it.
+            var fileMode = option == SaveOption.Overwrite ? FileMode.Create : option == SaveOption.Append ? FileMode.Append : FileMode.CreateNew;
+            using (var destinationStream = new FileStream(targetFilePath, fileMode, FileAccess.Write, FileShare.None, 4096, FileOptions.Asynchronous | FileOptions.SequentialScan))
             using (var content= await GetContentAsStreamAsync())
                 await content.CopyToAsync(destinationStream, 4096, cancellationToken);
         }

@@ -52,9 +52,9 @@ namespace GartaTro.Collector.Next.Manifest
             // its size must fit in an int.
             var newContent = new byte[content.Length];
             if (content.CanSeek) content.Seek(0, SeekOrigin.Begin);
-            // A single ReadAsync call may return fewer bytes than requested; the remaining bytes
-            // of the buffer then stay zero.
-            await content.ReadAsync(newContent, 0, (int)content.Length);
+            // A single ReadAsync call may return fewer bytes than requested, so reading goes on
+            // until the buffer is full or the stream ends.
+            await content.ReadAtLeastAsync(newContent, newContent.Length, false);
             await AddContent(newContent);
         }
 
@@ -62,9 +62,9 @@ namespace GartaTro.Collector.Next.Manifest
         {
             if (_content.Length == 0)
             {
-                // The first array is kept by reference, not copied, so later changes to the
-                // caller's array show up in the blob.
-                _content = content;
+                // The first array is copied, so later changes to the caller's array do not show
+                // up in the blob.
+                _content = (byte[])content.Clone();
             }
             else
             {

@@ -270,6 +270,11 @@ namespace GartaTro.Collector.Next.ManifestConsumer
                         throw; //Not Compatible
                     }
                 }
+                // The fallback needs a legacy Commit override; the base Commit would lead back here.
+                if (GetType().GetMethod(nameof(Commit), new[] { typeof(IProgress<double>), typeof(CancellationToken), typeof(JObject) })?.DeclaringType == typeof(ManifestConsumerBase))
+                {
+                    throw;
+                }
 
                 Trace.Debug("New pattern Method not found. Fallback to Legacy Commit");
                 var overallProgress = new StepProgressHandler(progress, 1, Trace);

@@ -125,14 +125,17 @@ namespace GartaTro.Collector.Next.Session
         {
             Enforce.NotNull(consumerType, "consumerType");
             if (consumerType.Accessibility.HasFlag(ManifestConsumerTypeAccessibility.Disabled)) return;
-            var existingMatch = _manifestConsumerTypes.SingleOrDefault(r => r.Id == consumerType.Id || r.Name == consumerType.Name);
-            if (existingMatch != null)
+            lock (_manifestConsumerTypes)
             {
-                Log.Warn("Conflicting consumer type while registering " + consumerType.Id + " - previous one is being removed");
-                _manifestConsumerTypes.Remove(existingMatch);
+                var existingMatch = _manifestConsumerTypes.SingleOrDefault(r => r.Id == consumerType.Id || r.Name == consumerType.Name);
+                if (existingMatch != null)
+                {
+                    Log.Warn("Conflicting consumer type while registering " + consumerType.Id + " - previous one is being removed");
+                    _manifestConsumerTypes.Remove(existingMatch);
+                }
+                Log.Debug("Adding manifest consumer type " + consumerType.Id);
+                _manifestConsumerTypes.Add(consumerType);
             }
-            Log.Debug("Adding manifest consumer type " + consumerType.Id);
-            _manifestConsumerTypes.Add(consumerType);
         }
 
         private static string? AssemblyDirectory
@@ -247,9 +250,12 @@ namespace GartaTro.Collector.Next.Session
                     _autoRegisterConsumerTypeAdaptorsDone = true;
                 }
             }
-            // Unlike asset types, the live list is returned, not a filtered copy. Callers
-            // enumerating it while Register runs can get a "collection was modified" exception.
-            return _manifestConsumerTypes;
+            // Unlike asset types, the list is not filtered; a copy taken under the lock is
+            // returned, so Register on another thread cannot change it while it is enumerated.
+            lock (_manifestConsumerTypes)
+            {
+                return _manifestConsumerTypes.ToList();
+            }
         }
 
         public IEnumerable<IManifestConsumerTypeInformation> ManifestConsumerTypes => GetAllEnabledConsumerTypes();
@@ -302,26 +308,13 @@ namespace GartaTro.Collector.Next.Session
             }
             else
             {
-                // If the object is being converted, assume orginal conversion used DefaultSerializationSettings
-                var origJsonSettings = JsonConvert.DefaultSettings;
-                try
+                // A serializer local to this call carries the converters, so the process-wide
+                // DefaultSettings are left untouched.
+                var serializer = JsonSerializer.Create(new JsonSerializerSettings()
                 {
-                    // DefaultSettings is process-wide, so the converters added here are active for
-                    // every JsonConvert call on any thread until the finally block puts the
-                    // previous delegate back.
-                    JsonConvert.DefaultSettings = () => new JsonSerializerSettings()
-                    {
-                        Converters = new List<JsonConverter> { new SecureStringConverter(), new IpAddressConverter(), new Newtonsoft.Json.Converters.StringEnumConverter() }
-                    };
-                    // The returned task is not awaited, so the previous JSON settings are restored
-                    // as soon as MakeAsync returns a task. Conversion done later inside that task
-                    // uses the restored settings, not the converters set above.
-                    return assetType.MakeAsync(config.ToObject(assetType.ContractSchema!.ConfigClass!), p.NextStepProgress(), cancellationToken);
-                }
-                finally
-                {
-                    JsonConvert.DefaultSettings = origJsonSettings;
-                }
+                    Converters = new List<JsonConverter> { new SecureStringConverter(), new IpAddressConverter(), new Newtonsoft.Json.Converters.StringEnumConverter() }
+                });
+                return assetType.MakeAsync(config.ToObject(assetType.ContractSchema!.ConfigClass!, serializer), p.NextStepProgress(), cancellationToken);
             }
         }
         public Task<IAssetAdaptor> MakeAssetConnectionAsync<TConfig>(TConfig config, IProgress<IProgressDetails>? progress = null, CancellationToken cancellationToken = default)

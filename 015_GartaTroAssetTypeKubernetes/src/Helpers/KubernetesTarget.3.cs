@@ -133,9 +133,9 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 targetNodes.Add(k8sNode);
             }
 
-            // The whole node list is replaced with this pass's results, so nodes kept from an
-            // earlier pass and skipped above as duplicates are not part of the new list.
-            _inventory.Nodes = targetNodes;
+            // This pass's nodes are appended, so nodes kept from an earlier pass and skipped
+            // above as duplicates stay in the list.
+            _inventory.Nodes = _inventory.Nodes.Concat(targetNodes).ToList();
             _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting Node information for host {_config.ServerAddress}...");
         }
 
@@ -259,10 +259,10 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 targetPods.Add(targetpod);
             }
 
-            // Pods and volumes are both overwritten here, so an entry skipped above as a duplicate
-            // is not carried into the new lists.
-            _inventory.PodsAndContainers = targetPods;
-            _inventory.Volumes = targetVolumes;
+            // Pods and volumes are both appended here, so an entry skipped above as a duplicate
+            // stays in the lists.
+            _inventory.PodsAndContainers = _inventory.PodsAndContainers.Concat(targetPods).ToList();
+            _inventory.Volumes = _inventory.Volumes.Concat(targetVolumes).ToList();
 
             _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting Pods, Containers and Volumes information for host {_config.ServerAddress}...");
             return targetPods;
@@ -340,7 +340,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
 
             // The StatefulSet list is assigned only after the loop, so a cancellation during the
             // loop leaves the previous list in place.
-            _inventory.StatefulSets = sets;
+            _inventory.StatefulSets = _inventory.StatefulSets.Concat(sets).ToList();
         }
     }
 }

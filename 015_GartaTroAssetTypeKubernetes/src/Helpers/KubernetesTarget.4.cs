@@ -86,9 +86,9 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
 
             _trace.Log(LogLevel.Info, "KubernetesAdapter - END Collecting ReplicaSets information for host " + _config.ServerAddress + "...");
 
-            // The inventory list is replaced only after the loop finishes. An unusable response
+            // The new items are appended only after the loop finishes. An unusable response
             // returns earlier and leaves the current list untouched.
-            _inventory.ReplicaSets = sets;
+            _inventory.ReplicaSets = _inventory.ReplicaSets.Concat(sets).ToList();
         }
 
         /// <summary>
@@ -183,9 +183,9 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     }
 
                     _trace.Log(LogLevel.Info, "KubernetesAdapter - END Collecting CSI Driver information for host " + _config.ServerAddress + "...");
-                    // The driver inventory is replaced only when the response carried an item
+                    // The drivers are appended only when the response carried an item
                     // list. A null list leaves both the inventory and the END log untouched.
-                    _inventory.CsiDrivers = csiDrivers;
+                    _inventory.CsiDrivers = _inventory.CsiDrivers.Concat(csiDrivers).ToList();
                 }
             }
             catch (Exception e)
@@ -293,9 +293,9 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 }
 
                 _trace.Log(LogLevel.Info, "KubernetesAdapter - END Collecting node volume attachment information for host " + _config.ServerAddress + "...");
-                // As with the other collectors, the attachment list replaces the inventory in one
+                // As with the other collectors, the attachments are appended to the inventory in one
                 // step, after every item has been built.
-                _inventory.NodeVolumeAttachments = sets;
+                _inventory.NodeVolumeAttachments = _inventory.NodeVolumeAttachments.Concat(sets).ToList();
             }
         }
 
@@ -383,7 +383,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
             // The END line is logged even when nothing was parsed.
             _trace.Log(LogLevel.Info, "KubernetesAdapter - END Collecting PersistentVolumeClaims information for host " + _config.ServerAddress + "...");
 
-            _inventory.PersistentVolumeClaims = items;
+            _inventory.PersistentVolumeClaims = _inventory.PersistentVolumeClaims.Concat(items).ToList();
         }
     }
 }

@@ -177,7 +177,7 @@ public partial class KubernetesTarget
             // This assignment comes after the loop, so every duplicate check above reads the
             // inventory list as it was before this call. A failed fetch or a cancellation leaves
             // the list as it was.
-            _inventory.VolumeSnapshotContents = items;
+            _inventory.VolumeSnapshotContents = _inventory.VolumeSnapshotContents.Concat(items).ToList();
         }
 
         private async Task GetKubernetesVolumeSnapshotsAsync(string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
@@ -248,7 +248,7 @@ public partial class KubernetesTarget
 
             // The new list is assigned after the loop, so duplicate checks during the loop read
             // the earlier inventory list.
-            _inventory.VolumeSnapshots = volumeSnapshots;
+            _inventory.VolumeSnapshots = _inventory.VolumeSnapshots.Concat(volumeSnapshots).ToList();
         }
 
         private void GetKubernetesIscsiDiskPersistentVolumes(List<Ssh.DataModel.Kubernetes.PersistentVolumes.Item> items, string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
@@ -301,7 +301,7 @@ public partial class KubernetesTarget
 
                 _trace.Log(LogLevel.Information, "KubernetesAdapter - END Collecting IscsiDisk PV information for host " + _config.ServerAddress + "...");
 
-                _inventory.IscsiDiskPersistentVolumes = persistentVolumes;
+                _inventory.IscsiDiskPersistentVolumes = _inventory.IscsiDiskPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -352,7 +352,7 @@ public partial class KubernetesTarget
 
                 _trace.Log(LogLevel.Information, "KubernetesAdapter - END Collecting GlusterFs PV information for host " + _config.ServerAddress + "...");
 
-                _inventory.GlusterFsVolumePersistentVolumes = persistentVolumes;
+                _inventory.GlusterFsVolumePersistentVolumes = _inventory.GlusterFsVolumePersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -403,7 +403,7 @@ public partial class KubernetesTarget
 
                 _trace.Log(LogLevel.Information, "KubernetesAdapter - END Collecting Flocker PV information for host " + _config.ServerAddress + "...");
 
-                _inventory.FlockerPersistentVolumes = persistentVolumes;
+                _inventory.FlockerPersistentVolumes = _inventory.FlockerPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -455,7 +455,7 @@ public partial class KubernetesTarget
 
                 _trace.Log(LogLevel.Information, "KubernetesAdapter - END Collecting FlexVolume PV information for host " + _config.ServerAddress + "...");
 
-                _inventory.FlexVolumePersistentVolumes = persistentVolumes;
+                _inventory.FlexVolumePersistentVolumes = _inventory.FlexVolumePersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {

@@ -108,7 +108,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 _trace.Log(LogLevel.Info,
                     $"KubernetesAdapter - END Collecting Azure File PV information for host {_config.ServerAddress}...");
 
-                _inventory.AzureFilePersistentVolumes = theAzureFilePvs;
+                _inventory.AzureFilePersistentVolumes = _inventory.AzureFilePersistentVolumes.Concat(theAzureFilePvs).ToList();
             }
             catch (Exception e)
             {
@@ -156,7 +156,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 _trace.Log(LogLevel.Info,
                     $"KubernetesAdapter - END Collecting Portworx Volume PV information for host {_config.ServerAddress}...");
 
-                _inventory.PortworxVolumePersistentVolumes = thePortworxPvs;
+                _inventory.PortworxVolumePersistentVolumes = _inventory.PortworxVolumePersistentVolumes.Concat(thePortworxPvs).ToList();
             }
             catch (Exception e)
             {
@@ -206,7 +206,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 _trace.Log(LogLevel.Info,
                     $"KubernetesAdapter - END Collecting Quobyte Volume PV information for host {_config.ServerAddress}...");
 
-                _inventory.QuobyteVolumePersistentVolumes = theQuobytePvs;
+                _inventory.QuobyteVolumePersistentVolumes = _inventory.QuobyteVolumePersistentVolumes.Concat(theQuobytePvs).ToList();
             }
             catch (Exception e)
             {
@@ -255,7 +255,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 _trace.Log(LogLevel.Info,
                     $"KubernetesAdapter - END Collecting RBD Volume PV information for host {_config.ServerAddress}...");
 
-                _inventory.RbdVolumePersistentVolumes = theRbdPvs;
+                _inventory.RbdVolumePersistentVolumes = _inventory.RbdVolumePersistentVolumes.Concat(theRbdPvs).ToList();
             }
             catch (Exception e)
             {
@@ -308,7 +308,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 _trace.Log(LogLevel.Info,
                     $"KubernetesAdapter - END Collecting ScaleIO Volume PV information for host {_config.ServerAddress}...");
 
-                _inventory.ScaleIOVolumePersistentVolumes = theScaleIoPvs;
+                _inventory.ScaleIOVolumePersistentVolumes = _inventory.ScaleIOVolumePersistentVolumes.Concat(theScaleIoPvs).ToList();
             }
             catch (Exception e)
             {
@@ -357,7 +357,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 _trace.Log(LogLevel.Info,
                     $"KubernetesAdapter - END Collecting StorageOs Volume PV information for host {_config.ServerAddress}...");
 
-                _inventory.StorageOsVolumePersistentVolumes = theStorageOsPvs;
+                _inventory.StorageOsVolumePersistentVolumes = _inventory.StorageOsVolumePersistentVolumes.Concat(theStorageOsPvs).ToList();
             }
             catch (Exception e)
             {

@@ -2,7 +2,7 @@
  * The persistent volume types that Run hands on and no other piece parses: NFS, local, GCE disk,
  * CephFS, Cinder, Fibre Channel and Photon disks. Each follows the other PV parsers: volumes already
  * in the inventory (by Uid) are skipped, the common fields come from GetPersistentVolume, and the
- * inventory list is replaced once every item is built.
+ * new items are appended to the inventory list once every item is built.
  */
 using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.Collector.Common.Interfaces;
@@ -44,7 +44,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     persistentVolumes.Add(persistentVolume);
                 }
                 _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting NFS PV information for host {_config.ServerAddress}...");
-                _inventory.NfsPersistentVolumes = persistentVolumes;
+                _inventory.NfsPersistentVolumes = _inventory.NfsPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -80,7 +80,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     persistentVolumes.Add(persistentVolume);
                 }
                 _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting Local PV information for host {_config.ServerAddress}...");
-                _inventory.LocalPersistentVolumes = persistentVolumes;
+                _inventory.LocalPersistentVolumes = _inventory.LocalPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -118,7 +118,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     persistentVolumes.Add(persistentVolume);
                 }
                 _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting GCE Disk PV information for host {_config.ServerAddress}...");
-                _inventory.GceDiskPersistentVolumes = persistentVolumes;
+                _inventory.GceDiskPersistentVolumes = _inventory.GceDiskPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -154,7 +154,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     persistentVolumes.Add(persistentVolume);
                 }
                 _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting CephFs PV information for host {_config.ServerAddress}...");
-                _inventory.CephfsPersistentVolumes = persistentVolumes;
+                _inventory.CephfsPersistentVolumes = _inventory.CephfsPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -191,7 +191,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     persistentVolumes.Add(persistentVolume);
                 }
                 _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting Cinder PV information for host {_config.ServerAddress}...");
-                _inventory.CinderPersistentVolumes = persistentVolumes;
+                _inventory.CinderPersistentVolumes = _inventory.CinderPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -230,7 +230,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     persistentVolumes.Add(persistentVolume);
                 }
                 _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting FibreChannel PV information for host {_config.ServerAddress}...");
-                _inventory.FibreChannelPersistentVolumes = persistentVolumes;
+                _inventory.FibreChannelPersistentVolumes = _inventory.FibreChannelPersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {
@@ -266,7 +266,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     persistentVolumes.Add(persistentVolume);
                 }
                 _trace.Log(LogLevel.Info, $"KubernetesAdapter - END Collecting Photon Persistent Disk PV information for host {_config.ServerAddress}...");
-                _inventory.PhotonPdVolumePersistentVolumes = persistentVolumes;
+                _inventory.PhotonPdVolumePersistentVolumes = _inventory.PhotonPdVolumePersistentVolumes.Concat(persistentVolumes).ToList();
             }
             catch (Exception ex)
             {

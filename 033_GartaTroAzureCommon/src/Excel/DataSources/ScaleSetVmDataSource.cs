@@ -30,7 +30,7 @@ namespace GartaTro.Azure.Common.Excel.DataSources
                     var source = vm.StorageProfile?.ImageReference;
                     // Only the first interface and the first IP configuration of the first
                     // interface configuration are reported.
-                    var networkInterfaceId = vm.NetworkProfile?.NetworkInterfaces[0]?.Id;
+                    var networkInterfaceId = vm.NetworkProfile?.NetworkInterfaces?.FirstOrDefault()?.Id;
                     var subnetId = vm.NetworkProfileConfiguration?.NetworkInterfaceConfigurations?.FirstOrDefault()?.IpConfigurations?.FirstOrDefault()?.Subnet?.Id;
 
                     // ExactVersion is used here, while the scale set sheet uses Version; a blank

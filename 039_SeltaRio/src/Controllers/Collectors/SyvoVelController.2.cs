@@ -242,6 +242,7 @@ namespace SeltaRio.Controllers.Collectors
                 {
                     if (_progressStatus == ProgressStatus.Complete)
                     {
+                        _progressStatus = ProgressStatus.None;
                         CollectionComplete(ProgressStatus.Complete);
                     }
                 }

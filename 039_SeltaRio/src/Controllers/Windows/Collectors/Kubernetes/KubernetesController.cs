@@ -67,9 +67,9 @@ namespace SeltaRio.Controllers.Windows.Collectors.Kubernetes
         protected override void Construct()
         {
             // The asset type declared in this class's AssetType attribute is stored under
-            // "CollectionType" for the steps sharing the state; the cast takes the first attribute
-            // GetCustomAttributes returns, so that must be the AssetType attribute.
-            var customAttributes = GetType().GetCustomAttributes(true);
+            // "CollectionType" for the steps sharing the state; only AssetType attributes are
+            // requested, so the first one returned is it.
+            var customAttributes = GetType().GetCustomAttributes(typeof(AssetTypeAttribute), true);
             _stateManager.Add("CollectionType", ((AssetTypeAttribute)customAttributes[0]).AssetType);
         }
 

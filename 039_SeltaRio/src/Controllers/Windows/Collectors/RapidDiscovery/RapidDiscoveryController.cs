@@ -62,9 +62,8 @@ namespace SeltaRio.Controllers.Windows.Collectors.RapidDiscovery
 
         protected override void InitializeStepControllers()
         {
-            // The code expects the first custom attribute returned to be the AssetType attribute
-            // on this class.
-            var attributes = GetType().GetCustomAttributes(true);
+            // Only AssetType attributes are requested, so the first one returned is this class's.
+            var attributes = GetType().GetCustomAttributes(typeof(AssetTypeAttribute), true);
 
             _stateManager.Add("CollectionType", ((AssetTypeAttribute)attributes[0]).AssetType);
 

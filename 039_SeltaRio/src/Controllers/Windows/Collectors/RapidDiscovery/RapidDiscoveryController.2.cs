@@ -54,9 +54,8 @@ namespace SeltaRio.Controllers.Windows.Collectors.RapidDiscovery
 
         protected override void InitializeStepControllers()
         {
-            // attributes[0] must be the AssetTypeAttribute; adding another attribute listed first
-            // would break the cast.
-            var attributes = GetType().GetCustomAttributes(true);
+            // Only AssetType attributes are requested, so attributes[0] is the AssetTypeAttribute.
+            var attributes = GetType().GetCustomAttributes(typeof(AssetTypeAttribute), true);
             _stateManager.Add("CollectionType", ((AssetTypeAttribute)attributes[0]).AssetType);
             
             // The panels are added in flow order: warning, upload options, server select.

@@ -38,12 +38,12 @@ namespace SeltaRio.Controllers.Collectors.Common
         }
 
         /// <summary>
-        /// The first custom attribute on the derived type must be an AssetTypeAttribute. If it is
-        /// not, the cast throws, and an empty array throws an index error.
+        /// Only AssetTypeAttribute instances are requested, so the derived type must carry one;
+        /// with none, the empty array throws an index error.
         /// </summary>
         protected override void InitializeStepControllers()
         {
-            object[] attributes = this.GetType().GetCustomAttributes(true);
+            object[] attributes = this.GetType().GetCustomAttributes(typeof(AssetTypeAttribute), true);
             _stateManager.Add(nameof(CollectionType), ((AssetTypeAttribute)attributes[0]).AssetType);
 
             BuildPanelPallete();

@@ -173,6 +173,13 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
             _progressModalController.ShowProgress(connectionOptions.Host, cancellationTokenSource,
                 async proc =>
                 {
+                    // Reports on the shared Progress, from the connection on, are forwarded to the
+                    // modal's reporter.
+                    progress.ProgressChanged += (s, e) =>
+                    {
+                        proc.Report(e);
+                    };
+
                     IAssetAdaptor assetAdaptor = await AppRunner.CollectorSession.MakeAssetConnection(CollectionType.Unity.ToString(), JObject.FromObject(connectionOptions), progress, cancellationTokenSource.Token);
 
                     // A null adaptor skips the state writes and the archive prompt.
@@ -197,15 +204,6 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
                         _stateManager.Add("CollectionType", collectionType);
 
                         await GetArchivesRangeAsync();
-
-                       
-
-                        // Later reports on the shared Progress are forwarded to the modal's
-                        // reporter.
-                        progress.ProgressChanged += (s, e) =>
-                        {
-                            proc.Report(e);
-                        };
                     }
                 },
                 e =>
@@ -265,17 +263,12 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
             // selection.
             int selectedMinutes = getSelectedMinutes(hours: 72, viewModel);
 
-            // In UploadNow mode, entries for 2 to 7 days (48 to 168 hours) are appended after the
-            // five base entries.
+            // In UploadNow mode, a 2-day (48-hour) entry is added before the five base entries.
             if (AppRunner.Settings.OutputOption == CollectorRunOutputOptions.UploadNow)
             {
                 var hourDescriptionFormat = Strings.GetString(Strings.StringIndex.DurationHoursLabelFormat);
 
-                for (var hour = 2; hour <= 7; hour++)
-                {
-                    var hours = new TimeSpan(hour * 24, 0, 0);
-                    durationOptions.Add(new KeyValuePair<TimeSpan, string>(hours, string.Format(hourDescriptionFormat, hour)));
-                }
+                durationOptions.Insert(0, new KeyValuePair<TimeSpan, string>(new TimeSpan(2 * 24, 0, 0), string.Format(hourDescriptionFormat, 2)));
             }
 
             viewModel.DurationOptions = new System.Collections.ObjectModel.ObservableCollection<KeyValuePair<TimeSpan, string>>(durationOptions);

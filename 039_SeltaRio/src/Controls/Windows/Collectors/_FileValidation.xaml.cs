@@ -23,7 +23,8 @@ namespace SeltaRio.Controls.Windows.Collectors
         /// </summary>
         private void VisibilityUpdate(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (((_FileValidation)sender).Visibility == Visibility.Hidden)
+            // Any change that leaves the page not visible (Hidden or Collapsed) returns here.
+            if (!(bool)e.NewValue)
             {
                 return;
             }

@@ -183,7 +183,7 @@ namespace SeltaRio.Models.ViewModels.Collectors.Dossier
             }
 
             // Stays null for folders that need no credentials; that null is later stored on the
-            // SelectedPath and in the prefill field.
+            // SelectedPath only, so the prefill field keeps the last credentials used.
             WinCredentialsUi.ICredentialResult credentialResult = null;
             
             // Inaccessible, which CheckFolder returns when the access-rule list is null, reaches
@@ -307,7 +307,10 @@ namespace SeltaRio.Models.ViewModels.Collectors.Dossier
             selectedPath.CredentialResult = credentialResult;
 
             // Store the credentials used and add path to list
-            _previousSuccessfulCredentials = credentialResult;
+            if (credentialResult != null)
+            {
+                _previousSuccessfulCredentials = credentialResult;
+            }
             // The count and the display text are updated together with the list; for example, the
             // third path with MaxPaths 20 gives "3 of 20".
             PathsSelected.Add(selectedPath);

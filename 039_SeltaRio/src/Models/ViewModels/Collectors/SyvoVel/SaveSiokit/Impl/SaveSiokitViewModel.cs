@@ -257,8 +257,7 @@ public class SaveSiokitViewModel : ISaveSiokitViewModel
     /// </summary>
     private void OnNextButtonClicked()
     {
-        var directory = new DirectoryInfo(_filepath);
-        var isWritable = SiokitHelper.UserHasWriteAccess(directory);
+        var isWritable = !string.IsNullOrWhiteSpace(_filepath) && SiokitHelper.UserHasWriteAccess(new DirectoryInfo(_filepath));
         var isValidFile = SiokitHelper.IsValidFilename(FileName);
 
         if (!isValidFile || !isWritable)

@@ -479,7 +479,6 @@ namespace SeltaRio.Services.Collectors
 							FilePath = s
 						}).ToList();
 				}
-				AddOrUpdateDataContextForSelectedFilePath(folder.FilesInFolderDirectory.Select((Files x) => x.FilePath).ToList());
 			}
 			if (flag)
 			{
@@ -682,6 +681,11 @@ namespace SeltaRio.Services.Collectors
 
 		private void FolderProcess(FolderAttribs folder)
 		{
+			// Non-Hitachi paths are registered only once the folder is accepted and filtered.
+			if (AppRunner.Settings.CurrentCollectionType != CollectionType.Hitachi)
+			{
+				AddOrUpdateDataContextForSelectedFilePath(folder.FilesInFolderDirectory.Select((Files x) => x.FilePath).ToList());
+			}
 			if (!FolderSelectionHelper.CanHaveMultipleFolders(_viewModel.CurrentType) && _viewModel.FolderAttribs.Count > 0)
 			{
 				// For single-folder types, a new pick replaces the first entry instead of adding a

@@ -517,6 +517,12 @@ namespace SeltaRio.Services.Collectors.Common
                             // filesGroup is ordered by time, so this is the earliest date. A file
                             // whose name cannot be parsed sorts last as DateTime.MaxValue.
                             var dateOne = filesGroup.FirstOrDefault().Time;
+                            // No file name gave a date, so no file can be kept.
+                            if (dateOne == DateTime.MaxValue)
+                            {
+                                AppRunner.NoFilesDetected(folder.FolderPath);
+                                return;
+                            }
                             // Keeps files whose calendar date falls in [first date, first date + 7
                             // days). For example, if the earliest file is dated the 1st, the files
                             // from the 1st through the 7th are kept and the 8th onward are

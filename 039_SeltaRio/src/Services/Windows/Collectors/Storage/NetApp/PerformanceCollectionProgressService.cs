@@ -61,8 +61,7 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.NetApp
             // follow a stop.
             var endTime = AppRunner.StartTime.Add(AppRunner.Settings.Duration);
 
-            // Both times use the "hh" 12-hour format without an AM/PM marker, so 02:00 can mean
-            // either 2 AM or 2 PM.
+            // Both times use the "hh" 12-hour format with an AM/PM marker.
             _viewModel = new PerformanceCollectionProgressViewModel()
             {
                 StartTimeLabel = Strings.GetString(Strings.StringIndex.START_TIME_LABEL),
@@ -72,8 +71,8 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.NetApp
                 ClusterHeaderLabel = Strings.GetString(Strings.StringIndex.CLUSTER_LABEL),
                 StopButtonText = Strings.GetString(Strings.StringIndex.STOP_BUTTON),
                 Targets = new ObservableCollection<TargetViewModel>(targets),
-                StartTime = AppRunner.StartTime.ToString("MM/dd/yyyy, hh:mm (zzz)"),
-                EndTime = endTime.ToString("MM/dd/yyyy, hh:mm (zzz)")
+                StartTime = AppRunner.StartTime.ToString("MM/dd/yyyy, hh:mm tt (zzz)"),
+                EndTime = endTime.ToString("MM/dd/yyyy, hh:mm tt (zzz)")
             };
 
             // set up action button delegates

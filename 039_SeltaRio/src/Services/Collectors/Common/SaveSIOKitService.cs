@@ -132,9 +132,9 @@ namespace SeltaRio.Services.Collectors.Common
             {
                 // Every .siokit in the name is replaced by an underscore-separated timestamp and
                 // .xlsx. For example, Lab1_X.siokit becomes Lab1_X_ followed by year, month, day,
-                // 12-hour hour, minute and second, then .xlsx. A name without .siokit is
+                // 24-hour hour, minute and second, then .xlsx. A name without .siokit is
                 // unchanged, so a second call adds no further stamp.
-                _viewmodel.FileName = _viewmodel.FileName.Replace(".siokit", DateTime.Now.ToString("_yyyy_MM_dd_hh_mm_ss") + ".xlsx");
+                _viewmodel.FileName = _viewmodel.FileName.Replace(".siokit", DateTime.Now.ToString("_yyyy_MM_dd_HH_mm_ss") + ".xlsx");
                 _viewmodel.HeaderText = Strings.GetString(StringIndex.PACK_AND_GO_STATUS_SUCCESS_INVENTORY);
                 _viewmodel.NextButtonText = Strings.GetString(StringIndex.PACK_AND_GO_GENERATE_INVENTORY);
                 // Sets Icon, leaving the StatusIcon from the constructor in place.

@@ -270,8 +270,8 @@ namespace SeltaRio.Services.Windows.Collectors
 		
 		private bool ValidateFileName(string filePath)
 		{
-			// Only .bin names containing a space are rejected; any other extension always passes.
-			if (Path.GetExtension(filePath) == ".bin" && Path.GetFileName(filePath).Contains(" "))
+			// Only .bin names (any case) containing a space are rejected; any other extension always passes.
+			if (string.Equals(Path.GetExtension(filePath), ".bin", StringComparison.OrdinalIgnoreCase) && Path.GetFileName(filePath).Contains(" "))
 			{
 				return false;
 			}

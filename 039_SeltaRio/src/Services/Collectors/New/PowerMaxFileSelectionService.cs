@@ -272,12 +272,12 @@ namespace SeltaRio.Services.Collectors.New
         }
 
         /// <summary>
-        /// Only .bin names that contain a space are rejected. The extension check is
-        /// case-sensitive, so ".BIN" with a space passes.
+        /// Only .bin names that contain a space are rejected. The extension check ignores
+        /// case, so ".BIN" with a space is rejected too.
         /// </summary>
         private bool ValidateFileName(string filePath, CollectionType collectionType)
         {
-            if (Path.GetExtension(filePath).Equals(".bin") && Path.GetFileName(filePath).Contains(" "))
+            if (Path.GetExtension(filePath).Equals(".bin", StringComparison.OrdinalIgnoreCase) && Path.GetFileName(filePath).Contains(" "))
             {
                 return false;
             }

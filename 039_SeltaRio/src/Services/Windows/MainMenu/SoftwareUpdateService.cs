@@ -127,8 +127,9 @@ namespace SeltaRio.Services.Windows.MainMenu
         {
             SetModelProgress(true, SoftwareUpdateManagerResponse.CheckStatus.InProgress);
 
-            // The callback is added on every check and never removed, so repeated checks call the
-            // handler once per earlier subscription.
+            // The callback is detached before it is attached, so repeated checks leave one
+            // subscription and the handler runs once per result.
+            softUpdateManager.Callback -= NewerVersionAvailableCallback;
             softUpdateManager.Callback += NewerVersionAvailableCallback;
             softUpdateManager.IsSoftwareVersionAvailable(true);
         }

@@ -155,12 +155,13 @@ namespace SeltaRio.Services.Windows.MainMenu
 
         /// <summary>
         /// Shows the in-progress state first, then subscribes, then starts the check, so the
-        /// callback cannot fire before the handler is attached. Each call adds the handler again,
-        /// so repeated checks on the same manager add duplicate subscriptions.
+        /// callback cannot fire before the handler is attached. The handler is detached first,
+        /// so repeated checks on the same manager leave one subscription.
         /// </summary>
         public void CheckNewerVersionAsync()
         {
             SetModelProgress(true);
+            softUpdateManager.Callback -= NewerVersionAvailableCallback;
             softUpdateManager.Callback += NewerVersionAvailableCallback;
             softUpdateManager.IsSoftwareVersionAvailable(true);
         }

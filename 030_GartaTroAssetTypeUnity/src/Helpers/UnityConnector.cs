@@ -63,7 +63,7 @@ namespace GartaTro.AssetType.Unity.Helpers
             };
 
             _httpClient.DefaultRequestHeaders.Authorization =
-                new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes(config.User + ":" + config.Password)));
+                new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(config.User + ":" + config.Password)));
 
             _httpClient.DefaultRequestHeaders.Add("X-EMC-REST-CLIENT", "true");
         }
@@ -114,7 +114,7 @@ namespace GartaTro.AssetType.Unity.Helpers
             };
 
             _httpClient.DefaultRequestHeaders.Authorization =
-                new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes(config.User + ":" + config.Password)));
+                new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(config.User + ":" + config.Password)));
 
             _httpClient.DefaultRequestHeaders.Add("X-EMC-REST-CLIENT", "true");
         }

@@ -58,14 +58,6 @@ namespace GartaTro.AssetType.Compellent
             Trace.Debug($"New instance of Compellent Adaptor created.");
         }
 
-        ~CompellentAdaptor()
-        {
-            if (_connection != null && _connection is IDisposable)
-            {
-                ((IDisposable)_connection).Dispose();
-            }
-        }
-
         protected override async Task<JObject> InitializationCallback(IProgress<Common.Interfaces.IProgressDetails> progress, CancellationToken cancellationToken)
         {
             Enforce.NotNull(_connection, nameof(_connection));

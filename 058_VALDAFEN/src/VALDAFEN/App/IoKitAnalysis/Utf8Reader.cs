@@ -90,6 +90,10 @@ namespace VALDAFEN.App.IoKitAnalysis
                 {
                     return _line.ToString();
                 }
+                else if (ch > 0xFFFF && ch <= 0x10FFFF)
+                {
+                    _line.Append(char.ConvertFromUtf32(ch));
+                }
                 else
                 {
                     _line.Append((char)ch);
@@ -142,6 +146,10 @@ namespace VALDAFEN.App.IoKitAnalysis
                 {
                     _line.Clear();
                     _lineNumber++;
+                }
+                else if (ch > 0xFFFF && ch <= 0x10FFFF)
+                {
+                    _line.Append(char.ConvertFromUtf32(ch));
                 }
                 else
                 {

@@ -51,7 +51,8 @@ namespace VALDAFEN.App.IoKitAnalysis
         {
             try
             {
-                return Double.Parse(Value, CultureInfo.InvariantCulture);
+                double result = Double.Parse(Value, CultureInfo.InvariantCulture);
+                return Double.IsNaN(result) ? 0.0 : result;
             }
             catch (FormatException fe)
             {

@@ -427,7 +427,14 @@ namespace VALDAFEN.App.IoKitAnalysis
                         break;
                     }
 
-                    attributeValue.Append((char)valueCh);
+                    if (valueCh > 0xFFFF && valueCh <= 0x10FFFF)
+                    {
+                        attributeValue.Append(char.ConvertFromUtf32(valueCh));
+                    }
+                    else
+                    {
+                        attributeValue.Append((char)valueCh);
+                    }
                 }
 
                 if (attributeList == null)

@@ -90,9 +90,9 @@ namespace VALDAFEN.App.IoKitAnalysis
             this._binaryPayloadBegin = this._file.Position;
 
             int inputBlockSize = oaepEncoding.GetInputBlockSize();
-            // The later offset of 256 assumes the wrapped key occupies at least 256 bytes; a
-            // smaller RSA key is rejected here.
-            if (inputBlockSize < 256) throw new InvalidOperationException("Unexpected cipher block size.");
+            // The later offset of 256 assumes the wrapped key occupies exactly 256 bytes; any
+            // other RSA key size is rejected here.
+            if (inputBlockSize != 256) throw new InvalidOperationException("Unexpected cipher block size.");
             byte[] buffer = new byte[inputBlockSize];
             {
                 // This code will nicely handle any partial reads

@@ -97,7 +97,7 @@ namespace VALDAFEN.App.IoKitAnalysis
             var iokit2BinaryPayloadReader = new Iokit2BinaryPayloadReader(_logger, _callback, _file);
             iokit2BinaryPayloadReader.DecryptSymmetricKey(_privateRsaKeyPem);
             iokit2BinaryPayloadReader.ValidateHmac(_base64Hmac, (int)(_manifestLength + 256 + 16));
-            var decryptStream = iokit2BinaryPayloadReader.ReturnDecryptStreamForPackageFile();
+            using var decryptStream = iokit2BinaryPayloadReader.ReturnDecryptStreamForPackageFile();
 
             // A manifest also ought to be returned
             ReadCompressedManifest(decryptStream);
@@ -233,6 +233,7 @@ namespace VALDAFEN.App.IoKitAnalysis
             }
 
             ReadCompressedManifest(_file);
+            long payloadStart = _file.CanSeek ? _file.Position : 0;
 
             long totalPackageLen = 0;
             if (_manifest.files.Count > 0)
@@ -262,7 +263,7 @@ namespace VALDAFEN.App.IoKitAnalysis
                         // Just move onto the next file if we don't need to parse the entire stream
                         if (_file.CanSeek)
                         {
-                            _file.Seek(manifestFile.offset + manifestFile.length, SeekOrigin.Begin);
+                            _file.Seek(payloadStart + manifestFile.offset + manifestFile.length, SeekOrigin.Begin);
                         }
                         else
                         {

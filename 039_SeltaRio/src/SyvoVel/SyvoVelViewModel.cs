@@ -409,12 +409,12 @@ namespace SeltaRio.SyvoVel
         }
 
         /// <summary>
-        /// Passes the file name on to the app runner and logs a warning, since this callback is not
+        /// Passes the status and file name on to the app runner and logs a warning, since this callback is not
         /// expected for this asset type.
         /// </summary>
         public void CollectionComplete(ProgressStatus status, string fileName = "")
         {
-            _appRunner.CollectionDone(ProgressStatus.Complete, fileName);
+            _appRunner.CollectionDone(status, fileName);
             _logger.Warn($"Call received to {nameof(CollectionComplete)}. SyvoVel does not use C++ TargetManager anymore");
         }
 

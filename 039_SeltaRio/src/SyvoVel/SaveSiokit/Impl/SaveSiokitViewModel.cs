@@ -110,8 +110,8 @@ namespace SeltaRio.SyvoVel.SaveSiokit.Impl
             get => _filepath;
             set
             {
-                IsFileNameValid = SiokitHelper.IsValidFilename(_filepath);
                 _filepath = value;
+                IsFileNameValid = SiokitHelper.IsValidFilename(_filename);
                 NotifyPropertyChanged();
             }
         }

@@ -255,7 +255,7 @@ namespace SeltaRio.SyvoVel.SaveSiokit.Impl
         /// </summary>
         private void OnNextButtonClicked()
         {
-            var hasWriteAccess = SiokitHelper.UserHasWriteAccess(new DirectoryInfo(FilePath));
+            var hasWriteAccess = !string.IsNullOrWhiteSpace(FilePath) && SiokitHelper.UserHasWriteAccess(new DirectoryInfo(FilePath));
 
             if (!SiokitHelper.IsValidFilename(FileName) || !hasWriteAccess)
             {

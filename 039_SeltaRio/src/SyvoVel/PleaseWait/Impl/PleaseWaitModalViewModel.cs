@@ -12,7 +12,35 @@ namespace SeltaRio.SyvoVel.PleaseWait.Impl
     {
         public string Title { set; get; }
         public string Message { set; get; }
-        public event EventHandler YesClicked;
+        private readonly object syncRoot = new object();
+        private EventHandler yesClicked;
+        private bool taskCompleted;
+
+        public event EventHandler YesClicked
+        {
+            add
+            {
+                bool completed;
+                lock (syncRoot)
+                {
+                    yesClicked += value;
+                    completed = taskCompleted;
+                }
+                if (completed)
+                {
+                    // Raised on a pool thread, as the continuation does, so a modal that subscribes
+                    // in its constructor is not closed before it is shown.
+                    Task.Run(() => value?.Invoke(this, EventArgs.Empty));
+                }
+            }
+            remove
+            {
+                lock (syncRoot)
+                {
+                    yesClicked -= value;
+                }
+            }
+        }
         public event EventHandler NoClicked;
         public event EventHandler CancelClicked;
 
@@ -25,12 +53,24 @@ namespace SeltaRio.SyvoVel.PleaseWait.Impl
             InitializeLabels();
             // ContinueWith fires however the task finishes, including by fault or cancellation, so
             // YesClicked does not by itself mean the task succeeded.
-            taskToComplete?.ContinueWith((task) => YesClicked?.Invoke(this, EventArgs.Empty));
+            taskToComplete?.ContinueWith((task) =>
+            {
+                EventHandler handler;
+                lock (syncRoot)
+                {
+                    taskCompleted = true;
+                    handler = yesClicked;
+                }
+                handler?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public void Dispose()
         {
-            YesClicked = null;
+            lock (syncRoot)
+            {
+                yesClicked = null;
+            }
             NoClicked = null;
             CancelClicked = null;
         }

@@ -142,6 +142,8 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
             using (Timer pollingTimer = new(
                     (state) =>
                     {
+                        lock (runningTasks)
+                        {
                         List<Task> finishedTasks = new();
                         foreach (Task runningTask in runningTasks.Keys)
                         {
@@ -261,6 +263,7 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
                             }, cancellationToken);
                             runningTasks.Add(task, target);
                         }
+                        }
                     }, 
                     null, 
                     0, 
@@ -273,7 +276,12 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
                 await Task.Run(() =>
                 {
                     // Wait for the remaining running to finish
-                    Task.WaitAll(runningTasks.Keys.ToArray(), cancellationToken);
+                    Task[] pendingTasks;
+                    lock (runningTasks)
+                    {
+                        pendingTasks = runningTasks.Keys.ToArray();
+                    }
+                    Task.WaitAll(pendingTasks, cancellationToken);
                 }, cancellationToken);
             }
         }

@@ -208,9 +208,9 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
                                 // publish.
                                 serversLastDataFrame.AddOrUpdate(target, newFrame, (server, frame) => newFrame);
                                 // operationListResults is one captured variable shared by all poll
-                                // tasks. Each publish overwrites it, and it is read again under
+                                // tasks. Each publish's result is stored into it and applied under
                                 // the lock below.
-                                operationListResults = await _performanceReportController.PublishPerformanceMetrics(performanceReportContext, target, previousFrame, newFrame, cancellationToken);
+                                var result = await _performanceReportController.PublishPerformanceMetrics(performanceReportContext, target, previousFrame, newFrame, cancellationToken);
                                 // Dispatch a guest VM performance data frame publishing if the below conditions are fulfilled
                                 // 1. Server target must be an ESXi and
                                 // 2. Ensure that capture guest VM performance setting flag is set to true and
@@ -258,6 +258,7 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
                                 // state.
                                 lock (Locker)
                                 {
+                                    operationListResults = result;
                                     SetLiveUploadConnectionInError(operationListResults);
                                 }
                             }, cancellationToken);

@@ -196,8 +196,9 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
             var stepProgressHandler = new GartaTro.Collector.Common.Progress.StepProgressHandler(onProgress, 3, AppRunner.Trace);             
             // The outer progress is split into three steps: initializing the gather, initializing
             // the writer and the gather itself. Both factory calls are awaited until the
-            // adaptor and consumer exist, and they use the same cancellation token as the gather.
-            try
+            // adaptor and consumer exist, and they use the same cancellation token as the gather;
+            // ProceedToGather handles their failures as it does the gather's.
+            await ProceedToGather(async () =>
             {
                 var assetAdaptor = await AppRunner.CollectorSession.MakeAssetConnectionAsync(config, stepProgressHandler.NextStepProgress("Initializing Gather..."), _service.CancellationToken.Token);
                 var consumer = await AppRunner.CollectorSession.MakeManifestConsumerAsync(saveConfig, stepProgressHandler.NextStepProgress("Initializing Writer..."), _service.CancellationToken.Token);
@@ -207,21 +208,8 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
                 // The service receives the plain path strings taken from the config's Paths.
                 _service.SetPaths(config.Paths.Select(p => p.Path).ToList());
 
-                await ProceedToGather(assetAdaptor, consumer, stepProgressHandler.NextStepProgress("Begin Gather..."));
-            }
-            catch (OperationCanceledException)
-            {
-                ScanCleanup();
-                GoInitialStep();
-                return;
-            }
-            catch (Exception ex)
-            {
-                ScanCleanup();
-                SeltaRio.Utility.Handler.MessageModalHandler.ShowError(new Models.MessageDisplaySettings.Settings.ErrorDisplaySettings("Dossier Scan Error", ex) { ShowHelpButton = true });
-                GoInitialStep();
-                return;
-            }
+                await RunGather(assetAdaptor, consumer, stepProgressHandler.NextStepProgress("Begin Gather..."));
+            });
             stepProgressHandler.Complete();
         }
 
@@ -230,12 +218,12 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
         /// without a message. Any other exception shows an error with a help button and then
         /// returns to the first step. Success advances through the service.
         /// </summary>
-        private async Task ProceedToGather(GartaTro.Collector.Next.Interfaces.IAssetAdaptor adaptor, GartaTro.Collector.Next.Interfaces.IManifestConsumer consumer, System.IProgress<GartaTro.Collector.Common.Interfaces.IProgressDetails> progress)
+        private async Task ProceedToGather(Func<Task> scan)
         {
             try
             {
                 //Run The Gather and Consume Work
-                await RunGather(adaptor, consumer, progress);
+                await scan();
             }
             catch (OperationCanceledException)
             {

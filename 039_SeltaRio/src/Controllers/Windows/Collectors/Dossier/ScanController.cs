@@ -85,41 +85,25 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
             // Three outer steps: initialise gather, initialise writer, then the gather itself.
             var stepper = new StepProgressHandler(progress, 3, AppRunner.Trace);
 
-            // These calls are awaited, and their failures are handled here the same way
-            // ProceedToGather handles gather failures.
-            IAssetAdaptor adaptor;
-            IManifestConsumer writer;
-            try
+            // These calls are awaited, and ProceedToGather handles their failures the same way
+            // as gather failures.
+            await ProceedToGather(async () =>
             {
-                adaptor =
+                var adaptor =
                     await AppRunner.CollectorSession.MakeAssetConnectionAsync(config,
                         stepper.NextStepProgress("Initializing Gather..."), _service.CancellationToken.Token);
 
-                writer =
+                var writer =
                     await AppRunner.CollectorSession.MakeManifestConsumerAsync(consumerConfig,
                         stepper.NextStepProgress("Initializing Writer..."), _service.CancellationToken.Token);
-            }
-            catch (OperationCanceledException)
-            {
-                ScanCleanup();
-                GoInitialStep();
-                return;
-            }
-            catch (Exception ex)
-            {
-                ScanCleanup();
-                MessageModalHandler.ShowError(
-                    new ErrorDisplaySettings("Dossier Scan Error", ex) { ShowHelpButton = true });
-                GoInitialStep();
-                return;
-            }
 
-            // The writer is stored so other parts of the wizard can reach it through state.
-            _stateManager.Add("Consumer", writer);
+                // The writer is stored so other parts of the wizard can reach it through state.
+                _stateManager.Add("Consumer", writer);
 
-            _service.SetPaths(config.Paths.Select(p => p.Path).ToList());
+                _service.SetPaths(config.Paths.Select(p => p.Path).ToList());
 
-            await ProceedToGather(adaptor, writer, stepper.NextStepProgress("Begin Gather..."));
+                await RunGather(adaptor, writer, stepper.NextStepProgress("Begin Gather..."));
+            });
 
             stepper.Complete();
         }
@@ -129,11 +113,11 @@ namespace SeltaRio.Controllers.Windows.Collectors.Dossier
         /// other exception shows an error dialog with help and then returns to the start, and
         /// success advances.
         /// </summary>
-        private async Task ProceedToGather(IAssetAdaptor adaptor, IManifestConsumer consumer, IProgress<IProgressDetails> progress)
+        private async Task ProceedToGather(Func<Task> scan)
         {
             try
             {
-                await RunGather(adaptor, consumer, progress);
+                await scan();
             }
             catch (OperationCanceledException)
             {

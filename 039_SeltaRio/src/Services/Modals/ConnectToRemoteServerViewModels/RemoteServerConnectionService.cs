@@ -158,8 +158,16 @@ namespace SeltaRio.Services.Modals.ConnectToRemoteServerViewModels
                     _viewModel.InProgress = true;
                     // Always Https here, so PerformSslVerification does not return null on this
                     // path.
-                    var result = await PerformSslVerification(CommunicationProtocol.Https, remoteServerConnectionViewModel.Address.Value, cancellationTokenSource.Token);
-                    var results = result.GetSslVerificationState();
+                    SslVerificationState results;
+                    try
+                    {
+                        var result = await PerformSslVerification(CommunicationProtocol.Https, remoteServerConnectionViewModel.Address.Value, cancellationTokenSource.Token);
+                        results = result.GetSslVerificationState();
+                    }
+                    catch (Exception)
+                    {
+                        results = SslVerificationState.Error;
+                    }
                     // An Error state ends the attempt: the message is shown, InProgress is cleared
                     // and no target is added.
                     if (results == SslVerificationState.Error)
@@ -243,9 +251,9 @@ namespace SeltaRio.Services.Modals.ConnectToRemoteServerViewModels
             }
             else
             {
-                // InProgress ends false for IN_PROGRESS and CANCELLED and true for every other
-                // status, such as SUCCESS or FAILED.
-                _viewModel.InProgress = connectionStatusType != ConnectionStatusType.IN_PROGRESS && connectionStatusType != ConnectionStatusType.CANCELLED;
+                // InProgress is true for IN_PROGRESS and false for every other status, such as
+                // CANCELLED, SUCCESS or FAILED.
+                _viewModel.InProgress = connectionStatusType == ConnectionStatusType.IN_PROGRESS;
             }
 
             // The local flag is set before the base update runs.

@@ -163,10 +163,9 @@ namespace SeltaRio.Services.Modals.ConnectViaADServices
             // refresh stay on screen.
             if (failedServers != null && failedServers.Count() > 0)
             {
-                // Rows are sorted by name. The query runs again on each enumeration, so the FAILED
-                // flags set in the loop are on different objects from the ones put in the
-                // collection below.
-                var orderedFailedServers = failedServers.OrderBy(x => x.Name).Select(x => new ActiveDirectoryScanResultConnectionViewModel(x));
+                // Rows are sorted by name. The rows are built once, so the FAILED flags set in the
+                // loop are on the same objects as the ones put in the collection below.
+                var orderedFailedServers = failedServers.OrderBy(x => x.Name).Select(x => new ActiveDirectoryScanResultConnectionViewModel(x)).ToList();
 
                 if (orderedFailedServers != null && orderedFailedServers.Count() > 0)
                 {

@@ -33,7 +33,7 @@ namespace SeltaRio.Services.Modals.DateRangeService
                 CancelText = Strings.GetString(Strings.StringIndex.CANCEL),
                 StartText = Strings.GetString(Strings.StringIndex.STARTTIME),
                 EndText = "End",
-                BeginTimeParameter = begin.AddSeconds(-begin.Second),
+                BeginTimeParameter = begin.AddTicks(-(begin.Ticks % TimeSpan.TicksPerMinute)),
                 DurationParameter = duration
             };
 

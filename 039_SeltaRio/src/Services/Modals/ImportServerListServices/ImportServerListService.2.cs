@@ -151,6 +151,7 @@ namespace SeltaRio.Services.Modals.ImportServerListServices
                     // In every other case the current host is dropped so ConnectToNextTarget moves
                     // on; removing a name already removed by SetConnectionError does nothing.
                     RemoveTarget(ConnectionInstance.CurrentTarget.Name);
+                    _failed = false;
                 }
                 ConnectToNextTarget();
             }
@@ -172,7 +173,10 @@ namespace SeltaRio.Services.Modals.ImportServerListServices
             // credentials.
             _failed = true;
             // target may be null here; RemoveTarget returns early on a null name.
-            RemoveTarget(target?.Name);
+            if (!CredentialsInstsance.UsePreviousCredentials || ConnectionInstance.IgnoreErrors)
+            {
+                RemoveTarget(target?.Name);
+            }
             _connectionModal.SetConnectionError(target, title, body);
         }
 
@@ -215,6 +219,7 @@ namespace SeltaRio.Services.Modals.ImportServerListServices
                 }
                 else if (_lastProtocol != protocol)
                 {
+                    _lastProtocol = protocol;
                     ConnectionInstance.IgnoreErrors = false;
                 }
 

@@ -205,10 +205,12 @@ namespace SeltaRio.Services.Modals.ImportServerListServices
             {
                 // The current host is removed unless three conditions all hold: previous
                 // credentials were in use, a failure was recorded, and errors are not ignored. In
-                // that case, previous credentials are switched off and _failed is cleared instead.
+                // that case, previous credentials are switched off instead. _failed is cleared
+                // either way.
                 if (!CredentialsInstsance.UsePreviousCredentials || !_failed || ConnectionInstance.IgnoreErrors)
                 {
                     RemoveTarget(ConnectionInstance.CurrentTarget.Name);
+                    _failed = false;
                 }
                 else
                 {
@@ -235,7 +237,10 @@ namespace SeltaRio.Services.Modals.ImportServerListServices
             // The flag is set before the final status arrives, so the branch above can see that
             // this connection failed.
             _failed = true;
-            RemoveTarget(target?.Name);
+            if (!CredentialsInstsance.UsePreviousCredentials || ConnectionInstance.IgnoreErrors)
+            {
+                RemoveTarget(target?.Name);
+            }
             _connectionModal.SetConnectionError(target, title, body);
         }
 

@@ -71,7 +71,7 @@ namespace SeltaRio.Services.Modals.SoftwareUpdateServices
         /// </summary>
         private void Cancel()
         {
-            tokenSource.Cancel();
+            try { tokenSource.Cancel(); } catch (ObjectDisposedException) { }
             _controller.CloseModal();
         }
 
@@ -92,10 +92,9 @@ namespace SeltaRio.Services.Modals.SoftwareUpdateServices
             await _softwareUpdateManager.OrchestratedUpgradeCollectorAsync(progressHandler, cancellationToken)
                 .ContinueWith((t) =>
                 {
-                     // Reading t.Result rethrows if the upgrade faulted or was cancelled, so the
-                     // view model is then left unfinished; the second continuation still disposes
-                     // the token source.
-                     var success = t.Result;
+                     // A faulted or cancelled upgrade is reported as a failure; the second
+                     // continuation then disposes the token source.
+                     var success = !t.IsFaulted && !t.IsCanceled && t.Result;
                      var message = success ? Strings.GetString(Strings.StringIndex.DOWNLOADUPDATESUCCESSPROGRESSMESSAGE) : 
                                              Strings.GetString(Strings.StringIndex.DOWNLOADUPDATEFAILUREPROGRESSMESSAGE);
 

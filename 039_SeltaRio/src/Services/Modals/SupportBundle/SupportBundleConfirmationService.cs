@@ -147,6 +147,7 @@ namespace SeltaRio.Services.Modals.SupportBundle
 
                 // The dialog closes before the result dialog opens. When e-mail was requested and
                 // succeeded, no result dialog is shown at all.
+                WaitCursor.DisplayDefaultCursor();
                 _controller.CloseModal();
 
                 if (!_viewModel.CreateEmailSelected.Value)

@@ -126,7 +126,10 @@ namespace SeltaRio.Services.Windows.Collectors.Common
             // The file name is made unique against the current save folder, so changing the folder
             // afterwards does not recompute it.
             _viewModel.FileName.Content = SiokitHelper.GetUniqueFileName(_options.FileName, _viewModel.SaveToTextBox.Content);
-            _viewModel.Title.Value = _options.Title;
+            if (!string.IsNullOrWhiteSpace(_options.Title))
+            {
+                _viewModel.Title.Value = _options.Title;
+            }
             _viewModel.Next.Text = _options.NextButtonText;
             _viewModel.Icon.Value = _options.Icon;
         }

@@ -115,8 +115,6 @@ namespace SeltaRio.Services.Windows.Collectors.Compellent
         }
         private void ConnectToTarget(ClusterSelectionViewModel viewModel)
         {
-            var connectionOptions = GetConnectionOptions(viewModel);
-
             var progress = new Progress<double>();
             var cancellationTokenSource = new CancellationTokenSource();
 
@@ -125,10 +123,12 @@ namespace SeltaRio.Services.Windows.Collectors.Compellent
             // This value is set inside the async work and read in the completion callback. It
             // decides whether the array selection page is shown.
             long arrayCount = 0;
-            _progressModalController.ShowProgress(connectionOptions.Host,
+            _progressModalController.ShowProgress(viewModel.AddressText.Split(':')[0],
                 cancellationTokenSource,
                 async proc =>
                 {
+                    var connectionOptions = GetConnectionOptions(viewModel);
+
                     // Forwards the connection's numeric progress to the modal.
                     progress.ProgressChanged += (s, e) =>
                     {
@@ -143,7 +143,7 @@ namespace SeltaRio.Services.Windows.Collectors.Compellent
                     // always finds at least one array.
                     if (!ScInformation.Arrays.Any())
                     {
-                        throw new ArgumentOutOfRangeException("No SC arrays are connected to this DSM.");
+                        throw new ArgumentOutOfRangeException(null, "No SC arrays are connected to this DSM.");
                     }
 
                     var arraySelectionInformation = new List<ArraySelectionInformation>();

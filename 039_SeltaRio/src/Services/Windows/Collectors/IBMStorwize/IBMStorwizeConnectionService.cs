@@ -121,7 +121,16 @@ namespace SeltaRio.Services.Windows.Collectors.IBMStorwize
 
         private void ConnectToTarget(ClusterSelectionViewModel viewModel)
         {
-            StorwizeConfig connectionOptions = GetConnectionOptions(viewModel);
+            StorwizeConfig connectionOptions;
+            try
+            {
+                connectionOptions = GetConnectionOptions(viewModel);
+            }
+            catch (FormatException e)
+            {
+                _progressModalController.ReportError("Error", e.Message, e);
+                return;
+            }
             bool isPerformanceCollectionChecked = viewModel.WithPerformanceCollection;
             var progress = new Progress<double>();
             CancellationTokenSource cts = new();
@@ -183,7 +192,10 @@ namespace SeltaRio.Services.Windows.Collectors.IBMStorwize
 
             if (address != null && address.Length == 2)
             {
-                _ = ushort.TryParse(address[1], out ushort port);
+                if (!ushort.TryParse(address[1], out ushort port))
+                {
+                    throw new FormatException($"Invalid port number: {address[1]}");
+                }
 
                 return new StorwizeConfig
                 {

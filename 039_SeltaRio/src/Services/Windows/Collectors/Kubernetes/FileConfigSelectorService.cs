@@ -220,7 +220,11 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
 
                 // This code reads information after ShowProgress returns, so it relies on the
                 // action having finished by then. If validation failed, information is null and
-                // the exception is swallowed by the empty catch below.
+                // the screen stays as it is.
+                if (information == null)
+                {
+                    return;
+                }
                 try
                 {
                     var invalidFiles = information.Resources.Where(r => r.Value.Warnings.Count > 0).Select(r => new InvalidKubeFiles

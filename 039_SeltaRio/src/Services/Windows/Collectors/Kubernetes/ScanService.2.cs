@@ -152,9 +152,9 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
                         string filePath = _stateManager.Get<string>(Constants.FilePath);
                         string fileName = _stateManager.Get<string>(Constants.FileName);
                         _stateManager.Add(Constants.KubernetesState, KubernetesCompletionState.SuccessExcel);
-                        // The stored path is the folder and file name as saved in state, without
-                        // the extension that StartCollecting may add to the file actually written.
-                        _stateManager.Add(Constants.KubernetesExcelPath, System.IO.Path.Combine(filePath, fileName));
+                        // The stored path is the folder and file name with the same extension that
+                        // StartCollecting guarantees for the file actually written.
+                        _stateManager.Add(Constants.KubernetesExcelPath, System.IO.Path.Combine(filePath, fileName.GuaranteeExtension(".xlsx")));
                         break;
                     }
             }
@@ -188,7 +188,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
                 object consumerCommitOptions = null;
                 KubernetesPerformanceOptions adapterOptions = new KubernetesPerformanceOptions
                 {
-                    Clusters = list.Select((KubernetesClusterInformation c) => c.ClusterServer).ToList(),
+                    Clusters = (list ?? new List<KubernetesClusterInformation>()).Select((KubernetesClusterInformation c) => c.ClusterServer).ToList(),
                     OnClusterUpdate = delegate (KubernetesCallbackAction updateReport)
                     {
                         ClusterCallBack(updateReport);
@@ -301,8 +301,8 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
 
         public void Dispose()
         {
-            // Assumes StartCollecting reached the point where the token source exists.
-            _cancellationTokenSource.Dispose();
+            // The token source exists only if StartCollecting reached the point of creating it.
+            _cancellationTokenSource?.Dispose();
             _viewModel = null;
         }
     }

@@ -233,7 +233,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             {
                 var adaptor = _stateManager.Get<IAssetAdaptor>("AssetAdaptor");
                 var outputOption = _stateManager.Get<CollectorRunOutputOptions>("UploadOption");
-                List<KubernetesClusterInformation> validClusters = null;
+                List<KubernetesClusterInformation> validClusters = new List<KubernetesClusterInformation>();
                 if (_stateManager.Contains<List<KubernetesClusterInformation>>("ValidClusters"))
                     validClusters = _stateManager.Get<List<KubernetesClusterInformation>>("ValidClusters");
                 // Three steps, matching the three NextStepProgress calls below: writer setup,
@@ -391,7 +391,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
         public void Dispose()
         {
             // Drops the view model so a later GetViewModel call builds a new one.
-            _cancellationTokenSource.Dispose();
+            _cancellationTokenSource?.Dispose();
             _viewModel = null;
         }
     }

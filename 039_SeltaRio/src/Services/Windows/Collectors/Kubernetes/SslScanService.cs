@@ -150,6 +150,11 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             // CompleteScan runs after every row has reported, including rows ended by
             // cancellation.
             await Task.WhenAll(tasks);
+            // A later StartScanning replaces the list; this scan then leaves the new rows alone.
+            if (!ReferenceEquals(clusters, _viewModel.ClusterList.Value))
+            {
+                return;
+            }
             CompleteScan();
         }
 

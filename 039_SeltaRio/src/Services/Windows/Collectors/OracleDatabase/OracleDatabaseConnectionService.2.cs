@@ -128,7 +128,7 @@ namespace SeltaRio.Services.Windows.Collectors.OracleDatabase
             if (Directory.Exists(path))
             {
                 var filesInFolder = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories)
-                                             .Where(file => _supportedExtensions.Contains(Path.GetExtension(file)))
+                                             .Where(file => _supportedExtensions.Contains(Path.GetExtension(file), StringComparer.OrdinalIgnoreCase))
                                              .ToList();
 
                 viewModel.SelectedDirectory.Value = path;

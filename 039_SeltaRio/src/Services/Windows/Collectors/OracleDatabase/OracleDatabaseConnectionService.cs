@@ -146,10 +146,10 @@ namespace SeltaRio.Services.Windows.Collectors.OracleDatabase
             var selectedFolder = UtilityHelper.OpenFolderDialog("");
             if (!Directory.Exists(selectedFolder)) return;
 
-            // Searches every subfolder. Array Contains compares exactly, so a name ending in .HTML
-            // is left out here before the case-insensitive count below ever sees it.
+            // Searches every subfolder. Extensions are matched ignoring case, as in the count
+            // below, so a name ending in .HTML is kept.
             var files = Directory.GetFiles(selectedFolder, "*.*", SearchOption.AllDirectories)
-                .Where(file => _supportedExtensions.Contains(Path.GetExtension(file)))
+                .Where(file => _supportedExtensions.Contains(Path.GetExtension(file), StringComparer.OrdinalIgnoreCase))
                 .ToList();
     
             // The four values are set one after another on the same view model, which shows the

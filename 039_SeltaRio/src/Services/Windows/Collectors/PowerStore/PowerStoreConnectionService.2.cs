@@ -163,7 +163,7 @@ namespace SeltaRio.Services.Windows.Collectors.PowerStore
                 Host = viewModel.AddressText,
                 Password = GetPasswordFromSecureString(viewModel.Password.Value),
                 Username = viewModel.UsernameText,
-                IgnoreServerCertificateErrors = true,
+                IgnoreServerCertificateErrors = false,
             };
 
             return options;

@@ -221,7 +221,7 @@ namespace SeltaRio.Services.Windows.Collectors.Pure
         private static void AddMinuteDurationToDropdown(List<KeyValuePair<TimeSpan, string>> options, string hourToken)
         {
             var minuteToken = Strings.GetString(Strings.StringIndex.MINUTE_TOKEN);
-            options.Add(new KeyValuePair<TimeSpan, string>(new TimeSpan(1, 0, 0), string.Format(minuteToken, 1)));
+            options.Add(new KeyValuePair<TimeSpan, string>(new TimeSpan(1, 0, 0), string.Format(hourToken, 1)));
 
             processDurations(new[] { 3, 24 });
 

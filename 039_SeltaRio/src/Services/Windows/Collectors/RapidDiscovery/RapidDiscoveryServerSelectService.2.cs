@@ -232,6 +232,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
                     finally
                     {
                         viewModel.IsImporting.Value = false;
+                        viewModel.ScanCancelling = false;
                         // UiButtonRefresh makes WPF re-evaluate every CanExecute. Without it,
                         // buttons gated on IsInAction may stay disabled after the background work
                         // ends.
@@ -255,7 +256,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
             x => !viewModel.IsInAction);
             // This is read during GetViewModel, before any server is loaded. AddServers enables
             // the filter button later.
-            filterButton.IsDisabled.Value = viewModel.ServersExist.Value;
+            filterButton.IsDisabled.Value = !viewModel.ServersExist.Value;
 
             viewModel.IpRangeScanButton = ipScanButton;
             viewModel.SearchActiveDirectoryButton = searchActiveDirectoryButton;
@@ -305,8 +306,8 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
         {
             viewModel.ProgressCancelToken = new CancellationTokenSource();
             // Cancel marks ScanCancelling first, which disables Cancel itself through its
-            // CanExecute. The scan task clears that flag in its epilogue. The wait cursor is reset
-            // in the summary callback only when cancelling.
+            // CanExecute. The scan or import task clears that flag when it ends. After a cancel,
+            // the scan resets the wait cursor in its summary callback or in its error handler.
             viewModel.CancelScan.SetCommand(x => { viewModel.ScanCancelling = true; viewModel.ProgressCancelToken.Cancel(); WaitCursor.DisplayWaitCursor(); }, x => !viewModel.ScanCancelling);
             viewModel.CancelScan.Text = Strings.GetString(StringIndex.Cancel);
         }
@@ -317,7 +318,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
 
             ButtonObject cancelButton = new ButtonObject();
             cancelButton.Text = Strings.GetString(StringIndex.Cancel);
-            cancelButton.SetCommand(x => { SetDefaultButton(false); viewModel.ShowFilterOptions.Value = false; });
+            cancelButton.SetCommand(x => { SetDefaultButton(false); viewModel.ShowFilterOptions.Value = false; viewModel.FilterButton.IsDisabled.Value = false; });
 
             ButtonObject applyButton = new ButtonObject();
             applyButton.Text = Strings.GetString(StringIndex.Apply);
@@ -341,7 +342,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
                 {
                     Field = s.FieldSelected.Value.Value,
                     Condition = s.FieldSelected.Value.Value == RapidDiscoveryFilterField.Status ? s.StatusConditionSelected.Value.Value : s.ConditionSelected.Value.Value,
-                    Value = s.FieldSelected.Value.Value == RapidDiscoveryFilterField.Status ? s.StatusSelected.Value.Value : s.TextSelected.Value
+                    Value = s.FieldSelected.Value.Value == RapidDiscoveryFilterField.Status ? s.StatusSelected.Value?.Value : s.TextSelected.Value
                 });
 
                 // The reload runs off the UI thread, so FilterCount can update before the list is
@@ -1059,6 +1060,11 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
                 }
                 catch (Exception ex)
                 {
+                    if (viewModel.ScanCancelling)
+                    {
+                        AppRunner.Invoke(() => { WaitCursor.DisplayDefaultCursor(); });
+                    }
+
                     // Errors after a user cancel are not shown, because cancellation surfaces as
                     // an exception here.
                     if (!viewModel.ProgressCancelToken.IsCancellationRequested)

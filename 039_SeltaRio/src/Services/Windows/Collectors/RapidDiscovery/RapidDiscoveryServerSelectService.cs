@@ -367,7 +367,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
                 SetDefaultButton(true);
                 OpenFilter(viewModel);
             }, (x) => !viewModel.IsInAction);
-            filterButton.IsDisabled.Value = viewModel.ServersExist.Value;
+            filterButton.IsDisabled.Value = !viewModel.ServersExist.Value;
             viewModel.IpRangeScanButton = ipRangeScanButton;
             viewModel.SearchActiveDirectoryButton = adScanButton;
             viewModel.ImportConfigurationButton = importButton;
@@ -489,6 +489,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
                 // panel opened are discarded at the next opening by LoadFilterInfo.
                 SetDefaultButton(false);
                 viewModel.ShowFilterOptions.Value = false;
+                viewModel.FilterButton.IsDisabled.Value = !viewModel.ServersExist.Value;
             }, null);
 
             var applyButton = new ButtonObject()

@@ -363,7 +363,8 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.NetApp
                 for (int i = 2; i <= 7; i++)
                 {
                     TimeSpan timeSpan = new TimeSpan(i * 24, 0, 0);
-                    options.Add(new KeyValuePair<TimeSpan, string>(timeSpan, string.Format(days, i)));
+                    if (!options.Any(o => o.Key == timeSpan))
+                        options.Add(new KeyValuePair<TimeSpan, string>(timeSpan, string.Format(days, i)));
                 }
             }
             viewModel.DurationOptions = new System.Collections.ObjectModel.ObservableCollection<KeyValuePair<TimeSpan, string>>(options);

@@ -67,7 +67,7 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel
                 {
                     // Disks are keyed by handle so AddDisks can merge the new disks with those
                     // already shown instead of duplicating them.
-                    uniqueDisks = tmpViewModel.Disks.ToDictionary(x => x.Disk.Handle, x => x);
+                    uniqueDisks = disksWithAnExclaimationPoint.ToDictionary(x => x.Disk.Handle, x => x);
                 }
 
             }
@@ -333,8 +333,10 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel
             {
                 // StartCapture hands this path to the target manager as the inventory output file.
                 ExcelFileName = saveFileDialog1.FileName;
+                saveFileDialog1.Dispose();
                 return true;
             }
+            saveFileDialog1.Dispose();
             return false;
         }
         #endregion

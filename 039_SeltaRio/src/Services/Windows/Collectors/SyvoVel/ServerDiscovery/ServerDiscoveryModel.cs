@@ -81,6 +81,7 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel.ServerDiscovery
             serverDiscoveryViewModel.HypervisorsClustersCount = 0;
 
             serverDiscoveryViewModel.VirtualMachinesDetectedCount = 0;
+            serverDiscoveryViewModel.VirtualMachinesTargetedCount = 0;
 
             serverDiscoveryViewModel.PhysicalMachinesCount = 0;
             serverDiscoveryViewModel.HypervisorsCount = 0;
@@ -89,6 +90,9 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel.ServerDiscovery
             serverDiscoveryViewModel.VirtualMachinesCount = 0;
 
             serverDiscoveryViewModel.HasHypervisors = false;
+            serverDiscoveryViewModel.HasVCenters = false;
+            serverDiscoveryViewModel.HasHyperVs = false;
+            serverDiscoveryViewModel.HasOtherHypervisors = false;
             serverDiscoveryViewModel.HasLocalDisks = false;
             serverDiscoveryViewModel.HasSharedDisks = false;
             serverDiscoveryViewModel.HasVirtualMachines = false;

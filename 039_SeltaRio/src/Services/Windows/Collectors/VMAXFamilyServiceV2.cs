@@ -290,7 +290,7 @@ namespace SeltaRio.Services.Windows.Collectors
 				{
 					// Both sides are made into full paths so relative and absolute forms of the
 					// same file are matched.
-					string fullPath = Path.GetFullPath(item);
+					string fullPath = string.IsNullOrEmpty(item) ? item : Path.GetFullPath(item);
 					string fullPath2 = Path.GetFullPath(fileSelectionAttributeModel.FilePath);
 					if (!string.IsNullOrEmpty(item) && fullPath.Equals(fullPath2))
 					{

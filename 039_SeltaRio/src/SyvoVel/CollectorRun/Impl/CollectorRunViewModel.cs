@@ -740,6 +740,7 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
             CollectionRunState state,
             CancellationToken cancellationToken)
         {
+            Dispatcher uiDispatcher = Dispatcher.CurrentDispatcher;
             return Task.Run(async () =>
             {
                 // Called once the projected end has passed: it pins progress at 100 and the
@@ -752,6 +753,7 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
 
                 TimeSpan collectionDuration = _syvoVelConfigModel.Configuration.Value.CollectionSelectedDuration;
                 Timer timer = null;
+                TaskCompletionSource<bool> timerFailure = new TaskCompletionSource<bool>();
 
                 void ConsoleUpdateTimerCallback(object timerState)
                 {
@@ -775,10 +777,10 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
                         TimeSpan timeRemaining = ProjectedEndTime.Value - DateTime.Now;
                         if (timeRemaining.Ticks < 1)
                         {
-                            Dispatcher.CurrentDispatcher.Invoke(TerminateCollectionDueToException);
+                            uiDispatcher.Invoke(TerminateCollectionDueToException);
                             return;
                         }
-                        Dispatcher.CurrentDispatcher.Invoke(() =>
+                        uiDispatcher.Invoke(() =>
                         {
                             // For a 10 minute run with 4 minutes left this gives 100 - 100 * 4 /
                             // 10 = 60 percent.
@@ -796,14 +798,17 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
                         _logger.Info("The user cancelled the collector run");
                         state.UserClosed = true;
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
                         // The timer callback passes the timer in as timerState and the polling
                         // loop passes null, so only a timer-driven failure disposes the timer
-                        // here. Both paths rethrow.
+                        // here. A timer-driven failure is handed to the wait below; the polling
+                        // loop rethrows.
                         if (timerState is Timer callbackTimer)
                         {
                             callbackTimer.Dispose();
+                            timerFailure.TrySetException(e);
+                            return;
                         }
                         throw;
                     }
@@ -820,7 +825,7 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
                         // every 100 ms, ends the task soon after progress reaches 100 without
                         // waiting for the next timer tick. Only cancellation is caught here; an
                         // exception from the callback faults the task.
-                        await Task.Delay(collectionDuration, cancellationToken);
+                        await await Task.WhenAny(Task.Delay(collectionDuration, cancellationToken), timerFailure.Task);
                         //Wait for the ConsoleUpdateTimerCallback to receive a 100% progress response, or allow a timeout or exception.
                         while (Math.Abs(PrimaryCollectionProgress - 100.0) > 0.000001)
                         {

@@ -127,6 +127,8 @@ namespace SeltaRio.SyvoVel.CollectorRunCompleted.Impl
             NextClicked = null;
 
             PropertyChanged = null;
+
+            _syvoVelConfigModel.Configuration.PropertyChanged -= OnConfigurationPropertyChanged;
         }
 
         #endregion Public Methods
@@ -148,8 +150,7 @@ namespace SeltaRio.SyvoVel.CollectorRunCompleted.Impl
             UpdateCollectionInformation();
 
             // Any configuration property change recopies all values, whichever property changed.
-            _syvoVelConfigModel.Configuration.PropertyChanged +=
-                (sender, args) => UpdateCollectionInformation();
+            _syvoVelConfigModel.Configuration.PropertyChanged += OnConfigurationPropertyChanged;
 
             IsGuestVMPerfEnabled = new Field<bool>
             {
@@ -308,6 +309,11 @@ namespace SeltaRio.SyvoVel.CollectorRunCompleted.Impl
                     server.ServerAttributes.TryGetValue("CaptureGuestVmPerformance", out var str) &&
                     bool.TryParse(str, out var perfEnabled) && perfEnabled);
             return isGuestVmPerfEnabled;
+        }
+
+        private void OnConfigurationPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            UpdateCollectionInformation();
         }
 
         private void NotifyPropertyChanged([CallerMemberName] string propertyName = "")

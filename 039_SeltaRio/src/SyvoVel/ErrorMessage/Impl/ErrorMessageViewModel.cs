@@ -98,6 +98,7 @@ namespace SeltaRio.SyvoVel.ErrorMessage.Impl
             Title = "Error!";
             PrimaryButton.Text = "OK";
             HelpButton.Text = "Help";
+            QuitButton.Text = "Quit";
         }
 
         /// <summary>

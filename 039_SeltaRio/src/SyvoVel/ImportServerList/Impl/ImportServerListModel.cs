@@ -44,7 +44,8 @@ public class ImportServerListModel : IImportServerListModel
                     // ignore the other fields in this file
                     var serverName = fields[0].Trim();
 
-                    ServerNames.Add(serverName);
+                    if (serverName.Length > 0)
+                        ServerNames.Add(serverName);
                 }
             }
         }

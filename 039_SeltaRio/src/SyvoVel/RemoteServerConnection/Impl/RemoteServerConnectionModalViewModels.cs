@@ -25,7 +25,7 @@ using GartaTro.RapidDiscovery.Orchestrator;
 
 namespace SeltaRio.SyvoVel.RemoteServerConnection.Impl
 {
-    public class BaseProtocolViewModel : IProtocolViewModel
+    public class BaseProtocolViewModel : IProtocolViewModel, INotifyPropertyChanged
     {
         private bool _isSelected;
 

@@ -483,18 +483,19 @@ namespace SeltaRio.SyvoVel.RemoteServerConnection.Impl
         }
 
         /// <summary>
-        /// An ESXi host address gets an error message, and the method returns without adding
-        /// anything. Otherwise it loads the cluster-selection dialog with the entered credentials.
-        /// Only if the user confirms does it add the vCenter target with the chosen datacenters,
-        /// clusters and instance UUID. A declined selection raises NoClicked here and then returns
-        /// normally to PerformServerDiscovery.
+        /// An ESXi host address gets an error message, and the method throws
+        /// OperationCanceledException without adding anything. Otherwise it loads the
+        /// cluster-selection dialog with the entered credentials. Only if the user confirms does
+        /// it add the vCenter target with the chosen datacenters, clusters and instance UUID. A
+        /// declined selection throws OperationCanceledException, which PerformServerDiscovery
+        /// reports through NoClicked.
         /// </summary>
         private async Task HandleVCenterConnection(ILoginCredentialsModal loginCredentialsModal, CancellationToken cancellationToken, IProgress<IProgressDetails> progress)
         {
             if (await _serverDiscoveryModel.IsEsxiServer(Address.Value, cancellationToken))
             {
                 _messageDialog.ShowError(new GartaTro.SyvoVel.DomainObjects.Exceptions.EsxiServerNotSupportedException(Address.Value).Message);
-                return;
+                throw new OperationCanceledException();
             }
 
             // Built asynchronously with the same token and progress, so loading the inventory can
@@ -518,7 +519,7 @@ namespace SeltaRio.SyvoVel.RemoteServerConnection.Impl
                 {
                     InProgress = false;
                     CommandManager.InvalidateRequerySuggested();
-                    NoClicked?.Invoke(this, EventArgs.Empty);
+                    throw new OperationCanceledException();
                 }
             }
             finally

@@ -200,7 +200,7 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
             IRemoteCredential remoteCredential = null;
             // With no su user and no method given, a non-empty sudo password selects Sudo and the
             // login user is reused as the elevated user; otherwise no elevation.
-            if (string.IsNullOrEmpty(suUsername) && string.IsNullOrEmpty(elevationMethod))
+            if (string.IsNullOrEmpty(suUsername) && string.IsNullOrWhiteSpace(elevationMethod))
             {
                 remoteCredential = await _remoteCredentialController.GetSsh(sudoPassword == null || sudoPassword.Length == 0 ? SshElevationMethod.NonePrivileged : SshElevationMethod.Sudo, username, password, username, sudoPassword);
             }

@@ -753,6 +753,11 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
                     }
 
                     await AddLocalSystemButtonClicked(Environment.MachineName);
+                    if (!_localSystemAdded)
+                    {
+                        return;
+                    }
+
                     await AddClusterNodeSiblings(WINDOWS_COMMUNICATION_PROTOCOL, Environment.MachineName);
                 },
                 () => !IsProcessing.Value && !_localSystemAdded);
@@ -1484,13 +1489,13 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
                 // non-clustered shared disks won't be reported
                 var nodesInCluster = foundCluster.Machines.Select(machine => machine.HostName);
                 // Keeps a cluster shared disk only if, for every disk already in SharedDisks, the
-                // names differ case-insensitively and the existing disk's server is not a node of
+                // names differ case-insensitively or the existing disk's server is not a node of
                 // this cluster. For example, cluster C has nodes A and B. A arrives first and its
                 // disks D1 and D2 are added. When B arrives, D1 already belongs to A, a node of C,
-                // so B's copies are dropped, as are any new names.
+                // so B's copies are dropped, while new names are kept.
                 var sharedDisks = server.Cluster.SharedDisks.Select(disk => new DiskViewModel(disk, server))
                     .Where(disk => SharedDisks.All(sharedDisk => !sharedDisk.Disk.Name.Equals(disk.Disk.Name, StringComparison.InvariantCultureIgnoreCase)
-                                                                 && nodesInCluster.All(nodeName => !nodeName.Equals(sharedDisk.Disk.Server.Name, StringComparison.InvariantCultureIgnoreCase))));
+                                                                 || nodesInCluster.All(nodeName => !nodeName.Equals(sharedDisk.Disk.Server.Name, StringComparison.InvariantCultureIgnoreCase))));
 
                 SharedDisks.AppendAndSort(sharedDisks, viewModel => viewModel.Disk.Name);
             }
@@ -1558,7 +1563,7 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
                 var nodesInCluster = foundCluster.Machines.Select(machine => machine.HostName);
                 var sharedDisks = server.Cluster.SharedDisks.Select(disk => new DiskViewModel(disk, server))
                     .Where(disk => SharedDisks.All(sharedDisk => !sharedDisk.Disk.Name.Equals(disk.Disk.Name, StringComparison.InvariantCultureIgnoreCase)
-                                                                 && nodesInCluster.All(nodeName => !nodeName.Equals(sharedDisk.Disk.Server.Name, StringComparison.InvariantCultureIgnoreCase))));
+                                                                 || nodesInCluster.All(nodeName => !nodeName.Equals(sharedDisk.Disk.Server.Name, StringComparison.InvariantCultureIgnoreCase))));
 
                 SharedDisks.AppendAndSort(sharedDisks, viewModel => viewModel.Disk.Name);
             }
@@ -1609,20 +1614,21 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
         /// other exception is rethrown. It returns false only when the SSL check reports Error or
         /// the login dialog returns false, so a declined retry still returns true.
         /// </summary>
-        private async Task<bool> LoadRemoteServer(string communicationProtocol, string address, string username, SecureString password, string elevationMethod, string suUsername, SecureString suPassword, bool captureGuestVmPerformance = false)
+        private async Task<bool> LoadRemoteServer(string communicationProtocol, string address, string username, SecureString password, string elevationMethod, string suUsername, SecureString suPassword, bool captureGuestVmPerformance = false, SecureString sudoPassword = null)
         {
             var usernameFromLoginDialog = username;
             var passwordFromLoginDialog = password;
-            SecureString sudoPasswordLoginDialog = null;
+            SecureString sudoPasswordLoginDialog = sudoPassword;
             var suUsernameLoginDialog = string.Empty;
             SecureString suPasswordLoginDialog = null;
             var sshElevationMethodFromLoginDialog = elevationMethod;
 
             // Make sure to use elevationMethod (from the Import Server list) if it's su
-            if (elevationMethod == SshElevationMethod.SuLogin.ToString().ToLower())
+            if (string.IsNullOrEmpty(elevationMethod) || elevationMethod == SshElevationMethod.SuLogin.ToString().ToLower() || elevationMethod == SshElevationMethod.Su.ToString().ToLower())
             {
-                // With the su method the supplied su credentials are kept. For any other method
-                // they are replaced by an empty username and a null password before the dialog or
+                // With the su methods, or with no method (the model then infers su from a su
+                // user), the supplied su credentials are kept. For any other method they are
+                // replaced by an empty username and a null password before the dialog or
                 // connection.
                 suUsernameLoginDialog = suUsername;
                 suPasswordLoginDialog = suPassword;
@@ -1767,9 +1773,9 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
 
                 if (retryResult == true)
                 {
-                    // The five-argument overload passes no elevation method or su credentials to
-                    // the retried call.
-                    return await LoadRemoteServer(communicationProtocol, address, usernameFromLoginDialog, passwordFromLoginDialog, captureGuestVmPerformance);
+                    // The elevation method, sudo password and su credentials are passed on to the
+                    // retried call.
+                    return await LoadRemoteServer(communicationProtocol, address, usernameFromLoginDialog, passwordFromLoginDialog, sshElevationMethodFromLoginDialog, suUsernameLoginDialog, suPasswordLoginDialog, captureGuestVmPerformance, sudoPasswordLoginDialog);
                 }
             }
 
@@ -1947,8 +1953,8 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
 
         /// <summary>
         /// Adds this machine, or a cluster sibling reached through the local path when an address
-        /// is given, to the model behind a cancellable progress dialog. Any exception, including
-        /// cancellation, is swallowed without a message. Only a successful AddLocalServer sets
+        /// is given, to the model behind a cancellable progress dialog. Any exception is logged,
+        /// and any other than cancellation is shown as an error. Only a successful AddLocalServer sets
         /// _localSystemAdded; on failure it keeps the value it had before the call.
         /// </summary>
         private async Task AddLocalSystemButtonClicked(string localServerAddress = null)
@@ -1977,11 +1983,17 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
                     await _model.AddLocalServer(tokenSource.Token, valdafenProgressBarModal.ProgressReport, localServerAddress);
                     _localSystemAdded = true;
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
                     if (!initialLocalSystemAdded)
                     {
                         _localSystemAdded = false;
+                    }
+
+                    _logger.Error("Exception occurred while adding the local system.", e);
+                    if (!(e is OperationCanceledException))
+                    {
+                        _messageDialog.ShowError(SyvoVelExceptionMessageBuilder.BuildErrorMessageString(e, localServerAddress));
                     }
                 }
                 finally
@@ -2237,8 +2249,8 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
         /// <summary>
         /// Returns false without saving when the file dialog is cancelled, which keeps the wizard
         /// on this page. Otherwise it shows a saving label, raises IsProcessing and returns the
-        /// model's report task with a continuation. That continuation clears IsProcessing and logs
-        /// a fault (without showing it) as false, so only a successful save lets StartCapture raise
+        /// model's report task with a continuation. That continuation clears IsProcessing, and it
+        /// logs and shows a fault, restores the button text and returns false, so only a successful save lets StartCapture raise
         /// NextClicked.
         /// </summary>
         private Task<bool> SaveInventoryReportTask()
@@ -2261,11 +2273,13 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
                 {
                     var errorMessage = "Failed to save inventory report: " + task.Exception?.Flatten().Message;
                     _logger.Error(errorMessage);
+                    StartCaptureButtonText = Strings.GetString(StringIndex.PAGE_COLLECTOR_UPLOADOPTION_INVENTORYMODE);
+                    _messageDialog.ShowError(errorMessage);
                     return false;
                 }
 
                 return true;
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         /// <summary>

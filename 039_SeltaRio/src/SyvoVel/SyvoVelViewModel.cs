@@ -181,7 +181,15 @@ namespace SeltaRio.SyvoVel
         /// </summary>
         private async Tasks.Task TryNavigateToSavedSettingsView(IWizardPanelControl fallbackView)
         {
-            bool showSavedView = await _settingsController.SavedSettingsExist(Threading.CancellationToken.None);
+            bool showSavedView = false;
+            try
+            {
+                showSavedView = await _settingsController.SavedSettingsExist(Threading.CancellationToken.None);
+            }
+            catch (Exception ex)
+            {
+                _logger.Warn($"Saved settings check failed: {ex.Message}");
+            }
             if (showSavedView)
                 NavigateTo(_savedSettingsView);
             else
@@ -207,6 +215,8 @@ namespace SeltaRio.SyvoVel
             var panels = new IWizardPanelControl[]
             {
                 _uploadOptionsView,
+                _projectNameView,
+                _savedSettingsView,
                 _saveSiokitView,
                 _serverDiscoveryView,
                 _collectorRunView.Value,

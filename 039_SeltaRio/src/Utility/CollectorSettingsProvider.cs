@@ -181,7 +181,7 @@ namespace SeltaRio.Utility
             var fileSetting = userNode.SelectSingleNode(string.Format("setting[@name='{0}']", propertyValue.Name));
             if (fileSetting != null)
             {
-                fileSetting.InnerText = propertyValue.SerializedValue.ToString();
+                fileSetting.InnerText = (propertyValue.SerializedValue ?? string.Empty).ToString();
                 return;
             }
 
@@ -189,7 +189,7 @@ namespace SeltaRio.Utility
             var nameAttribute = _rootDocument.CreateAttribute("name");
             nameAttribute.Value = propertyValue.Name;
             fileSetting.Attributes.Append(nameAttribute);
-            fileSetting.InnerText = propertyValue.SerializedValue.ToString();
+            fileSetting.InnerText = (propertyValue.SerializedValue ?? string.Empty).ToString();
             userNode.AppendChild(fileSetting);
         }
 

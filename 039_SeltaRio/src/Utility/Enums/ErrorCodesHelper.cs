@@ -35,12 +35,11 @@ namespace SeltaRio.Utility.Enums
         /// </summary>
         private bool ParseNetApp(int value, out ErrorCodes parsed)
         {
-            // Checks the defined codes from 2000 to 2999 in ascending order and returns the first
-            // whose bits are all present in value. For example, value 2001 matches a 2000 member
-            // because 2001 & 2000 equals 2000.
+            // Checks the defined codes from 2000 to 2999 in ascending order and returns the one
+            // equal to value.
             foreach (var code in GetValues().Where(w => (int)w >= 2000 && (int)w <= 2999))
             {
-                if ((value & (int)code) == (int)code)
+                if (value == (int)code)
                 {
                     parsed = code;
                     return true;

@@ -76,7 +76,7 @@ namespace SeltaRio.Utility.Enums
                 {Languages.ko.ToString(), Strings.GetString(Strings.StringIndex.Language_ko) },
             };
 
-            languages.OrderBy(o => o.Value);
+            languages = languages.OrderBy(o => o.Value).ToDictionary(o => o.Key, o => o.Value);
 
             return languages;
         }

@@ -17,7 +17,7 @@ namespace SeltaRio.Utility.Helper
         public static Dictionary<TKey, AttributeParsedTypeInfo<TAttribute>> GetListForAttribute<TKey, TAttribute>() where TAttribute : IAttribute<TKey>
         {
             var attributeTypes = Assembly.GetExecutingAssembly().GetTypes()
-                .Where(w => w.GetCustomAttribute(typeof(TAttribute), false) != null)
+                .Where(w => w.IsDefined(typeof(TAttribute), false))
                 .Select(s => s);
 
             var retVal = new Dictionary<TKey, AttributeParsedTypeInfo<TAttribute>>();

@@ -61,8 +61,8 @@ namespace SeltaRio.Utility.Inventory
                 return;
             }
 
-            // With cleanUpFiles false, as the zip path passes, the JSON files are kept and
-            // OnExcelFileSaved is not raised. The zip caller raises it once the archive exists.
+            // With cleanUpFiles false, the JSON files are kept and OnExcelFileSaved is not raised;
+            // the caller then raises it itself.
             if (cleanUpFiles)
             {
                 CleanUpFiles(jsonFilenames);
@@ -79,17 +79,15 @@ namespace SeltaRio.Utility.Inventory
         {
             try
             {
-                // The JSON is parsed here a second time, because BeginGeneratingExcel parses its
-                // own copy. This instance feeds only the second workbook.
+                // The JSON is parsed once here, and this instance feeds both workbooks.
                 InventoryInfo parsedFile = (await JsonParser.ParseFile<InventoryInfo>(jsonFilenames.FirstOrDefault()));
 
                 string fileNameWith = Path.GetFileNameWithoutExtension(outputFilename);
 
                 string excelOutputFilename = fileNameWith + ".xlsx";
-                // False is passed for cleanUpFiles so the JSON files stay on disk for the second
-                // workbook and no saved callback fires yet. BeginGeneratingExcel reports its own
-                // parse and generation errors through the callback and returns without throwing.
-                await BeginGeneratingExcel(jsonFilenames, excelOutputFilename, callBacks, options, false, cancellationToken);
+                // The inventory workbook is generated directly, so a generation error throws into
+                // the catch below, which reports it once and stops before the archive is built.
+                await GenerateExcel(parsedFile, excelOutputFilename, options);
 
                 string guestVMPerfFileName = fileNameWith + "_" + "EvteTo" + ".xlsx";
                 var generateApplicationTab = options.CaptureApplications;

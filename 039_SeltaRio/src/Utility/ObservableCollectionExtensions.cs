@@ -59,9 +59,9 @@ namespace SeltaRio.Utility
             for (int i = 0; i < sortedList.Count; i++)
             {
                 var sortedItem = sortedList[i];
-                // IndexOf uses equality, so when two equal items are present both resolve to the
-                // first position.
-                var currentItemIndex = collection.IndexOf(sortedItem);
+                // The search uses equality and starts at i, so an equal item already placed before
+                // i is not found again.
+                var currentItemIndex = IndexOfFrom(collection, sortedItem, i);
                 //If the index is ever -1, the item is new, so add it to the list
                 if (currentItemIndex == -1)
                 {
@@ -90,6 +90,19 @@ namespace SeltaRio.Utility
                     }
                 }
             }
+        }
+
+        private static int IndexOfFrom<T>(ObservableCollection<T> collection, T item, int startIndex)
+        {
+            var comparer = EqualityComparer<T>.Default;
+            for (int j = startIndex; j < collection.Count; j++)
+            {
+                if (comparer.Equals(collection[j], item))
+                {
+                    return j;
+                }
+            }
+            return -1;
         }
     }
 }

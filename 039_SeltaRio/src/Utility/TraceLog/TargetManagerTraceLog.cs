@@ -93,7 +93,7 @@ namespace SeltaRio.Utility.TraceLog
             // inside braces, and each one may recurse into its own inner exceptions.
             result = aggregateEx.InnerExceptions.Aggregate(result, (current, inner) => current + ExceptionDetails(inner));
 
-            result += "}";
+            result += "}]";
             return result;
         }
 

@@ -28,7 +28,7 @@ namespace SeltaRio.Utility
 
             double convertedValue = baseValue;
             int multiplier = useMultiplesOfThousand ? 1024 : 1000;
-            double scalar = Math.Log((int)baseUnit, multiplier);
+            double scalar = Math.Round(Math.Log((int)baseUnit, multiplier));
 
             while (convertedValue != 0)
             {

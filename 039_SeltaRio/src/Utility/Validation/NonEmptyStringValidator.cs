@@ -1,6 +1,6 @@
 /*
- * Rejects a bound value that is null or a zero-length string, and accepts any other string,
- * including one made only of spaces.
+ * Rejects a bound value that is null or a zero-length string, and accepts any other value,
+ * including a string made only of spaces.
  */
 using System.Windows;
 using System.Globalization;
@@ -17,7 +17,7 @@ namespace SeltaRio.Utility.Validation
 
             // Check for null or empty strings.
             if (value != null &&
-                (value as string).Length > 0)
+                !(value is string text && text.Length == 0))
             {
                 result = ValidationResult.ValidResult;
             }

@@ -177,13 +177,21 @@ namespace GartaTro.AssetType.Isilon.Helpers
 
         private async Task<JObject> ValidateResponse(string uri, bool optional, HttpResponseMessage res)
         {
-            var responseObj = await GetJsonResponse(res);
             if (res.IsSuccessStatusCode)
             {
-                return responseObj;
+                return await GetJsonResponse(res);
             }
 
             var responsePayload = await res.Content.ReadAsStringAsync();
+            JObject responseObj = null;
+            try
+            {
+                responseObj = JsonConvert.DeserializeObject<JObject>(responsePayload);
+            }
+            catch (JsonException)
+            {
+                responseObj = null;
+            }
 
             if (optional && res.StatusCode != HttpStatusCode.Unauthorized)
             {

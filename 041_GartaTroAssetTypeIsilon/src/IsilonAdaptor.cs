@@ -325,11 +325,15 @@ namespace GartaTro.AssetType.Isilon
             }
 
             progress.NextStep("Saving remaining Records");
-            // The last partial window is only saved when unsaved records are waiting. A run that
-            // ends with an empty batch does not write it.
+            // The last partial window is added to any unsaved records, and a file is written
+            // whenever at least one record is waiting.
+            var lastPerf = isilonPerf.OutputPerf(true);
+            if (lastPerf != null)
+            {
+                perf.Records.Add(lastPerf);
+            }
             if (perf.Records.Any())
             {
-                perf.Records.Add(isilonPerf.OutputPerf(true));
                 await consumer.Add(
                     await MakeManifestEntry<TempFile>($"perf{++perfFileCounter}.json",
                         JToken.FromObject(perf,

@@ -29,8 +29,8 @@ namespace GartaTro.AssetType.Isilon.Models
         private long _lastCollectionTimestamp = -1;
         private long _collectionCount;
         /// <summary>
-        /// Starts at -1, so the first running-average step folds that -1 into the result; Reset
-        /// sets 0 instead.
+        /// Starts at -1; the first running-average step uses weight 0 for it, so the first sample
+        /// replaces it. Reset sets 0 instead.
         /// </summary>
         private long _throughputRead = -1;
         private long _throughputWrite = -1;
@@ -47,9 +47,11 @@ namespace GartaTro.AssetType.Isilon.Models
             if (performanceInfo?.Stats == null || !performanceInfo.Stats.Any())
                 return;
 
-            // Counting happens before the samples are folded in, so the first batch uses count 1
-            // and weights the prior value by 1 and the new value by 1, e.g. (0*1 + 100) / 2 = 50.
-            _collectionCount++;
+            // Counting happens after the samples are folded in, so the first batch uses count 0
+            // and takes the new value as it is, e.g. (0*0 + 100) / 1 = 100.
+            // Client counts are summed per batch, so those from earlier batches are dropped.
+            _activeClients.Clear();
+            _connectedClients.Clear();
 
             foreach (var item in performanceInfo.Stats)
             {
@@ -370,6 +372,8 @@ namespace GartaTro.AssetType.Isilon.Models
 
                 _nodeStats[nodeId] = nodeStats;
             }
+
+            _collectionCount++;
         }
 
         private static bool IsValid(object value)

@@ -22,8 +22,8 @@ namespace GartaTro.AssetType.Isilon.Models
     {
         /// <summary>
         /// Number of non-empty batches since construction or the last Reset. It is incremented
-        /// before any averaging in the batch, so it is the weight the previous average gets in
-        /// every (old * count + sample) / (count + 1) update.
+        /// before any averaging in the batch, so the throughput, error and latency updates take the
+        /// form (old * (count - 1) + sample) / count.
         /// </summary>
         private long _collectionCount;
         /// <summary>
@@ -115,19 +115,19 @@ namespace GartaTro.AssetType.Isilon.Models
                     case "cluster.net.ext.bytes.in.rate":
                         // A null or non-integer value such as 12.5 counts as 0 rather than being
                         // skipped, so it still pulls the average down. Example: average 100, count
-                        // 3, value 200 gives (300 + 200) / 4 = 125.
+                        // 4, value 200 gives (300 + 200) / 4 = 125.
                         var readThroughput = ParseValue(long.TryParse(IsValid(perfElement.Value) 
                             ? perfElement.Value.ToString() 
                             : "", out var vt)
                             ? vt : 0);
-                        _throughputRead = (_throughputRead * _collectionCount + readThroughput) / (_collectionCount + 1);
+                        _throughputRead = (_throughputRead * (_collectionCount - 1) + readThroughput) / _collectionCount;
                         break;
                     case "cluster.net.ext.bytes.out.rate":
                         var writeThroughput = ParseValue(long.TryParse(IsValid(perfElement.Value)
                             ? perfElement.Value.ToString()
                             : "", out var vc )
                             ? vc : 0);
-                        _throughputWrite = (_throughputWrite * _collectionCount + writeThroughput) / (_collectionCount + 1);
+                        _throughputWrite = (_throughputWrite * (_collectionCount - 1) + writeThroughput) / _collectionCount;
                         break;
                     // Per node, OldestCacheAge keeps the largest value seen and NewestCacheAge the
                     // smallest positive one; the values 30, 10 and 50 leave 50 and 10.
@@ -175,7 +175,7 @@ namespace GartaTro.AssetType.Isilon.Models
                             ? vIn
                             : (float) perfElement.Value;
                         var inErrors = rawValueIn;
-                        _errorsInRate = (_errorsInRate * _collectionCount + inErrors) / (_collectionCount + 1);
+                        _errorsInRate = (_errorsInRate * (_collectionCount - 1) + inErrors) / _collectionCount;
                         break;
                     case "cluster.net.ext.errors.out.rate":
                         if (!IsValid(perfElement.Value))
@@ -184,7 +184,7 @@ namespace GartaTro.AssetType.Isilon.Models
                             ? vOut
                             : (float) perfElement.Value;
                         var outErrors = rawValueOut;
-                        _errorsOutRate = (_errorsOutRate * _collectionCount + outErrors) / (_collectionCount + 1);
+                        _errorsOutRate = (_errorsOutRate * (_collectionCount - 1) + outErrors) / _collectionCount;
                         break;
                     default:
                         // Parsing the key into protocol name (see above). There are no dots in
@@ -300,12 +300,12 @@ namespace GartaTro.AssetType.Isilon.Models
 
                                 // Each entry folds its time_avg into the latency averages with the
                                 // batch weight, so a payload with several classes shifts the
-                                // average several times in one batch. Example: latency 10, count 1
+                                // average several times in one batch. Example: latency 10, count 2
                                 // and time_avg 30.4, rounded to 30, give (10 + 30) / 2 = 20.
                                 if (entry.TimeAvg.HasValue)
                                 {
-                                    protoInfo.Latency = (protoInfo.Latency * _collectionCount +  ParseValue(entry.TimeAvg.Value))/(_collectionCount + 1);
-                                    nodeInfo.Latency = (nodeInfo.Latency * _collectionCount + ParseValue(entry.TimeAvg.Value))/(_collectionCount + 1);
+                                    protoInfo.Latency = (protoInfo.Latency * (_collectionCount - 1) +  ParseValue(entry.TimeAvg.Value))/_collectionCount;
+                                    nodeInfo.Latency = (nodeInfo.Latency * (_collectionCount - 1) + ParseValue(entry.TimeAvg.Value))/_collectionCount;
                                 }
                             }
 
@@ -408,7 +408,8 @@ namespace GartaTro.AssetType.Isilon.Models
                 p.Id = proto.ProtoName;
                 // The long latency average is converted to ulong for the record.
                 p.Latency = (ulong) proto.Latency;
-                p.OperationsTotal = proto.OperationsTotal;
+                if(proto.OperationsTotal >= 0)
+                    p.OperationsTotal = proto.OperationsTotal;
                 if(proto.OperationsDelete >= 0)
                     p.OperationsDelete = proto.OperationsDelete;
                 if(proto.OperationsNamespaceRead >= 0)

@@ -48,7 +48,7 @@ namespace GartaTro.AssetType.Isilon.Models
         [JsonProperty("c")] public string Class { get; set; }
         [JsonProperty("i")] public string Id { get; set; }
         [JsonProperty("l")] public ulong Latency { get; set; }
-        [JsonProperty("o")] public long OperationsTotal { get; set; }
+        [JsonProperty("o")] public long? OperationsTotal { get; set; }
         [JsonProperty("r")] public long? OperationsNamespaceRead { get; set; }
         [JsonProperty("w")] public long? OperationsWrite { get; set; }
         [JsonProperty("x")] public long? OperationsOther { get; set; }

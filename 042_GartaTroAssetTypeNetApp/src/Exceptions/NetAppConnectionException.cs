@@ -35,7 +35,7 @@ namespace GartaTro.AssetType.NetApp.Exceptions
 
         protected NetAppConnectionException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
-            Error = ConnectionFailed;
+            Error = info.GetString("Error") ?? ConnectionFailed;
         }
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {

@@ -39,9 +39,11 @@ namespace GartaTro.AssetType.NetApp.Helper
                 try
                 {
                     _netAppSshClient = netAppSshHelper.GetSshClient(_netAppSshClient);
+                    IDisposable cmdToDispose = null;
                     try
                     {
                         var cmd = _netAppSshClient.CreateCommand(command);
+                        cmdToDispose = cmd as IDisposable;
                         cancellationToken.ThrowIfCancellationRequested();
                         DateTime startTime = DateTime.UtcNow;
                         var cmdTask = cmd.ExecuteAsync();
@@ -99,6 +101,7 @@ namespace GartaTro.AssetType.NetApp.Helper
                     }
                     finally
                     {
+                        cmdToDispose?.Dispose();
                         progress.Complete("SSH command Executed");
                     }
                 }

@@ -86,7 +86,8 @@ namespace GartaTro.AssetType.NetApp.Helper
                     _netAppSshClient = netAppSshHelper.GetSshClient(_netAppSshClient);
                     try
                     {
-                        var cmd = _netAppSshClient.CreateCommand(command);
+                        using (var cmd = _netAppSshClient.CreateCommand(command))
+                        {
                         cancellationToken.ThrowIfCancellationRequested();
                         DateTime startTime = DateTime.UtcNow;
                         var cmdTask = cmd.ExecuteAsync();
@@ -142,6 +143,7 @@ namespace GartaTro.AssetType.NetApp.Helper
                                 }
 
                                 return null;
+                        }
                         }
                     }
                     finally
@@ -223,7 +225,7 @@ namespace GartaTro.AssetType.NetApp.Helper
         {
             lock (_targetLock)
             {
-                _netAppSsh.CloseSsh(_netAppSshClient);
+                _netAppSsh?.CloseSsh(_netAppSshClient);
             }
         }
     }

@@ -227,7 +227,7 @@ namespace GartaTro.AssetType.NetApp.Helper
                 var start = DateTime.UtcNow;
                 progress.NextStep("Performing Post request...");
                 var xmlContent = new StringContent(xmlRequest.ToString(), Encoding.UTF8);
-                var response = await _httpHandler.PostVerboseAsync(uri, xmlContent, SslProtocols.Tls11 | SslProtocols.Tls12 | SslProtocols.Default);
+                var response = await _httpHandler.PostVerboseAsync(uri, xmlContent, SslProtocols.Tls11 | SslProtocols.Tls12);
                 if (!_httpHandler.IsSuccessStatus(response.StatusCode))
                 {
                     var errBody = response.ContentString;

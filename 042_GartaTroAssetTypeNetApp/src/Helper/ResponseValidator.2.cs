@@ -12,8 +12,8 @@ namespace GartaTro.AssetType.NetApp.Helper
         {
             var mode = is7Mode ? "7" : "C";
             traceLog.Debug($"The response of ssh command {command} for {mode} mode before transformation is {response}");
-            // The responseTransformer must not be null, because it is invoked directly here.
-            var result = responseTransformer(response);
+            // When no responseTransformer is given, the raw response is used.
+            var result = responseTransformer != null ? responseTransformer(response) : response;
             if (string.IsNullOrWhiteSpace(result))
             {
                 if (!isOptional)

@@ -144,7 +144,7 @@ namespace GartaTro.AssetType.NetApp
             if (_info.Is7Mode)
             {
                 _info.IsUsingHttpForPerformance = true;
-                _info.PartnerHostName = (await connector.RunCommand("cf partner", progress.NextStepProgress("Getting Partner Host Name"), cancellationToken)).Trim();
+                _info.PartnerHostName = (await connector.RunCommand("cf partner", progress.NextStepProgress("Getting Partner Host Name"), cancellationToken, response: RemoveResponseHeader)).Trim();
                 if (arrayOptions.TryGetValue("cf.hw_assist.partner.address", out var partnerHost))
                 {
                     _info.PartnerHost = partnerHost;
@@ -213,7 +213,7 @@ namespace GartaTro.AssetType.NetApp
 
             var entities = await GetNetAppEntities(progress.NextStepProgress("Getting Entities"), cancellationToken);
             var performanceStart = DateTime.UtcNow;
-            var netAppEntities = entities as NetAppEntity[] ?? entities.ToArray();
+            var netAppEntities = entities as NetAppEntity[] ?? entities?.ToArray() ?? Array.Empty<NetAppEntity>();
             // The first sample has no previous entry and is only a baseline. Each later entry is
             // built against the one before it, so the baseline is never saved.
             var previousPerf = await GetPerformanceCounters(netAppEntities, null, progress.NextStepProgress("Perf Baseline"), cancellationToken);

@@ -323,7 +323,15 @@ namespace GartaTro.AssetType.NetApp
             DateTime performanceStart = DateTime.UtcNow;
             // Materialized once, so the repeated sampling calls and the final perfConfig.json do
             // not re-enumerate the sequence.
-            var netAppEntities = entities as NetAppEntity[] ?? entities.ToArray();
+            var netAppEntities = entities as NetAppEntity[] ?? entities?.ToArray() ?? new NetAppEntity[0];
+            if (netAppEntities.Length == 0 && !_info.Is7Mode)
+            {
+                // Cluster mode builds its counter queries from the entities: without any, only the
+                // configuration is gathered.
+                Trace.Warn("No entities, performance is not gathered");
+                progress.Complete();
+                return;
+            }
             // The baseline sample is never written out. It only becomes previousPerf, so the first
             // saved sample has a prior reading to be built from.
             var previousPerf = await GetPerformanceCounters(netAppEntities, null,
@@ -348,7 +356,7 @@ namespace GartaTro.AssetType.NetApp
                     // Each interval is measured from when the previous sample finished, so time
                     // spent gathering adds to the spacing instead of shortening the wait.
                     DateTime delay = lastCollectionTimestamp.AddSeconds(options.FrequencyInSeconds);
-                    Trace.Info($"Next Performance gathering in {(delay - DateTime.UtcNow).Seconds} seconds");
+                    Trace.Info($"Next Performance gathering in {(int)(delay - DateTime.UtcNow).TotalSeconds} seconds");
                     // Polls in 5 s steps, so the wait can overshoot its target by up to 5 s.
                     // Task.Delay throws on cancellation, which leaves the loop through the catch
                     // below.
@@ -1331,7 +1339,7 @@ namespace GartaTro.AssetType.NetApp
                     }
                     // Each volume passes its aggregate's synthetic id and always false for the
                     // last argument.
-                    entities.Add(new NetAppEntity(uuid, name, "volume", null, aggregates[aggregateName ?? string.Empty], false/* this method not return volume style*/));
+                    entities.Add(new NetAppEntity(uuid, name, "volume", null, aggregateName != null ? aggregates[aggregateName] : null, false/* this method not return volume style*/));
                 }
             }
         }

@@ -247,7 +247,7 @@ namespace GartaTro.AssetType.Nutanix
 
                     _logger.Log(LogLevel.Information, $"Collecting all Nutanix resources completed in {(int)timer.Elapsed.TotalSeconds} seconds");
 
-                    loggerScope.Completed(nutanixResources.TotalItems);
+                    loggerScope.Completed(nutanixResources?.TotalItems ?? 0);
                 }
 
 

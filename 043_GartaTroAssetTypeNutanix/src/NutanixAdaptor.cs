@@ -242,7 +242,10 @@ namespace GartaTro.AssetType.Nutanix
                     // The int cast truncates the elapsed seconds, so 125.9 seconds is logged as
                     // 125.
                     _logger.Log(LogLevel.Info, $"Collecting all Nutanix resources completed in {(int)timer.Elapsed.TotalSeconds} seconds");
-                    loggerScope.Completed(nutanixResources.TotalItems);
+                    if (nutanixResources != null)
+                    {
+                        loggerScope.Completed(nutanixResources.TotalItems);
+                    }
                 }
             }
             catch (Exception ex)
@@ -314,8 +317,6 @@ namespace GartaTro.AssetType.Nutanix
                     new RemoteSitesCollector(collectionConfig,_logger,_clientFactory),
                     new SnapshotsCollector(collectionConfig,_logger,_clientFactory),
                     new ProtectionDomainsCollector(collectionConfig,_logger,_clientFactory),
-                    new V1VmCollector(collectionConfig,_logger,_clientFactory),
-                    new V1VirtualDisksCollector(collectionConfig,_logger,_clientFactory)
                 };
         }
 

@@ -142,8 +142,9 @@ namespace GartaTro.AssetType.PowerMax.Helpers
                     continue;
                 }
                 
+                if (skip == 0)
+                    i++;
                 skip = 0;
-                i++;
             }
 
             if (flag && i < buff.Length)

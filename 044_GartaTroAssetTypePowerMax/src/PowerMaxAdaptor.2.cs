@@ -188,7 +188,6 @@ namespace GartaTro.AssetType.PowerMax
 
             if (options.PerformanceFiles != null && options.PerformanceFiles.Any())
             {
-                var zipFiles = new List<PowerMaxFileInfo>();
                 StepProgressHandler targetsProgress = new StepProgressHandler(progress.NextStepProgress("Open Perf ZIPs"), 
                     options.PerformanceFiles.Count(), this.Trace);
 
@@ -209,18 +208,20 @@ namespace GartaTro.AssetType.PowerMax
                     }
                     else
                     {
+                        var fileProgress = new StepProgressHandler(targetsProgress.NextStepProgress(perfZipFile), 2, this.Trace);
                         var powerMaxPerformanceInformation = await QueryAsync(new PowerMaxPerformanceOptions()
                         {
                             ZipFile = perfZipFile,
                             SelectedSymIds = options.SelectedSids,
                             PerformanceDuration = options.PerformanceDuration
-                        }, targetsProgress.NextStepProgress(perfZipFile), cancellationToken).ConfigureAwait(false);
+                        }, fileProgress.NextStepProgress(), cancellationToken).ConfigureAwait(false);
 
+                        var gatherProgress = new StepProgressHandler(fileProgress.NextStepProgress("Gathering"), powerMaxPerformanceInformation.FileInfos.Count(), this.Trace);
                         foreach (PowerMaxFileInfo fileInfo in powerMaxPerformanceInformation.FileInfos)
                         {
                             // Each file's entries are filtered against the range start computed
                             // over every selected SID in that archive.
-                            await GatherPerFiles(consumer, cancellationToken, fileInfo, powerMaxPerformanceInformation.RangeStartDate, new StepProgressHandler(progress.NextStepProgress("Gathering"), zipFiles.Count, this.Trace)).ConfigureAwait(false);
+                            await GatherPerFiles(consumer, cancellationToken, fileInfo, powerMaxPerformanceInformation.RangeStartDate, gatherProgress).ConfigureAwait(false);
                         }
                     }
                 }

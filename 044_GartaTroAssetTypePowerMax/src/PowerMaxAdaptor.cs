@@ -157,7 +157,6 @@ namespace GartaTro.AssetType.PowerMax {
             })), cancellationToken);
 
             if(options.PerformanceFiles != null && options.PerformanceFiles.Any()) {
-                var zipFiles = new List<PowerMaxFileInfo>();
                 var targetsProgress = new StepProgressHandler(progress.NextStepProgress("Open Perf ZIPs"), options.PerformanceFiles.Count(), Trace);
                 foreach(var file in options.PerformanceFiles) {
                     targetsProgress.NextStep(file);
@@ -171,11 +170,13 @@ namespace GartaTro.AssetType.PowerMax {
                     if (_assetInfo.ProductType == PowerMaxProductType.VMAX_1_2) {
                         await consumer.Add(MakeManifestEntry<LocalFile>(file, EntryDataTypes.Binary), cancellationToken);
                     } else {
+                        var fileProgress = new StepProgressHandler(targetsProgress.NextStepProgress(file), 2, Trace);
                         var powerMaxPerformanceInformation = await QueryAsync(new PowerMaxPerformanceOptions() {
                             ZipFile = file,
                             SelectedSymIds = options.SelectedSids,
                             PerformanceDuration = options.PerformanceDuration
-                        }, targetsProgress.NextStepProgress(file), cancellationToken);
+                        }, fileProgress.NextStepProgress(), cancellationToken);
+                        var gatherProgress = new StepProgressHandler(fileProgress.NextStepProgress("Gathering"), powerMaxPerformanceInformation.FileInfos.Count(), Trace);
                         foreach(var zip in powerMaxPerformanceInformation.FileInfos) {
                             // Each inner zip is tested against the same window start,
                             // RangeStartDate, that the query derived from all matching zips in
@@ -185,7 +186,7 @@ namespace GartaTro.AssetType.PowerMax {
                                 cancellationToken,
                                 zip,
                                 powerMaxPerformanceInformation.RangeStartDate,
-                                new StepProgressHandler(progress.NextStepProgress("Gathering"), zipFiles.Count, Trace));
+                                gatherProgress);
                         }
                     }
                 }
@@ -356,9 +357,10 @@ namespace GartaTro.AssetType.PowerMax {
                     buffer = new byte[65535];
 
                     // Read the file in chunks
+                    string tail = string.Empty;
                     while ((bytesRead = await fs.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
                     {
-                        string chunk = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+                        string chunk = tail + Encoding.UTF8.GetString(buffer, 0, bytesRead);
 
                         // Check if the chunk contains the string
                         if (chunk.Contains(implFileInformation.SelectedSymId))
@@ -366,6 +368,7 @@ namespace GartaTro.AssetType.PowerMax {
                             symIdFound = true;
                             break;
                         }
+                        tail = chunk.Substring(Math.Max(0, chunk.Length - (implFileInformation.SelectedSymId.Length - 1)));
                     }
                 }
 

@@ -309,8 +309,8 @@ namespace GartaTro.AssetType.PowerStore.Helper
             // InvalidOperationException.
             if (this._disposed == false)
             {
-                this._trace.Debug("PowerStore Connector disposed.");
-                this._httpClient.Dispose();
+                this._trace?.Debug("PowerStore Connector disposed.");
+                this._httpClient?.Dispose();
                 this._disposed = true;
             }
         }

@@ -80,7 +80,7 @@ namespace GartaTro.AssetType.PowerStore
         /// </summary>
         protected override async Task<JObject> InitializationCallback(IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            StepProgressHandler progressHandler = new StepProgressHandler(progress, 2, Trace);
+            StepProgressHandler progressHandler = new StepProgressHandler(progress, 3, Trace);
             progressHandler.NextStep("Setting security Protocol...");
 
             var information = new PowerStoreInformation();
@@ -320,7 +320,7 @@ namespace GartaTro.AssetType.PowerStore
 
             // The step total is 10 plus one per appliance; for example, two appliances give 12
             // steps. Archive downloads also call NextStepProgress from this same handler.
-            var progress = new StepProgressHandler(progressReport, 10 + info?.Instances?.Length ?? 0, Trace);
+            var progress = new StepProgressHandler(progressReport, 10 + (info?.Instances?.Length ?? 0), Trace);
 
             await ClusterMetrics(entries, progress.NextStepProgress(), cancellationToken); // one item
 
@@ -579,7 +579,7 @@ namespace GartaTro.AssetType.PowerStore
 
             PowerStoreInformation information = ((JToken)Information).ToObject<PowerStoreInformation>();
             // calculate gather progress steps, each have a weight of 1 step
-            var gatherProgressSteps = (information.SoftwareInstalled.Major == 3 ? 16 : 20); // count the steps from below (also more conditional steps)
+            var gatherProgressSteps = (IsMajorVersion3OrHigher(information.SoftwareInstalled) ? 16 : 21); // count the steps from below (also more conditional steps)
             var gatherProgress = new StepProgressHandler(progress, gatherProgressSteps, Trace);
 
             await Initialize(gatherProgress.NextStepProgress(), cancellationToken); // one step

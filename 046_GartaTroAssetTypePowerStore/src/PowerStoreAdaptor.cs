@@ -772,10 +772,10 @@ namespace GartaTro.AssetType.PowerStore
             // initialization result.
             var info = ((JToken)Information).ToObject<PowerStoreInformation>();
 
-            // Step total for progress reporting. Major 3 gets 16, which equals the calls made when
-            // the pre-3 resources are skipped: one Initialize, 14 resources and one performance
-            // step. Other majors get 20.
-            var length = info.SoftwareInstalled.Major == 3 ? 16 : 20;
+            // Step total for progress reporting. Major 3 and later get 16, which equals the calls
+            // made when the pre-3 resources are skipped: one Initialize, 14 resources and one
+            // performance step. Earlier majors get 21.
+            var length = IsMajorVersion3OrHigher(info.SoftwareInstalled) ? 16 : 21;
 
             var gatherProgress = new StepProgressHandler(progress, length, Trace);
 

@@ -54,9 +54,9 @@ namespace GartaTro.AssetType.Ssh.ConnectorWrappers.Impl
             // null-conditional.
             var progress = progressReport != null ? new StepProgressHandler(progressReport, 2, Trace) : null;
 
-            // With UseCommandTimeout, the display text is the elevation method and timeout rather
-            // than the command text. This text is used in progress, trace and telemetry.
-            string displayCommand = command.Options.HasFlag(SshCommandOptions.UseCommandTimeout) ? $"{command.ElevationMethod} {command.TimeoutSeconds}" : command.Command;
+            // With UseCommandTimeout, the display text is the elevation method and timeout followed
+            // by the command text. This text is used in progress, trace and telemetry.
+            string displayCommand = command.Options.HasFlag(SshCommandOptions.UseCommandTimeout) ? $"{command.ElevationMethod} {command.TimeoutSeconds} {command.Command}" : command.Command;
             progress?.NextStep(string.Format(Language.Executing_Command_Step, displayCommand));
 
             bool isOptional = command.Options.HasFlag(SshCommandOptions.Optional);

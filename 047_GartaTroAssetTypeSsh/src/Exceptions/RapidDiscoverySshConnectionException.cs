@@ -9,7 +9,7 @@ namespace GartaTro.AssetType.Ssh.Exceptions
 	public class RapidDiscoverySshConnectionException : Exception
 	{
 		/// <summary>
-		/// Only the four-argument constructor sets a code other than ConnectionFailed.
+		/// Only the constructor taking a ConnectionError and deserialization set a code other than ConnectionFailed.
 		/// </summary>
 		public ConnectionError Error { get; private set; }
 
@@ -38,13 +38,12 @@ namespace GartaTro.AssetType.Ssh.Exceptions
 		}
 
 		/// <summary>
-		/// This sets ConnectionFailed and does not read the stored "Error" entry, so any other code
-		/// is not restored.
+		/// This restores the code from the stored "Error" entry.
 		/// </summary>
 		protected RapidDiscoverySshConnectionException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
-			Error = ConnectionError.ConnectionFailed;
+			Error = (ConnectionError)info.GetValue("Error", typeof(ConnectionError));
 		}
 
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)

@@ -18,9 +18,10 @@ namespace GartaTro.AssetType.Ssh.Network {
         }
 
         public string Command {
-            // The C# "\\n" puts a literal \n inside the single quotes, and echo -e turns it into
-            // the newline that ends the password line for sudo.
-            get { return "echo -e '" + EscapeSingleQuotes(_sudoPassword.UnSecure()) + "\\n' | sudo -S " + _sshCommand.Command; }
+            // The C# "\\n" puts a literal \n inside the single-quoted printf format, and printf turns
+            // it into the newline that ends the password line for sudo; the password itself is
+            // passed as a %s argument, so its backslashes stay as they are.
+            get { return "printf '%s\\n' '" + EscapeSingleQuotes(_sudoPassword.UnSecure()) + "' | sudo -S " + _sshCommand.Command; }
             set { _sshCommand.Command = value; }
         }
 

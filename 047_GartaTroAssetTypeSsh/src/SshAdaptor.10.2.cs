@@ -113,7 +113,7 @@ namespace GartaTro.AssetType.Ssh
                         // The stored list is replaced only after the loop finishes. An exception
                         // part-way through keeps the earlier list and drops the volumes built in
                         // this run.
-                        _info.KubernetesInformation.LocalPersistentVolumes = localPv;
+                        _info.KubernetesInformation.LocalPersistentVolumes = _info.KubernetesInformation.LocalPersistentVolumes.Concat(localPv).ToList();
                     }
                 }
                 catch (Exception ex)
@@ -199,7 +199,7 @@ namespace GartaTro.AssetType.Ssh
                         }
                         Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - END Collecting NFS PV information for host {_config.Host}...");
                         // The NFS list is replaced only when parsing and the loop both finish.
-                        _info.KubernetesInformation.NfsPersistentVolumes = nfsPv;
+                        _info.KubernetesInformation.NfsPersistentVolumes = _info.KubernetesInformation.NfsPersistentVolumes.Concat(nfsPv).ToList();
                     }
                 }
                 catch (Exception ex)
@@ -285,7 +285,7 @@ namespace GartaTro.AssetType.Ssh
                         }
                         Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - END Collecting GCE Disk PV information for host {_config.Host}...");
                         // The list is replaced only after every GCE disk volume has been built.
-                        _info.KubernetesInformation.GceDiskPersistentVolumes = gcePv;
+                        _info.KubernetesInformation.GceDiskPersistentVolumes = _info.KubernetesInformation.GceDiskPersistentVolumes.Concat(gcePv).ToList();
                     }
                 }
                 catch (Exception ex)

@@ -76,10 +76,10 @@ namespace GartaTro.AssetType.Ssh
                         foreach (Item item in persistentVolumesInformation.Items
                                      .Where(item => item.Spec?.AzureDisk != null))
                         {
-                            // Duplicates are judged against the list stored by an earlier call,
-                            // not against volumes already gathered in this pass. The match is on
+                            // Duplicates are judged against volumes already gathered in this
+                            // pass. The match is on
                             // Uid, ignoring case.
-                            if (_info.KubernetesInformation.AzureDiskPersistentVolumes.Any(volume =>
+                            if (azureDiskPersistentVolumes.Any(volume =>
                                     volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
                                 Trace.Log(LogLevel.Debug,
@@ -178,10 +178,10 @@ namespace GartaTro.AssetType.Ssh
                         foreach (Item item in persistentVolumesInformation.Items
                                      .Where(item => item.Spec?.AzureFile != null))
                         {
-                            // The Uid check, ignoring case, runs only against the stored Azure
-                            // File list, so a Uid seen among disk volumes does not block an entry
-                            // here.
-                            if (_info.KubernetesInformation.AzureFilePersistentVolumes.Any(volume =>
+                            // The Uid check, ignoring case, runs only against the Azure File
+                            // volumes gathered in this pass, so a Uid seen among disk volumes does
+                            // not block an entry here.
+                            if (azureFilePersistentVolumes.Any(volume =>
                                     volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {
                                 Trace.Log(LogLevel.Debug,

@@ -59,8 +59,8 @@ namespace GartaTro.AssetType.Ssh
     public partial class SshAdaptor : AssetAdaptorBase
     {
         // Builds the NFS list from every persistent volume whose spec has an nfs section. Volumes
-        // whose Uid is already in NfsPersistentVolumes are skipped. The collected list then
-        // replaces the property. On empty output or any exception, the property keeps its previous
+        // whose Uid is already in NfsPersistentVolumes are skipped. The collected list is then
+        // appended to the property. On empty output or any exception, the property keeps its previous
         // value.
         private async Task CollectNfsPersistentVolumes(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, string clusterIp)
         {
@@ -149,9 +149,10 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting NFS PV information for host {_config.Host}...");
 
-                        // Replaces the property with only the volumes built in this run, and only
+                        // Appends the volumes built in this run to those already recorded, and only
                         // when the JSON parsed to a non-null root.
-                        _info.KubernetesInformation.NfsPersistentVolumes = nfsPv;
+                        _info.KubernetesInformation.NfsPersistentVolumes =
+                            _info.KubernetesInformation.NfsPersistentVolumes.Concat(nfsPv).ToList();
                     }
                 }
                 catch (Exception e)
@@ -163,7 +164,7 @@ namespace GartaTro.AssetType.Ssh
         }
 
         // Same flow as the NFS collector, filtered on photonPersistentDisk instead. It has its own
-        // dedupe by Uid and replaces PhotonPdVolumePersistentVolumes only on a successful parse.
+        // dedupe by Uid and appends to PhotonPdVolumePersistentVolumes only on a successful parse.
         private async Task CollectPhotonPDPersistentVolumes(IProgress<IProgressDetails> progress, CancellationToken cancellationToken, string clusterIp)
         {
             Trace.Log(LogLevel.Info,
@@ -244,8 +245,9 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting Photon Persistent Disk PV information for host {_config.Host}...");
 
-                        // Only the volumes built in this run are stored here.
-                        _info.KubernetesInformation.PhotonPdVolumePersistentVolumes = photonPdPv;
+                        // The volumes built in this run are added to those already recorded.
+                        _info.KubernetesInformation.PhotonPdVolumePersistentVolumes =
+                            _info.KubernetesInformation.PhotonPdVolumePersistentVolumes.Concat(photonPdPv).ToList();
                     }
                 }
                 catch (Exception e)
@@ -342,8 +344,9 @@ namespace GartaTro.AssetType.Ssh
                         $"SshAdapter.Kubernetes - END Collecting Azure Disk PV information for host {_config.Host}...");
 
                     // The list is assigned after the try-block null check, so this runs even when
-                    // deserialization returned null. In that case it stores an empty list.
-                    _info.KubernetesInformation.AzureDiskVolumePersistentVolumes = azureDiskPv;
+                    // deserialization returned null. In that case nothing is added to the recorded list.
+                    _info.KubernetesInformation.AzureDiskVolumePersistentVolumes =
+                        _info.KubernetesInformation.AzureDiskVolumePersistentVolumes.Concat(azureDiskPv).ToList();
                 }
                 catch (Exception e)
                 {

@@ -132,9 +132,9 @@ namespace GartaTro.AssetType.Ssh
                             $"SshAdapter.Kubernetes - END Collecting CephFs PV information for host {_config.Host}...");
                         
                         // The assignment only happens when parsing succeeded and the root was
-                        // non-null, so the stored list is replaced with exactly the records built
-                        // in this pass.
-                        _info.KubernetesInformation.CephfsPersistentVolumes = cephFsPVs;
+                        // non-null, so the records built in this pass are appended to the stored list.
+                        _info.KubernetesInformation.CephfsPersistentVolumes =
+                            _info.KubernetesInformation.CephfsPersistentVolumes.Concat(cephFsPVs).ToList();
                     }
                     
                 } 
@@ -235,9 +235,10 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting Cinder PV information for host {_config.Host}...");
                         
-                        // The stored Cinder list is replaced with this pass's records only after
+                        // This pass's records are appended to the stored Cinder list only after
                         // the loop finishes without an exception.
-                        _info.KubernetesInformation.CinderPersistentVolumes = pvs;
+                        _info.KubernetesInformation.CinderPersistentVolumes =
+                            _info.KubernetesInformation.CinderPersistentVolumes.Concat(pvs).ToList();
                     }
                     
                 } 

@@ -117,10 +117,10 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Informational,
                             $"SshAdapter.Kubernetes - END Collecting Portworx Volume PV information for host {_config.Host}...");
 
-                        // This assigns a new list, so the property ends up holding only the
-                        // volumes built in this pass. It is reached only when the output parsed to
+                        // This assigns a new list holding the volumes already recorded followed by
+                        // the volumes built in this pass. It is reached only when the output parsed to
                         // a non-null root.
-                        _info.KubernetesInformation.PortworxVolumePersistentVolumes = pResults;
+                        _info.KubernetesInformation.PortworxVolumePersistentVolumes = _info.KubernetesInformation.PortworxVolumePersistentVolumes.Concat(pResults).ToList();
                     }
                 }
                 catch (Exception e)
@@ -213,9 +213,8 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Informational,
                             $"SshAdapter.Kubernetes - END Collecting Quobyte Volume PV information for host {_config.Host}...");
 
-                        // This replaces the recorded Quobyte list with the volumes built in this
-                        // pass.
-                        _info.KubernetesInformation.QuobyteVolumePersistentVolumes = pResults;
+                        // This adds the volumes built in this pass to the recorded Quobyte list.
+                        _info.KubernetesInformation.QuobyteVolumePersistentVolumes = _info.KubernetesInformation.QuobyteVolumePersistentVolumes.Concat(pResults).ToList();
                     }
                 }
                 catch (Exception e)
@@ -309,8 +308,8 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Informational,
                             $"SshAdapter.Kubernetes - END Collecting Rbd Volume PV information for host {_config.Host}...");
 
-                        // This replaces the recorded RBD list with the volumes built in this pass.
-                        _info.KubernetesInformation.RbdVolumePersistentVolumes = pResults;
+                        // This adds the volumes built in this pass to the recorded RBD list.
+                        _info.KubernetesInformation.RbdVolumePersistentVolumes = _info.KubernetesInformation.RbdVolumePersistentVolumes.Concat(pResults).ToList();
                     }
                 }
                 catch (Exception e)

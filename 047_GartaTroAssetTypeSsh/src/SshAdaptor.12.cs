@@ -130,7 +130,9 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - END Collecting CSI PV information for host {_config.Host}...");
 
                         // This runs only after the loop finishes. It replaces the stored list with
-                        // the volumes newly built in this pass.
+                        // the earlier volumes followed by those newly built in this pass.
+                        if (_info.KubernetesInformation.CsiPersistentVolumes != null)
+                            cpv.InsertRange(0, _info.KubernetesInformation.CsiPersistentVolumes);
                         _info.KubernetesInformation.CsiPersistentVolumes = cpv;
                     }
                 }
@@ -236,8 +238,10 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting FibreChannel PV information for host {_config.Host}...");
 
-                        // This replaces the stored Fibre Channel list with this pass's new
-                        // volumes, only after every item has mapped without throwing.
+                        // This replaces the stored Fibre Channel list with the earlier volumes plus
+                        // this pass's new ones, only after every item has mapped without throwing.
+                        if (_info.KubernetesInformation.FibreChannelPersistentVolumes != null)
+                            cpv.InsertRange(0, _info.KubernetesInformation.FibreChannelPersistentVolumes);
                         _info.KubernetesInformation.FibreChannelPersistentVolumes = cpv;
                     }
                 }

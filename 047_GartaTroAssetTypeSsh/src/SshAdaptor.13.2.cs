@@ -124,8 +124,8 @@ namespace GartaTro.AssetType.Ssh
                             pvs.Add(pvObj);
                         }
                         Trace.Log(LogLevel.Debug,$"SshAdapter.Kubernetes - END Collecting RBD Volume PV information for host {_config.Host}...");
-                        // The list built in this pass replaces the stored one.
-                        _info.KubernetesInformation.RbdVolumePersistentVolumes = pvs;
+                        // The list built in this pass is appended to the stored one.
+                        _info.KubernetesInformation.RbdVolumePersistentVolumes = _info.KubernetesInformation.RbdVolumePersistentVolumes.Concat(pvs).ToList();
                     }
                 }
                 catch (Exception e)
@@ -220,8 +220,8 @@ namespace GartaTro.AssetType.Ssh
                             pvs.Add(pvObj);
                         }
                         Trace.Log(LogLevel.Debug,$"SshAdapter.Kubernetes - END Collecting ScaleIO Volume PV information for host {_config.Host}...");
-                        // The list from this pass replaces the stored one.
-                        _info.KubernetesInformation.ScaleIOVolumePersistentVolumes = pvs;
+                        // The list from this pass is appended to the stored one.
+                        _info.KubernetesInformation.ScaleIOVolumePersistentVolumes = _info.KubernetesInformation.ScaleIOVolumePersistentVolumes.Concat(pvs).ToList();
                     }
                 }
                 catch (Exception e)
@@ -314,8 +314,8 @@ namespace GartaTro.AssetType.Ssh
                             pvs.Add(pvObj);
                         }
                         Trace.Log(LogLevel.Debug,$"SshAdapter.Kubernetes - END Collecting StorageOs Volume PV information for host {_config.Host}...");
-                        // The list built here replaces the stored one.
-                        _info.KubernetesInformation.StorageOsVolumePersistentVolumes = pvs;
+                        // The list built here is appended to the stored one.
+                        _info.KubernetesInformation.StorageOsVolumePersistentVolumes = _info.KubernetesInformation.StorageOsVolumePersistentVolumes.Concat(pvs).ToList();
                     }
                 }
                 catch (Exception e)

@@ -121,9 +121,11 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Debug,
                             $"SshAdapter.Kubernetes - END Collecting FlexVolume PV information for host {_config.Host}...");
 
-                        // Reached only when deserialization returned an object. If no item passed
-                        // the filter, an empty list is assigned.
-                        _info.KubernetesInformation.FlexVolumePersistentVolumes = flexVolumePersistentVolumes;
+                        // Reached only when deserialization returned an object. New records are
+                        // appended to the volumes already stored.
+                        _info.KubernetesInformation.FlexVolumePersistentVolumes =
+                            (_info.KubernetesInformation.FlexVolumePersistentVolumes ?? new List<KubernetesFlexVolumePersistentVolume>())
+                            .Concat(flexVolumePersistentVolumes).ToList();
                     }
                 }
                 catch (Exception ex)
@@ -226,9 +228,11 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Debug,
                             $"SshAdapter.Kubernetes - END Collecting Flocker PV information for host {_config.Host}...");
 
-                        // Assigned whenever deserialization succeeded, including an empty list
-                        // when nothing matched.
-                        _info.KubernetesInformation.FlockerPersistentVolumes = flockerPersistentVolumes;
+                        // Assigned whenever deserialization succeeded, appending new records to
+                        // the volumes already stored.
+                        _info.KubernetesInformation.FlockerPersistentVolumes =
+                            (_info.KubernetesInformation.FlockerPersistentVolumes ?? new List<KubernetesFlockerPersistentVolume>())
+                            .Concat(flockerPersistentVolumes).ToList();
                     }
                 }
                 catch (Exception ex)

@@ -123,9 +123,9 @@ namespace GartaTro.AssetType.Ssh
 
                         Trace.Log(LogLevel.Verbose,
                             $"SshAdapter.Kubernetes - END Collecting AWS EBS PV information for host {_config.Host}...");
-                        // The stored list is replaced with only the volumes built in this call. It
+                        // The volumes built in this call are added to the stored list. It
                         // is assigned only when the JSON parsed to a non-null root.
-                        _info.KubernetesInformation.AwsEbsPersistentVolumes = persistentVolumesList;
+                        _info.KubernetesInformation.AwsEbsPersistentVolumes = _info.KubernetesInformation.AwsEbsPersistentVolumes?.Concat(persistentVolumesList).ToList() ?? persistentVolumesList;
                     }
                 }
                 catch (Exception e)
@@ -216,9 +216,9 @@ namespace GartaTro.AssetType.Ssh
 
                         Trace.Log(LogLevel.Verbose,
                             $"SshAdapter.Kubernetes - END Collecting Azure Disk PV information for host {_config.Host}...");
-                        // The stored Azure Disk list is replaced with the volumes built in this
-                        // call.
-                        _info.KubernetesInformation.AzureDiskPersistentVolumes = persistentVolumesList;
+                        // The volumes built in this call are added to the stored Azure Disk
+                        // list.
+                        _info.KubernetesInformation.AzureDiskPersistentVolumes = _info.KubernetesInformation.AzureDiskPersistentVolumes?.Concat(persistentVolumesList).ToList() ?? persistentVolumesList;
                     }
                 }
                 catch (Exception e1)
@@ -310,9 +310,9 @@ namespace GartaTro.AssetType.Ssh
 
                         Trace.Log(LogLevel.Verbose,
                             $"SshAdapter.Kubernetes - END Collecting StorageOs Volume PV information for host {_config.Host}...");
-                        // The stored StorageOS list is replaced with the volumes built in this
-                        // call.
-                        _info.KubernetesInformation.StorageOsVolumePersistentVolumes = persistentVolumesList;
+                        // The volumes built in this call are added to the stored StorageOS
+                        // list.
+                        _info.KubernetesInformation.StorageOsVolumePersistentVolumes = _info.KubernetesInformation.StorageOsVolumePersistentVolumes?.Concat(persistentVolumesList).ToList() ?? persistentVolumesList;
                     }
                 }
                 catch (Exception e1)
@@ -403,8 +403,8 @@ namespace GartaTro.AssetType.Ssh
 
                         Trace.Log(LogLevel.Verbose,
                             $"SshAdapter.Kubernetes - END Collecting VSphere Volume PV information for host {_config.Host}...");
-                        // The stored vSphere list is replaced with the volumes built in this call.
-                        _info.KubernetesInformation.VSphereVolumePersistentVolumes = persistentVolumesList;
+                        // The volumes built in this call are added to the stored vSphere list.
+                        _info.KubernetesInformation.VSphereVolumePersistentVolumes = _info.KubernetesInformation.VSphereVolumePersistentVolumes?.Concat(persistentVolumesList).ToList() ?? persistentVolumesList;
                     }
                 }
                 catch (Exception e1)

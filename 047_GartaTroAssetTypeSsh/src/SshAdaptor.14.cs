@@ -4,7 +4,7 @@
  * persistent volume as compact JSON, deserializes it, and keeps only items whose spec carries its
  * own source block. It maps each kept item into a record tagged with the given cluster address and
  * skips any item whose UID is already in the shared _info.KubernetesInformation list. It then
- * replaces that list with the records built in this call and sends one telemetry event per kept
+ * appends the records built in this call to that list and sends one telemetry event per kept
  * volume. Empty output does nothing, and a parse or mapping failure is logged and leaves the
  * stored list as it was.
  */
@@ -121,7 +121,7 @@ namespace GartaTro.AssetType.Ssh
                                 gceDiskPval.VolumeSource = "GCE Disk";
                                 gceDiskPval.FsType = item.Spec?.GcePersistentDisk?.FsType;
                                 gceDiskPval.PdName = item.Spec?.GcePersistentDisk?.PdName;
-                                gceDiskPval.Partition = item.Spec?.GcePersistentDisk?.FsType;
+                                gceDiskPval.Partition = item.Spec?.GcePersistentDisk?.Partition;
                                 gceDiskPval.ReadOnly = item.Spec?.GcePersistentDisk?.ReadOnly;
                             }
                             hostGceDiskPersistentVolumes.Add(gceDiskPval);
@@ -129,9 +129,9 @@ namespace GartaTro.AssetType.Ssh
 
                         Trace.Log(LogLevel.Debug,
                             $"SshAdapter.Kubernetes - END Collecting GCE Disk PV information for host {_config.Host}...");
-                        // This assignment runs only after the whole loop succeeds, and it replaces
-                        // the stored list with the records built in this call.
-                        _info.KubernetesInformation.GceDiskPersistentVolumes = hostGceDiskPersistentVolumes;
+                        // This assignment runs only after the whole loop succeeds, and it appends
+                        // the records built in this call to the stored list.
+                        _info.KubernetesInformation.GceDiskPersistentVolumes = _info.KubernetesInformation.GceDiskPersistentVolumes.Concat(hostGceDiskPersistentVolumes).ToList();
                     }
                 }
                 catch (Exception e)
@@ -222,9 +222,9 @@ namespace GartaTro.AssetType.Ssh
                         }
                         Trace.Log(LogLevel.Debug,
                             $"SshAdapter.Kubernetes - END Collecting GlusterFs PV information for host {_config.Host}...");
-                        // The stored list is replaced only when deserialization produced a root
+                        // The stored list is extended only when deserialization produced a root
                         // object and every item was mapped without throwing.
-                        _info.KubernetesInformation.GlusterFsVolumePersistentVolumes = hostGlusterFsVolumePersistentVolumes;
+                        _info.KubernetesInformation.GlusterFsVolumePersistentVolumes = _info.KubernetesInformation.GlusterFsVolumePersistentVolumes.Concat(hostGlusterFsVolumePersistentVolumes).ToList();
                     }
                 }
                 catch (Exception e)

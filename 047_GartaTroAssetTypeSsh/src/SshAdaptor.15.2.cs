@@ -87,8 +87,9 @@ namespace GartaTro.AssetType.Ssh
                             response.Add(item);
                         }
                         Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting vSphere Volume PV information for host {_config.Host}...");
-                        // The stored list is replaced, not appended to. This happens only after
-                        // every item has been mapped without an exception.
+                        // The stored list is replaced by the earlier entries plus the new ones. This
+                        // happens only after every item has been mapped without an exception.
+                        response.InsertRange(0, _info.KubernetesInformation.VSpherePersistentVolumes ?? Enumerable.Empty<KubernetesVSphereVolumePersistentVolume>());
                         _info.KubernetesInformation.VSpherePersistentVolumes = response;
                     }
                 }
@@ -171,6 +172,7 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting CSI PV information for host {_config.Host}...");
                         // The CSI list is replaced only when the output parsed to a non-null root
                         // and every item mapped without error.
+                        response.InsertRange(0, _info.KubernetesInformation.CsiPersistentVolumes ?? Enumerable.Empty<KubernetesCsiPersistentVolume>());
                         _info.KubernetesInformation.CsiPersistentVolumes = response;
                     }
                 }
@@ -188,10 +190,10 @@ namespace GartaTro.AssetType.Ssh
             // The command is Optional, so the result can be null or empty. Line 157 then returns
             // null rather than an empty list.
             var result = await Connector.ExecuteCommand($"ls {path}", progress, cancellationToken, SshExecOptions.Optional, 30);
-            // Spaces and newlines both act as separators, whether ls prints one name per line or
-            // several per line. The "." and ".." entries are removed in case the output lists
+            // Only newlines act as separators, since ls prints one name per line when its output
+            // is not a terminal. The "." and ".." entries are removed in case the output lists
             // them.
-            var lsResults = result?.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries).Where(n => (n != "." && n != "..")).ToList();
+            var lsResults = result?.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Where(n => (n != "." && n != "..")).ToList();
             return lsResults;
         }
     }

@@ -3,8 +3,8 @@
  * connection and parse its compact JSON with Newtonsoft.Json. Each keeps one kind of volume: those
  * with an iSCSI source, or those with a local source. For each volume kept, it builds a domain
  * record with the size in bytes, the claim and the mount details, stamps it with the cluster
- * address the caller passes, and sends a telemetry event. When the loop finishes, the new list
- * replaces the matching list on _info.KubernetesInformation.
+ * address the caller passes, and sends a telemetry event. When the loop finishes, the new records
+ * are appended to the matching list on _info.KubernetesInformation.
  */
 using GartaTro.Collector.Next.AssetType;
 using GartaTro.Collector.Next.Common;
@@ -37,8 +37,8 @@ namespace GartaTro.AssetType.Ssh
     {
         /// <summary>
         /// Runs the listing, keeps only items whose spec has an iSCSI section, and skips any uid
-        /// already present in the stored iSCSI list. It then assigns the records it built as the
-        /// new stored list. Empty or whitespace output does nothing at all, and the END trace is
+        /// already present in the stored iSCSI list. It then appends the records it built to the
+        /// stored list. Empty or whitespace output does nothing at all, and the END trace is
         /// not written in that case.
         /// </summary>
         private async Task CollectIscsiDiskPersistentVolumesAsync(
@@ -127,7 +127,7 @@ namespace GartaTro.AssetType.Ssh
                         // The assignment happens only after every item has been built. An
                         // exception partway through the loop therefore leaves the previously
                         // stored list untouched.
-                        _info.KubernetesInformation.IscsiDiskPersistentVolumes = iscsiDiskPersistentVolumes;
+                        _info.KubernetesInformation.IscsiDiskPersistentVolumes = _info.KubernetesInformation.IscsiDiskPersistentVolumes.Concat(iscsiDiskPersistentVolumes).ToList();
                     }
                 }
                 catch (Exception ex)
@@ -218,9 +218,9 @@ namespace GartaTro.AssetType.Ssh
                             localPersistentVolumes.Add(localPersistenceVolume);
                         }
                         Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting Local PV information for host {_config.Host}...");
-                        // The list built here replaces the stored local list only when parsing and
-                        // every build step succeeded.
-                        _info.KubernetesInformation.LocalPersistentVolumes = localPersistentVolumes;
+                        // The list built here is appended to the stored local list only when parsing
+                        // and every build step succeeded.
+                        _info.KubernetesInformation.LocalPersistentVolumes = _info.KubernetesInformation.LocalPersistentVolumes.Concat(localPersistentVolumes).ToList();
                     }
                 }
                 catch (Exception ex)

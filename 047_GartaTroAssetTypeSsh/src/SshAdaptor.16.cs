@@ -3,8 +3,8 @@
  * or by Photon persistent disks in the shared Kubernetes information. Each of the two methods runs
  * the same elevated kubectl query and parses the JSON listing. It keeps only volumes of its own
  * type whose UID is not already in its stored list, builds a record with common and type-specific
- * fields, and logs one telemetry event per volume. Each method then replaces its own stored list
- * with the records built in that pass, and neither reads the other's list.
+ * fields, and logs one telemetry event per volume. Each method then appends the records built in
+ * that pass to its own stored list, and neither reads the other's list.
  */
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes;
 using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
@@ -35,7 +35,7 @@ namespace GartaTro.AssetType.Ssh
         {
             Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - START Collecting NFS PV data for host {_config.Host}...");
 
-            // Holds the records built in this pass; it becomes the stored NFS list only once every
+            // Holds the records built in this pass; it is added to the stored NFS list only once every
             // matching volume has been processed without an exception.
             List<KubernetesNfsPersistentVolume> nfsPvList = new List<KubernetesNfsPersistentVolume>();
 
@@ -115,8 +115,8 @@ namespace GartaTro.AssetType.Ssh
                         }
 
                         Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - END Collecting NFS PV information for host {_config.Host}...");
-                        // The stored list now holds exactly the volumes built in this pass.
-                        _info.KubernetesInformation.NfsPersistentVolumes = nfsPvList;
+                        // The stored list now holds the earlier volumes plus those built in this pass.
+                        _info.KubernetesInformation.NfsPersistentVolumes = (_info.KubernetesInformation.NfsPersistentVolumes ?? Enumerable.Empty<KubernetesNfsPersistentVolume>()).Concat(nfsPvList).ToList();
                     }
                 }
                 catch (Exception ex)
@@ -206,9 +206,9 @@ namespace GartaTro.AssetType.Ssh
                         }
 
                         Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - END Collecting Photon Persistent Disk PV information for host {_config.Host}...");
-                        // Replaces the stored Photon list with this pass's records; an exception
+                        // Appends this pass's records to the stored Photon list; an exception
                         // earlier in the try block leaves the previous list in place.
-                        _info.KubernetesInformation.PhotonPdVolumePersistentVolumes = photonPdList;
+                        _info.KubernetesInformation.PhotonPdVolumePersistentVolumes = (_info.KubernetesInformation.PhotonPdVolumePersistentVolumes ?? Enumerable.Empty<KubernetesPhotonPdPersistentVolume>()).Concat(photonPdList).ToList();
                     }
 
                 }

@@ -4,7 +4,7 @@
  * own and keeps only items whose spec has its own volume source. It skips any item whose UID is
  * already in the matching list on _info.KubernetesInformation and maps the rest into flat records
  * tagged with the given cluster address. For every record built it sends one telemetry event
- * naming the volume type, then stores the new list back on _info. Parse and mapping failures are
+ * naming the volume type, then appends the new records to the list on _info. Parse and mapping failures are
  * caught and logged inside each method.
  */
 using System;
@@ -44,8 +44,8 @@ namespace GartaTro.AssetType.Ssh
             Trace.Log(LogLevel.Info,
                $"SshAdapter.Kubernetes - START Collecting Portworx Volume PV data for host {this._config.Host}...");
 
-            // Holds only the records built in this call, and becomes the stored Portworx list once
-            // the loop completes.
+            // Holds only the records built in this call, which are appended to the stored Portworx
+            // list once the loop completes.
             var persistenVolume = new List<KubernetesPortworxPersistentVolume>();
             // The command prints the whole PersistentVolume list as JSON, and piping it through jq
             // -c compacts it to one line before it comes back as a string. Progress and
@@ -136,7 +136,9 @@ namespace GartaTro.AssetType.Ssh
                             $"SshAdapter.Kubernetes - END Collecting Portworx Volume PV information for host {this._config.Host}...");
                         // Assigned only after the loop finishes, so an exception part-way through
                         // leaves the earlier list on _info in place.
-                        _info.KubernetesInformation.PortworxVolumePersistentVolumes = persistenVolume;
+                        _info.KubernetesInformation.PortworxVolumePersistentVolumes =
+                            (_info.KubernetesInformation.PortworxVolumePersistentVolumes ?? Enumerable.Empty<KubernetesPortworxPersistentVolume>())
+                            .Concat(persistenVolume).ToList();
                     }
                 }
                 catch (Exception e)
@@ -159,8 +161,8 @@ namespace GartaTro.AssetType.Ssh
             Trace.Log(LogLevel.Info,
                $"SshAdapter.Kubernetes - START Collecting Quobyte Volume PV data for host {this._config.Host}...");
 
-            // Collects only this call's new Quobyte records, which replace the stored list at the
-            // end.
+            // Collects only this call's new Quobyte records, which are appended to the stored list
+            // at the end.
             var persistenVolume = new List<KubernetesQuobytePersistentVolume>();
             var response = await this.Connector.ExecuteCommand(
                     this.CommandFactory.CreateElevatedCommand(
@@ -237,9 +239,11 @@ namespace GartaTro.AssetType.Ssh
                         }
                         Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting Quobyte Volume PV information for host {this._config.Host}...");
-                        // Replaces the stored Quobyte list only after every item is processed. A
+                        // Extends the stored Quobyte list only after every item is processed. A
                         // failure mid-loop leaves the earlier list untouched.
-                        _info.KubernetesInformation.QuobyteVolumePersistentVolumes = persistenVolume;
+                        _info.KubernetesInformation.QuobyteVolumePersistentVolumes =
+                            (_info.KubernetesInformation.QuobyteVolumePersistentVolumes ?? Enumerable.Empty<KubernetesQuobytePersistentVolume>())
+                            .Concat(persistenVolume).ToList();
                     }
                 }
                 catch (Exception e)

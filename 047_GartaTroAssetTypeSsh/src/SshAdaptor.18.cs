@@ -194,7 +194,7 @@ namespace GartaTro.AssetType.Ssh
                                     pv.StoragePool = item.Spec?.ScaleIo.StoragePool;
                                     pv.System = item.Spec?.ScaleIo.System;
                                     pv.VolumeName = item.Spec?.ScaleIo?.VolumeName;
-                                    pv.ReadOnly = item.Spec?.StorageOs?.ReadOnly;
+                                    pv.ReadOnly = item.Spec?.ScaleIo?.ReadOnly;
                                 }
 
                                 pvs.Add(pv);

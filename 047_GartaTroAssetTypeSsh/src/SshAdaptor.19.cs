@@ -144,10 +144,11 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting StorageOs Volume PV information for host {this._config.Host}...");
 
-                        // Sets the inventory's StorageOS list to the volumes built in this call.
+                        // Appends the volumes built in this call to the inventory's StorageOS list.
                         // If an exception was thrown above, this line is never reached and the
                         // partly built list is dropped.
-                        _info.KubernetesInformation.StorageOsVolumePersistentVolumes = persistentVolumes;
+                        _info.KubernetesInformation.StorageOsVolumePersistentVolumes =
+                            _info.KubernetesInformation.StorageOsVolumePersistentVolumes.Concat(persistentVolumes).ToList();
                     }
                 }
                 catch (Exception ex)
@@ -253,9 +254,10 @@ namespace GartaTro.AssetType.Ssh
                         Trace.Log(LogLevel.Info,
                             $"SshAdapter.Kubernetes - END Collecting vSphere Volume PV information for host {this._config.Host}...");
 
-                        // Sets the inventory's vSphere list to the volumes built in this call; an
+                        // Appends the volumes built in this call to the inventory's vSphere list; an
                         // exception above skips this line and discards the partly built list.
-                        _info.KubernetesInformation.VSpherePersistentVolumes = persistentVolumes;
+                        _info.KubernetesInformation.VSpherePersistentVolumes =
+                            _info.KubernetesInformation.VSpherePersistentVolumes.Concat(persistentVolumes).ToList();
                     }
                 }
                 catch (Exception ex)

@@ -68,7 +68,7 @@ namespace GartaTro.AssetType.Ssh
                         {
                             Name = vgName,
                             Uuid = vgUuid,
-                            PeSize = (ulong)(peSizeValue * 2048)
+                            PeSize = (ulong)(peSizeValue / 512)
                         };
                         volumeGroup = group;
                         groups.Add(group);
@@ -130,11 +130,11 @@ namespace GartaTro.AssetType.Ssh
             foreach (LvmVolumeGroup group in groups)
                 foreach (LvmVolume volume in group.LogicalVolumes ?? new List<LvmVolume>())
                 {
-                    // Doubled dashes are collapsed in both names before the /dev/mapper path is
-                    // built, so a name containing "--" becomes a single dash in the key. A
+                    // Dashes are doubled in both names before the /dev/mapper path is built, as
+                    // device-mapper does, so a name containing "-" has "--" in the key. A
                     // repeated key overwrites the earlier entry.
-                    string vgName = group.Name.Replace("--","-");
-                    string lvName = volume.Name.Replace("--","-");
+                    string vgName = group.Name.Replace("-","--");
+                    string lvName = volume.Name.Replace("-","--");
                     string cutIt = "/dev/mapper/" + vgName + "-" + lvName;
                     deviceReference[cutIt] = new LinuxDeviceReference
                     {
@@ -204,9 +204,9 @@ namespace GartaTro.AssetType.Ssh
 
             // Find the location where scsi_id is installed
             string[] scsi_id_lines = await GetCommandResultLines("\"if which scsi_id; then echo \\\"found\\\"; else echo \\\"not found\\\"; fi\"", progress, cancellationToken);
-            // The found branch keeps the first output line, and the whole line is compared after
-            // quotes are removed.
-            if((scsi_id_lines.Length >= 1) && scsi_id_lines[0].Replace("\"","") == "found")
+            // The found branch keeps the first output line, the path printed by which, and the
+            // last line is compared after quotes are removed.
+            if((scsi_id_lines != null) && (scsi_id_lines.Length >= 2) && scsi_id_lines.Last().Replace("\"","") == "found")
             {
                 foundScsiId = true;
                 scsiId = scsi_id_lines[0];

@@ -176,6 +176,7 @@ namespace GartaTro.AssetType.Ssh
                                 if (deviceReferences.ContainsKey(find))
                                 {
                                     fsDeviceReference = deviceReferences[find];
+                                    lookupOk = true;
                                     if (fsDeviceReference.SysBlockDevice != null)
                                     {
                                         if (softLink.StartsWith(devMapperPrefix))
@@ -283,9 +284,9 @@ namespace GartaTro.AssetType.Ssh
         /// </summary>
         private async Task<SysBlockDevice> CreateSysBlockDevice(string sysfs, string entry, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            // These are substring tests, so any entry name containing ram, loop, sr, fd or td is
-            // skipped, not just names that start with them.
-            if(entry.Contains("ram") || entry.Contains("loop") || entry.Contains("sr") || entry.Contains("fd") || entry.Contains("td"))
+            // These are prefix tests, so entry names starting with ram, zram, loop, sr, fd or td
+            // are skipped.
+            if(entry.StartsWith("ram") || entry.StartsWith("zram") || entry.StartsWith("loop") || entry.StartsWith("sr") || entry.StartsWith("fd") || entry.StartsWith("td"))
             {
                 return null;
             }

@@ -423,7 +423,7 @@ namespace GartaTro.AssetType.Ssh
                     {
                         if (block.Device == cmdline[2])
                         {
-                            string block_path = "/dev/mapper/" + cmdline[2]; //dm-0
+                            string block_path = "/dev/" + cmdline[2]; //dm-0
                             string mapping = "/dev/mapper/" + cmdline[0]; //first column
                             // A map name that appears twice throws on Add.
                             multipath.Add(mapping, block_path);
@@ -574,6 +574,11 @@ namespace GartaTro.AssetType.Ssh
 
                     }
                 }
+            }
+
+            if (!String.IsNullOrWhiteSpace(ppc.PseudoName))
+            {
+                powerPathConfigs.Add(ppc);
             }
 
             return powerPathConfigs.Any() ? powerPathConfigs : null;

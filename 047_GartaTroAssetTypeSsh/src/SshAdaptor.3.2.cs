@@ -284,7 +284,7 @@ namespace GartaTro.AssetType.Ssh
             IProgress<IProgressDetails> progress,
             CancellationToken cancellationToken)
         {
-            var stepProgress = new StepProgressHandler(progress, 32, Trace);
+            var stepProgress = new StepProgressHandler(progress, 33, Trace);
 
             Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - START gathering Kubernetes information for host {_config.Host} ...");
 
@@ -457,7 +457,7 @@ namespace GartaTro.AssetType.Ssh
                         csiDriver.AttachRequired = sourceCsiDriver.Spec?.AttachRequired ?? false;                        
                         csiDriver.FSGroupPolicy = sourceCsiDriver.Spec?.FsGroupPolicy;
                         // Modes are joined with ", ", for example "Persistent, Ephemeral".
-                        csiDriver.VolumeLifecycleModes = string.Join(", ", sourceCsiDriver.Spec?.VolumeLifecycleModes);
+                        csiDriver.VolumeLifecycleModes = sourceCsiDriver.Spec?.VolumeLifecycleModes == null ? null : string.Join(", ", sourceCsiDriver.Spec.VolumeLifecycleModes);
                         csiDriver.StorageCapacity = sourceCsiDriver.Spec?.StorageCapacity ?? false;
 
                         // Fill out the Storage Capacity properties if StorageCapacity is true

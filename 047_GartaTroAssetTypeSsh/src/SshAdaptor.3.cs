@@ -72,7 +72,7 @@ namespace GartaTro.AssetType.Ssh
             string line = lines?.FirstOrDefault(lineItem => lineItem.Trim().StartsWith(label));
             if (line != null)
             {
-                string value = line.Substring(label.Length + 1);
+                string value = line.Trim().Substring(label.Length + 1);
                 return value.Trim();
             }
             return String.Empty;
@@ -158,13 +158,13 @@ namespace GartaTro.AssetType.Ssh
             }
 
             // Check for Citrix XenServer
-            string[] lines = await GetCommandResultLines(command: $@"dmesg | grep -i ""Xen virtual ethernet driver|Hypervisor detected""", progress, cancellationToken);
+            string[] lines = await GetCommandResultLines(command: $@"dmesg | grep -iE ""Xen virtual ethernet driver|Hypervisor detected""", progress, cancellationToken);
             if (lines != null && lines.Any())
                 return true;
 
             // The live ring buffer may have wrapped since boot, so the boot-time copy on disk is
             // checked as a second chance.
-            lines = await GetCommandResultLines(command: $@"cat /var/log/dmesg | grep -i ""Xen virtual ethernet driver|Hypervisor detected""", progress, cancellationToken);
+            lines = await GetCommandResultLines(command: $@"cat /var/log/dmesg | grep -iE ""Xen virtual ethernet driver|Hypervisor detected""", progress, cancellationToken);
             if (lines != null && lines.Any())
                 return true;
 
@@ -236,10 +236,10 @@ namespace GartaTro.AssetType.Ssh
                 // trimmed, and it is prefixed with /dev/mapper/ to form the key.
                 string topLevelDevice = line.Substring(0, indexOfParanteses - 1).Trim();
                 string sourceDevice = "/dev/mapper/" + topLevelDevice;
-                // The device text starts at the comma or colon itself and ends one character
+                // The device text starts after the comma or colon and ends one character
                 // before the second '('. Blank results are skipped, and the rest are stored under
                 // a "/dev/mapper/dm-" prefix.
-                string device = line.Substring(indexOfComma, indexOfParanteses2 - indexOfComma - 1);
+                string device = line.Substring(indexOfComma, indexOfParanteses2 - indexOfComma - 1).TrimStart(',', ':').Trim();
                 if (string.IsNullOrWhiteSpace(device)) continue;
                 string target = "/dev/mapper/dm-" + device;
 
@@ -326,7 +326,7 @@ namespace GartaTro.AssetType.Ssh
                 {
                     Id = gpuColumns[0].Trim(),
                     PCIBus = gpuColumns[1].Trim(),
-                    MemoryTotalBytes = (Convert.ToInt64(gpuColumns[2].Trim().Split(' ').First())) * 1000000,
+                    MemoryTotalBytes = (Convert.ToInt64(gpuColumns[2].Trim().Split(' ').First())) * 1048576,
                     PowerMaximumLimitWatts = Convert.ToDouble(gpuColumns[3].Trim().Split(' ').First()),
                     SerialNumber = gpuColumns[4].Trim()
                 });

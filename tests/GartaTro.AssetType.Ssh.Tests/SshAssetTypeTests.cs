@@ -60,7 +60,7 @@ namespace GartaTro.AssetType.Ssh.Tests
             Assert.Contains(info.StorageInformation.LinuxMountedFileSystem, fs => fs.Size > 0);
             // nvidia-smi is the fixture tool of Fixtures/tools.
             Assert.Equal("NVIDIA A100-SXM4-40GB", info.GPUInformation.ModelName);
-            Assert.Equal(40960L * 1000000, info.GPUInformation.GPUDetails.Single().MemoryTotalBytes);
+            Assert.Equal(40960L * 1048576, info.GPUInformation.GPUDetails.Single().MemoryTotalBytes);
             Assert.Equal(806.25, info.GPUInformation.GPUDetails.Single().VoltageMv);
         }
 

@@ -82,8 +82,9 @@ namespace GartaTro.AssetType.Ssh
             Trace.Log(LogLevel.Trace, $"SshAdapter.Kubernetes - END Collecting StorageClasses information for host {_config.Host}...");
 
             // Assigned only after the loop, so the duplicate check above compares against the list
-            // as it stood when this call began. The new list holds only the classes built in this
-            // run. If the command returns nothing, an empty list is stored.
+            // as it stood when this call began. The new list keeps the earlier records followed by
+            // the classes built in this run. If the command returns nothing, the earlier records are kept.
+            storageClasses.InsertRange(0, _info.KubernetesInformation.StorageClasses ?? Enumerable.Empty<DataModel.Kubernetes.DomainModels.KubernetesStorageClass>());
             _info.KubernetesInformation.StorageClasses = storageClasses;
         }
 

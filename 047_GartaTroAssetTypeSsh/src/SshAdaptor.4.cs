@@ -46,7 +46,7 @@ namespace GartaTro.AssetType.Ssh
         {
             //Wrap the inner progress in a StepProgressHander 
             //This one is for Kubenetes information
-            var kubernetesProgressStep = new StepProgressHandler(progress, 32, Trace);
+            var kubernetesProgressStep = new StepProgressHandler(progress, 33, Trace);
             Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - START gathering Kubernetes information for host {_config.Host} ...");
             // The probe gets the first progress slot, so progress still advances when the method
             // returns right after it.

@@ -134,10 +134,9 @@ namespace GartaTro.AssetType.Ssh
                 pidStr = await Connector.ExecuteCommand(cmd, progress, cancellationToken);
                 if (string.IsNullOrWhiteSpace(pidStr))
                 {
-                    // An empty reply for any batch leaves the method without assigning
-                    // _info.RunningProcesses. Processes parsed from earlier batches are then not
-                    // stored.
-                    return;
+                    // An empty reply for a batch is skipped, and the remaining batches are still
+                    // processed.
+                    continue;
                 }
                 // Each PID's block ends with a DONE line, so this split yields one entry per PID.
                 // Each marker line comes right before the data it labels, which is why the code
@@ -351,7 +350,7 @@ namespace GartaTro.AssetType.Ssh
                     // pod's node. Consecutive pods on one node share one fetch, while pods
                     // alternating between nodes refetch each time. Because currentNodeName starts
                     // empty, the first pod with a non-empty node name always triggers a fetch.
-                    if (!currentNodeName.Equals(newPod?.NodeName))
+                    if (!string.Equals(currentNodeName, newPod?.NodeName))
                     {
                         currentNodeName = newPod.NodeName;
                         // Command to get the node stats so that later we can fetch the storage
@@ -457,7 +456,7 @@ namespace GartaTro.AssetType.Ssh
                     newNode.HasDiskPressure = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "DiskPressure");
                     newNode.HasPIDPressure = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "PidPressure");
                     newNode.HasMemoryPressure = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "MemoryPressure");
-                    newNode.HasNetworkUnavailable = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "NetworkUnavailable ");
+                    newNode.HasNetworkUnavailable = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "NetworkUnavailable");
                     newNode.Role = KubernetesHelpers.GetNodeRole(sourceNode.Metadata?.Labels);
                     newNode.TotalImagesSizeBytes = KubernetesHelpers.GetAllImageSizeBytes(sourceNode.Status?.Images);
                     newNode.TotalCpu = KubernetesHelpers.GetCpuCountFromMillicoreValue(sourceNode.Status?.Capacity?.Cpu);

@@ -604,7 +604,7 @@ namespace GartaTro.AssetType.Ssh
                                     // several pods records only the first one.
                                     GartaTro.AssetType.Kubernetes.DataModel.DomainModels.KubernetesPodAndContainers workingItem = pods
                                         .FirstOrDefault(
-                                            pod => pod.Volumes.Any(volume => (volume.PersistentVolumeClaim?.ClaimName ?? string.Empty)
+                                            pod => pod.Volumes != null && pod.Volumes.Any(volume => (volume.PersistentVolumeClaim?.ClaimName ?? string.Empty)
                                                 .Equals(newClaim.PersistentVolumeClaimName,
                                                     StringComparison.OrdinalIgnoreCase)));
                                     // With no referencing pod the claim is kept, but without a

@@ -128,7 +128,7 @@ namespace GartaTro.AssetType.Ssh
         {
             // Must match the number of NextStepProgress/NextStep calls below; skipped optional
             // sections still advance one step so percentages stay consistent.
-            int stepCount = 8;
+            int stepCount = 9;
 
             var queryProgress = new StepProgressHandler(progressReport, stepCount, Trace);
 
@@ -187,7 +187,7 @@ namespace GartaTro.AssetType.Ssh
 
             // A frequency longer than the duration could never produce a second sample inside the
             // window, so it is rejected up front.
-            if (options.Frequency > options.Duration)
+            if (options.Duration != TimeSpan.Zero && options.Frequency > options.Duration)
             {
                 throw new SshGpuPerformanceException("The frequency time cannot be greater than the duration of performance data collection");
             }

@@ -62,7 +62,7 @@ namespace GartaTro.AssetType.Ssh
             var volumeSnapshotsString = await Connector.ExecuteCommand(sshCommand, progress, cancellationToken, true);
 
             // Blank or whitespace-only output skips parsing, but the method still reaches the
-            // final assignment, so the stored list becomes empty.
+            // final assignment, so the stored list keeps only its earlier entries.
             if (!string.IsNullOrWhiteSpace(volumeSnapshotsString))
             {
                 var volumeSnapshotsRoot =
@@ -114,8 +114,9 @@ namespace GartaTro.AssetType.Ssh
 
             Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting VolumeSnapshots information for host " + _config.Host + "...");
 
-            // Assigning here replaces the stored list, so afterwards it holds only the snapshots
-            // built in this call.
+            // Assigning here replaces the stored list, so afterwards it holds the earlier snapshots
+            // followed by those built in this call.
+            volumeSnapshots.InsertRange(0, _info.KubernetesInformation.VolumeSnapshots);
             _info.KubernetesInformation.VolumeSnapshots = volumeSnapshots;
         }
 
@@ -184,7 +185,8 @@ namespace GartaTro.AssetType.Ssh
 
             Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting ReplicaSets information for host " + _config.Host + "...");
 
-            // The stored replica-set list is replaced with the results of this call.
+            // The stored replica-set list is replaced with its earlier entries plus the results of this call.
+            replicaSets.InsertRange(0, _info.KubernetesInformation.ReplicaSets);
             _info.KubernetesInformation.ReplicaSets = replicaSets;
         }
 
@@ -256,7 +258,8 @@ namespace GartaTro.AssetType.Ssh
 
             Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting StatefulSets information for host " + _config.Host + "...");
 
-            // The stored stateful-set list is replaced with the results of this call.
+            // The stored stateful-set list is replaced with its earlier entries plus the results of this call.
+            statefulSets.InsertRange(0, _info.KubernetesInformation.StatefulSets);
             _info.KubernetesInformation.StatefulSets = statefulSets;
         }
 
@@ -437,8 +440,10 @@ namespace GartaTro.AssetType.Ssh
                     finalPodsContainerList.Add(newPod);
                 }
 
-                // Both stored lists are replaced, so they hold only the pods and volumes built in
-                // this call.
+                // Both stored lists are replaced, so they hold the earlier pods and volumes followed
+                // by those built in this call.
+                finalPodsContainerList.InsertRange(0, _info.KubernetesInformation.PodsAndContainers);
+                volumesList.InsertRange(0, _info.KubernetesInformation.Volumes ?? Enumerable.Empty<KubernetesVolume>());
                 _info.KubernetesInformation.PodsAndContainers = finalPodsContainerList;
                 _info.KubernetesInformation.Volumes = volumesList;
 

@@ -285,9 +285,9 @@ namespace GartaTro.AssetType.Ssh
                                 pv.VolumeSource = "FlexVolume";
                                 pv.Driver = item.Spec?.FlexVolume.Driver;
                                 pv.Fstype = item.Spec?.FlexVolume.Fstype;
-                                // The secret name is read through SecretRef, so SecretRef is
-                                // dereferenced for every FlexVolume recorded here.
-                                pv.SecretRefName = item.Spec?.FlexVolume.SecretRef.Name;
+                                // The secret name is read through SecretRef, which is optional
+                                // and may be absent for a FlexVolume recorded here.
+                                pv.SecretRefName = item.Spec?.FlexVolume.SecretRef?.Name;
                                 pv.ReadOnly = item.Spec?.FlexVolume.ReadOnly;
                             }
 

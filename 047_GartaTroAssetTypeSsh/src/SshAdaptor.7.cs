@@ -124,7 +124,7 @@ namespace GartaTro.AssetType.Ssh
                     newNode.HasDiskPressure = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "DiskPressure");
                     newNode.HasPIDPressure = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "PidPressure");
                     newNode.HasMemoryPressure = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "MemoryPressure");
-                    newNode.HasNetworkUnavailable = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "NetworkUnavailable ");
+                    newNode.HasNetworkUnavailable = KubernetesHelpers.GetConditionStatus(sourceNode.Status?.Conditions, "NetworkUnavailable");
                     newNode.Role = KubernetesHelpers.GetNodeRole(sourceNode.Metadata?.Labels);
                     newNode.TotalImagesSizeBytes = KubernetesHelpers.GetAllImageSizeBytes(sourceNode.Status?.Images);
                     // Capacity and allocatable CPU go through the same millicore conversion, so
@@ -159,9 +159,9 @@ namespace GartaTro.AssetType.Ssh
                     finalNodeList.Add(newNode);
                 }
 
-                // Replaces the node list on _info with the nodes built in this pass instead of
-                // appending to it.
-                _info.KubernetesInformation.Nodes = finalNodeList;
+                // Appends the nodes built in this pass to the node list on _info instead of
+                // replacing it.
+                _info.KubernetesInformation.Nodes = _info.KubernetesInformation.Nodes.Concat(finalNodeList).ToList();
 
                 Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting Node information for host " + _config.Host + "...");
             }
@@ -325,7 +325,7 @@ namespace GartaTro.AssetType.Ssh
 
             // Kubernetes data is collected when either the config flag or the named feature flag
             // is on.
-            if (_config.IncludeKubernetes || Session.Feature.IsEnabled("01_23_43073_RAPIDDISCOVERY_KUBERNETES"))
+            if (_config.IncludeKubernetes || Session?.Feature.IsEnabled("01_23_43073_RAPIDDISCOVERY_KUBERNETES") == true)
             {
                 await FillKubernetesInformation(queryProgress.NextStepProgress(), cancellationToken);
             }

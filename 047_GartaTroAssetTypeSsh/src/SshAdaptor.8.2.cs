@@ -51,6 +51,7 @@ namespace GartaTro.AssetType.Ssh
                                 if (this._info.KubernetesInformation.FlexVolumePersistentVolumes.Any(x => x.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                                 {
                                     // Skip this item because its already been scanned
+                                    flexPvList.Add(this._info.KubernetesInformation.FlexVolumePersistentVolumes.First(x => x.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)));
                                     this.Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                     continue;
                                 }
@@ -141,10 +142,11 @@ namespace GartaTro.AssetType.Ssh
                             {
 
                                 // A volume is matched by Uid, ignoring case, against those already
-                                // stored. A match is skipped, with no record and no telemetry.
+                                // stored. A match keeps its stored record and sends no telemetry.
                                 if (this._info.KubernetesInformation.FibreChannelPersistentVolumes.Any(x => x.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                                 {
                                     // Skip this item because its already been scanned
+                                    fibreChannelPvList.Add(this._info.KubernetesInformation.FibreChannelPersistentVolumes.First(x => x.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)));
                                     this.Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                     continue;
                                 }
@@ -237,6 +239,7 @@ namespace GartaTro.AssetType.Ssh
                                 if (this._info.KubernetesInformation.CinderPersistentVolumes.Any(x => x.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                                 {
                                     // Skip this item because its already been scanned
+                                    cinderPvList.Add(this._info.KubernetesInformation.CinderPersistentVolumes.First(x => x.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)));
                                     this.Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - detected this item {item.Metadata?.Uid} was already scanned ... skipping ");
                                     continue;
                                 }

@@ -164,7 +164,7 @@ namespace GartaTro.AssetType.Ssh
                 item.VolumeSource = "Cinder";
                 item.FsType = source.Spec?.Cinder.FsType;
                 item.VolumeId = source.Spec?.Cinder.VolumeId;
-                item.ReadOnly = source.Spec?.CephFs.ReadOnly;
+                item.ReadOnly = source.Spec?.Cinder.ReadOnly;
               }
 
               cinderPersistentVolumes.Add(item);
@@ -175,6 +175,7 @@ namespace GartaTro.AssetType.Ssh
 
             // The Cinder list is assigned only after the whole listing has parsed. An exception
             // thrown part way through leaves the previous value in place.
+            cinderPersistentVolumes.InsertRange(0, _info.KubernetesInformation.CinderPersistentVolumes);
             _info.KubernetesInformation.CinderPersistentVolumes = cinderPersistentVolumes;
           }
         }
@@ -260,6 +261,7 @@ namespace GartaTro.AssetType.Ssh
 
             // The CephFS list is assigned only after every item has been built without an
             // exception.
+            cephfsPersistentVolumes.InsertRange(0, _info.KubernetesInformation.CephfsPersistentVolumes);
             _info.KubernetesInformation.CephfsPersistentVolumes = cephfsPersistentVolumes;
           }
         }
@@ -345,6 +347,7 @@ namespace GartaTro.AssetType.Ssh
               $"SshAdapter.Kubernetes - END Collecting GceDisk PV information for host {_config.Host}...");
 
             // The GCE list is assigned only after the loop completes without an exception.
+            gceDiskPersistentVolumes.InsertRange(0, _info.KubernetesInformation.GceDiskPersistentVolumes);
             _info.KubernetesInformation.GceDiskPersistentVolumes = gceDiskPersistentVolumes;
           }
         }

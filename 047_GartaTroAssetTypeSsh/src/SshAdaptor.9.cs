@@ -166,9 +166,8 @@ namespace GartaTro.AssetType.Ssh
                         }
                         Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting AWS EBS PV information for host {_config.Host}...");
 
-                        // The list built in this call replaces the stored one rather than being
-                        // appended to it.
-                        _info.KubernetesInformation.AwsEbsPersistentVolumes = awsEbsList;
+                        // The list built in this call is appended to the stored one.
+                        _info.KubernetesInformation.AwsEbsPersistentVolumes = _info.KubernetesInformation.AwsEbsPersistentVolumes.Concat(awsEbsList).ToList();
                     }
                 }
                 catch (Exception e)

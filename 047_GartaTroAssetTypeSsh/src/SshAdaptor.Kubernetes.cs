@@ -44,6 +44,8 @@ namespace GartaTro.AssetType.Ssh
 
                 if (root != null)
                 {
+                    items.AddRange(this._info.KubernetesInformation.AzureFilePersistentVolumes ?? Enumerable.Empty<KubernetesAzureFilePersistentVolume>());
+
                     // Only volumes with an azureFile section in their spec are kept; all other
                     // volume types are ignored here.
                     foreach (var source in root.Items.Where(x => x.Spec?.AzureFile != null))
@@ -131,6 +133,8 @@ namespace GartaTro.AssetType.Ssh
 
                 if (root != null)
                 {
+                    items.AddRange(this._info.KubernetesInformation.AzureDiskPersistentVolumes ?? Enumerable.Empty<KubernetesAzureDiskPersistentVolume>());
+
                     // Only volumes with an azureDisk section in their spec are kept.
                     foreach (var source in root.Items.Where(x => x.Spec?.AzureDisk != null))
                     {

@@ -161,9 +161,9 @@ namespace GartaTro.AssetType.Ssh
             foreach (var lv in group.LogicalVolumes)
             {
                 var used = (lv.Used == 0) ? lv.Size : lv.Used;
-                // Caps at the physical volume total whenever the volume's Size exceeds it, even if
-                // Used was smaller; e.g. Size 500, Used 100, pv.Total 400 gives 400.
-                if (pv.Total > 0 && lv.Size > pv.Total)
+                // Caps at the physical volume total whenever the usage exceeds it; e.g. Size 500,
+                // Used 100, pv.Total 400 gives 100.
+                if (pv.Total > 0 && used > pv.Total)
                     used = pv.Total;
                 // This returns from the method, so a physical volume with no reference leaves
                 // every logical volume of the group uncounted.
@@ -653,7 +653,7 @@ namespace GartaTro.AssetType.Ssh
             // The doubled braces give awk a literal block that prints the first and fifth fields
             // of the stat line, the completed read and write counts.
             var lines = await GetCommandResultLines($"cat '{statPath}' | awk '{{ print $1, $5 }}'", progress, cancellationToken);
-            if (lines.Length != 0)
+            if (lines != null && lines.Length != 0)
             {
                 var tokens = lines[0].Split(' ');
                 // A field that fails to parse counts as 0, so a malformed stat line reads as no

@@ -46,7 +46,7 @@ namespace GartaTro.AssetType.ThreePar.Exceptions
         protected ThreeParConnectionException(SerializationInfo info, StreamingContext context) 
             : base(info, context)
         {
-             Error = ThreeParConnectionError.ConnectionFailed;
+             Error = (ThreeParConnectionError)info.GetValue("Error", typeof(ThreeParConnectionError));
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace GartaTro.AssetType.ThreePar
             // Null options and a duration of 0 both mean that only configuration is collected.
             uint performanceDuration = options?.PerformanceDurationDays ?? 0;
 
-            var configProgress = new StepProgressHandler(progress, 2, Trace);
+            var configProgress = new StepProgressHandler(progress, performanceDuration == 0 ? 1 : 5, Trace);
 
             // Configuration is gathered first, so its entries are already added even if a
             // performance command later throws.
@@ -181,7 +181,7 @@ namespace GartaTro.AssetType.ThreePar
             // Check the cancellationToken so collection can be stopped
             cancellationToken.ThrowIfCancellationRequested();
             // Each command below takes one step from this handler in the order shown.
-            var progress = new StepProgressHandler(progressReport, 13, Trace);
+            var progress = new StepProgressHandler(progressReport, 14, Trace);
 
             // Commands with isOptional: true still save a file when they fail. Commands with
             // isOptional: false stop the whole configuration gather and skip every later file.

@@ -19,7 +19,7 @@ namespace GartaTro.AssetType.ThreePar.Helper
     /// <summary>
     /// Helper to run commands on remote SSH system.
     /// </summary>
-    public class ThreeParConnector : IThreeParConnector
+    public class ThreeParConnector : IThreeParConnector, IDisposable
     {
         private readonly ITrace _trace;
         private readonly ConnectionInfo _conInfo;
@@ -83,6 +83,15 @@ namespace GartaTro.AssetType.ThreePar.Helper
         {
             // Releases the SSH connection if the instance is collected without being closed.
             Close();
+        }
+
+        /// <summary>
+        /// Closes the SSH connection.
+        /// </summary>
+        public void Dispose()
+        {
+            Close();
+            GC.SuppressFinalize(this);
         }
 
         private IThreeParSshClient GetSshClient()

@@ -306,7 +306,7 @@ namespace GartaTro.Collector.Next.Common
           MinLogLevel = value;
       }
       else if (overwriteValues || !CustomSettings.ContainsKey(key))
-        CustomSettings.Add(key, value);
+        CustomSettings[key] = value;
     }
 
     /// <summary>

@@ -71,7 +71,7 @@ namespace GartaTro.Collector.Next.CredentialManagement
             }
             catch (Exception)
             {
-                // ignored
+                throw;
             }
 
             return _secret;

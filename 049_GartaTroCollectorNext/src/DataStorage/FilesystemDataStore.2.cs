@@ -79,7 +79,8 @@ namespace GartaTro.Collector.Next.DataStorage
 
         public override Task<System.Collections.Generic.IEnumerable<string>> GetDataNames(string context)
         {
-            // Unlike SetData and GetData, a blank context is not mapped to "_" here.
+            // As in SetData and GetData, a blank context is mapped to "_" here.
+            if (string.IsNullOrWhiteSpace(context)) context = DefaultContextName;
             var dirPath = Path.Combine(StorageDirectory, context);
             if (Directory.Exists(dirPath))
             {

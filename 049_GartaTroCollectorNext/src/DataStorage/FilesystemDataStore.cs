@@ -76,6 +76,9 @@ namespace GartaTro.Collector.Next.DataStorage
 
         public override Task<IEnumerable<string>> GetDataNames(string context)
         {
+            if (string.IsNullOrWhiteSpace(context))
+                context = DefaultContextName;
+
             var directory = Path.Combine(StorageDirectory, context);
             // Returns bare file names, which are the ids SetData wrote; a missing context
             // directory gives an empty sequence.

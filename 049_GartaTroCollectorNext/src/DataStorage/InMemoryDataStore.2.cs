@@ -52,9 +52,11 @@ namespace GartaTro.Collector.Next.DataStorage
                 return Task.FromResult(default(T));
             }
 
-            value.TryGetValue(id ?? string.Empty, out var result);
-            // A missing id leaves result null, which casts to null for reference types but throws
-            // for non-nullable value types.
+            if (!value.TryGetValue(id ?? string.Empty, out var result))
+            {
+                return Task.FromResult(default(T));
+            }
+            // A missing id returns default(T), so value types get their zero value.
             return Task.FromResult((T)result);
 
         }

@@ -50,7 +50,7 @@ namespace GartaTro.Collector.Next.DataStorage
             // The stored object is cast to T, so reading it back as an incompatible type throws
             // InvalidCastException.
             return _storage.TryGetValue(context ?? string.Empty, out var contextStorage) 
-                ? Task.FromResult((T)(contextStorage.TryGetValue(id ?? string.Empty, out var data) ? data : default))
+                ? Task.FromResult(contextStorage.TryGetValue(id ?? string.Empty, out var data) ? (T)data : default(T))
                 : Task.FromResult(default(T));
         }
 

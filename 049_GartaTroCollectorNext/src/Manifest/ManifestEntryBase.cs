@@ -257,7 +257,8 @@ namespace GartaTro.Collector.Next.Manifest
             Enforce.NotNull(targetFilePath, nameof(targetFilePath));
             Trace.Debug("Saving content to: "+ targetFilePath);
             // A bare file name has an empty directory part, so the current directory is used.
-            Directory.CreateDirectory(Path.GetDirectoryName(targetFilePath)??".");
+            var directoryName = Path.GetDirectoryName(targetFilePath);
+            Directory.CreateDirectory(string.IsNullOrEmpty(directoryName) ? "." : directoryName);
             // Overwrite truncates an existing file, Append writes after its end, and None never
             // replaces it.
             var fileMode = option == SaveOption.Overwrite ? FileMode.Create : option == SaveOption.Append ? FileMode.Append : FileMode.CreateNew;

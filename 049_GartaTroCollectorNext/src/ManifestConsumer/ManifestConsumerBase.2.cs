@@ -138,8 +138,8 @@ namespace GartaTro.Collector.Next.ManifestConsumer
 			IManifestEntryConsumable processedEntry = await OnAddingItemCallback(entry, cancellationToken);
 			Trace.Debug("Adding single manifest Entry " + entry.Name + ".");
 			_manifest.Add(processedEntry, deferOnSessionCallback: true);
-			await OnItemAddedCallback(entry, cancellationToken);
-			await Task.WhenAll(_manifestConsumers.Select((IManifestConsumer consumer) => consumer.Add(entry, cancellationToken)));
+			await OnItemAddedCallback(processedEntry, cancellationToken);
+			await Task.WhenAll(_manifestConsumers.Select((IManifestConsumer consumer) => consumer.Add(processedEntry, cancellationToken)));
 		}
 
 		public async Task Add(IManifestConsumable entries, CancellationToken cancellationToken)

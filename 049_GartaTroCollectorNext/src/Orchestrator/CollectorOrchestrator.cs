@@ -22,7 +22,10 @@ namespace GartaTro.Collector.Next.Orchestrator
             var args = Environment.GetCommandLineArgs();
             var map = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
             foreach (System.Collections.DictionaryEntry envar in Environment.GetEnvironmentVariables())
-                map[envar.Key.ToString()] = envar.Value.ToString();
+                map[envar.Key.ToString()] = envar.Value.ToString()
+                    .Replace(@"\", @"\\")
+                    .Replace("\"", "\\\"")
+                    .Replace("'", @"\'");
             for (int x = 1; x < args.Length; x++)
             {
                 // Only arguments shaped like key=value are used; a leading '=' (pos 0) or no '='

@@ -35,8 +35,8 @@ namespace GartaTro.Collector.Next.SecretsVault
         private const string DefaultContextName = "Default";
         private const string DefaultIdName = "Default";
         /// <summary>
-        /// Target names are "GartaTro\context!id"; ids are recovered from the last "!", so an id
-        /// containing "!" reads back truncated.
+        /// Target names are "GartaTro\context!id"; ids are recovered by removing the known
+        /// "GartaTro\context!" prefix.
         /// </summary>
         private const string IdSeparator = "!";
 
@@ -426,7 +426,8 @@ namespace GartaTro.Collector.Next.SecretsVault
             
             // Filter "GartaTro\context!*" matches only this context; for an empty context
             // CredEnumerate fails and a warning is logged while an empty list is returned.
-            var enumerated = CredEnumerate(MakeSecretContext(context) + IdSeparator + "*", 0, out var count, out var credentialsHandle);
+            var idPrefix = MakeSecretContext(context) + IdSeparator;
+            var enumerated = CredEnumerate(idPrefix + "*", 0, out var count, out var credentialsHandle);
 
             using (credentialsHandle)
             {
@@ -438,7 +439,10 @@ namespace GartaTro.Collector.Next.SecretsVault
                         // pointer-size stride at a time.
                         var credPtr = Marshal.ReadIntPtr(credentialsHandle.DangerousGetHandle(), nCounter * Marshal.SizeOf(typeof(IntPtr)));
                         var cred = (Credential)Marshal.PtrToStructure(credPtr, typeof(Credential));
-                        var id = GetIdFromSecretIdentifier(Marshal.PtrToStringUni(cred.TargetName));
+                        var targetName = Marshal.PtrToStringUni(cred.TargetName);
+                        var id = targetName != null && targetName.Length >= idPrefix.Length
+                            ? targetName.Substring(idPrefix.Length)
+                            : GetIdFromSecretIdentifier(targetName);
 
                         if (id != null)
                         {

@@ -141,6 +141,7 @@ namespace GartaTro.Collector.Nutanix.Clients
 			// The total is read from the first page only; later pages are assumed to report the
 			// same count.
 			bool hasGrandTotal = false;
+			int lastPageCount = 0;
 
 			var apiCallTimer = System.Diagnostics.Stopwatch.StartNew();
 			// Element 0 is the current page or offset and element 1 the page size; throws before
@@ -160,7 +161,9 @@ namespace GartaTro.Collector.Nutanix.Clients
 						totalEntities = GetGrandTotal(content);
 						hasGrandTotal = true;
 					}
-					responseList.AddRange(GetEntities(content));
+					var pageEntities = GetEntities(content);
+					lastPageCount = pageEntities.Count;
+					responseList.AddRange(pageEntities);
 					if (usePageCountPagination)
 					{
 						// Page mode steps one page per call: page 1, count 50 goes to page 2, 3
@@ -184,7 +187,7 @@ namespace GartaTro.Collector.Nutanix.Clients
 					throw new ConnectivityException($"Error {(int)response.StatusCode}: '{response.ReasonPhrase}' " +
 						$"on '{response.RequestMessage.RequestUri}' --- Full response content: {json}");
 				}
-			} while (totalEntities - responseList.Count != 0);
+			} while (responseList.Count < totalEntities && lastPageCount > 0);
 
 			// Prints whole seconds, then the millisecond part padded to three digits, e.g. 12.045
 			// seconds.

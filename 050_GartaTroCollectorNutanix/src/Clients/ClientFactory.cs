@@ -4,8 +4,8 @@
  * Accept header, and turns every failure into a ConnectivityException. CallApiWithPaginationAsync
  * first validates the starting pagination values. It then calls CallApiAsync repeatedly, advancing
  * a page number or an offset in the caller's dictionary, until the number of collected entities
- * equals the grand total read from the first response. A single HttpClient built in the
- * constructor serves all calls.
+ * reaches the grand total read from the first response or a page comes back empty. A single
+ * HttpClient built in the constructor serves all calls.
  */
 using System;
 using System.Collections.Generic;
@@ -82,6 +82,7 @@ namespace GartaTro.Collector.Nutanix.Clients
                 if (!response.IsSuccessStatusCode)
                 {
                     var resultBody = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    response.Dispose();
 
                     throw new ConnectivityException($"Error {(int)response.StatusCode}: '{response.ReasonPhrase}' " +
                                                     $"on '{response.RequestMessage.RequestUri}' --- Full response content: {resultBody}");
@@ -110,6 +111,7 @@ namespace GartaTro.Collector.Nutanix.Clients
             var responseList = new List<JObject>();
             var totalEntities = 0;
             var hasGrandTotal = false;
+            var lastPageCount = 0;
             var apiCallTimer = Stopwatch.StartNew();
 
             // Throws ArgumentException before any request if the start or size key is missing or
@@ -123,6 +125,7 @@ namespace GartaTro.Collector.Nutanix.Clients
                 if (response.IsSuccessStatusCode)
                 {
                     var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    response.Dispose();
 
                     // Only the first response sets the total; totals on later pages are ignored.
                     if (!hasGrandTotal)
@@ -131,7 +134,9 @@ namespace GartaTro.Collector.Nutanix.Clients
                         hasGrandTotal = true;
                     }
 
-                    responseList.AddRange(GetEntities(result));
+                    var entities = GetEntities(result);
+                    lastPageCount = entities.Count;
+                    responseList.AddRange(entities);
 
                     if (usePageCountPagination)
                     {
@@ -151,13 +156,14 @@ namespace GartaTro.Collector.Nutanix.Clients
                 else
                 {
                     var resultBody = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    response.Dispose();
 
                     throw new ConnectivityException($"Error {(int)response.StatusCode}: '{response.ReasonPhrase}' " +
                                                     $"on '{response.RequestMessage.RequestUri}' --- Full response content: {resultBody}");
                 }
-            } while (totalEntities - responseList.Count != 0);
+            } while (lastPageCount > 0 && responseList.Count < totalEntities);
 
-            _logger.Log(LogLevel.Info, $"Calling API for {webApiUrl} took {apiCallTimer.Elapsed.Seconds}.{apiCallTimer.Elapsed.Milliseconds} seconds");
+            _logger.Log(LogLevel.Info, $"Calling API for {webApiUrl} took {apiCallTimer.Elapsed.TotalSeconds:F3} seconds");
 
             return responseList;
         }

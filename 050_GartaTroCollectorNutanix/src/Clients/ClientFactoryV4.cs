@@ -4,8 +4,8 @@
  * stored address and port, adds basic authentication and a JSON Accept header, and wraps every
  * failure in a ConnectivityException. CallApiWithPaginationAsync writes the current page into the
  * caller's dictionary before each call. It stops once the collected entities reach
- * metadata.totalAvailableResults from the first response. The HttpClient is either built here or
- * supplied by the caller.
+ * metadata.totalAvailableResults from the first response, or at an empty page. The HttpClient is
+ * either built here or supplied by the caller.
  */
 using System;
 using System.Collections.Generic;
@@ -154,7 +154,14 @@ namespace GartaTro.Collector.Nutanix.Clients
 
                     // With a total of 60 and a limit of 25, pages 0, 1 and 2 add 25, 25 and 10
                     // entities, and the loop ends at 60.
-                    responseList.AddRange(GetEntitiesV4(result));
+                    var entities = GetEntitiesV4(result);
+
+                    if (entities.Count == 0)
+                    {
+                        break;
+                    }
+
+                    responseList.AddRange(entities);
 
                     // Increment page for next iteration
                     page++;
@@ -168,7 +175,7 @@ namespace GartaTro.Collector.Nutanix.Clients
                 }
             } while (totalEntities > responseList.Count);
 
-            _logger.Log(LogLevel.Info, $"Calling V4 API for {webApiUrl} took {apiCallTimer.Elapsed.Seconds}.{apiCallTimer.Elapsed.Milliseconds} seconds");
+            _logger.Log(LogLevel.Info, $"Calling V4 API for {webApiUrl} took {apiCallTimer.Elapsed.TotalSeconds:F3} seconds");
 
             return responseList;
         }
@@ -196,8 +203,8 @@ namespace GartaTro.Collector.Nutanix.Clients
         {
             var response = JsonConvert.DeserializeObject<CommonPaginationResultV4>(result);
 
-            // An empty body or a missing data array gives an empty list, so AddRange adds nothing
-            // for that page.
+            // An empty body or a missing data array gives an empty list, which ends the paging
+            // loop.
             return response?.Data ?? new List<JObject>();
         }
     }

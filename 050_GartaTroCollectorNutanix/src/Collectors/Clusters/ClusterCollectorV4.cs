@@ -1,7 +1,7 @@
 /*
  * Collects cluster inventory through the v4.1 cluster management API in three passes run one after
- * another: a paginated list of clusters, then one statistics request and one rackable-unit request
- * for each cluster in that list. Both per-cluster passes read each cluster's extId and skip
+ * another: a paginated list of clusters, then one statistics request (only when collectStats is true)
+ * and one rackable-unit request for each cluster in that list. Both per-cluster passes read each cluster's extId and skip
  * clusters that IsPrismCentralCluster flags, so the list must be fetched before either of them.
  * Each pass runs inside HandleExceptionAsync with a warning status and fills a local collection,
  * which it returns afterwards. InvokeAsync packs the three results into one ClusterListResponseV4.
@@ -47,7 +47,9 @@ namespace GartaTro.Collector.Nutanix.Collectors.Clusters
             // The list must come first because both later passes iterate over it; an empty list
             // gives empty stats and rackable-unit dictionaries without any further requests.
             var clusters = await GetClusterListV4Async(progressParameters, cancellationToken);
-            var clusterStats = await GetStatsAsync(clusters, progressParameters, cancellationToken);
+            var clusterStats = collectStats
+                ? await GetStatsAsync(clusters, progressParameters, cancellationToken)
+                : new Dictionary<string, JObject>();
             var rackableUnits = await GetRackableUnitsAsync(clusters, progressParameters, cancellationToken);
 
             return new ClusterListResponseV4
@@ -73,8 +75,8 @@ namespace GartaTro.Collector.Nutanix.Collectors.Clusters
                 var modifiedQueryParams = QueryParameterHelper.MergeQueryParameters(Config.PageCountPaginationFilter);
 
                 // With ClientFactory or ClientFactoryV4, this returns only after the number of
-                // collected entities matches the total in the first page's metadata, and a failed
-                // page throws out of the delegate.
+                // collected entities reaches the total in the first page's metadata or a page comes
+                // back empty, and a failed page throws out of the delegate.
                 clusterList = await ClientFactory.CallApiWithPaginationAsync("/api/clustermgmt/v4.1/config/clusters", modifiedQueryParams,
                     cancellationToken);
 
@@ -116,7 +118,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.Clusters
                         var uri = "/api/clustermgmt/v4.1/stats/clusters/" + extId;
                         // With ClientFactory or ClientFactoryV4, a failed call throws and leaves
                         // the foreach, so clusters later in the list get no stats entry.
-                        var response = await ClientFactory.CallApiAsync(uri, cancellationToken, queryParams);
+                        using var response = await ClientFactory.CallApiAsync(uri, cancellationToken, queryParams);
 
                         if (response.IsSuccessStatusCode)
                         {
@@ -182,7 +184,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.Clusters
                         var uri = "/api/clustermgmt/v4.1" + string.Format(
                             "/config/clusters/{0}/rackable-units", extId
                         );
-                        var response = await ClientFactory.CallApiAsync(uri, cancellationToken);
+                        using var response = await ClientFactory.CallApiAsync(uri, cancellationToken);
 
                         if (response.IsSuccessStatusCode)
                         {

@@ -88,7 +88,7 @@ namespace GartaTro.Collector.Nutanix.Collectors
                 // any fallback results to the same list.
                 await CheckRunV1Collections(progress, collectStats, sequentialCollectorResults, cancellationToken);
 
-                Logger.Log(LogLevel.Info, $"Completed sequential execution of all collector tasks in {overallTimerV4.Elapsed.Seconds}.{overallTimerV4.Elapsed.Milliseconds} seconds");
+                Logger.Log(LogLevel.Info, $"Completed sequential execution of all collector tasks in {overallTimerV4.Elapsed.TotalSeconds:F3} seconds");
             }
 
             // Sent after both paths, so the consumer always gets a final report with Completed
@@ -108,7 +108,7 @@ namespace GartaTro.Collector.Nutanix.Collectors
                 _individualCollectorTimer.Restart();
                 collectorResults.Add(await collector.InvokeAsync(progress, collectStats, cancellationToken));
                 _individualCollectorTimer.Stop();
-                Logger.Log(LogLevel.Info, $"Completed sequential execution of {collector.ResourceType} collector task in {_individualCollectorTimer.Elapsed.Seconds}.{_individualCollectorTimer.Elapsed.Milliseconds} seconds");
+                Logger.Log(LogLevel.Info, $"Completed sequential execution of {collector.ResourceType} collector task in {_individualCollectorTimer.Elapsed.TotalSeconds:F3} seconds");
             }
 
             return collectorResults;

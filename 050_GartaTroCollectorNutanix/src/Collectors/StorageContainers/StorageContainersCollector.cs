@@ -62,7 +62,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.StorageContainers
 
                 ReportProgress(progressParameters, "");
 
-                var queryParams = GetQueryParameters("/hosts/{uuid}/stats", Config.PageCountPaginationFilter);
+                var queryParams = GetQueryParameters("/storage_containers", Config.PageCountPaginationFilter);
 
                 jObjectResult = await ClientFactory.CallApiWithPaginationAsync("/PrismGateway/services/rest/v2.0/storage_containers", queryParams, cancellationToken, true);
 

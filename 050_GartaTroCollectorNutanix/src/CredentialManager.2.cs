@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Security;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -59,7 +60,7 @@ namespace GartaTro.Collector.Nutanix
         /// <summary>
         /// Tries the configured port first and then port 80 on the same host over HTTPS; returns
         /// true on the first success and otherwise throws an exception chosen from the last
-        /// failure.
+        /// failure, or from the first when its reply rejected the credentials.
         /// </summary>
         public async Task<bool> ValidateCredentials(CancellationToken cancellationToken)
         {
@@ -82,18 +83,27 @@ namespace GartaTro.Collector.Nutanix
                   $"{"/PrismGateway/services/rest/v2.0"}" +
                   $"{"/data_at_rest_encryption"}";
 
-            validationException = await CheckCredentialsAsync(url, authHeader, cancellationToken);
+            // A first reply that rejected the credentials is kept when the retry fails too, so a
+            // closed port 80 is not reported as a network failure.
+            Exception retryException = await CheckCredentialsAsync(url, authHeader, cancellationToken);
 
-            if (validationException == null)
+            if (retryException == null)
             {
                 return true;
             }
 
+            if (!(validationException is InvalidCredentialsException))
+            {
+                validationException = retryException;
+            }
 
-            // Only this exact message is mapped to a connectivity error, so a differently worded
-            // or localized message falls through to the invalid-credentials case.
+
+            // A request failure with this message or caused by a socket or web error is mapped to
+            // a connectivity error.
             if (validationException is HttpRequestException request &&
-                request.Message == "A socket operation was attempted to an unreachable host.")
+                (request.Message == "A socket operation was attempted to an unreachable host." ||
+                 request.InnerException is SocketException ||
+                 request.InnerException is WebException))
             {
                 throw new ConnectivityException(request.Message);
             }
@@ -147,15 +157,16 @@ namespace GartaTro.Collector.Nutanix
                     // up as OperationCanceledException.
                     httpClient.Timeout = TimeSpan.FromSeconds(5);
 
-                    var validationResponse = await httpClient.ThreadSafeCallAsync(
+                    using (var validationResponse = await httpClient.ThreadSafeCallAsync(
                         new Uri(validationUrl),
                         HttpMethod.Get,
                         h => h.Authorization = new AuthenticationHeaderValue("Basic", authHeader),
-                        cancellationToken);
-
-                    if (validationResponse.IsSuccessStatusCode)
+                        cancellationToken))
                     {
-                        return null;
+                        if (validationResponse.IsSuccessStatusCode)
+                        {
+                            return null;
+                        }
                     }
 
                     // Any non-success status, not only 401, is turned into an invalid-credentials

@@ -86,7 +86,10 @@ public class CredentialManager : ICredentialManager
                 break;
         }
 
-        string httpsUrl = "https://" + _credentials.PrismIp + ":" + _credentials.Port + baseUri + endpoint;
+        string host = _credentials.PrismIp.Contains(':') && !_credentials.PrismIp.StartsWith("[")
+            ? "[" + _credentials.PrismIp + "]"
+            : _credentials.PrismIp;
+        string httpsUrl = "https://" + host + ":" + _credentials.Port + baseUri + endpoint;
         string authHeader = Convert.ToBase64String(Encoding.ASCII.GetBytes(_credentials.Username + ":" + _credentials.Password));
 
         // Null means a 2xx reply; anything else is the exception that explains why the probe
@@ -102,7 +105,7 @@ public class CredentialManager : ICredentialManager
         // result replaces the first for the error mapping below.
         if (_providerType == ProviderType.V2)
         {
-            var httpUrl = $"https://{_credentials.PrismIp}:{80}{baseUri}{endpoint}";
+            var httpUrl = $"https://{host}:{80}{baseUri}{endpoint}";
                 
             validCredentials = await CheckCredentialsAsync(httpUrl, authHeader, cancellationToken);
                 

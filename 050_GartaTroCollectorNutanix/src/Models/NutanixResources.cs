@@ -80,12 +80,16 @@ namespace GartaTro.Collector.Nutanix.Models
             {
                 Directory.CreateDirectory(folderName);
             }
+            var usedNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var resource in Resources)
             {
-                // Named by resource type key alone, so two responses sharing a type, such as
-                // HostsResponse and HostsListResponseV4, target the same path and File.CreateText
-                // keeps only the later one.
+                // Named by resource type key; a later response sharing a type, such as
+                // HostsResponse and HostsListResponseV4, gets a numbered suffix so both are kept.
                 var fileName = $"{resource.ResourceType.Key}.json";
+                for (var i = 2; !usedNames.Add(fileName); i++)
+                {
+                    fileName = $"{resource.ResourceType.Key}-{i}.json";
+                }
                 var writer = File.CreateText(Path.Combine(folderName, fileName));
                 WriteAsJson(resource, writer);
             }

@@ -49,11 +49,14 @@ public abstract class LoggerBase : ILogger
             return;
         }
 
-        // BaseUtcOffset is the zone's standard offset, with no daylight-saving adjustment. With an
-        // offset of +1 hour, the line reads as the sortable local time, then 01:00, a space and
-        // the message.
-        var currentTimeZone = TimeZoneInfo.Local.BaseUtcOffset;
-        LogInternal($"{DateTime.Now:s}{currentTimeZone.Hours:00}:{currentTimeZone.Minutes:00} {message}");
+        // GetUtcOffset gives the zone's offset at the current time, including any daylight-saving
+        // adjustment. With an offset of +1 hour, the line reads as the sortable local time, then
+        // +01:00, a space and the message.
+        var now = DateTime.Now;
+        var currentTimeZone = TimeZoneInfo.Local.GetUtcOffset(now);
+        var offsetSign = currentTimeZone < TimeSpan.Zero ? "-" : "+";
+        var offset = currentTimeZone.Duration();
+        LogInternal($"{now:s}{offsetSign}{offset.Hours:00}:{offset.Minutes:00} {message}");
     }
 
     /// <inheritdoc />

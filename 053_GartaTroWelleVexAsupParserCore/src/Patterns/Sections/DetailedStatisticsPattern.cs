@@ -19,8 +19,8 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Sections
         public const string VtlPoolSummary = @"(?ms)(VTL Pool Summary)\n-{16}\n(?:.+?)\n(.*?)\n{2}";
         public const string VtlConfiguration = @"(?ms)(VTL Configuration)\n-{17}\n(.*?)\n{3}";
         /// <summary>
-        /// Needs a line of exactly 25 dashes; the body ends at the first blank line.
+        /// Needs a line of exactly 24 dashes; the body ends at the first blank line.
         /// </summary>
-        public const string VtlGroupsConfiguration = @"(?ms)(VTL Groups Configuration)\n-{25}\n(.+?)\n{2}";
+        public const string VtlGroupsConfiguration = @"(?ms)(VTL Groups Configuration)\n-{24}\n(.+?)\n{2}";
     }
 }

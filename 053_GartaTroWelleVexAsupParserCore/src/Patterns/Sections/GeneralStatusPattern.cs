@@ -16,7 +16,7 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Sections
         public const string ReplicationStatus = @"(?s)(Replication\sStatus)(?:.+?\n)(.+?)\n{3,}";
         public const string CurrentAlerts = @"(?s)(Current\sAlerts)(?:.+?\n)(.+?)\n{2}";
         public const string NvramStatus = @"(?s)(NVRAM\sStatus)\n-{12}\n(.*)";
-        public const string CifsShares = @"(?s)(CIFS\sShares)(?:.+?\n)(.+)\n{2}";
+        public const string CifsShares = @"(?s)(CIFS\sShares)(?:.+?\n)(.+?)(?:\n{2}(?=System\sAvailability\sMetric|Enclosure\sShow|Replication\sStatus|NVRAM\sStatus|Net\sShow\sHardware|Current\sAlerts)|\z)";
         public const string NetShowHardware = @"(?s)(Net\sShow\sHardware)(?:.+?\n)(.+?)\n{2}";
     }
 }

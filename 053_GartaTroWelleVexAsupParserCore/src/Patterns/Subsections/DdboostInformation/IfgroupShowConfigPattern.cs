@@ -14,7 +14,7 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Subsections.DdboostInformat
         /// Starts at the Group-name, Status, Interfaces header and lazily takes rows up to the next
         /// dash line.
         /// </summary>
-        public const string InterfaceTable  = @"Group-name\s+Status\s+Interfaces\s*\n(?:[- ]+\s*)+\n(?:.*\n)*?[- ]+\s+-*";
+        public const string InterfaceTable  = @"Group-name\s+Status\s+Interfaces\s*\n[- ][-\s]*\n(?:.*\n)*?[- ]+\s+-*";
         public const string Header          = TablePattern.Header;
         public const string ColumnNames     = TablePattern.ColumnNames;
         public const string Body            = TablePattern.Body;

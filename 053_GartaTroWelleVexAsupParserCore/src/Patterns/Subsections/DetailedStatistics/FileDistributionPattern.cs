@@ -13,7 +13,7 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Subsections.DetailedStatist
         /// follows, the second branch puts all text after TOTAL in group 4.
         /// </summary>
         public const string Total           = @"(?ms)(TOTAL :\n(.*?)(?:ACTIVE TIER :\n))|(TOTAL :\n(.*))";
-        public const string ActiveTier      = @"(?ms)(TOTAL :\n(?:.*?)(?:ACTIVE TIER :\n)(.*?)(?:CLOUD))|(TOTAL :\n(.*))";        
+        public const string ActiveTier      = @"(?ms)(TOTAL :\n(?:.*?)(?:ACTIVE TIER :\n)(.*?)(?:CLOUD|\z))|(TOTAL :\n(.*))";        
         /// <summary>
         /// Group 2 runs through the sixth dashed line that starts with whitespace.
         /// </summary>

@@ -7,7 +7,7 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Subsections.DetailedStatist
     public static class ScsitargetPortShowDetailedAllPattern
     {
         public const string Message         = @"\A.*(?:\n.*)?\Z";
-        public const string PropertiesBlock = @"(?s)System Address:.*?\n\s+\n";
+        public const string PropertiesBlock = @"(?s)System Address:.*?\n\s*\n";
         public const string KeyValue        = @"(.+?):(.*)";
     }
 }

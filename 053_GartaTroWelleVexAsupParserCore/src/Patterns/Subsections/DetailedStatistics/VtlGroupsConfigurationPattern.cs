@@ -16,6 +16,6 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Subsections.DetailedStatist
         /// <summary>
         /// Keeps up to three single-spaced words together.
         /// </summary>
-        public const string RowValues       = @"([^\s]+\s?[^\s]*\s?[^\s]*)";
+        public const string RowValues       = @"([^\s]+(?:\s[^\s]+){0,2})";
     }
 }

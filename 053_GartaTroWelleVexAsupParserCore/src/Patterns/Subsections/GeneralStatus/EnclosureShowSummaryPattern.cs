@@ -5,6 +5,6 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Subsections.GeneralStatus
 {
     public static class EnclosureShowSummaryPattern
     {
-        public const string TableBody = @"(?s)(.*)(?:\d\senclosures\spresent)";
+        public const string TableBody = @"(?s)(.*)(?<!\d)(?:\d+\senclosures\spresent)";
     }
 }

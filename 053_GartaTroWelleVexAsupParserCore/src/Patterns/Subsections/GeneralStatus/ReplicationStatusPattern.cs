@@ -10,6 +10,6 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Subsections.GeneralStatus
     {
         public const string Message                 = @"\*{4}.+";
         public const string Stats                   = @"(?s)(CTX:.+?)(?=CTX|\Z)";
-        public const string Ctx                     = @"(?m)^(.+?):\s*(.*)(?<!\s)";
+        public const string Ctx                     = @"(?m)^(.+?):[ \t]*(.*)(?<!\s)";
     }
 }

@@ -153,7 +153,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Sections
         {
             // "+?" requires at least one character of body, so an empty subsection fails the match
             // and passes empty strings on.
-            var match = Regex.Match(ingest, @"(?ms)(VTL Groups Configuration)\n-{25}\n(.+?)\n{2}");
+            var match = Regex.Match(ingest, @"(?ms)(VTL Groups Configuration)\n-{24}\n(.+?)\n{2}");
             var title = match.Groups[1].Value;
             var items = match.Groups[2].Value;
 

@@ -130,7 +130,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Sections
         {
             // The body needs at least one character and ends before the first blank line, so an
             // empty block makes the lazy group reach past it.
-            var m = Regex.Match(ingest, @"(?ms)(VTL Groups Configuration)\n-{25}\n(.+?)\n{2}");
+            var m = Regex.Match(ingest, @"(?ms)(VTL Groups Configuration)\n-{24}\n(.+?)\n{2}");
             var title = m.Groups[1].Value;
             var data = m.Groups[2].Value;
 

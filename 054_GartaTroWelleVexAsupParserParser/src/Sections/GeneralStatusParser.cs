@@ -121,9 +121,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Sections
 
         private CifsShares ParseCifsShares()
         {
-            // The greedy body extends to the last pair of newlines in the section, so share
-            // entries separated by blank lines end up in one data string.
-            var m = Regex.Match(ingest, @"(?s)(CIFS\sShares)(?:.+?\n)(.+)\n{2}");
+            // The body extends to the blank line before the next block heading or the end of the
+            // section, so share entries separated by blank lines end up in one data string.
+            var m = Regex.Match(ingest, @"(?s)(CIFS\sShares)(?:.+?\n)(.+?)(?:\n{2}(?=System\sAvailability\sMetric|Enclosure\sShow|Replication\sStatus|NVRAM\sStatus|Net\sShow\sHardware|Current\sAlerts)|\z)");
             var title = m.Groups[1].Value;
             var data = m.Groups[2].Value;
 

@@ -157,6 +157,8 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Sections
                 {
                     column += matchedSubColumns[i + 1].Value;
                     i++;
+                    items.Add(column.Trim());
+                    column = string.Empty;
                 }
                 else
                 {

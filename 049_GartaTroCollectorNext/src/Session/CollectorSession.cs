@@ -112,14 +112,17 @@ namespace GartaTro.Collector.Next.Session
             // SingleOrDefault throws if two registered entries already match, for example one by
             // Id and another by Name. Replacement keeps at most one entry per Id or Name only
             // while each new entry matches a single existing one.
-            var existingMatch = _assetTypes.SingleOrDefault(r => r.Id == assetType.Id || r.Name == assetType.Name);
-            if (existingMatch != null)
+            lock (_assetTypes)
             {
-                Log.Warn("Conflicting asset type while registering " + assetType.Id + " - previous one is being removed");
-                _assetTypes.Remove(existingMatch);
+                var existingMatch = _assetTypes.SingleOrDefault(r => r.Id == assetType.Id || r.Name == assetType.Name);
+                if (existingMatch != null)
+                {
+                    Log.Warn("Conflicting asset type while registering " + assetType.Id + " - previous one is being removed");
+                    _assetTypes.Remove(existingMatch);
+                }
+                Log.Debug("Adding asset type " + assetType.Id);
+                _assetTypes.Add(assetType);
             }
-            Log.Debug("Adding asset type " + assetType.Id);
-            _assetTypes.Add(assetType);
         }
         public void Register(IManifestConsumerType consumerType)
         {
@@ -217,12 +220,12 @@ namespace GartaTro.Collector.Next.Session
                     }
                     _autoRegisterAssetTypeAdaptorsDone = true;
                 }
+                // FindAll runs inside the lock, so Register calls on other threads cannot change
+                // the list while it is being copied. Only types carrying the Enabled flag are
+                // returned, so a type with neither Enabled nor Disabled is registered but never
+                // returned.
+                return _assetTypes.FindAll(at => at.Accessibility.HasFlag(AssetTypeAccessibility.Enabled));
             }
-            // FindAll runs after the lock is released, so a Register call on another thread can
-            // change the list while it is being copied. Only types carrying the Enabled flag are
-            // returned, so a type with neither Enabled nor Disabled is registered but never
-            // returned.
-            return _assetTypes.FindAll(at => at.Accessibility.HasFlag(AssetTypeAccessibility.Enabled));
         }
         public IEnumerable<IAssetTypeInformation> AssetTypes => GetAllEnabledAssetTypes();
 

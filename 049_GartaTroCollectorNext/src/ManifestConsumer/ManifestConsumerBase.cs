@@ -95,8 +95,7 @@ namespace GartaTro.Collector.Next.ManifestConsumer
         }
         /// <summary>
         /// Runs after the entry is stored in this consumer's manifest and before it is sent to
-        /// chained consumers; it receives the entry as passed to Add, not the one returned by
-        /// OnAddingItemCallback.
+        /// chained consumers; it receives the entry returned by OnAddingItemCallback.
         /// </summary>
         protected virtual Task OnItemAddedCallback(IManifestEntryConsumable entry, CancellationToken cancellationToken)
         {
@@ -105,8 +104,8 @@ namespace GartaTro.Collector.Next.ManifestConsumer
 
         }
         /// <summary>
-        /// The returned entry is what this consumer keeps in its own manifest, so an override can
-        /// wrap or replace it, while chained consumers still receive the entry as passed to Add.
+        /// The returned entry is what this consumer keeps in its own manifest and passes on to
+        /// chained consumers, so an override can wrap or replace it.
         /// </summary>
         protected virtual Task<IManifestEntryConsumable> OnAddingItemCallback(IManifestEntryConsumable entry, CancellationToken cancellationToken)
         {
@@ -139,9 +138,9 @@ namespace GartaTro.Collector.Next.ManifestConsumer
             var consumableEntry = await OnAddingItemCallback(entry, cancellationToken);
             Trace.Debug($"Adding single manifest Entry {(entry as IManifestEntryInformation).Name}.");
             _manifest.Add(consumableEntry, true);
-            await OnItemAddedCallback(entry, cancellationToken);
+            await OnItemAddedCallback(consumableEntry, cancellationToken);
             //parallel execution of adding
-            var addTasks = _manifestConsumers.Select(consumer => consumer.Add(entry, cancellationToken));
+            var addTasks = _manifestConsumers.Select(consumer => consumer.Add(consumableEntry, cancellationToken));
             await Task.WhenAll(addTasks);
         }
         public async Task Add(IManifestConsumable entries, CancellationToken cancellationToken)

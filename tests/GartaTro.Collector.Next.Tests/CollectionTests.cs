@@ -104,6 +104,18 @@ namespace GartaTro.Collector.Next.Tests
         }
 
         [Fact]
+        public void CollectionScript_PlaceholderFromEnvironmentKeepsBackslashes()
+        {
+            Environment.SetEnvironmentVariable("GT_NEXT_TEST_WINDIR", @"C:\temp\new");
+            var collection = CollectorOrchestrator.MakeCollectionConfig(@"{
+                'consumers':[{'id':'SaveToFilesystem','config':{'Path':'!{GT_NEXT_TEST_WINDIR}'}}],
+                'collect':[{'id':'GENAI','config':{'Host':'h'},'gather':[{'type':'config'}]}]}",
+                new VoidLogger(), new PlatformInfo("test"), new VoidTelemetryCollector());
+
+            Assert.Equal(@"C:\temp\new", (string)JObject.FromObject(collection.Consumers.Single().Config)["Path"]);
+        }
+
+        [Fact]
         public async Task Manifest_KeysEntriesByNameAndSource_AndEntryTypesKeepTheirContent()
         {
             var session = new CollectorSession(new MetaConfiguration());

@@ -116,6 +116,15 @@ namespace GartaTro.Collector.Next.Tests
         }
 
         [Fact]
+        public async Task DataStore_MissingIdReadAsValueTypeGivesDefault()
+        {
+            var session = new CollectorSession(new MetaConfiguration());
+            await session.DataStore.SetData("ctx", "count", 3);
+
+            Assert.Equal(0, await session.DataStore.GetData<int>("ctx", "missing"));
+        }
+
+        [Fact]
         public async Task Manifest_KeysEntriesByNameAndSource_AndEntryTypesKeepTheirContent()
         {
             var session = new CollectorSession(new MetaConfiguration());

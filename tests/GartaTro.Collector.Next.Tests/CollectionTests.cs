@@ -125,6 +125,14 @@ namespace GartaTro.Collector.Next.Tests
         }
 
         [Fact]
+        public void MetaConfiguration_LoadsASettingGivenTwice()
+        {
+            var meta = new MetaConfiguration("<ValdafenMetaTag><Setting name='Region' value='eu' /><Setting name='region' value='us' /></ValdafenMetaTag>");
+
+            Assert.Equal("us", meta.CustomSettings["Region"]);
+        }
+
+        [Fact]
         public async Task Manifest_KeysEntriesByNameAndSource_AndEntryTypesKeepTheirContent()
         {
             var session = new CollectorSession(new MetaConfiguration());

@@ -15,6 +15,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Security;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -102,21 +103,28 @@ public class CredentialManager : ICredentialManager
         }
 
         // For V2 only, a failed probe is repeated on port 80 with the same path, and the second
-        // result replaces the first for the error mapping below.
+        // result replaces the first for the error mapping below, unless the first reply rejected
+        // the credentials.
         if (_providerType == ProviderType.V2)
         {
             var httpUrl = $"https://{host}:{80}{baseUri}{endpoint}";
                 
-            validCredentials = await CheckCredentialsAsync(httpUrl, authHeader, cancellationToken);
+            var retryResult = await CheckCredentialsAsync(httpUrl, authHeader, cancellationToken);
                 
-            if (validCredentials is null)
+            if (retryResult is null)
             {
                 return true;
             }   
+
+            if (validCredentials is not InvalidCredentialsException)
+            {
+                validCredentials = retryResult;
+            }
         }
         
         if (validCredentials is HttpRequestException
-            && validCredentials.Message == "A socket operation was attempted to an unreachable host.")
+            && (validCredentials.Message == "A socket operation was attempted to an unreachable host."
+                || validCredentials.InnerException is SocketException))
         {
             throw new ConnectivityException(validCredentials.Message);
         }
@@ -165,7 +173,7 @@ public class CredentialManager : ICredentialManager
             using var client = new HttpClient(GetClientHandler());
             client.Timeout = TimeSpan.FromSeconds(5);
 
-            var httpResponse = await client.ThreadSafeCallAsync(new Uri(validationUrl), HttpMethod.Get, h =>
+            using var httpResponse = await client.ThreadSafeCallAsync(new Uri(validationUrl), HttpMethod.Get, h =>
             {
                 h.Authorization = new AuthenticationHeaderValue("Basic", authHeader);
             }, cancellationToken);

@@ -85,6 +85,7 @@ namespace GartaTro.Collector.Nutanix.Clients
                 if (!response.IsSuccessStatusCode)
                 {
                     var resultBody = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    response.Dispose();
 
                     throw new ConnectivityException($"Error {(int)response.StatusCode}: '{response.ReasonPhrase}' " +
                                                     $"on '{response.RequestMessage.RequestUri}' --- Full response content: {resultBody}");
@@ -139,7 +140,7 @@ namespace GartaTro.Collector.Nutanix.Clients
                 // holds the last requested page and the limit.
                 queryParams["$limit"] = limit.ToString();
 
-                var response = await CallApiAsync(webApiUrl, cancellationToken, queryParams);
+                using var response = await CallApiAsync(webApiUrl, cancellationToken, queryParams);
 
                 if (response.IsSuccessStatusCode)
                 {

@@ -70,7 +70,7 @@ namespace GartaTro.Collector.Nutanix.Collectors
 
                 sequentialCollectorResults.AddRange(await RunCollectorTasks(progress, collectStats, _collectors, cancellationToken));
 
-                Logger.Log(LogLevel.Info, $"Completed sequential execution of all collector tasks for V4 in {overallTimerV4.Elapsed.Seconds}.{overallTimerV4.Elapsed.Milliseconds} seconds");
+                Logger.Log(LogLevel.Info, $"Completed sequential execution of all collector tasks for V4 in {overallTimerV4.Elapsed.TotalSeconds:F3} seconds");
             }
             else
             {

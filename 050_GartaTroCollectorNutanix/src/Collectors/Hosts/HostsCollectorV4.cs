@@ -1,6 +1,6 @@
 /*
- * Collects hosts and per-host statistics from the v4.1 cluster management API, always running both
- * steps and ignoring endpoint enablement and the collectStats flag. The host list is fetched with
+ * Collects hosts and per-host statistics from the v4.1 cluster management API, ignoring endpoint
+ * enablement; the statistics step runs only when collectStats is true. The host list is fetched with
  * pagination first. Each host's extId and cluster UUID then address a stats request that runs one
  * at a time, using query parameters built from the injected time provider. Stats are returned in a
  * dictionary keyed by host extId plus an "-AVG" suffix, alongside the raw host objects.
@@ -42,7 +42,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.Hosts
             // The stats step depends on this list; if hosts come back empty, the stats dictionary
             // is empty too.
             var hosts = await GetHostsListV4Async(progressParameters, cancellationToken);
-            var statsDict = await GetStatsAsync(hosts, progressParameters, cancellationToken);
+            var statsDict = collectStats ? await GetStatsAsync(hosts, progressParameters, cancellationToken) : new Dictionary<string, JObject>();
 
             return new HostsListResponseV4
             {
@@ -132,7 +132,7 @@ namespace GartaTro.Collector.Nutanix.Collectors.Hosts
 
         public override int GetTotalActiveEndpoints()
         {
-            // A fixed count, because this collector runs both calls regardless of configuration.
+            // A fixed count, because this collector ignores endpoint enablement.
             return 2; // V4 hosts list + stats
         }
     }

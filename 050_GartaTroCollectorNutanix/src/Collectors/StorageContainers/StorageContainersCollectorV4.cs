@@ -42,9 +42,9 @@ namespace GartaTro.Collector.Nutanix.Collectors.StorageContainers
         public override async Task<StorageContainersListResponseV4> InvokeAsync(ProgressParameters progressParameters, bool collectStats, CancellationToken cancellationToken)
         {
             var storageContainers = await GetStorageContainersListAsync(progressParameters, cancellationToken);
-            // Stats are fetched on every call, and each container in the list costs one extra
-            // request.
-            var statsDict = await GetStatsAsync(storageContainers, progressParameters, cancellationToken);
+            // Stats are fetched only when collectStats is true, and each container in the list
+            // then costs one extra request.
+            var statsDict = collectStats ? await GetStatsAsync(storageContainers, progressParameters, cancellationToken) : new Dictionary<string, JObject>();
 
             return new StorageContainersListResponseV4
             {

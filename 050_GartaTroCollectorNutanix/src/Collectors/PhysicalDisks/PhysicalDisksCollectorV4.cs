@@ -38,13 +38,13 @@ namespace GartaTro.Collector.Nutanix.Collectors.PhysicalDisks
         public override ResourceType ResourceType => NutanixResourceType.PhysicalDisks;
 
         /// <summary>
-        /// The stats step always runs after the list step and depends on its result, so the two
-        /// awaits cannot be reordered or run in parallel.
+        /// The stats step runs, when collectStats is true, after the list step and depends on its
+        /// result, so the two awaits cannot be reordered or run in parallel.
         /// </summary>
         public override async Task<PhysicalDisksListResponseV4> InvokeAsync(ProgressParameters progressParameters, bool collectStats, CancellationToken cancellationToken)
         {
             var physicalDisks = await GetPhysicalDisksListAsync(progressParameters, cancellationToken);
-            var stats = await GetStatsAsync(physicalDisks, progressParameters, cancellationToken);
+            var stats = collectStats ? await GetStatsAsync(physicalDisks, progressParameters, cancellationToken) : new Dictionary<string, JObject>();
 
             return new PhysicalDisksListResponseV4
             {

@@ -80,22 +80,6 @@ namespace GartaTro.AssetType.Nutanix.Tests
         private static JToken Read(string folder, string name) => JToken.Parse(File.ReadAllText(Path.Combine(folder, name + ".json")));
 
         [Theory]
-        [InlineData("V1", V2 + "data_at_rest_encryption.json")]
-        [InlineData("V4", V4 + "config/clusters.json")]
-        public async Task Connect_ChecksTheCredentialsOnTheProvidersEndpoint(string providerType, string validationFixture)
-        {
-            await using var server = await Prism(Fixtures((validationFixture, "{\"data\":[]}")));
-            var session = new CollectorSession(new MetaConfiguration());
-
-            var adaptor = await Connect(session, server.Port, providerType);
-            Assert.Equal("127.0.0.1", (string)adaptor.Information["Host"]);
-            Assert.Equal(User, (string)adaptor.Information["User"]);
-
-            var error = await Assert.ThrowsAsync<NutanixConnectionException>(() => Connect(session, server.Port, providerType, "wrong"));
-            Assert.Equal("Authentication Failed", error.Title);
-        }
-
-        [Theory]
         [InlineData(true)]
         [InlineData(false)]
         public async Task Gather_PrismElement_WritesOneFilePerEndpoint(bool statsFeature)

@@ -80,6 +80,53 @@ namespace GartaTro.AssetType.Nutanix.Tests
         private static JToken Read(string folder, string name) => JToken.Parse(File.ReadAllText(Path.Combine(folder, name + ".json")));
 
         [Theory]
+        [InlineData("V1", V2 + "data_at_rest_encryption.json")]
+        [InlineData("V4", V4 + "config/clusters.json")]
+        public async Task Connect_ChecksTheCredentialsOnTheProvidersEndpoint(string providerType, string validationFixture)
+        {
+            await using var server = await Prism(Fixtures((validationFixture, "{\"data\":[]}")));
+            var session = new CollectorSession(new MetaConfiguration());
+
+            var adaptor = await Connect(session, server.Port, providerType);
+            Assert.Equal("127.0.0.1", (string)adaptor.Information["Host"]);
+            Assert.Equal(User, (string)adaptor.Information["User"]);
+
+            var error = await Assert.ThrowsAsync<NutanixConnectionException>(() => Connect(session, server.Port, providerType, "wrong"));
+            Assert.Equal("Authentication Failed", error.Title);
+        }
+
+        [Fact]
+        public async Task Connect_ReportsARefusedConnectionAsAConnectionError()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var session = new CollectorSession(new MetaConfiguration());
+
+            var error = await Assert.ThrowsAsync<NutanixConnectionException>(() => Connect(session, port, "V4"));
+            Assert.Equal("Connection Error", error.Title);
+        }
+
+        [Theory]
+        [InlineData("V1", V2 + "data_at_rest_encryption.json", V2 + "hosts/index?page=1&count=25.json", V2 + "hosts/index?page=2&count=25.json",
+            "grand_total_entities", "entities", "Hosts-List")]
+        [InlineData("V4", V4 + "config/clusters?$limit=1.json", V4 + "config/clusters?%24page=0&%24limit=25.json", V4 + "config/clusters?%24page=1&%24limit=25.json",
+            "totalAvailableResults", "data", "Cluster-ListV4")]
+        public async Task Gather_StopsPagingAtAnEmptyPage(string providerType, string validation, string page1, string page2, string total, string list, string file)
+        {
+            // The first page counts two items; one is removed before the second page is read.
+            var fixtures = Fixtures(
+                (validation, "{}"),
+                (page1, $"{{\"metadata\":{{\"{total}\":2}},\"{list}\":[{{\"uuid\":\"e1\",\"extId\":\"e1\",\"name\":\"n1\"}}]}}"),
+                (page2, $"{{\"metadata\":{{\"{total}\":1}},\"{list}\":[]}}"));
+
+            var folder = await Gather(fixtures, providerType, false);
+
+            Assert.Equal("n1", (string)Assert.Single(Read(folder, file))["name"]);
+        }
+
+        [Theory]
         [InlineData(true)]
         [InlineData(false)]
         public async Task Gather_PrismElement_WritesOneFilePerEndpoint(bool statsFeature)

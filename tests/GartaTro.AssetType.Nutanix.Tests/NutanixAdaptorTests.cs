@@ -126,6 +126,22 @@ namespace GartaTro.AssetType.Nutanix.Tests
             Assert.Equal("n1", (string)Assert.Single(Read(folder, file))["name"]);
         }
 
+        [Fact]
+        public async Task Gather_PrismCentral_WithoutTheStatsFeature_CollectsNoStats()
+        {
+            var fixtures = Fixtures(
+                (V4 + "config/clusters.json", "{\"data\":[]}"),
+                (V4 + "config/clusters?%24page=0&%24limit=25.json", "{\"metadata\":{\"totalAvailableResults\":1},\"data\":[{\"extId\":\"c1\",\"name\":\"pe-1\"}]}"),
+                (V4 + "stats/clusters/c1/index.json", "{\"data\":{\"controllerNumIops\":[{\"value\":12}]}}"),
+                (V4 + "config/hosts?%24page=0&%24limit=25.json", "{\"metadata\":{\"totalAvailableResults\":1},\"data\":[{\"extId\":\"h1\",\"cluster\":{\"uuid\":\"c1\"}}]}"),
+                (V4 + "stats/clusters/c1/hosts/h1.json", "{\"data\":{\"hypervisorCpuUsagePpm\":[{\"value\":300}]}}"));
+
+            var folder = await Gather(fixtures, "V4", false);
+
+            Assert.Equal("pe-1", (string)Assert.Single(Read(folder, "Cluster-ListV4"))["name"]);
+            Assert.Empty(Directory.GetFiles(folder, "*StatsV4*"));
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]

@@ -31,9 +31,11 @@ namespace GartaTro.Collector.Cohesity.Utilities.Logging
 
             // GetUtcOffset accounts for daylight saving, so the offset matches the current local time.
             var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+            var sign = offset < TimeSpan.Zero ? "-" : "+";
+            offset = offset.Duration();
 
             // We can't rely on DateTimeOffset's format expression including the offset due to differences between Windows and Mono (browser WASM)
-            var messageWithDate = $"{DateTime.Now:s}{offset.Hours:00}:{offset.Minutes:00} {message}";
+            var messageWithDate = $"{DateTime.Now:s}{sign}{offset.Hours:00}:{offset.Minutes:00} {message}";
             LogInternal(messageWithDate);
         }
 

@@ -30,7 +30,9 @@ namespace GartaTro.Collector.Rubrik.Utilities.Logging
             }
 
             var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
-            LogInternal($"{DateTime.Now:s}{offset.Hours:00}:{offset.Minutes:00} {message}");
+            var sign = offset < TimeSpan.Zero ? "-" : "+";
+            offset = offset.Duration();
+            LogInternal($"{DateTime.Now:s}{sign}{offset.Hours:00}:{offset.Minutes:00} {message}");
         }
 
         public void Log(LogLevel logLevel, object data)

@@ -179,8 +179,6 @@ namespace GartaTro.AssetType.Nutanix
                     new RemoteSitesCollector(collectionConfig, _logger, _clientFactory),
                     new SnapshotsCollector(collectionConfig, _logger, _clientFactory),
                     new ProtectionDomainsCollector(collectionConfig, _logger, _clientFactory),
-                    new V1VmCollector(collectionConfig , _logger, _clientFactory),
-                    new V1VirtualDisksCollector(collectionConfig , _logger, _clientFactory),
                 };
 
                 IManifestEntry hostEntry = await MakeManifestEntry<Next.Manifest.MemoryBlob>(

@@ -108,11 +108,16 @@ namespace GartaTro.Collector.Nutanix.Models
                 Directory.CreateDirectory(folder);
             }
 
+            var usedNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var resource in Resources)
             {
-                // File.CreateText overwrites, so two resources with the same type key leave only
-                // the last one's file.
+                // A later resource with the same type key gets a numbered suffix, so both files
+                // are kept.
                 string fileName = $"{resource.ResourceType.Key}.json";
+                for (var i = 2; !usedNames.Add(fileName); i++)
+                {
+                    fileName = $"{resource.ResourceType.Key}-{i}.json";
+                }
 
                 StreamWriter writer = File.CreateText(Path.Combine(folder, fileName));
 

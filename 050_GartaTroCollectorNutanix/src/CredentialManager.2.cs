@@ -64,7 +64,10 @@ namespace GartaTro.Collector.Nutanix
         /// </summary>
         public async Task<bool> ValidateCredentials(CancellationToken cancellationToken)
         {
-            var url = $"https://{_credentials.PrismElementIp}:{_credentials.Port}" +
+            var host = _credentials.PrismElementIp.Contains(':') && !_credentials.PrismElementIp.StartsWith("[")
+                ? "[" + _credentials.PrismElementIp + "]"
+                : _credentials.PrismElementIp;
+            var url = $"https://{host}:{_credentials.Port}" +
                             $"{"/PrismGateway/services/rest/v2.0"}" +
                             $"{"/data_at_rest_encryption"}";
 
@@ -79,7 +82,7 @@ namespace GartaTro.Collector.Nutanix
                 return true;
             }
 
-            url = $"https://{_credentials.PrismElementIp}:{80}" +
+            url = $"https://{host}:{80}" +
                   $"{"/PrismGateway/services/rest/v2.0"}" +
                   $"{"/data_at_rest_encryption"}";
 

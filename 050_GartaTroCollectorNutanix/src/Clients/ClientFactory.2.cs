@@ -83,7 +83,8 @@ namespace GartaTro.Collector.Nutanix.Clients
 				string authHeader = Convert.ToBase64String(Encoding.ASCII.GetBytes($"{_credentials.Username}:{_credentials.Password}"));
 				// Always HTTPS; webApiUrl must start with a slash, since it is appended straight
 				// after the port.
-				UriBuilder uriBuilder = new UriBuilder($"https://{_credentials.PrismElementIp}:{_credentials.Port}{webApiUrl}");
+				string host = _credentials.PrismElementIp.Contains(':') && !_credentials.PrismElementIp.StartsWith("[") ? "[" + _credentials.PrismElementIp + "]" : _credentials.PrismElementIp;
+				UriBuilder uriBuilder = new UriBuilder($"https://{host}:{_credentials.Port}{webApiUrl}");
 
 				if (queryParams != null)
 				{

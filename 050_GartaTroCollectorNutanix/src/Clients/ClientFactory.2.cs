@@ -107,6 +107,7 @@ namespace GartaTro.Collector.Nutanix.Clients
 				if (!response.IsSuccessStatusCode)
 				{
 					var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+					response.Dispose();
 					throw new ConnectivityException($"Error {(int)response.StatusCode}: '{response.ReasonPhrase}' " +
 						 $"on '{response.RequestMessage.RequestUri}' --- Full response content: {json}");
 				}
@@ -151,7 +152,7 @@ namespace GartaTro.Collector.Nutanix.Clients
 
 			do
 			{
-				var response = await CallApiAsync(webApiUrl, cancellationToken, queryParams);
+				using var response = await CallApiAsync(webApiUrl, cancellationToken, queryParams);
 				// Always true here, since CallApiAsync throws on any failure status.
 				if (response.IsSuccessStatusCode)
 				{

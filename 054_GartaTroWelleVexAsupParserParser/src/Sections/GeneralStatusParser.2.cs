@@ -132,9 +132,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Sections
 
         private CifsShares ParseCifsShares()
         {
-            // A greedy body backtracks to the last double newline in the ingest, not the first, so
-            // later subsections can be included.
-            var match = Regex.Match(ingest, @"(?s)(CIFS\sShares)(?:.+?\n)(.+)\n{2}");
+            // The body extends to the blank line before the next block heading or the end of the
+            // section, so share entries separated by blank lines stay together.
+            var match = Regex.Match(ingest, @"(?s)(CIFS\sShares)(?:.+?\n)(.+?)(?:\n{2}(?=System\sAvailability\sMetric|Enclosure\sShow|Replication\sStatus|NVRAM\sStatus|Net\sShow\sHardware|Current\sAlerts)|\z)");
             var title = match.Groups[1].Value;
             var items = match.Groups[2].Value;
 

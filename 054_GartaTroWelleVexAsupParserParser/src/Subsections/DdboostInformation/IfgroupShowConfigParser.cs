@@ -33,8 +33,8 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DdboostInformation
                 {
                     // Only the first dashed-rule block is used as the configuration table.
                     var configMatchers = Regex.Matches(ingest, @"(?ms)((?:.+?(?:^-{2,}).+?$){2})\n*");
-                    // This pattern has nested repetition, so it runs with a five-second timeout.
-                    var interfacesMatches = Regex.Matches(ingest, @"Group-name\s+Status\s+Interfaces\s*\n(?:[- ]+\s*)+\n(?:.*\n)*?[- ]+\s+-*", RegexOptions.None, TimeSpan.FromMilliseconds(5000));
+                    // This pattern runs with a five-second timeout.
+                    var interfacesMatches = Regex.Matches(ingest, @"Group-name\s+Status\s+Interfaces\s*\n[- ][-\s]*\n(?:.*\n)*?[- ]+\s+-*", RegexOptions.None, TimeSpan.FromMilliseconds(5000));
 
                     // MatchCollection is evaluated lazily, so the regexes really run at these
                     // Count checks. A timeout in the interfaces search therefore arrives after

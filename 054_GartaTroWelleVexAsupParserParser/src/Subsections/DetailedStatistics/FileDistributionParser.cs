@@ -42,9 +42,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
             String sTable = mMatch.Groups[2].Value;
             DataTable sDataTable = BuildDataTable(sTable);
 
-            // If no text is bounded by "ACTIVE TIER :" and "CLOUD", group 4 takes everything after
-            // "TOTAL :", so the active-tier tables are built from the totals text.
-            Match vMatch = Regex.Match(Ingest, @"(?ms)(TOTAL :\n(?:.*?)(?:ACTIVE TIER :\n)(.*?)(?:CLOUD))|(TOTAL :\n(.*))");
+            // Group 2 holds the text from "ACTIVE TIER :" up to "CLOUD" or the end. Without that
+            // marker, group 4 takes everything after "TOTAL :".
+            Match vMatch = Regex.Match(Ingest, @"(?ms)(TOTAL :\n(?:.*?)(?:ACTIVE TIER :\n)(.*?)(?:CLOUD|\z))|(TOTAL :\n(.*))");
 
             Match mvMatch = Regex.Match(String.IsNullOrEmpty(vMatch.Groups[2].Value) ? vMatch.Groups[4].Value : vMatch.Groups[2].Value, @"(?ms)(.*)(?<=\n{2})(.*)");
 

@@ -20,10 +20,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
         /// <inheritdoc />
         public override FileDistribution Parse()
         {
-            // With cloud tiers present, the active tier text runs from "ACTIVE TIER :" up to
-            // "CLOUD"; without them, everything after "TOTAL :" is used, in groups 4 and 2
-            // respectively.
-            Match mainTable = Regex.Match(this.ingest, @"(?ms)(TOTAL :\n(?:.*?)(?:ACTIVE TIER :\n)(.*?)(?:CLOUD))|(TOTAL :\n(.*))");
+            // The active tier text runs from "ACTIVE TIER :" up to "CLOUD" or the end, in group 2;
+            // without that marker, everything after "TOTAL :" is used, in group 4.
+            Match mainTable = Regex.Match(this.ingest, @"(?ms)(TOTAL :\n(?:.*?)(?:ACTIVE TIER :\n)(.*?)(?:CLOUD|\z))|(TOTAL :\n(.*))");
 
             // The age and size tables are split at the last blank line: group 1 holds the age
             // table and group 2 the size table after it.

@@ -40,10 +40,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
 
         private List<Dictionary<string, string>> ParsePropertiesBlocks()
         {
-            // A block ends at the first newline followed by one or more whitespace characters and
-            // another newline, such as a line of only spaces. A last block with no such line after
-            // it is not captured.
-            MatchCollection blocks = Regex.Matches(Ingest, @"(?s)System Address:.*?\n\s+\n");
+            // A block ends at the first blank or whitespace-only line. A last block with no such
+            // line after it is not captured.
+            MatchCollection blocks = Regex.Matches(Ingest, @"(?s)System Address:.*?\n\s*\n");
 
             if (blocks.Count == 0)
             {

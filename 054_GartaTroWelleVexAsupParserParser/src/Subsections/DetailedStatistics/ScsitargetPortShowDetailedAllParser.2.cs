@@ -32,9 +32,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
 
         private List<Dictionary<string, string>> ParsePropertiesBlocks()
         {
-            // A block runs from "System Address:" to the first line that holds only whitespace; a
+            // A block runs from "System Address:" to the first blank or whitespace-only line; a
             // final block with no such line after it is left out.
-            MatchCollection blocksMatch = Regex.Matches(this.ingest, @"(?s)System Address:.*?\n\s+\n");
+            MatchCollection blocksMatch = Regex.Matches(this.ingest, @"(?s)System Address:.*?\n\s*\n");
 
             if (blocksMatch.Count == 0)
             {

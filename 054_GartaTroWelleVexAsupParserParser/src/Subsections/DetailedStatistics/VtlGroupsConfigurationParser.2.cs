@@ -71,9 +71,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
 
             foreach (var match in rowMatches.Cast<Match>())
             {
-                // A cell may span up to three space-separated words. A row yielding more cells
-                // than there are columns makes Rows.Add throw.
-                var rowValue = Regex.Matches(match.Value, @"([^\s]+\s?[^\s]*\s?[^\s]*)").Cast<Match>()
+                // A cell may span up to three words separated by single spaces. A row yielding
+                // more cells than there are columns makes Rows.Add throw.
+                var rowValue = Regex.Matches(match.Value, @"([^\s]+(?:\s[^\s]+){0,2})").Cast<Match>()
                     .Select(x => x.Value.Strip()).ToArray();
 
                 dataTable.Rows.Add(rowValue);

@@ -33,7 +33,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.GeneralStatus
 
             foreach (Match statMatch in statsMatches)
             {
-                var dict = KeyValueBuilder.Build(statMatch.Value, @"(?m)^(.+?):\s*(.*)(?<!\s)");
+                var dict = KeyValueBuilder.Build(statMatch.Value, @"(?m)^(.+?):[ \t]*(.*)(?<!\s)");
                 list.Add(dict);
             }
 

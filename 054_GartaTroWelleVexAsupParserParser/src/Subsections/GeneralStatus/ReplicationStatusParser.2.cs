@@ -43,7 +43,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.GeneralStatus
             {
                 // The lookbehind keeps trailing whitespace out of each value; the key is the text
                 // before the first colon on the line.
-                Dictionary<string, string> statSummary = KeyValueBuilder.Build(statsMatch.Value, @"(?m)^(.+?):\s*(.*)(?<!\s)");
+                Dictionary<string, string> statSummary = KeyValueBuilder.Build(statsMatch.Value, @"(?m)^(.+?):[ \t]*(.*)(?<!\s)");
 
                 stats.Add(statSummary);
             }

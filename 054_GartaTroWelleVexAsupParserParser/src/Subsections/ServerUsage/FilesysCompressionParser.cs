@@ -46,9 +46,8 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.ServerUsage
         private string ParseMessage()
         {
             // Without singleline, (.*)\Z takes a single line that must end the text. So a message
-            // appears only when exactly one text line follows the whitespace-only line after
-            // "From:".
-            return Regex.Match(ingest, @"(?:From:.*?)\n\s+\n(?:Active Tier:\n)?(.*)\Z").Groups[1].Value.Strip();
+            // appears only when exactly one text line follows the blank line after "From:".
+            return Regex.Match(ingest, @"(?:From:.*?)\n\s*\n(?:Active Tier:\n)?(.*)\Z").Groups[1].Value.Strip();
         }
 
         private DataTable BuildTable(string pattern)

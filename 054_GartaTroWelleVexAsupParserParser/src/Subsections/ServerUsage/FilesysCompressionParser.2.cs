@@ -22,7 +22,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.ServerUsage
 			{
 				// The active table starts after the "From:" line and a blank line; the "Active
 				// Tier:" label is optional, and the capture ends at the second dashed rule.
-				activeTier = BuildTable(@"(?ms)(?:From:.*?)\n\s+\n(?:Active Tier:\n)?((?:.*?(?:^-{2,}?).*?$){2})");
+				activeTier = BuildTable(@"(?ms)(?:From:.*?)\n\s*\n(?:Active Tier:\n)?((?:.*?(?:^-{2,}?).*?$){2})");
 
 				cloudTier = BuildTable(@"(?ms)(?:Cloud Tier:)\n((?:.*?(?:^-{2,}?).*?$){2})");
 			}
@@ -41,7 +41,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.ServerUsage
 		{
 			// Matches only when all remaining text fits on one line after the blank line, since
 			// "." does not cross newlines here.
-			return Regex.Match(ingest, @"(?:From:.*?)\n\s+\n(?:Active Tier:\n)?(.*)\Z").Groups[1].Value.Strip();
+			return Regex.Match(ingest, @"(?:From:.*?)\n\s*\n(?:Active Tier:\n)?(.*)\Z").Groups[1].Value.Strip();
 		}
 
 		private DataTable BuildTable(string pattern)

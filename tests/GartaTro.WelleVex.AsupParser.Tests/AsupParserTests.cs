@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Linq;
 using GartaTro.WelleVex.AsupParser.Core.Exceptions;
 using Xunit;
 
@@ -29,6 +31,28 @@ namespace GartaTro.WelleVex.AsupParser.Tests
             Assert.Equal("10%", activeTier.Rows[0]["Use%"]);
             Assert.Equal("Schedule: Tue 0600", result.Asup.DetailedStatistics.FilesystemCleaningConfiguration.FileSystemCleaningSchedule);
             Assert.Null(result.Asup.Registry);
+        }
+
+        [Fact]
+        public void Parse_ReadsVtlGroupsUnderlinedAsLongAsTheirTitle()
+        {
+            var result = new Parser(Asup(extra: string.Join("\n", "",
+                "",
+                "VTL Groups Configuration",
+                "------------------------",
+                "Group: backup",
+                "Devices:",
+                "Device Name   LUN",
+                "-----------   ---",
+                "drive 1       0",
+                "-----------   ---",
+                " ",
+                "",
+                "End"))).Parse();
+
+            Assert.True(result.IsParsed, result.ParserFailedException?.ToString());
+            var devices = result.Asup.DetailedStatistics.VtlGroupsConfiguration.Groups["backup"];
+            Assert.Equal("drive 1", devices.Rows[0]["Device Name"]);
         }
 
         [Theory]

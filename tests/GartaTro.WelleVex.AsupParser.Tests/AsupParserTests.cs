@@ -55,6 +55,26 @@ namespace GartaTro.WelleVex.AsupParser.Tests
             Assert.Equal("drive 1", devices.Rows[0]["Device Name"]);
         }
 
+        [Fact]
+        public void Parse_SplitsScsitargetPortsAtEmptyLines()
+        {
+            var result = new Parser(Asup(extra: string.Join("\n", "",
+                "",
+                "SCSITARGET Port Show Detailed All",
+                "---------------------------------",
+                "System Address: 5a",
+                "Enabled: Yes",
+                "",
+                "System Address: 5b",
+                "Enabled: No",
+                "",
+                "SCSITARGET Transport Options"))).Parse();
+
+            Assert.True(result.IsParsed, result.ParserFailedException?.ToString());
+            var ports = result.Asup.DetailedStatistics.ScsitargetPortShowDetailedAll.Properties;
+            Assert.Equal(new[] { "5a", "5b" }, ports.Select(p => p["System Address"]));
+        }
+
         [Theory]
         [InlineData("truncated", typeof(TruncatedAsupException))]
         [InlineData("version", typeof(VersionNotSupportedException))]

@@ -75,6 +75,23 @@ namespace GartaTro.WelleVex.AsupParser.Tests
             Assert.Equal(new[] { "5a", "5b" }, ports.Select(p => p["System Address"]));
         }
 
+        [Fact]
+        public void Parse_KeepsEveryColumnOfALegacyPerformanceHeader()
+        {
+            var result = new Parser(Asup() + string.Join("\n",
+                "==========SYSTEM SHOW PERFORMANCE LEGACY VIEW==========",
+                "Performance over the last hour",
+                "",
+                "Throughput",
+                "MB/s",
+                "Read /Write  Total  ",
+                "--------------------")).Parse();
+
+            Assert.True(result.IsParsed, result.ParserFailedException?.ToString());
+            var columns = result.Asup.SystemShowPerformanceLegacyView.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName);
+            Assert.Equal(new[] { "Throughput MB/s Read /Write", "Throughput MB/s Total" }, columns);
+        }
+
         [Theory]
         [InlineData("truncated", typeof(TruncatedAsupException))]
         [InlineData("version", typeof(VersionNotSupportedException))]

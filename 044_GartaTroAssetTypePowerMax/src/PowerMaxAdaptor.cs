@@ -159,7 +159,7 @@ namespace GartaTro.AssetType.PowerMax {
             if(options.PerformanceFiles != null && options.PerformanceFiles.Any()) {
                 var targetsProgress = new StepProgressHandler(progress.NextStepProgress("Open Perf ZIPs"), options.PerformanceFiles.Count(), Trace);
                 foreach(var file in options.PerformanceFiles) {
-                    targetsProgress.NextStep(file);
+                    var fileStep = targetsProgress.NextStep(file);
                     // Checked per file inside the loop, so entries added for earlier files are
                     // already in the manifest when a later missing file throws.
                     if (!File.Exists(file)) {
@@ -170,7 +170,7 @@ namespace GartaTro.AssetType.PowerMax {
                     if (_assetInfo.ProductType == PowerMaxProductType.VMAX_1_2) {
                         await consumer.Add(MakeManifestEntry<LocalFile>(file, EntryDataTypes.Binary), cancellationToken);
                     } else {
-                        var fileProgress = new StepProgressHandler(targetsProgress.NextStepProgress(file), 2, Trace);
+                        var fileProgress = new StepProgressHandler(fileStep.ToProgress(), 2, Trace);
                         var powerMaxPerformanceInformation = await QueryAsync(new PowerMaxPerformanceOptions() {
                             ZipFile = file,
                             SelectedSymIds = options.SelectedSids,

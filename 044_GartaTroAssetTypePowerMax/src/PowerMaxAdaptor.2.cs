@@ -193,7 +193,7 @@ namespace GartaTro.AssetType.PowerMax
 
                 foreach (string perfZipFile in options.PerformanceFiles)
                 {
-                    targetsProgress.NextStep(perfZipFile);
+                    var fileStep = targetsProgress.NextStep(perfZipFile);
                     // A missing archive aborts the whole gather rather than being skipped.
                     if (!File.Exists(perfZipFile))
                     {
@@ -208,7 +208,7 @@ namespace GartaTro.AssetType.PowerMax
                     }
                     else
                     {
-                        var fileProgress = new StepProgressHandler(targetsProgress.NextStepProgress(perfZipFile), 2, this.Trace);
+                        var fileProgress = new StepProgressHandler(fileStep.ToProgress(), 2, this.Trace);
                         var powerMaxPerformanceInformation = await QueryAsync(new PowerMaxPerformanceOptions()
                         {
                             ZipFile = perfZipFile,

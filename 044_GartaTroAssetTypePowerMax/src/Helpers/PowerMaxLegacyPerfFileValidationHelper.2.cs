@@ -149,8 +149,9 @@ namespace GartaTro.AssetType.PowerMax.Helpers
                 }
                 else
                 {
+                    if (SymmetrixStartPos == 0)
+                        i++;
                     SymmetrixStartPos = 0;
-                    i++;
                 }
             }
 

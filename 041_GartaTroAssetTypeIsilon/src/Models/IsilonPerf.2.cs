@@ -416,9 +416,11 @@ namespace GartaTro.AssetType.Isilon.Models
                 // Latency is cast to an unsigned value; a negative average turns into a very large
                 // number.
                 p.Latency = (ulong)proto.Latency;
-                p.OperationsTotal = proto.OperationsTotal;
 
                 // Counters still at -1 stay null and are left out of the JSON.
+                if (proto.OperationsTotal >= 0)
+                    p.OperationsTotal = proto.OperationsTotal;
+
                 if (proto.OperationsDelete >= 0)
                     p.OperationsDelete = proto.OperationsDelete;
 

@@ -98,7 +98,7 @@ namespace GartaTro.AssetType.Isilon.Models
         /// Operations
         /// </summary>
         [JsonProperty("o")]
-        public long OperationsTotal { get; set; }
+        public long? OperationsTotal { get; set; }
 
         /// <summary>
         /// Operations namespace read

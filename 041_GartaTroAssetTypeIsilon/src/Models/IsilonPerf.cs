@@ -48,9 +48,8 @@ namespace GartaTro.AssetType.Isilon.Models
         private float _errorsInRate = 0f;
         private float _errorsOutRate = 0f;
         /// <summary>
-        /// Per-node sums of every client value received since the last Reset; several keys for one
-        /// node in one batch add together, and sums keep growing across batches until Reset clears
-        /// them.
+        /// Per-node sums of the client values of the latest batch; several keys for one node in one
+        /// batch add together.
         /// </summary>
         private readonly Dictionary<long, long> _activeClients = new Dictionary<long, long>();
         private readonly Dictionary<long, long> _connectedClients = new Dictionary<long, long>();
@@ -83,6 +82,9 @@ namespace GartaTro.AssetType.Isilon.Models
                 return;
 
             _collectionCount++;
+            // Client counts are summed per batch, so those from earlier batches are dropped.
+            _activeClients.Clear();
+            _connectedClients.Clear();
 
             // Break the incoming stats into a set of counters to track each protocol
             // These protocols (if any) are names 'node.protostats.{nfs|smb|...}.

@@ -360,8 +360,8 @@ namespace GartaTro.AssetType.Isilon.Models
                 var stat = _nodeStats[node];
                 var activeClients = _activeClients.ContainsKey(node) ? _activeClients[node] : 0;
                 var connectedClients = _connectedClients.ContainsKey(node) ? _connectedClients[node] : 0;
-                stat.ActiveClients = (stat.ActiveClients * _collectionCount + activeClients)/(_collectionCount + 1);
-                stat.ConnectedClients = (stat.ConnectedClients * _collectionCount + connectedClients) / (_collectionCount + 1);
+                stat.ActiveClients = (stat.ActiveClients * (_collectionCount - 1) + activeClients)/_collectionCount;
+                stat.ConnectedClients = (stat.ConnectedClients * (_collectionCount - 1) + connectedClients) / _collectionCount;
                 _nodeStats[node] = stat;
             }
         }

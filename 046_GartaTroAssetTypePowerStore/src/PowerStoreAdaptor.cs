@@ -142,9 +142,9 @@ namespace GartaTro.AssetType.PowerStore
         /// <returns>Return the value of <see cref="IAssetTypeInformation.Information"/>.</returns>
         protected override async Task<JObject> InitializationCallback(IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
-            // The handler splits the reported progress into steps shared by the two REST reads
-            // below.
-            var progressHandler = new StepProgressHandler(progress, 2, Trace);
+            // The handler splits the reported progress into three steps: the start and the two
+            // REST reads below.
+            var progressHandler = new StepProgressHandler(progress, 3, Trace);
 
             progressHandler.NextStep($"Setting security Protocol...");
 

@@ -448,8 +448,8 @@ namespace GartaTro.AssetType.PowerStore
             // list decide which requests follow.
             var info = ((JToken)Information).ToObject<PowerStoreInformation>();
             // The step count is ten plus one per appliance, so two appliances give 12. With no
-            // appliance list, the lifted sum is null and the count falls back to 0.
-            var progress = new StepProgressHandler(progressReport, (10 + info?.Instances?.Length) ?? 0, Trace);
+            // appliance list, the count is 10.
+            var progress = new StepProgressHandler(progressReport, 10 + (info?.Instances?.Length ?? 0), Trace);
 
             // Cluster metrics come first and are not optional, so a first-page failure here aborts
             // the whole gather.

@@ -62,7 +62,7 @@ namespace GartaTro.AssetType.Compellent
         {
             Enforce.NotNull(_connection, nameof(_connection));
 
-            StepProgressHandler initProgress = new StepProgressHandler(progress, 1, Trace);
+            StepProgressHandler initProgress = new StepProgressHandler(progress, 3, Trace);
 
             // Connect runs only once per instance. Later initializations reuse the connection
             // information but still re-read the arrays and FluidFS clusters.

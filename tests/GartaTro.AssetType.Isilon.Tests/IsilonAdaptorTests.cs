@@ -111,6 +111,20 @@ namespace GartaTro.AssetType.Isilon.Tests
         }
 
         [Fact]
+        public async Task Performance_ShortRun_WritesARecordWithTheSampledRateAndClients()
+        {
+            var dir = TempDir();
+            await using var server = await StandIn.StartAsync("--fixtures", Fixtures("isilon"), "--https");
+
+            // Two samples five seconds apart, well inside the first two-minute window.
+            var folder = await Collect(server, dir, new { type = "configAndPerformance", options = new { DurationInSeconds = 7 } });
+
+            var record = Json(folder, "perf1.json")["Records"].Single();
+            Assert.Equal((1000, 4), ((int)record["i"], (int)record["a"]));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public async Task Connect_WithWrongPassword_ThrowsInvalidCredentials()
         {
             await using var server = await StandIn.StartAsync("--fixtures", Fixtures("isilon-denied"), "--https");

@@ -104,6 +104,16 @@ namespace GartaTro.AssetType.PowerMax.Tests
         }
 
         [Fact]
+        public async Task ImplFileQuery_FindsTheSidAcrossAReadBoundary()
+        {
+            var (adaptor, _) = await Connect(DbFile("SYMAPI_DB 9.2", $"SID {Sid}"));
+            // After the 10-byte header the file is read 65535 bytes at a time; the id starts 5 bytes before the first boundary.
+            var impl = Write("array_impl.bin", Encoding.ASCII.GetBytes("IMPL000000").Concat(new byte[65535 - 5]).Concat(Encoding.ASCII.GetBytes(Sid)).ToArray());
+
+            Assert.True(await adaptor.QueryAsync<bool>(new PowerMaxImplFileOptions { ImplFilePath = impl, SelectedSymId = Sid }, NoProgress, CancellationToken.None));
+        }
+
+        [Fact]
         public async Task LegacyPerformanceQuery_KeepsTheFilesOfTheSid()
         {
             var (adaptor, _) = await Connect(DbFile("SYMAPI_DB 8.4 VMAX_1_2", $"SID {Sid}"));

@@ -114,6 +114,25 @@ namespace GartaTro.AssetType.PowerMax.Tests
         }
 
         [Fact]
+        public async Task LegacyPerformanceQuery_FindsTheBinaryMarkerAfterAByteEqualToItsFirst()
+        {
+            var (adaptor, _) = await Connect(DbFile("SYMAPI_DB 8.4 VMAX_1_2", $"SID {Sid}"));
+            var legacy = Directory.CreateDirectory(Path.Combine(_folder, "legacy")).FullName;
+            // The marker starts with 9, and so does the byte before it.
+            var btp = Write("legacy/c.btp", new byte[] { 9 }.Concat(new byte[] { 9, 0, 0, 0 }).Concat(Encoding.Unicode.GetBytes("Symmetrix"))
+                .Concat(new byte[] { 12, 0, 0, 0 }).Concat(Encoding.Unicode.GetBytes(Sid)).ToArray());
+
+            var result = await adaptor.QueryAsync<PowerMaxLegacyPerformanceInformation>(new PowerMaxLegacyPerformanceOptions
+            {
+                SelectedSymId = Sid,
+                FilePaths = new List<string> { btp },
+                FolderPath = legacy
+            }, NoProgress, CancellationToken.None);
+
+            Assert.Equal(new[] { btp }, result.FilePaths);
+        }
+
+        [Fact]
         public async Task LegacyPerformanceQuery_KeepsTheFilesOfTheSid()
         {
             var (adaptor, _) = await Connect(DbFile("SYMAPI_DB 8.4 VMAX_1_2", $"SID {Sid}"));

@@ -93,6 +93,18 @@ namespace GartaTro.AssetType.PowerStore.Tests
         }
 
         [Fact]
+        public async Task Connect_WithBlankHost_IsRefusedWithoutFailingWhenFinalized()
+        {
+            var error = await Record.ExceptionAsync(() => new CollectorSession(new MetaConfiguration()).MakeAssetConnection("POWERSTORE",
+                JObject.FromObject(new { Host = "", Username = "admin", Password = "secret" }), null, CancellationToken.None));
+
+            Assert.NotNull(error);
+            // The connector refused in its constructor is finalized here; a throw there ends the process.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        [Fact]
         public async Task Connect_ToReleaseAboveFour_IsRejected()
         {
             await using var server = await Serve("powerstore-v5");

@@ -238,7 +238,7 @@ namespace GartaTro.AssetType.NetApp
 
                 //7mode in ha
                 //retrieves en0a address
-                _info.PartnerHostName = (await connector.RunCommand("cf partner", progress.NextStepProgress("Getting Partner Host Name"), cancellationToken, false, 30)).Trim();
+                _info.PartnerHostName = (await connector.RunCommand("cf partner", progress.NextStepProgress("Getting Partner Host Name"), cancellationToken, false, 30, RemoveResponseHeader)).Trim();
 
                 // The partner address comes from the parsed options table, looked up by option
                 // name. When it is missing, PartnerHost stays empty and the partner node is

@@ -186,7 +186,7 @@ namespace GartaTro.AssetType.NetApp.Helper
 
                 var result = await _httpHandler.PostVerboseAsync(Uri,
                 new StringContent(xmlRequest.ToString(), Encoding.UTF8),
-                SslProtocols.Tls11 | SslProtocols.Tls12 | SslProtocols.Default);
+                SslProtocols.Tls11 | SslProtocols.Tls12);
 
                 if (!_httpHandler.IsSuccessStatus(result.StatusCode))
                 {

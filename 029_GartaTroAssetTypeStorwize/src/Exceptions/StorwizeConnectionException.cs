@@ -46,7 +46,7 @@ namespace GartaTro.AssetType.Storwize.Exceptions
         protected StorwizeConnectionException(SerializationInfo info, StreamingContext context) 
             : base(info, context)
         {
-             Error = StorwizeConnectionError.ConnectionFailed;
+             Error = (StorwizeConnectionError)info.GetValue("Error", typeof(StorwizeConnectionError));
         }
 
         /// <summary>

@@ -118,6 +118,16 @@ namespace GartaTro.AssetType.NetApp.Tests
         }
 
         [Fact]
+        public async Task SevenMode_BannerBeforeEachReplyIsLeftOutOfThePartnerName()
+        {
+            using (UseDevice("7mode-banner"))
+            {
+                var (adaptor, _) = await Connect();
+                Assert.Equal("filer2", (string)adaptor.Information["PartnerHostName"]);
+            }
+        }
+
+        [Fact]
         public async Task WrongPassword_GivesTypedAuthenticationError()
         {
             using (UseDevice("cmode"))

@@ -128,6 +128,22 @@ namespace GartaTro.AssetType.NetApp.Tests
         }
 
         [Fact]
+        public async Task Performance_VolumeListingFailing_StillGathersTheConfiguration()
+        {
+            await using var api = await StartApi("failed.xml", 443, "--https");
+            using (UseDevice("cmode"))
+            {
+                var (adaptor, session) = await Connect();
+                var options = new NetAppGatherOptions { DurationInSeconds = 1, FrequencyInSeconds = 1 };
+
+                var files = await Gather(session, consumer => adaptor.GatherAsync(options, consumer, NoProgress, CancellationToken.None));
+
+                Assert.Equal("cluster1", files("hostname.txt"));
+                Assert.Null(files("perfConfig.json"));
+            }
+        }
+
+        [Fact]
         public async Task WrongPassword_GivesTypedAuthenticationError()
         {
             using (UseDevice("cmode"))

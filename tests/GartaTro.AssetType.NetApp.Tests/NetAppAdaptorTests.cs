@@ -144,6 +144,24 @@ namespace GartaTro.AssetType.NetApp.Tests
         }
 
         [Fact]
+        public async Task SevenMode_PerformanceWithAVolumeOutsideAnyAggregate()
+        {
+            await using var api = await StartApi("7mode.xml", 80);
+            var answer = Path.Combine(api.Fixtures, Zapi);
+            File.WriteAllText(answer, File.ReadAllText(answer).Replace("<containing-aggregate>aggr0</containing-aggregate>", ""));
+            using (UseDevice("7mode"))
+            {
+                var (adaptor, session) = await Connect();
+                var options = new NetAppGatherOptions { DurationInSeconds = 1, FrequencyInSeconds = 1 };
+
+                var files = await Gather(session, consumer => adaptor.GatherAsync(options, consumer, NoProgress, CancellationToken.None));
+
+                var objects = JObject.Parse(files("perfConfig.json"))["Objects"].Select(o => $"{o["t"]}:{o["i"]}:{o["p"]}").ToArray();
+                Assert.Equal(new[] { "node:filer1:", "volume:v7-0:", "node:filer2:", "volume:v7-0:" }, objects);
+            }
+        }
+
+        [Fact]
         public async Task WrongPassword_GivesTypedAuthenticationError()
         {
             using (UseDevice("cmode"))

@@ -315,7 +315,7 @@ namespace GartaTro.AssetType.Ssh
 
         public async Task<SshInformation> QueryAsync(IProgress<IProgressDetails> progressReport, CancellationToken cancellationToken)
         {
-            var queryProgress = new StepProgressHandler(progressReport, 8, Trace);
+            var queryProgress = new StepProgressHandler(progressReport, 9, Trace);
 
             // Telemetry is recorded only when a Session exists, and it includes the configured
             // elevation method name.

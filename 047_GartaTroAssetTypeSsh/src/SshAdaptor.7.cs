@@ -367,9 +367,9 @@ namespace GartaTro.AssetType.Ssh
         {
             Trace.Debug("Collecting GPU performance data...");
 
-            // This check runs before the zero-duration branch, so a zero Duration combined with
-            // any positive Frequency throws here.
-            if (options.Frequency > options.Duration)
+            // A zero Duration takes one sample below whatever the Frequency, so only a nonzero
+            // Duration is checked here.
+            if (options.Duration != TimeSpan.Zero && options.Frequency > options.Duration)
             {
                 throw new SshGpuPerformanceException("The frequency time cannot be greater than the duration of performance data collection");
             }

@@ -65,10 +65,9 @@ namespace GartaTro.AssetType.Ssh
 
                 if (string.IsNullOrWhiteSpace(result))
                 {
-                    // This return leaves the whole method without assigning
-                    // _info.RunningProcesses, so processes parsed from earlier chunks are not
-                    // stored.
-                    return;
+                    // An empty reply for a chunk is skipped, and the remaining chunks are still
+                    // processed.
+                    continue;
                 }
 
                 // The `DONE` index is only here to split values per process

@@ -91,10 +91,10 @@ namespace GartaTro.AssetType.Ssh
             var quotedPath = "'" + path?.Replace("'", "'\\''") + "'";
             var directoryList = await Connector.ExecuteCommand(CommandFactory.CreateCommand($"ls {quotedPath}", SshCommandOptions.None), progress, cancellationToken);
 
-            // Entries are split on spaces and newlines with empty pieces removed, so a name
-            // containing a space yields several entries; "." and ".." are dropped, and a null
-            // output returns null rather than an empty list.
-            var result = directoryList?.Split(new[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+            // Entries are split on newlines only, since ls prints one name per line when its
+            // output is not a terminal; "." and ".." are dropped, and a null output returns null
+            // rather than an empty list.
+            var result = directoryList?.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)
                 .Where(node => node != "." && node != "..").ToList();
 
             return result;

@@ -423,7 +423,7 @@ namespace GartaTro.AssetType.Ssh
             foreach (var line in lines)
             {
                 // A blank line closes the current device, which is kept only if it got a pseudo
-                // name. A device block is committed only when a blank line follows it.
+                // name. The last device is committed after the loop.
                 if (string.IsNullOrEmpty(line))
                 {
                     if (!string.IsNullOrWhiteSpace(item.PseudoName))
@@ -538,6 +538,11 @@ namespace GartaTro.AssetType.Ssh
                         item.Paths.Add(path);
                     }
                 }
+            }
+
+            if (!string.IsNullOrWhiteSpace(item.PseudoName))
+            {
+                config.Add(item);
             }
 
             return config.Any() ? config : null;

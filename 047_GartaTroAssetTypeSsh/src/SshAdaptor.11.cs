@@ -226,7 +226,7 @@ namespace GartaTro.AssetType.Ssh
                                 pv.VolumeSource = "Cinder";
                                 pv.FsType = item.Spec?.Cinder.FsType;
                                 pv.VolumeId = item.Spec?.Cinder.VolumeId;
-                                pv.ReadOnly = item.Spec?.CephFs?.ReadOnly;
+                                pv.ReadOnly = item.Spec?.Cinder?.ReadOnly;
                             }
 
                             pvs.Add(pv);

@@ -4,8 +4,9 @@
  * domain record stamped with the cluster address. GetKubernetesClusterIpForHost supplies that
  * address, and callers pass it into every other collector, so it has to be fetched first. Each
  * collector builds a fresh list, skips items whose key is already in the list stored on
- * _info.KubernetesInformation, and then replaces that stored list. The five persistent-volume
- * variants share one list, so whichever runs last leaves its records in place.
+ * _info.KubernetesInformation, and then stores the earlier records followed by the new ones. The
+ * five persistent-volume variants share one list and replace it, so whichever runs last leaves
+ * its records in place.
  */
 using System;
 using System.Collections.Generic;
@@ -464,7 +465,9 @@ namespace GartaTro.AssetType.Ssh
                     Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting node volume attachment information for host " + _config.Host + "...");
                     // Unlike the other collectors, this assignment sits inside the items check.
                     // Blank or itemless output therefore leaves the previously stored attachments
-                    // unchanged, and the END line is not logged.
+                    // unchanged, and the END line is not logged. The stored attachments stay ahead
+                    // of the new ones.
+                    sets.InsertRange(0, _info.KubernetesInformation.NodeVolumeAttachments);
                     _info.KubernetesInformation.NodeVolumeAttachments = sets;
                 }
             }
@@ -623,7 +626,8 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
             Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting PersistentVolumeClaims information for host " + _config.Host + "...");
-            // Replaces the stored claim list, even with an empty list when the output was blank.
+            // Replaces the stored claim list with its earlier claims followed by this run's.
+            items.InsertRange(0, _info.KubernetesInformation.PersistentVolumeClaims);
             _info.KubernetesInformation.PersistentVolumeClaims = items;
         }
 
@@ -692,7 +696,8 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
             Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting StorageClasses information for host " + _config.Host + "...");
-            // Replaces the stored storage classes with this run's list.
+            // Replaces the stored storage classes with the earlier ones followed by this run's.
+            items.InsertRange(0, _info.KubernetesInformation.StorageClasses);
             _info.KubernetesInformation.StorageClasses = items;
         }
 
@@ -765,7 +770,8 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
             Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - END Collecting VolumeSnapshotContents information for host " + _config.Host + "...");
-            // Replaces the stored snapshot contents, with an empty list when the output was blank.
+            // Replaces the stored snapshot contents with the earlier ones followed by this run's.
+            items.InsertRange(0, _info.KubernetesInformation.VolumeSnapshotContents);
             _info.KubernetesInformation.VolumeSnapshotContents = items;
         }
         #endregion

@@ -207,8 +207,9 @@ namespace GartaTro.AssetType.Ssh
                     // This runs only when Items was present. A host that returned no Items
                     // therefore logs the start of the step but never its end.
                     Trace.Log(LogLevel.Info, $"SshAdapter.Kubernetes - END Collecting CSI Driver information for host {_config.Host}...");
-                    // Replaces the stored list outright with the drivers built in this run, rather
-                    // than merging the two.
+                    // Replaces the stored list with its earlier drivers followed by those built in
+                    // this run.
+                    csiDrivers.InsertRange(0, _info.KubernetesInformation.CsiDrivers);
                     _info.KubernetesInformation.CsiDrivers = csiDrivers;
                 }
             }

@@ -3,7 +3,7 @@
  * JSON, deserializes it, and turns the volumes that carry an RBD or a ScaleIO source into typed
  * records tagged with the given cluster IP. The two methods are independent: each issues the same
  * command, keeps only its own source kind, skips volumes whose UID is already in its stored list
- * on _info.KubernetesInformation, and then assigns the list it built to that property. Parse
+ * on _info.KubernetesInformation, and then adds the records it built to that property. Parse
  * failures are logged as warnings and leave the stored list as it was, while exceptions from the
  * command call itself reach the caller.
  */
@@ -110,8 +110,9 @@ namespace GartaTro.AssetType.Ssh
                             }
                         }
                         Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting RBD Volume PV information for host {_config.Host}...");
-                        // A new list is assigned rather than appended to, so afterwards the
-                        // property holds exactly the records built in this pass.
+                        // A new list is assigned holding the earlier records followed by those
+                        // built in this pass.
+                        pvs.InsertRange(0, _info.KubernetesInformation.RbdVolumePersistentVolumes);
                         _info.KubernetesInformation.RbdVolumePersistentVolumes = pvs;
                     }
                 }
@@ -201,8 +202,9 @@ namespace GartaTro.AssetType.Ssh
                             }
                         }
                         Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting ScaleIO Volume PV information for host {_config.Host}...");
-                        // This replaces the stored ScaleIO list with the records built in this
-                        // pass, matching the RBD method.
+                        // This replaces the stored ScaleIO list with the earlier records followed
+                        // by those built in this pass, matching the RBD method.
+                        pvs.InsertRange(0, _info.KubernetesInformation.ScaleIOVolumePersistentVolumes);
                         _info.KubernetesInformation.ScaleIOVolumePersistentVolumes = pvs;
                     }
                 }

@@ -129,6 +129,25 @@ namespace GartaTro.AssetType.Ssh.Tests
         }
 
         [Fact]
+        public async Task Kubernetes_ClaimsGatheredWhenAPodHasNoVolumes()
+        {
+            var adaptor = await _host.Connect(_host.Config(kubernetes: true));
+            _host.Run("echo idle-pod > ~/.gartatro-ssh-tests/kubectl/set");
+            try
+            {
+                var k8s = (await adaptor.QueryAsync<SshInformation>(NoProgress, CancellationToken.None)).KubernetesInformation;
+
+                var claim = k8s.PersistentVolumeClaims.Single();
+                Assert.Equal("data-web-0", claim.PersistentVolumeClaimName);
+                Assert.Equal("web-0", claim.PodName);
+            }
+            finally
+            {
+                _host.Run("rm -f ~/.gartatro-ssh-tests/kubectl/set");
+            }
+        }
+
+        [Fact]
         public async Task WrongPassword_GivesTypedAuthenticationError()
         {
             var error = await Record.ExceptionAsync(() => _host.Connect(_host.Config(password: "not-the-password")));

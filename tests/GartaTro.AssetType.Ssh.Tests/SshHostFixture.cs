@@ -55,7 +55,7 @@ namespace GartaTro.AssetType.Ssh.Tests
             Run($"sed -i '/# {Folder}$/d' ~/.bashrc; rm -rf ~/{Folder}");
         }
 
-        private void Run(string command)
+        public void Run(string command)
         {
             using var ssh = new SshClient(Host, Port, User, Password);
             ssh.Connect();

@@ -50,8 +50,8 @@ namespace SeltaRio.Services.Modals.ImportServerListServices
         private ConnectToServerListController _connectionModal = new ConnectToServerListController();
 
         /// <summary>
-        /// Starts as None and is set once, from the first host that connects. Each later host is
-        /// compared with it to detect a switch between WMI and SSH.
+        /// Starts as None and is set from the first host that connects, then again at each switch.
+        /// Each later host is compared with it to detect a switch between WMI and SSH.
         /// </summary>
         private TargetProtocol _lastProtocol;
 
@@ -264,15 +264,16 @@ namespace SeltaRio.Services.Modals.ImportServerListServices
             {
                 var target = _viewModel.ValidResults.FirstOrDefault();
                 TargetProtocol protocol = (target.Windows ? TargetProtocol.WMI : TargetProtocol.SSH);
-                // The first host fixes _lastProtocol. When a later host's protocol differs,
-                // IgnoreErrors is reset; for example, a WMI host followed by an SSH host clears
-                // it.
+                // The first host sets _lastProtocol. When a later host's protocol differs,
+                // IgnoreErrors is reset once and _lastProtocol follows; for example, a WMI host
+                // followed by two SSH hosts clears it before the first SSH host only.
                 if (_lastProtocol == TargetProtocol.None)
                 {
                     _lastProtocol = protocol;
                 }
                 else if (_lastProtocol != protocol)
                 {
+                    _lastProtocol = protocol;
                     ConnectionInstance.IgnoreErrors = false;
                 }
                 // WMI uses domain credentials and SSH uses local-host credentials. The current

@@ -168,6 +168,7 @@ namespace SeltaRio.Services.Modals.SupportBundle
             }
             catch (MailToException)
             {
+                WaitCursor.DisplayDefaultCursor();
                 _controller.CloseModal();
                 supportBundleModel.Status = SupportBundleStatus.FailEmail;
                 new SupportBundleResultController(supportBundleModel).OpenModal();
@@ -179,6 +180,7 @@ namespace SeltaRio.Services.Modals.SupportBundle
                 // underlying message.
                 var userEx = UserExceptionMessage(ex);
                 supportBundleModel.ErrorMessage = userEx.Message;
+                WaitCursor.DisplayDefaultCursor();
                 _controller.CloseModal();
                 supportBundleModel.Status = SupportBundleStatus.FailBundleCreate;
                 new SupportBundleResultController(supportBundleModel).OpenModal();

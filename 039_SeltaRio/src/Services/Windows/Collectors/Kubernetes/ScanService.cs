@@ -191,8 +191,9 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
         /// Writes the outcome under "KubernetesState". When every row carries a bad bit, or there
         /// are no rows at all, the run is marked unresponsive and the output choice is ignored.
         /// Otherwise the state follows the upload option, and the spreadsheet option also stores
-        /// the folder and file name joined by Path.Combine. An option outside the three cases
-        /// leaves the key untouched.
+        /// the folder and file name joined by Path.Combine, with the .xlsx extension that
+        /// StartCollecting guarantees for the file actually written. An option outside the three
+        /// cases leaves the key untouched.
         /// </summary>
         public void GoNext()
         {
@@ -213,7 +214,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
                     string folderPath = _stateManager.Get<string>("FilePath");
                     string filename = _stateManager.Get<string>("FileName");
                     _stateManager.Add<KubernetesCompletionState>("KubernetesState", KubernetesCompletionState.SuccessExcel);
-                    _stateManager.Add("KubernetesExcelPath", Path.Combine(folderPath, filename));
+                    _stateManager.Add("KubernetesExcelPath", Path.Combine(folderPath, filename.GuaranteeExtension(".xlsx")));
                     break;
             }
         }

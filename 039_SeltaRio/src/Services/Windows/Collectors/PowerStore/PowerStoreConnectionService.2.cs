@@ -39,7 +39,7 @@ namespace SeltaRio.Services.Windows.Collectors.PowerStore
         #region Constructor
         public PowerStoreConnectionService(PowerStoreConnectionController controller, IStateManager stateManager) : base(controller)
         {
-            Enforce.NotNull(controller, nameof(stateManager));
+            Enforce.NotNull(controller, nameof(controller));
             Enforce.NotNull(stateManager, nameof(stateManager));
 
             _controller = controller;

@@ -137,7 +137,16 @@ namespace SeltaRio.Services.Windows.Collectors.IBMStorwize
 
         private void ConnectToTarget(ClusterSelectionViewModel viewModel)
         {
-            var connectionOptions = GetConnectionOptions(viewModel);
+            StorwizeConfig connectionOptions;
+            try
+            {
+                connectionOptions = GetConnectionOptions(viewModel);
+            }
+            catch (FormatException e)
+            {
+                _progressModalController.ReportError("Error", e.Message, e);
+                return;
+            }
 
             // Reads the checkbox before the async work starts, so the collection type and options
             // match what was chosen when Next was pressed.
@@ -202,9 +211,9 @@ namespace SeltaRio.Services.Windows.Collectors.IBMStorwize
         }
 
         /// <summary>
-        /// Splits "host:port" on ':'. If there are exactly two parts, an unparsable port leaves
-        /// Port at 0. Any other shape, such as a bare host or an address with several colons like
-        /// IPv6, keeps the whole text as the Host and sets no Port.
+        /// Splits "host:port" on ':'. If there are exactly two parts, an unparsable port throws
+        /// FormatException. Any other shape, such as a bare host or an address with several
+        /// colons like IPv6, keeps the whole text as the Host and sets no Port.
         /// </summary>
         private StorwizeConfig GetConnectionOptions(ClusterSelectionViewModel viewModel)
         {
@@ -212,7 +221,10 @@ namespace SeltaRio.Services.Windows.Collectors.IBMStorwize
 
             if (addressValues != null && addressValues.Length == 2)
             {
-                ushort.TryParse(addressValues[1], out ushort port);
+                if (!ushort.TryParse(addressValues[1], out ushort port))
+                {
+                    throw new FormatException($"Invalid port number: {addressValues[1]}");
+                }
 
                 return new StorwizeConfig
                 {

@@ -343,6 +343,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
                         // Runs after success, cancellation and error alike, so the import flag is
                         // cleared and button states are recalculated.
                         viewModel.IsImporting.Value = false;
+                        viewModel.ScanCancelling = false;
                         UiButtonRefresh();
                     }
                 });
@@ -455,7 +456,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
         /// Gives the view model an initial token source, so Cancel always has one to cancel. Cancel
         /// marks the scan as cancelling, cancels whichever source the latest import or scan stored,
         /// and shows the wait cursor until that operation restores it. Cancel stays unavailable
-        /// until RunCredentialManager clears ScanCancelling.
+        /// until the import or RunCredentialManager clears ScanCancelling.
         /// </summary>
         private void SetProgressProps(RapidDiscoveryServerSelectViewModel viewModel)
         {

@@ -882,7 +882,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
         /// </summary>
         private FileInfo? SaveAsPrompt(string filter, string? defaultPath = null, string? defaultFileName = null, string? defaultExtension = null)
         {
-            var sfd = new SaveFileDialog();
+            using var sfd = new SaveFileDialog();
             sfd.Filter = filter;
 
             if (defaultPath == null)

@@ -706,7 +706,7 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
 
         private FileInfo SaveAsPrompt(string filter, string defaultPath = null, string defaultFileName = null, string defaultExtension = null)
         {
-            System.Windows.Forms.SaveFileDialog saveDialog = new System.Windows.Forms.SaveFileDialog();
+            using System.Windows.Forms.SaveFileDialog saveDialog = new System.Windows.Forms.SaveFileDialog();
 
             saveDialog.Filter = filter;
 

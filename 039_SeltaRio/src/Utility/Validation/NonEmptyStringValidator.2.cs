@@ -6,7 +6,7 @@ namespace SeltaRio.Utility.Validation
     public class NonEmptyStringValidator : ValidationRule
     {
         /// <summary>
-        /// Fails on null or "" but accepts whitespace; a value that is not a string throws here.
+        /// Fails on null or "" but accepts whitespace and any value that is not a string.
         /// </summary>
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
@@ -14,7 +14,7 @@ namespace SeltaRio.Utility.Validation
 
             if (value != null)
             {
-                if ((value as string).Length > 0)
+                if (!(value is string text && text.Length == 0))
                 {
                     result = ValidationResult.ValidResult;
                 }

@@ -276,13 +276,14 @@ namespace SeltaRio.SyvoVel.CollectorRun.Impl
                 // Allocate a task to the timer thread to prevent us to just sit there waiting for the remaining tasks
                 await Task.Run(() =>
                 {
-                    // Wait for the remaining running to finish
+                    // Wait for the remaining running to finish; a poll that faulted or timed out
+                    // ends like a finished one and does not fail the run
                     Task[] pendingTasks;
                     lock (runningTasks)
                     {
                         pendingTasks = runningTasks.Keys.ToArray();
                     }
-                    Task.WaitAll(pendingTasks, cancellationToken);
+                    Task.WaitAll(pendingTasks.Select(pendingTask => pendingTask.ContinueWith(_ => { }, TaskContinuationOptions.ExecuteSynchronously)).ToArray(), cancellationToken);
                 }, cancellationToken);
             }
         }

@@ -149,13 +149,14 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.CollectorRun.Impl
                 hasCollectionDurationExpired = true;
                 // Waits for every poll still in flight, so no publish runs after the method
                 // returns and the report is not finalized while frames are being published. The
-                // timer callback takes no new tasks once the expired flag is set.
+                // timer callback takes no new tasks once the expired flag is set. A poll that
+                // faulted or timed out ends the wait like a finished one and does not fail the run.
                 await Task.Run(() => {
                     Task[] pendingTasks;
                     lock (runningTasks) {
                         pendingTasks = runningTasks.Keys.ToArray();
                     }
-                    Task.WaitAll(pendingTasks, cancellationToken);
+                    Task.WaitAll(pendingTasks.Select(pendingTask => pendingTask.ContinueWith(_ => { }, TaskContinuationOptions.ExecuteSynchronously)).ToArray(), cancellationToken);
                 }, cancellationToken);
             }
 

@@ -97,6 +97,7 @@ namespace SeltaRio.SyvoVel.SaveSiokit.Impl
             set
             {
                 _filename = value;
+                IsFileNameValid = SiokitHelper.IsValidFilename(value);
                 NotifyPropertyChanged();
             }
         }

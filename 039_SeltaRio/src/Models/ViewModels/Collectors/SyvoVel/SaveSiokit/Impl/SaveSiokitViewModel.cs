@@ -144,6 +144,7 @@ public class SaveSiokitViewModel : ISaveSiokitViewModel
         set
         {
             _filename = value;
+            IsFileNameValid = SiokitHelper.IsValidFilename(value);
             NotifyPropertyChanged();
         }
     }

@@ -89,6 +89,7 @@ namespace SeltaRio.Models.ViewModels.Collectors.SyvoVel.ErrorMessage.Impl
 
             PrimaryButton.Text = "OK";
             HelpButton.Text = "Help";
+            QuitButton.Text = "Quit";
         }
 
         /// <summary>

@@ -39,11 +39,10 @@ namespace SeltaRio.Utility.Enums
 		/// <returns>TRUE if we can parse the value into a valid NetApp ErrorCode</returns>
 		private bool ParseNetApp(int value, out ErrorCodes parsed)
 		{
-			// Only codes numbered 2000 to 2999 are considered. The first code whose bits are all
-			// present in the value wins, in declared enum order.
+			// Only codes numbered 2000 to 2999 are considered. The code equal to the value wins.
 			foreach(var code in GetValues().Where(w => (int)w >= 2000 && (int)w <= 2999))
 			{
-				if ((value & (int)code) == (int)code)
+				if (value == (int)code)
 				{
 					parsed = code;
 					return true;

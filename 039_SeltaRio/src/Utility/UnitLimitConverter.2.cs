@@ -34,7 +34,7 @@ namespace SeltaRio.Utility
             var limit = isLimitUsed ? 1024 : 1000;
             // The power comes from the unit's numeric value, so endUnit = limit^power only works
             // when units are defined as exact powers of the base.
-            var power = Math.Log((long)baseUnit, limit);
+            var power = Math.Round(Math.Log((long)baseUnit, limit));
 
             while (endValue != 0)
             {

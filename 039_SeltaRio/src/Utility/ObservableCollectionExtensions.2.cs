@@ -44,9 +44,9 @@ namespace SeltaRio.Utility
             {
                 T item = OrderedNewList[i];
 
-                // IndexOf uses Equals, so an item already in the collection is moved, not
-                // duplicated.
-                int indexExistingItem = collection.IndexOf(item); //Get the index of the current Item in the Main Collection
+                // The search uses Equals and starts at i, so an item already in the collection is
+                // moved, not duplicated, and an equal item already placed before i is not found again.
+                int indexExistingItem = IndexOfFrom(collection, item, i); //Get the index of the current Item in the Main Collection
                 if (indexExistingItem == -1) //Any Item that is not in the Main Collection
                 {
                     //1)Add the Item at the End if the List otherwise it will result in an Out of Bounds exception
@@ -74,6 +74,19 @@ namespace SeltaRio.Utility
                     }
                 }
             }
+        }
+
+        private static int IndexOfFrom<T>(ObservableCollection<T> collection, T item, int startIndex)
+        {
+            var comparer = EqualityComparer<T>.Default;
+            for (int j = startIndex; j < collection.Count; j++)
+            {
+                if (comparer.Equals(collection[j], item))
+                {
+                    return j;
+                }
+            }
+            return -1;
         }
     }
 }

@@ -177,7 +177,7 @@ namespace SeltaRio.Utility
             {
                 // An existing setting element is updated in place, so each name keeps a single
                 // element.
-                settingElement.InnerText = propertyValue.SerializedValue.ToString();
+                settingElement.InnerText = (propertyValue.SerializedValue ?? string.Empty).ToString();
                 return;
             }
 
@@ -185,7 +185,7 @@ namespace SeltaRio.Utility
             XmlAttribute nameAttribute = _rootDocument.CreateAttribute("name");
             nameAttribute.Value = propertyValue.Name;
             settingElement.Attributes.Append(nameAttribute);
-            settingElement.InnerText = propertyValue.SerializedValue.ToString();
+            settingElement.InnerText = (propertyValue.SerializedValue ?? string.Empty).ToString();
 
             settingNode.AppendChild(settingElement);
         }

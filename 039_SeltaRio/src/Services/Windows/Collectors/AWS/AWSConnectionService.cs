@@ -32,7 +32,7 @@ namespace SeltaRio.Services.Windows.Collectors.AWS
 
         public AWSConnectionService(AWSConnectionController controller, IStateManager stateManager) : base(controller)
         {
-            Enforce.NotNull(controller, nameof(stateManager));
+            Enforce.NotNull(controller, nameof(controller));
             Enforce.NotNull(stateManager, nameof(stateManager));
 
             _controller = controller;

@@ -105,7 +105,16 @@ namespace SeltaRio.Services.Windows.Collectors.ThreePar
 
         private void ConnectToTarget(ClusterSelectionViewModel viewModel)
         {
-            ThreeParConfig connectionOptions = GetConnectionOptions(viewModel);
+            ThreeParConfig connectionOptions;
+            try
+            {
+                connectionOptions = GetConnectionOptions(viewModel);
+            }
+            catch (FormatException e)
+            {
+                _progressModalController.ReportError("Error", e.Message, e);
+                return;
+            }
             bool isPerformanceCollectionChecked = viewModel.WithPerformanceCollection;
             var progress = new Progress<double>();
             CancellationTokenSource cts = new();
@@ -163,7 +172,10 @@ namespace SeltaRio.Services.Windows.Collectors.ThreePar
             ushort port = 0;
             if (address.Length == 2)
             {
-                ushort.TryParse(address[1], out port);
+                if (!ushort.TryParse(address[1], out port))
+                {
+                    throw new FormatException($"Invalid port number: {address[1]}");
+                }
             }
 
             return new ThreeParConfig

@@ -374,7 +374,7 @@ namespace SeltaRio.Services.Collectors
                 {
                     // Both paths are normalized so differing forms of the same file compare equal;
                     // only the first match is removed.
-                    string itemPath = Path.GetFullPath(item);
+                    string itemPath = string.IsNullOrEmpty(item) ? item : Path.GetFullPath(item);
                     string selectedFilePath = Path.GetFullPath(fileAttributes.FilePath);
                     if (!string.IsNullOrEmpty(item))
                     {

@@ -48,6 +48,7 @@ namespace SeltaRio.GenAI.CollectorRun.Impl
         private readonly IServerDiscoveryViewModel _serverDiscoveryViewModel;
         private readonly IAppRunner _appRunner;
         private readonly ITrace _logger;
+        private Dispatcher? _uiDispatcher;
 
         /// <summary>
         /// Created fresh for each run in OnViewVisibilityChanged. It stays null until then, which
@@ -501,18 +502,25 @@ namespace SeltaRio.GenAI.CollectorRun.Impl
         private Task CreateUiProgressUpdateTask(TimeSpan collectionDuration, CollectionRunState state, CancellationToken cancellationToken)
         {
             DateTime projectedEndTime = StartTime.Value + collectionDuration;
+            _uiDispatcher = Dispatcher.CurrentDispatcher;
+            TaskCompletionSource<bool> timerFailure = new TaskCompletionSource<bool>();
             return Task.Run(async () =>
             {
                 Timer? timer = null;
                 // The timer first fires after 100 ms and then every second. It is disposed when
-                // the using block ends, whether the run finished or was cancelled.
-                using (timer = new Timer((object? timerCallbackState) => ProgressBarUpdate(timer, projectedEndTime, collectionDuration, state), null, 100, 1000))
+                // the using block ends, whether the run finished or was cancelled. A failure in
+                // its callback is handed to the wait below instead of escaping the pool thread.
+                using (timer = new Timer((object? timerCallbackState) =>
+                {
+                    try { ProgressBarUpdate(timer, projectedEndTime, collectionDuration, state); }
+                    catch (Exception e) { timerFailure.TrySetException(e); }
+                }, null, 100, 1000))
                 {
                     try
                     {
                         // Waits the full duration, then polls until progress reaches 100, because
                         // the last timer tick may not have landed exactly at the end.
-                        await Task.Delay(collectionDuration, cancellationToken);
+                        await await Task.WhenAny(Task.Delay(collectionDuration, cancellationToken), timerFailure.Task);
                         await WaitForCompletion(cancellationToken, projectedEndTime, collectionDuration, state);
                     }
                     catch (TaskCanceledException)
@@ -582,7 +590,7 @@ namespace SeltaRio.GenAI.CollectorRun.Impl
         /// </summary>
         private void CompleteProgress()
         {
-            Dispatcher.CurrentDispatcher.Invoke(delegate
+            _uiDispatcher!.Invoke(delegate
             {
                 PrimaryCollectionProgress = 100.0;
                 TimeRemaining.Value = TimeSpan.Zero;
@@ -593,7 +601,7 @@ namespace SeltaRio.GenAI.CollectorRun.Impl
 
         private void UpdateProgress(TimeSpan timeRemaining, TimeSpan collectionDuration)
         {
-            Dispatcher.CurrentDispatcher.Invoke(delegate
+            _uiDispatcher!.Invoke(delegate
             {
                 // Progress is the elapsed share of the duration in percent. For example, 18 hours
                 // remaining of 24 gives 100 - 100 * 18 / 24 = 25.

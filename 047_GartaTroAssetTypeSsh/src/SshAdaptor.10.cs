@@ -77,8 +77,7 @@ namespace GartaTro.AssetType.Ssh
                                      .Where(item => item.Spec?.AzureDisk != null))
                         {
                             // Duplicates are judged against volumes already gathered in this
-                            // pass. The match is on
-                            // Uid, ignoring case.
+                            // pass. The match is on Uid, ignoring case.
                             if (azureDiskPersistentVolumes.Any(volume =>
                                     volume.Uid.Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase)))
                             {

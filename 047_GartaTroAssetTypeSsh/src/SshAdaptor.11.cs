@@ -5,7 +5,7 @@
  * compact JSON into KubernetesPersistentVolumesRoot. It keeps only items of its own volume source
  * and maps each one into a typed record tagged with the caller's cluster IP. Items whose UID is
  * already in the stored list are skipped, a telemetry event is sent for each new record, and the
- * built list is assigned back to KubernetesInformation. The two methods share no state besides
+ * built records are appended to the list on KubernetesInformation. The two methods share no state besides
  * that object, so they can run in either order.
  */
 using System;

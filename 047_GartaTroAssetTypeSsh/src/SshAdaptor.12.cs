@@ -5,8 +5,8 @@
  * same listing command and parses it into KubernetesPersistentVolumesRoot. Each skips volumes
  * whose UID is already in its own stored collection, then maps the common metadata, claim and
  * capacity fields before the source-specific ones. Every newly recorded volume emits one telemetry
- * event naming its type. A stored collection is replaced only when the whole listing parses and
- * maps without an exception.
+ * event naming its type. New volumes are added to a stored collection only when the whole listing
+ * parses and maps without an exception.
  */
 using GartaTro.AssetType.Kubernetes.DataModel.DomainModels;
 using GartaTro.AssetType.Ssh.DataModel.Kubernetes.PersistentVolumes;

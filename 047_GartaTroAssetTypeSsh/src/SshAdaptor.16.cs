@@ -132,7 +132,7 @@ namespace GartaTro.AssetType.Ssh
         /// <summary>
         /// Photon counterpart of the NFS reader. It uses the same query, duplicate check and common
         /// fields, and differs only in the spec source it filters on, the stored list it checks and
-        /// replaces, and the PdId it records.
+        /// appends to, and the PdId it records.
         /// </summary>
         private async Task ReadPhotonPdPersistentVolumeDataAsync(
             IProgress<IProgressDetails> progress,

@@ -4,8 +4,8 @@
  * own and keeps only items whose spec has its own volume source. It skips any item whose UID is
  * already in the matching list on _info.KubernetesInformation and maps the rest into flat records
  * tagged with the given cluster address. For every record built it sends one telemetry event
- * naming the volume type, then appends the new records to the list on _info. Parse and mapping failures are
- * caught and logged inside each method.
+ * naming the volume type, then appends the new records to the list on _info. Parse and mapping
+ * failures are caught and logged inside each method.
  */
 using System;
 using System.Collections.Generic;

@@ -103,7 +103,7 @@ namespace GartaTro.AssetType.Ssh
             await AddHostLevelGlusterFsPersistentVolumesAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesGlusterFsPersistentVolume_Step"), cancellationToken, clusterIpForHost);
             await CollectIscsiDiskPersistentVolumesAsync(kubernetesProgressStep.NextStepProgress("GetKubernetesIscsiDiskPersistentVolume_Step"), cancellationToken, clusterIpForHost);
             // CSI drivers run last. Their dedup check reads
-            // _info.KubernetesInformation.CsiDrivers, which this step then replaces.
+            // _info.KubernetesInformation.CsiDrivers, to which this step then appends.
             await RunKubernetesCsiDriversCommands(clusterIpForHost, kubernetesProgressStep.NextStepProgress("GetKubernetesCsiDrivers_Step"), cancellationToken);
             // Closes the step handler once every step has been awaited. It is reached only when
             // kubectl was found.

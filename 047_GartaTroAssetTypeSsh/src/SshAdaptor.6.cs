@@ -3,8 +3,8 @@
  * volumes by running elevated kubectl commands on the connected host, parsing the JSON output with
  * Newtonsoft.Json and mapping each item into flat inventory records. Each collector follows the
  * same path: run the command, stop on blank output, deserialize, skip items whose UID already
- * appears in the matching list of _info.KubernetesInformation, build new records, then assign the
- * new list. The pod method also loads persistent volumes and per-node stats summaries, which feed
+ * appears in the matching list of _info.KubernetesInformation, build new records, then store the
+ * earlier records followed by the new ones. The pod method also loads persistent volumes and per-node stats summaries, which feed
  * the capacity figures of each pod volume, and it returns the pod list it stored. Every record is
  * stamped with the clusterIp argument as its Cluster.
  */
@@ -48,7 +48,7 @@ namespace GartaTro.AssetType.Ssh
             Trace.Log(LogLevel.Info, "SshAdapter.Kubernetes - START Collecting VolumeSnapshots information for host " + _config.Host + "...");
 
             // The list is built separately and assigned only at the end, so the loop checks
-            // duplicates against the stored list and the stored list is replaced afterwards.
+            // duplicates against the stored list, which then holds its earlier records and the new ones.
             var volumeSnapshots = new List<KubernetesVolumeSnapshot>();
 
             // Unlike the other collectors, this command has no jq pipe, so the kubectl JSON is

@@ -3,8 +3,8 @@
  * CPU collection runs the CPU step first, then checks for the Xen "xl" tool and either hands the
  * remaining steps to the Xen path or reads /proc/meminfo; both paths share one three-step progress
  * handler. The directory listing shell-quotes its path before running ls. The Kubernetes routine
- * parses kubectl JSON, skips volumes whose Uid is already stored in _info, and writes the new set
- * back to _info.KubernetesInformation.
+ * parses kubectl JSON, skips volumes whose Uid is already stored in _info, and appends the new set
+ * to the list on _info.KubernetesInformation.
  */
 using Newtonsoft.Json;
 using GartaTro.Collector.Common.Enum;

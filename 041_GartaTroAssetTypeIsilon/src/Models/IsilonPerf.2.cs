@@ -505,8 +505,8 @@ namespace GartaTro.AssetType.Isilon.Models
                 if (nodeStats.ConnectedClients >= 0)
                     nodeResult.ClientsConnected = nodeStats.ConnectedClients;
 
-                // The cache ages and client averages are never cleared by Reset, so they carry
-                // over between outputs.
+                // Reset clears neither the cache ages nor the client averages; the ages carry over
+                // between outputs, and the averages start again from the first batch after it.
                 if (nodeStats.OldestCacheAge >= 0)
                     nodeResult.HighestCacheAge = nodeStats.OldestCacheAge;
 

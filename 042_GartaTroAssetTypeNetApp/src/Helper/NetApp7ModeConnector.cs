@@ -39,11 +39,9 @@ namespace GartaTro.AssetType.NetApp.Helper
                 try
                 {
                     _netAppSshClient = netAppSshHelper.GetSshClient(_netAppSshClient);
-                    IDisposable cmdToDispose = null;
                     try
                     {
-                        var cmd = _netAppSshClient.CreateCommand(command);
-                        cmdToDispose = cmd as IDisposable;
+                        using var cmd = _netAppSshClient.CreateCommand(command);
                         cancellationToken.ThrowIfCancellationRequested();
                         DateTime startTime = DateTime.UtcNow;
                         var cmdTask = cmd.ExecuteAsync();
@@ -101,7 +99,6 @@ namespace GartaTro.AssetType.NetApp.Helper
                     }
                     finally
                     {
-                        cmdToDispose?.Dispose();
                         progress.Complete("SSH command Executed");
                     }
                 }

@@ -86,8 +86,7 @@ namespace GartaTro.AssetType.NetApp.Helper
                     _netAppSshClient = netAppSshHelper.GetSshClient(_netAppSshClient);
                     try
                     {
-                        using (var cmd = _netAppSshClient.CreateCommand(command))
-                        {
+                        using var cmd = _netAppSshClient.CreateCommand(command);
                         cancellationToken.ThrowIfCancellationRequested();
                         DateTime startTime = DateTime.UtcNow;
                         var cmdTask = cmd.ExecuteAsync();
@@ -143,7 +142,6 @@ namespace GartaTro.AssetType.NetApp.Helper
                                 }
 
                                 return null;
-                        }
                         }
                     }
                     finally

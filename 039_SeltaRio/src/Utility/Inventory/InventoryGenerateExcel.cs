@@ -239,8 +239,8 @@ namespace SeltaRio.Utility.Inventory
                 {
                     AppRunner.Trace.Info("Errors generating tab[s] " + tabError);
                     // Throwing inside the using block disposes the document without a shared
-                    // string part. BeginGeneratingExcel catches this, reports the failure and
-                    // removes the JSON files.
+                    // string part. The caller (BeginGeneratingExcel or BeginGeneratingZip)
+                    // catches this, reports the failure and removes the JSON files.
                     throw new Exception();
                 }
 

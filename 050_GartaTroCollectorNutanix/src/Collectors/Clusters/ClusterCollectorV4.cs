@@ -1,8 +1,9 @@
 /*
  * Collects cluster inventory through the v4.1 cluster management API in three passes run one after
- * another: a paginated list of clusters, then one statistics request (only when collectStats is true)
- * and one rackable-unit request for each cluster in that list. Both per-cluster passes read each cluster's extId and skip
- * clusters that IsPrismCentralCluster flags, so the list must be fetched before either of them.
+ * another: a paginated list of clusters, then one statistics request (only when collectStats is
+ * true) and one rackable-unit request for each cluster in that list. Both per-cluster passes read
+ * each cluster's extId and skip clusters that IsPrismCentralCluster flags, so the list must be
+ * fetched before either of them.
  * Each pass runs inside HandleExceptionAsync with a warning status and fills a local collection,
  * which it returns afterwards. InvokeAsync packs the three results into one ClusterListResponseV4.
  */

@@ -211,8 +211,8 @@ namespace SeltaRio.Services.Modals.ImportServerListServices
             {
                 var thisResult = _viewModel.ValidResults.FirstOrDefault();
                 TargetProtocol protocol = thisResult.Windows ? TargetProtocol.WMI : TargetProtocol.SSH;
-                // The first host fixes the protocol; a later switch between WMI and SSH clears
-                // IgnoreErrors so errors are shown again for the other OS.
+                // The first host sets the protocol; at each switch between WMI and SSH it follows,
+                // and IgnoreErrors is cleared once so errors are shown again for the other OS.
                 if (_lastProtocol == TargetProtocol.NONE)
                 {
                     _lastProtocol = protocol;

@@ -1954,8 +1954,8 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
         /// <summary>
         /// Adds this machine, or a cluster sibling reached through the local path when an address
         /// is given, to the model behind a cancellable progress dialog. Any exception is logged,
-        /// and any other than cancellation is shown as an error. Only a successful AddLocalServer sets
-        /// _localSystemAdded; on failure it keeps the value it had before the call.
+        /// and any other than cancellation is shown as an error. Only a successful AddLocalServer
+        /// sets _localSystemAdded; on failure it keeps the value it had before the call.
         /// </summary>
         private async Task AddLocalSystemButtonClicked(string localServerAddress = null)
         {
@@ -2250,8 +2250,8 @@ namespace SeltaRio.SyvoVel.ServerDiscovery.Impl
         /// Returns false without saving when the file dialog is cancelled, which keeps the wizard
         /// on this page. Otherwise it shows a saving label, raises IsProcessing and returns the
         /// model's report task with a continuation. That continuation clears IsProcessing, and it
-        /// logs and shows a fault, restores the button text and returns false, so only a successful save lets StartCapture raise
-        /// NextClicked.
+        /// logs and shows a fault, restores the button text and returns false, so only a
+        /// successful save lets StartCapture raise NextClicked.
         /// </summary>
         private Task<bool> SaveInventoryReportTask()
         {

@@ -296,7 +296,7 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel
 
         private bool GetSaveLocation()
         {
-            System.Windows.Forms.SaveFileDialog saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+            using System.Windows.Forms.SaveFileDialog saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
             saveFileDialog1.Filter = "Excel Files (*.xlsx)|*.xlsx";
             string fileExtension = ".xlsx";
             // When this feature toggle is on and a vCenter with guest VMs was found, the output is
@@ -333,10 +333,8 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel
             {
                 // StartCapture hands this path to the target manager as the inventory output file.
                 ExcelFileName = saveFileDialog1.FileName;
-                saveFileDialog1.Dispose();
                 return true;
             }
-            saveFileDialog1.Dispose();
             return false;
         }
         #endregion

@@ -60,11 +60,16 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors
 
             var tasks = _collectors.Select(collector =>
             {
+                // Handlers run on the thread pool and can overlap; the lock keeps total and count in
+                // step, as in CollectorBase.
                 return collector.InvokeAsync(new Progress<ProgressCollectorState>(collectorProgress =>
                 {
-                    var progress = aggregator.ReportProgress(collectorProgress.Group, collectorProgress);
+                    lock (aggregator)
+                    {
+                        var progress = aggregator.ReportProgress(collectorProgress.Group, collectorProgress);
 
-                    awsCollectorProgress.Report(progressState.IncrementCompleted(progress));
+                        awsCollectorProgress.Report(progressState.IncrementCompleted(progress));
+                    }
                 }), cancellationToken);
             });
 

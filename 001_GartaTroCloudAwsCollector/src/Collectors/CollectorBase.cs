@@ -84,10 +84,15 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors
             var aggregator = new ProgressAggregator<string, ProgressAwsRegionState>(Config.RegionsToQuery);
             var progressState = new ProgressCollectorState(ResourceGroup, 0);
 
+            // Progress runs each handler on the thread pool, so reports can overlap; the lock keeps
+            // an older total from replacing a newer one after the count has passed it.
             var collectorRegionProgress = new Progress<ProgressAwsRegionState>(progress =>
             {
-                var totalCompleted = aggregator.ReportProgress(progress.Region, progress);
-                collectorProgress.Report(progressState.IncrementCompleted(totalCompleted));
+                lock (aggregator)
+                {
+                    var totalCompleted = aggregator.ReportProgress(progress.Region, progress);
+                    collectorProgress.Report(progressState.IncrementCompleted(totalCompleted));
+                }
             });
 
             // The query is lazy. Task.WhenAll enumerates it, and that is when every regional call

@@ -87,10 +87,7 @@ public class CredentialManager : ICredentialManager
                 break;
         }
 
-        string host = _credentials.PrismIp.Contains(':') && !_credentials.PrismIp.StartsWith("[")
-            ? "[" + _credentials.PrismIp + "]"
-            : _credentials.PrismIp;
-        string httpsUrl = "https://" + host + ":" + _credentials.Port + baseUri + endpoint;
+        string httpsUrl = "https://" + _credentials.PrismHost + ":" + _credentials.Port + baseUri + endpoint;
         string authHeader = Convert.ToBase64String(Encoding.ASCII.GetBytes(_credentials.Username + ":" + _credentials.Password));
 
         // Null means a 2xx reply; anything else is the exception that explains why the probe
@@ -107,7 +104,7 @@ public class CredentialManager : ICredentialManager
         // the credentials.
         if (_providerType == ProviderType.V2)
         {
-            var httpUrl = $"https://{host}:{80}{baseUri}{endpoint}";
+            var httpUrl = $"https://{_credentials.PrismHost}:{80}{baseUri}{endpoint}";
                 
             var retryResult = await CheckCredentialsAsync(httpUrl, authHeader, cancellationToken);
                 

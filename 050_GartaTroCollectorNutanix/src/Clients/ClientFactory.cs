@@ -59,8 +59,7 @@ namespace GartaTro.Collector.Nutanix.Clients
         {
             try
             {
-                var host = _credentials.PrismIp.Contains(':') && !_credentials.PrismIp.StartsWith("[") ? "[" + _credentials.PrismIp + "]" : _credentials.PrismIp;
-                var uriBuilder = new UriBuilder($"{"https://" + host + ":" + _credentials.Port}" + webApiUrl);
+                var uriBuilder = new UriBuilder($"{"https://" + _credentials.PrismHost + ":" + _credentials.Port}" + webApiUrl);
                 // The user name and password are joined with a colon, ASCII-encoded and then
                 // Base64-encoded into the basic authentication value, and this is rebuilt on every
                 // call.

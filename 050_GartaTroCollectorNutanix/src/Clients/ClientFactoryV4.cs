@@ -68,8 +68,7 @@ namespace GartaTro.Collector.Nutanix.Clients
         {
             try
             {
-                var host = _credentials.PrismIp.Contains(':') && !_credentials.PrismIp.StartsWith("[") ? "[" + _credentials.PrismIp + "]" : _credentials.PrismIp;
-                var uriBuilder = new UriBuilder($"{"https://" + host + ":" + _credentials.Port}" + webApiUrl);
+                var uriBuilder = new UriBuilder($"{"https://" + _credentials.PrismHost + ":" + _credentials.Port}" + webApiUrl);
                 var authHeader = Convert.ToBase64String(Encoding.ASCII.GetBytes(_credentials.Username + ":" + _credentials.Password));
 
                 if (queryParams != null)

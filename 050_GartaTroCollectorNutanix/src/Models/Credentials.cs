@@ -17,5 +17,10 @@ public class Credentials
     public string Password { get; set; }
 
     [JsonIgnore] public string PrismIp { get; set; }
+
+    /// <summary>
+    /// PrismIp as a URL host: an IPv6 address is put in brackets.
+    /// </summary>
+    [JsonIgnore] public string PrismHost => PrismIp.Contains(':') && !PrismIp.StartsWith("[") ? "[" + PrismIp + "]" : PrismIp;
     public string Port { get; set; }
 }

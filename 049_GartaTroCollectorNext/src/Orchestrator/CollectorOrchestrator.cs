@@ -16,16 +16,20 @@ namespace GartaTro.Collector.Next.Orchestrator
     /// </summary>
     public static class CollectorOrchestrator
     {
+        // Backslashes, double quotes and single quotes are escaped because the value is spliced
+        // into JSON text; backslashes go first so the added escapes are not doubled.
+        private static string EscapeForJson(string value) => value
+            .Replace(@"\", @"\\")
+            .Replace("\"", "\\\"")
+            .Replace("'", @"\'");
+
         private static Dictionary<string, string> LoadPlaceholderValues()
         {
             // Element 0 is the executable path, so the loop below starts at 1.
             var args = Environment.GetCommandLineArgs();
             var map = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
             foreach (System.Collections.DictionaryEntry envar in Environment.GetEnvironmentVariables())
-                map[envar.Key.ToString()] = envar.Value.ToString()
-                    .Replace(@"\", @"\\")
-                    .Replace("\"", "\\\"")
-                    .Replace("'", @"\'");
+                map[envar.Key.ToString()] = EscapeForJson(envar.Value.ToString());
             for (int x = 1; x < args.Length; x++)
             {
                 // Only arguments shaped like key=value are used; a leading '=' (pos 0) or no '='
@@ -34,13 +38,7 @@ namespace GartaTro.Collector.Next.Orchestrator
                 if (pos > 0)
                 {
                     string key = args[x].Substring(0, pos);
-                    // Backslashes, double quotes and single quotes are escaped because the value
-                    // is spliced into JSON text; backslashes go first so the added escapes are not
-                    // doubled.
-                    string val = args[x].Substring(pos + 1)
-                        .Replace(@"\", @"\\")
-                        .Replace("\"", "\\\"")
-                        .Replace("'", @"\'");
+                    string val = EscapeForJson(args[x].Substring(pos + 1));
 
                     // Arguments are read after environment variables, so a key=value argument
                     // overrides an environment variable of the same name, case-insensitively.

@@ -157,22 +157,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Sections
                 {
                     column += matchedSubColumns[i + 1].Value;
                     i++;
-                    items.Add(column.Trim());
-                    column = string.Empty;
                 }
-                else
-                {
-                    column = column.Trim();
-                    items.Add(column);
-                    column = string.Empty;
-                }
-            }
 
-            // Keeps a name still pending after the loop so it is not lost.
-            if (!string.IsNullOrEmpty(column))
-            {
-                column = column.Trim();
-                items.Add(column);
+                items.Add(column.Trim());
             }
 
             return items;

@@ -32,6 +32,11 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.SegmentBuilders
                 @"(?:(?:^(?:\s+)?-{2,}).*?$)";
 
             var tableMatch = Regex.Match(input, tableRegex);
+            if (!tableMatch.Success)
+            {
+                dataTable.Dispose();
+                return null;
+            }
             var headerTitleRow = tableMatch.Groups[1].Value;
             var headerUnderscoreRow = tableMatch.Groups[2].Value;
             var otherRows = tableMatch.Groups[3].Value;

@@ -21,7 +21,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.SegmentBuilders
                 var value = match.Groups[2].Value.Strip();
                 // A key that appears again with the same value is skipped.
                 if (!options.TryGetValue(key, out string priorValue) || priorValue != value)
-                    options.Add(key, value);
+                    options[key] = value;
             }
             
             return options;

@@ -58,10 +58,13 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.AdditionalInformation
             }
             foreach (Match rowMatch in rowMatches)
             {
-                // Cells split on any whitespace, so each cell is a single word, stripped before it
-                // is stored.
+                // Cells split on any whitespace, so each cell is a single word (words past the last
+                // column are joined into it), stripped before it is stored.
                 var rowValues = (Regex.Matches(rowMatch.Value, @"([^\s]+)")
                     .Cast<Match>().Select(x => x.Value.Strip())).ToArray();
+                if (rowValues.Length > table.Columns.Count)
+                    rowValues = rowValues.Take(table.Columns.Count - 1)
+                        .Concat(new[] { string.Join(" ", rowValues.Skip(table.Columns.Count - 1)) }).ToArray();
                 table.Rows.Add(rowValues);
             }
             return table;

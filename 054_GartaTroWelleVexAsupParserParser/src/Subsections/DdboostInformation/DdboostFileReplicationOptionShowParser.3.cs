@@ -82,10 +82,10 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DdboostInformation
 
             foreach (Match row in rowMatches)
             {
-                // Cells are not stripped here, unlike in the other parsers. A single space matched
-                // after the second word stays part of the cell value.
+                // Cells are stripped here, as in the other parsers. A single space matched
+                // after a word is removed from the cell value.
                 var rowMatch = Regex.Matches(row.Value, @"([^\s]+\s?[^\s]*)").Cast<Match>()
-                    .Select(x => x.Value).ToArray();
+                    .Select(x => x.Value.Trim()).ToArray();
 
                 // A row with more two-word cells than there are columns makes Rows.Add throw.
                 dataTable.Rows.Add(rowMatch);

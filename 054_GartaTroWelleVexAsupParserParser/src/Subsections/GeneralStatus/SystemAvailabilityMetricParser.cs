@@ -13,7 +13,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.GeneralStatus
         public override SystemAvailabilityMetric Parse()
         {
             var since = Regex.Match(ingest, @"Since\s*(.*)").Groups[1];
-            var systemAvailability = Regex.Match(ingest, @"System availability\s*(.*)", RegexOptions.None, TimeSpan.FromMilliseconds(5000)).Groups[1];
+            var systemAvailability = Regex.Match(ingest, @"System availability(?!\s+excluding)\s*(.*)", RegexOptions.None, TimeSpan.FromMilliseconds(5000)).Groups[1];
             var systemAvailabilityExcludingControlledDowntime = Regex.Match(ingest, @"System availability excluding controlled downtime\s*(.*)", RegexOptions.None, TimeSpan.FromMilliseconds(5000)).Groups[1];
             var filesystemAvailabilityExcludingControlledDowntime = Regex.Match(ingest, @"Filesystem availability excluding controlled downtime\s*(.*)").Groups[1];
             var filesystemAvailability = Regex.Match(ingest, @"Filesystem availability\s*(\d+(\.\d+)?%)", RegexOptions.None, TimeSpan.FromMilliseconds(5000)).Groups[1];

@@ -136,8 +136,8 @@ namespace GartaTro.ExcelGeneration.DataSources
 
                 if (columnType == DataType.Boolean && value != null)
                 {
-                    // Lowercased so the cell text reads "true" or "false".
-                    var textAsBoolean = ((bool) value).ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture);
+                    // Written as "1" or "0", the form a boolean cell value takes.
+                    var textAsBoolean = ((bool) value) ? "1" : "0";
                     yield return new Cell
                     {
                         DataType = (CellValues) columnType,

@@ -40,19 +40,20 @@ namespace GartaTro.GenAI.Helpers.Impl
                     // ResponseHeadersRead completes once headers arrive, so no body is downloaded
                     // just to read the status. Example: 405 to HEAD and 200 to GET gives true,
                     // while 404 to HEAD gives false with no GET.
-                    var response = await HttpClient.SendAsync(headRequest, HttpCompletionOption.ResponseHeadersRead);
-
-                    if (response.IsSuccessStatusCode) return true;
-
-                    if (response.StatusCode == HttpStatusCode.MethodNotAllowed)
+                    using (var response = await HttpClient.SendAsync(headRequest, HttpCompletionOption.ResponseHeadersRead))
                     {
-                        using (var getRequest = new HttpRequestMessage(HttpMethod.Get, url))
+                        if (response.IsSuccessStatusCode) return true;
+
+                        if (response.StatusCode == HttpStatusCode.MethodNotAllowed)
                         {
-                            response = await HttpClient.SendAsync(getRequest, HttpCompletionOption.ResponseHeadersRead);
-                            return response.IsSuccessStatusCode;
+                            using (var getRequest = new HttpRequestMessage(HttpMethod.Get, url))
+                            using (var getResponse = await HttpClient.SendAsync(getRequest, HttpCompletionOption.ResponseHeadersRead))
+                            {
+                                return getResponse.IsSuccessStatusCode;
+                            }
                         }
+                        return false;
                     }
-                    return false;
                 }
             }
             catch (Exception e)

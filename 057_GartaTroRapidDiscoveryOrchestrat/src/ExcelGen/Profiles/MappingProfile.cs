@@ -32,9 +32,9 @@ namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Profiles
                 .ForMember(dst => dst.Adpath, map => map.MapFrom(src => src.ActiveDirectoryPath))
                 .ForMember(dst => dst.CpuSockets, map => map.MapFrom(src => src.CpuInformation.Sockets > 0 ? src.CpuInformation.Sockets : (int?)null))
                 .ForMember(dst => dst.CpuCores, map => map.MapFrom(src => src.CpuInformation.CpuCores))
-                .ForMember(dst => dst.CpugHz, map => map.MapFrom(src => src.CpuInformation.CpuMhz > 0 ? Math.Round((double)src.CpuInformation.CpuMhz / (double)1000) : (double?)null))
+                .ForMember(dst => dst.CpugHz, map => map.MapFrom(src => src.CpuInformation.CpuMhz > 0 ? Round((double)src.CpuInformation.CpuMhz / (double)1000) : (double?)null))
                 .ForMember(dst => dst.CpuDescription, map => map.MapFrom(src => src.CpuInformation == null ? null : src.CpuInformation.ModelName))
-                .ForMember(dst => dst.GbProvisionedMemory, map => map.MapFrom(src => src.MemoryInformation.TotalMemory > 0 ? src.MemoryInformation.TotalMemory / Math.Pow(1024, 3) : (ulong?)null))
+                .ForMember(dst => dst.GbProvisionedMemory, map => map.MapFrom(src => src.MemoryInformation.TotalMemory > 0 ? src.MemoryInformation.TotalMemory / Math.Pow(1024, 3) : (double?)null))
                 ;
 
 

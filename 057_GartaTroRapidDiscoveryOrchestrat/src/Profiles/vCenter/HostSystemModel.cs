@@ -39,8 +39,8 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
         /// <returns>A single HostSystemRow object</returns>
         public HostSystemRow GetHostSystemDataSourceItem()
         {
-            // The CPU description falls back to empty, but the other CPU cells read CpuInfo
-            // directly. NetClockSpeedGhz is the per-core clock multiplied by the core count,
+            // The CPU description falls back to empty, and the other CPU cells fall back to zero
+            // when CpuInfo is absent. NetClockSpeedGhz is the per-core clock multiplied by the core count,
             // scaled by OneGhz and rounded to two places. The three IPv4 cells take the first
             // three addresses in order, so a host with two addresses gets an empty third cell.
             // Memory is converted from bytes to KiB without rounding.
@@ -52,18 +52,18 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                 Model = _hostSystem.Model,
                 SerialNumber = _hostSystem.SerialNumber,
 
-                CpuSocketCount = _hostSystem.CpuInfo.Packages,
-                CpuCoreCount = _hostSystem.CpuInfo.Cores,
+                CpuSocketCount = _hostSystem.CpuInfo?.Packages ?? 0,
+                CpuCoreCount = _hostSystem.CpuInfo?.Cores ?? 0,
                 CpuDescription = _hostSystem.CpuInfo?.Description ?? string.Empty,
-                CpuClockSpeedGhz = Math.Round(_hostSystem.CpuInfo.Hz / OneGhz, 2),
-                CpuThreads = _hostSystem.CpuInfo.Threads,
+                CpuClockSpeedGhz = Math.Round((_hostSystem.CpuInfo?.Hz ?? 0) / OneGhz, 2),
+                CpuThreads = _hostSystem.CpuInfo?.Threads ?? 0,
                 MemoryKib = UnitConverter.ConvertStorageSizeUnit(
                     _hostSystem.MemoryBytes,
                     StorageSizeUnit.Bytes,
                     StorageSizeUnit.KiB),
                 NicCount = _hostSystem.PhysicalNetworkAdapters?.Count ?? 0,
-                NetClockSpeedGhz = Math.Round(_hostSystem.CpuInfo.Hz *
-                    _hostSystem.CpuInfo.Cores / OneGhz, 2),
+                NetClockSpeedGhz = Math.Round((_hostSystem.CpuInfo?.Hz ?? 0) *
+                    (_hostSystem.CpuInfo?.Cores ?? 0) / OneGhz, 2),
                 Ipv4Address1 = _hostSystem.IpAddresses?.Count > 0
                     ? _hostSystem.IpAddresses[0].Ipv4Address : string.Empty,
                 Ipv4Address2 = _hostSystem.IpAddresses?.Count > 1

@@ -122,7 +122,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
             // ServerAddress exactly. It also qualifies if it has a non-blank hostname that
             // ServerAddress starts with, ignoring case, so hostname "vc01" matches server address
             // "vc01.example.local". The first qualifying machine wins.
-            return _vCenterInformation.VirtualMachines.FirstOrDefault(virtualMachine =>
+            return _vCenterInformation.VirtualMachines?.FirstOrDefault(virtualMachine =>
                 new VirtualMachineModel(virtualMachine)
                     .GetIpAddressList(true, true)
                     ?.Any(ipAddress => ipAddress == _vCenterInformation.ServerAddress) == true ||
@@ -249,7 +249,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                             ? virtualMachine.CpuCount / virtualMachine.CoresPerSocket
                             : 1,
                         CpuCores = virtualMachine.CpuCount,
-                        CpuMhz = hostSystem?.CpuInfo.Hz / 1000000,
+                        CpuMhz = hostSystem?.CpuInfo.Hz / 1000000d,
                         ModelName = hostSystem?.CpuInfo.Description
                     },
                     MemoryInformation = new RapidDiscoveryMemoryInformation
@@ -551,6 +551,9 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                         !hostSystemAllocatedDiskNames.Contains(scsiLun.CanonicalName)
                         && scsiLun.LunType == "disk"
                         && scsiLun.BlocksCount * scsiLun.BlocksSize > MinimumDiskSizeBytes).ToList();
+
+                if (localScsiLuns == null)
+                    continue;
 
                 foreach (var localScsiLun in localScsiLuns)
                 {

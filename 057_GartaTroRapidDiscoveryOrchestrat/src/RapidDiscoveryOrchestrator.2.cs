@@ -437,8 +437,8 @@ namespace GartaTro.RapidDiscovery.Orchestrator
             var devicesConcurrent = BuildDevicesConcurrentCollection(devices, source, onUpdate);
 
                 // Two progress steps per device, matching the two NextStep calls in each device
-                // scan.
-                var progressHandler = new StepProgressHandler(progress, devicesConcurrent.Count*2 + 1, _trace);
+                // scan, plus one step per worker when it finishes.
+                var progressHandler = new StepProgressHandler(progress, devicesConcurrent.Count*2 + _concurrencyLevel + 1, _trace);
 
                 try
                 {
@@ -490,22 +490,35 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                     foreach (var device in devicesConcurrent.GetConsumingEnumerable(cancellationToken))
                     {
                         bool success;
-                        if (scanType == DeviceScanType.SSH)
+                        try
                         {
-                            success = await ExecuteDeviceSshScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
+                            if (scanType == DeviceScanType.SSH)
+                            {
+                                success = await ExecuteDeviceSshScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
+                            }
+                            else
+                            {
+                                success = await ExecuteDeviceWmiScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
+                            }
                         }
-                        else
+                        catch (Exception ex)
                         {
-                            success = await ExecuteDeviceWmiScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
+                            _trace.Error(ex.Message, ex);
+                            device.Status = new RapidDiscoveryDeviceStatus(RapidDiscoveryScanStatus.ProtocolError, ex.Message);
+                            onUpdate(device);
+                            success = false;
                         }
 
-                        if (success)
+                        lock (scanResult)
                         {
-                            scanResult.SuccessResults++;
-                        }
-                        else
-                        {
-                            scanResult.FailedResults++;
+                            if (success)
+                            {
+                                scanResult.SuccessResults++;
+                            }
+                            else
+                            {
+                                scanResult.FailedResults++;
+                            }
                         }
                     }
                 }).ContinueWith(x => progressHandler.NextStepProgress());
@@ -935,48 +948,50 @@ namespace GartaTro.RapidDiscovery.Orchestrator
         {
             get
             {
-                // Built lazily on first use. Two threads that find it empty at once both fill it
-                // with the same keys and values, so the result is the same.
-                if (_statusesDictionary.Any())
+                // Built lazily on first use under a lock, so no caller sees it partly filled.
+                lock (_statusesDictionary)
                 {
+                    if (_statusesDictionary.Any())
+                    {
+                        return _statusesDictionary;
+                    }
+
+                    var none = new List<RapidDiscoveryScanStatus>()
+                    {
+                        RapidDiscoveryScanStatus.New, RapidDiscoveryScanStatus.ValidHost,
+                        RapidDiscoveryScanStatus.InvalidHost, RapidDiscoveryScanStatus.DnsLookupFailed
+                    };
+
+                    var sourceStatuses = new List<RapidDiscoveryScanStatus>()
+                    {
+                        RapidDiscoveryScanStatus.Success, RapidDiscoveryScanStatus.PartialSuccess, RapidDiscoveryScanStatus.ConnectionError,
+                        RapidDiscoveryScanStatus.Unauthorized, RapidDiscoveryScanStatus.InvalidProtocol, RapidDiscoveryScanStatus.InvalidTarget,
+                        RapidDiscoveryScanStatus.ProtocolError, RapidDiscoveryScanStatus.Timeout, RapidDiscoveryScanStatus.Cancelled,
+                    };
+
+                    // Statuses that belong to no protocol are keyed with a null source and keep their
+                    // plain text.
+                    foreach (var status in none)
+                    {
+                        _statusesDictionary[(null, status)] = RapidDiscoveryScanStatusHelper.GetStatusText(status);
+                    }
+
+                    // Protocol statuses get one entry per source with the source name formatted into
+                    // the text, so each appears as both a WMI and an SSH variant.
+                    foreach (var status in sourceStatuses)
+                    {
+                        _statusesDictionary[(WmiConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), WmiConst);
+                        _statusesDictionary[(SshConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), SshConst);
+                    }
+
                     return _statusesDictionary;
                 }
-
-                var none = new List<RapidDiscoveryScanStatus>()
-                {
-                    RapidDiscoveryScanStatus.New, RapidDiscoveryScanStatus.ValidHost,
-                    RapidDiscoveryScanStatus.InvalidHost, RapidDiscoveryScanStatus.DnsLookupFailed
-                };
-
-                var sourceStatuses = new List<RapidDiscoveryScanStatus>()
-                {
-                    RapidDiscoveryScanStatus.Success, RapidDiscoveryScanStatus.PartialSuccess, RapidDiscoveryScanStatus.ConnectionError,
-                    RapidDiscoveryScanStatus.Unauthorized, RapidDiscoveryScanStatus.InvalidProtocol, RapidDiscoveryScanStatus.InvalidTarget,
-                    RapidDiscoveryScanStatus.ProtocolError, RapidDiscoveryScanStatus.Timeout, RapidDiscoveryScanStatus.Cancelled,
-                };
-
-                // Statuses that belong to no protocol are keyed with a null source and keep their
-                // plain text.
-                foreach (var status in none)
-                {
-                    _statusesDictionary[(null, status)] = RapidDiscoveryScanStatusHelper.GetStatusText(status);
-                }
-
-                // Protocol statuses get one entry per source with the source name formatted into
-                // the text, so each appears as both a WMI and an SSH variant.
-                foreach (var status in sourceStatuses)
-                {
-                    _statusesDictionary[(WmiConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), WmiConst);
-                    _statusesDictionary[(SshConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), SshConst);
-                }
-
-                return _statusesDictionary;
             }
         }
 
         public bool Comparision(RapidDiscoveryDevice device, string state)
         {
-            return RapidDiscoveryScanStatusHelper.GetStatusText(device.Status.Status) == state;
+            return string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(device.Status.Status), device.Source) == state;
         }
 
         private static BlockingCollection<RapidDiscoveryDevice> BuildDevicesConcurrentCollection(IEnumerable<RapidDiscoveryDevice> devices, string source, Action<RapidDiscoveryDevice> onUpdate)

@@ -451,13 +451,12 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                 ServerAddress = linuxDevice.IpAddress ?? linuxDevice.HostName,
                 IgnoreServerCertificateErrors = true,
             };
-
-            var target = await _session.MakeAssetConnectionAsync(config, innerStepHandler.NextStepProgress(), cancellationToken);
             
             using (var failFastCancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
             {
                 try
                 {
+                    var target = await _session.MakeAssetConnectionAsync(config, innerStepHandler.NextStepProgress(), cancellationToken);
                     var result = await target.QueryAsync<AssetType.vSphere.Config.VCenterInformation>(new object(), innerStepHandler.NextStepProgress(), failFastCancellationTokenSource.Token);
                     var vCenterInformationModel = new Profiles.vCenter.VCenterInformationModel(result);
                     var hostSystemOperatingSystemShortName = vCenterInformationModel.TryGetVSphereTargetOperatingSystemShortName();
@@ -482,7 +481,8 @@ namespace GartaTro.RapidDiscovery.Orchestrator
         private async Task<bool> VerifyDeviceSslCertificate(RapidDiscoveryDevice device, CancellationToken cancellationToken)
         {
             var address = device.IpAddress ?? device.HostName;
-            using (var failFastCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token))
+            using (var timeoutCancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
+            using (var failFastCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, timeoutCancellationTokenSource.Token))
             {
                 try
                 {
@@ -528,7 +528,6 @@ namespace GartaTro.RapidDiscovery.Orchestrator
 
                 await Task.WhenAll(tasks);
 
-                ProcessDevicesStatusFromResult(onUpdate, scanResult, devicesConcurrent);
                 if (scanType == DeviceScanType.SSH && devices.Select(device => { return device.InventoryDataCollections.ContainsKey(SshConst) ? device.InventoryDataCollections[SshConst].Information : null; }).OfType<AssetType.Ssh.DataModel.SshInformation>().Any(information => information.KubernetesInformation != null))
                 {
                     _session.Telemetry.AddEvent("GenericCollectionStats", "A Rapid discovery SSH kubernetes scan has completed successfully.");
@@ -540,6 +539,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
             }
             finally
             {
+                ProcessDevicesStatusFromResult(onUpdate, scanResult, devicesConcurrent);
                 progressHandler.Complete();
             }
 
@@ -550,7 +550,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
         {
             foreach (var device in devicesConcurrent.GetConsumingEnumerable())
             {
-                if (device.Status.Status.HasFlag(RapidDiscoveryScanStatus.Intermediate))
+                if ((device.Status.Status & RapidDiscoveryScanStatus.Intermediate) != 0)
                 {
                     device.Status = new RapidDiscoveryDeviceStatus(RapidDiscoveryScanStatus.Cancelled, string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(RapidDiscoveryScanStatus.Cancelled), device.Source));
                     onUpdate.Invoke(device);
@@ -563,14 +563,14 @@ namespace GartaTro.RapidDiscovery.Orchestrator
             RemoteCredential[] credentials, CancellationToken cancellationToken)
         {
             var tasks = new Task[_concurrencyLevel];
-            uint hostSuccessCount = 0;
-            uint vmSuccessCount = 0;
             for (var i = 0; i < _concurrencyLevel; i++)
             {
                 tasks[i] = Task.Run(async () =>
                 {
                     foreach (var device in devicesConcurrent.GetConsumingEnumerable(cancellationToken))
                     {
+                        uint hostSuccessCount = 0;
+                        uint vmSuccessCount = 0;
                         bool deviceResult = false;
                         switch (scanType)
                         {
@@ -591,18 +591,21 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                                 throw new ArgumentException($"scan type '{scanType}' is not supported");
                         }
 
-                        if (deviceResult)
+                        lock (_lock)
                         {
-                            scanResult.SuccessResults++;
-                            scanResult.HostSuccessCount += hostSuccessCount;
-                            scanResult.VirtualMachineSuccessCount += vmSuccessCount;
-                        }
-                        else
-                        {
-                            scanResult.FailedResults++;
+                            if (deviceResult)
+                            {
+                                scanResult.SuccessResults++;
+                                scanResult.HostSuccessCount += hostSuccessCount;
+                                scanResult.VirtualMachineSuccessCount += vmSuccessCount;
+                            }
+                            else
+                            {
+                                scanResult.FailedResults++;
+                            }
                         }
                     }
-                }, cancellationToken).ContinueWith(task => { progressHandler.NextStepProgress(); }, cancellationToken);
+                }, cancellationToken).ContinueWith(task => { progressHandler.NextStepProgress(); return task; }, CancellationToken.None).Unwrap();
             }
 
             return tasks;
@@ -680,6 +683,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                     device.ScanTimeStamp = DateTime.UtcNow;
 
                     (bool wasAdded, RapidDiscoveryDevice deviceItem) = AddDevice(device);
+                    deviceItem.AddOrReplaceInventoryDataCollection(device.Source, deviceItem.Status.Status, data);
                     if (wasAdded)
                     {
                         onUpdate.Invoke(device);
@@ -691,7 +695,6 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                         device.Status.Status = RapidDiscoveryScanStatus.None;
                         onUpdate.Invoke(device);
                     }
-                    device.AddOrReplaceInventoryDataCollection(device.Source, device.Status.Status, data);
                     return true;
                 }
             }
@@ -883,6 +886,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
 
 
                     (bool wasAdded, RapidDiscoveryDevice deviceItem) = AddDevice(device);
+                    deviceItem.AddOrReplaceInventoryDataCollection(device.Source, deviceItem.Status.Status, data);
                     if (wasAdded)
                     {
                         onUpdate.Invoke(device);
@@ -896,7 +900,6 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                         onUpdate.Invoke(device);
                     }
 
-                    device.AddOrReplaceInventoryDataCollection(device.Source, device.Status.Status, data);
                     Trace.Debug($"Successful collection on device {device.IpAddress}...");
                     return true;
                 }
@@ -949,7 +952,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                 if (vCenterApplianceVm == null)
                 {
                     // The case where the vCenter appliance is not located on the HostSystem (and instead at the vSphere datacenter level)
-                    var appliance = vCenterInformation.HostSystems?.First();
+                    var appliance = vCenterInformation.HostSystems?.FirstOrDefault();
                     device.HostName = appliance?.NetworkHostname;
                     device.SerialNumber = appliance?.SerialNumber;
                 }
@@ -979,6 +982,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                 device.ScanTimeStamp = DateTime.UtcNow;
 
                 (var wasAdded, RapidDiscoveryDevice deviceItem) = AddDevice(device);
+                deviceItem.AddOrReplaceInventoryDataCollection(device.Source, deviceItem.Status.Status, vCenterInformation);
                 if (wasAdded)
                 {
                     onUpdate.Invoke(device);
@@ -990,7 +994,6 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                     device.Status.Status = RapidDiscoveryScanStatus.None;
                     onUpdate.Invoke(device);
                 }
-                device.AddOrReplaceInventoryDataCollection(device.Source, device.Status.Status, vCenterInformation);
 
                 // Create additional devices for each discovered target
                 foreach (RapidDiscoveryDevice newDevice in vCenterInformationModel.GenerateRapidDiscoveryDevices(device, true))

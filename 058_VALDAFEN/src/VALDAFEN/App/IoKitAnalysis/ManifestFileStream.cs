@@ -153,13 +153,12 @@ namespace VALDAFEN.App.IoKitAnalysis
             return Task.Run(() =>
             {
                 byte[] buf = new byte[bufferSize];
-                // ignore boundary condition that file is longer by a multiple of buffer length
-                // There would need to a call to the stream to determine when the next file
-                // would start. MemoryStreams don't define length by default.
+                // read no more than the bytes remaining in this file so the next file's data
+                // stays in the stream. MemoryStreams don't define length by default.
                 var remainingBytes = _length;
                 while (remainingBytes > 0)
                 {
-                    var bytesRead = _stream.Read(buf, 0, buf.Length);
+                    var bytesRead = _stream.Read(buf, 0, (int) Math.Min(buf.Length, remainingBytes));
                     if (bytesRead <= 0)
                     {
                         break; // no more stuff -- broken stream file

@@ -223,7 +223,7 @@ namespace VALDAFEN.App.IoKitAnalysis
         {
             return
                 new string((from ch in manifestFilename
-                            select invalidFileNameChars.Contains(ch) ? Convert.ToChar(invalidFileNameChars.IndexOf(ch) + 'A') : ch)
+                            select invalidFileNameChars.Contains(ch) ? Convert.ToChar(invalidFileNameChars.IndexOf(ch) % 26 + 'A') : ch)
                            .ToArray());
         }
 

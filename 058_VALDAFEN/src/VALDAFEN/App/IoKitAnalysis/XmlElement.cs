@@ -386,6 +386,7 @@ namespace VALDAFEN.App.IoKitAnalysis
 
                 // Read until = on the first attribute until we've read the whole
                 // attribute name.
+                bool nameEnded = false;
                 while (true)
                 {
                     ++chCount;
@@ -402,11 +403,30 @@ namespace VALDAFEN.App.IoKitAnalysis
                         break;
                     }
 
+                    // Whitespace ends the attribute name; only = may follow it.
+                    if (char.IsWhiteSpace((char)nonLetterCh))
+                    {
+                        nameEnded = true;
+                        continue;
+                    }
+
+                    if (nameEnded || (char)nonLetterCh == '>' || (char)nonLetterCh == '/' || (char)nonLetterCh == '<')
+                    {
+                        throw new IokitReaderException($"Xml parsing error.  Unexpected character line: {reader.LineNumber}. {reader.ReadFullCurrentLine()}");
+                    }
+
                     attributeName.Append((char)nonLetterCh);
                 }
 
                 // Validate to ensure we have got a " to begin the attribute value.
-                if ((char)reader.Read() != '\"')
+                int quoteCh;
+                do
+                {
+                    quoteCh = reader.Read();
+                }
+                while (quoteCh >= 0 && char.IsWhiteSpace((char)quoteCh));
+
+                if (quoteCh < 0 || (char)quoteCh != '\"')
                 {
                     throw new IokitReaderException($"Xml parsing error.  Unexpected character line: {reader.LineNumber}. {reader.ReadFullCurrentLine()}");
                 }

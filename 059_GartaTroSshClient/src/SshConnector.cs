@@ -65,7 +65,7 @@ public class SshConnector : ISshConnector
 
             // Only the text is sent. Reading Command on a decorator builds the full elevated shell
             // line at this point.
-            var sshCommand = _sshClient.CreateCommand(command.Command);
+            using var sshCommand = _sshClient.CreateCommand(command.Command);
             if (command.TimeoutSeconds > 0)
                 sshCommand.CommandTimeout = TimeSpan.FromSeconds(command.TimeoutSeconds);
 

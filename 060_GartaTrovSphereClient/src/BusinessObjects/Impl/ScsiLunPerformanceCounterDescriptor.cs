@@ -15,7 +15,7 @@ namespace GartaTro.vSphere.Client.BusinessObjects.Impl
             "disk.read.average",
             "disk.write.average",
             "disk.outstandingIOs.average",
-            "disk.maxTotalLatency.average",
+            "disk.maxTotalLatency.latest",
         };
     }
 }

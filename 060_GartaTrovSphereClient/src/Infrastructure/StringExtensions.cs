@@ -70,6 +70,6 @@ public static class StringExtensions
             rightString = Regex.Replace(right, @"[^a-zA-Z0-9]", String.Empty, RegexOptions.None, TimeSpan.FromSeconds(DefaultRegexTimeoutSeconds));
         }
 
-        return leftString.IndexOf(rightString, stringComparison) >= 0;
+        return leftString.StartsWith(rightString, stringComparison);
     }
 }

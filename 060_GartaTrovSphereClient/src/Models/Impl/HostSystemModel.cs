@@ -157,7 +157,7 @@ public class HostSystemModel : IHostSystemModel
                 // The skipped host is left out of the result and counted, so the summary logs
                 // after the loop can report it.
                 _logger.LogWarning("Config object not found for Host Entity: {HostName}. Config Status: {ConfigStatus}. Ignoring this host.", 
-                    hostSystemManagedEntity["name"], hostSystemManagedEntity["configStatus"]);
+                    hostSystemManagedEntity.GetValueOrDefault("name"), hostSystemManagedEntity.GetValueOrDefault("configStatus"));
                 skippedCount++;
                 continue;
             }

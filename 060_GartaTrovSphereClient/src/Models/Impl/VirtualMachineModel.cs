@@ -47,8 +47,8 @@ namespace GartaTro.vSphere.Client.Models.Impl
 
         /// <summary>
         /// Asks for every virtual machine the session can reach; the property list must hold every
-        /// key Translate reads, since config, summary, guest, runtime and layoutEx are read by
-        /// indexer and a missing one throws.
+        /// key Translate reads, since summary, guest and runtime are read by indexer and a missing
+        /// one throws.
         /// </summary>
         public async Task<List<VirtualMachine>> GetList(ClientSession session)
         {
@@ -96,11 +96,19 @@ namespace GartaTro.vSphere.Client.Models.Impl
 
             foreach (var dictionary in virtualMachineManagedEntities)
             {
-                var config = (VirtualMachineConfigInfo)dictionary["config"];
+                var config = (VirtualMachineConfigInfo)dictionary.GetValueOrDefault("config");
                 var summary = (VirtualMachineSummary)dictionary["summary"];
                 var guest = (GuestInfo)dictionary["guest"]; 
                 var runtime = (VirtualMachineRuntimeInfo)dictionary["runtime"];
-                var layoutEx = (VirtualMachineFileLayoutEx)dictionary["layoutEx"];
+                var layoutEx = (VirtualMachineFileLayoutEx)dictionary.GetValueOrDefault("layoutEx");
+
+                // An inaccessible or orphaned machine can come without config; it is skipped, as
+                // hosts without config are, instead of failing the whole batch.
+                if (config == null)
+                {
+                    _logger.LogWarning("Config object not found for Virtual Machine: {VMId}. Ignoring this machine.", summary.vm?.Value);
+                    continue;
+                }
 
                 var virtualMachine = _translator.Translate(config, summary, guest, runtime);
                 // Disk figures need both the hardware device list from config and the file layout,
@@ -151,13 +159,18 @@ namespace GartaTro.vSphere.Client.Models.Impl
         {
             // Only virtual disk devices are kept, in the order of the device array; controllers
             // and other devices are skipped.
+            if (config?.hardware?.device == null)
+            {
+                return new List<Disk>();
+            }
+
             var virtualDisks = config.hardware.device.
                 Where(virtualDevice => virtualDevice is VirtualDisk).
                 Cast<VirtualDisk>().
                 ToList();
 
-            var layoutExFiles = layoutEx.file;
-            var layoutExDisks = layoutEx.disk;
+            var layoutExFiles = layoutEx?.file;
+            var layoutExDisks = layoutEx?.disk;
             // A disk carries only its controller key, so this map is needed to turn it into a bus
             // number for the instance id.
             var controllerKeyToBusNumber = BuildControllerKeyToBusNumberMapping(config);

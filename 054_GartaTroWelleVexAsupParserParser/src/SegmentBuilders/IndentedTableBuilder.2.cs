@@ -19,6 +19,12 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.SegmentBuilders
 
             var tableMatch = Regex.Match(input,
                 @"(?ms)(\A.+)((?:^(?:\s+)?-{2,}).*?$)\n(.*)(?:(?:^(?:\s+)?-{2,}).*?$)");
+            if (!tableMatch.Success)
+            {
+                table.Dispose();
+
+                return null;
+            }
             var headers = tableMatch.Groups[1].Value;
             var ruleRow = tableMatch.Groups[2].Value;
             var bodyRows = tableMatch.Groups[3].Value;

@@ -18,11 +18,11 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.SegmentBuilders
                 var key = m.Groups[1].Value.Strip();
                 var value = m.Groups[2].Value.Strip();
 
-                // If a key repeats with a different value, Add throws. If it repeats with the same
-                // value, the entry is skipped.
+                // If a key repeats with a different value, the later value wins. If it repeats with
+                // the same value, the entry is skipped.
                 if (!properties.TryGetValue(key, out string prevValue) || prevValue != value)
                 {
-                    properties.Add(key, value);
+                    properties[key] = value;
                 }
             }
 

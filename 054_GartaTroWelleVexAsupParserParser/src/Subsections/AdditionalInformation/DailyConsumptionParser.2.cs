@@ -66,12 +66,17 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.AdditionalInformation
             
             foreach (Match match in rowMatches)
             {
-                // Cells split on every whitespace run. A value that contains a space shifts the
-                // cells after it out of their columns.
+                // Cells split on every whitespace run. Words past the last column are joined into
+                // it, so a value that contains a space shifts the cells after it.
                 var cells = Regex.Matches(match.Value, @"([^\s]+)")
                     .Cast<Match>()
                     .Select(x => x.Value.Strip())
                     .ToArray();
+                if (cells.Length > table.Columns.Count)
+                {
+                    cells = cells.Take(table.Columns.Count - 1)
+                        .Concat(new[] { string.Join(" ", cells.Skip(table.Columns.Count - 1)) }).ToArray();
+                }
             
                 table.Rows.Add(cells);
             }

@@ -80,10 +80,10 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DdboostInformation
             }
             foreach (Match rowMatch in rowMatches)
             {
-                // Cells are words joined by single spaces and are split at two or more spaces. One
-                // trailing space stays on the value, so 'on   yes' yields 'on ' and 'yes'.
+                // Cells are words joined by single spaces and are split at two or more spaces. The
+                // trailing space a cell catches is trimmed, so 'on   yes' yields 'on' and 'yes'.
                 // Rows.Add throws when a row has more cells than columns.
-                var rowValues = (Regex.Matches(rowMatch.Value, @"[^\s]+(?:\s[^\s]+)*(?:\s)?").Cast<Match>().Select(r => r.Value)).ToArray();
+                var rowValues = (Regex.Matches(rowMatch.Value, @"[^\s]+(?:\s[^\s]+)*(?:\s)?").Cast<Match>().Select(r => r.Value.Trim())).ToArray();
                 table.Rows.Add(rowValues);
             }
             return table;

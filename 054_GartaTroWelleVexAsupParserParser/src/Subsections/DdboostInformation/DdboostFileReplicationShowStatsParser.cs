@@ -141,7 +141,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DdboostInformation
             }
             foreach (Match rowMatch in rowMatches)
             {
-                // Unlike the option tables, each cell goes through Strip before it is stored.
+                // As in the option tables, each cell goes through Strip before it is stored.
                 var rowValues = (Regex.Matches(rowMatch.ToString(), @"[^\s]+(?:\s[^\s]+)*(?:\s)?").Cast<Match>().Select(x => x.Value.Strip())).ToArray();
                 table.Rows.Add(rowValues);
             }

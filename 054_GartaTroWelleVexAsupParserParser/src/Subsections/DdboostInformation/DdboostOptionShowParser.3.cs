@@ -72,9 +72,9 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DdboostInformation
 
             foreach (Match match in rowMatches)
             {
-                 // Cell values keep any single trailing space; they are not stripped.
+                 // Cell values are trimmed, so a single trailing space is not kept.
                  var rowValue = Regex.Matches(match.Value, @"([^\s]+\s?[^\s]*)").Cast<Match>()
-                    .Select(x => x.Value).ToArray();
+                    .Select(x => x.Value.Trim()).ToArray();
 
                 // Extra cells beyond the header's column count make Rows.Add throw.
                 dataTable.Rows.Add(rowValue);

@@ -100,7 +100,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DdboostInformation
             foreach (Match rowMatch in rowMatches)
             {
                 var rowValues = (Regex.Matches(rowMatch.Value, @"[^\s]+(?:\s[^\s]+)*(?:\s)?")
-                    .Cast<Match>().Select(x => x.Value)).ToArray();
+                    .Cast<Match>().Select(x => x.Value.Strip())).ToArray();
 
                 table.Rows.Add(rowValues);
             }

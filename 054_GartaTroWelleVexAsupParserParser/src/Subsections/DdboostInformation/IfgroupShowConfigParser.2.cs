@@ -96,7 +96,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DdboostInformation
                 // columns, Rows.Add throws.
                 var cells = Regex.Matches(match.Value, @"([^\s]+\s?[^\s]*)")
                     .Cast<Match>()
-                    .Select(x => x.Value)
+                    .Select(x => x.Value.Trim())
                     .ToArray();
             
                 table.Rows.Add(cells);

@@ -6,7 +6,7 @@ namespace GartaTro.WelleVex.AsupParser.Core.Patterns.Subsections.GeneralStatus
     public static class SystemAvailabilityMetricPattern
     {
         public const string Since  = @"Since\s*(.*)";
-        public const string SystemAvailability = @"System availability\s*(.*)";
+        public const string SystemAvailability = @"System availability(?!\s+excluding)\s*(.*)";
         public const string SystemAvailabilityExcludingControlledDowntime = @"System availability excluding controlled downtime\s*(.*)";
         public const string FilesystemAvailabilityExcludingControlledDowntime = @"Filesystem availability excluding controlled downtime\s*(.*)";
         /// <summary>

@@ -63,8 +63,8 @@ namespace GartaTro.ExcelGeneration.Tests
             var servers = Part("Servers");
             var tableRows = servers.Worksheet.Descendants<Row>().Select(r => r.Elements<Cell>().ToList()).ToList();
             Assert.Equal(new[] { "Name", "Cores", "Seen", "Virtual" }, tableRows[0].Select(c => c.CellValue.Text));
-            Assert.Equal(new[] { "web1", "1200", "44986.5", "true" }, tableRows[1].Select(c => c.CellValue.Text));
-            Assert.Equal(new[] { "db1", "8", "44987", "false" }, tableRows[2].Select(c => c.CellValue.Text));
+            Assert.Equal(new[] { "web1", "1200", "44986.5", "1" }, tableRows[1].Select(c => c.CellValue.Text));
+            Assert.Equal(new[] { "db1", "8", "44987", "0" }, tableRows[2].Select(c => c.CellValue.Text));
             Assert.Equal(new[] { CellValues.String, CellValues.Number, CellValues.Number, CellValues.Boolean }, tableRows[1].Select(c => c.DataType.Value));
             Assert.Equal(new uint[] { 0, 16, 6, 0 }, tableRows[1].Select(c => c.StyleIndex.Value));
             var table = servers.TableDefinitionParts.Single().Table;

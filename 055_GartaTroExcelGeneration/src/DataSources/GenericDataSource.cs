@@ -160,11 +160,11 @@ namespace GartaTro.ExcelGeneration.DataSources
                     continue;
                 }
 
-                // Booleans are written in lowercase invariant form, true or false, with the
-                // Boolean cell type; the value must be a bool or the cast throws.
+                // Booleans are written as 1 or 0, the form a Boolean cell value takes; the value
+                // must be a bool or the cast throws.
                 if (type == DataType.Boolean && value != null)
                 {
-                    text = ((bool) value).ToString(CultureInfo.InvariantCulture).ToLower(CultureInfo.InvariantCulture);
+                    text = ((bool) value) ? "1" : "0";
                     yield return new Cell
                     {
                         DataType = (CellValues)type,

@@ -92,6 +92,30 @@ namespace GartaTro.WelleVex.AsupParser.Tests
             Assert.Equal(new[] { "Throughput MB/s Read /Write", "Throughput MB/s Total" }, columns);
         }
 
+        [Fact]
+        public void Parse_RepeatedKeyAndSpacedDailyConsumptionCell_DoNotFailTheParse()
+        {
+            var result = new Parser(Asup(extra: string.Join("\n", "",
+                "",
+                "==========ADDITIONAL INFORMATION==========",
+                "--- daily consumption ---",
+                "------------------------",
+                "Date        Used   Note",
+                "------------------------",
+                "2024/01/01  100    none",
+                "2024/01/02  120    after cleaning",
+                "",
+                "2 days",
+                "",
+                "",
+                "End")).Replace("MODEL_NO=M100", "MODEL_NO=M100\nMODEL_NO=M200")).Parse();
+
+            Assert.True(result.IsParsed, result.ParserFailedException?.ToString());
+            Assert.Equal("M200", result.Asup.GeneralInfo.Properties["MODEL_NO"]);
+            var days = result.Asup.AdditionalInformation.DailyConsumption.Table;
+            Assert.Equal(new[] { "2024/01/02", "120", "after cleaning" }, days.Rows[1].ItemArray);
+        }
+
         [Theory]
         [InlineData("truncated", typeof(TruncatedAsupException))]
         [InlineData("version", typeof(VersionNotSupportedException))]

@@ -116,6 +116,28 @@ namespace GartaTro.WelleVex.AsupParser.Tests
             Assert.Equal(new[] { "2024/01/02", "120", "after cleaning" }, days.Rows[1].ItemArray);
         }
 
+        [Fact]
+        public void Parse_ReadsSystemAvailabilityListedAfterTheExcludingLine()
+        {
+            var result = new Parser(Asup(extra: string.Join("\n", "",
+                "",
+                "==========GENERAL STATUS==========",
+                "System Availability Metric",
+                "--------------------------",
+                "Since Mon Jan  1 00:00:00 2024",
+                "System availability excluding controlled downtime   100.00%",
+                "System availability                                 99.90%",
+                "",
+                "End"))).Parse();
+
+            Assert.True(result.IsParsed, result.ParserFailedException?.ToString());
+            var status = result.Asup.GeneralStatus;
+            Assert.Equal("99.90%", status.SystemAvailabilityMetric.SystemAvailability);
+            Assert.Equal("100.00%", status.SystemAvailabilityMetric.SystemAvailabilityExcludingControlledDowntime);
+            // No NVRAM batteries listed: no table, rather than one without columns.
+            Assert.Null(status.NvramStatus.NvramBatteries);
+        }
+
         [Theory]
         [InlineData("truncated", typeof(TruncatedAsupException))]
         [InlineData("version", typeof(VersionNotSupportedException))]

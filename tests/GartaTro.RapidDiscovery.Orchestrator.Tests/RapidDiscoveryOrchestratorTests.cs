@@ -143,6 +143,23 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Tests
         }
 
         [Fact]
+        public async Task SshScan_CancelledWhileScanning_EndsAndMarksTheDevicesLeftCancelled()
+        {
+            // One more device than the orchestrator's ten workers, so one is still queued at the cancel.
+            var devices = new List<RapidDiscoveryDevice>();
+            for (var i = 0; i < 11; i++)
+                devices.Add(await Approve(new RapidDiscoveryDevice { IpAddress = $"127.0.0.{60 + i}" }));
+            var group = await CredentialGroup("SSH", "reader", "secret");
+            using var cancel = new CancellationTokenSource();
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => _orchestrator.DoSshScan(devices.Select(d => d.Id), new[] { group },
+                d => { if (d.Status.Status == RapidDiscoveryScanStatus.Connecting) cancel.Cancel(); }, null, cancel.Token));
+
+            Assert.DoesNotContain(devices, d => (d.Status.Status & RapidDiscoveryScanStatus.Intermediate) != 0);
+            Assert.Contains(devices, d => d.Status.Status == RapidDiscoveryScanStatus.Cancelled);
+        }
+
+        [Fact]
         public async Task SshScan_WithAWrongPassword_MarksTheDeviceUnauthorized()
         {
             var device = await Approve(new RapidDiscoveryDevice { IpAddress = StandIn.Setting("GARTATRO_SSH_HOST"), OperatingSystemCategory = "Linux" });

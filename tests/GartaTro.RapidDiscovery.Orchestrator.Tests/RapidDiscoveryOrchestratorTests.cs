@@ -196,6 +196,21 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Tests
         }
 
         [Fact]
+        public async Task VCenterScan_MergedIntoTheDeviceWithItsHostName_KeepsTheGatheredData()
+        {
+            using var vCenter = StandIn.StartVCenter();
+            // Listed before by name only: the name the stand-in's first host gives, which the scan takes.
+            await _orchestrator.ProcessDiscoveryScanResult(new[] { new RapidDiscoveryDevice { HostName = "localhost" } }, null, CancellationToken.None);
+            var device = await Approve(new RapidDiscoveryDevice { IpAddress = vCenter.Address, OperatingSystemCategory = "Linux" });
+
+            await _orchestrator.DoVCenterScan(new[] { device.Id }, new[] { await CredentialGroup("vCenter", StandIn.VCenterUser, StandIn.VCenterPassword) }, Update, null, CancellationToken.None);
+
+            var kept = _orchestrator.GetDevices().Single(d => d.IsVirtualMachine != true);
+            Assert.Equal((vCenter.Address, "localhost"), (kept.IpAddress, kept.HostName));
+            Assert.IsType<GartaTro.AssetType.vSphere.Config.VCenterInformation>(kept.InventoryDataCollections["vCenter"].Information);
+        }
+
+        [Fact]
         public async Task ImportDevices_ConvertsTheLegacyFormat_AndAnExportImportsAgain()
         {
             var imported = await _orchestrator.ImportDevices(Fixture("legacy-devices.json"), null, CancellationToken.None);

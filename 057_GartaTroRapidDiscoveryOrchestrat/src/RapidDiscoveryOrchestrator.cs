@@ -518,7 +518,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
             var scanResult = new RapidDiscoveryScanResult { SuccessResults = 0, FailedResults = 0, };
             cancellationToken.ThrowIfCancellationRequested();
             var devicesConcurrent = BuildDevicesConcurrentCollection(devices, sourceText, onUpdate);
-            var progressHandler = new StepProgressHandler(progress, devicesConcurrent.Count * 2 + 1, _trace);
+            var progressHandler = new StepProgressHandler(progress, devicesConcurrent.Count * 2 + _concurrencyLevel + 1, _trace);
 
             try
             {

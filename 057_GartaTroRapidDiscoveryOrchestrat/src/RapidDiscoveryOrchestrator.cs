@@ -1218,45 +1218,48 @@ namespace GartaTro.RapidDiscovery.Orchestrator
         {
             get
             {
-                if (_statusesDictionary.Any())
+                lock (_statusesDictionary)
                 {
+                    if (_statusesDictionary.Any())
+                    {
+                        return _statusesDictionary;
+                    }
+
+                    var generalStatuses = new List<RapidDiscoveryScanStatus>()
+                    {
+                        RapidDiscoveryScanStatus.New,
+                        RapidDiscoveryScanStatus.ValidHost,
+                        RapidDiscoveryScanStatus.InvalidHost,
+                        RapidDiscoveryScanStatus.DnsLookupFailed
+                    };
+
+                    var scanStatuses = new List<RapidDiscoveryScanStatus>()
+                    {
+                        RapidDiscoveryScanStatus.Success,
+                        RapidDiscoveryScanStatus.PartialSuccess,
+                        RapidDiscoveryScanStatus.ConnectionError,
+                        RapidDiscoveryScanStatus.Unauthorized,
+                        RapidDiscoveryScanStatus.InvalidProtocol,
+                        RapidDiscoveryScanStatus.InvalidTarget,
+                        RapidDiscoveryScanStatus.ProtocolError,
+                        RapidDiscoveryScanStatus.Timeout,
+                        RapidDiscoveryScanStatus.Cancelled,
+                    };
+
+                    foreach (var generalStatus in generalStatuses)
+                    {
+                        _statusesDictionary[(null, generalStatus)] = RapidDiscoveryScanStatusHelper.GetStatusText(generalStatus);
+                    }
+
+                    foreach (var status in scanStatuses)
+                    {
+                        _statusesDictionary[(WmiConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), WmiConst);
+                        _statusesDictionary[(SshConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), SshConst);
+                        _statusesDictionary[(VCenterConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), VCenterConst);
+                    }
+
                     return _statusesDictionary;
                 }
-
-                var generalStatuses = new List<RapidDiscoveryScanStatus>()
-                {
-                    RapidDiscoveryScanStatus.New,
-                    RapidDiscoveryScanStatus.ValidHost,
-                    RapidDiscoveryScanStatus.InvalidHost,
-                    RapidDiscoveryScanStatus.DnsLookupFailed
-                };
-
-                var scanStatuses = new List<RapidDiscoveryScanStatus>()
-                {
-                    RapidDiscoveryScanStatus.Success,
-                    RapidDiscoveryScanStatus.PartialSuccess,
-                    RapidDiscoveryScanStatus.ConnectionError,
-                    RapidDiscoveryScanStatus.Unauthorized,
-                    RapidDiscoveryScanStatus.InvalidProtocol,
-                    RapidDiscoveryScanStatus.InvalidTarget,
-                    RapidDiscoveryScanStatus.ProtocolError,
-                    RapidDiscoveryScanStatus.Timeout,
-                    RapidDiscoveryScanStatus.Cancelled,
-                };
-
-                foreach (var generalStatus in generalStatuses)
-                {
-                    _statusesDictionary[(null, generalStatus)] = RapidDiscoveryScanStatusHelper.GetStatusText(generalStatus);
-                }
-
-                foreach (var status in scanStatuses)
-                {
-                    _statusesDictionary[(WmiConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), WmiConst);
-                    _statusesDictionary[(SshConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), SshConst);
-                    _statusesDictionary[(VCenterConst, status)] = string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(status), VCenterConst);
-                }
-
-                return _statusesDictionary;
             }
         }
 

@@ -1265,7 +1265,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
 
         public bool Comparision(RapidDiscoveryDevice device, string state)
         {
-            return RapidDiscoveryScanStatusHelper.GetStatusText(device.Status.Status) == state;
+            return string.Format(RapidDiscoveryScanStatusHelper.GetStatusText(device.Status.Status), device.Source) == state;
         }
 
         private static BlockingCollection<RapidDiscoveryDevice> BuildDevicesConcurrentCollection(IEnumerable<RapidDiscoveryDevice> devices, string source, Action<RapidDiscoveryDevice> onUpdate)

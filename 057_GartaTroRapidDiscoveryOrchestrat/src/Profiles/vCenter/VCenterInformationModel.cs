@@ -191,10 +191,10 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                     IsVirtualMachine = false,
                     CpuInformation = new RapidDiscoveryCpuInformation
                     {
-                        Sockets = hostSystem.CpuInfo.Packages,
-                        CpuCores = hostSystem.CpuInfo.Cores,
-                        CpuMhz = hostSystem.CpuInfo.Hz / 1000000d,
-                        ModelName = hostSystem.CpuInfo.Description
+                        Sockets = hostSystem.CpuInfo?.Packages,
+                        CpuCores = hostSystem.CpuInfo?.Cores,
+                        CpuMhz = hostSystem.CpuInfo?.Hz / 1000000d,
+                        ModelName = hostSystem.CpuInfo?.Description
                     },
                     MemoryInformation = new RapidDiscoveryMemoryInformation { TotalMemory = (ulong)hostSystem.MemoryBytes }
                 };
@@ -249,8 +249,8 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                             ? virtualMachine.CpuCount / virtualMachine.CoresPerSocket
                             : 1,
                         CpuCores = virtualMachine.CpuCount,
-                        CpuMhz = hostSystem?.CpuInfo.Hz / 1000000d,
-                        ModelName = hostSystem?.CpuInfo.Description
+                        CpuMhz = hostSystem?.CpuInfo?.Hz / 1000000d,
+                        ModelName = hostSystem?.CpuInfo?.Description
                     },
                     MemoryInformation = new RapidDiscoveryMemoryInformation
                     {

@@ -136,7 +136,7 @@ namespace VALDAFEN.App.IoKitAnalysis
                         {
                             // No choice but to read all the remaining data.
                             byte[] readBuf = new byte[8192];
-                            long remainingBytes = manifestFile.length;
+                            long remainingBytes = manifestFile.length - manifestStream.Position;
 
                             while (remainingBytes > 0)
                             {
@@ -269,7 +269,7 @@ namespace VALDAFEN.App.IoKitAnalysis
                         {
                             // No choice but to read all the remaining data.
                             byte[] readBuf = new byte[8192];
-                            long remainingBytes = manifestFile.length;
+                            long remainingBytes = manifestFile.length - manifestStream.Position;
 
                             while (remainingBytes > 0)
                             {

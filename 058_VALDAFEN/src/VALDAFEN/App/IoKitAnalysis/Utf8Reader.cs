@@ -140,12 +140,16 @@ namespace VALDAFEN.App.IoKitAnalysis
                 return ch;
             }
 
+            if (ch == '\n')
+            {
+                _lineNumber++;
+            }
+
             if (KeepCurrentLineFlag)
             {
                 if ((char)ch == '\n')
                 {
                     _line.Clear();
-                    _lineNumber++;
                 }
                 else if (ch > 0xFFFF && ch <= 0x10FFFF)
                 {
@@ -166,7 +170,7 @@ namespace VALDAFEN.App.IoKitAnalysis
         /// in the storage StringBuilder, that is done in Read() which may call this
         /// function multiple times per character.
         /// </summary>
-        /// <returns>The full UTF-8 character read from the stream. Negative one at EOF.</returns>
+        /// <returns>The full UTF-8 character read from the stream. Negative one at EOF, U+FFFD for an invalid lead byte.</returns>
         private int ReadCharacter()
         {
             int b = UnderlyingStream.ReadByte();
@@ -238,7 +242,7 @@ namespace VALDAFEN.App.IoKitAnalysis
                        (b3 & 0x3f);
             }
 
-            return -1;
+            return 0xFFFD;
         }
     }
 }

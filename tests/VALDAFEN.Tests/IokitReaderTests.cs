@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -44,10 +45,29 @@ namespace VALDAFEN.Tests
             Assert.Equal(new[] { second, third }, callback.Files);
         }
 
+        [Fact]
+        public void Iokit1HeaderWithSpacesAroundEqualsAndAStrayByteInThePayloadIsReadWhole()
+        {
+            var payload = new MemoryStream();
+            using (var zlib = new ZLibStream(payload, CompressionLevel.Optimal, true))
+            {
+                // 0x92 is an apostrophe of another code page, a lone continuation byte in UTF-8.
+                zlib.Write(Encoding.Latin1.GetBytes("<host name=\"O\u0092Brien\"/>\n<host name=\"b\"/>\n"));
+            }
+            var header = "<?xml version = \"1.0\" ?>\n<plog version=\"1.5\" collector=\"c\" collectorVersion=\"1\" localStart=\"0\" localEnd=\"0\">\0";
+            var file = new MemoryStream(Encoding.ASCII.GetBytes(header).Concat(payload.ToArray()).ToArray());
+
+            var callback = new Callback();
+            new IokitReader(new ConsoleLog(null), callback, file).Parse();
+
+            Assert.Equal(new[] { "O\uFFFDBrien", "b" }, callback.Names);
+        }
+
         private class Callback : IIokitReaderCallback
         {
             public string Key;
             public readonly List<byte[]> Files = new List<byte[]>();
+            public readonly List<string> Names = new List<string>();
 
             public bool OnValidateCollectorId(string collectorId, out string privateRsaKey)
             {
@@ -59,7 +79,11 @@ namespace VALDAFEN.Tests
 
             public void OnIokitPlogHeaderV2(string collector, string collectorVersion, short iokitMinorVersion, string collectorId, PlogHeaderInfo plogHeaderInfo) { }
 
-            public void OnParseXml(Utf8Reader utf8Reader, PlogHeaderInfo plogHeaderInfo) { }
+            public void OnParseXml(Utf8Reader utf8Reader, PlogHeaderInfo plogHeaderInfo)
+            {
+                Names.Add(XmlElement.ReadFrom(utf8Reader).GetAttribute("name").Value);
+                Names.Add(XmlElement.ReadFrom(utf8Reader).GetAttribute("name").Value);
+            }
 
             public void OnParseComplete(DateTime endUtcTime) { }
 

@@ -117,7 +117,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                         } else {
                             // Read from the stream until the end of the file.  This should be a rare occurance.
                             byte[] buffer = new byte[8192];
-                            long howManyLeft = manifestFile.length;
+                            long howManyLeft = manifestFile.length - manifestFileStream.Position;
                             while (howManyLeft > 0) {
                                 int amountToRead = buffer.Length;
                                 if (amountToRead > howManyLeft) {
@@ -210,7 +210,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                         } else {
                             // Read from the stream until the end of the file.  This should be a rare occurance.
                             byte[] buffer = new byte[8192];
-                            long howManyLeft = manifestFile.length;
+                            long howManyLeft = manifestFile.length - manifestFileStream.Position;
                             while (howManyLeft > 0) {
                                 int amountToRead = buffer.Length;
                                 if (amountToRead > howManyLeft) {

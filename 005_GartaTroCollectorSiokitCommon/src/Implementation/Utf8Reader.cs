@@ -31,7 +31,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
             do
             {
                 int c = ReadCharacter();
-                // A truncated or invalid sequence also counts as end of file here, because
+                // A sequence cut short by the end of file also counts as end of file here, because
                 // ReadCharacter returns -1 for it.
                 if (c < 0) { _eof = true; }
                 else if ((char)c == '\n') { return _line.ToString(); }
@@ -56,20 +56,21 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
         }
 
         /// <summary>
-        /// When buffering is on, each newline clears the line buffer and increments the line
-        /// number, so LineNumber starts at 0.
+        /// Each newline increments the line number, so LineNumber starts at 0; when buffering is
+        /// on, it also clears the line buffer.
         /// </summary>
         public int Read()
         {
             int c = ReadCharacter();
             if (c < 0) { _eof = true; return c; }
 
+            if (c == '\n') { _lineNumber++; }
+
             if (KeepCurrentLineFlag)
             {
                 if ((char)c == '\n')
                 {
                     _line.Clear();
-                    _lineNumber++;
                 }
                 else if (c > 0xFFFF && c <= 0x10FFFF) { _line.Append(char.ConvertFromUtf32(c)); }
                 else { _line.Append((char)c); }
@@ -79,8 +80,8 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
         }
 
         /// <summary>
-        /// Returns the decoded code point, or -1 on end of stream, on a cut-short sequence, or on
-        /// an invalid lead byte. Continuation bytes are not checked.
+        /// Returns the decoded code point, -1 on end of stream or on a cut-short sequence, or
+        /// U+FFFD on an invalid lead byte. Continuation bytes are not checked.
         /// </summary>
         private int ReadCharacter()
         {
@@ -130,7 +131,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
             }
             else
             {
-                return -1;
+                return 0xFFFD;
             }
         }
     }

@@ -285,6 +285,7 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                 }
 
                 // Read up to the '='
+                bool nameEnded = false;
                 while (true)
                 {
                     state++;
@@ -295,11 +296,17 @@ namespace GartaTro.Collector.Siokit.Common.Implementation
                         break;
                     }
 
+                    // Whitespace ends the attribute name; only = may follow it.
+                    if (char.IsWhiteSpace((char)c)) { nameEnded = true; continue; }
+                    if (nameEnded || c == '>' || c == '/' || c == '<')
+                    { throw new IokitReaderException(string.Format("Xml parsing error.  Unexpected character line: {0}. {1}", reader.LineNumber, reader.ReadFullCurrentLine())); }
+
                     attributeName.Append((char)c);
                 }
 
                 // Definition: For for this parser -> all string values must be enclosed in double quotes (").
-                if (reader.Read() != '"')
+                do { c = reader.Read(); } while (c >= 0 && char.IsWhiteSpace((char)c));
+                if (c != '"')
                 {
                     throw new IokitReaderException(string.Format("Xml parsing error.  Unexpected character line: {0}. {1}", reader.LineNumber, reader.ReadFullCurrentLine()));
                 }

@@ -539,8 +539,8 @@ namespace GartaTro.RapidDiscovery.Orchestrator
             }
             finally
             {
-                ProcessDevicesStatusFromResult(onUpdate, scanResult, devicesConcurrent);
                 progressHandler.Complete();
+                ProcessDevicesStatusFromResult(onUpdate, scanResult, devicesConcurrent);
             }
 
             return scanResult;
@@ -572,23 +572,34 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                         uint hostSuccessCount = 0;
                         uint vmSuccessCount = 0;
                         bool deviceResult = false;
-                        switch (scanType)
+                        try
                         {
-                            case DeviceScanType.SSH:
-                                deviceResult = await ExecuteDeviceSshScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
-                                break;
-                            case DeviceScanType.WMI:
-                                deviceResult = await ExecuteDeviceWmiScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
-                                break;
-                            case DeviceScanType.vCenter:
-                                (hostSuccessCount, vmSuccessCount) = await ExecuteDeviceVCenterScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
-                                if (hostSuccessCount + vmSuccessCount > 0)
-                                {
-                                    deviceResult = true;
-                                }
-                                break;
-                            default:
-                                throw new ArgumentException($"scan type '{scanType}' is not supported");
+                            switch (scanType)
+                            {
+                                case DeviceScanType.SSH:
+                                    deviceResult = await ExecuteDeviceSshScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
+                                    break;
+                                case DeviceScanType.WMI:
+                                    deviceResult = await ExecuteDeviceWmiScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
+                                    break;
+                                case DeviceScanType.vCenter:
+                                    (hostSuccessCount, vmSuccessCount) = await ExecuteDeviceVCenterScanAsync(device, credentials, onUpdate, progressHandler, cancellationToken);
+                                    if (hostSuccessCount + vmSuccessCount > 0)
+                                    {
+                                        deviceResult = true;
+                                    }
+                                    break;
+                                default:
+                                    throw new ArgumentException($"scan type '{scanType}' is not supported");
+                            }
+                        }
+                        catch (Exception ex) when (!(ex is OperationCanceledException))
+                        {
+                            // A device whose scan throws (no credentials given, for one) is failed and
+                            // shown so, instead of staying queued.
+                            _trace.Error(ex.Message, ex);
+                            device.Status = new RapidDiscoveryDeviceStatus(RapidDiscoveryScanStatus.ProtocolError, ex.Message);
+                            onUpdate.Invoke(device);
                         }
 
                         lock (_lock)
@@ -683,7 +694,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                     device.ScanTimeStamp = DateTime.UtcNow;
 
                     (bool wasAdded, RapidDiscoveryDevice deviceItem) = AddDevice(device);
-                    deviceItem.AddOrReplaceInventoryDataCollection(device.Source, deviceItem.Status.Status, data);
+                    deviceItem.AddOrReplaceInventoryDataCollection(device.Source, device.Status.Status, data);
                     if (wasAdded)
                     {
                         onUpdate.Invoke(device);
@@ -886,7 +897,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
 
 
                     (bool wasAdded, RapidDiscoveryDevice deviceItem) = AddDevice(device);
-                    deviceItem.AddOrReplaceInventoryDataCollection(device.Source, deviceItem.Status.Status, data);
+                    deviceItem.AddOrReplaceInventoryDataCollection(device.Source, device.Status.Status, data);
                     if (wasAdded)
                     {
                         onUpdate.Invoke(device);
@@ -982,7 +993,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                 device.ScanTimeStamp = DateTime.UtcNow;
 
                 (var wasAdded, RapidDiscoveryDevice deviceItem) = AddDevice(device);
-                deviceItem.AddOrReplaceInventoryDataCollection(device.Source, deviceItem.Status.Status, vCenterInformation);
+                deviceItem.AddOrReplaceInventoryDataCollection(device.Source, device.Status.Status, vCenterInformation);
                 if (wasAdded)
                 {
                     onUpdate.Invoke(device);

@@ -172,6 +172,18 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Tests
         }
 
         [Fact]
+        public async Task SshScan_WithAnEmptyCredentialGroup_FailsTheDevice()
+        {
+            var device = await Approve(new RapidDiscoveryDevice { IpAddress = StandIn.Setting("GARTATRO_SSH_HOST"), OperatingSystemCategory = "Linux" });
+            var group = (await _orchestrator.MakeCredentialGroup()).Id;
+
+            var result = await _orchestrator.DoSshScan(new[] { device.Id }, new[] { group }, Update, null, CancellationToken.None);
+
+            Assert.Equal((0u, 1u), (result.SuccessResults, result.FailedResults));
+            Assert.Equal(RapidDiscoveryScanStatus.ProtocolError, _orchestrator.GetDevice(device.Id).Status.Status);
+        }
+
+        [Fact]
         public async Task VCenterScan_RecognisesTheVCenterOnApproval_AndAddsItsVirtualMachines()
         {
             using var vCenter = StandIn.StartVCenter();

@@ -155,7 +155,7 @@ namespace VALDAFEN.App.IoKitAnalysis
                 byte[] buf = new byte[bufferSize];
                 // read no more than the bytes remaining in this file so the next file's data
                 // stays in the stream. MemoryStreams don't define length by default.
-                var remainingBytes = _length;
+                var remainingBytes = _length - _bytesRead;
                 while (remainingBytes > 0)
                 {
                     var bytesRead = _stream.Read(buf, 0, (int) Math.Min(buf.Length, remainingBytes));
@@ -172,6 +172,7 @@ namespace VALDAFEN.App.IoKitAnalysis
                     destination.Write(buf, 0, bytesRead);
 
                     remainingBytes -= bytesRead;
+                    _bytesRead += bytesRead;
                 }
 
                 if (_hmac != null)

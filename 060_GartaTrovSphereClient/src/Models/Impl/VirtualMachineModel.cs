@@ -159,7 +159,7 @@ namespace GartaTro.vSphere.Client.Models.Impl
         {
             // Only virtual disk devices are kept, in the order of the device array; controllers
             // and other devices are skipped.
-            if (config?.hardware?.device == null)
+            if (config.hardware.device == null)
             {
                 return new List<Disk>();
             }

@@ -630,8 +630,8 @@ namespace GartaTro.AssetType.Ssh
                             // Block device is shown as major:minor, and the minor number names the
                             // dm node, e.g. 253:2 gives MapsToDm dm-2. Without a colon, MapsToDm
                             // stays null.
-                            var items1 = lvDeviceMap.Split(':');
-                            var lvm = new LvmVolume { Name = lvName, Uuid = lvUuid, Path = lvPath, Size = sizeMb * 1024 * 2, MapsToDm = items1.Length > 1 ? "dm-" + items1[1] : null };
+                            var majorMinor = lvDeviceMap.Split(':');
+                            var lvm = new LvmVolume { Name = lvName, Uuid = lvUuid, Path = lvPath, Size = sizeMb * 1024 * 2, MapsToDm = majorMinor.Length > 1 ? "dm-" + majorMinor[1] : null };
                             // Volumes join the most recent volume group header.
                             currentVg.LogicalVolumes ??= new List<LvmVolume>();
                             currentVg.LogicalVolumes.Add(lvm);
@@ -644,22 +644,22 @@ namespace GartaTro.AssetType.Ssh
                             // starting at each PV Name line, and lines before the first one are
                             // dropped.
                             var sectionTemp = new List<List<string>>();
-                            List<string> section2 = null; 
+                            List<string> pvSection = null; 
                             foreach (var line in lines)
                             {
                                 if (line.StartsWith("PV Name"))
                                 {
-                                    if (section2 != null)
+                                    if (pvSection != null)
                                     {
-                                        sectionTemp.Add(section2);
+                                        sectionTemp.Add(pvSection);
                                     }
-                                    section2 = new List<string>();
+                                    pvSection = new List<string>();
                                 }
-                                section2?.Add(line);
+                                pvSection?.Add(line);
                             }
-                            if (section2 != null)
+                            if (pvSection != null)
                             {
-                                sectionTemp.Add(section2);
+                                sectionTemp.Add(pvSection);
                             }
 
                             foreach (var l in sectionTemp)

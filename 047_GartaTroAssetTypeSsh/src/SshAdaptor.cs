@@ -382,19 +382,19 @@ namespace GartaTro.AssetType.Ssh
                     // references, such as one added by ParseLvm, stops the gather.
                     deviceReferences.Add(partition.Partition, deviceReference);
 
-                    var deviceReference2 = new LinuxDeviceReference
+                    var fullPathReference = new LinuxDeviceReference
                     {
                         Partition = partition
                     };
                     var full = "/dev/" + partition.Partition;
-                    deviceReferences.Add(full, deviceReference2);
+                    deviceReferences.Add(full, fullPathReference);
 
                     if (!string.IsNullOrWhiteSpace(partition.DevPath))
                     {
-                        var deviceReference3 = new LinuxDeviceReference();
-                        deviceReference3.Partition = partition;
+                        var devPathReference = new LinuxDeviceReference();
+                        devPathReference.Partition = partition;
                         if (!deviceReferences.ContainsKey(partition.DevPath))
-                            deviceReferences.Add(partition.DevPath, deviceReference3);
+                            deviceReferences.Add(partition.DevPath, devPathReference);
                     }
                 }
             }
@@ -442,19 +442,19 @@ namespace GartaTro.AssetType.Ssh
                     // key.
                     deviceReferences.Add(sysBlockDevice.Device, deviceReference);
 
-                    var deviceReference2 = new LinuxDeviceReference();
-                    deviceReference2.SysBlockDevice = sysBlockDevice;
-                    deviceReferences.Add(sysBlockDevice.DevPath, deviceReference2);
+                    var devPathReference = new LinuxDeviceReference();
+                    devPathReference.SysBlockDevice = sysBlockDevice;
+                    deviceReferences.Add(sysBlockDevice.DevPath, devPathReference);
 
                     if (!string.IsNullOrWhiteSpace(sysBlockDevice.DmName))
                     {
                         // The /dev/mapper alias is flagged DmMapper so that a physical volume
                         // named this way sets UseDmName on the device in the capacity step.
                         var full = "/dev/mapper/" + sysBlockDevice.DmName;
-                        var deviceReference3 = new LinuxDeviceReference();
-                        deviceReference3.SysBlockDevice = sysBlockDevice;
-                        deviceReference3.DmMapper = true;
-                        deviceReferences.Add(full, deviceReference3);
+                        var mapperReference = new LinuxDeviceReference();
+                        mapperReference.SysBlockDevice = sysBlockDevice;
+                        mapperReference.DmMapper = true;
+                        deviceReferences.Add(full, mapperReference);
                     }
 
                     sysBlockDevices.Add(sysBlockDevice);
@@ -575,9 +575,9 @@ namespace GartaTro.AssetType.Ssh
                 if (!string.IsNullOrEmpty(s))
                 {
                     // Skips the four characters of " -> " to get the link target.
-                    var s2 = line.Substring(ind + 4, line.Length - (ind + 4));
+                    var linkTarget = line.Substring(ind + 4, line.Length - (ind + 4));
                     // Add throws if the same link name appears twice.
-                    diskById.Add(s, s2.StartsWith(prev) ? ("/dev/" + s2.Substring(prev.Length, s2.Length - prev.Length)) : s2);
+                    diskById.Add(s, linkTarget.StartsWith(prev) ? ("/dev/" + linkTarget.Substring(prev.Length, linkTarget.Length - prev.Length)) : linkTarget);
                 }
             }
         }

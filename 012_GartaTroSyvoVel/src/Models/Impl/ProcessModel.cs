@@ -42,17 +42,17 @@ namespace GartaTro.SyvoVel.Models.Impl
             // percentages compare each process with the whole machine.
             var totalCpuTime = processes.Sum(process => GetCpuTime(process.KernelModeTime, process.UserModeTime));
 
-            var processes2 = new List<Process>();
+            var processesWithWorkingSet = new List<Process>();
 
             foreach (var processWorkingSetPrivate in workingSetPrivateList)
             {
                 // Only processes that appear in both lists with a private working set above zero
                 // are kept; an inventory process with no matching performance entry is dropped.
-                var process1 = processes.FirstOrDefault(process => process.ProcessId == processWorkingSetPrivate.ProcessId && processWorkingSetPrivate.WorkingSetPrivate > 0);
-                if (process1 != null)
+                var matchingProcess = processes.FirstOrDefault(process => process.ProcessId == processWorkingSetPrivate.ProcessId && processWorkingSetPrivate.WorkingSetPrivate > 0);
+                if (matchingProcess != null)
                 {
-                    process1.MemoryUsedBytes = processWorkingSetPrivate.WorkingSetPrivate;
-                    processes2.Add(process1);
+                    matchingProcess.MemoryUsedBytes = processWorkingSetPrivate.WorkingSetPrivate;
+                    processesWithWorkingSet.Add(matchingProcess);
                 }
             }
 
@@ -61,10 +61,10 @@ namespace GartaTro.SyvoVel.Models.Impl
 
             // Each ranking contributes up to five entries, so the result holds at most twenty
             // processes and fewer once repeats are removed.
-            topFiveList.AddRange(processes2.OrderByDescending(process => process.DiskReadBytes).Skip(0).Take(5));
-            topFiveList.AddRange(processes2.OrderByDescending(process => process.DiskWriteBytes).Skip(0).Take(5));
-            topFiveList.AddRange(processes2.OrderByDescending(process => process.MemoryUsedBytes).Skip(0).Take(5));
-            topFiveList.AddRange(processes2.OrderByDescending(process => GetCpuTime(process.KernelModeTime, process.UserModeTime)).Skip(0).Take(5));
+            topFiveList.AddRange(processesWithWorkingSet.OrderByDescending(process => process.DiskReadBytes).Skip(0).Take(5));
+            topFiveList.AddRange(processesWithWorkingSet.OrderByDescending(process => process.DiskWriteBytes).Skip(0).Take(5));
+            topFiveList.AddRange(processesWithWorkingSet.OrderByDescending(process => process.MemoryUsedBytes).Skip(0).Take(5));
+            topFiveList.AddRange(processesWithWorkingSet.OrderByDescending(process => GetCpuTime(process.KernelModeTime, process.UserModeTime)).Skip(0).Take(5));
 
             // Repeats are removed by reference, which works because all four rankings draw the
             // same objects from one list.

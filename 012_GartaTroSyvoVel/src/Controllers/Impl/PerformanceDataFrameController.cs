@@ -25,8 +25,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
         {
             if (target == null) throw new ArgumentNullException(nameof(target));
 
-            var performanceDataFrame = await _performanceDataFrameModel.Get(target, reportTimestamp, cancellationToken);
-            return performanceDataFrame;
+            return await _performanceDataFrameModel.Get(target, reportTimestamp, cancellationToken);
         }
     }
 }

@@ -72,8 +72,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
             // The "as" cast yields null for any IPerformanceReportContext that is not a
             // PerformanceReportContext, so only contexts from GetPerformanceReportContext are
             // expected.
-            var operationResult = await _performanceReportModel.StartReportCreation(performanceReportContext as PerformanceReportContext, servers, cancellationToken);
-            return operationResult;
+            return await _performanceReportModel.StartReportCreation(performanceReportContext as PerformanceReportContext, servers, cancellationToken);
         }
 
         /// <summary>
@@ -101,8 +100,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
         {
             if (performanceReportContext == null) throw new ArgumentNullException(nameof(performanceReportContext));
 
-            var operationResult = await _performanceReportModel.EndReportCreation(performanceReportContext as PerformanceReportContext, endTime, userClosed);
-            return operationResult;
+            return await _performanceReportModel.EndReportCreation(performanceReportContext as PerformanceReportContext, endTime, userClosed);
         }
     }
 }

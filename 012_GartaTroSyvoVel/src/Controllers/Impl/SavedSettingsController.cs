@@ -58,8 +58,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
 
         public async Task<SavedSettings> Load(CancellationToken cancellationToken)
         {
-            var savedSettings = await _savedSettingsModel.Load(cancellationToken);
-            return savedSettings;
+            return await _savedSettingsModel.Load(cancellationToken);
         }
 
         public async Task Delete(CancellationToken cancellationToken)

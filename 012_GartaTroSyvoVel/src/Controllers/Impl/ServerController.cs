@@ -30,8 +30,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
         /// </summary>
         public async Task<Server> AddLocalServer(CancellationToken cancellationToken, IProgress<IProgressDetails> progressReport, string localhostServerAddress = null)
         {
-            var added = await _serverModel.AddLocalServer(cancellationToken, progressReport, localhostServerAddress);
-            return added;
+            return await _serverModel.AddLocalServer(cancellationToken, progressReport, localhostServerAddress);
         }
 
         public async Task<Server> AddWmiServer(string serverAddress, string username, SecureString password, CancellationToken cancellationToken, IProgress<IProgressDetails> progressReport)
@@ -52,8 +51,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
                 throw new ArgumentException("Password must be provided", nameof(password));
             }
 
-            var added = await _serverModel.AddWmiServer(serverAddress, username, password, cancellationToken, progressReport);
-            return added;
+            return await _serverModel.AddWmiServer(serverAddress, username, password, cancellationToken, progressReport);
         }
 
         public async Task ClearTemporaryData(CancellationToken cancellationToken)
@@ -74,8 +72,7 @@ namespace GartaTro.SyvoVel.Controllers.Impl
                 throw new ArgumentOutOfRangeException(nameof(serverAddress), serverAddress, "Server Address must be provided.");
             }
 
-            var servers = await _targetModelFactory.GetTargetModel(remoteCredential.CommunicationProtocol).Discover(serverAddress, remoteCredential, filter, cancellationToken, progressReport);
-            return servers;
+            return await _targetModelFactory.GetTargetModel(remoteCredential.CommunicationProtocol).Discover(serverAddress, remoteCredential, filter, cancellationToken, progressReport);
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace GartaTro.SyvoVel.Models.Impl
                             timestamp = DateTime.UtcNow,
                             utcOffsetMinutes = (int)DateTimeOffset.Now.Offset.TotalMinutes,
                             durationHours = (int)collectionRunDuration.TotalHours,
-                            durationMinutes = (int)collectionRunDuration.Minutes,
+                            durationMinutes = collectionRunDuration.Minutes,
                             collectorRunName = collectorRunName,
                             projectName = projectName,
                             Server = _serverTypeTranslator.Translate(inventoryData)

@@ -30,8 +30,7 @@ namespace GartaTro.SyvoVel.Controllers.vCenter.Impl
 
             if (remoteCredential == null) throw new ArgumentNullException(nameof(remoteCredential));
 
-            var datacenters = await _vCenterModel.GetDatacenters(serverAddress, remoteCredential, cancellationToken, progressReport);
-            return datacenters;
+            return await _vCenterModel.GetDatacenters(serverAddress, remoteCredential, cancellationToken, progressReport);
         }
     }
 }

@@ -22,8 +22,7 @@ namespace GartaTro.SyvoVel.Controllers.vCenter.Impl
                 throw new ArgumentOutOfRangeException(nameof(serverAddress), serverAddress, "Server Address must be provided.");
             }
 
-            var aboutInfo = await _vCenterModel.GetAboutInfo(serverAddress, cancellationToken);
-            return aboutInfo;
+            return await _vCenterModel.GetAboutInfo(serverAddress, cancellationToken);
         }
     }
 }

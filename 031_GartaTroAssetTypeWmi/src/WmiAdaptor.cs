@@ -38,7 +38,7 @@ namespace GartaTro.AssetType.Wmi
         /// WMI namespaces queried by this adaptor; each query below names the namespace whose
         /// classes it reads.
         /// </summary>
-        private const string CvimV2Scope = @"root\cimv2";
+        private const string CimV2Scope = @"root\cimv2";
         private const string WindowsStorageScope = @"root\Microsoft\Windows\Storage";
         private const string MsClusterScope = @"root\MSCluster";
         private const string VirtualizationV2Scope = @"root\virtualization\v2";
@@ -60,14 +60,14 @@ namespace GartaTro.AssetType.Wmi
             var ignore = new[] {"Microsoft SQL Server 14", "Microsoft SQL Server 2017"};
             var result = new List<WmiAppInformation>();
             result.AddRange(
-                await Connector.GetRegistryValues(CvimV2Scope,
+                await Connector.GetRegistryValues(CimV2Scope,
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall",
                     progress.NextStepProgress(Resources.Language.Collecting_AppsInstalled), cancellationToken,
                     ignore, uint.MaxValue));
             // Second step: the WOW6432Node key holds the uninstall entries recorded under the
             // 32-bit view on a 64-bit system.
             result.AddRange(
-                await Connector.GetRegistryValues(CvimV2Scope,
+                await Connector.GetRegistryValues(CimV2Scope,
                     @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall",
                     progress.NextStepProgress(Resources.Language.Collecting_AppsInstalled2), cancellationToken,
                     ignore, uint.MaxValue));
@@ -235,21 +235,21 @@ namespace GartaTro.AssetType.Wmi
             info.Add("Host", Configuration.Host);
             info.Add("user", Configuration.User);
             info.Add("OperatingSystem",
-                await Connector.QueryOne(CvimV2Scope, "SELECT * FROM Win32_OperatingSystem WHERE Primary=TRUE",
+                await Connector.QueryOne(CimV2Scope, "SELECT * FROM Win32_OperatingSystem WHERE Primary=TRUE",
                     initProgress.NextStepProgress(Resources.Language.Collecting_OperatingSystem), cancellationToken, false));
-            info.Add("ComputerSystemProduct", await Connector.QueryOne(CvimV2Scope,
+            info.Add("ComputerSystemProduct", await Connector.QueryOne(CimV2Scope,
                 "SELECT * FROM Win32_ComputerSystemProduct",
                 initProgress.NextStepProgress(Resources.Language.Collecting_ComputerSystemProduct), cancellationToken, false));
             info.Add("ComputerSystem",
-                await Connector.QueryOne(CvimV2Scope, "SELECT * FROM Win32_ComputerSystem",
+                await Connector.QueryOne(CimV2Scope, "SELECT * FROM Win32_ComputerSystem",
                     initProgress.NextStepProgress(Resources.Language.Collecting_ComputerSystem), cancellationToken, false));
             info.Add("Processor",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_Processor",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_Processor",
                     initProgress.NextStepProgress(Resources.Language.Collecting_Processor), cancellationToken, false));
             // Only this initialization query passes true as the final flag; the other four pass
             // false.
             info.Add("SerialNumber",
-                await Connector.QueryValue(CvimV2Scope, "SELECT SerialNumber FROM Win32_BIOS",
+                await Connector.QueryValue(CimV2Scope, "SELECT SerialNumber FROM Win32_BIOS",
                     initProgress.NextStepProgress(Resources.Language.Collecting_SerialNumber), cancellationToken, true));
 
             initProgress.Complete();
@@ -287,34 +287,34 @@ namespace GartaTro.AssetType.Wmi
                 JArray.FromObject(await GatherAppListAsync(
                     queryProgress.NextStepProgress(Resources.Language.Collecting_InstalledApps), cancellationToken)));
             targetInfo.Add("PhysicalMedia",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_PhysicalMedia",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_PhysicalMedia",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_PhysicalMedia), cancellationToken, false));
             targetInfo.Add("DiskDrive",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_DiskDrive",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_DiskDrive",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_DiskDrive), cancellationToken, false));
             targetInfo.Add("DiskDrivePhysicalMedia",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_DiskDrivePhysicalMedia",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_DiskDrivePhysicalMedia",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_DiskDrivePhysicalMedia),
                     cancellationToken, false));
             targetInfo.Add("LogicalDisk",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_LogicalDisk",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_LogicalDisk",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_LogicalDisk), cancellationToken, false));
             targetInfo.Add("LogicalDiskToPartition",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_LogicalDiskToPartition",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_LogicalDiskToPartition",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_LogicalDiskToPartition), cancellationToken, false));
             // Power meter data is limited to the _Total instance.
             targetInfo.Add("PerfFormattedData_PowerMeterCounter_PowerMeter",
-                await Connector.Query(CvimV2Scope,
+                await Connector.Query(CimV2Scope,
                     "SELECT * FROM Win32_PerfFormattedData_PowerMeterCounter_PowerMeter  WHERE Name='_Total'",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_PerfFormattedData_PowerMeterCounter_PowerMeter), cancellationToken, false));
             targetInfo.Add("NetworkAdapterConfiguration",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_NetworkAdapterConfiguration",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_NetworkAdapterConfiguration",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_NetworkAdapterConfiguration), cancellationToken, false));
             targetInfo.Add("NetworkAdapter",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_NetworkAdapter",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_NetworkAdapter",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_NetworkAdapter), cancellationToken, false));
             targetInfo.Add("VideoController",
-                await Connector.Query(CvimV2Scope, "SELECT * FROM Win32_VideoController",
+                await Connector.Query(CimV2Scope, "SELECT * FROM Win32_VideoController",
                     queryProgress.NextStepProgress(Resources.Language.Collecting_VideoController), cancellationToken, false));
             // This query and all later ones pass true as the final flag, while the cimv2 hardware
             // queries before it pass false.

@@ -303,13 +303,13 @@ namespace GartaTro.AssetType.Wmi.Connector
             getAppsProgress.NextStep();
             // Unlike Query, nothing here is wrapped or made optional. If the namespace was cached
             // as missing, a WmiConnectorException is thrown.
-            var conexao = await GetScopedConnection(scope, cancellationToken);
-            if (conexao == null)
+            var scopedConn = await GetScopedConnection(scope, cancellationToken);
+            if (scopedConn == null)
             {
                 throw new WmiConnectorException(Language.GetScopedConnection_Failed);
             }
 
-            using ManagementClass reg = new(conexao, new ManagementPath("StdRegProv"), null);
+            using ManagementClass reg = new(scopedConn, new ManagementPath("StdRegProv"), null);
             var outParams = reg.GetMethodParameters("EnumKey");
             outParams["hDefKey"] = 2147483650;
             outParams["sSubKeyName"] = subKeyName;

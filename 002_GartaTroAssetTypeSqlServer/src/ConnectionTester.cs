@@ -39,7 +39,7 @@ namespace GartaTro.AssetType.SqlServer
         {
             var wmiReader = new WmiDiskActivityReader(wmiConfig);
             
-            wmiReader.ReaDiskActivityInfo();
+            wmiReader.ReadDiskActivityInfo();
         }
     }
 }

@@ -7,6 +7,6 @@ namespace GartaTro.AssetType.SqlServer.Performance
     /// </summary>
     public interface IDiskActivityReader
     {
-        IList<DiskActivityInfo> ReaDiskActivityInfo();
+        IList<DiskActivityInfo> ReadDiskActivityInfo();
     }
 }

@@ -76,7 +76,7 @@ namespace GartaTro.AssetType.SqlServer.Performance
             return new ManagementScope(path, connectionOptions);
         }
 
-        public virtual IList<DiskActivityInfo> ReaDiskActivityInfo()
+        public virtual IList<DiskActivityInfo> ReadDiskActivityInfo()
         {
             // The searcher is disposed on return, which is only sound because GetDisksInfo copies
             // every row into a list before it exits.

@@ -1,548 +1,565 @@
-/*
- * Folds successive batches of cluster counter samples into running state and turns that state into
- * output records. ProcessPerformanceInfo walks each Stat, widens the collection time window and
- * routes the Stat by key. Cluster network byte and error rates go into running averages. Cache
- * ages and protocol operation payloads go into ProtoStatsT entries keyed by node id and by
- * protocol name, and client counts are summed per node. OutputPerf builds a PerformanceRecord from
- * the cluster averages and protocol entries and can Reset them. GetPerformanceConfiguration builds
- * a per-node summary from node state and the time window, which Reset leaves in place.
- */
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json.Linq;
+using GartaTro.AssetType.Isilon.Exceptions;
 using GartaTro.Collector.Common.Interfaces;
 using GartaTro.Collector.Common.Trace;
-using GartaTro.AssetType.Isilon.Exceptions;
-// ReSharper disable PossibleInvalidOperationException
+using Newtonsoft.Json.Linq;
 
 namespace GartaTro.AssetType.Isilon.Models
 {
+    /// <summary>
+    /// Accumulates samples across collection passes into running averages, sums and min/max
+    /// figures, kept per protocol and per node, until OutputPerf is asked to reset.
+    /// </summary>
     internal class IsilonPerf
     {
-        /// <summary>
-        /// Number of non-empty batches since construction or the last Reset. It is incremented
-        /// before any averaging in the batch, so the throughput, error and latency updates take the
-        /// form (old * (count - 1) + sample) / count.
-        /// </summary>
-        private long _collectionCount;
-        /// <summary>
-        /// Unix seconds of the earliest sample time seen, or -1 before any sample.
-        /// </summary>
-        private long _startCollectionTimestamp = -1;
-        /// <summary>
-        /// Unix seconds of the latest sample time seen; OutputPerf returns null while this is not
-        /// positive.
-        /// </summary>
-        private long _lastCollectionTimestamp = -1;
-        /// <summary>
-        /// Running averages of the cluster external network in and out byte rates, kept as long, so
-        /// each update truncates by integer division.
-        /// </summary>
-        private long _throughputRead = -1;
-        private long _throughputWrite = -1;
-        /// <summary>
-        /// Running averages of the cluster network error rates, kept as float, so they are not
-        /// truncated.
-        /// </summary>
-        private float _errorsInRate = 0f;
-        private float _errorsOutRate = 0f;
-        /// <summary>
-        /// Per-node sums of the client values of the latest batch; several keys for one node in one
-        /// batch add together.
-        /// </summary>
         private readonly Dictionary<long, long> _activeClients = new Dictionary<long, long>();
         private readonly Dictionary<long, long> _connectedClients = new Dictionary<long, long>();
 
-        /// <summary>
-        /// Per-node counters keyed by the stat's device id. Reset never clears this map, so the
-        /// node summary covers the whole run.
-        /// </summary>
         private readonly Dictionary<long, ProtoStatsT> _nodeStats = new Dictionary<long, ProtoStatsT>();
-        /// <summary>
-        /// Per-protocol counters keyed by the text after the node.protostats. prefix. The key
-        /// carries no node id, so the same protocol reported by several nodes adds into one entry.
-        /// </summary>
         private readonly Dictionary<string, ProtoStatsT> _protoStats = new Dictionary<string, ProtoStatsT>();
         private readonly ITrace _trace;
+        private float _errorsInRate;
+        private float _errorsOutRate;
+        /// <summary>
+        /// -1 marks "no sample seen yet"; the first non-negative sample time replaces it.
+        /// </summary>
+        private long _startCollectionTimestamp = -1;
+        private long _lastCollectionTimestamp = -1;
+        private long _collectionCount;
+        /// <summary>
+        /// Starts at -1; the first running-average step uses weight 0 for it, so the first sample
+        /// replaces it. Reset sets 0 instead.
+        /// </summary>
+        private long _throughputRead = -1;
+        private long _throughputWrite = -1;
 
         public IsilonPerf(ITrace trace)
         {
-            _trace = new ContextLogger(trace,nameof(IsilonPerf));
+            _trace = new ContextLogger(trace, nameof(IsilonPerf));
         }
 
-        /// <summary>
-        /// An empty or null batch changes nothing, not even the collection count. Inside the
-        /// switch, continue moves on to the next Stat, while break only ends handling of the
-        /// current one.
-        /// </summary>
         public void ProcessPerformanceInfo(StatsInfo performanceInfo)
         {
+            // A null or empty batch is dropped before the counter moves, so it does not dilute any
+            // average.
             if (performanceInfo?.Stats == null || !performanceInfo.Stats.Any())
                 return;
 
-            _collectionCount++;
+            // Counting happens after the samples are folded in, so the first batch uses count 0
+            // and takes the new value as it is, e.g. (0*0 + 100) / 1 = 100.
             // Client counts are summed per batch, so those from earlier batches are dropped.
             _activeClients.Clear();
             _connectedClients.Clear();
 
-            // Break the incoming stats into a set of counters to track each protocol
-            // These protocols (if any) are names 'node.protostats.{nfs|smb|...}.
-            foreach (var perfElement in performanceInfo.Stats)
+            foreach (var item in performanceInfo.Stats)
             {
-                if (perfElement == null || string.IsNullOrEmpty(perfElement.Key))
+                if (item == null || string.IsNullOrEmpty(item.Key))
                     continue;
-                // DevId and Time both go through ParseValue, which rounds a fractional time to the
-                // nearest second.
-                var nodeId = ParseValue(perfElement.DevId);
+
+                var nodeId = ParseValue(item.DevId);
                 var nodeName = $"Node {nodeId}";
-                var timestamp = ParseValue(perfElement.Time);
-
-                // Start capturing timestamps as the first stats come in. The start timestamp is 
-                // the smallest, and the end timestamp the largest.
-                if (timestamp >= 0)
-                {
-                    // A Stat with a negative time is skipped entirely. Example: times 120, 60 and
-                    // 180 leave the start at 60 and the end at 180.
-                    _startCollectionTimestamp = _startCollectionTimestamp >= 0 
-                        ? Math.Min(timestamp, _startCollectionTimestamp)
-                        : timestamp;
-                    _lastCollectionTimestamp = Math.Max(timestamp, _lastCollectionTimestamp);
-                }
-                else
+                // Sample times are Unix seconds; ParseValue rounds fractional seconds, e.g. 1.6
+                // becomes 2.
+                var time = ParseValue(item.Time);
+                // Samples with a negative time are skipped and touch neither the timestamps nor
+                // any figure.
+                if (time < 0)
                     continue;
 
-                switch (perfElement.Key)
+                // Keeps the earliest and latest sample time seen across every batch since
+                // construction; Reset does not clear them.
+                _startCollectionTimestamp = _startCollectionTimestamp >= 0 ? Math.Min(time, _startCollectionTimestamp) : time;
+                _lastCollectionTimestamp = Math.Max(time, _lastCollectionTimestamp);
+
+                switch (item.Key)
                 {
                     case "cluster.net.ext.bytes.in.rate":
-                        // A null or non-integer value such as 12.5 counts as 0 rather than being
-                        // skipped, so it still pulls the average down. Example: average 100, count
-                        // 4, value 200 gives (300 + 200) / 4 = 125.
-                        var readThroughput = ParseValue(long.TryParse(IsValid(perfElement.Value) 
-                            ? perfElement.Value.ToString() 
-                            : "", out var vt)
-                            ? vt : 0);
-                        _throughputRead = (_throughputRead * (_collectionCount - 1) + readThroughput) / _collectionCount;
-                        break;
-                    case "cluster.net.ext.bytes.out.rate":
-                        var writeThroughput = ParseValue(long.TryParse(IsValid(perfElement.Value)
-                            ? perfElement.Value.ToString()
-                            : "", out var vc )
-                            ? vc : 0);
-                        _throughputWrite = (_throughputWrite * (_collectionCount - 1) + writeThroughput) / _collectionCount;
-                        break;
-                    // Per node, OldestCacheAge keeps the largest value seen and NewestCacheAge the
-                    // smallest positive one; the values 30, 10 and 50 leave 50 and 10.
-                    case "node.ifs.cache.oldest_page_age":
-                        if (!IsValid(perfElement.Value) || String.IsNullOrWhiteSpace(perfElement.Value.ToString()))
-                            continue;
-                        var rawValueOld = long.TryParse(perfElement.Value.ToString(), out var oldValue)
-                            ? oldValue
-                            : 0;
-                        var value = ParseValue(rawValueOld);
-                        var value2 = value;
-
-                        ProtoStatsT nodeInfo2;
-
-                        // A node entry made here starts with every counter at zero, not at the -1
-                        // the protocol constructor uses. It is only stored after the update at the
-                        // end of this case.
-                        if (!_nodeStats.ContainsKey(nodeId))
                         {
-                            nodeInfo2 = new ProtoStatsT
-                            {
-                                NodeId = nodeId,
-                                ProtoName = nodeName,
-                            };
-                        }
-                        else
-                            nodeInfo2 = _nodeStats[nodeId];
+                            var valueStr = IsValid(item.Value) ? item.Value.ToString() : "";
+                            // A value that does not parse as a whole number, such as "12.5",
+                            // counts as 0 in the average.
+                            var valueLong = long.TryParse(valueStr, out var valueLongValue) ? ParseValue(valueLongValue) : 0;
 
-                        nodeInfo2.OldestCacheAge = Math.Max(nodeInfo2.OldestCacheAge, value2);
-                        nodeInfo2.NewestCacheAge = nodeInfo2.NewestCacheAge <= 0 ? value2 : Math.Min(nodeInfo2.NewestCacheAge, value2);
-                        // ProtoStatsT is a struct, so the updated copy must be written back or the
-                        // change is lost.
-                        if (_nodeStats.ContainsKey(nodeId))
-                            _nodeStats[nodeId] = nodeInfo2;
-                        else
-                            _nodeStats.Add(nodeId, nodeInfo2);
-                        break;
+                            // Integer division truncates, e.g. (10*2 + 5) / 3 = 8.
+                            _throughputRead = (_throughputRead * _collectionCount + valueLong) / (_collectionCount + 1);
+                            break;
+                        }
+
+                    case "cluster.net.ext.bytes.out.rate":
+                        {
+                            var valueStr = IsValid(item.Value) ? item.Value.ToString() : "";
+                            var valueLong = long.TryParse(valueStr, out var valueLongValue) ? ParseValue(valueLongValue) : 0;
+
+                            _throughputWrite = (_throughputWrite * _collectionCount + valueLong) / (_collectionCount + 1);
+                            break;
+                        }
+
+                    case "node.ifs.cache.oldest_page_age":
+                        {
+                            if (!IsValid(item.Value))
+                                break;
+
+                            // An empty cache-age value skips the whole sample through the
+                            // enclosing foreach, not just this case.
+                            if (string.IsNullOrWhiteSpace(item.Value.ToString()))
+                                continue;
+
+                            var value = long.TryParse(item.Value.ToString(), out var valueLongValue) ? ParseValue(valueLongValue) : 0;
+
+                            // ProtoStatsT is a struct, so the copy taken here must be written back
+                            // to the dictionary after it is changed.
+                            var nodeStats = !_nodeStats.ContainsKey(nodeId) ? new ProtoStatsT { NodeId = nodeId, ProtoName = nodeName } : _nodeStats[nodeId];
+                            nodeStats.OldestCacheAge = Math.Max(nodeStats.OldestCacheAge, value);
+                            // Zero or below means "not yet set", so the first value taken is kept
+                            // as the newest age.
+                            nodeStats.NewestCacheAge = nodeStats.NewestCacheAge <= 0 ? value : Math.Min(nodeStats.NewestCacheAge, value);
+
+                            if (_nodeStats.ContainsKey(nodeId))
+                                _nodeStats[nodeId] = nodeStats;
+                            else
+                                _nodeStats.Add(nodeId, nodeStats);
+                            break;
+                        }
 
                     case "cluster.net.ext.errors.in.rate":
-                        // A null value skips the Stat here, unlike the throughput cases, where
-                        // null counts as 0.
-                        if (!IsValid(perfElement.Value))
-                            continue;
-                        var rawValueIn = float.TryParse(perfElement.Value.ToString(), out var vIn)
-                            ? vIn
-                            : (float) perfElement.Value;
-                        var inErrors = rawValueIn;
-                        _errorsInRate = (_errorsInRate * (_collectionCount - 1) + inErrors) / _collectionCount;
-                        break;
-                    case "cluster.net.ext.errors.out.rate":
-                        if (!IsValid(perfElement.Value))
-                            continue;
-                        var rawValueOut = float.TryParse(perfElement.Value.ToString(), out var vOut)
-                            ? vOut
-                            : (float) perfElement.Value;
-                        var outErrors = rawValueOut;
-                        _errorsOutRate = (_errorsOutRate * (_collectionCount - 1) + outErrors) / _collectionCount;
-                        break;
-                    default:
-                        // Parsing the key into protocol name (see above). There are no dots in
-                        // <proto_names>, so for lack of a better way this is used. 16 is the length of
-                        // the key name. If this is an invalid entry, then the containment check
-                        // will fail since no 'proto_name' should be less than one character
-                        // ReSharper disable once CanBeReplacedWithTryCastAndCheckForNull
-                        if (perfElement.Key.StartsWith("node.protostats."))
                         {
-                            // For a key such as node.protostats.nfs3 this yields nfs3, which names
-                            // the protocol entry and decides its class in the ProtoStatsT
-                            // constructor.
-                            var protoName = perfElement.Key.Substring(16);
-                            // Both lookups register their entries before the payload is checked. A
-                            // protocol or node seen only with an empty payload still appears in
-                            // the output.
-                            var protoInfo = GetProtocolStats(protoName);
-                            var nodeInfo = GetNodeStats(nodeId,nodeName);
+                            if (IsValid(item.Value))
+                            {
+                                float value = 0;
+                                // A value that does not parse as text falls back to a direct cast,
+                                // which throws if the boxed value is not a float.
+                                if (float.TryParse(item.Value.ToString(), out value))
+                                    _errorsInRate = (_errorsInRate * _collectionCount + value ) / (_collectionCount + 1);
+                                else
+                                    _errorsInRate = (_errorsInRate * _collectionCount + (float)item.Value ) / (_collectionCount + 1);
+                            }
+                            break;
+                        }
 
-                            /* The format of the JSON payload is an array of objects:
-                             *  [{
-                             *      'class_name': [read|write|create|delete|...],
-                             *      'in_min','in_max','in_rate','out_min',...
-                             *      'op_count' : (the total number of IOs for this entry),
-                             *      'time_avg', 'time_max','time_min',
-                             *   }]
-                             */
-                            ProtoStatsValue[] ops;
-                            // Any failure to read the payload, including a value that is not a
-                            // JSON array, is logged and rethrown as IsilonConnectorException. This
-                            // ends the batch at that point, and the updates already made for
-                            // earlier Stats in the batch stay.
-                            try
+                    case "cluster.net.ext.errors.out.rate":
+                        {
+                            if (IsValid(item.Value))
                             {
-                                if (!IsValid(perfElement.Value) || String.IsNullOrWhiteSpace(perfElement.Value.ToString()))
-                                    continue;
-                                ops = ((JArray) perfElement.Value)?.ToObject<ProtoStatsValue[]>();
-                                
+                                float value = 0;
+                                if (float.TryParse(item.Value.ToString(), out value))
+                                    _errorsOutRate = (_errorsOutRate * _collectionCount + value) / (_collectionCount + 1);
+                                else
+                                    _errorsOutRate = (_errorsOutRate * _collectionCount + (float)item.Value) / (_collectionCount + 1);
                             }
-                            catch (Exception  ex)
+
+                            break;
+                        }
+
+                    default:
+                        {
+                            if (item.Key.StartsWith("node.protostats."))
                             {
-                                _trace.Error($"Failed to parse payload {perfElement.Value}", ex);
-                                throw new IsilonConnectorException("An error occurred collecting data from the Isilon appliance.\r\n Retry the collection.\r\n If this does not resolve the issue contact support.",ex);
-                                
-                            }
-                            if (ops == null || !ops.Any())
-                                continue;
-                            foreach (var entry in ops)
-                            {
-                                // Track operations total
-                                if (entry.OpCount.HasValue)
+                                // 16 is the length of "node.protostats.", so the remainder is the
+                                // protocol name.
+                                var protocol = item.Key.Substring(16);
+
+                                var protoStats = GetProtocolStats(protocol);
+                                // Both are struct copies; the changes below only take effect
+                                // through the write-back after the loop.
+                                var nodeStats = GetNodeStats(nodeId, nodeName);
+
+                                ProtoStatsValue[] protoStatsResult;
+                                try
                                 {
-                                    // Protocol counters start at -1 to mean never reported, so
-                                    // each counter is lifted to 0 before its first addition. The
-                                    // total counts every entry with an op_count. The per-class
-                                    // counters take only the listed class names and ignore any
-                                    // other name.
-                                    var ioCount = ParseValue(entry.OpCount.Value);
-                                    if(protoInfo.OperationsTotal < 0) protoInfo.OperationsTotal = 0;
-                                    if(nodeInfo.OperationsTotal < 0) nodeInfo.OperationsTotal = 0;
-                                    protoInfo.OperationsTotal += ioCount;
-                                    nodeInfo.OperationsTotal += ioCount;
-                                    
-                                    if (!string.IsNullOrWhiteSpace(entry.ClassName))
+                                    // This break leaves the switch, so the protocol and node
+                                    // entries created just above are kept with their defaults.
+                                    if (!IsValid(item.Value) || string.IsNullOrWhiteSpace(item.Value.ToString()))
+                                        break;
+
+                                    protoStatsResult = ((JArray)item.Value).ToObject<ProtoStatsValue[]>();
+                                }
+                                catch (Exception e)
+                                {
+                                    _trace.Error($"Failed to parse payload {item.Value}", e);
+
+                                    // Any payload that is not a JSON array of stats stops the
+                                    // whole collection pass.
+                                    throw new IsilonConnectorException("An error occurred collecting data from the Isilon appliance.\r\n Retry the collection.\r\n If this does not resolve the issue contact support.",
+                                        e);
+                                }
+
+                                if (protoStatsResult == null || !protoStatsResult.Any())
+                                    break;
+
+                                foreach (var element in protoStatsResult)
+                                {
+                                    if (element.OpCount != null)
                                     {
-                                        switch (entry.ClassName)
+                                        var opCount = ParseValue(element.OpCount.GetValueOrDefault());
+
+                                        // -1 means "never reported"; it is lifted to 0 before the
+                                        // first add so the count starts correctly.
+                                        if (protoStats.OperationsTotal < 0)
+                                            protoStats.OperationsTotal = 0;
+
+                                        if (nodeStats.OperationsTotal < 0)
+                                            nodeStats.OperationsTotal = 0;
+
+                                        protoStats.OperationsTotal += opCount;
+                                        nodeStats.OperationsTotal += opCount;
+
+                                        // Class names outside the listed ones count only toward
+                                        // the total.
+                                        if (!string.IsNullOrWhiteSpace(element.ClassName))
                                         {
-                                            case "namespace_read":
-                                                if(protoInfo.OperationsNamespaceRead < 0) protoInfo.OperationsNamespaceRead = 0;
-                                                if(nodeInfo.OperationsNamespaceRead < 0) nodeInfo.OperationsNamespaceRead = 0;
-                                                protoInfo.OperationsNamespaceRead += ioCount;
-                                                nodeInfo.OperationsNamespaceRead += ioCount;
-                                                break;
-                                            case "write":
-                                                if(protoInfo.OperationsWrite < 0) protoInfo.OperationsWrite = 0;
-                                                if(nodeInfo.OperationsWrite < 0) nodeInfo.OperationsWrite = 0;
-                                                protoInfo.OperationsWrite += ioCount;
-                                                nodeInfo.OperationsWrite += ioCount;
-                                                break;
-                                            case "delete":
-                                                if(protoInfo.OperationsDelete < 0) protoInfo.OperationsDelete = 0;
-                                                if(nodeInfo.OperationsDelete < 0) nodeInfo.OperationsDelete = 0;
-                                                protoInfo.OperationsDelete += ioCount;
-                                                nodeInfo.OperationsDelete += ioCount;
-                                                break;
-                                            case "other":
-                                                if(protoInfo.OperationsOther < 0) protoInfo.OperationsOther = 0;
-                                                if(nodeInfo.OperationsOther < 0) nodeInfo.OperationsOther = 0;
-                                                protoInfo.OperationsOther += ioCount;
-                                                nodeInfo.OperationsOther += ioCount;
-                                                break;
-                                            case "session_state":
-                                                if(protoInfo.OperationsSessionState < 0) protoInfo.OperationsSessionState = 0;
-                                                if(nodeInfo.OperationsSessionState < 0) nodeInfo.OperationsSessionState = 0;
-                                                protoInfo.OperationsSessionState += ioCount;
-                                                nodeInfo.OperationsSessionState += ioCount;
-                                                break;
-                                            case "state_change":
-                                                if(protoInfo.OperationsStateChange < 0) protoInfo.OperationsStateChange = 0;
-                                                if(nodeInfo.OperationsStateChange < 0) nodeInfo.OperationsStateChange = 0;
-                                                protoInfo.OperationsStateChange += ioCount;
-                                                nodeInfo.OperationsStateChange += ioCount;
-                                                break;
-                                            case "create":
-                                                if(protoInfo.OperationsCreate < 0) protoInfo.OperationsCreate = 0;
-                                                if(nodeInfo.OperationsCreate < 0) nodeInfo.OperationsCreate = 0;
-                                                protoInfo.OperationsCreate += ioCount;
-                                                nodeInfo.OperationsCreate += ioCount;
-                                                break;
+                                            switch (element.ClassName)
+                                            {
+                                                case "namespace_read":
+                                                    {
+                                                        if (protoStats.OperationsNamespaceRead < 0)
+                                                            protoStats.OperationsNamespaceRead = 0;
+
+                                                        if (nodeStats.OperationsNamespaceRead < 0)
+                                                            nodeStats.OperationsNamespaceRead = 0;
+
+                                                        protoStats.OperationsNamespaceRead += opCount;
+                                                        nodeStats.OperationsNamespaceRead += opCount;
+                                                        break;
+                                                    }
+
+                                                case "write":
+                                                    {
+                                                        if (protoStats.OperationsWrite < 0)
+                                                            protoStats.OperationsWrite = 0;
+
+                                                        if (nodeStats.OperationsWrite < 0)
+                                                            nodeStats.OperationsWrite = 0;
+
+                                                        protoStats.OperationsWrite += opCount;
+                                                        nodeStats.OperationsWrite += opCount;
+                                                        break;
+                                                    }
+
+                                                case "delete":
+                                                    {
+                                                        if (protoStats.OperationsDelete < 0)
+                                                            protoStats.OperationsDelete = 0;
+
+                                                        if (nodeStats.OperationsDelete < 0)
+                                                            nodeStats.OperationsDelete = 0;
+
+                                                        protoStats.OperationsDelete += opCount;
+                                                        nodeStats.OperationsDelete += opCount;
+                                                        break;
+                                                    }
+
+                                                case "other":
+                                                    {
+                                                        if (protoStats.OperationsOther < 0)
+                                                            protoStats.OperationsOther = 0;
+
+                                                        if (nodeStats.OperationsOther < 0)
+                                                            nodeStats.OperationsOther = 0;
+
+                                                        protoStats.OperationsOther += opCount;
+                                                        nodeStats.OperationsOther += opCount;
+                                                        break;
+                                                    }
+
+                                                case "session_state":
+                                                    {
+                                                        if (protoStats.OperationsSessionState < 0)
+                                                            protoStats.OperationsSessionState = 0;
+
+                                                        if (nodeStats.OperationsSessionState < 0)
+                                                            nodeStats.OperationsSessionState = 0;
+
+                                                        protoStats.OperationsSessionState += opCount;
+                                                        nodeStats.OperationsSessionState += opCount;
+                                                        break;
+                                                    }
+
+                                                case "state_change":
+                                                    {
+                                                        if (protoStats.OperationsStateChange < 0)
+                                                            protoStats.OperationsStateChange = 0;
+
+                                                        if (nodeStats.OperationsStateChange < 0)
+                                                            nodeStats.OperationsStateChange = 0;
+
+                                                        protoStats.OperationsStateChange += opCount;
+                                                        nodeStats.OperationsStateChange += opCount;
+                                                        break;
+                                                    }
+
+                                                case "create":
+                                                    {
+                                                        if (protoStats.OperationsCreate < 0)
+                                                            protoStats.OperationsCreate = 0;
+
+                                                        if (nodeStats.OperationsCreate < 0)
+                                                            nodeStats.OperationsCreate = 0;
+
+                                                        protoStats.OperationsCreate += opCount;
+                                                        nodeStats.OperationsCreate += opCount;
+                                                        break;
+                                                    }
+                                            }
                                         }
+                                    }
+
+                                    if (element.TimeAvg != null)
+                                    {
+                                        // Each element averages in with the same weight, so
+                                        // several elements in one batch pull the latency toward
+                                        // the later ones.
+                                        protoStats.Latency = (protoStats.Latency * _collectionCount + ParseValue(element.TimeAvg.GetValueOrDefault())) /
+                                                             (_collectionCount + 1);
+                                        nodeStats.Latency = (nodeStats.Latency * _collectionCount + ParseValue(element.TimeAvg.GetValueOrDefault())) /
+                                                            (_collectionCount + 1);
                                     }
                                 }
 
-                                // Each entry folds its time_avg into the latency averages with the
-                                // batch weight, so a payload with several classes shifts the
-                                // average several times in one batch. Example: latency 10, count 2
-                                // and time_avg 30.4, rounded to 30, give (10 + 30) / 2 = 20.
-                                if (entry.TimeAvg.HasValue)
+                                // Writes the changed struct copies back; without this the counts
+                                // would be lost.
+                                _nodeStats[nodeId] = nodeStats;
+                                _protoStats[protocol] = protoStats;
+                            }
+                            else if (item.Key.StartsWith("node.clientstats.active."))
+                            {
+                                if (!IsValid(item.Value))
                                 {
-                                    protoInfo.Latency = (protoInfo.Latency * (_collectionCount - 1) +  ParseValue(entry.TimeAvg.Value))/_collectionCount;
-                                    nodeInfo.Latency = (nodeInfo.Latency * (_collectionCount - 1) + ParseValue(entry.TimeAvg.Value))/_collectionCount;
+                                    continue;
                                 }
-                            }
+                                var value = item.Value.ToString();
+                                var valueLong = long.TryParse(value, out var valueLongValue) ? ParseValue(valueLongValue) : 0;
 
-                            // Both values are struct copies; without this write-back the operation
-                            // and latency updates above are lost.
-                            _nodeStats[nodeId] = nodeInfo;
-                            _protoStats[protoName] = protoInfo;
-                        }
-                        // ReSharper disable once CanBeReplacedWithTryCastAndCheckForNull
-                        else if (perfElement.Key.StartsWith("node.clientstats.active."))
-                        {
-                            if (IsValid(perfElement.Value))
-                            {
-                                // A non-integer value counts as 0, but it still creates the node's
-                                // entry.
-                                var activeCount = ParseValue(long.TryParse(perfElement.Value.ToString(), out var vActive)
-                                    ? vActive
-                                    : 0);
-
+                                // Client counts from every matching key of a node in this batch
+                                // add together.
                                 if (_activeClients.ContainsKey(nodeId))
-                                    _activeClients[nodeId] += activeCount;
+                                    _activeClients[nodeId] += valueLong;
                                 else
-                                    _activeClients.Add(nodeId, activeCount);
+                                    _activeClients.Add(nodeId, valueLong);
                             }
-                        }
-                        // ReSharper disable once CanBeReplacedWithTryCastAndCheckForNull
-                        else if (perfElement.Key.StartsWith("node.clientstats.connected."))
-                        {
-                            if (IsValid(perfElement.Value))
+                            else if (item.Key.StartsWith("node.clientstats.connected."))
                             {
-                                var connectedCount = ParseValue(long.TryParse(perfElement.Value.ToString(), out var vConnected)
-                                    ? vConnected
-                                    : 0);
+                                if (!IsValid(item.Value))
+                                {
+                                    continue;
+                                }
+                                var value = item.Value.ToString();
+                                var valueLong = long.TryParse(value, out var valueLongValue) ? ParseValue(valueLongValue) : 0;
 
                                 if (_connectedClients.ContainsKey(nodeId))
-                                    _connectedClients[nodeId] += connectedCount;
+                                    _connectedClients[nodeId] += valueLong;
                                 else
-                                    _connectedClients.Add(nodeId, connectedCount);
+                                    _connectedClients.Add(nodeId, valueLong);
                             }
+
+                            break;
                         }
-                        break;
                 }
             }
 
-            // Client counts are averaged into every known node once per batch. A node with no
-            // client stats contributes 0. The key array is a copy, which lets the loop assign into
-            // the dictionary without breaking the enumeration.
-            foreach (var node in _nodeStats.Keys.ToArray())
+            // ToArray takes a snapshot of the keys so the dictionary can be written to while the
+            // loop runs.
+            foreach (var nodeId in _nodeStats.Keys.ToArray())
             {
-                var stat = _nodeStats[node];
-                var activeClients = _activeClients.ContainsKey(node) ? _activeClients[node] : 0;
-                var connectedClients = _connectedClients.ContainsKey(node) ? _connectedClients[node] : 0;
-                stat.ActiveClients = (stat.ActiveClients * (_collectionCount - 1) + activeClients)/_collectionCount;
-                stat.ConnectedClients = (stat.ConnectedClients * (_collectionCount - 1) + connectedClients) / _collectionCount;
-                _nodeStats[node] = stat;
+                var nodeStats = _nodeStats[nodeId];
+                // A node with no client samples averages in 0.
+                var activeClients = _activeClients.ContainsKey(nodeId) ? _activeClients[nodeId] : 0;
+                var connectedClients = _connectedClients.ContainsKey(nodeId) ? _connectedClients[nodeId] : 0;
+
+                nodeStats.ActiveClients = (nodeStats.ActiveClients * _collectionCount + activeClients) / (_collectionCount + 1);
+                nodeStats.ConnectedClients = (nodeStats.ConnectedClients * _collectionCount + connectedClients) / (_collectionCount + 1);
+
+                _nodeStats[nodeId] = nodeStats;
             }
+
+            _collectionCount++;
         }
 
-        /// <summary>
-        /// Only null counts as invalid; empty text and zero pass.
-        /// </summary>
         private static bool IsValid(object value)
         {
-            return value != null;
+            return !(value is null);
         }
 
         /// <summary>
-        /// Client totals are summed over all nodes and cast to int. Protocol counters still at -1
-        /// are left null so the serializer omits them. With resetCounters true, the cluster
-        /// averages, client sums and protocol entries restart after the record is built, while node
-        /// stats and the time window carry on.
+        /// Returns null until a sample with a positive time has been seen.
         /// </summary>
         public PerformanceRecord OutputPerf(bool resetCounters)
         {
-            if (_lastCollectionTimestamp <= 0)
+            if(_lastCollectionTimestamp <= 0)
                 return null;
 
-            var record = new PerformanceRecord();
-            var dateTime = DateTimeOffset
-                .FromUnixTimeSeconds(_lastCollectionTimestamp).DateTime;
-            // The s format gives yyyy-MM-ddTHH:mm:ss, and the Z is appended by hand because the
-            // DateTime from FromUnixTimeSeconds is in UTC.
-            record.Timestamp = $"{dateTime:s}Z"; 
-            record.ThroughputRead = (int) _throughputRead;
-            record.ThroughputWrite = (int) _throughputWrite;
-            record.ConnectedClients = (int) GetConnectedClients();
-            record.ActiveClients = (int) GetActiveClients();
-            record.ErrorsInRate = _errorsInRate;
-            record.ErrorsOutRate = _errorsOutRate;
-            record.Protocols = new List<P>();
+            var performance = new PerformanceRecord();
+            // The value is taken as UTC seconds, and the "Z" suffix marks it as UTC.
+            var receivedAt = DateTimeOffset.FromUnixTimeSeconds(_lastCollectionTimestamp).DateTime;
+
+            performance.Timestamp = $"{receivedAt:s}Z";
+            // Narrowing to int wraps values above int.MaxValue.
+            performance.ThroughputRead = (int)_throughputRead;
+            performance.ThroughputWrite = (int)_throughputWrite;
+            performance.ConnectedClients = (int)GetConnectedClients();
+            performance.ActiveClients = (int)GetActiveClients();
+            performance.ErrorsInRate = _errorsInRate;
+            performance.ErrorsOutRate = _errorsOutRate;
+            performance.Protocols = new List<ProtocolRecord>();
 
             foreach (var key in _protoStats.Keys)
             {
                 var proto = _protoStats[key];
-                var p = new P();
-                // Only entries whose names start with nfs or smb get a class; otherwise Class
-                // stays null and is omitted.
-                if(proto.ProtoClass?.Length > 0)
+                var p = new ProtocolRecord();
+                
+                // An empty class is left null so the JSON output omits it.
+                if (proto.ProtoClass?.Length > 0)
                     p.Class = proto.ProtoClass;
+
                 p.Id = proto.ProtoName;
-                // The long latency average is converted to ulong for the record.
-                p.Latency = (ulong) proto.Latency;
-                if(proto.OperationsTotal >= 0)
+                // Latency is cast to an unsigned value; a negative average turns into a very large
+                // number.
+                p.Latency = (ulong)proto.Latency;
+
+                // Counters still at -1 stay null and are left out of the JSON.
+                if (proto.OperationsTotal >= 0)
                     p.OperationsTotal = proto.OperationsTotal;
-                if(proto.OperationsDelete >= 0)
+
+                if (proto.OperationsDelete >= 0)
                     p.OperationsDelete = proto.OperationsDelete;
-                if(proto.OperationsNamespaceRead >= 0)
+
+                if (proto.OperationsNamespaceRead >= 0)
                     p.OperationsNamespaceRead = proto.OperationsNamespaceRead;
-                if(proto.OperationsWrite >= 0)
+
+                if (proto.OperationsWrite >= 0)
                     p.OperationsWrite = proto.OperationsWrite;
-                if(proto.OperationsSessionState >= 0)
+
+                if (proto.OperationsSessionState >= 0)
                     p.OperationsSessionState = proto.OperationsSessionState;
-                if(proto.OperationsStateChange >= 0)
+
+                if (proto.OperationsStateChange >= 0)
                     p.OperationsStateChange = proto.OperationsStateChange;
-                if(proto.OperationsOther >= 0)
+
+                if (proto.OperationsOther >= 0)
                     p.OperationsOther = proto.OperationsOther;
-                if(proto.OperationsCreate >= 0)
+
+                if (proto.OperationsCreate >= 0)
                     p.OperationsCreate = proto.OperationsCreate;
-                record.Protocols.Add(p);
+
+                performance.Protocols.Add(p);
             }
 
-            if (resetCounters)
+            // Reset runs after the record is built so the record holds the figures from before the
+            // reset.
+            if(resetCounters)
                 Reset();
 
-            return record;
+            return performance;
         }
 
         /// <summary>
-        /// Summarises everything gathered since construction, because Reset touches neither node
-        /// stats nor the time window. The sample interval is a fixed two minutes. Node entries
-        /// start at zero rather than -1, so their operation and client fields normally pass the
-        /// non-negative checks and are filled in.
+        /// With no samples the timestamps are -1, which gives one second before the Unix epoch.
         /// </summary>
         public PerfConfig GetPerformanceConfiguration(string clusterName)
         {
-            var config = new PerfConfig
+            var perfConfig = new PerfConfig
             {
                 NodeStats = new List<NodeStat>(),
                 ClusterName = clusterName,
                 CollectionStart = DateTimeOffset.FromUnixTimeSeconds(_startCollectionTimestamp).UtcDateTime,
                 CollectionEnd = DateTimeOffset.FromUnixTimeSeconds(_lastCollectionTimestamp).UtcDateTime,
-                SampleInterval = TimeSpan.FromMinutes(2),
+                SampleInterval = TimeSpan.FromMinutes(2)
             };
-            foreach (var entry in _nodeStats)
+
+            foreach (var node in _nodeStats)
             {
-                var stats = entry.Value;
-                var nodeStat = new NodeStat
+                var nodeStats = node.Value;
+
+                var nodeResult = new NodeStat
                 {
-                    NodeId = entry.Key,
-                    Latency = stats.Latency,
-                    OperationsTotal = stats.OperationsTotal,
+                    NodeId = node.Key,
+                    Latency = nodeStats.Latency,
+                    OperationsTotal = nodeStats.OperationsTotal
                 };
-                if(stats.OperationsDelete >= 0)
-                    nodeStat.OperationsDelete = stats.OperationsDelete;
-                if(stats.OperationsNamespaceRead >= 0)
-                    nodeStat.OperationsNamespaceRead = stats.OperationsNamespaceRead;
-                if(stats.OperationsWrite >= 0)
-                    nodeStat.OperationsWrite = stats.OperationsWrite;
-                if(stats.OperationsSessionState >= 0)
-                    nodeStat.OperationsSessionState = stats.OperationsSessionState;
-                if(stats.OperationsStateChange >= 0)
-                    nodeStat.OperationsStateChange = stats.OperationsStateChange;
-                if(stats.OperationsOther >= 0)
-                    nodeStat.OperationsOther = stats.OperationsOther;
-                if(stats.OperationsCreate >= 0)
-                    nodeStat.OperationsCreate = stats.OperationsCreate;
-                if(stats.ActiveClients >= 0)
-                    nodeStat.ClientsActive = stats.ActiveClients;
-                if(stats.ConnectedClients >= 0)
-                    nodeStat.ClientsConnected = stats.ConnectedClients;
-                if(stats.OldestCacheAge >= 0)
-                    nodeStat.HighestCacheAge = stats.OldestCacheAge;
-                if(stats.NewestCacheAge >= 0)
-                    nodeStat.LowestCacheAge = stats.NewestCacheAge;
-                config.NodeStats.Add(nodeStat);
+
+                if (nodeStats.OperationsDelete >= 0)
+                    nodeResult.OperationsDelete = nodeStats.OperationsDelete;
+
+                if (nodeStats.OperationsNamespaceRead >= 0)
+                    nodeResult.OperationsNamespaceRead = nodeStats.OperationsNamespaceRead;
+
+                if (nodeStats.OperationsWrite >= 0)
+                    nodeResult.OperationsWrite = nodeStats.OperationsWrite;
+
+                if (nodeStats.OperationsSessionState >= 0)
+                    nodeResult.OperationsSessionState = nodeStats.OperationsSessionState;
+
+                if (nodeStats.OperationsStateChange >= 0)
+                    nodeResult.OperationsStateChange = nodeStats.OperationsStateChange;
+
+                if (nodeStats.OperationsOther >= 0)
+                    nodeResult.OperationsOther = nodeStats.OperationsOther;
+
+                if (nodeStats.OperationsCreate >= 0)
+                    nodeResult.OperationsCreate = nodeStats.OperationsCreate;
+
+                if (nodeStats.ActiveClients >= 0)
+                    nodeResult.ClientsActive = nodeStats.ActiveClients;
+
+                if (nodeStats.ConnectedClients >= 0)
+                    nodeResult.ClientsConnected = nodeStats.ConnectedClients;
+
+                // Reset clears neither the cache ages nor the client averages; the ages carry over
+                // between outputs, and the averages start again from the first batch after it.
+                if (nodeStats.OldestCacheAge >= 0)
+                    nodeResult.HighestCacheAge = nodeStats.OldestCacheAge;
+
+                if (nodeStats.NewestCacheAge >= 0)
+                    nodeResult.LowestCacheAge = nodeStats.NewestCacheAge;
+
+                perfConfig.NodeStats.Add(nodeResult);
             }
 
-            return config;
+            return perfConfig;
         }
 
-        /// <summary>
-        /// Returns a copy of the stored struct, so callers must store it back after changing it. A
-        /// new protocol is registered at once with its counters at -1.
-        /// </summary>
         private ProtoStatsT GetProtocolStats(string protocol)
         {
-
-            ProtoStatsT protoInfo;
+            ProtoStatsT protoStats;
             if (_protoStats.ContainsKey(protocol))
-                protoInfo = _protoStats[protocol];
+            {
+                protoStats = _protoStats[protocol];
+            }
             else
             {
-                protoInfo = new ProtoStatsT(protocol);
-                _protoStats.Add(protocol, protoInfo);
+                protoStats = new ProtoStatsT(protocol);
+                _protoStats.Add(protocol, protoStats);
             }
 
-            return protoInfo;
+            return protoStats;
         }
 
-        /// <summary>
-        /// Returns a copy like GetProtocolStats, but a new node is registered with its counters at
-        /// zero and the given name.
-        /// </summary>
         private ProtoStatsT GetNodeStats(long nodeId, string nodeName)
         {
-            ProtoStatsT nodeInfo;
+            ProtoStatsT protoStats;
             if (_nodeStats.ContainsKey(nodeId))
-                nodeInfo = _nodeStats[nodeId];
+            {
+                protoStats = _nodeStats[nodeId];
+            }
             else
             {
-                nodeInfo = new ProtoStatsT
-                {
-                    NodeId = nodeId,
-                    ProtoName = nodeName,
-                };
-                _nodeStats.Add(nodeId, nodeInfo);
+                protoStats = new ProtoStatsT {NodeId = nodeId, ProtoName = nodeName};
+                _nodeStats.Add(nodeId, protoStats);
             }
 
-            return nodeInfo;
+            return protoStats;
         }
 
         /// <summary>
-        /// Whole values pass through unchanged. Fractional values get one half added and are
-        /// truncated toward zero: 2.3 gives 2, 2.5 gives 3, and 7.0 gives 7.
+        /// Whole numbers are kept as they are, other values round half up, e.g. 2.5 to 3 and -2.5
+        /// to -2.
         /// </summary>
         private static long ParseValue(double value)
         {
-            if (!(Math.Abs(value % 1) < double.Epsilon))
-                return (long) (value + .5);
-            return (long) value;
+            return Math.Abs(value % 1) < double.Epsilon ? (long)value : (long)(value + 0.5);
         }
 
-        /// <summary>
-        /// Totals across all nodes, using sums gathered since the last Reset.
-        /// </summary>
         private double GetConnectedClients()
         {
             return _connectedClients.Sum(elem => elem.Value);
@@ -554,8 +571,8 @@ namespace GartaTro.AssetType.Isilon.Models
         }
 
         /// <summary>
-        /// Restarts the averages from 0 and clears the client sums and the protocol entries. Node
-        /// stats, cache ages and both timestamps are kept.
+        /// Node stats and the collection timestamps survive a reset; only the cluster and protocol
+        /// figures start again.
         /// </summary>
         private void Reset()
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Indented = Newtonsoft.Json.Formatting;
 
 namespace GartaTro.AssetType.Isilon.Models
 {
@@ -13,7 +12,7 @@ namespace GartaTro.AssetType.Isilon.Models
 
         public string ToJson()
         {
-            return JsonConvert.SerializeObject(Records, Indented.Indented, new JsonSerializerSettings {NullValueHandling = NullValueHandling.Ignore});
+            return JsonConvert.SerializeObject(Records, Formatting.Indented, new JsonSerializerSettings {NullValueHandling = NullValueHandling.Ignore});
         }
     }
 

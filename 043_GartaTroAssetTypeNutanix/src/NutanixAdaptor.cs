@@ -190,7 +190,7 @@ namespace GartaTro.AssetType.Nutanix
                 // resource entry.
                 await consumer.Add(await MakeManifestEntry<MemoryBlob>("host.json", EntryDataTypes.Json, $"\"{_assetInfo.Host}\""), cancellationToken);
 
-                var _nutanixCollector = new MainCollector(config, _logger, _clientFactory, collectors, _config.ProviderType);
+                var nutanixCollector = new MainCollector(config, _logger, _clientFactory, collectors, _config.ProviderType);
                 _logger.Log(LogLevel.Warn, "Nutanix collection setup completed");
 
                 // Bridges the collector library's progress type to this adaptor's. Each report's
@@ -207,7 +207,7 @@ namespace GartaTro.AssetType.Nutanix
                     // GetResourcesAsync runs on a thread-pool thread through Task.Run and is
                     // awaited at once. The stats feature flag is read at this moment, not when the
                     // adaptor is built.
-                    _nutanixTask = Task.Run(() => _nutanixCollector.GetResourcesAsync(nutanixProgress, IsStatCollectionFeatureToggleEnabled, cancellationToken));
+                    _nutanixTask = Task.Run(() => nutanixCollector.GetResourcesAsync(nutanixProgress, IsStatCollectionFeatureToggleEnabled, cancellationToken));
                     var nutanixResources = await _nutanixTask;
 
                     _logger.Log(LogLevel.Warn, "Completed collecting all Nutanix resources");

@@ -22,8 +22,6 @@ namespace GartaTro.AssetType.Isilon.Helpers
 {
 	internal class IsilonConnector : IIsilonConnector
     {
-        private const SslProtocols Tls13 = (SslProtocols)12288;
-
         private readonly IsilonConfig _config;
         private HttpClient _httpClientInternal;
         private CookieContainer _cookies;
@@ -60,7 +58,7 @@ namespace GartaTro.AssetType.Isilon.Helpers
                     var httpClientHandler = new HttpClientHandler
                     {
                         CookieContainer = _cookies,
-                        SslProtocols = SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12 | Tls13,
+                        SslProtocols = SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12 | SslProtocols.Tls13,
                         ServerCertificateCustomValidationCallback = (requestMessage, certificate, cetChain, policyErrors) =>
                         {
                             return _config.IgnoreServerCertificateErrors || policyErrors == SslPolicyErrors.None;
@@ -267,7 +265,7 @@ namespace GartaTro.AssetType.Isilon.Helpers
         {
             var protocolCandidates = new[]
             {
-                ("TLS 1.3", Tls13),
+                ("TLS 1.3", SslProtocols.Tls13),
                 ("TLS 1.2", SslProtocols.Tls12),
                 ("TLS 1.1", SslProtocols.Tls11),
                 ("TLS 1.0", SslProtocols.Tls)

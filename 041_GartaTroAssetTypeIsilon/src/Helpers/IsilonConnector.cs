@@ -1,6 +1,6 @@
 using GartaTro.AssetType.Isilon.Config;
 using GartaTro.AssetType.Isilon.Exceptions;
-using NG = Newtonsoft.Json;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
@@ -214,7 +214,7 @@ namespace GartaTro.AssetType.Isilon.Helpers
             try
             {
                 responseText = await response.Content.ReadAsStringAsync();
-                return NG.JsonConvert.DeserializeObject<JObject>(responseText);
+                return JsonConvert.DeserializeObject<JObject>(responseText);
             }
             catch(Exception ex)
             {

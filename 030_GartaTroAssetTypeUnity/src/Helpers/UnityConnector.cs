@@ -261,7 +261,7 @@ namespace GartaTro.AssetType.Unity.Helpers
                     httpResMsg.Dispose();
 
                     // check for logs not available. log states endpoint returns status code 422, skip such failure
-                    if (httpResMsg.StatusCode == (HttpStatusCode)422)
+                    if (httpResMsg.StatusCode == HttpStatusCode.UnprocessableEntity)
                     {
                         return null;
                     }
@@ -369,7 +369,7 @@ namespace GartaTro.AssetType.Unity.Helpers
                 statusCode == HttpStatusCode.Found ||
                 statusCode == HttpStatusCode.SeeOther ||
                 statusCode == HttpStatusCode.TemporaryRedirect ||
-                statusCode == (HttpStatusCode)308;
+                statusCode == HttpStatusCode.PermanentRedirect;
         }
 
         private HttpRequestMessage CopyRequest(HttpRequestMessage originalRequest)

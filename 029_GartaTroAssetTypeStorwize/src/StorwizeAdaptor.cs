@@ -111,9 +111,7 @@ namespace GartaTro.AssetType.Storwize
                 return null;
             }
 
-            IManifestEntry manifestEntry = await MakeManifestEntry<TempFile>(fileName, resultString);
-
-            return manifestEntry;
+            return await MakeManifestEntry<TempFile>(fileName, resultString);
         }
         #endregion
 

@@ -223,12 +223,11 @@ namespace GartaTro.AssetType.Unity
 
             Trace.Info($"Archives available from {archiveStartTime} for {duration.TotalHours} total hours");
 
-            var returnObject = new UnityArchivesInformation()
+            return new UnityArchivesInformation()
             {
                 ArchivesStartTime = archiveStartTime,
                 ArchivesDuration = duration
             };
-            return returnObject;
         }
 
         /// <inheritdoc/>
@@ -597,8 +596,7 @@ namespace GartaTro.AssetType.Unity
             }
 
             // The null check above guarantees that the first entry and its softwareVersion exist.
-            var deSerializedResults = basicInfo.Entries.First().Content["softwareVersion"];
-            var softwareVersion = deSerializedResults.ToString();
+            var softwareVersion = basicInfo.Entries.First().Content["softwareVersion"].ToString();
             var strArrayVersion = softwareVersion.Split('.');
 
             int.TryParse(strArrayVersion[0], out int major);
@@ -675,8 +673,7 @@ namespace GartaTro.AssetType.Unity
                     Trace.Info(responseString);
                     // The archive times are deserialized as UTC so they compare consistently with
                     // DateTime.UtcNow and with the selected range.
-                    var result = JsonConvert.DeserializeObject<List<ArchiveFileInfo>>(responseString, new JsonSerializerSettings { DateTimeZoneHandling = DateTimeZoneHandling.Utc });
-                    return result;
+                    return JsonConvert.DeserializeObject<List<ArchiveFileInfo>>(responseString, new JsonSerializerSettings { DateTimeZoneHandling = DateTimeZoneHandling.Utc });
                 }
                 catch (Exception)
                 {

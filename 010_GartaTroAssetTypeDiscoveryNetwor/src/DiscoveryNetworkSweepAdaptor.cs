@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (057 RapidDiscoveryOrchestrator.DoNetworkDiscovery) and the
- * models beside it: sweeps every address of DiscoveryNetworkSweepOptions.Range. Each address is
+ * Used by 057 RapidDiscoveryOrchestrator.DoNetworkDiscovery: sweeps every address of
+ * DiscoveryNetworkSweepOptions.Range. Each address is
  * pinged; an answering host is probed on the TCP port of each protocol in order, and the name of the
  * first port that accepts becomes its AssetType. Host names come from reverse DNS through the given
  * servers. The MAC address and its vendor come from ARP, which only Windows offers; elsewhere they

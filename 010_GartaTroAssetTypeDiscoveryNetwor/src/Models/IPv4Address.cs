@@ -1,5 +1,5 @@
 /*
- * Written for this build from its callers (IpAddressRange, ArpInfo): converts an IPv4 address to
+ * Used by IpAddressRange and ArpInfo: converts an IPv4 address to
  * and from its 32-bit number in network order, so that 10.0.0.255 + 1 is 10.0.1.0.
  */
 using System;

@@ -1,5 +1,5 @@
 /*
- * Written for this build from its callers: thrown by DiscoveryActiveDirectoryDataProvider when the
+ * Thrown by DiscoveryActiveDirectoryDataProvider when the
  * directory rejects the credentials; 057 turns it into RapidDiscoveryOrchestratorAuthenticationException.
  */
 using System;

@@ -1,5 +1,5 @@
 /*
- * Written for this build from its callers: thrown by DiscoveryActiveDirectoryDataProvider when the
+ * Thrown by DiscoveryActiveDirectoryDataProvider when the
  * directory path cannot be resolved or bound, or a search fails.
  */
 using System;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (RapidDiscoveryDevice.InventoryDataCollections, the
- * orchestrator's scans and import, CapacitySummaryModel): one scan's status and collected data.
+ * One scan's status and collected data, used by RapidDiscoveryDevice.InventoryDataCollections,
+ * the orchestrator's scans and import, and CapacitySummaryModel.
  */
 namespace GartaTro.RapidDiscovery.Orchestrator.Common
 {

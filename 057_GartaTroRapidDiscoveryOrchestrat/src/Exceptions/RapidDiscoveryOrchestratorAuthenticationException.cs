@@ -1,5 +1,5 @@
 /*
- * Written for this build from its callers: the orchestrator throws it when Active Directory
+ * The orchestrator throws it when Active Directory
  * rejects the credentials; 039 throws it when the user cancels the sign-in.
  */
 using System;

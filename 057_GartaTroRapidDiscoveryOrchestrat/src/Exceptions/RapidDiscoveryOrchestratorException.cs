@@ -1,5 +1,5 @@
 /*
- * Written for this build from its callers: thrown by the orchestrator and its file provider when
+ * Thrown by the orchestrator and its file provider when
  * an import, export or filter fails.
  */
 using System;

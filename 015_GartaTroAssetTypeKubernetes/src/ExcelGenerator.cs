@@ -228,8 +228,8 @@ namespace GartaTro.AssetType.Kubernetes
                 return accumulatedList;
 
             var first = inv.First();
-            var x = first.GetType();
-            var memberInfo = x.GetProperty(member);
+            var itemType = first.GetType();
+            var memberInfo = itemType.GetProperty(member);
 
             if (memberInfo == null)
                 return accumulatedList;
@@ -279,8 +279,8 @@ namespace GartaTro.AssetType.Kubernetes
 
                 // Any entry whose name holds "inventory" anywhere counts, and the match is
                 // case-sensitive. Each one is read as one cluster, in entry order.
-                var dataStream = _manifest.Entries.Where(x => x.Name.Contains("inventory")).ToList();
-                if (dataStream == null || dataStream.Count == 0)
+                var inventoryEntries = _manifest.Entries.Where(x => x.Name.Contains("inventory")).ToList();
+                if (inventoryEntries == null || inventoryEntries.Count == 0)
                 {
                     // A null return rather than an empty list; AddExcelTabs treats null as "no
                     // data" and then adds only the details sheet.
@@ -289,7 +289,7 @@ namespace GartaTro.AssetType.Kubernetes
 
                 getDataProgress.NextStep();
 
-                foreach (var manifestEntry in dataStream)
+                foreach (var manifestEntry in inventoryEntries)
                 {
                     var json = await manifestEntry.GetContentAsJsonAsync(cancellationToken).ConfigureAwait(false);
                     var clusterData = json.ToObject<KubernetesInventory>();

@@ -356,8 +356,8 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                 };
 
                 var target = await _session.MakeAssetConnectionAsync(config, handler.NextStepProgress(), cancellationToken);
-                var stream = (JToken)target.Information;
-                var adInformation = stream.ToObject<AdInformation>();
+                var information = (JToken)target.Information;
+                var adInformation = information.ToObject<AdInformation>();
                 return adInformation?.OrganizationalUnits;
             }
             catch (AdExceptions.ActiveDirectoryAuthenticationFailedException adAuthenticationFailedException)

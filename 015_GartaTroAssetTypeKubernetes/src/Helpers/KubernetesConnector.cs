@@ -187,14 +187,14 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
 
                 progress.NextStep(@"Performing Get request...");
 
-                var req = await this.Http.GetAsync(uri.StartsWith("http")
+                var response = await this.Http.GetAsync(uri.StartsWith("http")
                                                 ? uri
                                                 : this._baseUrl + uri,
                                                     cancellationToken);
 
                 progress.NextStep(@"Reading result...");
 
-                var result = await ValidateResponse(uri, optional, req);
+                var result = await ValidateResponse(uri, optional, response);
 
                 return result;
             }

@@ -178,7 +178,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
 
                 _trace.Log(LogLevel.Debug, $"KubernetesAdapter - starting to build Pod {sourcePod.Metadata?.Name}");
 
-                KubernetesPodAndContainers targetpod = new KubernetesPodAndContainers()
+                KubernetesPodAndContainers targetPod = new KubernetesPodAndContainers()
                 {
                     PodName = sourcePod.Metadata?.Name,
                     UID = sourcePod.Metadata?.Uid,
@@ -214,9 +214,9 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                         KubernetesContainer targetContainer = new KubernetesContainer()
                         {
                             ContainerName = sourceContainer.Name,
-                            PodName = targetpod.PodName,
-                            NodeName = targetpod.NodeName,
-                            HostName = targetpod.HostName,
+                            PodName = targetPod.PodName,
+                            NodeName = targetPod.NodeName,
+                            HostName = targetPod.HostName,
                             Cluster = cluster,
                             Image = sourceContainer.Image,
                             ImagePullPolicy = sourceContainer.ImagePullPolicy,
@@ -226,13 +226,13 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                             MemoryRequestsBytes = (sourceContainer.Resources?.Requests?.Memory).GetSizeValueFromString(StorageSizeUnit.MB, StorageSizeUnit.Bytes),
                         };
 
-                        targetpod.Containers.Add(targetContainer);
+                        targetPod.Containers.Add(targetContainer);
                     }
                 }
 
-                if (previousNodeName != targetpod?.NodeName)
+                if (previousNodeName != targetPod?.NodeName)
                 {
-                    previousNodeName = targetpod.NodeName;
+                    previousNodeName = targetPod.NodeName;
                 }
 
                 if (sourcePod.Spec?.Volumes != null)
@@ -256,7 +256,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     }
                 }
 
-                targetPods.Add(targetpod);
+                targetPods.Add(targetPod);
             }
 
             // Pods and volumes are both appended here, so an entry skipped above as a duplicate

@@ -235,22 +235,22 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
         /// Collects volume attachments, including fibre channel and iSCSI identifiers from the
         /// attachment metadata. These values stay null when the driver does not report them.
         /// </summary>
-        private async Task GetKubernetesNodeVolumneAttachmentsAsync(string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
+        private async Task GetKubernetesNodeVolumeAttachmentsAsync(string cluster, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
             _trace.Log(LogLevel.Info, "KubernetesAdapter - START Collecting node volume attachment information for host " + _config.ServerAddress + "...");
 
             List<KubernetesNodeVolumeAttachment> sets = new List<KubernetesNodeVolumeAttachment>();
 
-            JObject nodevolattachmentsOutput = await _connector.GetAsync("apis/storage.k8s.io/v1/volumeattachments", progress, cancellationToken);
+            JObject nodeVolumeAttachmentsOutput = await _connector.GetAsync("apis/storage.k8s.io/v1/volumeattachments", progress, cancellationToken);
 
-            if (!CheckGetAsyncOutput(nodevolattachmentsOutput, "apis/storage.k8s.io/v1/volumeattachments"))
+            if (!CheckGetAsyncOutput(nodeVolumeAttachmentsOutput, "apis/storage.k8s.io/v1/volumeattachments"))
             {
                 //Nothing else to do
                 return;
             }
 
 
-            KubernetesNodeVolumeAttachmentsRoot json = JsonConvert.DeserializeObject<KubernetesNodeVolumeAttachmentsRoot>(nodevolattachmentsOutput.ToString(), new JsonSerializerSettings { Error = (object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args) => OnJsonDeserializeError(sender, args) });
+            KubernetesNodeVolumeAttachmentsRoot json = JsonConvert.DeserializeObject<KubernetesNodeVolumeAttachmentsRoot>(nodeVolumeAttachmentsOutput.ToString(), new JsonSerializerSettings { Error = (object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args) => OnJsonDeserializeError(sender, args) });
 
             // Attachments are processed and stored only when the response has an item list.
             // Otherwise the inventory is left unchanged.

@@ -93,7 +93,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                         progress.NextStepProgress("GetKubernetesVolumeSnapshotsContent"), cancellationToken);
                     await GetKubernetesStorageClassesAsync(_config.ServerAddress,
                         progress.NextStepProgress("GetKubernetesStorageClasses"), cancellationToken);
-                    await GetKubernetesNodeVolumneAttachmentsAsync(_config.ServerAddress,
+                    await GetKubernetesNodeVolumeAttachmentsAsync(_config.ServerAddress,
                         progress.NextStepProgress("GetKubernetesNodeVolumeAttachment"), cancellationToken);
                     await GetKubernetesPersistentVolumeClaimsAsync(_config.ServerAddress,
                         podsAndContainers, progress.NextStepProgress("GetKubernetesPersistentVolumeClaims"), cancellationToken);

@@ -246,7 +246,7 @@ namespace GartaTro.AssetType.Kubernetes
             !string.IsNullOrWhiteSpace(u.User.ClientKey)));
 
             //This variable helps loging to see how many users didn't have certificates
-            var totalTokenFilesPath = 0;
+            var credentialLoadFailures = 0;
             // Each user whose file cannot be read is counted and logged, and the server is still
             // processed.
             if (usersWithCreds != null && usersWithCreds.Any())
@@ -256,7 +256,7 @@ namespace GartaTro.AssetType.Kubernetes
                   var errorMessage = LoadCredentialsFromFile(userWithCreds);
                   if (!string.IsNullOrWhiteSpace(errorMessage))
                   {
-                     totalTokenFilesPath++;
+                     credentialLoadFailures++;
                      Trace.Warn($"Server: {clusterServer} - {errorMessage}");
                   }
                }

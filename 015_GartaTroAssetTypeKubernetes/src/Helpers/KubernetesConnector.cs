@@ -194,9 +194,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
 
                 progress.NextStep(@"Reading result...");
 
-                var result = await ValidateResponse(uri, optional, response);
-
-                return result;
+                return await ValidateResponse(uri, optional, response);
             }
             catch (OperationCanceledException ex)
             {

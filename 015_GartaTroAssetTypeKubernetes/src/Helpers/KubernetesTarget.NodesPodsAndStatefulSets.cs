@@ -121,7 +121,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     HasMemoryPressure = (sourceNode.Status?.Conditions).GetConditionStatus("MemoryPressure"),
                     HasNetworkUnavailable = (sourceNode.Status?.Conditions).GetConditionStatus("NetworkUnavailable "),
                     Role = (sourceNode.Metadata?.Labels).GetNodeRole(),
-                    TotalImagesSizeBytes = (double)(sourceNode.Status?.Images).GetAllImageSizeBytes(),
+                    TotalImagesSizeBytes = (sourceNode.Status?.Images).GetAllImageSizeBytes(),
                     TotalCpu = (sourceNode.Status?.Capacity?.Cpu).GetCpuCountFromMillicoreValue(),
                     AllocatableCpu = (sourceNode.Status?.Allocatable?.Cpu).GetCpuCountFromMillicoreValue(),
                     TotalMemoryBytes = (sourceNode.Status?.Capacity.Memory).GetNodeItemSizeFromString(StorageSizeUnit.KB, StorageSizeUnit.Bytes),

@@ -57,8 +57,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
         /// </summary>
         public static KubeConfig ParseYamlFile(string yamlFile)
         {
-            var config = _deserializer.Deserialize<KubeConfig>(yamlFile);
-            return config;
+            return _deserializer.Deserialize<KubeConfig>(yamlFile);
         }
     }
 }

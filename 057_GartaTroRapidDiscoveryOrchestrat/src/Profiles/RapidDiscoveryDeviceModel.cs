@@ -68,7 +68,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles
                     : null,
                 CpuCores = device.CpuInformation?.CpuCores,
                 CpuGhz = device.CpuInformation?.CpuMhz > 0
-                    ? (double?)System.Math.Round(device.CpuInformation.CpuMhz.Value / 1000, 2)
+                    ? System.Math.Round(device.CpuInformation.CpuMhz.Value / 1000, 2)
                     : null,
                 CpuDescription = device.CpuInformation == null ? null : device.CpuInformation.ModelName ?? string.Empty,
                 ProvisionedMemoryGib = device.MemoryInformation?.TotalMemory > 0

@@ -46,14 +46,14 @@ namespace GartaTro.RapidDiscovery.Orchestrator.QueryBuilders
         public Expression BuildStringComparisionExpression<TType>(RapidDiscoveryFilterCondition filter, ParameterExpression parameter)
         {
             // If the filter case sensitivity is set then set the argument to a case sensitive test.
-            var comparisionType = (int)(filter.IsCaseSensitive ? StringComparison.InvariantCulture : StringComparison.InvariantCultureIgnoreCase);
+            var comparisionType = filter.IsCaseSensitive ? StringComparison.InvariantCulture : StringComparison.InvariantCultureIgnoreCase;
 
             // Setup all the parameters used by the lambda.
             var member = BuildPropertyExpression(parameter, filter.Field);
             // Contains, StartsWith and EndsWith throw ArgumentNullException at evaluation if Value
             // is null. Equals with a null Value returns false.
             var target = Expression.Constant(filter.Value);
-            var argument = Expression.Constant((StringComparison)comparisionType);
+            var argument = Expression.Constant(comparisionType);
 
             Expression expression = null;
             // Selects the (string, StringComparison) overloads of Equals, StartsWith, EndsWith and

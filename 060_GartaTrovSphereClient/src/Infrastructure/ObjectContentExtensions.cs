@@ -8,10 +8,7 @@ namespace GartaTro.vSphere.Client.Infrastructure
     {
         public static Dictionary<string, object> FlattenRetrievedPropertySet(this ObjectContent content)
         {
-            var dictionary =
-                content.propSet.ToDictionary(dynamicProperty => dynamicProperty.name, dynamicProperty => dynamicProperty.val);
-
-            return dictionary;
+            return content.propSet.ToDictionary(dynamicProperty => dynamicProperty.name, dynamicProperty => dynamicProperty.val);
         }
     }
 }

@@ -30,11 +30,11 @@ namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Profiles
                 .ForMember(dst => dst.Domain, map => map.MapFrom(src => src.Domain))
                 .ForMember(dst => dst.AdName, map => map.MapFrom(src => src.ActiveDirectoryName))
                 .ForMember(dst => dst.Adpath, map => map.MapFrom(src => src.ActiveDirectoryPath))
-                .ForMember(dst => dst.CpuSockets, map => map.MapFrom(src => src.CpuInformation.Sockets > 0 ? src.CpuInformation.Sockets : (int?)null))
+                .ForMember(dst => dst.CpuSockets, map => map.MapFrom(src => src.CpuInformation.Sockets > 0 ? src.CpuInformation.Sockets : null))
                 .ForMember(dst => dst.CpuCores, map => map.MapFrom(src => src.CpuInformation.CpuCores))
-                .ForMember(dst => dst.CpugHz, map => map.MapFrom(src => src.CpuInformation.CpuMhz > 0 ? Round((double)src.CpuInformation.CpuMhz / (double)1000) : (double?)null))
+                .ForMember(dst => dst.CpugHz, map => map.MapFrom(src => src.CpuInformation.CpuMhz > 0 ? Round((double)src.CpuInformation.CpuMhz / 1000) : (double?)null))
                 .ForMember(dst => dst.CpuDescription, map => map.MapFrom(src => src.CpuInformation == null ? null : src.CpuInformation.ModelName))
-                .ForMember(dst => dst.GbProvisionedMemory, map => map.MapFrom(src => src.MemoryInformation.TotalMemory > 0 ? src.MemoryInformation.TotalMemory / Math.Pow(1024, 3) : (double?)null))
+                .ForMember(dst => dst.GbProvisionedMemory, map => map.MapFrom(src => src.MemoryInformation.TotalMemory > 0 ? src.MemoryInformation.TotalMemory / Math.Pow(1024, 3) : null))
                 ;
 
 
@@ -100,7 +100,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Profiles
                 .ForMember(dst => dst.IpAddress, map => map.MapFrom(src => src.IpAddress))
                 .ForMember(dst => dst.DeviceID, map => map.MapFrom(src => src.DeviceID))
                 .ForMember(dst => dst.NICName, map => map.MapFrom(src => src.Name))
-                .ForMember(dst => dst.NICSpeed, map => map.MapFrom(src => src.Speed >= (ulong)long.MaxValue || src.Speed <= 0 ? (ulong?)null : src.Speed))
+                .ForMember(dst => dst.NICSpeed, map => map.MapFrom(src => src.Speed >= long.MaxValue || src.Speed <= 0 ? (ulong?)null : src.Speed))
                 ;
 
             // SerialNumber always gets a trailing U+3164 character, so the sheet cell never equals

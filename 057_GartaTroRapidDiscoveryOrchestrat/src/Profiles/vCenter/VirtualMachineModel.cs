@@ -63,18 +63,18 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Profiles.vCenter
                              UsedMemoryMib = _virtualMachine.MemoryUsedMib,
                              ConsumedMemoryMib = _virtualMachine.ConsumedMemoryMib,
                              ProvisionedMemoryBytes =
-                                 (long) UnitConverter.ConvertStorageSizeUnit((double) _virtualMachine.MemoryMib, StorageSizeUnit.MiB,
+                                 (long) UnitConverter.ConvertStorageSizeUnit(_virtualMachine.MemoryMib, StorageSizeUnit.MiB,
                                                                              StorageSizeUnit.Bytes, 2),
-                             UsedMemoryBytes = (long) UnitConverter.ConvertStorageSizeUnit((double) _virtualMachine.MemoryUsedMib,
+                             UsedMemoryBytes = (long) UnitConverter.ConvertStorageSizeUnit(_virtualMachine.MemoryUsedMib,
                                                                                            StorageSizeUnit.MiB,
                                                                                            StorageSizeUnit.Bytes, 2),
                              ConsumedMemoryBytes =
-                                 (long) UnitConverter.ConvertStorageSizeUnit((double) _virtualMachine.ConsumedMemoryMib, StorageSizeUnit.MiB,
+                                 (long) UnitConverter.ConvertStorageSizeUnit(_virtualMachine.ConsumedMemoryMib, StorageSizeUnit.MiB,
                                                                              StorageSizeUnit.Bytes, 2),
                              VirtualDiskSizeMib =
-                                 (long) UnitConverter.ConvertStorageSizeUnit((double) virtualDiskMaxCapacityBytes, StorageSizeUnit.Bytes,
+                                 (long) UnitConverter.ConvertStorageSizeUnit(virtualDiskMaxCapacityBytes, StorageSizeUnit.Bytes,
                                                                              StorageSizeUnit.MiB, 2),
-                             VirtualDiskUsedMib = (long) UnitConverter.ConvertStorageSizeUnit((double) virtualDiskUsedCapacityBytes,
+                             VirtualDiskUsedMib = (long) UnitConverter.ConvertStorageSizeUnit(virtualDiskUsedCapacityBytes,
                                                                                               StorageSizeUnit.Bytes, StorageSizeUnit.MiB, 2),
                              GuestDisksCapacityMib = (long) UnitConverter.ConvertStorageSizeUnit(guestDiskMaxCapacityBytes == 0
                                                          ? virtualDiskMaxCapacityBytes

@@ -15,9 +15,7 @@ public class ServiceContentFacade : IServiceContentFacade
             Value = "ServiceInstance"
         };
 
-        var serviceContent = await vimPort.RetrieveServiceContentAsync(managedObjectReference);
-
-        return serviceContent;
+        return await vimPort.RetrieveServiceContentAsync(managedObjectReference);
     }
 
 }

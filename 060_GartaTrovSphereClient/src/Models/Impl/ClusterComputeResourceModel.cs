@@ -99,7 +99,7 @@ namespace GartaTro.vSphere.Client.Models.Impl
                 {
                     // Free capacity becomes null when freeCapacityBSpecified is false, while total
                     // capacity is always copied.
-                    cluster.VSanFreeCapacityBytes = vsanSpaceUsage.freeCapacityBSpecified ? vsanSpaceUsage.freeCapacityB : (long?)null;
+                    cluster.VSanFreeCapacityBytes = vsanSpaceUsage.freeCapacityBSpecified ? vsanSpaceUsage.freeCapacityB : null;
                     cluster.VSanTotalCapacityBytes = vsanSpaceUsage.totalCapacityB;
                 }
                 _logger.LogDebug("Getting GetVsanManagedDisks");

@@ -19,7 +19,6 @@ using System.Diagnostics;
 using Microsoft.Extensions.Logging;
 using Proxy;
 using ManagedObjectReference = GartaTro.vSphere.Proxy.ManagedObjectReference;
-using ScsiLun = GartaTro.vSphere.Proxy.ScsiLun;
 using Facades;
 
  /// <summary>
@@ -201,12 +200,11 @@ public class HostSystemModel : IHostSystemModel
                 var diskMappings = configInfo.vsanHostConfig.storageInfo?.diskMapping ?? Array.Empty<VsanHostDiskMapping>();
                 foreach (var diskMapping in diskMappings)
                 {
-                    // Each disk is cast to ScsiLun to read canonicalName; a disk object of another
-                    // type throws InvalidCastException.
-                    hostSystem.VSanDisksCanonicalNames.Add(((ScsiLun)diskMapping.ssd).canonicalName);
+                    // canonicalName is read from each disk, a HostScsiDisk and so a ScsiLun.
+                    hostSystem.VSanDisksCanonicalNames.Add(diskMapping.ssd.canonicalName);
                     foreach (var nonSsd in diskMapping.nonSsd)
                     {
-                        hostSystem.VSanDisksCanonicalNames.Add(((ScsiLun)nonSsd).canonicalName);
+                        hostSystem.VSanDisksCanonicalNames.Add(nonSsd.canonicalName);
                     }
                 }
             }

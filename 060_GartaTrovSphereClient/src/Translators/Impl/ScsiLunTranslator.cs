@@ -15,20 +15,20 @@ namespace GartaTro.vSphere.Client.Translators.Impl
         // vSAN overload - uses flat VimVsanHostStoragePoolDiskInfo structure
         public DomainObjects.ScsiLun Translate(VimVsanHostStoragePoolDiskInfo storagePoolDisk)
         {
-            // The disk is cast to the vSAN proxy's ScsiLun type to reach the identity fields. SSD
+            // The identity fields come from the disk's ScsiLun base type. SSD
             // and SCSI level become null when the service did not mark them as specified.
             return new DomainObjects.ScsiLun
             {
                 IsSsd = storagePoolDisk.disk.ssdSpecified ? storagePoolDisk.disk.ssd : null,
                 BlocksCount = storagePoolDisk.disk.capacity.block,
                 BlocksSize = storagePoolDisk.disk.capacity.blockSize,
-                CanonicalName = ((vSan.Proxy.ScsiLun)storagePoolDisk.disk).canonicalName,
-                DisplayName = ((vSan.Proxy.ScsiLun)storagePoolDisk.disk).displayName,
-                Vendor = ((vSan.Proxy.ScsiLun)storagePoolDisk.disk).vendor,
-                Model = ((vSan.Proxy.ScsiLun)storagePoolDisk.disk).model,
-                LunType = ((vSan.Proxy.ScsiLun)storagePoolDisk.disk).lunType,
-                ScsiLevel = ((vSan.Proxy.ScsiLun)storagePoolDisk.disk).scsiLevelSpecified ? ((vSan.Proxy.ScsiLun)storagePoolDisk.disk).scsiLevel : null,
-                VStorageSupport = ((vSan.Proxy.ScsiLun)storagePoolDisk.disk).vStorageSupport
+                CanonicalName = storagePoolDisk.disk.canonicalName,
+                DisplayName = storagePoolDisk.disk.displayName,
+                Vendor = storagePoolDisk.disk.vendor,
+                Model = storagePoolDisk.disk.model,
+                LunType = storagePoolDisk.disk.lunType,
+                ScsiLevel = storagePoolDisk.disk.scsiLevelSpecified ? storagePoolDisk.disk.scsiLevel : null,
+                VStorageSupport = storagePoolDisk.disk.vStorageSupport
             };
         }
 

@@ -30,8 +30,8 @@ namespace GartaTro.vSphere.Client.Translators.Impl
 
             // The Specified flags tell an absent value from a real zero: numEthernetCardsSpecified
             // false gives null, not a count of 0, and the same rule applies to cores per socket.
-            virtualMachine.EthernetCardCount = summary.config.numEthernetCardsSpecified ? summary.config.numEthernetCards : (int?)null;
-            virtualMachine.CoresPerSocket = config.hardware.numCoresPerSocketSpecified ? config.hardware.numCoresPerSocket : (int?)null;
+            virtualMachine.EthernetCardCount = summary.config.numEthernetCardsSpecified ? summary.config.numEthernetCards : null;
+            virtualMachine.CoresPerSocket = config.hardware.numCoresPerSocketSpecified ? config.hardware.numCoresPerSocket : null;
             virtualMachine.MemoryMib = config.hardware.memoryMB;
             virtualMachine.MemoryUsedMib = summary.quickStats.guestMemoryUsage;
             virtualMachine.ConsumedMemoryMib = summary.quickStats.hostMemoryUsage;

@@ -82,10 +82,10 @@ public class PerfEntityMetricModel : IPerfEntityMetricModel
                     type = perfQuerySpec.Entity.Type,
                     Value = perfQuerySpec.Entity.Value
                 },
-                metricId = perfQuerySpec.MetricId.Select(metridId => new Proxy.PerfMetricId()
+                metricId = perfQuerySpec.MetricId.Select(domainMetricId => new Proxy.PerfMetricId()
                 {
-                    counterId = metridId.CounterId,
-                    instance = metridId.Instance
+                    counterId = domainMetricId.CounterId,
+                    instance = domainMetricId.Instance
                 }).ToArray(),
                 intervalId = perfQuerySpec.IntervalId.GetValueOrDefault(DefaultIntervalId),
                 maxSample = perfQuerySpec.MaxSample.GetValueOrDefault(DefaultMaxSample),

@@ -274,37 +274,37 @@ namespace GartaTro.vSphere.Client.Models.Impl
             }
 
             // Determine if disk is truly thin provisioned using vSphere API properties
-            bool InternalThinProvisioned = false;
+            bool isThinProvisioned = false;
             // Only disks judged thin here are summed from the layout; every other backing makes
             // this method return false so the capacity or backing rules apply.
             switch (disk.backing)
             {
                 case VirtualDiskFlatVer2BackingInfo vbacking:
                     // For FlatVer2, use the thinProvisioned property directly
-                    InternalThinProvisioned = vbacking.thinProvisioned;
+                    isThinProvisioned = vbacking.thinProvisioned;
                     break;
                 case VirtualDiskSeSparseBackingInfo:
                     // SE Sparse disks are always thin provisioned
-                    InternalThinProvisioned = true;
+                    isThinProvisioned = true;
                     break;
                 // A sparse disk that reports any used space is treated as not thin here, so its
                 // usage comes from the backing's spaceUsedInKB instead of the layout.
                 case VirtualDiskSparseVer1BackingInfo _:
                     // For Sparse disks (VM has used snapshots), consider empty disk (0 KB used) as thin
-                    InternalThinProvisioned = disk.backing is VirtualDiskSparseVer1BackingInfo sparseBacking && sparseBacking.spaceUsedInKB == 0;
+                    isThinProvisioned = disk.backing is VirtualDiskSparseVer1BackingInfo sparseBacking && sparseBacking.spaceUsedInKB == 0;
                     break;
                 case VirtualDiskSparseVer2BackingInfo _:
                     // For Sparse disks (VM has used snapshots), consider empty disk (0 KB used) as thin
-                    InternalThinProvisioned = disk.backing is VirtualDiskSparseVer2BackingInfo sparseBacking2 && sparseBacking2.spaceUsedInKB == 0;
+                    isThinProvisioned = disk.backing is VirtualDiskSparseVer2BackingInfo sparseBacking2 && sparseBacking2.spaceUsedInKB == 0;
                     break;
                 default:
                     // Unknown backing type, default to thick provisioned for safety
-                    InternalThinProvisioned = false;
+                    isThinProvisioned = false;
                     break;
             }
 
             // If the disk is not thin provisioned, do not try to load by file layout
-            if (!InternalThinProvisioned)
+            if (!isThinProvisioned)
             {
                 return false;
             }

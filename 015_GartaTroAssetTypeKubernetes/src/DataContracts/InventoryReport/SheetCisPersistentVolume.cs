@@ -7,9 +7,8 @@ namespace GartaTro.AssetType.Kubernetes.DataContracts.InventoryReport
 {
     /// <summary>
     /// One worksheet named "PV-CSI" is built from these properties. Each property becomes one
-    /// column, headed by the first argument of its ColumnAttribute. The meaning of the two boolean
-    /// arguments is set by SheetAttribute, which is not defined in these files, so leave them as
-    /// they are.
+    /// column, headed by the first argument of its ColumnAttribute. The two boolean arguments are
+    /// SheetAttribute's hideHeaders and enableAutosizeColumns.
     /// </summary>
     [SheetAttribute("PV-CSI", false, true)]
     [ExcludeFromCodeCoverage]

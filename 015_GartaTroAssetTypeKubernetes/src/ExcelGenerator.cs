@@ -153,7 +153,7 @@ namespace GartaTro.AssetType.Kubernetes
             AddDataSheet<SheetVolumes, KubernetesVolume>(excelGenerator, clusters, "Volumes", cancellationToken);
             AddDataSheet<SheetPersistentVolumeClaims, KubernetesPersistentVolumeClaims>(excelGenerator, clusters,
                 "PersistentVolumeClaims", cancellationToken);
-            AddDataSheet<SheetCisPersistentVolume, KubernetesCsiPersistentVolume>(excelGenerator, clusters,
+            AddDataSheet<SheetCsiPersistentVolume, KubernetesCsiPersistentVolume>(excelGenerator, clusters,
                 "CsiPersistentVolumes", cancellationToken);
             AddDataSheet<SheetLocalK8PersistentVolume, KubernetesLocalPersistentVolume>(excelGenerator, clusters,
                 "LocalPersistentVolumes", cancellationToken);

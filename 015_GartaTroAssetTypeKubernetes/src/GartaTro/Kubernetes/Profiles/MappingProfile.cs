@@ -66,7 +66,7 @@ namespace GartaTro.Kubernetes.Profiles
             // Each persistent volume source type has its own pair with the same CapacityGiB rule.
             // A new volume type needs its own CreateMap, because AutoMapper does not apply these
             // maps to related types unless told to.
-            CreateMap<KubernetesCsiPersistentVolume, SheetCisPersistentVolume>()
+            CreateMap<KubernetesCsiPersistentVolume, SheetCsiPersistentVolume>()
                 .ForMember(x => x.CapacityGiB, map =>
                 {
                     map.MapFrom(src => UnitConverter.ConvertStorageSizeUnit(src.CapacityBytes, StorageSizeUnit.Bytes, StorageSizeUnit.GiB, 2));

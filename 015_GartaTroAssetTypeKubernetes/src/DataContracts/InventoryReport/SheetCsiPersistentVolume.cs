@@ -12,7 +12,7 @@ namespace GartaTro.AssetType.Kubernetes.DataContracts.InventoryReport
     /// </summary>
     [SheetAttribute("PV-CSI", false, true)]
     [ExcludeFromCodeCoverage]
-    public class SheetCisPersistentVolume
+    public class SheetCsiPersistentVolume
     {
         [ColumnAttribute("Persistent Volume Name", DataType.String, 0, DefaultStyleIndex.Default)]
         public string PersistentVolumeName { get; set; }

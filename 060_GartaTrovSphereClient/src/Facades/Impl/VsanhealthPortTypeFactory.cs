@@ -53,7 +53,7 @@ public sealed class VsanhealthPortTypeFactory : IVsanhealthPortTypeFactory, IDis
         if (_ignoreServerCertificateErrors)
             client.ClientCredentials.ServiceCertificate.SslCertificateAuthentication = new System.ServiceModel.Security.X509ServiceCertificateAuthentication { CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.None, RevocationMode = X509RevocationMode.NoCheck };
 
-        var cookie = new Cookie("evteto_soap_session", clientSession.EvteToSoapSession, "/", clientSession.Hostname)
+        var cookie = new Cookie(ClientSession.EvteToSoapSessionCookieName, clientSession.EvteToSoapSession, "/", clientSession.Hostname)
         {
             Secure = true
         };

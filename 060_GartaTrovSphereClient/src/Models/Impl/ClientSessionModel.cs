@@ -69,7 +69,7 @@ namespace GartaTro.vSphere.Client.Models.Impl
             // EvteToSoapSession keeps its initial value.
             foreach (Cookie cookie in cookies)
             {
-                if (cookie.Name != "evteto_soap_session") continue;
+                if (cookie.Name != ClientSession.EvteToSoapSessionCookieName) continue;
 
                 clientSession.EvteToSoapSession = cookie.Value;
                 break;

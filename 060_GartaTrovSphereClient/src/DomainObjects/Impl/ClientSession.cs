@@ -5,7 +5,7 @@ namespace GartaTro.vSphere.Client.DomainObjects.Impl;
 
 public class ClientSession : IClientSession
 {
-    public const string EvteToSoapSessionCookieName = "evteto_soap_session";
+    public const string EvteToSoapSessionCookieName = "vmware_soap_session";
 
     public string Hostname
     {

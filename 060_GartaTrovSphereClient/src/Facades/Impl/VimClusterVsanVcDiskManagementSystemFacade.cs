@@ -20,12 +20,10 @@ public class VimClusterVsanVcDiskManagementSystemFacade : IVimClusterVsanVcDiskM
 
     public async Task<Proxy.VimVsanHostVsanManagedDisksInfo> QueryVsanManagedDisks(Proxy.VsanhealthPortType vSanHealthPortType, string hostSystemId)
     {
-        var info = await vSanHealthPortType.QueryVsanManagedDisksAsync(_this, new Proxy.ManagedObjectReference()
+        return await vSanHealthPortType.QueryVsanManagedDisksAsync(_this, new Proxy.ManagedObjectReference()
         {
             type = "HostSystem",
             Value = hostSystemId
         }, null);
-
-        return info;
     }
 }

@@ -88,13 +88,11 @@ namespace GartaTro.vSphere.Client.Translators.Impl
             var hostVmfsVolume = vmfsDatastoreInfo.vmfs;
             if (hostVmfsVolume == null) { return null; }
 
-            var diskNames = hostVmfsVolume
+            return hostVmfsVolume
                 .extent
                 .Select(diskPartition => diskPartition.diskName)
                 .ToList()
             ;
-
-            return diskNames;
         }
 
         private List<string> GetDiskNamesForNasDatastores(NasDatastoreInfo nasDatastoreInfo)

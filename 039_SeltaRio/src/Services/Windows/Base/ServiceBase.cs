@@ -1,34 +1,24 @@
-/*
- * Shared base for window services. It stores the controller it is given and takes the shared
- * TargetManager instance. Each subclass builds and returns its own view model.
- */
-using DotNetPLog;
-using SeltaRio.Models.ViewModels;
-using SeltaRio.Models.ViewModels.Modals;
-using SeltaRio.Utility.CustomObjects;
-using SeltaRio.Utility.Helper;
-using GartaTro.Collector.Next;
+using SeltaRio.Controllers.Windows.Interfaces;
+using SeltaRio.Utility.Enums;
 
 namespace SeltaRio.Services.Windows.Base
 {
     /// <summary>
-    /// TController is kept as-is in aom. TViewModel is the type that GetViewModel returns and that
-    /// _viewModel holds.
+    /// Base for window services: keeps the controller, the shared TargetManager instance and the
+    /// view model that subclasses build in GetViewModel.
     /// </summary>
-    public abstract class ServiceBase<TController, TViewModel> : SeltaRio.Controllers.Windows.Interfaces.IService<TViewModel>
+    public abstract class ServiceBase<TController, TViewModel> : IService<TViewModel>
     {
         protected TargetManager _targetManager;
-        protected TController aom;
-
+        protected TController _controller;
         protected TViewModel _viewModel;
 
         public ServiceBase(TController controller)
         {
             _targetManager = TargetManager.Instance;
-            this.aom = controller;
+            _controller = controller;
         }
 
         public abstract TViewModel GetViewModel();
-
     }
 }

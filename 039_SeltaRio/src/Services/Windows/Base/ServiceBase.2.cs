@@ -12,20 +12,20 @@ using GartaTro.Collector.Next;
 namespace SeltaRio.Services.Windows.Base
 {
     /// <summary>
-    /// TController is kept as-is in aom. TViewModel is the type that GetViewModel returns and that
+    /// TController is kept as-is in _controller. TViewModel is the type that GetViewModel returns and that
     /// _viewModel holds.
     /// </summary>
     public abstract class ServiceBase<TController, TViewModel> : SeltaRio.Controllers.Windows.Interfaces.IService<TViewModel>
     {
         protected TargetManager _targetManager;
-        protected TController aom;
+        protected TController _controller;
 
         protected TViewModel _viewModel;
 
         public ServiceBase(TController controller)
         {
             _targetManager = TargetManager.Instance;
-            this.aom = controller;
+            this._controller = controller;
         }
 
         public abstract TViewModel GetViewModel();

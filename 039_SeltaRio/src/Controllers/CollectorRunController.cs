@@ -52,7 +52,7 @@ namespace SeltaRio.Controllers
             {
                 // The global connection flag is updated before the view-model checks, so it still
                 // changes when no run view model is loaded.
-                AppRunner.WebServiceConnected = (WebServiceStatus)report.WebServiceStatus == WebServiceStatus.Connected;
+                AppRunner.WebServiceConnected = report.WebServiceStatus == WebServiceStatus.Connected;
 
                 if (_panel == null || _panel.DataContext == null || !(_panel.DataContext is CollectorRunViewModel))
                 {

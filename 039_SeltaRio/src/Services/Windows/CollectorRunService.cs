@@ -219,8 +219,7 @@ namespace SeltaRio.Services.Windows
 
             // Rows are matched on native handle, not on name, so two targets with the same name
             // stay separate; the first match wins.
-            TargetViewModel result = existingTargets.FirstOrDefault(x => (IntPtr)x.Handle == target.Handle);
-            return result;
+            return existingTargets.FirstOrDefault(x => x.Handle == target.Handle);
         }
     }
 }

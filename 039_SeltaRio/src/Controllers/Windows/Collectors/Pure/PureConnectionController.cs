@@ -64,9 +64,9 @@ namespace SeltaRio.Controllers.Windows.Collectors.Pure
             // When the PURE_V2 toggle is off, the stored version is ignored and V1 is used. For
             // example, a stored V2 with the toggle off is treated as V1, and the method returns
             // early.
-            var selectedVersion = (CollectorVersionOptions)(AppRunner.IsFeatureToggleEnabled("06_22_37371_PURE_V2")
+            var selectedVersion = AppRunner.IsFeatureToggleEnabled("06_22_37371_PURE_V2")
                 ? versionSelected
-                : CollectorVersionOptions.V1);
+                : CollectorVersionOptions.V1;
 
             if (selectedVersion == CollectorVersionOptions.V1 || selectedVersion == CollectorVersionOptions.V3)
             {

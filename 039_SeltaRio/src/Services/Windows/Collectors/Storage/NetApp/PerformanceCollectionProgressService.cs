@@ -21,7 +21,7 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.NetApp
 
         ConnectionHelper ConnectionInstance
         {
-            get { return (ConnectionHelper)ConnectionHelper.Instance; }
+            get { return ConnectionHelper.Instance; }
         }
 
         public PerformanceCollectionProgressService(PerformanceCollectionProgressController controller) 

@@ -244,20 +244,20 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.Unity
             var durationOptions = new List<KeyValuePair<TimeSpan, string>>();
             
 
-            var twelveHoursDescription = Strings.GetString(Strings.StringIndex.DurationHoursLabelFormat);
+            var durationLabelFormat = Strings.GetString(Strings.StringIndex.DurationHoursLabelFormat);
 
             // The five base entries cover 72 to 168 hours in 24-hour steps, labelled by formatting
             // 3 to 7 into DurationHoursLabelFormat.
-            var twelveHours = new TimeSpan(72, 0, 0);
-            durationOptions.Add(new KeyValuePair<TimeSpan, string>(twelveHours, string.Format(twelveHoursDescription, 3)));
-            var fours = new TimeSpan(96, 0, 0);
-            durationOptions.Add(new KeyValuePair<TimeSpan, string>(fours, string.Format(twelveHoursDescription, 4)));
-            var five = new TimeSpan(120, 0, 0);
-            durationOptions.Add(new KeyValuePair<TimeSpan, string>(five, string.Format(twelveHoursDescription, 5)));
-            var six = new TimeSpan(144, 0, 0);
-            durationOptions.Add(new KeyValuePair<TimeSpan, string>(six, string.Format(twelveHoursDescription, 6)));
-            var seven = new TimeSpan(168, 0, 0);
-            durationOptions.Add(new KeyValuePair<TimeSpan, string>(seven, string.Format(twelveHoursDescription, 7)));
+            var threeDays = new TimeSpan(72, 0, 0);
+            durationOptions.Add(new KeyValuePair<TimeSpan, string>(threeDays, string.Format(durationLabelFormat, 3)));
+            var fourDays = new TimeSpan(96, 0, 0);
+            durationOptions.Add(new KeyValuePair<TimeSpan, string>(fourDays, string.Format(durationLabelFormat, 4)));
+            var fiveDays = new TimeSpan(120, 0, 0);
+            durationOptions.Add(new KeyValuePair<TimeSpan, string>(fiveDays, string.Format(durationLabelFormat, 5)));
+            var sixDays = new TimeSpan(144, 0, 0);
+            durationOptions.Add(new KeyValuePair<TimeSpan, string>(sixDays, string.Format(durationLabelFormat, 6)));
+            var sevenDays = new TimeSpan(168, 0, 0);
+            durationOptions.Add(new KeyValuePair<TimeSpan, string>(sevenDays, string.Format(durationLabelFormat, 7)));
 
             // The default is 72 hours (4320 minutes) unless getSelectedMinutes keeps the existing
             // selection.

@@ -320,25 +320,25 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.NetApp
             {
                 AddMinuteDurationToDropdown(options, hourToken);
                 var days = Strings.GetString(Strings.StringIndex.DurationDayLabel);
-                TimeSpan halfDay = new TimeSpan(2 * 24, 0, 0);
-                options.Add(new KeyValuePair<TimeSpan, string>(halfDay, string.Format(days, 2)));
-                TimeSpan ninetySixHours = new TimeSpan(3 * 24, 0, 0);
-                options.Add(new KeyValuePair<TimeSpan, string>(ninetySixHours, string.Format(days, 3)));
+                TimeSpan twoDays = new TimeSpan(2 * 24, 0, 0);
+                options.Add(new KeyValuePair<TimeSpan, string>(twoDays, string.Format(days, 2)));
+                TimeSpan threeDays = new TimeSpan(3 * 24, 0, 0);
+                options.Add(new KeyValuePair<TimeSpan, string>(threeDays, string.Format(days, 3)));
                 selectedMinutes = getSelectedMinutes(72, viewModel);
             }
             else if (AppRunner.Settings.CurrentCollectionType == CollectionType.ThreePAR)
             {
                 var days = Strings.GetString(Strings.StringIndex.DurationDayLabel);
-                TimeSpan halfDay = new TimeSpan(3 * 24, 0, 0);
-                options.Add(new KeyValuePair<TimeSpan, string>(halfDay, string.Format(days, 3)));
-                TimeSpan ninetySixHours = new TimeSpan(4 * 24, 0, 0);
-                options.Add(new KeyValuePair<TimeSpan, string>(ninetySixHours, string.Format(days, 4)));
-                TimeSpan oneWeek = new TimeSpan(5 * 24, 0, 0);
-                options.Add(new KeyValuePair<TimeSpan, string>(oneWeek, string.Format(days, 5)));
-                TimeSpan sixteenDay = new TimeSpan(6 * 24, 0, 0);
-                options.Add(new KeyValuePair<TimeSpan, string>(sixteenDay, string.Format(days, 6)));
-                TimeSpan weekPlus = new TimeSpan(7 * 24, 0, 0);
-                options.Add(new KeyValuePair<TimeSpan, string>(weekPlus, string.Format(days, 7)));
+                TimeSpan threeDays = new TimeSpan(3 * 24, 0, 0);
+                options.Add(new KeyValuePair<TimeSpan, string>(threeDays, string.Format(days, 3)));
+                TimeSpan fourDays = new TimeSpan(4 * 24, 0, 0);
+                options.Add(new KeyValuePair<TimeSpan, string>(fourDays, string.Format(days, 4)));
+                TimeSpan fiveDays = new TimeSpan(5 * 24, 0, 0);
+                options.Add(new KeyValuePair<TimeSpan, string>(fiveDays, string.Format(days, 5)));
+                TimeSpan sixDays = new TimeSpan(6 * 24, 0, 0);
+                options.Add(new KeyValuePair<TimeSpan, string>(sixDays, string.Format(days, 6)));
+                TimeSpan sevenDays = new TimeSpan(7 * 24, 0, 0);
+                options.Add(new KeyValuePair<TimeSpan, string>(sevenDays, string.Format(days, 7)));
                 selectedMinutes = getSelectedMinutes(72, viewModel);
 
             }
@@ -400,8 +400,8 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.NetApp
         private static void AddMinuteDurationToDropdownForPure(List<KeyValuePair<TimeSpan, string>> options, string hourToken)
         {
             var oneHour = Strings.GetString(Strings.StringIndex.DurationOneLabel);
-            TimeSpan oneMinutes = new TimeSpan(1, 0, 0);
-            options.Add(new KeyValuePair<TimeSpan, string>(oneMinutes, string.Format(oneHour, 1)));
+            TimeSpan oneHourSpan = new TimeSpan(1, 0, 0);
+            options.Add(new KeyValuePair<TimeSpan, string>(oneHourSpan, string.Format(oneHour, 1)));
 
             int[] hourDurationUnits = { 3, 24 };
             foreach (var hours in hourDurationUnits)

@@ -20,26 +20,26 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedNetworkLayer
         public override NetRouteShowTables Parse()
         {
 
-            DataTable resutlDataTable = null;
+            DataTable routingDataTable = null;
 
             // Group 1 of the outer match is the body of the routing table. If "Routing rules" does
             // not follow two whitespace characters, the match fails and Table stays null.
-            var temp = Regex.Match(Regex.Match(Ingest, @"(?s)(?:Kernel\sIP\srouting\stable\n)(.+?)(?:\s{2,}Routing\srules)").Groups[1].Value, @"(?s)(\A.*?)\n(.*)");
+            var routingTableMatch = Regex.Match(Regex.Match(Ingest, @"(?s)(?:Kernel\sIP\srouting\stable\n)(.+?)(?:\s{2,}Routing\srules)").Groups[1].Value, @"(?s)(\A.*?)\n(.*)");
 
             // Column names contain no spaces and need at least two characters.
-            MatchCollection colName = Regex.Matches(temp.Groups[1].Value, @"[\w*(\#][\w%*)\#-]+");
+            MatchCollection columnNames = Regex.Matches(routingTableMatch.Groups[1].Value, @"[\w*(\#][\w%*)\#-]+");
 
-            if (colName.Count != 0)
+            if (columnNames.Count != 0)
             {
-                MatchCollection rows = Regex.Matches(temp.Groups[2].Value, @"(?m)^(.+)$");
-                resutlDataTable = this.BuildMainTable(colName, rows);
+                MatchCollection rows = Regex.Matches(routingTableMatch.Groups[2].Value, @"(?m)^(.+)$");
+                routingDataTable = this.BuildMainTable(columnNames, rows);
             }
 
             return new NetRouteShowTables
             {
                 Id = Id,
                 Body = Ingest,
-                Table = resutlDataTable
+                Table = routingDataTable
             };
         }
 
@@ -55,10 +55,10 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedNetworkLayer
             foreach (var item in rowMatches)
             {
                 var value = ((Match)item).Value;
-                MatchCollection tCollection = Regex.Matches(value, @"([^\s][^\s]*)");
+                MatchCollection cellMatches = Regex.Matches(value, @"([^\s][^\s]*)");
                 // Cells are split on any whitespace and cut to the column count. With no rows, the
                 // table has only its columns.
-                var toInsert = tCollection.Cast<Match>().Select(x => x.Value.Strip()).Take(columnsName.Count).ToArray();
+                var toInsert = cellMatches.Cast<Match>().Select(x => x.Value.Strip()).Take(columnsName.Count).ToArray();
 
                 mainDataTable.Rows.Add(toInsert);
             }

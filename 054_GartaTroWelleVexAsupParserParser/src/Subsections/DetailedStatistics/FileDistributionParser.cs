@@ -30,32 +30,32 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
             FileDistributionBody = Ingest;
             // Group 2 holds the text between "TOTAL :" and "ACTIVE TIER :". Without that marker,
             // the second alternative puts everything after "TOTAL :" in group 4.
-            Match totalv = Regex.Match(Ingest, @"(?ms)(TOTAL :\n(.*?)(?:ACTIVE TIER :\n))|(TOTAL :\n(.*))", RegexOptions.None, TimeSpan.FromSeconds(2));           
+            Match totalMatch = Regex.Match(Ingest, @"(?ms)(TOTAL :\n(.*?)(?:ACTIVE TIER :\n))|(TOTAL :\n(.*))", RegexOptions.None, TimeSpan.FromSeconds(2));           
 
             // The greedy group backtracks to the last position preceded by two newlines. Group 1
             // is therefore the age table up to and including the last blank line, and group 2 is
             // the size table after it. With no blank line the match fails, both groups are empty,
             // and BuildDataTable returns null.
-            Match mMatch = Regex.Match(String.IsNullOrEmpty(totalv.Groups[2].Value) ? totalv.Groups[4].Value : totalv.Groups[2].Value, @"(?ms)(.*)(?<=\n{2})(.*)", RegexOptions.None, TimeSpan.FromSeconds(2));
-            String mTable = mMatch.Groups[1].Value;
-            DataTable mDataTable = BuildDataTable(mTable);
-            String sTable = mMatch.Groups[2].Value;
-            DataTable sDataTable = BuildDataTable(sTable);
+            Match totalTablesMatch = Regex.Match(String.IsNullOrEmpty(totalMatch.Groups[2].Value) ? totalMatch.Groups[4].Value : totalMatch.Groups[2].Value, @"(?ms)(.*)(?<=\n{2})(.*)", RegexOptions.None, TimeSpan.FromSeconds(2));
+            String totalAgeTable = totalTablesMatch.Groups[1].Value;
+            DataTable totalAgeDataTable = BuildDataTable(totalAgeTable);
+            String totalSizeTable = totalTablesMatch.Groups[2].Value;
+            DataTable totalSizeDataTable = BuildDataTable(totalSizeTable);
 
             // Group 2 holds the text from "ACTIVE TIER :" up to "CLOUD" or the end. Without that
             // marker, group 4 takes everything after "TOTAL :".
-            Match vMatch = Regex.Match(Ingest, @"(?ms)(TOTAL :\n(?:.*?)(?:ACTIVE TIER :\n)(.*?)(?:CLOUD|\z))|(TOTAL :\n(.*))");
+            Match activeTierMatch = Regex.Match(Ingest, @"(?ms)(TOTAL :\n(?:.*?)(?:ACTIVE TIER :\n)(.*?)(?:CLOUD|\z))|(TOTAL :\n(.*))");
 
-            Match mvMatch = Regex.Match(String.IsNullOrEmpty(vMatch.Groups[2].Value) ? vMatch.Groups[4].Value : vMatch.Groups[2].Value, @"(?ms)(.*)(?<=\n{2})(.*)");
+            Match activeTierTablesMatch = Regex.Match(String.IsNullOrEmpty(activeTierMatch.Groups[2].Value) ? activeTierMatch.Groups[4].Value : activeTierMatch.Groups[2].Value, @"(?ms)(.*)(?<=\n{2})(.*)");
 
-            String avTable = mvMatch.Groups[1].Value;
-            DataTable avDataTable = BuildDataTable(avTable);
-            String asTable = mvMatch.Groups[2].Value;
-            DataTable asDataTable = BuildDataTable(asTable);
+            String activeTierAgeTable = activeTierTablesMatch.Groups[1].Value;
+            DataTable activeTierAgeDataTable = BuildDataTable(activeTierAgeTable);
+            String activeTierSizeTable = activeTierTablesMatch.Groups[2].Value;
+            DataTable activeTierSizeDataTable = BuildDataTable(activeTierSizeTable);
 
             // Each match runs through six lines that begin with whitespace and a dash run, which
             // spans both the age and size tables of one tier.
-            var cctm = Regex.Matches(Ingest, @"(?ms)CLOUD TIER (.+?):\n((?:.*?(?:^\s+-{2,}).*?$){6})");
+            var cloudTierMatches = Regex.Matches(Ingest, @"(?ms)CLOUD TIER (.+?):\n((?:.*?(?:^\s+-{2,}).*?$){6})");
             //Group 1 :  Cloud Tier ID (example "00")
             //Group 2 :  Table of Cloud Tier (ages and data amounts in  the cloud)
 
@@ -65,28 +65,28 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
             // cloud tiers. A repeated tier ID makes Add throw.
             Dictionary<String, DataTable> cloudSizeDict = null;
 
-            foreach(Match m in cctm)
+            foreach(Match m in cloudTierMatches)
             {
                 
-                var mMatchc = Regex.Match(m.Groups[2].Value, @"(?ms)(.*)(?<=\n{2})(.*)");
-                String cmTable = mMatchc.Groups[1].Value;
-                DataTable cmDataTable = null;
-                if (!String.IsNullOrEmpty(cmTable))
+                var cloudTablesMatch = Regex.Match(m.Groups[2].Value, @"(?ms)(.*)(?<=\n{2})(.*)");
+                String cloudAgeTable = cloudTablesMatch.Groups[1].Value;
+                DataTable cloudAgeDataTable = null;
+                if (!String.IsNullOrEmpty(cloudAgeTable))
                 {
-                    cmDataTable = BuildDataTable(cmTable);
+                    cloudAgeDataTable = BuildDataTable(cloudAgeTable);
                     if (cloudAgeDict == null)
                         cloudAgeDict = new Dictionary<String, DataTable>();
-                    cloudAgeDict.Add(m.Groups[1].Value, cmDataTable);
+                    cloudAgeDict.Add(m.Groups[1].Value, cloudAgeDataTable);
                 }
 
-                String sTablec = mMatchc.Groups[2].Value;
-                DataTable sDataTablec = null;
-                if (!String.IsNullOrEmpty(sTablec))
+                String cloudSizeTable = cloudTablesMatch.Groups[2].Value;
+                DataTable cloudSizeDataTable = null;
+                if (!String.IsNullOrEmpty(cloudSizeTable))
                 {
-                    sDataTablec = BuildDataTable(sTablec);
+                    cloudSizeDataTable = BuildDataTable(cloudSizeTable);
                     if (cloudSizeDict == null)
                         cloudSizeDict = new Dictionary<String, DataTable>();
-                    cloudSizeDict.Add(m.Groups[1].Value, sDataTablec);
+                    cloudSizeDict.Add(m.Groups[1].Value, cloudSizeDataTable);
                 }
             }
 
@@ -97,10 +97,10 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
             {
                 Id = Id,
                 Body = Ingest,
-                TotalAge = mDataTable,
-                TotalSize = sDataTable,
-                ActiveTierAge = avDataTable,
-                ActiveTierSize = asDataTable,
+                TotalAge = totalAgeDataTable,
+                TotalSize = totalSizeDataTable,
+                ActiveTierAge = activeTierAgeDataTable,
+                ActiveTierSize = activeTierSizeDataTable,
                 CloudTierAge = cloudAgeDict,
                 CloudTierSize = cloudSizeDict
 
@@ -125,8 +125,8 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                     // stop before the first three whitespace characters that are followed by
                     // dashes.
                     MatchCollection rows = Regex.Matches(Regex.Match(Regex.Match(tableMatch, @"(?ms)(?:.*)-{2,}\n(.*)-{2,}").Groups[1].Value, @"(?ms)(\d.*?)\s{3}-{2,}").Groups[1].Value, @"(?m)^(.+)$");
-                    List<String> colors = GetColumns(spanners, spannersLines, columns);
-                    return BuildTable(colors, rows);
+                    List<String> columnNames = GetColumns(spanners, spannersLines, columns);
+                    return BuildTable(columnNames, rows);
                 }
 
                 return null;
@@ -163,12 +163,12 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 return null;
             }
 
-            DataTable licenseDataTable = new DataTable();
+            DataTable dataTable = new DataTable();
 
 
             foreach (var item in columnsName)
             {
-                licenseDataTable.Columns.Add(item);
+                dataTable.Columns.Add(item);
             }
 
             foreach (var item in rowMatches)
@@ -177,11 +177,11 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 // Words joined by single spaces stay in one match, so two or more spaces separate
                 // cells. For example, "< 1 day   10" yields "< 1 day " and "10", each then passed
                 // to Strip.
-                var r = Regex.Matches(value, @"((?:[^\s]+\s?)+[^\s]*)").Cast<Match>().Select(x => x.Value.Strip()).ToArray();
-                licenseDataTable.Rows.Add(r);
+                var cells = Regex.Matches(value, @"((?:[^\s]+\s?)+[^\s]*)").Cast<Match>().Select(x => x.Value.Strip()).ToArray();
+                dataTable.Rows.Add(cells);
             }
 
-            return licenseDataTable;
+            return dataTable;
         }
     }
 }

@@ -61,12 +61,12 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 return null;
             }
 
-            DataTable licenseDataTable = new DataTable();
+            DataTable dataTable = new DataTable();
 
 
             foreach (Match item in columnsName)
             {
-                licenseDataTable.Columns.Add(item.ToString());
+                dataTable.Columns.Add(item.ToString());
             }
 
             foreach (var item in rowMatches)
@@ -75,10 +75,10 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 // Cells are separated by two or more whitespace characters. A row with more cells
                 // than columns makes Rows.Add throw.
                 var r = Regex.Matches(matched, @"[^\s]+(?:\s[^\s]+)*(?:\s)?").Cast<Match>().Select(x => x.Value.Strip()).ToArray();
-                licenseDataTable.Rows.Add(r);
+                dataTable.Rows.Add(r);
             }
 
-            return licenseDataTable;
+            return dataTable;
         }
     }
 }

@@ -90,12 +90,12 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 return null;
             }
 
-            DataTable licenseDataTable = new DataTable();
+            DataTable dataTable = new DataTable();
 
 
             foreach (var item in columnsName)
             {
-                licenseDataTable.Columns.Add(item);
+                dataTable.Columns.Add(item);
             }
 
             foreach (var item in rowMatches)
@@ -103,10 +103,10 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 var value = ((Match)item).Value;
                 // Cells are separated by two or more whitespace characters.
                 var r = Regex.Matches(value, @"[^\s]+(?:\s[^\s]+)*(?:\s)?").Cast<Match>().Select(x => x.Value.Strip()).ToArray();
-                licenseDataTable.Rows.Add(r);
+                dataTable.Rows.Add(r);
             }
 
-            return licenseDataTable;
+            return dataTable;
         }
     }
 }

@@ -67,11 +67,11 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 return null;
             }
 
-            DataTable licenseDataTable = new DataTable();
+            DataTable dataTable = new DataTable();
         
             foreach (Match item in columnsName)
             {
-                licenseDataTable.Columns.Add(item.ToString());
+                dataTable.Columns.Add(item.ToString());
             }
 
             foreach (var item in rowMatches)
@@ -84,10 +84,10 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 .Split(Extensions.StringExtensions.Strip(value), @"[\s][\s]+", RegexOptions.None, TimeSpan.FromMilliseconds(5000.0))
                 .Select<string, string>((Func<string, string>)(x => x.Strip()))
                 .ToArray<string>();
-                licenseDataTable.Rows.Add(r);
+                dataTable.Rows.Add(r);
             }
 
-            return licenseDataTable;
+            return dataTable;
         }
     }
 }

@@ -49,11 +49,11 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 return null;
             }
 
-            DataTable licenseDataTable = new DataTable();
+            DataTable dataTable = new DataTable();
         
             foreach (Match item in columnsName)
             {
-                licenseDataTable.Columns.Add(item.ToString());
+                dataTable.Columns.Add(item.ToString());
             }
 
             foreach (var item in rowMatches)
@@ -65,15 +65,15 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.Subsections.DetailedStatistics
                 // shorter row leaves its last columns unset.
                 if (w.Length <= columnsName.Count)
                 {
-                    licenseDataTable.Rows.Add(w);
+                    dataTable.Rows.Add(w);
                 }
                 else
                 {
-                    licenseDataTable.Rows.Add(w.Take(columnsName.Count).ToArray());
+                    dataTable.Rows.Add(w.Take(columnsName.Count).ToArray());
                 }
             }
 
-            return licenseDataTable;
+            return dataTable;
         }
     }
 }

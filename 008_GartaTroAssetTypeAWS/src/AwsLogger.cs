@@ -26,12 +26,11 @@ namespace GartaTro.AssetType.AWS
         }
 
         /// <summary>
-        /// Disposing releases the wrapped context logger; the cast requires that it implements
-        /// IDisposable.
+        /// Disposing releases the wrapped context logger.
         /// </summary>
         public void Dispose()
         {
-            ((IDisposable)_trace).Dispose();
+            _trace.Dispose();
         }
 
         /// <summary>

@@ -21,11 +21,11 @@ namespace GartaTro.AssetType.Azure
         }
 
         /// <summary>
-        /// Assumes the context logger is disposable; the cast throws if it is not.
+        /// Disposes the context logger created in the constructor.
         /// </summary>
         public void Dispose()
         {
-            ((IDisposable)_trace).Dispose();
+            _trace.Dispose();
         }
 
         /// <summary>

@@ -68,8 +68,8 @@ namespace GartaTro.Collector.Cohesity.Collectors
       var queryParams = new Dictionary<string, string>
       {
         { "status", group },
-        {"startTimeUsecs", ((long)DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
-        {"endTimeUsecs", ((long)DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() }
+        {"startTimeUsecs", (DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
+        {"endTimeUsecs", (DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() }
       };
 
       return GetResource(name, "/stats/protectionRuns", progressParameters, cancellationToken, queryParams);
@@ -91,8 +91,8 @@ namespace GartaTro.Collector.Cohesity.Collectors
       var queryParams = new Dictionary<string, string>
       {
         { "runType", group },
-        {"startTimeUsecs", ((long)DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
-        {"endTimeUsecs", ((long)DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() },
+        {"startTimeUsecs", (DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
+        {"endTimeUsecs", (DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() },
         { "interval", "kDay" }
       };
 
@@ -104,8 +104,8 @@ namespace GartaTro.Collector.Cohesity.Collectors
       // Same seven-day window as the run statistics, without a status filter.
       var queryParams = new Dictionary<string, string>
       {
-        {"startTimeUsecs", ((long)DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
-        {"endTimeUsecs", ((long)DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() }
+        {"startTimeUsecs", (DateTime.Now.AddDays(-7).ToUnixTimeSeconds() * 1000000L).ToString() },
+        {"endTimeUsecs", (DateTime.Now.ToUnixTimeSeconds() * 1000000L).ToString() }
       };
 
       return GetResource("Restores", "/stats/restores", progressParameters, cancellationToken, queryParams);

@@ -96,8 +96,7 @@ namespace GartaTro.WelleVex.AsupParser.Parsers.SegmentBuilders
                 }
             }
 
-            var result = rowPattern.ToString();
-            return result;
+            return rowPattern.ToString();
         }
 
         private static void AddColumnNamesToTable(MatchCollection headerRowsMatches, DataTable table)

@@ -397,9 +397,9 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
 			// Query IDs must start lowercase for CloudWatch metric math, hence the lowered first
 			// letter; the metric names use the capitalized form, so "Read" yields IDs readTime and
 			// readOps for VolumeTotalReadTime and VolumeReadOps.
-			metricsRequest.AddQueryWithStat(readOrWriteLower + "Time", 300, "Average")
+			metricsRequest.AddQueryWithStat(readOrWriteLower + "Time", CloudWatchConstants.SecondsInFiveMinutes, "Average")
 				.SetMetric(@namespace, "VolumeTotal" + readOrWrite + "Time", dimensionArray);
-			metricsRequest.AddQueryWithStat(readOrWriteLower + "Ops", 300, "Average")
+			metricsRequest.AddQueryWithStat(readOrWriteLower + "Ops", CloudWatchConstants.SecondsInFiveMinutes, "Average")
 				.SetMetric(@namespace, "Volume" + readOrWrite + "Ops", dimensionArray);
 
 			// Latency per operation in microseconds: total time in seconds times 1,000,000 divided
@@ -591,7 +591,7 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
 								queryIdToMetricMap[queryId] = metric;
 
 								// Get the metric for each disk/instance
-								metricsRequest.AddQueryWithStat(queryId, 604800, statistic: "Average", returnData: true)
+								metricsRequest.AddQueryWithStat(queryId, CloudWatchConstants.SecondsInWeek, statistic: "Average", returnData: true)
 									.SetMetric("CWAgent", metricName, metric.Dimensions);
 
 								// To calculate the actual/used amount, the total disk size is subtracted
@@ -600,7 +600,7 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
 								// Windows.
 								var totalSizeMetricName = isLinux ? "disk_total" : "LogicalDisk Free Megabytes";
 
-								sizeMetricRequest.AddQueryWithStat(queryId, 604800, statistic: "Average", returnData: true)
+								sizeMetricRequest.AddQueryWithStat(queryId, CloudWatchConstants.SecondsInWeek, statistic: "Average", returnData: true)
 									.SetMetric("CWAgent", totalSizeMetricName, metric.Dimensions);
 
 								chart++;

@@ -90,10 +90,10 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
             instanceStats.CpuUtilization = stats["CPUUtilization"];
             // Disk counts are totals per period and are divided over the 300-second period. For
             // example, 6000 read operations become 20 IOPS.
-            instanceStats.DiskReadIops = stats["DiskReadOps"].PerSecond(300).ToLong();
-            instanceStats.DiskWriteIops = stats["DiskWriteOps"].PerSecond(300).ToLong();
-            instanceStats.DiskReadBytesPerSec = stats["DiskReadBytes"].PerSecond(300).ToLong();
-            instanceStats.DiskWriteBytesPerSec = stats["DiskWriteBytes"].PerSecond(300).ToLong();
+            instanceStats.DiskReadIops = stats["DiskReadOps"].PerSecond(CloudWatchConstants.SecondsInFiveMinutes).ToLong();
+            instanceStats.DiskWriteIops = stats["DiskWriteOps"].PerSecond(CloudWatchConstants.SecondsInFiveMinutes).ToLong();
+            instanceStats.DiskReadBytesPerSec = stats["DiskReadBytes"].PerSecond(CloudWatchConstants.SecondsInFiveMinutes).ToLong();
+            instanceStats.DiskWriteBytesPerSec = stats["DiskWriteBytes"].PerSecond(CloudWatchConstants.SecondsInFiveMinutes).ToLong();
         }
 
         public static void SetMemory(this Ec2InstanceStats instanceStats, MetricStats<double?> memoryStats)
@@ -166,8 +166,8 @@ namespace GartaTro.Cloud.Aws.Collector.Collectors.Ec2
             // Query IDs are the metric prefix followed by Minimum, Average or Maximum. Byte totals
             // are spread over the 300-second period, while idle time, latency and IOPS are taken
             // as they are.
-            volumeStats.VolumeReadBytesPerSec = response.GetMinAvgMaxStats("volumeReadBytes").PerSecond(300).ToLong();
-            volumeStats.VolumeWriteBytesPerSec = response.GetMinAvgMaxStats("volumeWriteBytes").PerSecond(300).ToLong();
+            volumeStats.VolumeReadBytesPerSec = response.GetMinAvgMaxStats("volumeReadBytes").PerSecond(CloudWatchConstants.SecondsInFiveMinutes).ToLong();
+            volumeStats.VolumeWriteBytesPerSec = response.GetMinAvgMaxStats("volumeWriteBytes").PerSecond(CloudWatchConstants.SecondsInFiveMinutes).ToLong();
             volumeStats.VolumeIdleTime = response.GetMinAvgMaxStats("volumeIdleTime");
             volumeStats.ReadLatencyMicrosec = response.GetMinAvgMaxStats("readLatency").ToLong();
             volumeStats.ReadIops = response.GetMinAvgMaxStats("readIops").ToLong();

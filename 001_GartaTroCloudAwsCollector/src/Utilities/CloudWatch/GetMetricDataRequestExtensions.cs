@@ -94,7 +94,7 @@ namespace GartaTro.Cloud.Aws.Collector.Utilities.CloudWatch
 				string queryId = metricName.ToLowerFirst();
 				// ReturnData is false here, so only the derived Minimum, Average and Maximum
 				// series come back.
-				MetricStat metricStat = request.AddQueryWithStat( queryId, 300, baseQueryStat, false );
+				MetricStat metricStat = request.AddQueryWithStat( queryId, CloudWatchConstants.SecondsInFiveMinutes, baseQueryStat, false );
 				metricStat.SetMetric( @namespace, metricName, dimensions );
 				request.AddMinAvgMaxQueriesForExistingQuery( queryId );
 			}
@@ -121,13 +121,13 @@ namespace GartaTro.Cloud.Aws.Collector.Utilities.CloudWatch
 		{
 			Guard.ArgumentIsNotNull( request, "request" );
 			Dimension[] dimensionArray = dimensions.ToArray();
-			var minMetadata = request.AddQueryWithStat( "minimum", 604800, "Minimum", true );
+			var minMetadata = request.AddQueryWithStat( "minimum", CloudWatchConstants.SecondsInWeek, "Minimum", true );
 			minMetadata.SetMetric( @namespace, metricName, dimensionArray );
 
-			var avgMetadata = request.AddQueryWithStat( "average", 604800, "Average", true );
+			var avgMetadata = request.AddQueryWithStat( "average", CloudWatchConstants.SecondsInWeek, "Average", true );
 			avgMetadata.SetMetric( @namespace, metricName, dimensionArray );
 
-			var maxMdata = request.AddQueryWithStat( "maximum", 604800, "Maximum", true );
+			var maxMdata = request.AddQueryWithStat( "maximum", CloudWatchConstants.SecondsInWeek, "Maximum", true );
 			maxMdata.SetMetric( @namespace, metricName, dimensionArray );
 			return request;
 		}

@@ -186,38 +186,38 @@ namespace GartaTro.AssetType.Azure
             {
                 var clientFactory = new AzureClientFactory(logger, credentials);
 
-                var vmCollector = new VmCollector(collectorConfig, logger, clientFactory);
-                var dkCollector = new DkCollector(collectorConfig, logger, clientFactory);
-                var lbCollector = new LbCollector(collectorConfig, logger, clientFactory);
-                var saCollector = new SaCollector(collectorConfig, logger, clientFactory);
-                var vnCollector = new VnCollector(collectorConfig, logger, clientFactory);
-                var vmSSCollector = new VmSsCollector(collectorConfig, logger, clientFactory);
-                var asCollector = new AsCollector(collectorConfig, logger, clientFactory);
-                var niCollector = new NiCollector(collectorConfig, logger, clientFactory);
-                var pipCollector = new IpCollector(collectorConfig, logger, clientFactory);
-                var dbCollector = new DbCollector(collectorConfig, logger, clientFactory);
-                var kbCollector = new KbCollector(collectorConfig, logger, clientFactory);
-                var rgCollector = new RgCollector(collectorConfig, logger, clientFactory);
-                var ciCollector = new CiCollector(collectorConfig, logger, clientFactory);
-                var afCollector = new AfCollector(collectorConfig, logger, clientFactory);
+                var virtualMachinesCollector = new VirtualMachinesCollector(collectorConfig, logger, clientFactory);
+                var disksCollector = new DisksCollector(collectorConfig, logger, clientFactory);
+                var loadBalancersCollector = new LoadBalancersCollector(collectorConfig, logger, clientFactory);
+                var storageAccountsCollector = new StorageAccountsCollector(collectorConfig, logger, clientFactory);
+                var virtualNetworksCollector = new VirtualNetworksCollector(collectorConfig, logger, clientFactory);
+                var virtualMachineScaleSetsCollector = new VirtualMachineScaleSetsCollector(collectorConfig, logger, clientFactory);
+                var availabilitySetsCollector = new AvailabilitySetsCollector(collectorConfig, logger, clientFactory);
+                var networkInterfacesCollector = new NetworkInterfacesCollector(collectorConfig, logger, clientFactory);
+                var publicIPAddressesCollector = new PublicIPAddressesCollector(collectorConfig, logger, clientFactory);
+                var databasesCollector = new DatabasesCollector(collectorConfig, logger, clientFactory);
+                var kubernetesCollector = new KubernetesCollector(collectorConfig, logger, clientFactory);
+                var registriesCollector = new RegistriesCollector(collectorConfig, logger, clientFactory);
+                var containerGroupsCollector = new ContainerGroupsCollector(collectorConfig, logger, clientFactory);
+                var websitesCollector = new WebsitesCollector(collectorConfig, logger, clientFactory);
 
                 // All fourteen resource collectors share one config, logger and client factory;
                 // the aggregate collector is disposed before the logger.
                 using (var collector = new AzureCollector(collectorConfig, logger, clientFactory,
-                    vmCollector,
-                    dkCollector,
-                    lbCollector,
-                    saCollector,
-                    vnCollector,
-                    vmSSCollector,
-                    asCollector,
-                    niCollector,
-                    pipCollector,
-                    dbCollector,
-                    kbCollector,
-                    rgCollector,
-                    ciCollector,
-                    afCollector))
+                    virtualMachinesCollector,
+                    disksCollector,
+                    loadBalancersCollector,
+                    storageAccountsCollector,
+                    virtualNetworksCollector,
+                    virtualMachineScaleSetsCollector,
+                    availabilitySetsCollector,
+                    networkInterfacesCollector,
+                    publicIPAddressesCollector,
+                    databasesCollector,
+                    kubernetesCollector,
+                    registriesCollector,
+                    containerGroupsCollector,
+                    websitesCollector))
                 using (new LoggerScope(logger, LogLevel.Info, "Collecting all Azure resources"))
                 {
                     azureResources = await collector.GetAzureResourcesAsync(progress, cancellationToken);

@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.ContainerRegistry.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class RgCollector : CollectorBase<IContainerRegistryManagementClient, RegistriesResponse>
+    public class RegistriesCollector : CollectorBase<IContainerRegistryManagementClient, RegistriesResponse>
     {
-        public RgCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public RegistriesCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateContainerRegistry())
         {
         }

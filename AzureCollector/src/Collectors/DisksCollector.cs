@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.Compute.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class DkCollector : CollectorBase<IComputeManagementClient, DisksResponse>
+    public class DisksCollector : CollectorBase<IComputeManagementClient, DisksResponse>
     {
-        public DkCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public DisksCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateCompute())
         {
         }

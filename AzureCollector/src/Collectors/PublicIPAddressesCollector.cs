@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.Network.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class IpCollector : CollectorBase<INetworkManagementClient, PublicIPAddressesResponse>
+    public class PublicIPAddressesCollector : CollectorBase<INetworkManagementClient, PublicIPAddressesResponse>
     {
-        public IpCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public PublicIPAddressesCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateNetwork())
         {
         }

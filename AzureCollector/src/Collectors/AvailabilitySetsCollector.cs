@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.Compute.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class AsCollector : CollectorBase<IComputeManagementClient, AvailabilitySetsResponse>
+    public class AvailabilitySetsCollector : CollectorBase<IComputeManagementClient, AvailabilitySetsResponse>
     {
-        public AsCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public AvailabilitySetsCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateCompute())
         {
         }

@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.ContainerService.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class KbCollector : CollectorBase<IContainerServiceManagementClient, KubernetesResponse>
+    public class KubernetesCollector : CollectorBase<IContainerServiceManagementClient, KubernetesResponse>
     {
-        public KbCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public KubernetesCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateContainerService())
         {
         }

@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.Network.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class VnCollector : CollectorBase<INetworkManagementClient, VirtualNetworksResponse>
+    public class VirtualNetworksCollector : CollectorBase<INetworkManagementClient, VirtualNetworksResponse>
     {
-        public VnCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public VirtualNetworksCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateNetwork())
         {
         }

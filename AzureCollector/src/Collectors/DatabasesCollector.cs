@@ -10,9 +10,9 @@ using Microsoft.Azure.Management.Sql.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class DbCollector : CollectorBase<ISqlManagementClient, DatabasesResponse>
+    public class DatabasesCollector : CollectorBase<ISqlManagementClient, DatabasesResponse>
     {
-        public DbCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public DatabasesCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateSql())
         {
         }

@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.Network.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class NiCollector : CollectorBase<INetworkManagementClient, NetworkInterfacesResponse>
+    public class NetworkInterfacesCollector : CollectorBase<INetworkManagementClient, NetworkInterfacesResponse>
     {
-        public NiCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public NetworkInterfacesCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateNetwork())
         {
         }

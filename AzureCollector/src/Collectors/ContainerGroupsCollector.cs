@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.ContainerInstance.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class CiCollector : CollectorBase<IContainerInstanceManagementClient, ContainerGroupsResponse>
+    public class ContainerGroupsCollector : CollectorBase<IContainerInstanceManagementClient, ContainerGroupsResponse>
     {
-        public CiCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public ContainerGroupsCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateContainerInstance())
         {
         }

@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.AppService.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class AfCollector : CollectorBase<IWebSiteManagementClient, WebsitesResponse>
+    public class WebsitesCollector : CollectorBase<IWebSiteManagementClient, WebsitesResponse>
     {
-        public AfCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public WebsitesCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateWebSite())
         {
         }

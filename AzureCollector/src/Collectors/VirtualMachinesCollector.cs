@@ -14,9 +14,9 @@ using Microsoft.Azure.Management.ResourceManager.Fluent.Core;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class VmCollector : CollectorBase<IComputeManagementClient, VirtualMachinesResponse>
+    public class VirtualMachinesCollector : CollectorBase<IComputeManagementClient, VirtualMachinesResponse>
     {
-        public VmCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public VirtualMachinesCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateCompute())
         {
         }

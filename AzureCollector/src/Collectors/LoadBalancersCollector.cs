@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.Network.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class LbCollector : CollectorBase<INetworkManagementClient, LoadBalancersResponse>
+    public class LoadBalancersCollector : CollectorBase<INetworkManagementClient, LoadBalancersResponse>
     {
-        public LbCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public LoadBalancersCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateNetwork())
         {
         }

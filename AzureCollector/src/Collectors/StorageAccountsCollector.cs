@@ -9,9 +9,9 @@ using Microsoft.Azure.Management.Storage.Fluent;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class SaCollector : CollectorBase<IStorageManagementClient, StorageAccountsResponse>
+    public class StorageAccountsCollector : CollectorBase<IStorageManagementClient, StorageAccountsResponse>
     {
-        public SaCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public StorageAccountsCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateStorage())
         {
         }

@@ -10,9 +10,9 @@ using Microsoft.Azure.Management.ResourceManager.Fluent.Core;
 
 namespace GartaTro.Cloud.Azure.Collector.Collectors
 {
-    public class VmSsCollector : CollectorBase<IComputeManagementClient, VirtualMachineScaleSetsResponse>
+    public class VirtualMachineScaleSetsCollector : CollectorBase<IComputeManagementClient, VirtualMachineScaleSetsResponse>
     {
-        public VmSsCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
+        public VirtualMachineScaleSetsCollector(Config config, ILogger logger, IAzureClientFactory clientFactory)
             : base(config, logger, clientFactory, factory => factory.CreateCompute())
         {
         }

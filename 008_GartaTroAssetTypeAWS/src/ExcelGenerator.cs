@@ -94,8 +94,8 @@ namespace GartaTro.AssetType.AWS
             cancellationToken.ThrowIfCancellationRequested();
             // Cancellation is checked before each tab, so a cancelled run stops between sheets and
             // no partially built sheet remains.
-            var oCollectionStatus = new CollectionStatusDataSource();
-            var collectionStatusDataSource = oCollectionStatus.GetRows(inventoryModel);
+            var collectionStatus = new CollectionStatusDataSource();
+            var collectionStatusDataSource = collectionStatus.GetRows(inventoryModel);
             excelGenerator.AddSheet(collectionStatusDataSource);
             ReportSheet(progress, progressInPercentagePerSheet, reportProgressCounter++);
 

@@ -90,8 +90,8 @@ namespace GartaTro.WelleVex.AsupParser
             }
             // TryGetValue leaves the value null when the key is absent, so a missing serial number
             // returns null.
-            generalInfo.Properties.TryGetValue("SYSTEM_SERIALNO", out var serChildPath);
-            return serChildPath;
+            generalInfo.Properties.TryGetValue("SYSTEM_SERIALNO", out var serialNumber);
+            return serialNumber;
         }
 
         public string GetVersion()

@@ -127,8 +127,8 @@ namespace GartaTro.Cloud.Aws.Collector.Utilities.CloudWatch
 			var avgMetadata = request.AddQueryWithStat( "average", CloudWatchConstants.SecondsInWeek, "Average", true );
 			avgMetadata.SetMetric( @namespace, metricName, dimensionArray );
 
-			var maxMdata = request.AddQueryWithStat( "maximum", CloudWatchConstants.SecondsInWeek, "Maximum", true );
-			maxMdata.SetMetric( @namespace, metricName, dimensionArray );
+			var maxMetadata = request.AddQueryWithStat( "maximum", CloudWatchConstants.SecondsInWeek, "Maximum", true );
+			maxMetadata.SetMetric( @namespace, metricName, dimensionArray );
 			return request;
 		}
 

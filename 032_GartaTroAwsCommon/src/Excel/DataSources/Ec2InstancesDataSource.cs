@@ -63,11 +63,11 @@ namespace GartaTro.Aws.Common.Excel.DataSources
                     .ToList();
         }
 
-        private static string CalculateDiskUsed(AwsInstance awInstance)
+        private static string CalculateDiskUsed(AwsInstance awsInstance)
         {
             // Sum over long? skips nulls. An empty disk list or all-null sizes give 0, which is
             // shown as "N/A" rather than a size.
-            long? diskSize = awInstance.DiskUsed.Sum(x => x.SizeInBytes);
+            long? diskSize = awsInstance.DiskUsed.Sum(x => x.SizeInBytes);
             if (diskSize.HasValue && diskSize > 0)
             {
                 return UnitConverter.Convert(diskSize.Value, Metric.B, Metric.MiB).ToString();

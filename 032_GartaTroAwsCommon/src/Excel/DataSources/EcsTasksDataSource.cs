@@ -96,10 +96,10 @@ namespace GartaTro.Aws.Common.Excel.DataSources
             // Takes the text after the last "task-definition/" marker. If the marker is absent,
             // Split returns the whole ARN, which equals the input and is turned into an empty
             // string below.
-            var tdn = taskDefinitionArn.Split(new string[] { delim }, StringSplitOptions.None)?.Last()?.Trim();
-            if (tdn != taskDefinitionArn)
+            var taskDefinitionName = taskDefinitionArn.Split(new string[] { delim }, StringSplitOptions.None)?.Last()?.Trim();
+            if (taskDefinitionName != taskDefinitionArn)
             {
-                return tdn;
+                return taskDefinitionName;
             }
             return string.Empty;
         }

@@ -51,7 +51,7 @@ namespace GartaTro.Azure.Common.Excel.DataSources
                 .Where(disk => disk?.ManagedDisk != null)
                 .Select(disk => disk?.ManagedDisk.Id?.ToLower());
 
-            var osDIskIds = azureRoot?.Resources?.VirtualMachines?
+            var osDiskIds = azureRoot?.Resources?.VirtualMachines?
                 .Where(virtualMachine => virtualMachine?.StorageProfile?.OsDisk != null)
                 .Select(virtualMachine => virtualMachine?.StorageProfile?.OsDisk)
                 .Where(disk => disk?.ManagedDisk != null && !string.IsNullOrEmpty(disk?.ManagedDisk.Id))
@@ -59,7 +59,7 @@ namespace GartaTro.Azure.Common.Excel.DataSources
 
             // If there are no data disk ids, OS disk ids are dropped too, because the result is
             // null.
-            return dataDiskIds?.Union(osDIskIds ?? new List<string>());
+            return dataDiskIds?.Union(osDiskIds ?? new List<string>());
         }
 
         private List<UnattachedDisk> BuildUnattachedDiskRows(AzureRoot azureRoot, IEnumerable<string> unattachedDiskIds)

@@ -17,7 +17,7 @@ namespace GartaTro.Aws.Common.Models
     }
 
     /// <summary>
-    /// Snapshot taken of an attached volume. Its shape matches Snapshot2 and OrphanedSnapshot, but
+    /// Snapshot taken of an attached volume. Its shape matches OrphanedEbsVolumeSnapshot and OrphanedSnapshot, but
     /// the types are kept apart, so a value of one cannot be assigned to another without copying
     /// its fields.
     /// </summary>
@@ -95,7 +95,7 @@ namespace GartaTro.Aws.Common.Models
     }
 
     /// <summary>
-    /// Per-volume metrics for volumes attached to an instance; orphaned volumes use Statistics3,
+    /// Per-volume metrics for volumes attached to an instance; orphaned volumes use OrphanedEbsVolumeStatistics,
     /// whose fields are untyped.
     /// </summary>
     public class Statistics
@@ -204,7 +204,7 @@ namespace GartaTro.Aws.Common.Models
     /// Instance-level metrics, separate from the per-volume Statistics type despite the shared
     /// property name on Instance.
     /// </summary>
-    public class Statistics2
+    public class InstanceStatistics
     {
         public CpuUtilization CpuUtilization { get; set; }
         public DiskReadIops DiskReadIops { get; set; }
@@ -244,10 +244,10 @@ namespace GartaTro.Aws.Common.Models
         public string Tenancy { get; set; }
         public string SubnetId { get; set; }
         public string VpcId { get; set; }
-        public Statistics2 Statistics { get; set; }
+        public InstanceStatistics Statistics { get; set; }
     }
 
-    public class Snapshot2
+    public class OrphanedEbsVolumeSnapshot
     {
         public string Region { get; set; }
         public string SnapshotId { get; set; }
@@ -309,7 +309,7 @@ namespace GartaTro.Aws.Common.Models
         public object Maximum { get; set; }
     }
 
-    public class Statistics3
+    public class OrphanedEbsVolumeStatistics
     {
         public VolumeReadBytesPerSec2 VolumeReadBytesPerSec { get; set; }
         public VolumeWriteBytesPerSec2 VolumeWriteBytesPerSec { get; set; }
@@ -338,8 +338,8 @@ namespace GartaTro.Aws.Common.Models
         /// </summary>
         public object CreatedFromSnapshotId { get; set; }
         public string VolumeType { get; set; }
-        public List<Snapshot2> Snapshots { get; set; }
-        public Statistics3 Statistics { get; set; }
+        public List<OrphanedEbsVolumeSnapshot> Snapshots { get; set; }
+        public OrphanedEbsVolumeStatistics Statistics { get; set; }
     }
 
     /// <summary>
@@ -364,7 +364,7 @@ namespace GartaTro.Aws.Common.Models
         public double Maximum { get; set; }
     }
 
-    public class Statistics4
+    public class AutoScalingGroupStatistics
     {
         public GroupDesiredCapacity GroupDesiredCapacity { get; set; }
     }
@@ -382,7 +382,7 @@ namespace GartaTro.Aws.Common.Models
         public int MaxSize { get; set; }
         public int DesiredCapacity { get; set; }
         public List<string> InstanceIds { get; set; }
-        public Statistics4 Statistics { get; set; }
+        public AutoScalingGroupStatistics Statistics { get; set; }
     }
 
     public class RequestCount
@@ -399,7 +399,7 @@ namespace GartaTro.Aws.Common.Models
         public double Maximum { get; set; }
     }
 
-    public class Statistics5
+    public class LoadBalancerV1Statistics
     {
         public RequestCount RequestCount { get; set; }
         public EstimatedProcessedBytes EstimatedProcessedBytes { get; set; }
@@ -413,7 +413,7 @@ namespace GartaTro.Aws.Common.Models
         public string Region { get; set; }
         public string Name { get; set; }
         public List<string> InstanceIds { get; set; }
-        public Statistics5 Statistics { get; set; }
+        public LoadBalancerV1Statistics Statistics { get; set; }
     }
 
     public class ProcessedBytes
@@ -441,7 +441,7 @@ namespace GartaTro.Aws.Common.Models
         public double Maximum { get; set; }
     }
 
-    public class Statistics6
+    public class LoadBalancerV2Statistics
     {
         public ProcessedBytes ProcessedBytes { get; set; }
         public NewConnectionCount NewConnectionCount { get; set; }
@@ -460,7 +460,7 @@ namespace GartaTro.Aws.Common.Models
         public string Type { get; set; }
         public List<string> TargetGroupNames { get; set; }
         public List<string> InstanceIds { get; set; }
-        public Statistics6 Statistics { get; set; }
+        public LoadBalancerV2Statistics Statistics { get; set; }
     }
 
     /// <summary>

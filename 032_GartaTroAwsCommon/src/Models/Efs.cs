@@ -44,7 +44,7 @@ namespace GartaTro.Aws.Common.Models
         public double Maximum { get; set; }
     }
 
-    public class Statistics8
+    public class FileSystemStatistics
     {
         public ClientConnections ClientConnections { get; set; }
         public DataReadBytesPerSec DataReadBytesPerSec { get; set; }
@@ -67,7 +67,7 @@ namespace GartaTro.Aws.Common.Models
         public long StandardSizeInBytes { get; set; }
         public long InfrequentAccessSizeInBytes { get; set; }
         public long TotalSizeInBytes { get; set; }
-        public Statistics8 Statistics { get; set; }
+        public FileSystemStatistics Statistics { get; set; }
     }
 
     public class Efs

@@ -99,9 +99,9 @@ namespace GartaTro.Aws.Common.Models
     }
 
     /// <summary>
-    /// Metrics for a single database instance; cluster-wide metrics use Statistics10.
+    /// Metrics for a single database instance; cluster-wide metrics use ClusterStatistics.
     /// </summary>
-    public class Statistics9
+    public class ClusterInstanceStatistics
     {
         public CpuUtilization2 CpuUtilization { get; set; }
         public DatabaseConnections DatabaseConnections { get; set; }
@@ -121,7 +121,7 @@ namespace GartaTro.Aws.Common.Models
     /// A database instance. It is listed under Cluster.Instances, so the same instance should not
     /// also be counted as a standalone one.
     /// </summary>
-    public class Instance2
+    public class ClusterInstance
     {
         public string Region { get; set; }
         public string AvailabilityZone { get; set; }
@@ -137,7 +137,7 @@ namespace GartaTro.Aws.Common.Models
         public int MaxAllocatedStorageInGb { get; set; }
         public bool StorageEncrypted { get; set; }
         public int BackupRetentionPeriodInDays { get; set; }
-        public Statistics9 Statistics { get; set; }
+        public ClusterInstanceStatistics Statistics { get; set; }
     }
 
     public class ActiveTransactions
@@ -235,7 +235,7 @@ namespace GartaTro.Aws.Common.Models
     /// Cluster-wide metrics. ActiveTransactions, Queries and VolumeBytesUsed are non-nullable and
     /// read as 0 when absent.
     /// </summary>
-    public class Statistics10
+    public class ClusterStatistics
     {
         public ActiveTransactions ActiveTransactions { get; set; }
         public CpuUtilization3 CpuUtilization { get; set; }
@@ -304,10 +304,10 @@ namespace GartaTro.Aws.Common.Models
         public bool StorageEncrypted { get; set; }
         public int BackupRetentionPeriodInDays { get; set; }
         /// <summary>
-        /// Member instances, each with its own Statistics9; cluster totals are held separately in
+        /// Member instances, each with its own ClusterInstanceStatistics; cluster totals are held separately in
         /// Statistics.
         /// </summary>
-        public List<Instance2> Instances { get; set; }
-        public Statistics10 Statistics { get; set; }
+        public List<ClusterInstance> Instances { get; set; }
+        public ClusterStatistics Statistics { get; set; }
     }
 }

@@ -80,7 +80,7 @@ namespace GartaTro.Aws.Common.Models
         public double? Maximum { get; set; }
     }
 
-    public class Statistics11
+    public class StandaloneInstanceStatistics
     {
         public CpuUtilization4 CpuUtilization { get; set; }
         public DatabaseConnections3 DatabaseConnections { get; set; }
@@ -114,7 +114,7 @@ namespace GartaTro.Aws.Common.Models
         /// <summary>
         /// Null if the input carries no statistics for this instance.
         /// </summary>
-        public Statistics11 Statistics { get; set; }
+        public StandaloneInstanceStatistics Statistics { get; set; }
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ namespace GartaTro.Aws.Common.Models
         public double? Maximum { get; set; }
     }
 
-    public class Statistics7
+    public class BucketStatistics
     {
         public AllRequests AllRequests { get; set; }
         public BytesDownloaded BytesDownloaded { get; set; }
@@ -73,7 +73,7 @@ namespace GartaTro.Aws.Common.Models
         public string VersioningStatus { get; set; }
         public string WebsiteType { get; set; }
         public bool IsLifecycleEnabled { get; set; }
-        public Statistics7 Statistics { get; set; }
+        public BucketStatistics Statistics { get; set; }
     }
 
     public class S3Buckets

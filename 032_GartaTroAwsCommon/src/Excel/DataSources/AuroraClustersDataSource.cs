@@ -40,7 +40,7 @@ namespace GartaTro.Aws.Common.Excel.DataSources
         /// Joins member instance ids into one cell, e.g. "db-a, db-b"; with no instances the result
         /// is an empty string.
         /// </summary>
-        private string GetInstanceIdentifier(List<Instance2> instances)
+        private string GetInstanceIdentifier(List<ClusterInstance> instances)
         {
             List<string> instanceIds = new List<string>();
             foreach (var instance in instances)

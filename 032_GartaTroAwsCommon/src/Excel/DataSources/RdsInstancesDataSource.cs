@@ -64,7 +64,7 @@ namespace GartaTro.Aws.Common.Excel.DataSources
         /// Throws if instances is null; an empty list gives an empty string and null entries become
         /// empty segments.
         /// </summary>
-        private string GetInstanceClasses(List<Instance2> instances)
+        private string GetInstanceClasses(List<ClusterInstance> instances)
         {
             var instanceClasses = new List<string>();
             foreach (var instance in instances)
@@ -74,7 +74,7 @@ namespace GartaTro.Aws.Common.Excel.DataSources
             return string.Join(", ", instanceClasses);
         }
 
-        private string GetInstanceIdentifier(List<Instance2> instances)
+        private string GetInstanceIdentifier(List<ClusterInstance> instances)
         {
             var instanceIdentifiers = new List<string>();
             foreach (var instance in instances)
@@ -84,7 +84,7 @@ namespace GartaTro.Aws.Common.Excel.DataSources
             return string.Join(", ", instanceIdentifiers);
         }
 
-        private string GetAvailabilityZones(List<Instance2> instances)
+        private string GetAvailabilityZones(List<ClusterInstance> instances)
         {
             var availabilityZones = new List<string>();
             foreach (var instance in instances)

@@ -61,9 +61,7 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Ecs
         {
             Logger.LogSdkCall(typeof(AmazonECSClient), nameof(DescribeClusters));
 
-            var describeClustersResponse = await _ecsClient.Value.DescribeClustersAsync(request, cancellationToken);
-
-            return describeClustersResponse;
+            return await _ecsClient.Value.DescribeClustersAsync(request, cancellationToken);
         }
 
         /// <summary>
@@ -95,9 +93,7 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Ecs
         {
             Logger.LogSdkCall(typeof(AmazonECSClient), nameof(DescribeContainerInstancesForCluster));
 
-            var containerInstanceDescriptors = await _ecsClient.Value.DescribeContainerInstancesAsync(request, cancellationToken);
-
-            return containerInstanceDescriptors;
+            return await _ecsClient.Value.DescribeContainerInstancesAsync(request, cancellationToken);
         }
 
         /// <summary>
@@ -129,9 +125,7 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Ecs
         {
             Logger.LogSdkCall(typeof(AmazonECSClient), nameof(DescribeServicesForCluster));
 
-            var serviceDescriptors = await _ecsClient.Value.DescribeServicesAsync(request, cancellationToken);
-
-            return serviceDescriptors;
+            return await _ecsClient.Value.DescribeServicesAsync(request, cancellationToken);
         }
 
         /// <summary>
@@ -162,9 +156,7 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Ecs
         {
             Logger.LogSdkCall(typeof(AmazonECSClient), nameof(DescribeTasksForCluster));
 
-            var taskDescriptors = await _ecsClient.Value.DescribeTasksAsync(request, cancellationToken);
-
-            return taskDescriptors;
+            return await _ecsClient.Value.DescribeTasksAsync(request, cancellationToken);
         }
 
         /// <summary>
@@ -188,18 +180,14 @@ namespace GartaTro.Cloud.Aws.Collector.Clients.Ecs
         {
             Logger.LogSdkCall(typeof(AmazonECSClient), nameof(DescribeTaskDefinitions));
 
-            var taskDefinitionResponse = await _ecsClient.Value.DescribeTaskDefinitionAsync(request, cancellationToken);
-
-            return taskDefinitionResponse;
+            return await _ecsClient.Value.DescribeTaskDefinitionAsync(request, cancellationToken);
         }
 
         public async Task<DescribeCapacityProvidersResponse> DescribeCapacityProviders(DescribeCapacityProvidersRequest request, CancellationToken cancellationToken)
         {
             Logger.LogSdkCall(typeof(AmazonECSClient), nameof(DescribeCapacityProviders));
 
-            var capacityProvidersResponse = await _ecsClient.Value.DescribeCapacityProvidersAsync(request, cancellationToken);
-
-            return capacityProvidersResponse;
+            return await _ecsClient.Value.DescribeCapacityProvidersAsync(request, cancellationToken);
         }
 
         /// <summary>

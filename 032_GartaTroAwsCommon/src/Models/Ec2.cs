@@ -17,9 +17,9 @@ namespace GartaTro.Aws.Common.Models
     }
 
     /// <summary>
-    /// Snapshot taken of an attached volume. Its shape matches OrphanedEbsVolumeSnapshot and OrphanedSnapshot, but
-    /// the types are kept apart, so a value of one cannot be assigned to another without copying
-    /// its fields.
+    /// Snapshot taken of an attached volume. Its shape matches OrphanedEbsVolumeSnapshot and
+    /// OrphanedSnapshot, but the types are kept apart, so a value of one cannot be assigned to
+    /// another without copying its fields.
     /// </summary>
     public class Snapshot
     {
@@ -95,8 +95,8 @@ namespace GartaTro.Aws.Common.Models
     }
 
     /// <summary>
-    /// Per-volume metrics for volumes attached to an instance; orphaned volumes use OrphanedEbsVolumeStatistics,
-    /// whose fields are untyped.
+    /// Per-volume metrics for volumes attached to an instance; orphaned volumes use
+    /// OrphanedEbsVolumeStatistics, whose fields are untyped.
     /// </summary>
     public class Statistics
     {

@@ -304,8 +304,8 @@ namespace GartaTro.Aws.Common.Models
         public bool StorageEncrypted { get; set; }
         public int BackupRetentionPeriodInDays { get; set; }
         /// <summary>
-        /// Member instances, each with its own ClusterInstanceStatistics; cluster totals are held separately in
-        /// Statistics.
+        /// Member instances, each with its own ClusterInstanceStatistics; cluster totals are held
+        /// separately in Statistics.
         /// </summary>
         public List<ClusterInstance> Instances { get; set; }
         public ClusterStatistics Statistics { get; set; }

@@ -246,7 +246,7 @@ namespace GartaTro.AssetType.Networker3
             var pageNumber = 1;
             while (pageNumber <= pageCount)
             {
-                var (from, to) = GetCurrentPageBoundries(dateValues, pageNumber, pageSize, isFilterExclusive);
+                var (from, to) = GetCurrentPageBoundaries(dateValues, pageNumber, pageSize, isFilterExclusive);
                 var dateRange = BuildDateRange(from, to);
                 var request = $"{endPoint}?q={datePropertyName}:{dateRange}";
 
@@ -393,7 +393,7 @@ namespace GartaTro.AssetType.Networker3
             return $"[{string.Format("'{0:yyyy-MM-ddTHH:mm:ssZ}' TO '{1:yyyy-MM-ddTHH:mm:ssZ}'", from, to)}]";
         }
 
-        private static (DateTime fromTime, DateTime toTime) GetCurrentPageBoundries(IEnumerable<DateTime?> dateValues, int pageNumber, int pageSize, bool isFilterExclusive)
+        private static (DateTime fromTime, DateTime toTime) GetCurrentPageBoundaries(IEnumerable<DateTime?> dateValues, int pageNumber, int pageSize, bool isFilterExclusive)
         {
             var pageTimeValues = dateValues
                 .Skip(pageSize * (pageNumber - 1))
@@ -420,11 +420,11 @@ namespace GartaTro.AssetType.Networker3
         /// </summary>
         private (float hours, DateTime from, DateTime to) ExponentialBackoff(int responseCount, float hours, DateTime from, DateTime minDate, bool recoverableTimeoutOccured)
         {
-            var requestSizeTreshold = _config.SlimRequestThreshold;
+            var requestSizeThreshold = _config.SlimRequestThreshold;
 
             if (!recoverableTimeoutOccured)
             {
-                hours = responseCount > requestSizeTreshold ? hours / 2 : hours * 2;
+                hours = responseCount > requestSizeThreshold ? hours / 2 : hours * 2;
             }
 
             // The next window ends where the last one began, so windows meet without a gap.

@@ -130,8 +130,8 @@ namespace GartaTro.Azure.Common.Excel.DataSources
                     scaleSetVm => scaleSetVm.NetworkProfileConfiguration != null &&
                         scaleSetVm.NetworkProfileConfiguration.NetworkInterfaceConfigurations != null &&
                         scaleSetVm.NetworkProfileConfiguration.NetworkInterfaceConfigurations.Any(
-                            newtworkInterfaceConfig => newtworkInterfaceConfig.IpConfigurations != null &&
-                            newtworkInterfaceConfig.IpConfigurations.Any(
+                            networkInterfaceConfig => networkInterfaceConfig.IpConfigurations != null &&
+                            networkInterfaceConfig.IpConfigurations.Any(
                                 interfaceIpConfig => interfaceIpConfig.LoadBalancerBackendAddressPools != null &&
                                     interfaceIpConfig.LoadBalancerBackendAddressPools
                                         .Select(loadBalancerPool => loadBalancerPool.Id).Intersect(loadBalancerBackendPoolIds).Any()))))

@@ -34,7 +34,7 @@ namespace GartaTro.Collector.Rubrik.Collectors.MSSQL
             // this list must be fetched before any of them.
             IEnumerable<string> ids = GetIdsForResource(sqlDatabases);
 
-            List<JObject> sqlDatabasesAvailiabilityGroups = await GetPaginatedResourceListAsync("/mssql/availability_group", progressParameters, cancellationToken);
+            List<JObject> sqlDatabasesAvailabilityGroups = await GetPaginatedResourceListAsync("/mssql/availability_group", progressParameters, cancellationToken);
 
             List<JObject> sqlInstances = await GetPaginatedResourceListAsync("/mssql/instance", progressParameters, cancellationToken);
 
@@ -67,7 +67,7 @@ namespace GartaTro.Collector.Rubrik.Collectors.MSSQL
 
             return new MssqlResponse {
                 SQLDatabases = sqlDatabases,
-                SQLDatabasesAvailabilityGroups = sqlDatabasesAvailiabilityGroups,
+                SQLDatabasesAvailabilityGroups = sqlDatabasesAvailabilityGroups,
                 SQLDatabasesInstances = sqlInstances,
                 SQLDatabasesLiveMounts = sqlDatabaseLiveMounts,
                 SQLDatabasesLogShipping = sqlDatabasesLogShipping,

@@ -271,7 +271,7 @@ namespace GartaTro.Aws.Common.Models
     }
 
     /// <summary>
-    /// Not referenced by any type here; a new property that uses it must not mix it up with
+    /// Used by StandaloneInstanceStatistics in Rds.StandaloneInstances.cs; do not mix it up with
     /// CpuUtilization2 or CpuUtilization3.
     /// </summary>
     public class CpuUtilization4

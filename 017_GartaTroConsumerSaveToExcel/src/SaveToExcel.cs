@@ -121,16 +121,16 @@ namespace GartaTro.Consumer.SaveToExcel
 
             // Tries the GartaTro generator, named "ExcelGenerator", first, and falls back to the
             // collector type named after the asset type, e.g. "<type>ExcelGenerator".
-            var tipo = FindType(ns_constant, "ExcelGenerator") ?? FindType(ns_collector, type + "ExcelGenerator");
+            var generatorType = FindType(ns_constant, "ExcelGenerator") ?? FindType(ns_collector, type + "ExcelGenerator");
             
-            if(tipo==null)
+            if(generatorType==null)
             {
                 Trace.Error("Cannot find the Excel Generator for: " + _config.AssetType + ". Neither " + ns_constant + " nor " + ns_collector + " type found.");
                 return null;
             }
             // The generator must have a constructor taking the manifest, and a type that does not
             // implement IExcelGenerator yields null.
-            return Activator.CreateInstance(tipo, Manifest) as IExcelGenerator;
+            return Activator.CreateInstance(generatorType, Manifest) as IExcelGenerator;
         }
 
         private Type FindType(string fullNamespace, string classname)

@@ -165,19 +165,19 @@ namespace GartaTro.Collector.Next.AssetType
                 throw new InvalidOperationException("No method matching schema for collection type " + collectionType);
 
 
-            // Setup a ConсumerBag
+            // Set up a ConsumerStub to receive what the gather adds
             var consumer = new ConsumerStub(Session);
 
             try
             {
 
-                var goe = new StepProgressHandlerDouble(progress, 1, Trace);
+                var stepProgress = new StepProgressHandlerDouble(progress, 1, Trace);
                 if (schema.OptionsClass == null)
                 {
                     // Invoke returns the Task as object; the dynamic cast lets it be awaited
                     // without knowing its generic type. Exceptions thrown synchronously by the
                     // target arrive wrapped in TargetInvocationException.
-                    await (dynamic)method.Invoke(this, new object[] { consumer, goe.NextStepProgress(), cancellationToken });
+                    await (dynamic)method.Invoke(this, new object[] { consumer, stepProgress.NextStepProgress(), cancellationToken });
                 }
                 else
                 {
@@ -196,7 +196,7 @@ namespace GartaTro.Collector.Next.AssetType
                     {
                         parsedOptions,
                         consumer,
-                        goe.NextStepProgress(),
+                        stepProgress.NextStepProgress(),
                         cancellationToken
                     });
                 }
@@ -312,13 +312,13 @@ namespace GartaTro.Collector.Next.AssetType
                 }
                 else
                 {
-                    var goe = new StepProgressHandler(progress, 1, Trace);
+                    var stepProgress = new StepProgressHandler(progress, 1, Trace);
                     // Null options become an empty JObject so Gather still receives an object to
                     // bind from. The progress step wraps the double-based Gather progress into the
                     // details-based progress of this call.
-                    var results = await Gather(schema?.GatherType, options == null ? new JObject() : JObject.FromObject(options), goe.NextStepProgressDouble(), cancellationToken);
+                    var results = await Gather(schema?.GatherType, options == null ? new JObject() : JObject.FromObject(options), stepProgress.NextStepProgressDouble(), cancellationToken);
                     await consumer.Add(results, cancellationToken);
-                    goe.Complete();
+                    stepProgress.Complete();
                 }
             }
             catch (TargetInvocationException ex)
@@ -377,7 +377,7 @@ namespace GartaTro.Collector.Next.AssetType
             if (schema == null)
                 throw new NotImplementedException(queryType);
 
-            var goe = new StepProgressHandlerDouble(progress, 1, Trace);
+            var stepProgress = new StepProgressHandlerDouble(progress, 1, Trace);
             var method =  ( schema.OptionsClass == null) ?
                     GetType().GetMethod("QueryAsync", new[] {  typeof(IProgress<IProgressDetails>), typeof(CancellationToken) })
                 :
@@ -392,11 +392,11 @@ namespace GartaTro.Collector.Next.AssetType
                 {
                     // The adaptor's result is serialised to a JObject so callers of the untyped
                     // Query get JSON regardless of the result class.
-                    return JObject.FromObject(await ((dynamic) method.Invoke(this, new object[] { goe.NextStepProgress(), cancellationToken })));
+                    return JObject.FromObject(await ((dynamic) method.Invoke(this, new object[] { stepProgress.NextStepProgress(), cancellationToken })));
                 }
                 // Query options are converted without the IP address and secure string converters
                 // that Gather uses.
-                var resultObject = await ((dynamic)method.Invoke(this, new object[] { queryOptions.ToObject(schema.OptionsClass), goe.NextStepProgress(), cancellationToken }));
+                var resultObject = await ((dynamic)method.Invoke(this, new object[] { queryOptions.ToObject(schema.OptionsClass), stepProgress.NextStepProgress(), cancellationToken }));
                 return JObject.FromObject(resultObject);
             }
             catch (TargetInvocationException ex)

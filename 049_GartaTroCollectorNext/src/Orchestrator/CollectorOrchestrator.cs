@@ -57,7 +57,7 @@ namespace GartaTro.Collector.Next.Orchestrator
         {
             if (inputText == null)
                 return null;
-            var placemap = LoadPlaceholderValues();
+            var placeholderValues = LoadPlaceholderValues();
 
             // Lazy match ends at the first '}', so a placeholder cannot contain '}'. The
             // one-second timeout makes a slow match throw instead of hanging.
@@ -71,11 +71,11 @@ namespace GartaTro.Collector.Next.Orchestrator
                 // Only the first comma splits name from default; "!{HOST, localhost}" yields
                 // "localhost" when HOST is unset. With no default, an unknown name becomes an
                 // empty string.
-                var defaultnull = matchParams.Length > 1 ? matchParams[1].Trim() : "";
-                string matches_value;
+                var defaultValue = matchParams.Length > 1 ? matchParams[1].Trim() : "";
+                string placeholderValue;
                 // Replaces every occurrence of this text at once, so repeated later matches find
                 // nothing left to replace.
-                inputText = inputText.Replace("!{" + matchValue + "}", placemap.TryGetValue(matchParams[0].Trim(), out matches_value) ? matches_value : defaultnull);
+                inputText = inputText.Replace("!{" + matchValue + "}", placeholderValues.TryGetValue(matchParams[0].Trim(), out placeholderValue) ? placeholderValue : defaultValue);
             }
             return inputText;
         }

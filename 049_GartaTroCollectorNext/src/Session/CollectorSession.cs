@@ -352,18 +352,18 @@ namespace GartaTro.Collector.Next.Session
         {
             Enforce.NotNullOrWhitespace(manifestConsumerTypeName, nameof(manifestConsumerTypeName));
             Log.Debug($"Creating new Manifest Consumer instance for {manifestConsumerTypeName}...");
-            var mct = GetManifestConsumerTypeInternal(manifestConsumerTypeName) ?? throw new MatchNotFoundException($"Consumer {manifestConsumerTypeName} was not found");
+            var consumerType = GetManifestConsumerTypeInternal(manifestConsumerTypeName) ?? throw new MatchNotFoundException($"Consumer {manifestConsumerTypeName} was not found");
             try
             {
                 IManifestConsumer consumer;
                 // A null config skips conversion and goes to MakeAsync as null.
-                if (mct.ContractSchema?.ConfigType == null || mct.ContractSchema?.ConfigType == typeof(JObject) || config == null)
+                if (consumerType.ContractSchema?.ConfigType == null || consumerType.ContractSchema?.ConfigType == typeof(JObject) || config == null)
                 {
-                    consumer = await mct.MakeAsync(config, new StepProgressHandlerDouble(progress, 1, Log).NextStepProgress(), cancellationToken);
+                    consumer = await consumerType.MakeAsync(config, new StepProgressHandlerDouble(progress, 1, Log).NextStepProgress(), cancellationToken);
                 }
                 else
                 {
-                    consumer = await mct.MakeAsync(config.ToObject(mct.ContractSchema!.ConfigType!), new StepProgressHandlerDouble(progress, 1, Log).NextStepProgress(), cancellationToken);
+                    consumer = await consumerType.MakeAsync(config.ToObject(consumerType.ContractSchema!.ConfigType!), new StepProgressHandlerDouble(progress, 1, Log).NextStepProgress(), cancellationToken);
                 }
                 // Every new consumer gets host information and the current log files before it is
                 // returned. A failure adding hostinfo.json fails the whole creation.
@@ -419,31 +419,31 @@ namespace GartaTro.Collector.Next.Session
                 throw new ArgumentException("Must use Config class object to invoke this method");
             }
 
-            var mct = GetManifestConsumerTypeInternal(config!.GetType());
-            if (mct == null)
+            var consumerType = GetManifestConsumerTypeInternal(config!.GetType());
+            if (consumerType == null)
             {
                 throw new MatchNotFoundException($"Cannot find Manifest Consumer taking {config.GetType().Name} for config");
             }
-            Log.Debug($"Creating new Manifest Consumer instance for {mct.Name}...");
+            Log.Debug($"Creating new Manifest Consumer instance for {consumerType.Name}...");
             try
             {
-                var consumer = await mct.MakeAsync(config, progress, cancellationToken);
+                var consumer = await consumerType.MakeAsync(config, progress, cancellationToken);
                 await AddDefaultItemsToNewConsumer(consumer);
                 return consumer;
             }
             catch (TargetInvocationException ex)
             {
-                Log.Error("Failed to instantiate " + mct.Name, ex.InnerException ?? ex);
+                Log.Error("Failed to instantiate " + consumerType.Name, ex.InnerException ?? ex);
                 throw ex.InnerException ?? ex;
             }
             catch (AggregateException ex)
             {
-                Log.Error("Failed to instantiate " + mct.Name, ex.InnerException ?? ex);
+                Log.Error("Failed to instantiate " + consumerType.Name, ex.InnerException ?? ex);
                 throw ex.InnerException ?? ex;
             }
             catch (Exception ex)
             {
-                Log.Error("Failed to instantiate " + mct.Name, ex);
+                Log.Error("Failed to instantiate " + consumerType.Name, ex);
                 throw;
             }
         }

@@ -4,7 +4,7 @@ namespace GartaTro.Collector.Common.Progress
 	{
 		public bool LoggingEnabled { get; set; } = true;
 		public bool LogInnerProgressAfterCompletionError { get; set; } = true;
-		public bool LogStepsOveflowError { get; set; } = true;
+		public bool LogStepsOverflowError { get; set; } = true;
 		public bool IgnoreDuplicateProgressReport { get; set; } = true;
 		public bool LogDuplicateProgressReport { get; set; }
 		public bool LogOutOfSequenceProgressReport { get; set; }

@@ -103,7 +103,7 @@ namespace GartaTro.Collector.Common.Progress
 
                 if (CurrentStep >= Steps)
                 {
-                    if (Config.LogStepsOveflowError) Trace?.Debug($"[{InstanceId}] Steps Overflow {CurrentStep}/{Steps}. Resetting Steps");
+                    if (Config.LogStepsOverflowError) Trace?.Debug($"[{InstanceId}] Steps Overflow {CurrentStep}/{Steps}. Resetting Steps");
                     Steps = CurrentStep + 1;
                 }
 

@@ -70,13 +70,13 @@ namespace GartaTro.ExcelGeneration.DataSources
         {
             foreach (var columnInfo in this.columnsInfo)
             {
-                var properyInfo = columnInfo.info;
+                var propertyInfo = columnInfo.info;
                 var columnAttribute = columnInfo.attribute;
 
                 yield return new ExcelTableColumn
                 {
                     Width = this.GetColumnWidth(columnAttribute),
-                    Text = this.GetColumnName(columnAttribute, properyInfo)
+                    Text = this.GetColumnName(columnAttribute, propertyInfo)
                 };
             }
         }
@@ -138,10 +138,10 @@ namespace GartaTro.ExcelGeneration.DataSources
         {
             foreach (var columnInfo in this.columnsInfo)
             {
-                var properyInfo = columnInfo.info;
+                var propertyInfo = columnInfo.info;
                 var columnAttribute = columnInfo.attribute;
                 var type = columnAttribute.Type;
-                var value = properyInfo.GetValue(item);
+                var value = propertyInfo.GetValue(item);
                 string text;
                 // Dates become number cells holding the OLE Automation serial, so the time of day
                 // is the fraction (noon adds 0.5); the value must be a DateTime or the cast

@@ -146,7 +146,7 @@ namespace GartaTro.ExcelGeneration.Generators
             cellFormats.Append(CreateDecimalRightAlignedCellFormat());
             // This grouped decimal has only a right-aligned variant, which is why the list is not
             // in left/right pairs from here on.
-            cellFormats.Append(CreateDecimalWithCommaSeperatorRightAlignedCellFormat());
+            cellFormats.Append(CreateDecimalWithCommaSeparatorRightAlignedCellFormat());
             cellFormats.Append(CreatePercentageLeftAlignedCellFormat());
             cellFormats.Append(CreatePercentageRightAlignedCellFormat());
             cellFormats.Append(CreateIntegerLeftAlignedCellFormat());
@@ -262,7 +262,7 @@ namespace GartaTro.ExcelGeneration.Generators
                 Alignment = new Alignment { Horizontal = HorizontalAlignmentValues.Right }
             };
         }
-        private static CellFormat CreateDecimalWithCommaSeperatorRightAlignedCellFormat()
+        private static CellFormat CreateDecimalWithCommaSeparatorRightAlignedCellFormat()
         {
             return new CellFormat
             {

@@ -71,8 +71,8 @@ namespace GartaTro.ExcelGeneration.Generators
         private void WriteMergeCells(OpenXmlWriter writer)
         {
             writer.WriteStartElement(new MergeCells());
-            var mergedSheetRefrence = new MergeCell { Reference = new StringValue(range) };
-            writer.WriteElement(mergedSheetRefrence);
+            var mergedSheetReference = new MergeCell { Reference = new StringValue(range) };
+            writer.WriteElement(mergedSheetReference);
             writer.WriteEndElement();
         }
     }

@@ -138,7 +138,7 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Collecting
         /// <summary>
         /// Number of errors attempting to figure out if there is backend compression.
         /// </summary>
-        private int _backednCompressionTestErrors = 0;
+        private int _backendCompressionTestErrors = 0;
 
         /// <summary>
         /// Are we still testing for backen compression?
@@ -922,8 +922,8 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Collecting
                             {
                                 len = acc - idx;
                             }
-                            var crck = Murmur3_32.Hash(buf, idx, len);
-                            hashes.Add(crck);
+                            var pageHash = Murmur3_32.Hash(buf, idx, len);
+                            hashes.Add(pageHash);
                         }
 
                         // _hashSetLock is static, so calls into the shared dedup table are
@@ -1110,10 +1110,10 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Collecting
                 _logger.Info(String.Format("{0} encountered when testing file for backend compression: {1}", e.GetType().Name, e.Message));
                 lock (_testForBackendLock)
                 {
-                    _backednCompressionTestErrors++;
+                    _backendCompressionTestErrors++;
                     // Errors are counted apart from attempts but against the same limit of 32.
                     // Reaching it stops the test as failed.
-                    if (_backednCompressionTestErrors >= _maxBackendCompressionTestAttempts)
+                    if (_backendCompressionTestErrors >= _maxBackendCompressionTestAttempts)
                     {
                         _logger.Warn("Too many errors attempting to test for backend compression on path: " + RootPath.Path);
                         _backendCompressionTestStatus = BACKEND_COMPRESSION_TEST_STATUS.TESTING_STOPPED_FAILED;

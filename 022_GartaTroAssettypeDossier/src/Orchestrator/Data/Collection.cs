@@ -29,7 +29,7 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Data
 
         public DateTime End { get; set; }
 
-        public FileExtensionTable ExtenstionTable { get; } = new FileExtensionTable();
+        public FileExtensionTable ExtensionTable { get; } = new FileExtensionTable();
 
         public ReadOnlyCollection<BucketOfFilesBySize> SizeBuckets => _sizeTable.SizeBuckets;
 
@@ -68,7 +68,7 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Data
                 _created.ProcessFileStats(now - created, size, compressedOrEncrypted);
                 _accessed.ProcessFileStats(now - accessed, size, compressedOrEncrypted);
                 _written.ProcessFileStats(now - written, size, compressedOrEncrypted);
-                ExtenstionTable.ProcessFileExtension(extension, size, compressedOrEncrypted);
+                ExtensionTable.ProcessFileExtension(extension, size, compressedOrEncrypted);
             }
         }
     }

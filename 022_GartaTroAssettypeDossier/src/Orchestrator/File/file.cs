@@ -219,7 +219,7 @@ namespace GartaTro.AssetType.Dossier.Orchestrator.File {
 
             // This list is sorted by size, so taking the first entries gives the largest
             // extensions.
-            var extensions = collection.ExtenstionTable.GetSortedCollectionBySize();
+            var extensions = collection.ExtensionTable.GetSortedCollectionBySize();
 
             var topCount = 0;
 
@@ -259,7 +259,7 @@ namespace GartaTro.AssetType.Dossier.Orchestrator.File {
 
             // Get the known extension categories
 
-            var knownCategories = collection.ExtenstionTable.GetSortedKnownCollectionsBySize();
+            var knownCategories = collection.ExtensionTable.GetSortedKnownCollectionsBySize();
 
             index = 0;
             // Every known category is written with no cap, in the sorted order returned.

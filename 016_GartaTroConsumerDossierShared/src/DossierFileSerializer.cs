@@ -82,7 +82,7 @@ namespace GartaTro.Consumer.Dossier.Shared
 
                         // Read after disposal, so this is the full compressed length including the
                         // trailer.
-                        var ucplen = compressedMemStream.Position;
+                        var compressedLength = compressedMemStream.Position;
                         compressedMemStream.Seek(0, SeekOrigin.Begin);
 
                         using (var encryptedMemStream = new MemoryStream())
@@ -102,7 +102,7 @@ namespace GartaTro.Consumer.Dossier.Shared
                                 // through TransformFinalBlock, which adds padding. Earlier blocks
                                 // are always full, because the memory stream returns whole blocks
                                 // until its end.
-                                if (totLen == ucplen)
+                                if (totLen == compressedLength)
                                 {
                                     var bytesFinal = encTransform.TransformFinalBlock(bytesIn, 0, bytesRead);
                                     encryptedMemStream.Write(bytesFinal, 0, bytesFinal.Length);

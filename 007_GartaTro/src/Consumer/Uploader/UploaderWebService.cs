@@ -31,7 +31,7 @@ namespace GartaTro.Consumer.Uploader
         private DateTime _lastProgressUpdate = DateTime.UtcNow;
         private long _totalByteEstimate;
         private long _bytesProcessedThusFar;
-        private long _totalBytestoSend;
+        private long _totalBytesToSend;
         private string _session;
         private int _maxFragmentSize;
         private byte[] _buffer;
@@ -182,7 +182,7 @@ namespace GartaTro.Consumer.Uploader
                 ProjectType = siokitManifestReader.GetAssetType(),
                 ProjectName = projectName,
                 NumberOfFiles = siokitManifestReader.GetCountOfFiles(),
-                TotalSizeOfFiles = _totalBytestoSend,
+                TotalSizeOfFiles = _totalBytesToSend,
             };
             return request;
         }
@@ -483,11 +483,11 @@ namespace GartaTro.Consumer.Uploader
             // The estimate is reset to twice the bytes actually going out, and preparation is
             // counted as already done. Preparation therefore fills the first half of the 80 upload
             // points, and sending fills the second half, even when compression changed the size.
-            _bytesProcessedThusFar = _totalBytestoSend;
-            _totalByteEstimate = 2 * _totalBytestoSend;
+            _bytesProcessedThusFar = _totalBytesToSend;
+            _totalByteEstimate = 2 * _totalBytesToSend;
             if (_totalByteEstimate <= 0)
             {
-                throw new InvalidOperationException($"Invalid size of data to send in manifest: {_totalBytestoSend}");
+                throw new InvalidOperationException($"Invalid size of data to send in manifest: {_totalBytesToSend}");
             }
         }
 
@@ -538,7 +538,7 @@ namespace GartaTro.Consumer.Uploader
                 }
                 // The size and hash are those of the compressed bytes, because that is what gets
                 // uploaded and checked against Integrity.
-                _totalBytestoSend += hashStream.Position;
+                _totalBytesToSend += hashStream.Position;
                 pre._bytesToSend = hashStream.Position;
                 pre._manifestFile.Integrity = Convert.ToBase64String(hashStream.GetFinalHash());
             }
@@ -567,7 +567,7 @@ namespace GartaTro.Consumer.Uploader
                 }
                 // For an uncompressed file the bytes to send are the manifest's stated original
                 // size, not the count read here. The two must agree, or fragment reading fails.
-                _totalBytestoSend += pre._manifestFile.OriginalFileSize;
+                _totalBytesToSend += pre._manifestFile.OriginalFileSize;
                 pre._bytesToSend = pre._manifestFile.OriginalFileSize;
                 pre._manifestFile.Integrity = Convert.ToBase64String(hash.GetFinalHash());
                 original.Seek(0, SeekOrigin.Begin);

@@ -168,8 +168,7 @@ public class PeInfo
     {
         var bytes = reader.ReadBytes(byteCount);
 
-        var str = Encoding.ASCII.GetString(bytes);
-        return str;
+        return Encoding.ASCII.GetString(bytes);
     }
 
     public PeInfo(string filename)
@@ -440,8 +439,7 @@ public class PeInfo
                 using (var reader = new BinaryReader(source))
                 {
                     source.Seek(CertTableOffset, SeekOrigin.Begin);
-                    var certTableBlob = reader.ReadBytes((int)CertTableSize);
-                    return certTableBlob;
+                    return reader.ReadBytes((int)CertTableSize);
                 }
             }
             finally

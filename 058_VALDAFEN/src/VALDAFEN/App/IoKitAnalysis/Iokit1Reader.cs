@@ -103,8 +103,7 @@ namespace VALDAFEN.App.IoKitAnalysis
             if (xmlTag == null)
                 throw new ArgumentNullException("xmlTag");
 
-            PlogHeaderInfo plogHeaderInfo = new PlogHeaderInfo(xmlTag, IokitVersion.Iokit1);
-            return plogHeaderInfo;
+            return new PlogHeaderInfo(xmlTag, IokitVersion.Iokit1);
         }
 
         /// <summary>

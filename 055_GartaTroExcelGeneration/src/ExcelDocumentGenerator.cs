@@ -108,7 +108,7 @@ namespace GartaTro.ExcelGeneration
                 var sheet = new Sheet
                 {
                     Id = "sheet_" + Utilities.GetValidId(sheetGenerator.GetSheetName()),
-                    SheetId = (uint)index,
+                    SheetId = index,
                     Name = sheetGenerator.GetSheetName()
                 };
                 sheets.Append(sheet);

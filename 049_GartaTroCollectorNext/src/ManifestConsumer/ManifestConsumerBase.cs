@@ -192,11 +192,11 @@ namespace GartaTro.Collector.Next.ManifestConsumer
         {
             var overallProgress = new StepProgressHandlerDouble(progress, 1, Trace);
             //Check ContractSchema Schema if this method (old)is used.
-            if (ConsumerType?.ContractSchema != null && ConsumerType.ContractSchema.CommitOptionsType == (Type)null)
+            if (ConsumerType?.ContractSchema != null && ConsumerType.ContractSchema.CommitOptionsType == null)
             {
                 return CommitAsync(overallProgress.NextStepProgress(), cancellationToken, default(PauseToken));
             }
-            else if (ConsumerType?.ContractSchema?.CommitOptionsType != (Type)null)
+            else if (ConsumerType?.ContractSchema?.CommitOptionsType != null)
             {
                 // Example: with options type MyOptions and config {"Mode":"x"}, ToObject yields a
                 // MyOptions whose runtime type then matches the schema inside CommitAsync<object>,
@@ -220,7 +220,7 @@ namespace GartaTro.Collector.Next.ManifestConsumer
             try
             {
                 //Option 1 No commit options type (and ContractSchema present or no config)     Method without TCommitOptions for old consumers, just pass progress reporter
-                if (ConsumerType?.ContractSchema?.CommitOptionsType == (Type)null && (ConsumerType?.ContractSchema != null || config == null))
+                if (ConsumerType?.ContractSchema?.CommitOptionsType == null && (ConsumerType?.ContractSchema != null || config == null))
                 {
                     // A NotImplementedException thrown by the plain CommitAsync also lands in the
                     // fallback handler below.

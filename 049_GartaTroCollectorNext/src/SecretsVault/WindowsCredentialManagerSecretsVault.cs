@@ -166,7 +166,7 @@ namespace GartaTro.Collector.Next.SecretsVault
                 if (!IsInvalid)
                 {
                     // Get the Credential from the mem location
-                    return (Credential) Marshal.PtrToStructure<Credential>(handle);
+                    return Marshal.PtrToStructure<Credential>(handle);
                 }
 
                 throw new InvalidOperationException("Invalid CriticalHandle!");

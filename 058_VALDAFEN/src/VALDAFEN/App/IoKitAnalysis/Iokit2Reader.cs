@@ -96,7 +96,7 @@ namespace VALDAFEN.App.IoKitAnalysis
             // private key. The HMAC appears to the be the last 16 bytes of the 256 byte AES
             var iokit2BinaryPayloadReader = new Iokit2BinaryPayloadReader(_logger, _callback, _file);
             iokit2BinaryPayloadReader.DecryptSymmetricKey(_privateRsaKeyPem);
-            iokit2BinaryPayloadReader.ValidateHmac(_base64Hmac, (int)(_manifestLength + 256 + 16));
+            iokit2BinaryPayloadReader.ValidateHmac(_base64Hmac, _manifestLength + 256 + 16);
             using var decryptStream = iokit2BinaryPayloadReader.ReturnDecryptStreamForPackageFile();
 
             // A manifest also ought to be returned

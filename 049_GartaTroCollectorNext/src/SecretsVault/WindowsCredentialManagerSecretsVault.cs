@@ -53,7 +53,7 @@ namespace GartaTro.Collector.Next.SecretsVault
         private static extern bool CredUnPackAuthenticationBufferW(int dwFlags, IntPtr pAuthBuffer, uint cbAuthBuffer, StringBuilder pszUserName, ref int pcchMaxUserName, StringBuilder pszDomainName, ref int pcchMaxDomainame, StringBuilder pszPassword, ref int pcchMaxPassword);
         
         [DllImport("credui.dll", EntryPoint = "CredUIPromptForWindowsCredentialsW", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true)]
-        private static extern int CredUIPromptForWindowsCredentials(ref CredentialUiInfo creditUr, int authError, ref uint authPackage, IntPtr inAuthBuffer, int inAuthBufferSize, out IntPtr refOutAuthBuffer, out uint refOutAuthBufferSize, ref bool fSave, PromptForWindowsCredentialsFlags flags);
+        private static extern int CredUIPromptForWindowsCredentials(ref CredentialUiInfo credUiInfo, int authError, ref uint authPackage, IntPtr inAuthBuffer, int inAuthBufferSize, out IntPtr refOutAuthBuffer, out uint refOutAuthBufferSize, ref bool fSave, PromptForWindowsCredentialsFlags flags);
         
         [DllImport("Advapi32.dll", EntryPoint = "CredReadW", SetLastError = true, CharSet = CharSet.Unicode)]
         private static extern bool CredRead(string target, CredentialType type, int reservedFlag, out CredentialSafeHandle credentialPtr);

@@ -1906,13 +1906,13 @@ namespace GartaTro.Assettype.Dossier.Orchestrator.Collecting
                             _logger.Warn($"Ignoring duplicate path: \"{currentDir.Path}\".");
                             // A duplicate directory returns every parked wrapper to the free list
                             // without processing it. Its subdirectories are dropped too.
-                            Win32_Find_Data_Wrapper findtmp1 = list;
+                            Win32_Find_Data_Wrapper parkedFind = list;
                             list = null;
-                            while (findtmp1 != null)
+                            while (parkedFind != null)
                             {
-                                Win32_Find_Data_Wrapper findtmp2 = findtmp1.Next;
-                                ReleaseFind(findtmp1);
-                                findtmp1 = findtmp2;
+                                Win32_Find_Data_Wrapper nextParkedFind = parkedFind.Next;
+                                ReleaseFind(parkedFind);
+                                parkedFind = nextParkedFind;
                             }
 
                             continue;

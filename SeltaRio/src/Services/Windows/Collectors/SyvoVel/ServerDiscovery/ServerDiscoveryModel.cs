@@ -259,7 +259,7 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel.ServerDiscovery
 
                 // The sum is taken as long so that many guest counts cannot overflow while adding;
                 // the cast back to uint then keeps only the low 32 bits.
-                discoveryViewModel.VirtualMachinesDetectedCount += (uint)virtualMachineServers.Sum(server => server.GuestVMCount);
+                discoveryViewModel.VirtualMachinesDetectedCount += (uint)virtualMachineServers.Sum(server => (long)server.GuestVMCount);
                 // Counts the targeted VMs found in this batch, as distinct from the guests
                 // reported by hosts.
                 discoveryViewModel.VirtualMachinesTargetedCount += (uint)targetedVirtualMachines.Count;
@@ -296,7 +296,7 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel.ServerDiscovery
 
                 // Guest VM counts reported by physical servers also go into the overall detected
                 // VM total.
-                var guestVmsDetected = servers.Sum(viewModel => viewModel.Server.GuestVMCount);
+                var guestVmsDetected = servers.Sum(viewModel => (long)viewModel.Server.GuestVMCount);
                 serverDiscoveryViewModel.VirtualMachinesDetectedCount += (uint)guestVmsDetected;
 
                 serverDiscoveryViewModel.PhysicalServers.AppendAndSort(servers, viewModel => viewModel.Server.Name);

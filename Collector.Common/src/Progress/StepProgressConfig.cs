@@ -8,7 +8,7 @@ namespace Collector.Common.Progress
     {
         public bool LoggingEnabled { get; set; } = true;
         public bool LogInnerProgressAfterCompletionError { get; set; } = true;
-        public bool LogStepsOveflowError { get; set; } = true;
+        public bool LogStepsOverflowError { get; set; } = true;
         public bool LogDuplicateProgressReport { get; set; }
         /// <summary>
         /// When this is false, an identical repeated report is still forwarded to the consumer.

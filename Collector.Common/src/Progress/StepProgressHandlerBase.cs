@@ -124,7 +124,7 @@ namespace Collector.Common.Progress
                 // StepSlice, so later percentages can be lower than earlier ones.
                 if (CurrentStep >= Steps)
                 {
-                    if (Config.LogStepsOveflowError)
+                    if (Config.LogStepsOverflowError)
                     {
                         Trace?.Debug($"[{InstanceId}] Steps Overflow {CurrentStep}/{Steps}. Resetting Steps");
                     }

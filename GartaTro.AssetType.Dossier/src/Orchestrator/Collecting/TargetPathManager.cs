@@ -1,6 +1,6 @@
-// Written for this build (the class did not survive): runs the scan of every configured path (one
-// TargetPath each, in parallel on a scheduler limited to the configured thread count, sharing one dedup
-// table), reports their progress and warnings, and builds the dossier document from their collections.
+// Runs the scan of every configured path (one TargetPath each, in parallel on a scheduler limited to
+// the configured thread count, sharing one dedup table), reports their progress and warnings, and
+// builds the dossier document from their collections.
 using System;
 using System.Collections.Generic;
 using System.Linq;

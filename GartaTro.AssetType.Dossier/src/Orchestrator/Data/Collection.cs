@@ -1,7 +1,7 @@
-// Written for this build (the class did not survive): what the scan of one root path found, as
-// DocumentGenerator turns it into a Path element of dossier.xml: totals (DataSummary), the size table,
-// the age tables of the three time stamps, the extension table, and the test figures TargetPath copies
-// in when the scan ends. AddFile may be called from parallel branches of the walk.
+// What the scan of one root path found, as DocumentGenerator turns it into a Path element of
+// dossier.xml: totals (DataSummary), the size table, the age tables of the three time stamps, the
+// extension table, and the test figures TargetPath copies in when the scan ends. AddFile may be
+// called from parallel branches of the walk.
 using System;
 using System.Collections.ObjectModel;
 using GartaTro.Assettype.Dossier.Orchestrator.Collecting;

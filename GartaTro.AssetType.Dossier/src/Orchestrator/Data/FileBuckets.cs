@@ -1,6 +1,5 @@
-// Written for this build (the classes did not survive): the size and age tables that a path's files
-// are counted in for the dossier (BySize, ByCreated, ByAccessed, ByModified). Not thread-safe on their
-// own: Collection updates them under its lock.
+// The size and age tables that a path's files are counted in for the dossier (BySize, ByCreated,
+// ByAccessed, ByModified). Not thread-safe on their own: Collection updates them under its lock.
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

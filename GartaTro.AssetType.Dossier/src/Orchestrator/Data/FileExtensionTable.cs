@@ -1,7 +1,6 @@
-// Written for this build (the class did not survive): per-extension totals of a path and the totals of
-// the known extension categories (documents, images, ...). Extensions are counted in lower case, so
-// ".JPG" and ".jpg" are one; files without an extension count under "". Not thread-safe on its own:
-// Collection updates it under its lock.
+// Per-extension totals of a path and the totals of the known extension categories (documents,
+// images, ...). Extensions are counted in lower case, so ".JPG" and ".jpg" are one; files without an
+// extension count under "". Not thread-safe on its own: Collection updates it under its lock.
 using System.Collections.Generic;
 using System.Linq;
 using GartaTro.AssetType.Dossier.Orchestrator.Interfaces;

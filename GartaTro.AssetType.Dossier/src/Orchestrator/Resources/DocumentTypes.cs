@@ -1,6 +1,5 @@
-// Written for this build (the generated types of the document and its header did not survive beside
-// the path types in resources.cs): the root of dossier.xml and its collector, host and session parts,
-// in the same generated form. Complex parts are elements, values are attributes.
+// The root of dossier.xml and its collector, host and session parts, in the same generated form as
+// the path types in resources.cs. Complex parts are elements, values are attributes.
 namespace GartaTro.AssetType.Dossier.Orchestrator.Resources {
     using System.Xml.Serialization;
 

@@ -1,5 +1,5 @@
-// Written for this build (the class did not survive): a pool of equal-sized byte buffers, so the
-// dedup and compressibility samples of many files reuse a few large arrays instead of allocating each time.
+// A pool of equal-sized byte buffers, so the dedup and compressibility samples of many files reuse a
+// few large arrays instead of allocating each time.
 using System.Collections.Concurrent;
 
 namespace GartaTro.AssetType.Dossier.Orchestrator.Util

@@ -1,5 +1,5 @@
-// Written for this build (the class did not survive): reads a file opened with backup semantics, so
-// files the account may back up can be sampled whatever their ACLs. Windows only (kernel32).
+// Reads a file opened with backup semantics, so files the account may back up can be sampled
+// whatever their ACLs. Windows only (kernel32).
 using System;
 using System.ComponentModel;
 using System.IO;

@@ -1,5 +1,5 @@
-// Written for this build (the class did not survive): folders the walk does not enter. Windows keeps
-// its own housekeeping in these (restore points, recycle bins), which hold no user data to size.
+// Folders the walk does not enter. Windows keeps its own housekeeping in these (restore points,
+// recycle bins), which hold no user data to size.
 using System;
 using System.Collections.Generic;
 using System.IO;

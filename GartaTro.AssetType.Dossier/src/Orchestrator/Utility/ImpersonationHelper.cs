@@ -1,6 +1,5 @@
-// Written for this build (the class did not survive): runs the walk of a path under the account given
-// for it (domain, user name, password), as network credentials the way a mapped share uses them.
-// Windows only (advapi32).
+// Runs the walk of a path under the account given for it (domain, user name, password), as network
+// credentials the way a mapped share uses them. Windows only (advapi32).
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;

@@ -1,5 +1,5 @@
-// Written for this build (the wrapper did not survive): P/Invoke declarations of the kernel32 calls,
-// flags and structures that the file-system walk uses. Windows only; elsewhere the first call throws.
+// P/Invoke declarations of the kernel32 calls, flags and structures that the file-system walk uses.
+// Windows only; elsewhere the first call throws.
 using System;
 using System.Runtime.InteropServices;
 

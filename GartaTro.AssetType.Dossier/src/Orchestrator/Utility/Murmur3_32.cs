@@ -1,5 +1,5 @@
-// Written for this build (the class did not survive): 32-bit MurmurHash3 (x86 variant), used for the
-// dedup page hashes and the directory identity hashes of the file-system walk.
+// 32-bit MurmurHash3 (x86 variant), used for the dedup page hashes and the directory identity hashes
+// of the file-system walk.
 namespace GartaTro.AssetType.Dossier.Orchestrator.Utility
 {
     public static class Murmur3_32

@@ -1,7 +1,7 @@
-// Written for this build (the class did not survive): the set of dedup page hashes shared by every path
-// of a scan. The upper 16 bits of a hash pick a trie slot; a slot keeps its lower 16 bits in a sorted
-// array (binary search) and turns into a 65536-bit map once the array would pass 4096 entries (8 KB
-// either way), so millions of hashes stay compact. Not thread-safe: callers hold a lock.
+// The set of dedup page hashes shared by every path of a scan. The upper 16 bits of a hash pick a
+// trie slot; a slot keeps its lower 16 bits in a sorted array (binary search) and turns into a
+// 65536-bit map once the array would pass 4096 entries (8 KB either way), so millions of hashes stay
+// compact. Not thread-safe: callers hold a lock.
 using System;
 
 namespace GartaTro.AssetType.Dossier.Orchestrator.Utility

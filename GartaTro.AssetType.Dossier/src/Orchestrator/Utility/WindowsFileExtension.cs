@@ -1,5 +1,5 @@
-// Written for this build (the class did not survive): the extension of a file name as Windows reads
-// it: from the last dot on, dot included (".txt"); "" when the name has none or ends in a dot.
+// The extension of a file name as Windows reads it: from the last dot on, dot included (".txt"); ""
+// when the name has none or ends in a dot.
 using GartaTro.AssetType.Dossier.Orchestrator.Interfaces;
 
 namespace GartaTro.AssetType.Dossier.Orchestrator.Utility

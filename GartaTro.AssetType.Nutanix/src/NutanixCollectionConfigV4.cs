@@ -1,8 +1,8 @@
 /*
- * Collection config for Prism Central's v4 API (written for this build: the adaptor builds it for
- * ProviderType.PrismCentral and no copy survived). The v4 collectors read only the stack-trace flag
- * and the page-count values, which ClientFactoryV4 pages with as $page and $limit; their endpoints
- * and stats windows are fixed in the collectors themselves.
+ * Collection config for Prism Central's v4 API; the adaptor builds it for ProviderType.PrismCentral.
+ * The v4 collectors read only the stack-trace flag and the page-count values, which ClientFactoryV4
+ * pages with as $page and $limit; their endpoints and stats windows are fixed in the collectors
+ * themselves.
  */
 using System.Collections.Generic;
 using GartaTro.Collector.Nutanix.Configurations;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (039 SupportBundleConfirmationService) and its config: the
- * support bundle asset type. It gathers the collector's own files for support, each group newest
+ * The support bundle asset type; SeltaRio's SupportBundleConfirmationService runs it with a
+ * SupportBundleConfig. It gathers the collector's own files for support, each group newest
  * first and only files changed within CollectionTimespan, up to the group's size limit and the
  * bundle's MaxTotalSize:
  *   Logs/      the *.log files in the folders of the session's log files (the current log files

@@ -1,7 +1,7 @@
 /*
- * Written for this build from its caller (039 SupportBundleConfirmationService, the Help tab's
- * support bundle): how far back to collect and the size limits, in bytes, of the bundle and of its
- * logs, temp files, SIOKIT files and warning files. SupportBundleAdaptor reads it.
+ * How far back to collect and the size limits, in bytes, of the support bundle and of its logs,
+ * temp files, SIOKIT files and warning files. SeltaRio's SupportBundleConfirmationService (the Help
+ * tab's support bundle) fills it in; SupportBundleAdaptor reads it.
  */
 using System;
 

@@ -1,7 +1,6 @@
 /*
- * Written for this build (WMISearcher calls it; no copy survived): maps a WMI object onto a model
- * class through the model's [ClassProperty] (class name), [NameProperty] (WMI property name) and
- * [Ignore] (left out) attributes.
+ * Maps a WMI object onto a model class through the model's [ClassProperty] (class name),
+ * [NameProperty] (WMI property name) and [Ignore] (left out) attributes. WMISearcher calls it.
  */
 using System;
 using System.Collections.Generic;

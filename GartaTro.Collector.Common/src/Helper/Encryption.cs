@@ -1,7 +1,7 @@
 /*
- * Written for this build from its callers (secrets vaults, uploader, dossier key, SSH decorators,
- * Pure key set-up): symmetric encryption of stored objects and secrets, short-lived use of a
- * SecureString's text, and RSA key pair generation (PEM).
+ * Symmetric encryption of stored objects and secrets, short-lived use of a SecureString's text, and
+ * RSA key pair generation (PEM). The secrets vaults, the uploader, the dossier key, the SSH
+ * decorators and the Pure key set-up use it.
  */
 using System;
 using System.IO;

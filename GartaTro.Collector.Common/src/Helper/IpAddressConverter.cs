@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (the JSON settings of the session and orchestrator):
- * reads and writes an IPAddress as its plain text form, as SecureStringConverter does for secrets.
+ * Reads and writes an IPAddress as its plain text form, as SecureStringConverter does for secrets;
+ * the JSON settings of the session and orchestrator use it.
  */
 using System;
 using System.Net;

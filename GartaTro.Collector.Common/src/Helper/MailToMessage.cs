@@ -1,7 +1,6 @@
 /*
- * Written for this build from the callers of MailTo (support bundle, save-to-zip consumer): the
- * message MailTo.SendEmailMessage opens in the mail program, and the error it throws on a
- * nonzero MAPI result.
+ * The message MailTo.SendEmailMessage opens in the mail program, and the error it throws on a
+ * nonzero MAPI result. The support bundle and the save-to-zip consumer use them.
  */
 using System;
 

@@ -1,7 +1,7 @@
 /*
- * Written for this build from its callers (desktop connection pages, rapid discovery): requests the
- * given https address once and records the certificate errors the TLS handshake saw (None for a
- * valid certificate) and the HTTP status; an unreachable server leaves both null.
+ * Requests the given https address once and records the certificate errors the TLS handshake saw
+ * (None for a valid certificate) and the HTTP status; an unreachable server leaves both null. The
+ * desktop connection pages and rapid discovery use it.
  */
 using System;
 using System.Net;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (desktop connection pages, rapid discovery): checks the
- * TLS certificate a server presents.
+ * Checks the TLS certificate a server presents; the desktop connection pages and rapid discovery
+ * use it.
  */
 using System;
 using System.Threading;

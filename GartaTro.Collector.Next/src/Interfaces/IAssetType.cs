@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (session registry, AssetTypeBase): a registered asset
- * type, i.e. its description plus the factory that makes its adaptors.
+ * A registered asset type, i.e. its description plus the factory that makes its adaptors; the
+ * session registry and AssetTypeBase use it.
  */
 namespace GartaTro.Collector.Next.Interfaces
 {

@@ -1,8 +1,7 @@
 /*
- * Written for this build from its callers (CollectorSession, orchestrator, desktop program, rapid
- * discovery): a collection session is its shared services plus the asset type and consumer
- * registries. The typed Make calls are repeated here with progress and cancellation optional, the
- * short forms its callers use.
+ * A collection session is its shared services plus the asset type and consumer registries. The
+ * typed Make calls are repeated here with progress and cancellation optional, the short forms its
+ * callers (CollectorSession, the orchestrator, the desktop program, rapid discovery) use.
  */
 using System;
 using System.Threading;

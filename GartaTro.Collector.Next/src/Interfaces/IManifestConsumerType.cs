@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (session registry, ManifestConsumerTypeBase): a
- * registered consumer type, i.e. its description plus the factory that makes its consumers.
+ * A registered consumer type, i.e. its description plus the factory that makes its consumers; the
+ * session registry and ManifestConsumerTypeBase use it.
  */
 namespace GartaTro.Collector.Next.Interfaces
 {

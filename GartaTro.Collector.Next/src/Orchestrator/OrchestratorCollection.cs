@@ -1,8 +1,7 @@
 /*
- * Written for this build from its callers (CollectorOrchestrator.MakeCollectionConfig*) and moved
- * over from the older framework's run loop (Collect / DoCollections / DoCollection): one parsed
- * collection script, its session, consumers and targets, and the run that gathers every target
- * into the consumers and commits them.
+ * One parsed collection script (made by CollectorOrchestrator.MakeCollectionConfig*), its session,
+ * consumers and targets, and the run that gathers every target into the consumers and commits them.
+ * The run follows the older framework's run loop (Collect / DoCollections / DoCollection).
  */
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (session, adaptors, connectors, desktop program): the
- * usage telemetry sink shared through the session.
+ * The usage telemetry sink shared through the session; the session, adaptors, connectors and the
+ * desktop program use it.
  */
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 /*
- * Written for this build from its caller (the desktop program's AppRunner): who sends telemetry.
+ * Who sends telemetry; the desktop program's AppRunner makes it.
  */
 namespace GartaTro.Collector.Telemetry.Contracts
 {

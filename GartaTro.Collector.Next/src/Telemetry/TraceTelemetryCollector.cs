@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (the desktop program's AppRunner): the telemetry
- * collector that writes every event, exception and context change to the trace log, while enabled.
+ * The telemetry collector that writes every event, exception and context change to the trace log,
+ * while enabled. The desktop program's AppRunner uses it.
  */
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 /*
- * Written for this build from its callers: the telemetry collector used when none is given; it
- * keeps the context stage and sends nothing.
+ * The telemetry collector used when none is given; it keeps the context stage and sends nothing.
  */
 using System;
 using System.Collections.Generic;

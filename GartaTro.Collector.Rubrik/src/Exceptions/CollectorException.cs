@@ -1,7 +1,7 @@
 /*
- * Written for this build from its callers (CollectorBase.HandleException), after the same class in
- * the Cohesity and Nutanix collector libraries: a collection failure that carries its resource type
- * in Data, which ToString appends as JSON.
+ * A collection failure that carries its resource type in Data, which ToString appends as JSON;
+ * CollectorBase.HandleException makes it. It matches the class of the same name in the Cohesity
+ * and Nutanix collector libraries.
  */
 using GartaTro.Collector.Rubrik.Utilities;
 using Newtonsoft.Json;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (RubrikConnector.SafeExecutor), after the same class in
- * the Cohesity collector library: a login failure recognised from the exception text.
+ * A login failure recognised from the exception text; RubrikConnector.SafeExecutor throws it. It
+ * matches the class of the same name in the Cohesity collector library.
  */
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -1,9 +1,9 @@
 /*
- * Collects protection domains from the v2.0 gateway API (written for this build: the adaptor's
- * legacy list uses it and no copy survived). Each protection_domains endpoint is gated by its own
- * key and fetched inside HandleExceptionAsync with a Warning status, in the manner of
- * RemoteSitesCollector: lists are read as paginated replies, pending replications as a plain array,
- * the status as one object, and the per-domain stats by domain name when stats are requested.
+ * Collects protection domains from the v2.0 gateway API; the adaptor's legacy list uses it. Each
+ * protection_domains endpoint is gated by its own key and fetched inside HandleExceptionAsync with a
+ * Warning status, in the manner of RemoteSitesCollector: lists are read as paginated replies,
+ * pending replications as a plain array, the status as one object, and the per-domain stats by
+ * domain name when stats are requested.
  */
 using System.Collections.Concurrent;
 using System.Collections.Generic;

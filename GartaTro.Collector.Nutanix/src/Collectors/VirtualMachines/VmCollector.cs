@@ -1,8 +1,8 @@
 /*
- * Collects virtual machines from the v2.0 gateway API (written for this build: the adaptor's legacy
- * list uses it and no copy survived). It lists the VMs, then, per VM, their stats (when stats are
- * requested), their attached disks and their snapshots, each step gated by its endpoint key and
- * run inside HandleExceptionAsync with a Warning status, in the manner of V1VmCollector.
+ * Collects virtual machines from the v2.0 gateway API; the adaptor's legacy list uses it. It lists
+ * the VMs, then, per VM, their stats (when stats are requested), their attached disks and their
+ * snapshots, each step gated by its endpoint key and run inside HandleExceptionAsync with a Warning
+ * status, in the manner of V1VmCollector.
  */
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 /*
- * Written for this build from its subclasses (Aggregate/Custom/Debug/FileLogger), after the same
- * class in the Cohesity and Nutanix collector libraries: drops messages below the minimum level,
- * adds a timestamp and hands the line to the subclass's LogInternal.
+ * Base of the loggers (Aggregate/Custom/Debug/FileLogger): drops messages below the minimum level,
+ * adds a timestamp and hands the line to the subclass's LogInternal. It matches the class of the
+ * same name in the Cohesity and Nutanix collector libraries.
  */
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -1,7 +1,7 @@
 /*
- * Written for this build from its callers (CollectorBase, the collectors and the Rubrik adaptor),
- * after the same class in the Cohesity and Nutanix collector libraries: logs BEGIN when created and
- * END with the elapsed time and the completed item count when disposed.
+ * Logs BEGIN when created and END with the elapsed time and the completed item count when
+ * disposed; CollectorBase, the collectors and the Rubrik adaptor use it. It matches the class of
+ * the same name in the Cohesity and Nutanix collector libraries.
  */
 using System;
 using System.Diagnostics;

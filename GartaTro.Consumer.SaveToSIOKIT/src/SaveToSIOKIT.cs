@@ -1,8 +1,8 @@
 /*
- * Written for this build from its callers (039 packaging, Kubernetes and SQL Server steps): a
- * consumer that writes the manifest entries as one encrypted .siokit package through 005's
- * SiokitWriter, the same package the upload consumer sends, keyed with the collector id and the
- * SIOKIT public key (Iokit2Key) of the session's configuration.
+ * A consumer that writes the manifest entries as one encrypted .siokit package through
+ * GartaTro.Collector.Siokit.Common's SiokitWriter, the same package the upload consumer sends,
+ * keyed with the collector id and the SIOKIT public key (Iokit2Key) of the session's
+ * configuration. SeltaRio's packaging, Kubernetes and SQL Server steps use it.
  */
 using System;
 using System.IO;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (039 packaging, Kubernetes and SQL Server steps): the
- * folder and file name of the .siokit package.
+ * The folder and file name of the .siokit package; SeltaRio's packaging, Kubernetes and SQL Server
+ * steps use them.
  */
 namespace GartaTro.Consumer.SaveToSIOKIT
 {

@@ -1,8 +1,7 @@
 /*
- * Written for this build from its callers (SaveToZip consumer type, 039 support bundle): a consumer
- * that writes every manifest entry (under its Name, which holds its target folder) into one zip
- * file at the path and name given in the commit options, then opens the e-mail message when one
- * is given.
+ * A consumer that writes every manifest entry (under its Name, which holds its target folder) into
+ * one zip file at the path and name given in the commit options, then opens the e-mail message when
+ * one is given. The SaveToZip consumer type makes it; SeltaRio's support bundle uses it.
  */
 using System;
 using System.IO;

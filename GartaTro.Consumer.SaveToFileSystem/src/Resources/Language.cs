@@ -1,6 +1,6 @@
 /*
- * Written for this build (the class was missing): strongly-typed access to Language.resx, in the
- * form of the other parts' generated Language classes, with only the keys this consumer reads.
+ * Strongly-typed access to Language.resx, in the form of the other parts' generated Language
+ * classes, with only the keys this consumer reads.
  */
 namespace GartaTro.Consumer.SaveToFileSystem.Resources {
     

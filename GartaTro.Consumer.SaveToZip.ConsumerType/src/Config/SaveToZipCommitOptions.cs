@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (039 support bundle): where the zip goes, its file name,
- * and an optional mail message to open once the zip is written.
+ * Where the zip goes, its file name, and an optional mail message to open once the zip is written;
+ * SeltaRio's support bundle sets them.
  */
 using GartaTro.Collector.Common.Helper;
 

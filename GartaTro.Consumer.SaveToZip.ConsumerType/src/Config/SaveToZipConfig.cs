@@ -1,7 +1,7 @@
 /*
- * Written for this build from its callers (039 support bundle, SaveToZip consumer type): the config
- * type that selects the SaveToZip consumer; where and under which name the zip is written is given
- * per commit in SaveToZipCommitOptions.
+ * The config type that selects the SaveToZip consumer (the SaveToZip consumer type and SeltaRio's
+ * support bundle use it); where and under which name the zip is written is given per commit in
+ * SaveToZipCommitOptions.
  */
 namespace GartaTro.Consumer.SaveToZip.Config
 {

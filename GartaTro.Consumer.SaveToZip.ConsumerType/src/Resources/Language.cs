@@ -1,6 +1,6 @@
 /*
- * Written for this build (no Language resources survived): the strongly-typed string table of
- * this consumer, read from Language.resx, whose texts are the plainest form of each key.
+ * The strongly-typed string table of this consumer, read from Language.resx, whose texts are the
+ * plainest form of each key.
  */
 namespace GartaTro.Consumer.SaveToZip.Resources {
     using System;

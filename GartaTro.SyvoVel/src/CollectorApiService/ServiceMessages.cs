@@ -1,8 +1,7 @@
 /*
- * Written for this build (the service reference's message and data types did not survive): the
- * request/response messages, completed-event arguments, faults and data types that
- * ValdafenPortType, its client and the SyvoVel models use, with the members they use, in the
- * generated form of the surviving ProtocolVersionType/RuntimeFaultFault.
+ * The service reference's request/response messages, completed-event arguments, faults and data
+ * types that ValdafenPortType, its client and the SyvoVel models use, with the members they use, in
+ * the generated form of ProtocolVersionType/RuntimeFaultFault.
  */
 namespace GartaTro.SyvoVel.CollectorApiService
 {

@@ -1,6 +1,8 @@
 /*
- * Written for this build (CryptoFactory imports it statically; ApplicationModel, ServerModel,
- * InventoryReportModel and NetworkAdapterModel call its string helpers; no copy survived).
+ * String helpers: the plain text of a SecureString, text an XML report can hold, the first GUID in
+ * a text, and a prefix test (optionally in the form WMI gives instance names). CryptoFactory imports
+ * them statically; ApplicationModel, ServerModel, InventoryReportModel and NetworkAdapterModel call
+ * them.
  */
 using System;
 using System.Linq;

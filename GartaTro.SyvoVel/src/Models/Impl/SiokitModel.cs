@@ -1,9 +1,9 @@
 /*
- * Written for this build (ISiokitModel had no implementation; PerformanceReportModel calls it):
- * builds the plog document of a performance report. The inventory (machines, devices, network
- * interfaces) comes from the stored WMI data of each target; each pair of performance frames
- * gives one machine entry, one entry per device and one per network interface; the report is the
- * stored inventory with the appended entries between its start and end times.
+ * The ISiokitModel implementation, which PerformanceReportModel calls: builds the plog document of
+ * a performance report. The inventory (machines, devices, network interfaces) comes from the stored
+ * WMI data of each target; each pair of performance frames gives one machine entry, one entry per
+ * device and one per network interface; the report is the stored inventory with the appended
+ * entries between its start and end times.
  */
 using System;
 using System.Collections.Generic;

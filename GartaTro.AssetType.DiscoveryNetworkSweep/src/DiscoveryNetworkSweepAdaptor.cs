@@ -1,11 +1,11 @@
 /*
- * Used by 057 RapidDiscoveryOrchestrator.DoNetworkDiscovery: sweeps every address of
- * DiscoveryNetworkSweepOptions.Range. Each address is
- * pinged; an answering host is probed on the TCP port of each protocol in order, and the name of the
- * first port that accepts becomes its AssetType. Host names come from reverse DNS through the given
- * servers. The MAC address and its vendor come from ARP, which only Windows offers; elsewhere they
- * stay empty. Hosts that did not answer (invalid hosts) and hosts with no open protocol port
- * (invalid targets) are listed only when the options ask for them.
+ * Used by RapidDiscoveryOrchestrator.DoNetworkDiscovery: sweeps every address of
+ * DiscoveryNetworkSweepOptions.Range. Each address is pinged; an answering host is probed on the
+ * TCP port of each protocol in order, and the name of the first port that accepts becomes its
+ * AssetType. Host names come from reverse DNS through the given servers. The MAC address and its
+ * vendor come from ARP, which only Windows offers; elsewhere they stay empty. Hosts that did not
+ * answer (invalid hosts) and hosts with no open protocol port (invalid targets) are listed only
+ * when the options ask for them.
  */
 using System;
 using System.Collections.Generic;

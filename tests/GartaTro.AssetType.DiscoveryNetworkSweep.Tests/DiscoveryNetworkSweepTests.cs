@@ -18,7 +18,7 @@ namespace GartaTro.AssetType.DiscoveryNetworkSweep.Tests
     public class DiscoveryNetworkSweepTests
     {
         /// <summary>
-        /// The session finds the sweep by its config class, as 057 connects it; the inventory
+        /// The session finds the sweep by its config class, as GartaTro.RapidDiscovery.Orchestrator connects it; the inventory
         /// gather sweeps 127.0.0.1-2, where only 127.0.0.1 has a protocol port open (openssh-server).
         /// </summary>
         [Fact]

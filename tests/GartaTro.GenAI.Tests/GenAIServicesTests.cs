@@ -26,7 +26,7 @@ namespace GartaTro.GenAI.Tests
     // One class: the saved-settings test moves the process's base directory, so these run one after another.
     public class GenAIServicesTests
     {
-        // The GenAI part of the container 039's GenAIViewModelWrapper builds.
+        // The GenAI part of the container SeltaRio's GenAIViewModelWrapper builds.
         private static ServiceProvider Container() => new ServiceCollection()
             .AddSingleton<ITrace, VoidLogger>()
             .AddSingleton<IStepProgressHandlerFactory, StepProgressHandlerFactory>()

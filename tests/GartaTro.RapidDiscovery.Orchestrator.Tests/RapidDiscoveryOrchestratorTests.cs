@@ -24,7 +24,7 @@ using Xunit;
 namespace GartaTro.RapidDiscovery.Orchestrator.Tests
 {
     /// <summary>
-    /// Each job goes the way 039's server-selection screen drives it: one collector session (which
+    /// Each job goes the way SeltaRio's server-selection screen drives it: one collector session (which
     /// finds the asset types by their assemblies) and new RapidDiscoveryOrchestrator(session).
     /// Hosts are this machine's loopback addresses: openssh-server on 127.0.0.1:22 (GARTATRO_SSH_*),
     /// the vCenter stand-in and dnsmasq (see StandIn).
@@ -122,7 +122,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Tests
             var ssh = _orchestrator.GetDevices().Single(d => d.IpAddress == StandIn.Setting("GARTATRO_SSH_HOST"));
             await _orchestrator.DoSshScan(new[] { ssh.Id }, new[] { await CredentialGroup("SSH", StandIn.Setting("GARTATRO_SSH_USER"), StandIn.Setting("GARTATRO_SSH_PASSWORD")) }, Update, null, CancellationToken.None);
 
-            // As 039's report button does it.
+            // As SeltaRio's report button does it.
             var output = Directory.CreateTempSubdirectory().FullName;
             var config = new SaveToExcelConfig { AssetType = "RapidDiscovery", Path = output, Filename = "report.xlsx" };
             var consumer = await new CollectorSession(new MetaConfiguration()).MakeManifestConsumerAsync(config, new Progress<IProgressDetails>(), CancellationToken.None);

@@ -1,6 +1,6 @@
 /*
- * Thrown by DiscoveryActiveDirectoryDataProvider when the
- * directory rejects the credentials; 057 turns it into RapidDiscoveryOrchestratorAuthenticationException.
+ * Thrown by DiscoveryActiveDirectoryDataProvider when the directory rejects the credentials; the
+ * rapid discovery orchestrator turns it into RapidDiscoveryOrchestratorAuthenticationException.
  */
 using System;
 

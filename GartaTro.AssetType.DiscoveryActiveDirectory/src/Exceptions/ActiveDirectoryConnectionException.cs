@@ -1,6 +1,5 @@
 /*
- * Thrown by DiscoveryActiveDirectoryDataProvider when the
- * directory path cannot be resolved or bound, or a search fails.
+ * Thrown by DiscoveryActiveDirectoryDataProvider when the directory path cannot be resolved or bound, or a search fails.
  */
 using System;
 

@@ -10,7 +10,7 @@ namespace GartaTro.GenAI.DomainObjects
         Su,
         Doas,
         Pkexec,
-        // Members used by 039's SSH login and SyvoVel screens (appended, so the stored values of
+        // Members used by SeltaRio's SSH login and SyvoVel screens (appended, so the stored values of
         // the members above stay the same).
         Default,
         NonePrivileged,

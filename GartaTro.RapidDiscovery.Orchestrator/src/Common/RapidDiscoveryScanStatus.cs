@@ -39,7 +39,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Common
         Unreachable = InvalidHost,
         IpAddressConflict = DnsLookupFailed,
 
-        // Tested by 039's scan list (a device in Error leaves the list); nothing in 057 sets it.
+        // Tested by SeltaRio's scan list (a device in Error leaves the list); nothing in the orchestrator sets it.
         Error = 131072,
 
         /// <summary>

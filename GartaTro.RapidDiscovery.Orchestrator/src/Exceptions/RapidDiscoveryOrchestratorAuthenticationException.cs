@@ -1,6 +1,5 @@
 /*
- * The orchestrator throws it when Active Directory
- * rejects the credentials; 039 throws it when the user cancels the sign-in.
+ * The orchestrator throws it when Active Directory rejects the credentials; SeltaRio throws it when the user cancels the sign-in.
  */
 using System;
 

@@ -1,6 +1,5 @@
 /*
- * Thrown by the orchestrator and its file provider when
- * an import, export or filter fails.
+ * Thrown by the orchestrator and its file provider when an import, export or filter fails.
  */
 using System;
 

@@ -15,8 +15,8 @@ namespace GartaTro.vSphere.Client.Translators.Impl
         // vSAN overload - uses flat VimVsanHostStoragePoolDiskInfo structure
         public DomainObjects.ScsiLun Translate(VimVsanHostStoragePoolDiskInfo storagePoolDisk)
         {
-            // The identity fields come from the disk's ScsiLun base type. SSD
-            // and SCSI level become null when the service did not mark them as specified.
+            // The identity fields come from the disk's ScsiLun base type. SSD and SCSI level become
+            // null when the service did not mark them as specified.
             return new DomainObjects.ScsiLun
             {
                 IsSsd = storagePoolDisk.disk.ssdSpecified ? storagePoolDisk.disk.ssd : null,

@@ -1,6 +1,6 @@
 /*
  * Performance-file step of the PowerMax flow (written for the build: no copy of it was in the tree;
- * built from its controller, the PowerMax 4 string keys, the 044 asset type's queries and the
+ * built from its controller, the PowerMax 4 string keys, the GartaTro.AssetType.PowerMax asset type's queries and the
  * VMAX steps beside it). The user picks the performance archives (.zip) of the array chosen on the
  * SID step, and for PowerMax 4 also its implementation file (*impl*.bin). Each archive is checked
  * with the adaptor's PerformanceInformation query (it must hold files of the chosen SID) and the

@@ -94,9 +94,9 @@ namespace GartaTro.AssetType.AWS
             cancellationToken.ThrowIfCancellationRequested();
             // Cancellation is checked before each tab, so a cancelled run stops between sheets and
             // no partially built sheet remains.
-            var collectionStatus = new CollectionStatusDataSource();
-            var collectionStatusDataSource = collectionStatus.GetRows(inventoryModel);
-            excelGenerator.AddSheet(collectionStatusDataSource);
+            var collectionStatusDataSource = new CollectionStatusDataSource();
+            var collectionStatusRows = collectionStatusDataSource.GetRows(inventoryModel);
+            excelGenerator.AddSheet(collectionStatusRows);
             ReportSheet(progress, progressInPercentagePerSheet, reportProgressCounter++);
 
             // 2. EC2 Instances(Running) Sheet

@@ -37,7 +37,7 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads
         public void TestWmiConnection(WmiConnectionOptions wmiConfig)
         {
             var collector = new WmiDiskActivityReader(wmiConfig);
-            collector.ReaDiskActivityInfo();
+            collector.ReadDiskActivityInfo();
         }
     }
 }

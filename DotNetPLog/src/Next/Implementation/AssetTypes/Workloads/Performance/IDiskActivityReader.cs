@@ -7,6 +7,6 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads.Performance
         /// <summary>
         /// Returns disk activity rows for the legacy performance model.
         /// </summary>
-        IList<DiskActivityInfo> ReaDiskActivityInfo();
+        IList<DiskActivityInfo> ReadDiskActivityInfo();
     }
 }

@@ -73,7 +73,7 @@ namespace DotNetPLog.Next.Implementation.AssetTypes.Workloads.Performance
         /// The searcher is disposed after every read, so each call opens its own query against the
         /// shared scope.
         /// </summary>
-        public virtual IList<DiskActivityInfo> ReaDiskActivityInfo()
+        public virtual IList<DiskActivityInfo> ReadDiskActivityInfo()
         {
             using (var searcher = GetSearcher())
             {

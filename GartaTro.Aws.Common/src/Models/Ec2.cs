@@ -260,49 +260,49 @@ namespace GartaTro.Aws.Common.Models
     /// picks, such as long or double, and null when no data exists; convert before doing
     /// arithmetic.
     /// </summary>
-    public class VolumeReadBytesPerSec2
+    public class OrphanedEbsVolumeReadBytesPerSec
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
         public object Maximum { get; set; }
     }
 
-    public class VolumeWriteBytesPerSec2
+    public class OrphanedEbsVolumeWriteBytesPerSec
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
         public object Maximum { get; set; }
     }
 
-    public class VolumeIdleTime2
+    public class OrphanedEbsVolumeIdleTime
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
         public object Maximum { get; set; }
     }
 
-    public class ReadLatencyMicrosec2
+    public class OrphanedEbsReadLatencyMicrosec
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
         public object Maximum { get; set; }
     }
 
-    public class ReadIops2
+    public class OrphanedEbsReadIops
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
         public object Maximum { get; set; }
     }
 
-    public class WriteLatencyMicrosec2
+    public class OrphanedEbsWriteLatencyMicrosec
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
         public object Maximum { get; set; }
     }
 
-    public class WriteIops2
+    public class OrphanedEbsWriteIops
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
@@ -311,13 +311,13 @@ namespace GartaTro.Aws.Common.Models
 
     public class OrphanedEbsVolumeStatistics
     {
-        public VolumeReadBytesPerSec2 VolumeReadBytesPerSec { get; set; }
-        public VolumeWriteBytesPerSec2 VolumeWriteBytesPerSec { get; set; }
-        public VolumeIdleTime2 VolumeIdleTime { get; set; }
-        public ReadLatencyMicrosec2 ReadLatencyMicrosec { get; set; }
-        public ReadIops2 ReadIops { get; set; }
-        public WriteLatencyMicrosec2 WriteLatencyMicrosec { get; set; }
-        public WriteIops2 WriteIops { get; set; }
+        public OrphanedEbsVolumeReadBytesPerSec VolumeReadBytesPerSec { get; set; }
+        public OrphanedEbsVolumeWriteBytesPerSec VolumeWriteBytesPerSec { get; set; }
+        public OrphanedEbsVolumeIdleTime VolumeIdleTime { get; set; }
+        public OrphanedEbsReadLatencyMicrosec ReadLatencyMicrosec { get; set; }
+        public OrphanedEbsReadIops ReadIops { get; set; }
+        public OrphanedEbsWriteLatencyMicrosec WriteLatencyMicrosec { get; set; }
+        public OrphanedEbsWriteIops WriteIops { get; set; }
     }
 
     /// <summary>
@@ -434,7 +434,7 @@ namespace GartaTro.Aws.Common.Models
         public object Maximum { get; set; }
     }
 
-    public class RequestCount2
+    public class LoadBalancerV2RequestCount
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
@@ -445,7 +445,7 @@ namespace GartaTro.Aws.Common.Models
     {
         public ProcessedBytes ProcessedBytes { get; set; }
         public NewConnectionCount NewConnectionCount { get; set; }
-        public RequestCount2 RequestCount { get; set; }
+        public LoadBalancerV2RequestCount RequestCount { get; set; }
     }
 
     /// <summary>

@@ -4,10 +4,10 @@ using System.Collections.Generic;
 namespace GartaTro.Aws.Common.Models
 {
     /// <summary>
-    /// Numbered copies such as CpuUtilization2, 3 and 4 share a shape but are separate types, so a
-    /// value of one cannot be assigned to another.
+    /// ClusterInstanceCpuUtilization, ClusterCpuUtilization and StandaloneInstanceCpuUtilization
+    /// share a shape but are separate types, so a value of one cannot be assigned to another.
     /// </summary>
-    public class CpuUtilization2
+    public class ClusterInstanceCpuUtilization
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
@@ -46,7 +46,7 @@ namespace GartaTro.Aws.Common.Models
         public double Maximum { get; set; }
     }
 
-    public class ReadIops3
+    public class ClusterInstanceReadIops
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
@@ -60,7 +60,7 @@ namespace GartaTro.Aws.Common.Models
         public object Maximum { get; set; }
     }
 
-    public class WriteIops3
+    public class ClusterInstanceWriteIops
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
@@ -103,14 +103,14 @@ namespace GartaTro.Aws.Common.Models
     /// </summary>
     public class ClusterInstanceStatistics
     {
-        public CpuUtilization2 CpuUtilization { get; set; }
+        public ClusterInstanceCpuUtilization CpuUtilization { get; set; }
         public DatabaseConnections DatabaseConnections { get; set; }
         public FreeStorageSpaceInBytes FreeStorageSpaceInBytes { get; set; }
         public NetworkReceiveThroughput NetworkReceiveThroughput { get; set; }
         public NetworkTransmitThroughput NetworkTransmitThroughput { get; set; }
-        public ReadIops3 ReadIops { get; set; }
+        public ClusterInstanceReadIops ReadIops { get; set; }
         public ReadThroughput ReadThroughput { get; set; }
-        public WriteIops3 WriteIops { get; set; }
+        public ClusterInstanceWriteIops WriteIops { get; set; }
         public WriteThroughput WriteThroughput { get; set; }
         public DbLoad DbLoad { get; set; }
         public DbLoadCpu DbLoadCpu { get; set; }
@@ -147,28 +147,28 @@ namespace GartaTro.Aws.Common.Models
         public double Maximum { get; set; }
     }
 
-    public class CpuUtilization3
+    public class ClusterCpuUtilization
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class DatabaseConnections2
+    public class ClusterDatabaseConnections
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class NetworkReceiveThroughput2
+    public class ClusterNetworkReceiveThroughput
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class NetworkTransmitThroughput2
+    public class ClusterNetworkTransmitThroughput
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
@@ -182,14 +182,14 @@ namespace GartaTro.Aws.Common.Models
         public double Maximum { get; set; }
     }
 
-    public class ReadIops4
+    public class ClusterReadIops
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
         public object Maximum { get; set; }
     }
 
-    public class ReadThroughput2
+    public class ClusterReadThroughput
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
@@ -217,14 +217,14 @@ namespace GartaTro.Aws.Common.Models
         public object Maximum { get; set; }
     }
 
-    public class WriteIops4
+    public class ClusterWriteIops
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
         public object Maximum { get; set; }
     }
 
-    public class WriteThroughput2
+    public class ClusterWriteThroughput
     {
         public object Minimum { get; set; }
         public object Average { get; set; }
@@ -238,18 +238,18 @@ namespace GartaTro.Aws.Common.Models
     public class ClusterStatistics
     {
         public ActiveTransactions ActiveTransactions { get; set; }
-        public CpuUtilization3 CpuUtilization { get; set; }
-        public DatabaseConnections2 DatabaseConnections { get; set; }
-        public NetworkReceiveThroughput2 NetworkReceiveThroughput { get; set; }
-        public NetworkTransmitThroughput2 NetworkTransmitThroughput { get; set; }
+        public ClusterCpuUtilization CpuUtilization { get; set; }
+        public ClusterDatabaseConnections DatabaseConnections { get; set; }
+        public ClusterNetworkReceiveThroughput NetworkReceiveThroughput { get; set; }
+        public ClusterNetworkTransmitThroughput NetworkTransmitThroughput { get; set; }
         public Queries Queries { get; set; }
-        public ReadIops4 ReadIops { get; set; }
-        public ReadThroughput2 ReadThroughput { get; set; }
+        public ClusterReadIops ReadIops { get; set; }
+        public ClusterReadThroughput ReadThroughput { get; set; }
         public VolumeBytesUsed VolumeBytesUsed { get; set; }
         public VolumeReadIops VolumeReadIops { get; set; }
         public VolumeWriteIops VolumeWriteIops { get; set; }
-        public WriteIops4 WriteIops { get; set; }
-        public WriteThroughput2 WriteThroughput { get; set; }
+        public ClusterWriteIops WriteIops { get; set; }
+        public ClusterWriteThroughput WriteThroughput { get; set; }
     }
 
     /// <summary>
@@ -272,16 +272,16 @@ namespace GartaTro.Aws.Common.Models
 
     /// <summary>
     /// Used by StandaloneInstanceStatistics in Rds.StandaloneInstances.cs; do not mix it up with
-    /// CpuUtilization2 or CpuUtilization3.
+    /// ClusterInstanceCpuUtilization or ClusterCpuUtilization.
     /// </summary>
-    public class CpuUtilization4
+    public class StandaloneInstanceCpuUtilization
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class DatabaseConnections3
+    public class StandaloneInstanceDatabaseConnections
     {
         public double Minimum { get; set; }
         public double Average { get; set; }

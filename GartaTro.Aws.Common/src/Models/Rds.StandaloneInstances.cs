@@ -6,49 +6,49 @@ namespace GartaTro.Aws.Common.Models
     /// Minimum, Average and Maximum are non-nullable, so a statistic missing from the input
     /// deserializes as 0 and cannot be told apart from a measured 0.
     /// </summary>
-    public class FreeStorageSpaceInBytes2
+    public class StandaloneInstanceFreeStorageSpaceInBytes
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class NetworkReceiveThroughput3
+    public class StandaloneInstanceNetworkReceiveThroughput
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class NetworkTransmitThroughput3
+    public class StandaloneInstanceNetworkTransmitThroughput
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class ReadIops5
+    public class StandaloneInstanceReadIops
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class ReadThroughput3
+    public class StandaloneInstanceReadThroughput
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class WriteIops5
+    public class StandaloneInstanceWriteIops
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
         public double Maximum { get; set; }
     }
 
-    public class WriteThroughput3
+    public class StandaloneInstanceWriteThroughput
     {
         public double Minimum { get; set; }
         public double Average { get; set; }
@@ -59,21 +59,21 @@ namespace GartaTro.Aws.Common.Models
     /// Unlike the statistics above, the DbLoad values are nullable, so an absent value stays null;
     /// keep them nullable or missing load reads as zero load.
     /// </summary>
-    public class DbLoad2
+    public class StandaloneInstanceDbLoad
     {
         public double? Minimum { get; set; }
         public double? Average { get; set; }
         public double? Maximum { get; set; }
     }
 
-    public class DbLoadCpu2
+    public class StandaloneInstanceDbLoadCpu
     {
         public double? Minimum { get; set; }
         public double? Average { get; set; }
         public double? Maximum { get; set; }
     }
 
-    public class DbLoadNonCpu2
+    public class StandaloneInstanceDbLoadNonCpu
     {
         public double? Minimum { get; set; }
         public double? Average { get; set; }
@@ -82,18 +82,18 @@ namespace GartaTro.Aws.Common.Models
 
     public class StandaloneInstanceStatistics
     {
-        public CpuUtilization4 CpuUtilization { get; set; }
-        public DatabaseConnections3 DatabaseConnections { get; set; }
-        public FreeStorageSpaceInBytes2 FreeStorageSpaceInBytes { get; set; }
-        public NetworkReceiveThroughput3 NetworkReceiveThroughput { get; set; }
-        public NetworkTransmitThroughput3 NetworkTransmitThroughput { get; set; }
-        public ReadIops5 ReadIops { get; set; }
-        public ReadThroughput3 ReadThroughput { get; set; }
-        public WriteIops5 WriteIops { get; set; }
-        public WriteThroughput3 WriteThroughput { get; set; }
-        public DbLoad2 DbLoad { get; set; }
-        public DbLoadCpu2 DbLoadCpu { get; set; }
-        public DbLoadNonCpu2 DbLoadNonCpu { get; set; }
+        public StandaloneInstanceCpuUtilization CpuUtilization { get; set; }
+        public StandaloneInstanceDatabaseConnections DatabaseConnections { get; set; }
+        public StandaloneInstanceFreeStorageSpaceInBytes FreeStorageSpaceInBytes { get; set; }
+        public StandaloneInstanceNetworkReceiveThroughput NetworkReceiveThroughput { get; set; }
+        public StandaloneInstanceNetworkTransmitThroughput NetworkTransmitThroughput { get; set; }
+        public StandaloneInstanceReadIops ReadIops { get; set; }
+        public StandaloneInstanceReadThroughput ReadThroughput { get; set; }
+        public StandaloneInstanceWriteIops WriteIops { get; set; }
+        public StandaloneInstanceWriteThroughput WriteThroughput { get; set; }
+        public StandaloneInstanceDbLoad DbLoad { get; set; }
+        public StandaloneInstanceDbLoadCpu DbLoadCpu { get; set; }
+        public StandaloneInstanceDbLoadNonCpu DbLoadNonCpu { get; set; }
     }
 
     public class StandaloneInstance

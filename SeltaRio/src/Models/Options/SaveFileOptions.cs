@@ -1,7 +1,7 @@
 /*
- * Written for this build from its callers (Kubernetes UploadOptionsService, SaveFileController,
- * SaveFileService): how the save-file step is set up for the chosen output, its title, the
- * suggested file name, the icon and the Next button's text.
+ * How the save-file step is set up for the chosen output, its title, the suggested file name, the
+ * icon and the Next button's text; the Kubernetes UploadOptionsService, SaveFileController and
+ * SaveFileService use it.
  */
 using System.Windows.Media;
 

@@ -1,8 +1,8 @@
 /*
- * Written for this build from its callers (AWSConnectionService, AzureConnectionService and their
- * controllers): the cloud connection step. It holds the labels and entered values of the key (or
- * client id), the secret, and for Azure the tenant and subscription, plus the Next/Cancel commands
- * and the duration choices of a performance collection.
+ * The cloud connection step, used by AWSConnectionService, AzureConnectionService and their
+ * controllers. It holds the labels and entered values of the key (or client id), the secret, and for
+ * Azure the tenant and subscription, plus the Next/Cancel commands and the duration choices of a
+ * performance collection.
  */
 using System;
 using System.Collections.Generic;

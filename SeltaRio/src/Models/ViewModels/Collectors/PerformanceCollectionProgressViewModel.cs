@@ -1,10 +1,10 @@
 /*
  * Holds the bindable state of the performance collection progress screen of the older array flows
  * (NetApp, IBM): start, projected end and remaining time, the progress value, the header labels,
- * one row per cluster and the stop button. Written from its callers
- * (PerformanceCollectionProgressService and _PerformanceCollectionProgressControl): the control
- * polls UpdateProgressAndTimeRemaining while the run collects, which derives the progress from the
- * run's start time and its configured duration.
+ * one row per cluster and the stop button. PerformanceCollectionProgressService and
+ * _PerformanceCollectionProgressControl use it: the control polls UpdateProgressAndTimeRemaining
+ * while the run collects, which derives the progress from the run's start time and its configured
+ * duration.
  */
 using SeltaRio.Models.ViewModels.Entities;
 using System;

@@ -1,6 +1,6 @@
 /*
  * One server row of the Active Directory search results window (server flow V1,
- * ADSearchResultsService): ticking it marks the server to be connected (written from its callers).
+ * ADSearchResultsService): ticking it marks the server to be connected.
  */
 using DotNetPLog;
 using SeltaRio.Utility.CustomObjects;

@@ -1,7 +1,7 @@
 /*
  * One server row of the Active Directory connection windows (server flow V1, ADConnectionsService
  * and ADConnectionErrorsService): the server the scan found, its engine target once connecting,
- * and its status and progress (written from its callers).
+ * and its status and progress.
  */
 using DotNetPLog;
 using SeltaRio.Utility.Enums;

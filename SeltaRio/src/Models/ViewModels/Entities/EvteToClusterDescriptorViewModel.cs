@@ -1,7 +1,7 @@
 /*
  * One vSphere cluster row of the cluster selection window (server flow V1,
  * EvtetoClusterDescriptorsResultsService); ticking the row sets the descriptor's Selected flag,
- * which the engine reads back (written from its callers).
+ * which the engine reads back.
  */
 using DotNetPLog;
 using SeltaRio.Utility.CustomObjects;

@@ -1,7 +1,7 @@
 /*
  * One server row of the server list import window (server flow V1, ImportServerListService): the
  * name read from the file, whether it is chosen, and whether it is reached as Windows (WMI) or Linux
- * (SSH); the two protocol radio buttons of a row share RadioGroupName (written from its callers).
+ * (SSH); the two protocol radio buttons of a row share RadioGroupName.
  */
 using SeltaRio.Utility.CustomObjects;
 

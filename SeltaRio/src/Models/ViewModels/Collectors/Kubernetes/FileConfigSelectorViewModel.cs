@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (FileConfigSelectorService): the kubeconfig files chosen
- * for the scan, the duration, and the error shown while invalid files remain in the list.
+ * The kubeconfig files chosen for the scan, the duration, and the error shown while invalid files
+ * remain in the list; FileConfigSelectorService uses it.
  */
 using System;
 using System.Collections.ObjectModel;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (KubernetesCompleteService): the closing step, its
- * outcome texts, the Excel path in inventory mode and the web portal / run again / quit buttons.
+ * The closing step, its outcome texts, the Excel path in inventory mode and the web portal / run
+ * again / quit buttons; KubernetesCompleteService uses it.
  */
 using SeltaRio.Utility.CustomObjects;
 

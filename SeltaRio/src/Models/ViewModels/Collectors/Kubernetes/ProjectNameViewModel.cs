@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (Kubernetes ProjectNameService): the Kubernetes project
- * name step, its texts, the name box and the Back/Cancel/Next buttons.
+ * The Kubernetes project name step, its texts, the name box and the Back/Cancel/Next buttons; the
+ * Kubernetes ProjectNameService uses it.
  */
 using SeltaRio.Utility.CustomObjects;
 

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (Kubernetes SaveSiokitService): names the .siokit (or
- * inventory .xlsx) file and its folder. Title, description and icon change with the output option.
+ * Names the .siokit (or inventory .xlsx) file and its folder; the Kubernetes SaveSiokitService uses
+ * it. Title, description and icon change with the output option.
  */
 using System.IO;
 using System.Text.RegularExpressions;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (Kubernetes ScanService): the scan step, its start and
- * remaining time, progress, one row per cluster with its status, and the totals.
+ * The scan step, its start and remaining time, progress, one row per cluster with its status, and
+ * the totals; the Kubernetes ScanService uses it.
  */
 using System.Collections.ObjectModel;
 using System.Windows;

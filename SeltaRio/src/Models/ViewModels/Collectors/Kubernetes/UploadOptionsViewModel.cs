@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (Kubernetes UploadOptionsService): the output choice
- * (upload now, SIOKIT file, inventory Excel) as three radio buttons and the one selected.
+ * The output choice (upload now, SIOKIT file, inventory Excel) as three radio buttons and the one
+ * selected; the Kubernetes UploadOptionsService uses it.
  */
 using SeltaRio.Utility.CustomObjects;
 using SeltaRio.Utility.Enums;

@@ -1,7 +1,7 @@
 /*
  * The Active Directory search results window of the server flow V1 (ADSearchResultsService): the
  * servers the scan found, to be ticked for connecting; UpdateScanResults hands back the scan with
- * the choice (written from its callers).
+ * the choice.
  */
 using SeltaRio.Utility.CustomObjects;
 using System.Collections.ObjectModel;

@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (DossierCancelConfirmationService, the Kubernetes and
- * file-system scan steps): asks whether to cancel a running scan, Yes / No.
+ * Asks whether to cancel a running scan, Yes / No; DossierCancelConfirmationService and the
+ * Kubernetes and file-system scan steps use it.
  */
 using SeltaRio.Utility.CustomObjects;
 

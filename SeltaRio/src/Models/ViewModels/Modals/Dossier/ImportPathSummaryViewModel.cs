@@ -1,6 +1,6 @@
 /*
- * Written for this build from its callers (FileSystemSelectService, ImportPathSummaryService): the
- * summary shown after importing a list of paths, how many were added and the result of each.
+ * The summary shown after importing a list of paths, how many were added and the result of each;
+ * FileSystemSelectService and ImportPathSummaryService use it.
  */
 using System.Collections.Generic;
 using Collector.UI.Models.Models.Dossier;

@@ -1,7 +1,6 @@
 /*
- * Written for this build from its callers (FileConfigSelectorService,
- * KubernetesInvalidConfigFilesService): the dialog listing the kubeconfig files that failed
- * validation, with Skip invalid files and Close.
+ * The dialog listing the kubeconfig files that failed validation, with Skip invalid files and Close;
+ * FileConfigSelectorService and KubernetesInvalidConfigFilesService use it.
  */
 using System.Collections.Generic;
 using SeltaRio.Services.Windows.Collectors.Kubernetes;

@@ -1,9 +1,9 @@
 /*
- * Written for this build from its callers (RapidDiscoveryServerSelectService,
- * RapidDiscoveryScanModalService, RapidDiscoveryScanModalController and the modal): the scan dialog
- * of Rapid Discovery (network ranges, Active Directory, SSH, WMI, vCenter). It holds the input and
- * DNS boxes, the organisational units an Active Directory scan offers, progress and error text,
- * and the Scan / Cancel / Select all buttons.
+ * The scan dialog of Rapid Discovery (network ranges, Active Directory, SSH, WMI, vCenter), used by
+ * RapidDiscoveryServerSelectService, RapidDiscoveryScanModalService,
+ * RapidDiscoveryScanModalController and the modal. It holds the input and DNS boxes, the
+ * organisational units an Active Directory scan offers, progress and error text, and the Scan /
+ * Cancel / Select all buttons.
  */
 using System.Collections.ObjectModel;
 using SeltaRio.Models.ViewModels.Collectors.RapidDiscovery;

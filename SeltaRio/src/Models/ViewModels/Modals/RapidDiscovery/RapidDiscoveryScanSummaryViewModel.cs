@@ -1,7 +1,7 @@
 /*
- * Written for this build from its callers (RapidDiscoveryServerSelectService,
- * RapidDiscoveryScanSummaryService, RapidDiscoveryRichScanSummaryViewModel): the summary after a
- * scan, how many targets succeeded and failed, for which scan.
+ * The summary after a scan, how many targets succeeded and failed, for which scan;
+ * RapidDiscoveryServerSelectService, RapidDiscoveryScanSummaryService and
+ * RapidDiscoveryRichScanSummaryViewModel use it.
  */
 using SeltaRio.Utility.CustomObjects;
 

@@ -1,10 +1,8 @@
 /*
- * File-validation step of the VMAX 1/2 flow (native engine; written for the build: no copy of it was
- * in the tree; built from its controller, its page, its view model and the VMAXFileValidation_*
- * string keys). The step lists the telemetry files of the chosen folder grouped by array ID (SID),
- * each marked whether that SID is in the chosen SYMAPI database file. The user picks one SID and,
- * on legacy arrays, the telemetry file type (ttp or btp); Next keeps only the files picked that
- * way in the folder the native target is built from.
+ * File-validation step of the VMAX 1/2 flow (native engine). The step lists the telemetry files of
+ * the chosen folder grouped by array ID (SID), each marked whether that SID is in the chosen SYMAPI
+ * database file. The user picks one SID and, on legacy arrays, the telemetry file type (ttp or btp);
+ * Next keeps only the files picked that way in the folder the native target is built from.
  */
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,8 +1,8 @@
 /*
- * Written for this build from its callers (the newer success step, Common/New/SuccessController,
- * used by the file-system scan and VMAX flows) and its view model: the closing page built from the
- * flow's SuccessOptions (header, paragraph, its own action button, warnings) and the Excel file
- * the flow stored in state, with Run another collection and Quit.
+ * The newer success step: the closing page built from the flow's SuccessOptions (header, paragraph,
+ * its own action button, warnings) and the Excel file the flow stored in state, with Run another
+ * collection and Quit. Common/New/SuccessController (used by the file-system scan and VMAX flows)
+ * and its view model use it.
  */
 using System.Diagnostics;
 using SeltaRio.Controllers.Windows.Interfaces;

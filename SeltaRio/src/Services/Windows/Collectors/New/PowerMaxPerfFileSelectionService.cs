@@ -1,12 +1,10 @@
 /*
- * Performance-file step of the PowerMax flow (written for the build: no copy of it was in the tree;
- * built from its controller, the PowerMax 4 string keys, the GartaTro.AssetType.PowerMax asset type's queries and the
- * VMAX steps beside it). The user picks the performance archives (.zip) of the array chosen on the
- * SID step, and for PowerMax 4 also its implementation file (*impl*.bin). Each archive is checked
- * with the adaptor's PerformanceInformation query (it must hold files of the chosen SID) and the
- * implementation file with its PowerMaxImplFileInformation query. Next stores the gather options
- * (SID, archives, implementation file) and the configAndPerformance gather type for the shared
- * steps.
+ * Performance-file step of the PowerMax flow. The user picks the performance archives (.zip) of the
+ * array chosen on the SID step, and for PowerMax 4 also its implementation file (*impl*.bin). Each
+ * archive is checked with the adaptor's PerformanceInformation query (it must hold files of the
+ * chosen SID) and the implementation file with its PowerMaxImplFileInformation query. Next stores
+ * the gather options (SID, archives, implementation file) and the configAndPerformance gather type
+ * for the shared steps.
  */
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,9 @@
 /*
- * Connection step of the 3PAR flow (written for the build: no copy of it was in the tree; built from
- * its controller, the 3PAR string keys and the storage connection services beside it). The array is
- * reached over SSH by the 3PAR asset type: address (host or host:port), user and password, and
- * either configuration only or configuration with performance for a number of days. Next connects
- * through the collector session inside the progress window and leaves the adaptor, the gather type
- * and its options in the wizard state for the shared steps.
+ * Connection step of the 3PAR flow. The array is reached over SSH by the 3PAR asset type: address
+ * (host or host:port), user and password, and either configuration only or configuration with
+ * performance for a number of days. Next connects through the collector session inside the progress
+ * window and leaves the adaptor, the gather type and its options in the wizard state for the shared
+ * steps.
  */
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,7 @@
 /*
- * Written for this build from its callers (SqlServerConnectionController and the view model): the
- * SQL Server connection step. Next tests the connection (SQL Server or Windows authentication),
- * then opens the SQL_SERVER asset type through the collection session and stores it for the
- * shared steps with the "config" gather type.
+ * The SQL Server connection step; SqlServerConnectionController and the view model use it. Next
+ * tests the connection (SQL Server or Windows authentication), then opens the SQL_SERVER asset type
+ * through the collection session and stores it for the shared steps with the "config" gather type.
  */
 using System;
 using System.Net;

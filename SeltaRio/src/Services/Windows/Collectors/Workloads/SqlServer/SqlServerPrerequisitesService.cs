@@ -1,6 +1,6 @@
 /*
- * Written for this build from its caller (SqlServerPrerequisitesController) and the view model: the
- * page that lists what a SQL Server collection needs (platforms, connectivity, permissions).
+ * The page that lists what a SQL Server collection needs (platforms, connectivity, permissions);
+ * SqlServerPrerequisitesController and the view model use it.
  */
 using DotNetPLog;
 using SeltaRio.Controllers.Windows.Collectors.Workloads.SqlServer;

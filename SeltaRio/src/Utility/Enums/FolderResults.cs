@@ -1,7 +1,6 @@
 /*
- * Written for this build from its callers (FileSystemSelectViewModel.AddPath and
- * FileSystemSelectService): the outcome of adding a folder to the file-system scan, and the text the
- * import summary shows for it.
+ * The outcome of adding a folder to the file-system scan, and the text the import summary shows for
+ * it; FileSystemSelectViewModel.AddPath and FileSystemSelectService use it.
  */
 namespace Collector.UI.Common.Enum
 {

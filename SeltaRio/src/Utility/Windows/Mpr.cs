@@ -1,7 +1,7 @@
 /*
- * Written for this build from its caller (FileSystemSelectViewModel): connects to and disconnects
- * from a network share with the given account (mpr.dll WNetAddConnection2 / WNetCancelConnection2),
- * so a UNC folder can be checked with the credentials the user gave. Windows only.
+ * Connects to and disconnects from a network share with the given account (mpr.dll
+ * WNetAddConnection2 / WNetCancelConnection2), so a UNC folder can be checked with the credentials
+ * the user gave; FileSystemSelectViewModel uses it. Windows only.
  */
 using System.ComponentModel;
 using System.Runtime.InteropServices;

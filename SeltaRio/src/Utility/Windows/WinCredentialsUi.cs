@@ -1,8 +1,7 @@
 /*
- * Written for this build from its callers (FileSystemSelectViewModel, FileSystemSelectService):
- * the Windows credential prompt (credui.dll) that asks for the account to read a folder with. It
- * returns the domain, user name and password the user gave, or null when the prompt was
- * dismissed. Windows only.
+ * The Windows credential prompt (credui.dll) that asks for the account to read a folder with;
+ * FileSystemSelectViewModel and FileSystemSelectService use it. It returns the domain, user name
+ * and password the user gave, or null when the prompt was dismissed. Windows only.
  */
 using System;
 using System.Runtime.InteropServices;

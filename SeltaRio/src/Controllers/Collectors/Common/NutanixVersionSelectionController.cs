@@ -1,8 +1,8 @@
 /*
- * Written for this build from its callers (NutanixController, NutanixVersionSelectionService),
- * after PureVersionSelectionController: the Nutanix step that picks the API (Prism Central v4 or
- * the legacy Prism Element v1/v2). The service stores the choice under "VersionSelected" for the
- * connection step.
+ * The Nutanix step that picks the API (Prism Central v4 or the legacy Prism Element v1/v2), built
+ * the same way as PureVersionSelectionController; NutanixController and
+ * NutanixVersionSelectionService use it. The service stores the choice under "VersionSelected" for
+ * the connection step.
  */
 using SeltaRio.Controls.Windows.Collectors.Nutanix;
 using SeltaRio.Services.Collectors.State;

@@ -1,7 +1,7 @@
 /*
- * Written for this build from its caller (RapidDiscoveryServerSelectService, after a vCenter scan):
- * the scan summary that also counts the hosts and virtual machines collected. It fills the common
- * summary texts through RapidDiscoveryScanSummaryService and closes itself on OK.
+ * The scan summary that also counts the hosts and virtual machines collected;
+ * RapidDiscoveryServerSelectService opens it after a vCenter scan. It fills the common summary texts
+ * through RapidDiscoveryScanSummaryService and closes itself on OK.
  */
 using System.Diagnostics.CodeAnalysis;
 using SeltaRio.Controllers.Modals.Base;

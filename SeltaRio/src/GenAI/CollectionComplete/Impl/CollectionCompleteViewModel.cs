@@ -1,9 +1,9 @@
 /*
- * Written for this build from its callers (GenAIViewModelWrapper's container, GenAIViewModel and
- * ICollectionCompleteViewModel), after the server flow's CollectorRunCompletedViewModel: the
- * closing screen of a GenAI run. Each time it becomes visible it takes the run name and start time
- * from the shared configuration, the elapsed time up to now, and builds the completion message from the
- * upload option. Its buttons only raise NextClicked (main menu) or CancelClicked (quit).
+ * The closing screen of a GenAI run (ICollectionCompleteViewModel), working like the server flow's
+ * CollectorRunCompletedViewModel; GenAIViewModelWrapper's container and GenAIViewModel use it. Each
+ * time it becomes visible it takes the run name and start time from the shared configuration, the
+ * elapsed time up to now, and builds the completion message from the upload option. Its buttons only
+ * raise NextClicked (main menu) or CancelClicked (quit).
  */
 using System;
 using System.ComponentModel;

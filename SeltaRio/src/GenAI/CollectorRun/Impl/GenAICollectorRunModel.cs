@@ -1,10 +1,10 @@
 /*
- * Written for this build from its callers (GenAIViewModelWrapper's container and
- * GenAICollectorRunViewModel): the GenAI capture run. It collects every chosen GPU server through
- * the collection session's GENAI asset type (configuration and performance over the run's
- * duration) into the consumer the output option names, then commits: the upload consumer under
- * the project name for "upload now", otherwise a .siokit package at the chosen file and folder.
- * GpuServers and LocalDisks hold the run's targets, which the run screen lists.
+ * The GenAI capture run; GenAIViewModelWrapper's container and GenAICollectorRunViewModel use it. It
+ * collects every chosen GPU server through the collection session's GENAI asset type (configuration
+ * and performance over the run's duration) into the consumer the output option names, then commits:
+ * the upload consumer under the project name for "upload now", otherwise a .siokit package at the
+ * chosen file and folder. GpuServers and LocalDisks hold the run's targets, which the run screen
+ * lists.
  */
 using System;
 using System.Collections.ObjectModel;

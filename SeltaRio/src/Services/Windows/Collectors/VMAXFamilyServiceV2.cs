@@ -127,17 +127,16 @@ namespace SeltaRio.Services.Windows.Collectors
 		private void FileSelectionProcess(VMAXFamilyViewModel viewModel)
 		{
 			List<string> validFileTypes = GetValidFileTypes();
-			string[] array = UtilityHelper.OpenFileDialog(false, validFileTypes, GetValidFilePrefix());
+			string[] selectedPaths = UtilityHelper.OpenFileDialog(false, validFileTypes, GetValidFilePrefix());
 			// An empty array means the dialog was cancelled, and the current selection and stored
 			// paths stay unchanged.
-			if (array.Length != 0)
+			if (selectedPaths.Length != 0)
 			{
 				// The old file list is cleared so later steps do not use files from an earlier
 				// selection.
 				AppRunner.Settings.FileList = null;
-				AddSelectedFilePathToDataContext(array);
-				string[] array2 = array;
-				foreach (string filePath in array2)
+				AddSelectedFilePathToDataContext(selectedPaths);
+				foreach (string filePath in selectedPaths)
 				{
 					try
 					{
@@ -244,14 +243,14 @@ namespace SeltaRio.Services.Windows.Collectors
 			{
 				// Iterates backwards so RemoveAt does not shift entries that have not been checked
 				// yet.
-				for (int num = fromDataContextList.Count - 1; num >= 0; num--)
+				for (int index = fromDataContextList.Count - 1; index >= 0; index--)
 				{
-					string item = fromDataContextList[num];
+					string item = fromDataContextList[index];
 					// Empty entries are kept; only non-empty paths that no longer exist are
 					// removed.
 					if (!string.IsNullOrEmpty(item) && !File.Exists(item))
 					{
-						fromDataContextList.RemoveAt(num);
+						fromDataContextList.RemoveAt(index);
 						DataContexHelper.AddOrUpdateToDataContext("FilePath", fromDataContextList);
 					}
 				}
@@ -283,25 +282,25 @@ namespace SeltaRio.Services.Windows.Collectors
 		{
 			FileSelectionAttributeModel fileSelectionAttributeModel = (FileSelectionAttributeModel)objectValue;
 			List<string> fromDataContextList = DataContexHelper.GetFromDataContextList<string>("FilePath");
-			int num = 0;
+			int index = 0;
 			if (fromDataContextList != null && fromDataContextList.Count > 0)
 			{
 				foreach (string item in fromDataContextList)
 				{
 					// Both sides are made into full paths so relative and absolute forms of the
 					// same file are matched.
-					string fullPath = string.IsNullOrEmpty(item) ? item : Path.GetFullPath(item);
-					string fullPath2 = Path.GetFullPath(fileSelectionAttributeModel.FilePath);
-					if (!string.IsNullOrEmpty(item) && fullPath.Equals(fullPath2))
+					string storedFullPath = string.IsNullOrEmpty(item) ? item : Path.GetFullPath(item);
+					string removedFullPath = Path.GetFullPath(fileSelectionAttributeModel.FilePath);
+					if (!string.IsNullOrEmpty(item) && storedFullPath.Equals(removedFullPath))
 					{
 						// Removing during the foreach is allowed only because the loop breaks
 						// right after; continuing would throw.
-						fromDataContextList.RemoveAt(num);
+						fromDataContextList.RemoveAt(index);
 						DataContexHelper.AddOrUpdateToDataContext("FilePath", fromDataContextList);
 						break;
 					}
 
-					num++;
+					index++;
 				}
 			}
 		}

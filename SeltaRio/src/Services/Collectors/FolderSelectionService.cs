@@ -307,10 +307,10 @@ namespace SeltaRio.Services.Collectors
 
 		private void FolderSelection()
 		{
-			string text = UtilityHelper.OpenFolderDialog();
-			if (!string.IsNullOrEmpty(text))
+			string selectedFolder = UtilityHelper.OpenFolderDialog();
+			if (!string.IsNullOrEmpty(selectedFolder))
 			{
-				ApplySelectedFolder(text);
+				ApplySelectedFolder(selectedFolder);
 			}
 		}
 
@@ -340,11 +340,11 @@ namespace SeltaRio.Services.Collectors
 
 		private List<string> GetCsvZipFilesInDirectory(string rootPath, string[] fileTypes, string filePrefix)
 		{
-			List<string> list = new List<string>();
+			List<string> files = new List<string>();
 			// A Hitachi folder is accepted only when its top level holds exactly one file whose
 			// name contains AllConf.csv. Only top-level directories ending in LDEVEachOfCU_dat are
 			// searched for further files.
-			List<string> list3 = Directory.GetDirectories(rootPath, "*LDEVEachOfCU_dat", SearchOption.TopDirectoryOnly).ToList();
+			List<string> ldevDirectories = Directory.GetDirectories(rootPath, "*LDEVEachOfCU_dat", SearchOption.TopDirectoryOnly).ToList();
 			int count = (from s in Directory.GetFiles(rootPath)
 				where s.Contains("AllConf.csv")
 				select s).ToList().Count;
@@ -353,28 +353,28 @@ namespace SeltaRio.Services.Collectors
 				// With performance collection on, the first LDEVEachOfCU_dat directory must also
 				// hold more than one matching file. Otherwise the result is empty and the folder
 				// counts as having no files.
-				if (list3.Count > 0 && Directory.GetFiles(list3[0], $"{filePrefix}.*", SearchOption.TopDirectoryOnly).ToList().Count > 1 && count == 1)
+				if (ldevDirectories.Count > 0 && Directory.GetFiles(ldevDirectories[0], $"{filePrefix}.*", SearchOption.TopDirectoryOnly).ToList().Count > 1 && count == 1)
 				{
-					GetFilesList(rootPath, filePrefix, fileTypes, list);
-					foreach (string item in list3)
+					GetFilesList(rootPath, filePrefix, fileTypes, files);
+					foreach (string ldevDirectory in ldevDirectories)
 					{
-						GetFilesList(item, filePrefix, fileTypes, list);
+						GetFilesList(ldevDirectory, filePrefix, fileTypes, files);
 					}
 					// The root-level and LDEVEachOfCU_dat files are recorded in the data context
 					// together.
-					AddOrUpdateDataContextForSelectedFilePath(list);
+					AddOrUpdateDataContextForSelectedFilePath(files);
 				}
 			}
 			else if (count == 1)
 			{
-				GetFilesList(rootPath, filePrefix, fileTypes, list);
-				foreach (string item2 in list3)
+				GetFilesList(rootPath, filePrefix, fileTypes, files);
+				foreach (string ldevDirectory in ldevDirectories)
 				{
-					GetFilesList(item2, filePrefix, fileTypes, list);
+					GetFilesList(ldevDirectory, filePrefix, fileTypes, files);
 				}
-				AddOrUpdateDataContextForSelectedFilePath(list);
+				AddOrUpdateDataContextForSelectedFilePath(files);
 			}
-			return list;
+			return files;
 		}
 
 		private void GetFilesList(string rootPath, string filePrefix, string[] fileTypes, List<string> fileList)
@@ -457,7 +457,7 @@ namespace SeltaRio.Services.Collectors
 			folder.FolderPath = path;
 			string[] validFileTypes = GetValidFileTypes(_viewModel.CurrentType, _viewModel.IsLegacy);
 			string validFilePrefix = GetValidFilePrefix(_viewModel.CurrentType);
-			bool flag = _targetManager.IsFeatureToggleEnabled("2019-12-11_LO-11433_ZERO_FILE_SIZE_FILTER");
+			bool zeroFileSizeFilterOn = _targetManager.IsFeatureToggleEnabled("2019-12-11_LO-11433_ZERO_FILE_SIZE_FILTER");
 			if (AppRunner.Settings.CurrentCollectionType == CollectionType.Hitachi)
 			{
 				folder.FilesInFolderDirectory = GetCsvZipFilesInDirectory(path, validFileTypes, validFilePrefix).Select((string s) => new Files
@@ -467,7 +467,7 @@ namespace SeltaRio.Services.Collectors
 			}
 			else
 			{
-				if (flag)
+				if (zeroFileSizeFilterOn)
 				{
 					folder.FilesInFolderDirectory = GetFileInfoInDirectory(path, validFileTypes, validFilePrefix);
 				}
@@ -480,7 +480,7 @@ namespace SeltaRio.Services.Collectors
 						}).ToList();
 				}
 			}
-			if (flag)
+			if (zeroFileSizeFilterOn)
 			{
 				ApplyFileSizeFilter(folder);
 			}
@@ -637,32 +637,32 @@ namespace SeltaRio.Services.Collectors
 
 		private bool DateRangeTooLarge(DateTime startDate, DateTime endDate, string timeZone)
 		{
-			// The prompt offers the first num days from startDate. Its answer decides whether the
+			// The prompt offers the first maxDays days from startDate. Its answer decides whether the
 			// trimmed set is kept.
-			int num = 7;
+			int maxDays = 7;
 			TimeSpan timeSpan = endDate - startDate;
-			return AppRunner.DisplayWarningMessage("Performance Data Collection too large", $"7 consecutive days of performance data is supported by the GartaTro Collector. The duration of data within the folder selected is {timeSpan.Days} days {timeSpan.Hours} hours between start timestamp {Helpers.ConvertDateTimeToString(startDate, true)} and end timestamp {Helpers.ConvertDateTimeToString(endDate, true)} ({timeZone})" + "\n\nIf you continue the first 7 days from " + Helpers.ConvertDateTimeToString(startDate, true) + " to " + Helpers.ConvertDateTimeToString(startDate.AddDays(num), true) + " will be uploaded. Do you want to continue? (yes / no)");
+			return AppRunner.DisplayWarningMessage("Performance Data Collection too large", $"7 consecutive days of performance data is supported by the GartaTro Collector. The duration of data within the folder selected is {timeSpan.Days} days {timeSpan.Hours} hours between start timestamp {Helpers.ConvertDateTimeToString(startDate, true)} and end timestamp {Helpers.ConvertDateTimeToString(endDate, true)} ({timeZone})" + "\n\nIf you continue the first 7 days from " + Helpers.ConvertDateTimeToString(startDate, true) + " to " + Helpers.ConvertDateTimeToString(startDate.AddDays(maxDays), true) + " will be uploaded. Do you want to continue? (yes / no)");
 		}
 
 		private DateTime GetDateFromVnxPath(string path)
 		{
 			// The date is the third-from-last '_' part and the time is the second-from-last part,
 			// split on '-'. Example: "x_y_2020-01-02_10-30-00_P05-30" gives "2020-01-02 10:30:00".
-			string[] array = Path.GetFileNameWithoutExtension(path).Split('_');
-			if (array.Length < 5)
+			string[] parts = Path.GetFileNameWithoutExtension(path).Split('_');
+			if (parts.Length < 5)
 			{
 				AppRunner.Trace.Warn("Filename: " + path + " does not have 5 minimum parts");
 				return DateTime.MinValue;
 			}
-			string[] array2 = array[array.Length - 2].Split('-');
-			if (array2.Length < 3)
+			string[] timeParts = parts[parts.Length - 2].Split('-');
+			if (timeParts.Length < 3)
 			{
-				AppRunner.Trace.Warn($"Filename: {path}, position: {array.Length - 2} (time) does not have 3 minimum parts");
+				AppRunner.Trace.Warn($"Filename: {path}, position: {parts.Length - 2} (time) does not have 3 minimum parts");
 				return DateTime.MinValue;
 			}
 			// DateTime.TryParse uses the current culture, so the date part must be in a form that
 			// culture accepts.
-			if (DateTime.TryParse(array[array.Length - 3] + " " + array2[0] + ":" + array2[1] + ":" + array2[2], out var result))
+			if (DateTime.TryParse(parts[parts.Length - 3] + " " + timeParts[0] + ":" + timeParts[1] + ":" + timeParts[2], out var result))
 			{
 				return result;
 			}
@@ -675,8 +675,8 @@ namespace SeltaRio.Services.Collectors
 			// Like the date, this reads from the end: the last '_' part. Its leading letter
 			// picks the sign: "P05-30" becomes "+05:30", and any other letter gives "-".
 			string[] parts = Path.GetFileNameWithoutExtension(path).Split('_');
-			string[] array = parts[parts.Length - 1].Split('-');
-			return $"{((array[0].Substring(0, 1) == "P") ? "+" : "-")}{array[0].Substring(1, array[0].Count() - 1)}:{array[1]}";
+			string[] offsetParts = parts[parts.Length - 1].Split('-');
+			return $"{((offsetParts[0].Substring(0, 1) == "P") ? "+" : "-")}{offsetParts[0].Substring(1, offsetParts[0].Count() - 1)}:{offsetParts[1]}";
 		}
 
 		private void FolderProcess(FolderAttribs folder)
@@ -702,14 +702,14 @@ namespace SeltaRio.Services.Collectors
 		{
 			RemoveInvalidPathAlreadyExists();
 			List<string> fromDataContextList = DataContexHelper.GetFromDataContextList<string>("FilePath");
-			// list is a copy of selectedFiles. Entries already in the data context are
+			// filePaths is a copy of selectedFiles. Entries already in the data context are
 			// appended to the copy before it is stored.
-			List<string> list = new List<string>(selectedFiles);
+			List<string> filePaths = new List<string>(selectedFiles);
 			if (fromDataContextList != null)
 			{
-				list.AddRange(fromDataContextList);
+				filePaths.AddRange(fromDataContextList);
 			}
-			DataContexHelper.AddOrUpdateToDataContext("FilePath", list);
+			DataContexHelper.AddOrUpdateToDataContext("FilePath", filePaths);
 		}
 
 		private void RemoveInvalidPathAlreadyExists()

@@ -316,27 +316,27 @@ namespace SeltaRio.Services.Windows.Collectors.Dossier
                         if (cancellationToken.IsCancellationRequested) {
                             break;
                         }
-                        string tempPath = sr.ReadLine();
-                        if (!string.IsNullOrEmpty(tempPath))
+                        string importedPath = sr.ReadLine();
+                        if (!string.IsNullOrEmpty(importedPath))
                         {
-                            PathImportSummary temp = new PathImportSummary();
-                            temp.Path = tempPath;
-                            var pathResult = vm.AddPath(tempPath);
+                            PathImportSummary pathSummary = new PathImportSummary();
+                            pathSummary.Path = importedPath;
+                            var pathResult = vm.AddPath(importedPath);
                             // A bare Success result counts as a failure here, just as it is kept
                             // apart from Valid in AddSelectedPath. Only results carrying a
                             // non-error flag count as imported.
                             if ( (pathResult & FolderResults.PathError)  != 0 || pathResult == FolderResults.Success)
                             {
                                 failedCount++;
-                                temp.Successful = false;
+                                pathSummary.Successful = false;
                             }
                             else
                             {
-                                temp.Successful = true;
+                                pathSummary.Successful = true;
                             }
-                            temp.Message = FolderResultsHelper.GetStatusMessage(pathResult);
+                            pathSummary.Message = FolderResultsHelper.GetStatusMessage(pathResult);
 
-                            summary.PathImportSummaries.Add(temp);
+                            summary.PathImportSummaries.Add(pathSummary);
                         }
 
                     }

@@ -92,14 +92,14 @@ namespace SeltaRio.Services.Windows.Collectors.Dossier
             _viewModel.PathScanInfo.Value = new ObservableCollection<PathScanInfo>();
             foreach (var path in paths)
             { 
-                PathScanInfo obj = new PathScanInfo
+                PathScanInfo pathInfo = new PathScanInfo
                 {
                     Path = path,
                 };
-                obj.Status.Value = PathCollectionStatus.None;
-                obj.StatusText.Value = obj.Status.Value.GetEnumDescription();
+                pathInfo.Status.Value = PathCollectionStatus.None;
+                pathInfo.StatusText.Value = pathInfo.Status.Value.GetEnumDescription();
 
-                _viewModel.PathScanInfo.Value.Add(obj);
+                _viewModel.PathScanInfo.Value.Add(pathInfo);
             }
         }
 

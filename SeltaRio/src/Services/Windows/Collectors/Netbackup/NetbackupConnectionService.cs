@@ -109,13 +109,13 @@ namespace SeltaRio.Services.Windows.Collectors.Netbackup
             {
                 // Entries are keyed by bare file name, which BrowseFiles compares against
                 // Path.GetFileName of each pick.
-                FileValidationListViewModel obj = new()
+                FileValidationListViewModel fileEntry = new()
                 {
                     IsFound = false,
                     IsRequired = false,
                     FileName = listItem
                 };
-                resultList.Add(obj);
+                resultList.Add(fileEntry);
             }
             return resultList;
         }

@@ -228,13 +228,13 @@ namespace SeltaRio.Services.Windows.Collectors.Pure
             var dayToken = Strings.GetString(Strings.StringIndex.DAY_TOKEN);
             options.Add(new KeyValuePair<TimeSpan, string>(new TimeSpan(7, 0, 0, 0), string.Format(dayToken, 7)));
 
-            void processDurations(int[] intArray)
+            void processDurations(int[] hourCounts)
             {
-                foreach (var x in intArray)
+                foreach (var hours in hourCounts)
                 {
-                    var duration = new TimeSpan(x, 0, 0);
+                    var duration = new TimeSpan(hours, 0, 0);
 
-                    options.Add(new KeyValuePair<TimeSpan, string>(duration, string.Format(hourToken, x)));
+                    options.Add(new KeyValuePair<TimeSpan, string>(duration, string.Format(hourToken, hours)));
                 }
             }
         }

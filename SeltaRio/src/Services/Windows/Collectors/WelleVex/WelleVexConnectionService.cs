@@ -91,8 +91,8 @@ namespace SeltaRio.Services.Windows.Collectors.WelleVex
 
                     // The modal's reporter is passed straight through as the progress sink, so no
                     // forwarding is needed.
-                    var pop = await AppRunner.CollectorSession.MakeAssetConnection(CollectionType.WelleVex.ToString(), JObject.FromObject(config), proc, cts.Token);
-                    assetAdapter = pop;
+                    var connectedAdaptor = await AppRunner.CollectorSession.MakeAssetConnection(CollectionType.WelleVex.ToString(), JObject.FromObject(config), proc, cts.Token);
+                    assetAdapter = connectedAdaptor;
 
 
                 }, (e) => _progressModalConnectionController.ReportError("Error", e.Message, e), () =>

@@ -462,21 +462,21 @@ namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
                 // null Disk are skipped.
                 Dictionary<UInt32, DiskViewModel> OneSidedDisks = new Dictionary<UInt32, DiskViewModel>();
                 Dictionary<UInt32, DiskViewModel> TwoSidedDisks = new Dictionary<UInt32, DiskViewModel>();
-                foreach (var r in _disks)
+                foreach (var diskRow in _disks)
                 {
-                    if (r.Disk != null)
+                    if (diskRow.Disk != null)
                     {
-                        var d = r.Disk;
-                        if (!OneSidedDisks.ContainsKey(d.ClusterId))
+                        var disk = diskRow.Disk;
+                        if (!OneSidedDisks.ContainsKey(disk.ClusterId))
                         {
-                            OneSidedDisks.Add(d.ClusterId, r);
+                            OneSidedDisks.Add(disk.ClusterId, diskRow);
                         
                         }
                         else
                         {
-                            if (!TwoSidedDisks.ContainsKey(d.ClusterId))
+                            if (!TwoSidedDisks.ContainsKey(disk.ClusterId))
                             {
-                                TwoSidedDisks.Add(d.ClusterId, r);
+                                TwoSidedDisks.Add(disk.ClusterId, diskRow);
                             }
                         }
                     }
@@ -510,19 +510,19 @@ namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
                     Dictionary<UInt32, DiskViewModel> LocalDisks = new Dictionary<UInt32, DiskViewModel>();
                     HashSet<UInt32> seenClusterIds = new HashSet<UInt32>();
 
-                    foreach (var r in _disks)
+                    foreach (var diskRow in _disks)
                     {
-                        if (r.Disk != null)
+                        if (diskRow.Disk != null)
                         {
-                            var d = r.Disk;
-                            if (seenClusterIds.Add(d.ClusterId))
+                            var disk = diskRow.Disk;
+                            if (seenClusterIds.Add(disk.ClusterId))
                             {
-                                LocalDisks.Add(d.ClusterId, r);
+                                LocalDisks.Add(disk.ClusterId, diskRow);
                             }
                             else
                             {
                                 // Remove the duplicate disk. This leaves only the disks with one path
-                                LocalDisks.Remove(d.ClusterId);
+                                LocalDisks.Remove(disk.ClusterId);
                             }
                         }
                     }
@@ -642,19 +642,19 @@ namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
                     if (allserversWithDuplicates != null)
                     {
                         var ServerIds = new List<uint>();
-                        foreach (var s in allserversWithDuplicates)
+                        foreach (var server in allserversWithDuplicates)
                         {
-                            if (!ServerIds.Contains(s.Id))
+                            if (!ServerIds.Contains(server.Id))
                             {
                                 // HostsVMs is checked first, so a virtual machine that hosts VMs
                                 // counts as a hypervisor, not as a virtual machine. Guest VMs are
                                 // added only for hypervisors.
-                                if (s.HostsVMs)
+                                if (server.HostsVMs)
                                 {
                                     hypervisorsCount++;
-                                    guestVMCount += s.GuestVMCount;
+                                    guestVMCount += server.GuestVMCount;
                                 }
-                                else if (s.IsVirtual)
+                                else if (server.IsVirtual)
                                 {
                                     virtualMachinesCount++;
                                 }
@@ -665,17 +665,17 @@ namespace SeltaRio.Models.ViewModels.DiscoveryPhaseSteps
 
                                 // This comes from the server's own Disks list, not from the rows
                                 // in Disks, so every disk the server reports is counted.
-                                diskCount += s.Disks.Count();
+                                diskCount += server.Disks.Count();
 
                                 // Disks are grouped by ClusterId within this one server only. A
                                 // group of one counts as a plain disk and a larger group as one
                                 // cluster disk. Example: ClusterIds 1, 2, 2, 3, 3, 3 add 1 to
                                 // DiskCount, 2 to ClusterDiskCount and 6 to diskCount.
-                                var _bothPathedDisks = s.Disks.GroupBy(g => g.ClusterId);
+                                var _bothPathedDisks = server.Disks.GroupBy(g => g.ClusterId);
                                 int _safeToCountDisks = _bothPathedDisks.Where(w => w.Count() == 1).Count();
                                 DiskCountTally += _safeToCountDisks;
                                 ClusterDiskCountTally += _bothPathedDisks.Count() - _safeToCountDisks;
-                                ServerIds.Add(s.Id);
+                                ServerIds.Add(server.Id);
                             }
                         }
                         serverCount = ServerIds.Count;

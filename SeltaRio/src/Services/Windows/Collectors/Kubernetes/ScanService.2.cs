@@ -84,11 +84,11 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             // left unchanged.
             if (_stateManager.Contains<List<KubernetesClusterInformation>>(_validClustersString))
             {
-                List<KubernetesClusterInformation> list = _stateManager.Get<List<KubernetesClusterInformation>>(_validClustersString);
+                List<KubernetesClusterInformation> validClusters = _stateManager.Get<List<KubernetesClusterInformation>>(_validClustersString);
                 // Replaces the whole collection, so a repeated scan starts with fresh, empty
                 // statuses.
                 _viewModel.ClusterList.Value = new ObservableCollection<ClusterScanInfo>();
-                foreach (KubernetesClusterInformation kubernetesCluster in list)
+                foreach (KubernetesClusterInformation kubernetesCluster in validClusters)
                 {
                     _viewModel.ClusterList.Value.Add(new ClusterScanInfo
                     {
@@ -172,14 +172,14 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
             {
                 IAssetAdaptor adaptor = _stateManager.Get<IAssetAdaptor>(Constants.AssetAdaptor);
                 CollectorRunOutputOptions collectorOptionType = _stateManager.Get<CollectorRunOutputOptions>(Constants.UploadOption);
-                List<KubernetesClusterInformation> list = null;
+                List<KubernetesClusterInformation> validClusters = null;
                 if (_stateManager.Contains<List<KubernetesClusterInformation>>(Constants.ValidClusters))
                 {
-                    list = _stateManager.Get<List<KubernetesClusterInformation>>(Constants.ValidClusters);
+                    validClusters = _stateManager.Get<List<KubernetesClusterInformation>>(Constants.ValidClusters);
                 }
                 // Step count is the number of clusters, or 1 when none are stored, so the step
                 // handler never gets zero.
-                StepProgressHandler stepProgress = new StepProgressHandler(progress, list?.Count ?? 1, AppRunner.Trace);
+                StepProgressHandler stepProgress = new StepProgressHandler(progress, validClusters?.Count ?? 1, AppRunner.Trace);
                 progress.ProgressChanged += delegate (object s, IProgressDetails e)
                 {
                     UpdateProgressCallBack(e);
@@ -188,7 +188,7 @@ namespace SeltaRio.Services.Windows.Collectors.Kubernetes
                 object consumerCommitOptions = null;
                 KubernetesPerformanceOptions adapterOptions = new KubernetesPerformanceOptions
                 {
-                    Clusters = (list ?? new List<KubernetesClusterInformation>()).Select((KubernetesClusterInformation c) => c.ClusterServer).ToList(),
+                    Clusters = (validClusters ?? new List<KubernetesClusterInformation>()).Select((KubernetesClusterInformation c) => c.ClusterServer).ToList(),
                     OnClusterUpdate = delegate (KubernetesCallbackAction updateReport)
                     {
                         ClusterCallBack(updateReport);

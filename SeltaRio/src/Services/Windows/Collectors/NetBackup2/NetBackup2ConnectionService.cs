@@ -127,8 +127,8 @@ namespace SeltaRio.Services.Windows.Collectors.NetBackup2
         {
             if (str != null)
             {
-                var nc = new NetworkCredential(string.Empty, str);
-                return nc.Password;
+                var credential = new NetworkCredential(string.Empty, str);
+                return credential.Password;
             }
             else
             {

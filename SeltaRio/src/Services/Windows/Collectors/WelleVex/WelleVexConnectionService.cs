@@ -113,8 +113,8 @@ namespace SeltaRio.Services.Windows.Collectors.WelleVex
         {
             if (str != null)
             {
-                var nc = new NetworkCredential(string.Empty, str);
-                return nc.Password;
+                var credential = new NetworkCredential(string.Empty, str);
+                return credential.Password;
             }
             else
             {

@@ -104,11 +104,11 @@ namespace SeltaRio.Models.ViewModels.Windows.MainMenu
                 tabs = tabs.Where(w => w.Status.Value == ButtonTabStatus.None).ToList();
             }
 
-            foreach (var hb in tabs)
+            foreach (var headerButton in tabs)
             {
-                if (hb.Tab != MainMenuButtonTab.LaunchWebPortal)
+                if (headerButton.Tab != MainMenuButtonTab.LaunchWebPortal)
                 {
-                    hb.Status.Value = show ? ButtonTabStatus.None : ButtonTabStatus.Hidden;
+                    headerButton.Status.Value = show ? ButtonTabStatus.None : ButtonTabStatus.Hidden;
                 }
             }
         }
@@ -118,9 +118,9 @@ namespace SeltaRio.Models.ViewModels.Windows.MainMenu
         {
             // Sets the given status directly, skipping the Next and PreviousSelected bookkeeping;
             // duplicate entries in the list have no further effect.
-            foreach (var hb in HeaderButtons.Where(w => tab.Contains(w.Tab)))
+            foreach (var headerButton in HeaderButtons.Where(w => tab.Contains(w.Tab)))
             {
-                hb.Status.Value = status;
+                headerButton.Status.Value = status;
             }
         }
     }

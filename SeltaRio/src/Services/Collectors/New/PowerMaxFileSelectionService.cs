@@ -299,9 +299,9 @@ namespace SeltaRio.Services.Collectors.New
             {
                 foreach (var file in fileList)
                 {
-                    var path1 = Path.GetFullPath(file);
-                    var path2 = Path.GetFullPath(objectToRemove.FilePath);
-                    if (!string.IsNullOrEmpty(file) && path1.Equals(path2))
+                    var storedFullPath = Path.GetFullPath(file);
+                    var removedFullPath = Path.GetFullPath(objectToRemove.FilePath);
+                    if (!string.IsNullOrEmpty(file) && storedFullPath.Equals(removedFullPath))
                     {
                         fileList.RemoveAt(index);
                         DataContexHelper.AddOrUpdateToDataContext<List<string>>("FilePath", fileList);

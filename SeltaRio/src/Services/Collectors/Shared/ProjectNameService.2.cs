@@ -109,11 +109,11 @@ namespace SeltaRio.Services.Collectors.Shared
 
             if (valdafenPathList is not null && valdafenPathList.Count > 0)
             {
-                foreach (string tempDpaccPath in valdafenPathList)
+                foreach (string valdafenPath in valdafenPathList)
                 {
                     // Empty or null entries are skipped. Only a non-empty path that no longer
                     // exists on disk counts as missing.
-                    if (!string.IsNullOrEmpty(tempDpaccPath) && !System.IO.File.Exists(tempDpaccPath))
+                    if (!string.IsNullOrEmpty(valdafenPath) && !System.IO.File.Exists(valdafenPath))
                     {
                         return true;
                     }

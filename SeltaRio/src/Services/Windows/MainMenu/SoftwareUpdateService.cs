@@ -93,11 +93,11 @@ namespace SeltaRio.Services.Windows.MainMenu
         #region SoftwareUpdateToggle
         private void SoftwareUpdateChanged()
         {
-            SoftwareUpdateViewModel tmpModel = GetViewModel();
+            SoftwareUpdateViewModel currentViewModel = GetViewModel();
 
             // Saves the toggle state as an int (true becomes 1) into user settings and writes it
             // to disk at once.
-            Settings.Default.SoftwareUpdateEnabled = System.Convert.ToInt32(tmpModel.CurrentStatus);
+            Settings.Default.SoftwareUpdateEnabled = System.Convert.ToInt32(currentViewModel.CurrentStatus);
             Settings.Default.Save();
         }
         #endregion SoftwareUpdateToggle

@@ -58,11 +58,11 @@ namespace SeltaRio.Services.Windows.Collectors.SyvoVel
             // Updates are ignored unless the panel is bound to a SelectServersStepViewModel.
             if (stepPanel == null || stepPanel.DataContext == null || !(stepPanel.DataContext is SelectServersStepViewModel)) { return; }
 
-            SelectServersStepViewModel tmpViewModel = (SelectServersStepViewModel)stepPanel.DataContext;
+            SelectServersStepViewModel selectServersViewModel = (SelectServersStepViewModel)stepPanel.DataContext;
             Dictionary<IntPtr, DiskViewModel> uniqueDisks = new Dictionary<IntPtr, DiskViewModel>();
-            if (tmpViewModel != null && tmpViewModel.Disks != null && tmpViewModel.Disks.Count > 0)
+            if (selectServersViewModel != null && selectServersViewModel.Disks != null && selectServersViewModel.Disks.Count > 0)
             {
-                var disksWithAnExclaimationPoint = tmpViewModel.Disks.Where(x => x.Disk != null);
+                var disksWithAnExclaimationPoint = selectServersViewModel.Disks.Where(x => x.Disk != null);
                 if (disksWithAnExclaimationPoint != null &&  disksWithAnExclaimationPoint.Count() > 0)
                 {
                     // Disks are keyed by handle so AddDisks can merge the new disks with those

@@ -431,11 +431,11 @@ namespace SeltaRio.Services.Collectors
                             break;
                         case CollectionType.Commvault:
                         case CollectionType.Veeam:
-                            FileInfo fi = new FileInfo(file);
+                            FileInfo fileInfo = new FileInfo(file);
 
                             // Files over the limit are rejected and their path is taken back out
                             // of shared state. They are never added to the list.
-                            if (fi.Length > MAX_FILE_SIZE)
+                            if (fileInfo.Length > MAX_FILE_SIZE)
                             {
                                 // The message names the current collection type through
                                 // interpolation.
@@ -536,7 +536,7 @@ namespace SeltaRio.Services.Collectors
                 // Index 0 is safe to read because Next can only run while the list has at least
                 // one entry.
                 string filePath = AppRunner.Settings.FileList[0].FilePath;
-                TargetManager tm = TargetManager.Instance;
+                TargetManager targetManager = TargetManager.Instance;
                 // Any missing file among all stored paths blocks the step, not only the chosen
                 // one. The stale paths are then purged, so a later Next can pass this check.
                 if (CheckSelectedFilePathExists())
@@ -549,7 +549,7 @@ namespace SeltaRio.Services.Collectors
 
                 // The SYMAPI database check runs before the version check. Each failure shows its
                 // own message and keeps the user on this step.
-                if (!tm.IsSymapiDbSupported(filePath))
+                if (!targetManager.IsSymapiDbSupported(filePath))
                 {
                     AppRunner.DisplayErrorMessage(Strings.GetString(Strings.StringIndex.MessageInvalidInvArtifactsNotFound),
                         Strings.GetString(Strings.StringIndex.MessageIncompatibleVMAXEmcGrabInstallation));

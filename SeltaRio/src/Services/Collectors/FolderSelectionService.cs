@@ -492,11 +492,11 @@ namespace SeltaRio.Services.Collectors
 			}
 			else if (_viewModel.FileTypeOne != null)
 			{
-				Files files = folder.FilesInFolderDirectory.Where((Files w) => w.FilePath.EndsWith(_viewModel.FileTypeOne, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
-				Files files2 = folder.FilesInFolderDirectory.Where((Files w) => w.FilePath.EndsWith(_viewModel.FileTypeTwo, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+				Files firstOfTypeOne = folder.FilesInFolderDirectory.Where((Files w) => w.FilePath.EndsWith(_viewModel.FileTypeOne, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+				Files firstOfTypeTwo = folder.FilesInFolderDirectory.Where((Files w) => w.FilePath.EndsWith(_viewModel.FileTypeTwo, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
 				// A folder holding both file types is accepted only for Hitachi. For other types
 				// it is rejected and not added.
-				if (files != null && files2 != null)
+				if (firstOfTypeOne != null && firstOfTypeTwo != null)
 				{
 					if (AppRunner.Settings.CurrentCollectionType == CollectionType.Hitachi)
 					{
@@ -511,7 +511,7 @@ namespace SeltaRio.Services.Collectors
 				{
 					// With a single type present, the flag records which one it is. Later steps
 					// use it to pick the file set and the label.
-					folder.IsFileTypeOneChecked = files != null;
+					folder.IsFileTypeOneChecked = firstOfTypeOne != null;
 					UpdateSelectedFolder(folder);
 				}
 			}

@@ -188,9 +188,9 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
                 // The folder list in settings is cleared before a configuration is imported, even
                 // if the file dialog is then cancelled.
                 AppRunner.Settings?.FolderList?.Clear();
-                string exec = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+                string appFolder = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
 
-                string selectedFile = UtilityHelper.OpenFileDialog(false, new List<string> { "json" }, exec).FirstOrDefault();
+                string selectedFile = UtilityHelper.OpenFileDialog(false, new List<string> { "json" }, appFolder).FirstOrDefault();
 
                 if (selectedFile == null)
                 {
@@ -448,10 +448,10 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
 
         private async Task SaveConfiguration()
         {
-            string exec = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+            string appFolder = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             // The default name is devices.json beside the executable. A suffix is added when a
             // file of that name already exists.
-            FileInfo fileInfo = SaveAsPrompt("JSON Files (*.json)|*.json", exec, "devices", ".json");
+            FileInfo fileInfo = SaveAsPrompt("JSON Files (*.json)|*.json", appFolder, "devices", ".json");
 
             if (fileInfo == null)
             {
@@ -693,14 +693,14 @@ namespace SeltaRio.Services.Windows.Collectors.RapidDiscovery
 
         private FileInfo GetSaveLocation()
         {
-            string exec = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
+            string appFolder = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             // The default file name includes the local date with no leading zeros, such as
             // GartaTro_3_7_2024.
             string shortDate = DateTime.Now.ToString("M_d_yyyy");
 
             string defaultFileName = "GartaTro_" + shortDate;
 
-            FileInfo fileInfo = SaveAsPrompt("Excel Files (*.xlsx)|*.xlsx", exec, defaultFileName, ".xlsx");
+            FileInfo fileInfo = SaveAsPrompt("Excel Files (*.xlsx)|*.xlsx", appFolder, defaultFileName, ".xlsx");
             return fileInfo;
         }
 

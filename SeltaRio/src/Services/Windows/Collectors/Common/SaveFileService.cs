@@ -55,9 +55,9 @@ namespace SeltaRio.Services.Windows.Collectors.Common
             vm.SaveToTextBox = new TextBoxObject();
             // The save folder defaults to the entry assembly's directory. When there is no entry
             // assembly, as under some test hosts, the executing assembly's directory is used.
-            var save = Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location ?? Assembly.GetExecutingAssembly().Location);
+            var defaultFolder = Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location ?? Assembly.GetExecutingAssembly().Location);
 
-            vm.SaveToTextBox.Content = save;
+            vm.SaveToTextBox.Content = defaultFolder;
 
             vm.Browse = new ButtonObject();
             vm.Browse.Text = "Browse";

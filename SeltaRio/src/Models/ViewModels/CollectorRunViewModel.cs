@@ -2,7 +2,7 @@
  * View model of the run screen of the older server flow (V1): CollectorRunService fills it,
  * CollectorRunController updates the target list and counts from the engine's progress reports,
  * and MainWindow binds to it and moves PrimaryCollectionProgress and TimeRemaining along the
- * run's duration (written from those callers).
+ * run's duration.
  */
 using SeltaRio.Models.Classes;
 using SeltaRio.Models.ViewModels.Entities;

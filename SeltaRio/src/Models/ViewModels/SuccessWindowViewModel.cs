@@ -1,6 +1,6 @@
 /*
  * View model of the success window that closes the older server flow (V1): SuccessWindowService
- * fills it once the run is over, and SuccessWindow binds to it (written from those two callers).
+ * fills it once the run is over, and SuccessWindow binds to it.
  */
 using SeltaRio.Models.Classes;
 using System;

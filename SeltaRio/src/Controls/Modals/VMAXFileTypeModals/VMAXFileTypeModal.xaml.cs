@@ -1,7 +1,6 @@
 /*
- * Window of VMAXFileTypeController: asks whether the VMAX export files are TTP or BTP (written for
- * its controller and view model; the original window is not in the tree). Moves when dragged with
- * the left mouse button.
+ * Window of VMAXFileTypeController: asks whether the VMAX export files are TTP or BTP. Moves when
+ * dragged with the left mouse button.
  */
 using System.Windows;
 using System.Windows.Input;

@@ -1,7 +1,6 @@
 /*
  * One choice of the vCenter SSL certificate window (server flow V1,
- * EvtetoSslCertificateOptionSelectionService): its text and the option it stands for (written from
- * its callers).
+ * EvtetoSslCertificateOptionSelectionService): its text and the option it stands for.
  */
 using SeltaRio.Utility.Enums;
 

@@ -6,8 +6,7 @@ namespace SeltaRio.Models.ViewModels.Modals.ConnectToRemoteServerViewModels
 {
     /// <summary>
     /// The progress window of the connections to an imported server list (older server flow V1):
-    /// ConnectToServerListService fills it, and the engine's progress reaches Progress and Status
-    /// (written from those callers).
+    /// ConnectToServerListService fills it, and the engine's progress reaches Progress and Status.
     /// </summary>
     public class ConnectToServerListViewModel : NotifyPropertyBase, IConnectionViewModelModal
     {

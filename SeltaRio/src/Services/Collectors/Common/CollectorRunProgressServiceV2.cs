@@ -1,7 +1,6 @@
 /*
- * The service of CollectorRunProgressControllerV2 (written for it: nothing else in the tree defines
- * it). The V2 step shows the same run progress screen, so it is CollectorRunProgressService made
- * from the V2 step and the state manager.
+ * The service of CollectorRunProgressControllerV2. The V2 step shows the same run progress screen,
+ * so it is CollectorRunProgressService made from the V2 step and the state manager.
  */
 using SeltaRio.Controllers.Collectors.Common;
 using SeltaRio.Services.Collectors.Shared;

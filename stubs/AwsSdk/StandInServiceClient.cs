@@ -1,10 +1,11 @@
 // Stand-in for the AWSSDK service packages that are not served here (AutoScaling, ElasticLoadBalancing,
 // ElasticLoadBalancingV2, Glacier, ElasticFileSystem, RDS, CloudWatch, ECS, EKS). Each service file in this
 // folder holds, under the package's own namespaces, only the clients, requests, responses and model members
-// that the AWS collector (GartaTro.Cloud.Aws.Collector) calls. The calls are real: requests are signed with AWSSDK.Core's
-// SigV4SigningHandler and sent to the service endpoint, or to AWS_ENDPOINT_URL when it is set (moto's server
-// in the tests); answers are read into the model classes (Query protocol: XML; JSON and REST-JSON protocols:
-// JSON), and error answers become AmazonServiceException with the service's error code and HTTP status.
+// that the AWS collector (GartaTro.Cloud.Aws.Collector) calls. The calls are real: requests are signed with
+// AWSSDK.Core's SigV4SigningHandler and sent to the service endpoint, or to AWS_ENDPOINT_URL when it is set
+// (moto's server in the tests); answers are read into the model classes (Query protocol: XML; JSON and
+// REST-JSON protocols: JSON), and error answers become AmazonServiceException with the service's error code
+// and HTTP status.
 using System;
 using System.Collections;
 using System.Collections.Generic;

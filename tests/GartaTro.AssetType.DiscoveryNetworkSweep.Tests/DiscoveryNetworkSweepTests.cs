@@ -18,8 +18,9 @@ namespace GartaTro.AssetType.DiscoveryNetworkSweep.Tests
     public class DiscoveryNetworkSweepTests
     {
         /// <summary>
-        /// The session finds the sweep by its config class, as GartaTro.RapidDiscovery.Orchestrator connects it; the inventory
-        /// gather sweeps 127.0.0.1-2, where only 127.0.0.1 has a protocol port open (openssh-server).
+        /// The session finds the sweep by its config class, as GartaTro.RapidDiscovery.Orchestrator connects
+        /// it; the inventory gather sweeps 127.0.0.1-2, where only 127.0.0.1 has a protocol port open
+        /// (openssh-server).
         /// </summary>
         [Fact]
         public async Task InventoryGather_WritesTheAnsweringHostsWithAnOpenProtocolPort()

@@ -26,10 +26,10 @@ using Xunit;
 namespace GartaTro.AssetType.vSphere.Tests
 {
     /// <summary>
-    /// Each job goes the way GartaTro.RapidDiscovery.Orchestrator drives it: the session finds the VSPHERE asset type by its
-    /// assembly, makes the connection from a VSphereConfig and queries VCenterInformation, here from
-    /// the vCenter stand-in (its default inventory: DC0, cluster DC0_C0 with three hosts, the
-    /// standalone host DC0_H0, datastore LocalDS_0 and four virtual machines).
+    /// Each job goes the way GartaTro.RapidDiscovery.Orchestrator drives it: the session finds the
+    /// VSPHERE asset type by its assembly, makes the connection from a VSphereConfig and queries
+    /// VCenterInformation, here from the vCenter stand-in (its default inventory: DC0, cluster DC0_C0
+    /// with three hosts, the standalone host DC0_H0, datastore LocalDS_0 and four virtual machines).
     /// </summary>
     public class VSphereAdaptorTests : IClassFixture<VcsimFixture>
     {

@@ -1,5 +1,6 @@
 /*
- * Thrown by DiscoveryActiveDirectoryDataProvider when the directory path cannot be resolved or bound, or a search fails.
+ * Thrown by DiscoveryActiveDirectoryDataProvider when the directory path cannot be resolved or
+ * bound, or a search fails.
  */
 using System;
 

@@ -1,6 +1,6 @@
 /*
  * A collection failure that carries its resource type in Data, which ToString appends as JSON;
- * CollectorBase.HandleException makes it. It matches the class of the same name in the Cohesity
+ * CollectorBase.HandleException makes it. It follows the class of the same name in the Cohesity
  * and Nutanix collector libraries.
  */
 using GartaTro.Collector.Rubrik.Utilities;

@@ -1,6 +1,6 @@
 /*
  * The cluster cannot be reached or a request failed; RubrikConnector.SafeExecutor throws it. It
- * matches the class of the same name in the Cohesity collector library.
+ * follows the class of the same name in the Cohesity collector library.
  */
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -39,7 +39,8 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Common
         Unreachable = InvalidHost,
         IpAddressConflict = DnsLookupFailed,
 
-        // Tested by SeltaRio's scan list (a device in Error leaves the list); nothing in the orchestrator sets it.
+        // Tested by SeltaRio's scan list (a device in Error leaves the list); nothing in the
+        // orchestrator sets it.
         Error = 131072,
 
         /// <summary>

@@ -1,5 +1,6 @@
 /*
- * The orchestrator throws it when Active Directory rejects the credentials; SeltaRio throws it when the user cancels the sign-in.
+ * The orchestrator throws it when Active Directory rejects the credentials; SeltaRio throws it when
+ * the user cancels the sign-in.
  */
 using System;
 

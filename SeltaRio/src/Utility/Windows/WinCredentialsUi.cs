@@ -1,6 +1,6 @@
 /*
  * The Windows credential prompt (credui.dll) that asks for the account to read a folder with;
- * FileSystemSelectViewModel and FileSystemSelectService use it. It returns the domain, user name
+ * FileSystemSelectViewModel uses it. It returns the domain, user name
  * and password the user gave, or null when the prompt was dismissed. Windows only.
  */
 using System;

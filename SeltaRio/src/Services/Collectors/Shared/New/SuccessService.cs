@@ -2,7 +2,7 @@
  * The newer success step: the closing page built from the flow's SuccessOptions (header, paragraph,
  * its own action button, warnings) and the Excel file the flow stored in state, with Run another
  * collection and Quit. Common/New/SuccessController (used by the file-system scan and VMAX flows)
- * and its view model use it.
+ * uses it, and it fills SuccessViewModel.
  */
 using System.Diagnostics;
 using SeltaRio.Controllers.Windows.Interfaces;

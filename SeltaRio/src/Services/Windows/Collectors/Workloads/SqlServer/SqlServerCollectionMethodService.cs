@@ -1,6 +1,6 @@
 /*
- * The SQL Server collection method step; SqlServerCollectionMethodController, the view model and
- * the server flow's output step use it. "Configuration only" goes on to this flow's connection step
+ * The SQL Server collection method step; SqlServerCollectionMethodController uses it, and it fills
+ * SqlServerCollectionMethodViewModel. "Configuration only" goes on to this flow's connection step
  * (the SQL_SERVER asset type). "Performance and configuration" is collected by the server flow (V2),
  * which finds the SQL Server instances of the servers it discovers: the choice is handed on through
  * WorkloadsDataContext's "IsWorkloadsCollection", which that flow's output step reads.

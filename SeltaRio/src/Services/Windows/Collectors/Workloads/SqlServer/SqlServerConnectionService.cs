@@ -1,7 +1,8 @@
 /*
- * The SQL Server connection step; SqlServerConnectionController and the view model use it. Next
- * tests the connection (SQL Server or Windows authentication), then opens the SQL_SERVER asset type
- * through the collection session and stores it for the shared steps with the "config" gather type.
+ * The SQL Server connection step; SqlServerConnectionController uses it, and it fills
+ * SqlServerConnectionViewModel. Next tests the connection (SQL Server or Windows authentication),
+ * then opens the SQL_SERVER asset type through the collection session and stores it for the shared
+ * steps with the "config" gather type.
  */
 using System;
 using System.Net;

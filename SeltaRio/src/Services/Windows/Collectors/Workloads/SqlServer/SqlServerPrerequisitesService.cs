@@ -1,6 +1,6 @@
 /*
  * The page that lists what a SQL Server collection needs (platforms, connectivity, permissions);
- * SqlServerPrerequisitesController and the view model use it.
+ * SqlServerPrerequisitesController uses it, and it fills PrerequisitesViewModel.
  */
 using DotNetPLog;
 using SeltaRio.Controllers.Windows.Collectors.Workloads.SqlServer;

@@ -1,6 +1,6 @@
 /*
  * Base of the loggers (Aggregate/Custom/Debug/FileLogger): drops messages below the minimum level,
- * adds a timestamp and hands the line to the subclass's LogInternal. It matches the class of the
+ * adds a timestamp and hands the line to the subclass's LogInternal. It follows the class of the
  * same name in the Cohesity and Nutanix collector libraries.
  */
 using System;

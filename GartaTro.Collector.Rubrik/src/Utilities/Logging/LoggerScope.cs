@@ -1,6 +1,6 @@
 /*
  * Logs BEGIN when created and END with the elapsed time and the completed item count when
- * disposed; CollectorBase, the collectors and the Rubrik adaptor use it. It matches the class of
+ * disposed; CollectorBase, the collectors and the Rubrik adaptor use it. It follows the class of
  * the same name in the Cohesity and Nutanix collector libraries.
  */
 using System;

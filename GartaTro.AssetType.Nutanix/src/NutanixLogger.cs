@@ -39,7 +39,7 @@ namespace GartaTro.AssetType.Nutanix
         /// </summary>
         public void Dispose()
         {
-            ((IDisposable)_trace).Dispose();
+            _trace.Dispose();
         }
 
         /// <summary>

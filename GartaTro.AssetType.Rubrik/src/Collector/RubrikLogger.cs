@@ -29,7 +29,7 @@ namespace GartaTro.AssetType.Rubrik.Collector
         /// </summary>
         public void Dispose()
         {
-            ((IDisposable)_trace).Dispose();
+            _trace.Dispose();
         }
 
         /// <summary>

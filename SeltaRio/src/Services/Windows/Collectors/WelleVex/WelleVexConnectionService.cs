@@ -91,8 +91,7 @@ namespace SeltaRio.Services.Windows.Collectors.WelleVex
 
                     // The modal's reporter is passed straight through as the progress sink, so no
                     // forwarding is needed.
-                    var connectedAdaptor = await AppRunner.CollectorSession.MakeAssetConnection(CollectionType.WelleVex.ToString(), JObject.FromObject(config), proc, cts.Token);
-                    assetAdapter = connectedAdaptor;
+                    assetAdapter = await AppRunner.CollectorSession.MakeAssetConnection(CollectionType.WelleVex.ToString(), JObject.FromObject(config), proc, cts.Token);
 
 
                 }, (e) => _progressModalConnectionController.ReportError("Error", e.Message, e), () =>

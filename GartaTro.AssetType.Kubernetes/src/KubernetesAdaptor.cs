@@ -201,7 +201,8 @@ namespace GartaTro.AssetType.Kubernetes
             //This string will be used to keep track of cluster - user maps without a valid user
             string messageToLog = string.Empty;
             // This takes only the clusters with this server from every file that mentions it.
-            // The Name and CaCertificate of the target come from the first of these clusters.
+            // The Name, CaCertificate and insecure-skip-tls-verify choice of the target come from
+            // the first of these clusters.
             var clusterConfigs = _targetKubeConfigs.Values
             .Where(kc => kc.Clusters.Any(c => c.Cluster?.Server == clusterServer))                  // YAML files that contain a Cluster with ClusterServer
             .SelectMany(c => c.Clusters)                                                            // All Clusters inside that file
@@ -292,6 +293,7 @@ namespace GartaTro.AssetType.Kubernetes
                Name = clusterConfigs.FirstOrDefault()?.Name,
                ServerAddress = clusterServer,
                CaCertificate = clusterConfigs.FirstOrDefault()?.Cluster?.CertificateAuthorityData,
+               IgnoreServerCertificateErrors = _config.IgnoreServerCertificateErrors || clusterConfigs.FirstOrDefault()?.Cluster?.InsecureSkipTlsVerify == true,
                Users = allUsers.Any() ? allUsers : null,
                ErrorMessage = messageToLog,
             });            

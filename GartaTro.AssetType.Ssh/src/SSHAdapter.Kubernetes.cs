@@ -247,7 +247,9 @@ namespace GartaTro.AssetType.Ssh
                 }
                 Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting node volume attachment information for host {this._config.Host}...");
                 // The list is replaced only when the response parsed and held an items array.
-                // Empty output or a missing array leaves the earlier list unchanged.
+                // Empty output or a missing array leaves the earlier list unchanged. The stored
+                // attachments stay ahead of the new ones.
+                sets.InsertRange(0, this._info.KubernetesInformation.NodeVolumeAttachments);
                 this._info.KubernetesInformation.NodeVolumeAttachments = sets;
             }
         }
@@ -365,8 +367,8 @@ namespace GartaTro.AssetType.Ssh
                 }
             }
             Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting PersistentVolumeClaims information for host {this._config.Host}...");
-            // The claim list is always replaced, including with an empty list when kubectl
-            // returned nothing.
+            // The claim list is always replaced, with its earlier claims followed by this run's.
+            items.InsertRange(0, this._info.KubernetesInformation.PersistentVolumeClaims);
             this._info.KubernetesInformation.PersistentVolumeClaims = items;
         }
     }

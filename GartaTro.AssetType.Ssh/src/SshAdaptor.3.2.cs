@@ -473,12 +473,11 @@ namespace GartaTro.AssetType.Ssh
                             {
                                 foreach (var item in storageCapacityRoot.Items)
                                 {
-                                    string uidForCapacity = item?.Metadata?.Uid ?? string.Empty;
-
-                                    // A capacity object's own UID is matched against the driver's
-                                    // UID. When several objects match, the last one overwrites the
-                                    // earlier values.
-                                    if (uidForCapacity.Equals(sourceCsiDriver?.Metadata?.Uid, StringComparison.OrdinalIgnoreCase))
+                                    // A capacity object belongs to the driver when the storage
+                                    // class it names has the driver as its provisioner. When
+                                    // several objects match, the last one overwrites the earlier
+                                    // values.
+                                    if (_info.KubernetesInformation.StorageClasses.Any(x => x.StorageClassName == item?.Spec?.StorageClassName && x.Provisioner == sourceCsiDriver?.Metadata?.Name))
                                     {
                                         csiDriver.CapacityBytes = (item?.Spec?.Capacity).GetSizeValueFromString();
                                         csiDriver.MaxVolumeSizeBytes = (item?.Spec?.MaximumVolumeSize).GetSizeValueFromString();
@@ -493,8 +492,9 @@ namespace GartaTro.AssetType.Ssh
                     }
 
                     Trace.Log(LogLevel.Information, $"SshAdapter.Kubernetes - END Collecting CSI Driver information for host {_config.Host}...");
-                    // Replaces the whole stored list with the drivers built in this call. This
-                    // happens only when the driver JSON had an items list.
+                    // Replaces the stored list with its earlier drivers followed by those built in
+                    // this call. This happens only when the driver JSON had an items list.
+                    csiDrivers.InsertRange(0, _info.KubernetesInformation.CsiDrivers);
                     _info.KubernetesInformation.CsiDrivers = csiDrivers;
                 }
             } catch (Exception ex)

@@ -145,8 +145,9 @@ namespace GartaTro.AssetType.Ssh
 
             Trace.Log(LogLevel.Trace, $"SshAdapter.Kubernetes - END Collecting VolumeSnapshotContents information for host {_config.Host}...");
 
-            // Replaces the stored list, so the check at the top of the loop saw only earlier
-            // contents.
+            // Replaces the stored list with the earlier contents followed by this run's, so the
+            // check at the top of the loop saw only earlier contents.
+            volumeSnapshotContents.InsertRange(0, _info.KubernetesInformation.VolumeSnapshotContents);
             _info.KubernetesInformation.VolumeSnapshotContents = volumeSnapshotContents;
         }
         
@@ -200,7 +201,8 @@ namespace GartaTro.AssetType.Ssh
 
             Trace.Log(LogLevel.Trace, $"SshAdapter.Kubernetes - END Collecting VolumeSnapshots information for host {_config.Host}...");
 
-            // Replaces the stored list with the snapshots built in this run.
+            // Replaces the stored list with the earlier snapshots followed by this run's.
+            volumeSnapshots.InsertRange(0, _info.KubernetesInformation.VolumeSnapshots);
             _info.KubernetesInformation.VolumeSnapshots = volumeSnapshots;
         }
 
@@ -259,7 +261,8 @@ namespace GartaTro.AssetType.Ssh
 
             Trace.Log(LogLevel.Trace, $"SshAdapter.Kubernetes - END Collecting ReplicaSets information for host {_config.Host}...");
 
-            // Replaces the stored list with the replica sets built in this run.
+            // Replaces the stored list with the earlier replica sets followed by this run's.
+            replicaSets.InsertRange(0, _info.KubernetesInformation.ReplicaSets);
             _info.KubernetesInformation.ReplicaSets = replicaSets;
         }
 
@@ -325,7 +328,8 @@ namespace GartaTro.AssetType.Ssh
 
             Trace.Log(LogLevel.Trace, $"SshAdapter.Kubernetes - END Collecting StatefulSets information for host {_config.Host}...");
 
-            // Replaces the stored list with the stateful sets built in this run.
+            // Replaces the stored list with the earlier stateful sets followed by this run's.
+            statefulSets.InsertRange(0, _info.KubernetesInformation.StatefulSets);
             _info.KubernetesInformation.StatefulSets = statefulSets;
         }
     }

@@ -380,8 +380,10 @@ namespace GartaTro.AssetType.Ssh
 
                     finalPodsContainerList.Add(newPod);
                 }
-                // The stored pod and volume lists are replaced with only the items built in this
-                // run. Pods skipped as already scanned are not carried over into them.
+                // The stored pod and volume lists are replaced with their earlier items followed
+                // by those built in this run.
+                finalPodsContainerList.InsertRange(0, _info.KubernetesInformation.PodsAndContainers);
+                volumesList.InsertRange(0, _info.KubernetesInformation.Volumes ?? Enumerable.Empty<KubernetesVolume>());
                 _info.KubernetesInformation.PodsAndContainers = finalPodsContainerList;
                 _info.KubernetesInformation.Volumes = volumesList;
                 Trace.Log(LogLevel.Important, "SshAdapter.Kubernetes - END Collecting Pods, Containers and Volumes information for host " + this._config.Host + "...");
@@ -478,7 +480,8 @@ namespace GartaTro.AssetType.Ssh
 
                     finalNodeList.Add(newNode);
                 }
-                // The stored node list is replaced with only the nodes built in this run.
+                // The stored node list is replaced with its earlier nodes followed by this run's.
+                finalNodeList.InsertRange(0, _info.KubernetesInformation.Nodes);
                 _info.KubernetesInformation.Nodes = finalNodeList;
                 Trace.Log(LogLevel.Important, "SshAdapter.Kubernetes - END Collecting Node information for host " + this._config.Host + "...");
             }

@@ -127,8 +127,9 @@ namespace GartaTro.AssetType.Ssh
 
                         Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting GlusterFs PV information for host {_config.Host}...");
 
-                        // The stored list is replaced as a whole by the records built in this
-                        // pass.
+                        // The stored list is replaced by its earlier records followed by those
+                        // built in this pass.
+                        persistentVolumes.InsertRange(0, _info.KubernetesInformation.GlusterFsVolumePersistentVolumes);
                         _info.KubernetesInformation.GlusterFsVolumePersistentVolumes = persistentVolumes;
                     }
                 }
@@ -213,7 +214,9 @@ namespace GartaTro.AssetType.Ssh
 
                         Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting Flocker PV information for host {_config.Host}...");
 
-                        // The stored Flocker list is replaced as a whole by this pass's records.
+                        // The stored Flocker list is replaced by its earlier records followed by
+                        // this pass's.
+                        persistentVolumes.InsertRange(0, _info.KubernetesInformation.FlockerPersistentVolumes);
                         _info.KubernetesInformation.FlockerPersistentVolumes = persistentVolumes;
                     }
                 }
@@ -296,8 +299,9 @@ namespace GartaTro.AssetType.Ssh
                         }
                         Trace.Log(LogLevel.Verbose, $"SshAdapter.Kubernetes - END Collecting FlexVolume PV information for host {_config.Host}...");
 
-                        // The stored FlexVolume list is replaced as a whole by this pass's
-                        // records.
+                        // The stored FlexVolume list is replaced by its earlier records followed
+                        // by this pass's.
+                        persistentVolumes.InsertRange(0, _info.KubernetesInformation.FlexVolumePersistentVolumes);
                         _info.KubernetesInformation.FlexVolumePersistentVolumes = persistentVolumes;
                     }
                 }

@@ -101,6 +101,7 @@ namespace GartaTro.AssetType.Ssh
 
                             // The list is stored only after the loop finishes. An exception
                             // partway through leaves the stored list as it was before this call.
+                            flexPvList.InsertRange(0, this._info.KubernetesInformation.FlexVolumePersistentVolumes);
                             this._info.KubernetesInformation.FlexVolumePersistentVolumes = flexPvList;
                         }
                     }
@@ -197,6 +198,7 @@ namespace GartaTro.AssetType.Ssh
 
                             // This is stored only after the loop completes, so an exception
                             // partway through leaves the earlier list in place.
+                            fibreChannelPvList.InsertRange(0, this._info.KubernetesInformation.FibreChannelPersistentVolumes);
                             this._info.KubernetesInformation.FibreChannelPersistentVolumes = fibreChannelPvList;
                         }
                     }
@@ -282,11 +284,11 @@ namespace GartaTro.AssetType.Ssh
                                 cinderPvList.Add(newCinderPv);
                             }
                         }
-                        // This step sits outside the null check on the parsed root. When
-                        // deserialization yields null, the stored Cinder list is set to an empty
-                        // list instead of being left alone.
+                        // This step sits outside the null check on the parsed root, and keeps
+                        // the stored Cinder records ahead of this pass's.
                         this.Trace.Log(LogLevel.Debug, $"SshAdapter.Kubernetes - END Collecting Cinder PV information for host {this._config.Host}...");
 
+                        cinderPvList.InsertRange(0, this._info.KubernetesInformation.CinderPersistentVolumes);
                         this._info.KubernetesInformation.CinderPersistentVolumes = cinderPvList;
                     }
                     catch (Exception e)

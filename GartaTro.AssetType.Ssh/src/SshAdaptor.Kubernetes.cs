@@ -101,6 +101,7 @@ namespace GartaTro.AssetType.Ssh
 
                     // The stored list is assigned only after the whole loop finishes. A parse
                     // error part way through leaves the previous list in place.
+                    items.InsertRange(0, this._info.KubernetesInformation.AzureFilePersistentVolumes);
                     this._info.KubernetesInformation.AzureFilePersistentVolumes = items;
                 }
             }
@@ -188,6 +189,7 @@ namespace GartaTro.AssetType.Ssh
                         $"SshAdapter.Kubernetes - END Collecting Azure Disk PV information for host {this._config.Host}...");
 
                     // This assignment is reached only if the loop finishes without an exception.
+                    items.InsertRange(0, this._info.KubernetesInformation.AzureDiskPersistentVolumes);
                     this._info.KubernetesInformation.AzureDiskPersistentVolumes = items;
                 }
             }

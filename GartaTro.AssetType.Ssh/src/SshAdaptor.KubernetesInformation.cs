@@ -6,7 +6,7 @@
  * order, giving each one its own named progress slot from a StepProgressHandler. The cluster IP is
  * looked up once and passed to every step, and the pods result is handed on to the persistent
  * volume claims step. CSI drivers are collected last; their specs are joined to storage capacity
- * records by uid, and a parse failure there is logged rather than rethrown.
+ * records through the storage classes, and a parse failure there is logged rather than rethrown.
  */
 using GartaTro.Collector.Common.Enum;
 using GartaTro.Collector.Common.Interfaces;
@@ -113,7 +113,8 @@ namespace GartaTro.AssetType.Ssh
         /// <summary>
         /// Builds DomainModels.KubernetesCsiDriver records from the CSIDrivers listing. For drivers
         /// that advertise storage capacity, it enriches each record with capacity, maximum volume
-        /// size and storage class name from the CSIStorageCapacities listing, matched by uid.
+        /// size and storage class name from the CSIStorageCapacities listing, matched through the
+        /// storage classes collected earlier.
         /// </summary>
         private async Task RunKubernetesCsiDriversCommands(string clusterIp, IProgress<IProgressDetails> progress, CancellationToken cancellationToken)
         {
@@ -181,11 +182,11 @@ namespace GartaTro.AssetType.Ssh
                             {
                                 foreach (var eachItem in status.Items)
                                 {
-                                    // A capacity item with no uid is compared as an empty string,
-                                    // so it matches no driver that has a uid. Every match
-                                    // overwrites the fields, so when several capacity items share
-                                    // the uid, the last one in the listing wins.
-                                    if ((eachItem?.Metadata?.Uid??string.Empty).Equals(item.Metadata?.Uid, StringComparison.OrdinalIgnoreCase))
+                                    // A capacity item belongs to the driver when the storage
+                                    // class it names has the driver as its provisioner. Every
+                                    // match overwrites the fields, so when several capacity items
+                                    // match, the last one in the listing wins.
+                                    if (_info.KubernetesInformation.StorageClasses.Any(storageClass => storageClass.StorageClassName == eachItem?.Spec?.StorageClassName && storageClass.Provisioner == item.Metadata?.Name))
                                     {
                                         // Both size fields are converted by the same helper with
                                         // the same unit arguments. A string such as a Kubernetes

@@ -1165,7 +1165,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator
                 ServerAddress = device.IpAddress,
                 Username = credential.UserName,
                 Password = await credential.GetPassword(),
-                IgnoreServerCertificateErrors = true
+                IgnoreServerCertificateErrors = device.SslCertificateStatus == SslCertificateStatusInvalid
             };
             
             try

@@ -227,6 +227,24 @@ namespace RestStandIn
             Console.WriteLine("RestStandIn: " + request.Method + " " + request.Path + request.QueryString + " -> " + outcome);
 
         // A server certificate for 127.0.0.1, localhost and the given host names, signed by the test CA.
+        /// <summary>
+        /// Makes a CA (ca.crt, ca.key) in <paramref name="folder"/> that this machine does not trust, for --ca:
+        /// a server certificate minted from it fails the system's certificate checks.
+        /// </summary>
+        public static string UntrustedCa(string folder)
+        {
+            var caDir = Directory.CreateDirectory(folder).FullName;
+            using var key = RSA.Create(2048);
+            var request = new CertificateRequest("CN=Untrusted test CA", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign, true));
+            request.CertificateExtensions.Add(new X509SubjectKeyIdentifierExtension(request.PublicKey, false));
+            using var ca = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+            File.WriteAllText(Path.Combine(caDir, "ca.crt"), ca.ExportCertificatePem());
+            File.WriteAllText(Path.Combine(caDir, "ca.key"), key.ExportPkcs8PrivateKeyPem());
+            return caDir;
+        }
+
         private static X509Certificate2 MintCertificate(string caDir, List<string> hosts)
         {
             if (string.IsNullOrEmpty(caDir)) throw new ArgumentException("--https needs --ca DIR or GARTATRO_TEST_CA_DIR (see .ci/env.sh)");

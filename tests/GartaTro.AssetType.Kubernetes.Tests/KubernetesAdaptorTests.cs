@@ -6,6 +6,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using DocumentFormat.OpenXml.Packaging;
@@ -154,6 +155,26 @@ namespace GartaTro.AssetType.Kubernetes.Tests
 
             Assert.Equal(("Success", "reader"), (inventory.Status, inventory.Username));
             Assert.Equal("node-1", inventory.Nodes.Single().NodeName);
+        }
+
+        [Theory]
+        [InlineData(true, "", "Success")]
+        [InlineData(false, "", null)]
+        [InlineData(false, "insecure-skip-tls-verify: true", "Success")]
+        public async Task Gather_KubeconfigWithoutCa_ChecksTheServerAgainstTheSystemTrustUnlessItSkipsTheCheck(bool systemTrusted, string choice, string status)
+        {
+            // Without certificate-authority-data the server must be trusted by the machine, as it is for kubectl,
+            // unless the kubeconfig's cluster entry itself says to skip the check.
+            await using var other = systemTrusted ? null : await StandIn.StartAsync("--fixtures", Path.Combine(AppContext.BaseDirectory, "Fixtures"),
+                "--https", "--ca", StandIn.UntrustedCa(Path.Combine(_work, "untrusted-ca")));
+            var server = systemTrusted ? Server : "https://127.0.0.1:" + other.Port;
+            var config = Regex.Replace(Kubeconfig((server, "reader", "token: secret")), "certificate-authority-data: .*", choice);
+
+            var inventories = (await GatherToFiles(new[] { config }, server)).Select(f => JObject.Parse(File.ReadAllText(f))["Status"].ToString());
+
+            Assert.Equal(status == null ? new string[0] : new[] { status }, inventories);
+            if (status == null)
+                Assert.Contains((server, ClusterStatus.GenericError), _updates);
         }
 
         [Fact]

@@ -97,5 +97,20 @@ namespace GartaTro.AssetType.Networker3.Tests
 
             Assert.StartsWith("Invalid Username or Password", error.Message);
         }
+
+        [Fact]
+        public async Task Connect_ToACertificateOfAnUntrustedCa_FailsUnlessTheConfigIgnoresCertificateErrors()
+        {
+            var dir = Directory.CreateTempSubdirectory("networker-").FullName;
+            await using var server = await StandIn.StartAsync("--fixtures", Fixtures, "--https", "--ca", StandIn.UntrustedCa(dir), "--user", "admin", "--password", "secret");
+            var config = Config(server);
+
+            await Assert.ThrowsAsync<Networker3ConnectorException>(() =>
+                new CollectorSession(new MetaConfiguration()).MakeAssetConnection("NETWORKER_3", config, null, CancellationToken.None));
+
+            config["IgnoreServerCertificateErrors"] = true;
+            Assert.NotNull(await new CollectorSession(new MetaConfiguration()).MakeAssetConnection("NETWORKER_3", config, null, CancellationToken.None));
+            Directory.Delete(dir, true);
+        }
     }
 }

@@ -126,6 +126,9 @@ namespace GartaTro.AssetType.Ssh.Tests
             var nfs = k8s.NfsPersistentVolumes.Single();
             Assert.Equal("10.0.0.50", nfs.Server);
             Assert.Equal("data-web-0", nfs.Pvc);
+            var driver = k8s.CsiDrivers.Single();
+            Assert.Equal("fast", driver.StorageClassName);
+            Assert.True(driver.CapacityBytes > driver.MaxVolumeSizeBytes && driver.MaxVolumeSizeBytes > 0);
         }
 
         [Fact]

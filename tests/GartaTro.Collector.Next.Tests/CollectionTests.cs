@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
@@ -85,6 +87,28 @@ namespace GartaTro.Collector.Next.Tests
             Assert.Equal("volumeshistory", (string)JObject.Parse(File.ReadAllText(Path.Combine(adaptorDir, "Collection", "volperf.json")))["Name"]);
             Assert.Equal("SaveToFilesystem", (string)JObject.Parse(File.ReadAllText(Path.Combine(output, "manifest.json")))["ConsumerTypeName"]);
             Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void Session_FindsPlugInsBesideTheProgram_NotInTheWorkingFolder()
+        {
+            var dir = TempDir();
+            var name = new AssemblyName("GartaTro.AssetType.InWorkingFolder");
+            var builder = new PersistedAssemblyBuilder(name, typeof(object).Assembly);
+            builder.DefineDynamicModule(name.Name);
+            builder.Save(Path.Combine(dir, name.Name + ".dll"));
+            var oldWorkingFolder = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                Assert.Contains("GENAI", new CollectorSession(new MetaConfiguration()).AssetTypes.Select(t => t.Id));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(oldWorkingFolder);
+                Directory.Delete(dir, true);
+            }
+            Assert.DoesNotContain(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == name.Name);
         }
 
         [Fact]
@@ -192,6 +216,18 @@ namespace GartaTro.Collector.Next.Tests
                 Assert.Equal(2, (int)warnings[1]["Count"]);
                 Assert.Contains(consumer.Manifest.Entries, e => e.Name == consumer.WarningsFileName);
             }
+        }
+
+        [Fact]
+        public async Task GatherWithNullOptions_RunsTheGatherTypeThatTakesNoOptions()
+        {
+            var session = new CollectorSession(new MetaConfiguration());
+            var adaptor = (AssetAdaptorBase)await session.MakeAssetConnectionAsync(new WarnTestConfig());
+            var consumer = await session.MakeManifestConsumer("SaveToFilesystem", JObject.FromObject(new { Path = TempDir() }), CancellationToken.None);
+
+            await adaptor.GatherAsync<WarnTestConfig>(null, consumer, null, CancellationToken.None);
+
+            Assert.Contains("data.txt", consumer.Manifest.Entries.Select(e => e.Name));
         }
 
         [Fact]

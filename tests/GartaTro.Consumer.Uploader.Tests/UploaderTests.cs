@@ -96,7 +96,7 @@ namespace GartaTro.Consumer.Uploader.Tests
         [Fact]
         public async Task UntrustedCertificateFailsAfterPausesUnlessErrorsAreIgnored()
         {
-            await using var server = await StandIn.StartAsync("--fixtures", Fixtures("1.0"), "--https", "--ca", UntrustedCa());
+            await using var server = await StandIn.StartAsync("--fixtures", Fixtures("1.0"), "--https", "--ca", StandIn.UntrustedCa(Path.Combine(_dir, "ca")));
             var options = new UploaderWebServiceOptions
             {
                 MAX_RETRIES_CONNECTING = 1,
@@ -139,20 +139,6 @@ namespace GartaTro.Consumer.Uploader.Tests
                 File.WriteAllText(Path.Combine(post, api + ".status"), "200");
             }
             return Path.GetDirectoryName(post);
-        }
-
-        private string UntrustedCa()
-        {
-            var caDir = Directory.CreateDirectory(Path.Combine(_dir, "ca")).FullName;
-            using var key = RSA.Create(2048);
-            var request = new CertificateRequest("CN=Untrusted test CA", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
-            request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign, true));
-            request.CertificateExtensions.Add(new X509SubjectKeyIdentifierExtension(request.PublicKey, false));
-            using var ca = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
-            File.WriteAllText(Path.Combine(caDir, "ca.crt"), ca.ExportCertificatePem());
-            File.WriteAllText(Path.Combine(caDir, "ca.key"), key.ExportPkcs8PrivateKeyPem());
-            return caDir;
         }
 
         private record Request(string Api, string Query, byte[] Body)

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using GartaTro.AssetType.DiscoveryActiveDirectory;
@@ -220,6 +222,45 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Tests
             var kept = _orchestrator.GetDevices().Single(d => d.IsVirtualMachine != true);
             Assert.Equal((vCenter.Address, "localhost"), (kept.IpAddress, kept.HostName));
             Assert.IsType<GartaTro.AssetType.vSphere.Config.VCenterInformation>(kept.InventoryDataCollections["vCenter"].Information);
+        }
+
+        [Fact]
+        public async Task VCenterScan_OfACertificateNotSignedByATrustedCa_GoesOnOnlyWhereTheProbeFoundItInvalid()
+        {
+            var dir = Directory.CreateTempSubdirectory().FullName;
+            using var vCenter = StandIn.StartVCenter(SelfSignedCertificate(dir, out var key), key);
+            var group = await CredentialGroup("vCenter", StandIn.VCenterUser, StandIn.VCenterPassword);
+            // Listed with no certificate status (as a Windows device, which is not probed): the certificate is checked.
+            var device = await Approve(new RapidDiscoveryDevice { IpAddress = vCenter.Address, OperatingSystemCategory = "Windows" });
+
+            var result = await _orchestrator.DoVCenterScan(new[] { device.Id }, new[] { group }, Update, null, CancellationToken.None);
+            Assert.Equal((0u, 1u), (result.SuccessResults, result.FailedResults));
+            Assert.Equal(RapidDiscoveryScanStatus.ConnectionError, _orchestrator.GetDevice(device.Id).Status.Status);
+
+            // Found again by an import, probed "Invalid" and approved, as after the insecure certificate warning: the scan goes on.
+            var file = Path.Combine(dir, "devices.json");
+            File.WriteAllText(file, new JArray(new JObject { ["IpAddress"] = vCenter.Address, ["OperatingSystemCategory"] = "Linux" }).ToString());
+            var imported = (await _orchestrator.ImportDevices(file, null, CancellationToken.None)).Single();
+            Assert.Equal("Invalid", imported.SslCertificateStatus);
+            device = await Approve(imported);
+
+            result = await _orchestrator.DoVCenterScan(new[] { device.Id }, new[] { group }, Update, null, CancellationToken.None);
+            Assert.Equal((1u, 4u), (result.SuccessResults, result.HostSuccessCount));
+            Directory.Delete(dir, true);
+        }
+
+        private static string SelfSignedCertificate(string dir, out string keyFile)
+        {
+            using var key = RSA.Create(2048);
+            var request = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var names = new SubjectAlternativeNameBuilder();
+            names.AddIpAddress(IPAddress.Loopback);
+            request.CertificateExtensions.Add(names.Build());
+            using var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+            keyFile = Path.Combine(dir, "server.key");
+            File.WriteAllText(keyFile, key.ExportPkcs8PrivateKeyPem());
+            File.WriteAllText(Path.Combine(dir, "server.crt"), certificate.ExportCertificatePem());
+            return Path.Combine(dir, "server.crt");
         }
 
         [Fact]

@@ -28,7 +28,8 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Tests
         /// <summary>host:port of the vCenter stand-in.</summary>
         public string Address { get; private set; }
 
-        public static StandIn StartVCenter()
+        /// <summary>Serves the test CA's certificate unless another certificate and key (PEM files) are given.</summary>
+        public static StandIn StartVCenter(string certificate = null, string key = null)
         {
             var directory = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(directory, "stubs", "vcsim", "main.go")))
@@ -47,7 +48,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Tests
             }
 
             var process = Process.Start(new ProcessStartInfo(binary,
-                $"-l 127.0.0.1:0 -username {VCenterUser} -password {VCenterPassword} -tlscert {Setting("GARTATRO_TEST_SERVER_CERT")} -tlskey {Setting("GARTATRO_TEST_SERVER_KEY")}")
+                $"-l 127.0.0.1:0 -username {VCenterUser} -password {VCenterPassword} -tlscert {certificate ?? Setting("GARTATRO_TEST_SERVER_CERT")} -tlskey {key ?? Setting("GARTATRO_TEST_SERVER_KEY")}")
             {
                 RedirectStandardOutput = true
             });

@@ -146,13 +146,14 @@ namespace Collector.Common.Http
         {
             // After creation, the requested protocol set is written into a non-public
             // HttpWebRequest property through reflection, so the choice applies to this request
-            // alone rather than to the process.
+            // alone rather than to the process (.NET Framework only; on .NET the property is gone
+            // and the system default protocols apply).
             var request = (HttpWebRequest)WebRequest.Create(uri);
 
             //Work around the limitation on .Net Framework < 4.6.2
             typeof(HttpWebRequest)
                 .GetProperty("SslProtocols", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(request, sslProtocols);
+                ?.SetValue(request, sslProtocols);
 
             request.Timeout = TimeOutInMilliseconds;
 
@@ -169,7 +170,7 @@ namespace Collector.Common.Http
                 request.ServerCertificateValidationCallback +=
                     (sender, certificate, chain, policyErrors) =>
                     {
-                        return policyErrors == SslPolicyErrors.None;
+                        return true;
                     };
             }
 

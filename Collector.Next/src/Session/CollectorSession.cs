@@ -181,15 +181,15 @@ namespace Collector.Next.Session
 
         private void LoadLocalAdapters(string filePattern)
         {
-            var cwd = Directory.GetCurrentDirectory();
+            var baseDir = Path.GetDirectoryName(AppContext.BaseDirectory);
             var dir = Assembly.GetEntryAssembly() != null
                 ? Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location ?? ".")
                 : Path.GetDirectoryName(Assembly.GetExecutingAssembly()?.Location ?? ".");
 
-            // The entry assembly's directory is searched first, then the working directory. A
-            // directory is searched only once when the two paths are the same string. A DLL
+            // The entry assembly's directory is searched first, then the program's base directory.
+            // A directory is searched only once when the two paths are the same string. A DLL
             // present in both places is loaded from each.
-            var locations = cwd != dir && !string.IsNullOrWhiteSpace(dir) ? new[] { dir, cwd } : new[] { cwd };
+            var locations = baseDir != dir && !string.IsNullOrWhiteSpace(dir) ? new[] { dir, baseDir } : new[] { baseDir };
             foreach (var location in locations)
             {
                 foreach (var file in Directory.GetFiles(location, filePattern, SearchOption.TopDirectoryOnly))
@@ -291,7 +291,7 @@ namespace Collector.Next.Session
 
         private IAssetType GetAssetTypeInternal(string name)
         {
-            // if not done, probe the current directory for assemblies named
+            // if not done, probe the program's directory for assemblies named
             // GartaTro.AssetType.*.dll.  Load those assemblies so scanning can pick up the implementors.
             return
                 GetAllEnabledAssetTypes()
@@ -304,7 +304,7 @@ namespace Collector.Next.Session
 
         private IAssetType GetAssetTypeInternal(Type configType)
         {
-            // if not done, probe the current directory for assemblies named
+            // if not done, probe the program's directory for assemblies named
             // GartaTro.AssetType.*.dll.  Load those assemblies so scanning can pick up the implementors.
             return
                 GetAllEnabledAssetTypes()
@@ -320,14 +320,14 @@ namespace Collector.Next.Session
 
         private IManifestConsumerType GetManifestConsumerTypeInternal(string name)
         {
-            // if not done, probe the current directory for assemblies named
+            // if not done, probe the program's directory for assemblies named
             // GartaTro.Consumer.*.dll.  Load those assemblies so scanning can pick up the implementors.
             return GetAllEnabledConsumerTypes().SingleOrDefault(r => r.Id.ToUpper() == name.ToUpper() || r.Name.ToUpper() == name.ToUpper());
         }
 
         private IManifestConsumerType GetManifestConsumerTypeInternal(Type configType)
         {
-            // if not done, probe the current directory for assemblies named
+            // if not done, probe the program's directory for assemblies named
             // GartaTro.Consumer.*.dll.  Load those assemblies so scanning can pick up the implementors.
             return GetAllEnabledConsumerTypes().SingleOrDefault(r => r.ContractSchema?.ConfigType == configType);
         }

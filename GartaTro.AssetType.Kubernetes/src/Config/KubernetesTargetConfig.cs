@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace GartaTro.AssetType.Kubernetes.Config
 {
     /// <summary>
-    /// One target cluster taken from a config file. Only this assembly can set CaCertificate and
-    /// ErrorMessage.
+    /// One target cluster taken from a config file. Only this assembly can set CaCertificate,
+    /// IgnoreServerCertificateErrors and ErrorMessage.
     /// </summary>
     public class KubernetesTargetConfig
     {
@@ -16,6 +16,8 @@ namespace GartaTro.AssetType.Kubernetes.Config
         public List<NamedAuthInfo> Users { get; set; }
 
         public string CaCertificate { get; internal set; }
+
+        public bool IgnoreServerCertificateErrors { get; internal set; }
 
         /// <summary>
         /// Setting this is internal only, so callers read the result but cannot set it.

@@ -163,12 +163,12 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                                 {
                                     foreach (var cap in json2.Items)
                                     {
-                                        // A capacity entry is linked to a driver when the entry's
-                                        // own metadata UID equals the driver's UID, ignoring case.
-                                        // A missing capacity UID becomes an empty string so the
-                                        // comparison cannot hit null. If several entries match,
-                                        // the later ones overwrite the values set by earlier ones.
-                                        if ((cap?.Metadata?.Uid ?? string.Empty).Equals(sourceCsiDriver?.Metadata?.Uid, StringComparison.OrdinalIgnoreCase))
+                                        // A capacity entry is linked to a driver through its
+                                        // storage class: the entry names the class, and a class
+                                        // collected earlier names the driver as its provisioner.
+                                        // If several entries match, the later ones overwrite the
+                                        // values set by earlier ones.
+                                        if (_inventory.StorageClasses.Any(s => s.StorageClassName == cap?.Spec?.StorageClassName && s.Provisioner == sourceCsiDriver?.Metadata?.Name))
                                         {
                                             newCsiDriver.CapacityBytes = KubernetesHelpers.GetSizeValueFromString(cap?.Spec?.Capacity);
                                             newCsiDriver.MaxVolumeSizeBytes = KubernetesHelpers.GetSizeValueFromString(cap?.Spec?.MaximumVolumeSize);

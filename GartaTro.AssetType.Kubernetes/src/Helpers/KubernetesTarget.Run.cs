@@ -37,7 +37,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     BaseUrl = _config.ServerAddress,
                     CaCertificate = _config.CaCertificate,
                     NamedAuthInfo = user,
-                    IgnoreServerCertificateErrors = _config.CaCertificate == null
+                    IgnoreServerCertificateErrors = _config.IgnoreServerCertificateErrors
                 };
                 try
                 {

@@ -30,6 +30,9 @@ namespace GartaTro.AssetType.Kubernetes.Models
 
         [YamlMember(Alias = "certificate-authority-data", ApplyNamingConventions = false)]
         public string CertificateAuthorityData { get; set; }
+
+        [YamlMember(Alias = "insecure-skip-tls-verify", ApplyNamingConventions = false)]
+        public bool InsecureSkipTlsVerify { get; set; }
     }
 
     public class NamedContext

@@ -6,7 +6,7 @@ namespace GartaTro.AssetType.Networker3.Config
         public string Port { get; set; }
         public string Username { get; set; }
         public string Password { get; set; }
-        public bool IgnoreServerCertificateErrors { get; set; } = true;
+        public bool IgnoreServerCertificateErrors { get; set; }
         public uint RequestTimeoutSeconds { get; set; } = 600;
         public uint DaysCount { get; set; } = 60;
         public int PageSize { get; set; } = 250;

@@ -250,7 +250,7 @@ namespace GartaTro.Collector.Next.AssetType
             // The options class must equal the runtime type exactly; a subclass of a declared
             // options class does not match.
             var matches = AssetType.ContractSchema.GatherTypes
-                .Where(r => r.OptionsClass == options.GetType())
+                .Where(r => r.OptionsClass == options?.GetType())
                 .ToArray();
             if (options == null && !matches.Any())
             {
@@ -281,8 +281,8 @@ namespace GartaTro.Collector.Next.AssetType
             CancellationToken cancellationToken)
             where TGatherOptions : class, new()
         {
-            // A null schema here means no gather types are defined and options were null, which
-            // selects the parameterless overload below.
+            // Null options select the parameterless overload below, whether the schema is null (no
+            // gather types are defined) or the gather type that takes no options.
             var schema = MatchOptionsType(options);
 
             Trace.Info($"Gathering {schema?.GatherType}...");
@@ -292,7 +292,7 @@ namespace GartaTro.Collector.Next.AssetType
 
             // Both reflection lookups target the most specific public overload on the runtime
             // type; when it is absent the request falls back to the JSON-based Gather path.
-            var method = (schema == null) ?
+            var method = (options == null) ?
                 GetType().GetMethod("GatherAsync", new[] { typeof(IManifestConsumer), typeof(IProgress<IProgressDetails>), typeof(CancellationToken) }) 
                 : 
                 GetType().GetMethod("GatherAsync", new[] { options.GetType(), typeof(IManifestConsumer), typeof(IProgress<IProgressDetails>), typeof(CancellationToken) });
@@ -301,7 +301,7 @@ namespace GartaTro.Collector.Next.AssetType
             {
                 if (method != null)
                 {
-                    if (schema == null)
+                    if (options == null)
                     {
                         await (dynamic) method.Invoke(this, new object[] {consumer, progress, cancellationToken});
                     }

@@ -155,16 +155,16 @@ namespace GartaTro.Collector.Next.Session
         }
         private void LoadLocalAdapters(string filePattern)
         {
-            // Add current directory and current assembly temp directories to search path
-            var curr = Directory.GetCurrentDirectory();
+            // Add the program's base directory (not the working directory) to the search path
+            var curr = Path.GetDirectoryName(AppContext.BaseDirectory)!;
 
             var currAssem = Assembly.GetEntryAssembly() != null 
                 ? Path.GetDirectoryName(Assembly.GetEntryAssembly()?.Location ?? ".")
                 : Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             
-            // The entry or executing assembly folder is searched first, then the working
-            // directory. When they are the same, only one entry is kept so files are not loaded
-            // twice.
+            // The entry or executing assembly folder is searched first, then the program's
+            // base directory. When they are the same, only one entry is kept so files are not
+            // loaded twice.
             var pathsToExplore = curr != currAssem
                 && !string.IsNullOrWhiteSpace(currAssem)
                 ? new[] { currAssem!, curr }

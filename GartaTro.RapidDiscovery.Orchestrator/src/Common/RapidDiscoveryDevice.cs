@@ -142,6 +142,7 @@ namespace GartaTro.RapidDiscovery.Orchestrator.Common
             // Null leaves the old value, but an empty string from the other device still replaces
             // it.
             CredentialId = other.CredentialId ?? CredentialId;
+            SslCertificateStatus = other.SslCertificateStatus ?? SslCertificateStatus;
             InventoryData = other.InventoryData ?? InventoryData;
         }
     }

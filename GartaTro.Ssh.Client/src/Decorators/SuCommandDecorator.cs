@@ -31,9 +31,9 @@ internal class SuCommandDecorator : ISshCommand
                 // Single quotes are closed, escaped and reopened, so ab'c becomes ab'\''c and the
                 // password stays one single-quoted echo argument.
                 var escapedPwd = pwd?.Replace("'", "'\\''");
-                // The inner command is placed inside double quotes as is, so it must not contain
-                // an unescaped double quote.
-                result= "echo '"+escapedPwd+"' | su --login "+_suUsername+" -c \""+_innerCommand.Command+"\"";                
+                // The inner command is single-quoted the same way, so the outer shell passes it to
+                // su as written.
+                result= "echo '"+escapedPwd+"' | su --login "+_suUsername+" -c '"+_innerCommand.Command?.Replace("'", "'\\''")+"'";                
             });
             return result;
         

@@ -238,7 +238,7 @@ namespace SeltaRio.Controls.CustomControls
             var iconLocation = this.ToolTipIcon.PointToScreen(new Point(0, 0));
             if (placement == PlacementMode.Left)
             {
-                if (toolTipLocation.X < iconLocation.X)
+                if (toolTipLocation.X > iconLocation.X)
                 {
                     this.ToolTip.Placement = PlacementMode.Right;
                 }
@@ -249,7 +249,7 @@ namespace SeltaRio.Controls.CustomControls
             }
             else if (placement == PlacementMode.Right)
             {
-                if (toolTipLocation.X > iconLocation.X)
+                if (toolTipLocation.X < iconLocation.X)
                 {
                     this.ToolTip.Placement = PlacementMode.Left;
                 }

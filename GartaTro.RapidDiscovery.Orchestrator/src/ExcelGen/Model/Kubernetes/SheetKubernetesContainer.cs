@@ -33,11 +33,10 @@ namespace GartaTro.RapidDiscovery.Orchestrator.ExcelGen.Model.Kubernetes
         public string ImagePullPolicy { get; set; }
 
         /// <summary>
-        /// The limit is stored as a whole number, so any fractional part is lost before the value
-        /// reaches the sheet.
+        /// In cores, with its fraction (half a core is 0.5), as the four-decimal format shows.
         /// </summary>
         [Column(Name = "CPU Limit", DataType = DataType.Number, CellStyle = DefaultStyleIndex.FourDecimal)]
-        public int CpuLimit { get; set; }
+        public double CpuLimit { get; set; }
 
         [Column(DataType = DataType.String, Name = "CPU Requests")]
         public string CpuRequests { get; set; }

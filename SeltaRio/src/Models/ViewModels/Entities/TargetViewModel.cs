@@ -54,7 +54,7 @@ namespace SeltaRio.Models.ViewModels.Entities
                         Protocol = TargetProtocol.PING;
                         break;
                     case TargetProtocolType.LINUX_SSH:
-                        Protocol = TargetProtocol.XTREMIO;
+                        Protocol = TargetProtocol.SSH;
                         break;
                     case TargetProtocolType.PBSERVER:
                         Protocol = TargetProtocol.PB;

@@ -166,7 +166,7 @@ namespace SeltaRio.Services.Windows.Collectors.Isilon
                 Host = viewModel.AddressText,
                 Username = viewModel.UsernameText,
                 Password = viewModel.Password.Value,
-                IgnoreServerCertificateErrors = true,
+                IgnoreServerCertificateErrors = false,
             };
 
             return connectOptions;

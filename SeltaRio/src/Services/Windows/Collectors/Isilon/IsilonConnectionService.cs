@@ -128,7 +128,7 @@ namespace SeltaRio.Services.Windows.Collectors.Isilon
                 Host = viewModel.AddressText,
                 Username = viewModel.UsernameText,
                 Password = viewModel.Password.Value,
-                IgnoreServerCertificateErrors = true
+                IgnoreServerCertificateErrors = viewModel.SslVerificationState == SslVerificationState.Invalid
             };
         }
 

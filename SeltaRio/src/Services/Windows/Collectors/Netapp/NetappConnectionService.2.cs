@@ -222,7 +222,7 @@ namespace SeltaRio.Services.Windows.Collectors.Netapp
                 Host = viewModel.AddressText,
                 Password = GetPasswordFromSecureString(viewModel.Password.Value),
                 User = viewModel.UsernameText,
-                IgnoreServerCertificateErrors = true
+                IgnoreServerCertificateErrors = false
             };
 
             return connectOptions;

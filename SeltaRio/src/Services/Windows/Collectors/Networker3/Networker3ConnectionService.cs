@@ -168,7 +168,8 @@ namespace SeltaRio.Services.Windows.Collectors.Networker3
                 Host = viewModel.AddressText,
                 Port = viewModel.PortText,
                 Password = GetPasswordFromSecureString(viewModel.Password.Value),
-                Username = viewModel.UsernameText
+                Username = viewModel.UsernameText,
+                IgnoreServerCertificateErrors = viewModel.SslVerificationState == SslVerificationState.Invalid
             };
         }
 

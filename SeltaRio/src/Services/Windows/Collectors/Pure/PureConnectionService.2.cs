@@ -258,7 +258,7 @@ public sealed class PureConnectionService : ServiceBase<PureConnectionController
                 Host = viewModel.AddressText.Value,
                 Password = viewModel.Password.Value,
                 Username = viewModel.UsernameText.Value,
-                IgnoreServerCertificateErrors = true,
+                IgnoreServerCertificateErrors = false,
                 ProviderType = ProviderType.ApiKey,
             };
         }
@@ -279,7 +279,7 @@ public sealed class PureConnectionService : ServiceBase<PureConnectionController
                 Username = viewModel.Issuer.Content,
                 KeyId = viewModel.KeyId.Content,
                 ClientId = viewModel.ClientId.Content,
-                IgnoreServerCertificateErrors = true,
+                IgnoreServerCertificateErrors = false,
                 ProviderType = ProviderType.Jwt,
                 PrivateKey = _privateKey
             };

@@ -298,7 +298,7 @@ namespace SeltaRio.Services.Windows.Collectors.Pure
                         Host = viewModel.AddressText.Value,
                         Password = viewModel.Password.Value,
                         Username = viewModel.UsernameText.Value,
-                        IgnoreServerCertificateErrors = true,
+                        IgnoreServerCertificateErrors = viewModel.SslVerificationState == SslVerificationState.Invalid,
                         ProviderType = ProviderType.V1
                     };
                 case CollectorVersionOptions.V2:
@@ -315,7 +315,7 @@ namespace SeltaRio.Services.Windows.Collectors.Pure
                         Username = viewModel.Issuer.Content,
                         KeyId = viewModel.KeyId.Content,
                         ClientId = viewModel.ClientId.Content,
-                        IgnoreServerCertificateErrors = true,
+                        IgnoreServerCertificateErrors = viewModel.SslVerificationState == SslVerificationState.Invalid,
                         ProviderType = ProviderType.V2,
                         PrivateKey = _privateKey
                     };
@@ -324,7 +324,7 @@ namespace SeltaRio.Services.Windows.Collectors.Pure
                     {
                         Host = viewModel.AddressText.Value,
                         Password = viewModel.Password.Value,
-                        IgnoreServerCertificateErrors = true,
+                        IgnoreServerCertificateErrors = viewModel.SslVerificationState == SslVerificationState.Invalid,
                         ProviderType = ProviderType.V3
                     };
                 default:

@@ -82,6 +82,20 @@ namespace GartaTro.AssetType.Ssh.Tests
         }
 
         [Fact]
+        public async Task Command_RunsElevatedWithSuAsWritten()
+        {
+            var adaptor = await _host.Connect(_host.Config(elevation: "su"));
+            var factory = SshCommandFactory.CreateFactory(new SshConfig
+            {
+                ElevationMethod = ElevationMethod.Su,
+                SuUsername = _host.User,
+                SuPassword = new System.Net.NetworkCredential(string.Empty, _host.Password).SecurePassword
+            });
+
+            Assert.Equal("b", await adaptor.QueryAsync<string>(factory.CreateElevatedCommand("echo a b | awk '{print $2}'"), NoProgress, CancellationToken.None));
+        }
+
+        [Fact]
         public async Task Command_OverItsTimeoutThrowsTimeout()
         {
             var adaptor = await _host.Connect(_host.Config());

@@ -190,8 +190,13 @@ namespace GartaTro.AssetType.DiscoveryActiveDirectory
                                     continue;
                                 }
 
-                                //this is the OU name
-                                units.Add(nameValue[1]);
+                                //this is the OU name; one nested in other OUs below the search root keeps
+                                //their OU= segments ("Sales,OU=Europe"), so ParseAdPath builds its full path
+                                var rootDn = AdPath.Substring(AdPath.LastIndexOf("/") + 1);
+                                var parentDn = string.Join(",", distinguishedNameParts.SkipWhile(s => s != distinguishedNameSegment));
+                                units.Add(parentDn.EndsWith("," + rootDn, StringComparison.OrdinalIgnoreCase)
+                                    ? parentDn.Substring(3, parentDn.Length - rootDn.Length - 4)
+                                    : nameValue[1]);
                                 break;
                             }                            
                         }

@@ -58,7 +58,7 @@ namespace GartaTro.Collector.Nutanix
         }
 
         /// <summary>
-        /// Tries the configured port first and then port 80 on the same host over HTTPS; returns
+        /// Tries the configured port first and then port 80 on the same host over plain HTTP; returns
         /// true on the first success and otherwise throws an exception chosen from the last
         /// failure, or from the first when its reply rejected the credentials.
         /// </summary>
@@ -82,7 +82,7 @@ namespace GartaTro.Collector.Nutanix
                 return true;
             }
 
-            url = $"https://{host}:{80}" +
+            url = $"http://{host}:{80}" +
                   $"{"/PrismGateway/services/rest/v2.0"}" +
                   $"{"/data_at_rest_encryption"}";
 

@@ -99,12 +99,12 @@ public class CredentialManager : ICredentialManager
             return true;
         }
 
-        // For V2 only, a failed probe is repeated on port 80 with the same path, and the second
-        // result replaces the first for the error mapping below, unless the first reply rejected
-        // the credentials.
+        // For V2 only, a failed probe is repeated over plain HTTP on port 80 with the same path, and
+        // the second result replaces the first for the error mapping below, unless the first reply
+        // rejected the credentials.
         if (_providerType == ProviderType.V2)
         {
-            var httpUrl = $"https://{_credentials.PrismHost}:{80}{baseUri}{endpoint}";
+            var httpUrl = $"http://{_credentials.PrismHost}:{80}{baseUri}{endpoint}";
                 
             var retryResult = await CheckCredentialsAsync(httpUrl, authHeader, cancellationToken);
                 

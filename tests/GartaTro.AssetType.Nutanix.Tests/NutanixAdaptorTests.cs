@@ -108,6 +108,21 @@ namespace GartaTro.AssetType.Nutanix.Tests
             Assert.Equal("Connection Error", error.Title);
         }
 
+        [Fact]
+        public async Task Connect_V1_WhenTheHttpsProbeFails_RetriesOverPlainHttpOnPort80()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            await using var http = await RestStandIn.StandIn.StartAsync("--fixtures", Fixtures((V2 + "data_at_rest_encryption.json", "{}")),
+                "--port", "80", "--user", User, "--password", Password);
+
+            var adaptor = await Connect(new CollectorSession(new MetaConfiguration()), port, "V1");
+
+            Assert.Equal("127.0.0.1", (string)adaptor.Information["Host"]);
+        }
+
         [Theory]
         [InlineData("V1", V2 + "data_at_rest_encryption.json", V2 + "hosts/index?page=1&count=25.json", V2 + "hosts/index?page=2&count=25.json",
             "grand_total_entities", "entities", "Hosts-List")]

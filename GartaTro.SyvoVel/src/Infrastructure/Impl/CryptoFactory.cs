@@ -125,8 +125,9 @@ namespace GartaTro.SyvoVel.Infrastructure.Impl
             // The cast throws InvalidCastException unless the key is an RSA CRT private key.
             var privateKeyRsa = DotNetUtilities.ToRSAParameters((RsaPrivateCrtKeyParameters)keyObject);
 
-            // A new GUID container name per call keeps keys from sharing a CSP container.
-            var cspParameters = new CspParameters { KeyContainerName = Guid.NewGuid().ToString(), KeyNumber = 1, Flags = CspProviderFlags.NoFlags };
+            // The container is named after the certificate, so repeated calls reuse one persisted key container
+            // instead of leaving a new one in the key store each time.
+            var cspParameters = new CspParameters { KeyContainerName = certificate.Thumbprint, KeyNumber = 1, Flags = CspProviderFlags.NoFlags };
 
             using (var provider = new RSACryptoServiceProvider(2048, cspParameters))
             {

@@ -281,7 +281,7 @@ namespace SeltaRio.Controls.CustomControls
 
             // center the popup on the icon
             this.ToolTip.HorizontalOffset = (placement == PlacementMode.Top || placement == PlacementMode.Bottom) ?
-                horPopupOffset - this._iconHorizontalOffset : 0;
+                -(horPopupOffset - this._iconHorizontalOffset) : 0;
             // Only the axis across the placement direction gets an offset; the other is reset to
             // 0.
             this.ToolTip.VerticalOffset = (placement == PlacementMode.Left || placement == PlacementMode.Right) ?

@@ -51,9 +51,12 @@ namespace SeltaRio.Controls.CustomControls
         private void ChangeNum(bool increase)
         {
             NumberCounterViewModel viewModel = (NumberCounterViewModel)this.DataContext;
-            // CurrentNum must hold int-parsable text; int.Parse throws on empty or out-of-range
-            // text.
-            int num = int.Parse(viewModel.CurrentNum.Value);
+            // Text that does not fit an int (empty, or digits past its range) is not stepped;
+            // leaving the box clamps it first.
+            if (!int.TryParse(viewModel.CurrentNum.Value, out int num))
+            {
+                return;
+            }
             int calculatedNum;
             switch (viewModel.StepModifier)
             {
@@ -105,8 +108,9 @@ namespace SeltaRio.Controls.CustomControls
             else
             {
                 // Typed values are clamped here, unlike button steps, which are ignored when out
-                // of range.
-                int num = int.Parse(this.Counter.Text);
+                // of range. The box takes digits only, so text that does not parse as a long is
+                // past its range and, like any value past the int range, clamps to the maximum.
+                long num = long.TryParse(this.Counter.Text, out long typed) ? typed : long.MaxValue;
                 if (num < viewModel.MinimumNum)
                 {
                     this.Counter.Text = viewModel.MinimumNum.ToString();
@@ -123,7 +127,12 @@ namespace SeltaRio.Controls.CustomControls
         /// </summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            NumberCounterViewModel viewModel = (NumberCounterViewModel)this.DataContext;
+            // A context that is null or of another type (for example on removal) has nothing to
+            // reset.
+            if (!(this.DataContext is NumberCounterViewModel viewModel))
+            {
+                return;
+            }
             // Each newly bound view model starts at its DefaultNum, replacing its current value.
             viewModel.CurrentNum.Value = viewModel.DefaultNum.ToString();
         }

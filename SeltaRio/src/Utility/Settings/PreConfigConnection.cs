@@ -12,6 +12,7 @@ using SeltaRio.Utility.Enums;
 using DotNetPLog;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -116,11 +117,16 @@ namespace SeltaRio.Utility.Settings
 
             try
             {
-                // The template gives every target a Username node, so FirstOrDefault finds it. The
-                // SecureString is copied out through an unmanaged buffer, which the finally block
-                // zeroes and frees.
-                unmanagedString = Marshal.SecureStringToGlobalAllocUnicode(_currentTarget.Nodes.Where(w => w.Name == TargetInfoNodes.Username.ToString()).FirstOrDefault().Value);
-                newUsername= Marshal.PtrToStringUni(unmanagedString);
+                // The template gives every target a Username node, so FirstOrDefault finds it; its
+                // Value is null when the Username element was missing from the file, and the name
+                // then stays empty. The SecureString is copied out through an unmanaged buffer,
+                // which the finally block zeroes and frees.
+                var username = _currentTarget.Nodes.Where(w => w.Name == TargetInfoNodes.Username.ToString()).FirstOrDefault().Value;
+                if (username != null)
+                {
+                    unmanagedString = Marshal.SecureStringToGlobalAllocUnicode(username);
+                    newUsername= Marshal.PtrToStringUni(unmanagedString);
+                }
             }
             finally
             {
@@ -526,13 +532,13 @@ namespace SeltaRio.Utility.Settings
                                 doc.Output = CollectorRunOutputOptions.UploadNow;
                                 break;
                             case PreConfigSettingNodes.DurationHours:
-                                doc.Duration = TimeSpan.FromHours(Convert.ToDouble(element.Value));
+                                doc.Duration = TimeSpan.FromHours(Convert.ToDouble(element.Value, CultureInfo.InvariantCulture));
                                 doc.Output = CollectorRunOutputOptions.UploadNow;
                                 break;
                             case PreConfigSettingNodes.DurationDays:
                                 // Days are applied after hours, so when both are present the days
                                 // value wins.
-                                doc.Duration = TimeSpan.FromDays(Convert.ToDouble(element.Value));
+                                doc.Duration = TimeSpan.FromDays(Convert.ToDouble(element.Value, CultureInfo.InvariantCulture));
                                 doc.Output = CollectorRunOutputOptions.UploadNow;
                                 break;
                             case PreConfigSettingNodes.IsInventoryOnly:

@@ -17,10 +17,9 @@ namespace SeltaRio.Controllers.Modals.ConnectViaADControllers
         /// </summary>
         public ADConnectionErrorsController(IActiveDirectoryConnectionCallback activeDirectoryConnectionCallback, ActiveDirectoryScanResults scanResults) : base(ConnectionType.ACTIVE_DIRECTORY_RETRY)
         {
-            // _modal is still null here, so the service receives null and not the window built on
-            // the next line.
-            _service = new ADConnectionErrorsService(this, activeDirectoryConnectionCallback, _modal);
+            // The window is built first, so the service receives it and not null.
             _modal = new ADConnectionErrorsModal();
+            _service = new ADConnectionErrorsService(this, activeDirectoryConnectionCallback, _modal);
             _modal.DataContext = _service.GetViewModel(scanResults);
         }
         #endregion

@@ -90,12 +90,13 @@ namespace SeltaRio.Controllers.Windows.Collectors
                 // With performance collection, output goes to the web service when that is
                 // connected, else to a package file.
                 AppRunner.Settings.OutputOption = AppRunner.WebServiceConnected ? CollectorRunOutputOptions.UploadNow : CollectorRunOutputOptions.CreatePackage;
+
+                // Progress reports go to the performance screen instead of the normal run
+                // progress screen, as its completion does.
+                _targetManager.CollectorRunController = _performanceCollectionProgressController;
+                _performanceCollectionProgressController.LoadViewModel();
             }
 
-            // Progress reports go to the performance screen instead of the normal run progress
-            // screen.
-            _targetManager.CollectorRunController = _performanceCollectionProgressController;
-            _performanceCollectionProgressController.LoadViewModel();
             _controller.HideCollectorProcessHeader();
             AppRunner.IsCollecting = true;
         }

@@ -98,12 +98,15 @@ namespace SeltaRio.Controllers.Windows.Collectors.Storage.IBM
             // A performance run sets the output option itself: upload now when the web service is
             // connected, otherwise a package file to upload later.
             if (AppRunner.Settings.WithPerformanceCollection)
+            {
                 AppRunner.Settings.OutputOption = AppRunner.WebServiceConnected ? CollectorRunOutputOptions.UploadNow : CollectorRunOutputOptions.CreatePackage;
 
-            // The performance progress controller must be wired to the target manager before its
-            // view model loads, so progress from the run reaches that panel.
-            base._targetManager.CollectorRunController = _performanceCollectionProgressController;
-            _performanceCollectionProgressController.LoadViewModel();
+                // The performance progress controller must be wired to the target manager before
+                // its view model loads, so progress from the run reaches that panel, where a
+                // performance run also completes.
+                base._targetManager.CollectorRunController = _performanceCollectionProgressController;
+                _performanceCollectionProgressController.LoadViewModel();
+            }
 
             base._controller.HideCollectorProcessHeader();
             // The flag is set last, so a call that returns early above never marks a run as

@@ -356,8 +356,10 @@ namespace SeltaRio.Services.Windows.Collectors.Storage.NetApp
                 selectedMinutes = getSelectedMinutes(24, viewModel);
             }
 
-            //Only allow duration options above 24 hours if the option is upload now
-            if (AppRunner.Settings.OutputOption == CollectorRunOutputOptions.UploadNow)
+            //Only allow duration options above 24 hours if the option is upload now. Pure keeps
+            //its own list, which holds only the spans GetPerfDurationFlag maps to a flag.
+            if (AppRunner.Settings.OutputOption == CollectorRunOutputOptions.UploadNow
+                && AppRunner.Settings.CurrentCollectionType != CollectionType.Pure)
             {
                 var days = Strings.GetString(Strings.StringIndex.DurationDayLabel);
                 for (int i = 2; i <= 7; i++)

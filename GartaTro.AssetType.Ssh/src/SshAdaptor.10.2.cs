@@ -278,7 +278,7 @@ namespace GartaTro.AssetType.Ssh
                                 gcePersistentVolume.VolumeSource = "GCE Disk";
                                 gcePersistentVolume.FsType = source.Spec?.GcePersistentDisk?.FsType;
                                 gcePersistentVolume.PdName = source.Spec?.GcePersistentDisk?.PdName;
-                                gcePersistentVolume.Partition = source.Spec?.GcePersistentDisk?.FsType;
+                                gcePersistentVolume.Partition = source.Spec?.GcePersistentDisk?.Partition;
                                 gcePersistentVolume.ReadOnly = source.Spec?.GcePersistentDisk?.ReadOnly;
                             }
                             gcePv.Add(gcePersistentVolume);

@@ -477,25 +477,24 @@ namespace GartaTro.AssetType.Ssh
                 }
                 else if (line.StartsWith("Pseudo name="))
                 {
-                    // The +1 skips the character right after '=', so the value starts one
-                    // character later.
-                    ppc.PseudoName = line.Substring("Pseudo name=".Length + 1);
+                    // The value starts right after the '='.
+                    ppc.PseudoName = line.Substring("Pseudo name=".Length);
                 }
                 else if (line.StartsWith("Unity ID="))
                 {
-                    ppc.UnityId = line.Substring("Unity ID=".Length + 1);
+                    ppc.UnityId = line.Substring("Unity ID=".Length);
                 }
                 else if (line.StartsWith("Symmetrix ID="))
                 {
-                    ppc.SymmetrixId = line.Substring("Symmetrix ID=".Length + 1);
+                    ppc.SymmetrixId = line.Substring("Symmetrix ID=".Length);
                 }
                 else if (line.StartsWith("Logical device ID="))
                 {
-                    ppc.LogicalDeviceId = line.Substring("Logical device ID=".Length + 1);
+                    ppc.LogicalDeviceId = line.Substring("Logical device ID=".Length);
                 }
                 else if (line.StartsWith("Device WWN="))
                 {
-                    ppc.DeviceWwn = line.Substring("Device WWN=".Length + 1);
+                    ppc.DeviceWwn = line.Substring("Device WWN=".Length);
                 }
                 else if (line.StartsWith("state="))
                 {

@@ -436,32 +436,32 @@ namespace GartaTro.AssetType.Ssh
                 }
                 if (line.StartsWith("Pseudo name="))
                 {
-                    // The value is taken from one character past the '='.
-                    item.PseudoName = line.Substring("Pseudo name=".Length + 1);
+                    // The value is taken from right after the '='.
+                    item.PseudoName = line.Substring("Pseudo name=".Length);
                     continue;
                 }
 
                 if (line.StartsWith("Unity ID="))
                 {
-                    item.UnityId = line.Substring("Unity ID=".Length + 1);
+                    item.UnityId = line.Substring("Unity ID=".Length);
                     continue;
                 }
 
                 if (line.StartsWith("Symmetrix ID="))
                 {
-                    item.SymmetrixId = line.Substring("Symmetrix ID=".Length + 1);
+                    item.SymmetrixId = line.Substring("Symmetrix ID=".Length);
                     continue;
                 }
 
                 if (line.StartsWith("Logical device ID="))
                 {
-                    item.LogicalDeviceId = line.Substring("Logical device ID=".Length + 1);
+                    item.LogicalDeviceId = line.Substring("Logical device ID=".Length);
                     continue;
                 }
 
                 if (line.StartsWith("Device WWN="))
                 {
-                    item.DeviceWwn = line.Substring("Device WWN=".Length + 1);
+                    item.DeviceWwn = line.Substring("Device WWN=".Length);
                     continue;
                 }
 

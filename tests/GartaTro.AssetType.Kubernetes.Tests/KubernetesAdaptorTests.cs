@@ -81,6 +81,7 @@ namespace GartaTro.AssetType.Kubernetes.Tests
                 Assert.Equal("Success", inventory.Status);
                 var node = inventory.Nodes.Single();
                 Assert.Equal(("node-1", "172.18.0.2", "Master Node", true), (node.NodeName, node.InternalIp, node.Role, node.IsNodeReady));
+                Assert.True(node.HasNetworkUnavailable);
                 Assert.Equal((4d, 3.5d, 17179869184d, 3000d), (node.TotalCpu, node.AllocatableCpu, node.TotalMemoryBytes, node.TotalImagesSizeBytes));
                 Assert.Equal(1, node.NonTerminatedPods);
                 var pod = inventory.PodsAndContainers.Single(p => p.PodName == "web-0");

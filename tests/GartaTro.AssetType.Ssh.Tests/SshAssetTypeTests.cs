@@ -58,6 +58,9 @@ namespace GartaTro.AssetType.Ssh.Tests
             Assert.NotNull(info.NetworkInformation);
             // This host has no swap: storage must be gathered all the same.
             Assert.Contains(info.StorageInformation.LinuxMountedFileSystem, fs => fs.Size > 0);
+            // powermt is the fixture tool of Fixtures/tools.
+            var device = info.StorageInformation.PowerPathConfig.Single();
+            Assert.Equal(("emcpowera", "000197600123", "00ABC"), (device.PseudoName, device.SymmetrixId, device.LogicalDeviceId));
             // nvidia-smi is the fixture tool of Fixtures/tools.
             Assert.Equal("NVIDIA A100-SXM4-40GB", info.GPUInformation.ModelName);
             Assert.Equal(40960L * 1048576, info.GPUInformation.GPUDetails.Single().MemoryTotalBytes);

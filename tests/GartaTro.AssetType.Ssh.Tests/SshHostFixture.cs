@@ -12,7 +12,7 @@ namespace GartaTro.AssetType.Ssh.Tests
 {
     /// <summary>
     /// The SSH stand-in (openssh-server, GARTATRO_SSH_* settings) with the fixture tools of
-    /// Fixtures/tools (kubectl, nvidia-smi) copied to the test user's home and put first on the
+    /// Fixtures/tools (kubectl, nvidia-smi, powermt) copied to the test user's home and put first on the
     /// PATH of its ssh commands (~/.bashrc, which bash reads for commands run by sshd); removed at
     /// the end. Also one collector session that discovers the SSH asset type by its assembly.
     /// </summary>

@@ -119,7 +119,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                     HasDiskPressure = (sourceNode.Status?.Conditions).GetConditionStatus("DiskPressure"),
                     HasPIDPressure = (sourceNode.Status?.Conditions).GetConditionStatus("PidPressure"),
                     HasMemoryPressure = (sourceNode.Status?.Conditions).GetConditionStatus("MemoryPressure"),
-                    HasNetworkUnavailable = (sourceNode.Status?.Conditions).GetConditionStatus("NetworkUnavailable "),
+                    HasNetworkUnavailable = (sourceNode.Status?.Conditions).GetConditionStatus("NetworkUnavailable"),
                     Role = (sourceNode.Metadata?.Labels).GetNodeRole(),
                     TotalImagesSizeBytes = (sourceNode.Status?.Images).GetAllImageSizeBytes(),
                     TotalCpu = (sourceNode.Status?.Capacity?.Cpu).GetCpuCountFromMillicoreValue(),

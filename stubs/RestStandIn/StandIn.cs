@@ -226,7 +226,6 @@ namespace RestStandIn
         private static void Log(HttpRequest request, string outcome) =>
             Console.WriteLine("RestStandIn: " + request.Method + " " + request.Path + request.QueryString + " -> " + outcome);
 
-        // A server certificate for 127.0.0.1, localhost and the given host names, signed by the test CA.
         /// <summary>
         /// Makes a CA (ca.crt, ca.key) in <paramref name="folder"/> that this machine does not trust, for --ca:
         /// a server certificate minted from it fails the system's certificate checks.
@@ -245,6 +244,7 @@ namespace RestStandIn
             return caDir;
         }
 
+        // A server certificate for 127.0.0.1, localhost and the given host names, signed by the test CA.
         private static X509Certificate2 MintCertificate(string caDir, List<string> hosts)
         {
             if (string.IsNullOrEmpty(caDir)) throw new ArgumentException("--https needs --ca DIR or GARTATRO_TEST_CA_DIR (see .ci/env.sh)");

@@ -60,6 +60,16 @@ namespace GartaTro.AssetType.Nutanix.Tests
                 JObject.FromObject(new { PrismIp = "127.0.0.1", Port = port.ToString(), Username = User, Password = password, ProviderType = providerType }),
                 new Progress<double>(), CancellationToken.None);
 
+        /// <summary>A loopback port that nothing listens on: a connection to it is refused.</summary>
+        private static int ClosedPort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         /// <summary>Gathers into SaveToFilesystem and returns the folder holding host.json.</summary>
         private async Task<string> Gather(string fixtures, string providerType, bool statsFeature)
         {
@@ -98,10 +108,7 @@ namespace GartaTro.AssetType.Nutanix.Tests
         [Fact]
         public async Task Connect_ReportsARefusedConnectionAsAConnectionError()
         {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = ClosedPort();
             var session = new CollectorSession(new MetaConfiguration());
 
             var error = await Assert.ThrowsAsync<NutanixConnectionException>(() => Connect(session, port, "V4"));
@@ -111,10 +118,7 @@ namespace GartaTro.AssetType.Nutanix.Tests
         [Fact]
         public async Task Connect_V1_WhenTheHttpsProbeFails_RetriesOverPlainHttpOnPort80()
         {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = ClosedPort();
             await using var http = await RestStandIn.StandIn.StartAsync("--fixtures", Fixtures((V2 + "data_at_rest_encryption.json", "{}")),
                 "--port", "80", "--user", User, "--password", Password);
 

@@ -158,6 +158,28 @@ namespace GartaTro.AssetType.Kubernetes.Tests
             Assert.Equal("node-1", inventory.Nodes.Single().NodeName);
         }
 
+        [Fact]
+        public async Task Gather_StatefulSetListWithoutItems_CollectsTheRestOfTheCluster()
+        {
+            var source = Path.Combine(AppContext.BaseDirectory, "Fixtures");
+            var fixtures = Path.Combine(_work, "no-items");
+            foreach (var file in Directory.GetFiles(source, "*.json", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(fixtures, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            File.WriteAllText(Path.Combine(fixtures, "GET/apis/apps/v1/statefulsets.json"), "{\"kind\":\"StatefulSetList\"}");
+            await using var empty = await StandIn.StartAsync("--fixtures", fixtures, "--https");
+            var server = "https://127.0.0.1:" + empty.Port;
+
+            var inventory = JObject.Parse(File.ReadAllText((await GatherToFiles(new[] { Kubeconfig((server, "reader", "token: secret")) }, server)).Single())).ToObject<KubernetesInventory>();
+
+            Assert.Equal("Success", inventory.Status);
+            Assert.Equal("node-1", inventory.Nodes.Single().NodeName);
+            Assert.Empty(inventory.StatefulSets);
+        }
+
         [Theory]
         [InlineData(true, "", "Success")]
         [InlineData(false, "", null)]

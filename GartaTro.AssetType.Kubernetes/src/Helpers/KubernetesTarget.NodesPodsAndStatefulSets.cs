@@ -295,7 +295,7 @@ namespace GartaTro.AssetType.Kubernetes.Helpers
                 Error = (sender, args) => OnJsonDeserializeError(sender, args)
             });
 
-            if (statefulsets != null)
+            if (statefulsets?.Items != null)
             {
                 foreach (var sourceSet in statefulsets.Items)
                 {

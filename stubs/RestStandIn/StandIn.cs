@@ -227,6 +227,21 @@ namespace RestStandIn
             Console.WriteLine("RestStandIn: " + request.Method + " " + request.Path + request.QueryString + " -> " + outcome);
 
         /// <summary>
+        /// Copies the fixture tree <paramref name="from"/> to <paramref name="to"/> (for --fixtures), for a test that
+        /// changes or removes a file of the copy; returns <paramref name="to"/>.
+        /// </summary>
+        public static string CopyFixtures(string from, string to)
+        {
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return to;
+        }
+
+        /// <summary>
         /// Makes a CA (ca.crt, ca.key) in <paramref name="folder"/> that this machine does not trust, for --ca:
         /// a server certificate minted from it fails the system's certificate checks.
         /// </summary>

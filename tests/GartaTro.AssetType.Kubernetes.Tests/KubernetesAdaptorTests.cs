@@ -161,14 +161,7 @@ namespace GartaTro.AssetType.Kubernetes.Tests
         [Fact]
         public async Task Gather_StatefulSetListWithoutItems_CollectsTheRestOfTheCluster()
         {
-            var source = Path.Combine(AppContext.BaseDirectory, "Fixtures");
-            var fixtures = Path.Combine(_work, "no-items");
-            foreach (var file in Directory.GetFiles(source, "*.json", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(fixtures, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            var fixtures = StandIn.CopyFixtures(Path.Combine(AppContext.BaseDirectory, "Fixtures"), Path.Combine(_work, "no-items"));
             File.WriteAllText(Path.Combine(fixtures, "GET/apis/apps/v1/statefulsets.json"), "{\"kind\":\"StatefulSetList\"}");
             await using var empty = await StandIn.StartAsync("--fixtures", fixtures, "--https");
             var server = "https://127.0.0.1:" + empty.Port;

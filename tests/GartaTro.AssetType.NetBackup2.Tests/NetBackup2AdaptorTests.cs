@@ -76,13 +76,9 @@ namespace GartaTro.AssetType.NetBackup2.Tests
         public async Task Config_WhenARequestFails_StillLogsOut()
         {
             var dir = Path.Combine(Path.GetTempPath(), "netbackup-" + Guid.NewGuid().ToString("N"));
-            foreach (var file in Directory.GetFiles(Fixtures("netbackup"), "*", SearchOption.AllDirectories).Where(f => !f.EndsWith("hosts.json")))
-            {
-                var copy = Path.Combine(dir, "fixtures", Path.GetRelativePath(Fixtures("netbackup"), file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            await using var server = await StandIn.StartAsync("--fixtures", Path.Combine(dir, "fixtures"), "--https", "--port", "1556", "--record", Path.Combine(dir, "requests"));
+            var fixtures = StandIn.CopyFixtures(Fixtures("netbackup"), Path.Combine(dir, "fixtures"));
+            File.Delete(Path.Combine(fixtures, "GET/netbackup/config/hosts.json"));
+            await using var server = await StandIn.StartAsync("--fixtures", fixtures, "--https", "--port", "1556", "--record", Path.Combine(dir, "requests"));
             var adaptor = await new CollectorSession(new MetaConfiguration()).MakeAssetConnection("NETBACKUP_2", Config(), null, CancellationToken.None);
 
             await Assert.ThrowsAsync<NetBackup2ConnectorException>(() => adaptor.Gather("config", null, null, CancellationToken.None));

@@ -100,13 +100,7 @@ namespace GartaTro.AssetType.Unity.Tests
         public async Task Performance_OnAVersionThatCopiesNoArchives_StillWritesTheCollection()
         {
             var dir = Path.Combine(Path.GetTempPath(), "unity-" + Guid.NewGuid().ToString("N"));
-            var fixtures = Path.Combine(dir, "fixtures");
-            foreach (var file in Directory.GetFiles(Fixtures("unity"), "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(fixtures, Path.GetRelativePath(Fixtures("unity"), file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            var fixtures = StandIn.CopyFixtures(Fixtures("unity"), Path.Combine(dir, "fixtures"));
             var info = Path.Combine(fixtures, "GET/api/types/basicSystemInfo/instances.json");
             File.WriteAllText(info, File.ReadAllText(info).Replace("5.1.0", "4.1.0"));
             await using var server = await ServeFrom(fixtures);
@@ -123,13 +117,7 @@ namespace GartaTro.AssetType.Unity.Tests
         [Fact]
         public async Task ConfigAndPerformance_OnVersion4_3_KeepsTheZipDownloadsInTheChosenRange()
         {
-            var fixtures = Path.Combine(Path.GetTempPath(), "unity-" + Guid.NewGuid().ToString("N"));
-            foreach (var file in Directory.GetFiles(Fixtures("unity"), "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(fixtures, Path.GetRelativePath(Fixtures("unity"), file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            var fixtures = StandIn.CopyFixtures(Fixtures("unity"), Path.Combine(Path.GetTempPath(), "unity-" + Guid.NewGuid().ToString("N")));
             var info = Path.Combine(fixtures, "GET/api/types/basicSystemInfo/instances.json");
             File.WriteAllText(info, File.ReadAllText(info).Replace("5.1.0", "4.3.0"));
             await using var server = await ServeFrom(fixtures);

@@ -151,6 +151,8 @@ namespace GartaTro.AssetType.DiscoveryActiveDirectory
                     // search.
                     _ = searchRoot.NativeObject; //force the evaluation of the native directory entry object
 
+                    // The search root's DN, the part of AdPath after its last '/'.
+                    var rootDn = AdPath.Substring(AdPath.LastIndexOf("/") + 1);
                     using (var searcher = new DirectorySearcher(searchRoot))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
@@ -192,7 +194,6 @@ namespace GartaTro.AssetType.DiscoveryActiveDirectory
 
                                 //this is the OU name; one nested in other OUs below the search root keeps
                                 //their OU= segments ("Sales,OU=Europe"), so ParseAdPath builds its full path
-                                var rootDn = AdPath.Substring(AdPath.LastIndexOf("/") + 1);
                                 var parentDn = string.Join(",", distinguishedNameParts.SkipWhile(s => s != distinguishedNameSegment));
                                 units.Add(parentDn.EndsWith("," + rootDn, StringComparison.OrdinalIgnoreCase)
                                     ? parentDn.Substring(3, parentDn.Length - rootDn.Length - 4)
